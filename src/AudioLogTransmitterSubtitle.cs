@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// One subtitle line for an audio log, with its display duration.
+/// </summary>
+[System.Serializable]
+public class AudioLogTransmitterSubtitle {
+	public string text;
+	public float duration;
+}

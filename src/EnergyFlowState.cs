@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Receive is 0, so an unset field reads as Receive.
+/// </summary>
+[Serializable]
+public enum EnergyFlowState
+{
+	Receive,
+	Send
+}

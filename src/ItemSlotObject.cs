@@ -1,0 +1,26 @@
+using TMPro;
+
+/// <summary>
+/// An item slot object is the generic object that helps fulfill a UI item.
+/// </summary>
+[System.Serializable]
+public class ItemSlotObject
+{
+    // not always used items
+    public TextMeshProUGUI textMeshPro;
+    public string inputInstruction;
+    public UIAction uiAction;
+
+    public ItemSlotObject()
+    {
+        // do nothing
+    }
+
+    public virtual void Reset()
+    {
+        // This assumes textMeshPro is assigned. Slots that leave it unset throw on Reset.
+        textMeshPro.text = string.Empty;
+        inputInstruction = null;
+        uiAction = UIAction.None;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PlaybackAudioSubtitle
+{
+    public string name;
+    public string subtitle;
+}
