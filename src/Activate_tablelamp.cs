@@ -16,7 +16,7 @@ public class Activate_tablelamp : MonoBehaviour
     private float[] selfIlluminColor = new float[3];
     private Material selfIlluminMaterial = null;
     private AudioSource lampAudio = null;
-    private HSLColor hslColor = null;
+    private HSLColor hslColor;
 
     private ShadowRenderCheck shadowRenderCheck = null;
     private PowerConsumer powerConsumer = null;

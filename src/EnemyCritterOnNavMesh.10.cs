@@ -10,8 +10,30 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
 {
     internal sealed partial class aap : GenericGenerator<YieldInstruction>
     {
+        internal EnemyCritterOnNavMesh self;
+
+        public aap(EnemyCritterOnNavMesh self_)
+        {
+            this.self = self_;
+        }
+
+        public override IEnumerator<YieldInstruction> GetEnumerator()
+        {
+            return new aaq(this.self);
+        }
+
         internal sealed partial class aaq : GenericGeneratorEnumerator<YieldInstruction>, IEnumerator
         {
+            internal int fcd;
+            internal Vector3 fce;
+            internal NavMeshPath fcf;
+            internal EnemyCritterOnNavMesh fcg;
+
+            public aaq(EnemyCritterOnNavMesh self_)
+            {
+                this.fcg = self_;
+            }
+
             /// <summary>
             /// State 0 claims interruptBusy, state 2 chases the player with a full path, states 3
             /// and 4 poll every 0.2 s until within range, and every exit path restores the agent

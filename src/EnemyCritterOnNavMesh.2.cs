@@ -262,18 +262,18 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
 			switch (attackDistanceState)
 			{
 				case AttackDistanceState.ShouldAttack:
-					return PlayerDetectionState.DetectedTarget;
+					return PlayerDetectionState.Danger;
 				case AttackDistanceState.ShouldMoveToAttack:
 					if (!(playerDistance > ProjectileAttackDistance))
 					{
-						return PlayerDetectionState.DetectedTarget;
+						return PlayerDetectionState.Danger;
 					}
-					return PlayerDetectionState.WarnActiveTarget;
+					return PlayerDetectionState.Caution;
 				default:
-					return PlayerDetectionState.WarnActiveTarget;
+					return PlayerDetectionState.Caution;
 			}
 		}
-		return PlayerDetectionState.None;
+		return PlayerDetectionState.Hidden;
 	}
 
 	public virtual void ExecuteActions()
@@ -819,7 +819,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
 		// interval has passed, and nearby critters are told to charge then as well.
 		if (!(Time.time - LastTimeAttackChargeCall <= MaxLastTimeAttackChargeCall))
 		{
-			PlayChargeSound(force: true);
+			PlayChargeSound(doRandom: true);
 			if (!(UnityEngine.Random.value <= 0f))
 			{
 				SetNearbyCrittersState(EnemyCritterAttackBehaviour.Charge);

@@ -854,5 +854,33 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
         {
             return new zi(this.curveBend, this.self);
         }
+
+        [Serializable]
+        internal sealed class zi : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, IEnumerator
+        {
+            internal float curveBend;
+            internal EnemyCritterOnNavMesh self;
+            private IEnumerator steps;
+
+            public zi(float curveBend, EnemyCritterOnNavMesh self_)
+            {
+                this.curveBend = curveBend;
+                this.self = self_;
+            }
+
+            public override bool MoveNext()
+            {
+                if (this.steps == null)
+                {
+                    this.steps = this.self._resetOnNavAgent(this.curveBend);
+                }
+                if (this.steps.MoveNext())
+                {
+                    return this.Yield(2, this.steps.Current as Coroutine);
+                }
+                this.YieldDefault(1);
+                return false;
+            }
+        }
     }
 }

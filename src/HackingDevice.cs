@@ -375,7 +375,7 @@ public class HackingDevice : MonoBehaviour {
 
 			elapsed += Time.deltaTime;
 
-			if (replayer.GetButtonDown((int)Action.Activate_Left)){
+			if (replayer.GetButtonDown((int)RewiredConsts.Action.Activate_Left)){
 				switch(hackingDeviceState){
 				case HackingDeviceState.FirstCharChoosing:
 					if (isHackedChar_1){

@@ -23,7 +23,7 @@ public struct InputTypeDescriptionKey
 /// Its static helpers turn Rewired actions into TextMeshPro sprite tags.
 /// </summary>
 [Serializable]
-public class InputHandler : MonoBehaviour
+public partial class InputHandler : MonoBehaviour
 {
 
 	/// <summary>

@@ -84,7 +84,7 @@ public class InventoryItem : MonoBehaviour
 		else if (objnameLower.Contains ("helmetfilter")) upgrade = new ItemUpgrade (InventoryItemUpgrade.HelmetFilter); 
 		else if (objnameLower.Contains ("suitaltitude")) upgrade = new ItemUpgrade (InventoryItemUpgrade.SuitAltitude); 
 		else if (objnameLower.Contains ("suitsubsurface")) upgrade = new ItemUpgrade (InventoryItemUpgrade.SuitSubsurface); 
-		else if (objnameLower.Contains ("suiradiation")) upgrade = new ItemUpgrade (InventoryItemUpgrade.SuitRadiation); 
+		else if (objnameLower.Contains ("suitradiation")) upgrade = new ItemUpgrade (InventoryItemUpgrade.SuitRadiation); 
 		else if (objnameLower.Contains ("shoespeed")) upgrade = new ItemUpgrade (InventoryItemUpgrade.ShoeSpeed); 
 		else if (objnameLower.Contains ("shoetraction")) upgrade = new ItemUpgrade (InventoryItemUpgrade.ShoeTraction); 
 		if (upgrade != null) {

@@ -4,6 +4,16 @@ public partial class PlayerManager : UnityEngine.MonoBehaviour
 {
     internal sealed partial class bpg : Boo.Lang.GenericGenerator<object>
     {
+        internal ExamineFocusObject jkj;
+
+        internal PlayerManager jkk;
+
+        public bpg(ExamineFocusObject examineFocusObject, PlayerManager self_)
+        {
+            jkj = examineFocusObject;
+            jkk = self_;
+        }
+
         public override IEnumerator<object> GetEnumerator()
         {
             // Set before the first yield so other code sees the rotation as busy from the same

@@ -1100,6 +1100,16 @@ public partial class PlayerManager :  MonoBehaviour
 				jri = action;
 				jrj = self_;
 			}
+			
+			private System.Collections.IEnumerator steps;
+			
+			public override bool MoveNext()
+			{
+				if ( steps == null ) steps = jrj.HandleUIAction( jri );
+				if ( steps.MoveNext() ) return Yield( 2, steps.Current as Coroutine );
+				YieldDefault( 1 );
+				return false;
+			}
 		}
 	}
 }

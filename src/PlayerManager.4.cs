@@ -764,12 +764,12 @@ public partial class PlayerManager : MonoBehaviour
 				// carrying.
 				if (!examineObject.IsItemEquipped())
 				{
-					if (physicsFPSWalker.GetGroundRaycastHit() != null)
+					if (physicsFPSWalker.GetGroundRaycastHit().transform != null)
 					{
 
 						foreach (var rb in rigidbodiesAroundExamineObject)
 						{
-							if (physicsFPSWalker.GetGroundRaycastHit() != null)
+							if (physicsFPSWalker.GetGroundRaycastHit().transform != null)
 							{
 								if (physicsFPSWalker.GetGroundRaycastHit().transform == rb.transform)
 								{

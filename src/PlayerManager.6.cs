@@ -12,7 +12,7 @@ using BooStringBuilder = System.Text.StringBuilder;
 public partial class PlayerManager
 {
 	//--Additional clear.
-	public override void ClearAroundExamineObject(Transform t)
+	public virtual void ClearAroundExamineObject(Transform t)
 	{
 		var tc = t;
 		// Squared distances are compared so no square root is taken. Only rigidbodies no farther
@@ -46,10 +46,10 @@ public partial class PlayerManager
 	//--
 
 	//--Additional Accessors
-	public override bool IsShowingExamineCamera() { return isShowingExamine; }
-	public override LayerMask GetExamineLayer() { return (LayerMask) examineLayer; }
+	public virtual bool IsShowingExamineCamera() { return isShowingExamine; }
+	public virtual LayerMask GetExamineLayer() { return (LayerMask) examineLayer; }
 
-	public override void SetExamineObject(Transform t)
+	public virtual void SetExamineObject(Transform t)
 	{
 		// Only one examine object may be held at a time. The caller must clear the previous one
 		// before setting another.
@@ -210,13 +210,13 @@ public partial class PlayerManager
 		examineObjectSetTime = Time.time;
 	}
 
-	public override void PostSetExamineObject(ExamineObject examine)
+	public virtual void PostSetExamineObject(ExamineObject examine)
 	{
 		// By default the examine screen is shown.
 		PostSetExamineObject(examine, true);
 	}
 
-	public override void PostSetExamineObject(ExamineObject examine, bool showExamineScreen)
+	public virtual void PostSetExamineObject(ExamineObject examine, bool showExamineScreen)
 	{
 		//New examine, new world.
 		var keyOption = GetKeyOption(examine.GetTransform());
@@ -227,10 +227,10 @@ public partial class PlayerManager
 			ShowExamineCamera(examine.GetTransform(), examine.GetInventoryItem());
 	}
 
-	public override bool IsPlayerInMenu() { return menuUIHandler.IsMenuActive(); }
-	public override bool IsPlayerInEscapeMenu() { return escapeMenu.IsMenuOpen(); }
+	public virtual bool IsPlayerInMenu() { return menuUIHandler.IsMenuActive(); }
+	public virtual bool IsPlayerInEscapeMenu() { return escapeMenu.IsMenuOpen(); }
 
-	public override RaycastHit GetActivateRaycastHit()
+	public virtual RaycastHit GetActivateRaycastHit()
 	{
 		return activateRaycastHit;
 	}
@@ -332,23 +332,23 @@ public partial class PlayerManager
 	//--End PlayerinputHandler methods.
 
 	//--PlayerManager methods.
-	public override List<InventoryItem> GetPlayerInventoryItems()
+	public virtual List<InventoryItem> GetPlayerInventoryItems()
 	{
 		return playerInventory.GetInventoryItems();
 	}
 
-	public override KeyOption GetDisplayKeyOption()
+	public virtual KeyOption GetDisplayKeyOption()
 	{
 		return displayKeyOption;
 	}
 	//--End
 
-	public override void ForceHandleKeyOptions(bool force)
+	public virtual void ForceHandleKeyOptions(bool force)
 	{
 		forceHandleKeyOptions = force;
 	}
 
-	public override bool IsUsingItemTool()
+	public virtual bool IsUsingItemTool()
 	{
 		return (HasExamineObject() && examineObject.IsItemTool() && !examineObject.GetItemTool().CanUse());
 	}
@@ -375,7 +375,7 @@ public partial class PlayerManager
 		return retVal.ToString();
 	}
 	
-	public override void HandleHealthMeters(float deltaTime)
+	public virtual void HandleHealthMeters(float deltaTime)
 	{
 		foreach (var hm in healthMeters)
 		{
@@ -449,7 +449,7 @@ public partial class PlayerManager
 		}
 	}
 
-	public override IEnumerator FlashHealthMeter(HealthMeter hm)
+	public virtual IEnumerator FlashHealthMeter(HealthMeter hm)
 	{
 		// This is set before Show so HandleHealthMeters does not hide the meter during the flash.
 		isFlashingHealthMeter = true;
@@ -459,7 +459,7 @@ public partial class PlayerManager
 		isFlashingHealthMeter = false;
 	}
 
-	public override IEnumerator FlashHealthDeathMeter(HealthMeter hm)
+	public virtual IEnumerator FlashHealthDeathMeter(HealthMeter hm)
 	{
 		// Five flashes of 0.3 seconds each take about 1.5 seconds, which matches the death window
 		// checked above.
@@ -474,7 +474,7 @@ public partial class PlayerManager
 		isFlashingHealthDeathMeter = false;
 	}
 
-	public override void HandleObjectIcons(float deltaTime)
+	public virtual void HandleObjectIcons(float deltaTime)
 	{
 		//Position and show/hide the object icons of each type.
 		HandleObjectIconsByType(foodIcons, deltaTime, ObjectIconType.Food);
@@ -558,7 +558,7 @@ public partial class PlayerManager
 		}
 	}
 
-	public override void HandleCachedDistanceKeyOptions(float deltaTime)
+	public virtual void HandleCachedDistanceKeyOptions(float deltaTime)
 	{
 		//Health bars and enemy icons are assigned about every half second.
 		if (cachedDistanceKeyOptionCounter > 0.51f)
@@ -608,7 +608,7 @@ public partial class PlayerManager
 		cachedDistanceKeyOptionCounter += deltaTime;
 	}
 
-	public override void HandleCachedKeyOptions(float deltaTime)
+	public virtual void HandleCachedKeyOptions(float deltaTime)
 	{
 		//Get proximal set KeyOptions from a box cast ahead of the camera.
 		//These are updated every 1/2nd second.
@@ -799,7 +799,7 @@ public partial class PlayerManager
 		cachedKeyOptionCounter += deltaTime;
 	}
 
-    public override void HandleKeyOptions(float deltaTime)
+    public virtual void HandleKeyOptions(float deltaTime)
 	{
 		//Only for script assists: do this before distance key options since those depend on soft-lock states.
 		if (!IsShowingExamineCamera() && hasSoftLockRaycastHit)
@@ -840,7 +840,7 @@ public partial class PlayerManager
 		}
 	}
 
-	public override bool IsKeyOptionInHealthMeter(KeyOption ko)
+	public virtual bool IsKeyOptionInHealthMeter(KeyOption ko)
 	{
 		foreach (HealthMeter h in healthMeters)
 			if (h.CompareKeyOption(ko))
@@ -848,7 +848,7 @@ public partial class PlayerManager
 		return false;
 	}
 
-	public override bool IsKeyOptionInIconArray(KeyOption ko, ObjectIcon[] typeArray)
+	public virtual bool IsKeyOptionInIconArray(KeyOption ko, ObjectIcon[] typeArray)
 	{
 		foreach (ObjectIcon f in typeArray)
 			if (f.CompareKeyOption(ko))
@@ -856,7 +856,7 @@ public partial class PlayerManager
 		return false;
 	}
 
-	public override void SetSoftLockKeyOption(KeyOption keyOption, Vector3 targetPoint)
+	public virtual void SetSoftLockKeyOption(KeyOption keyOption, Vector3 targetPoint)
 	{
 		if (keyOption != null && targetPoint == Vector3.zero)
 			keyOption.SetSoftLockPosition(targetPoint);
@@ -878,7 +878,7 @@ public partial class PlayerManager
 	}
 
 	//Better for frame rate by only setting it when needed.
-	public override void SetDisplayKeyOption(KeyOption keyOption, Vector3 targetPoint)
+	public virtual void SetDisplayKeyOption(KeyOption keyOption, Vector3 targetPoint)
 	{
 		if (keyOption != null && targetPoint == Vector3.zero)
 			keyOption.SetHitPosition(targetPoint);
@@ -898,7 +898,7 @@ public partial class PlayerManager
 		}
 	}
 
-	public override Vector3 GetSoftLockTargetPosition()
+	public virtual Vector3 GetSoftLockTargetPosition()
 	{
 		// Zero marks no target, which happens when none is set or its transform has been
 		// destroyed.

@@ -476,6 +476,12 @@ public virtual void SetLastHeldExamineObject (ExamineObject eo)
 lastHeldExamineObject = eo;
 }
 
+// The pose actually reached is kept as the hold position, as the equip generators do.
+public virtual void SetExamineObjectHoldLocalPositions (Transform t)
+{
+examineObjectHoldLocalPosition = t.localPosition;
+}
+
 /// <summary>
 /// Entry point for every on-screen action. didHandleLastUIAction starts true and is cleared only
 /// when an equip or hold is refused for lack of inventory space, so callers can tell whether the

@@ -1,0 +1,7 @@
+/// <summary>
+/// The player's movement state that OutdoorStorm reads (fetched from PhysicsFPSWalker).
+/// </summary>
+public partial class OutdoorStorm
+{
+	private PlayerDirection playerDirection;
+}

@@ -1,0 +1,39 @@
+// Stand-in for Unity's UnityEngine.Collision, ContactPoint and RaycastHit: plain records of a contact or a hit, filled by whoever raises them (tests or scripts).
+using System;
+
+namespace UnityEngine
+{
+    public struct ContactPoint
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public Collider thisCollider { get; set; }
+        public Collider otherCollider { get; set; }
+        public float separation { get; set; }
+    }
+
+    public class Collision
+    {
+        public Collision() { contacts = new ContactPoint[0]; }
+
+        public Collider collider { get; set; }
+        public Vector3 relativeVelocity { get; set; }
+        public Vector3 impulse { get; set; }
+        public ContactPoint[] contacts { get; set; }
+
+        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+        public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for Unity's UnityEngine.ScreenCapture: nothing is rendered, so a screenshot request is only logged.
+namespace UnityEngine
+{
+    public static class ScreenCapture
+    {
+        public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
+        public static void CaptureScreenshot(string filename, int superSize) { Debug.Log("CaptureScreenshot: " + filename); }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for Unity's UnityEngine.UnityException.
+using System;
+
+namespace UnityEngine
+{
+    public class UnityException : Exception
+    {
+        public UnityException() : base("A Unity Runtime error occurred!") { }
+        public UnityException(string message) : base(message) { }
+        public UnityException(string message, Exception innerException) : base(message, innerException) { }
+    }
+}
