@@ -170,7 +170,7 @@ public class ApparitionEvent : MonoBehaviour
 
 	public virtual void Awake()
 	{
-		_transform = transform;
+		_transform = base.transform;
 		// The glowing eyes are looked up by a fixed bone path under this child. Without that
 		// child, this object's own Renderer is used instead.
 		if ((bool)_transform.Find("female_clothed_1"))

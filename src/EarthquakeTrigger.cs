@@ -212,7 +212,7 @@ public class EarthquakeTrigger : MonoBehaviour
 					{
 						yield return new WaitForSeconds(1f);
 					}
-					StartCoroutine(earthquake.Tremor(ignorePrerequisites: true));
+					StartCoroutine(earthquake.Tremor(true));
 					if (FallingObjectEvents != null && FallingObjectEvents.Length > 0)
 					{
 						StartCoroutine(HandleFallingEvents(FallingObjectEventDelay));

@@ -427,7 +427,7 @@ public class EnempCube : MonoBehaviour
 							{
 								if (combatParticleSystem != null)
 								{
-									if (!combatParticleSystem.isEmitting)
+									if (!combatParticleSystem.GetParticleSystem().isEmitting)
 									{
 										StartCoroutine(DoCombatParticles(player));
 									}

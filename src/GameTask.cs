@@ -659,6 +659,26 @@ public class GameTask : MonoBehaviour
     }
 
     /// <summary>
+    /// Hides the focus slot target and its outer ring and stops the ring's loop sound.
+    /// </summary>
+    public virtual void HideProgressText()
+    {
+        if (focusSlotTarget) { focusSlotTarget.enabled = false; }
+        if (focusSlotTargetOuter) { focusSlotTargetOuter.enabled = false; }
+        if (focusSlotTargetOuterAudio && focusSlotTargetOuterAudio.isPlaying) { focusSlotTargetOuterAudio.Stop(); }
+    }
+
+    /// <summary>
+    /// Hides the clue text, its gradient and cursor; Update shows them again while investigating.
+    /// </summary>
+    public virtual void HideCurrentPuzzleClue()
+    {
+        if (currentPuzzleClue) { currentPuzzleClue.enabled = false; }
+        if (puzzleClueGradient) { puzzleClueGradient.enabled = false; }
+        if (currentPuzzleClueCursor) { currentPuzzleClueCursor.enabled = false; }
+    }
+
+    /// <summary>
     /// Returns the first location whose scene name matches the active scene, or null.
     /// </summary>
     public virtual CyririxLocation GetCurrentCyririxLocation()

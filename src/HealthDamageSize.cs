@@ -5,4 +5,4 @@ using Opsive.ThirdPersonController;
 /// Large = 0, so a field that was never set reads as Large.
 /// </summary>
 [System.Serializable]
-public enum HealthDamageSize { Large, Small }
+public enum HealthDamageSize { Large, Small, Medium }

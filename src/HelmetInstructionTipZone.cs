@@ -51,7 +51,7 @@ public class HelmetInstructionTipZone : UnityEngine.MonoBehaviour
 	public virtual void ShowHelmetInstructionTip ()
 	{
 		if (InstructionTipType == HelmetInstructionTipType.Crouch)
-			playerHelmet.SetHelmetInstructions(("Tip: Press " + (InputHandler.GetInputTypeDescription("Crouch") + " to crouch")), 4);
+			playerHelmet.SetHelmetInstructions(("Tip: Press " + (InputHandler.GetInputTypeDescription(RewiredConsts.Action.Crouch) + " to crouch")), 4);
 		else if (InstructionTipType == HelmetInstructionTipType.Climb)
 			playerHelmet.SetHelmetInstructions("Tip: Press forward to walk over obstacle", 4);
 	}

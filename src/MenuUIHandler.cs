@@ -143,7 +143,7 @@ public class MenuUIHandler : MonoBehaviour
 	{
 		// The object tagged "Player" must exist and carry PlayerDatagraph and PlayerManager, or
 		// the lookups below fail.
-		_transform = transform;
+		_transform = base.transform;
 		gameDataManager = GameDataManager.GetInstance();
 		Transform transform = GameObject.FindWithTag("Player").transform;
 		roboticVoice = (RoboticVoice)GameObject.FindWithTag("PlayerDataManager").GetComponent(typeof(RoboticVoice));
@@ -161,7 +161,7 @@ public class MenuUIHandler : MonoBehaviour
 		physicsFPSWalker = playerManager.GetPhysicsFPSWalker();
 		playerImageEffects = playerManager.GetPlayerImageEffects();
 		blurBackground = (Image)_transform.Find("Canvas/BlurBackground").GetComponent(typeof(Image));
-		GameDataManager gameDataManager = GameDataManager.GetInstance();
+		gameDataManager = GameDataManager.GetInstance();
 		gameTask = (GameTask)gameDataManager.GetTransform().GetComponent(typeof(GameTask));
 		replayer = ReInput.players.GetPlayer(0);
 		menuCamera = (Camera)_transform.GetComponent(typeof(Camera));

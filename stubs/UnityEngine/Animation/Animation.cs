@@ -19,7 +19,6 @@ namespace UnityEngine
         public string name { get; set; }
         public AnimationClip clip { get; set; }
         public bool enabled { get; set; }
-        public float weight { get; set; }
         public WrapMode wrapMode { get; set; }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
@@ -79,11 +78,10 @@ namespace UnityEngine
             foreach (AnimationState s in m_States)
             {
                 if (s == target) continue;
-                if (mode == PlayMode.StopAll || s.layer == target.layer) { s.enabled = false; s.weight = 0f; }
+                if (mode == PlayMode.StopAll || s.layer == target.layer) s.enabled = false;
             }
             if (!target.enabled) target.time = 0f;
             target.enabled = true;
-            target.weight = 1f;
         }
 
         public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
@@ -96,11 +94,11 @@ namespace UnityEngine
         public void CrossFade(string animation, float fadeLength) { Start(animation, PlayMode.StopSameLayer); }
         public void CrossFade(string animation, float fadeLength, PlayMode mode) { Start(animation, mode); }
 
+        public void Blend(string animation) { Blend(animation, 1f, 0.3f); }
+        // Plays the animation alongside the others.
         public void Blend(string animation, float targetWeight, float fadeLength)
         {
-            AnimationState s = State(animation);
-            s.enabled = true;
-            s.weight = targetWeight;
+            State(animation).enabled = true;
         }
 
         public void Stop()

@@ -9,7 +9,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public Collider thisCollider { get; set; }
         public Collider otherCollider { get; set; }
-        public float separation { get; set; }
     }
 
     public class Collision
@@ -18,7 +17,6 @@ namespace UnityEngine
 
         public Collider collider { get; set; }
         public Vector3 relativeVelocity { get; set; }
-        public Vector3 impulse { get; set; }
         public ContactPoint[] contacts { get; set; }
 
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }

@@ -54,6 +54,7 @@ namespace UnityEngine
         public void WakeUp() { m_Sleeping = false; }
         public bool IsSleeping() { return m_Sleeping; }
 
+        // Change of velocity a force makes over one physics step (torques are taken the same way, the mass standing for the inertia).
         static Vector3 Change(Vector3 force, ForceMode mode, float mass)
         {
             switch (mode)
@@ -83,7 +84,6 @@ namespace UnityEngine
             angularVelocity += Change(torque, mode, mass);
             m_Sleeping = false;
         }
-
 
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
         {

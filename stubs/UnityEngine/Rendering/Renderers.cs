@@ -63,7 +63,7 @@ namespace UnityEngine
             set { sharedMaterials = value; m_Instanced = true; }
         }
 
-        // World-space box: the mesh's bounds (or a unit box) through the transform's position and scale.
+        // World-space box: the mesh's bounds (empty without a mesh) through the transform's position and scale.
         public Bounds bounds
         {
             get

@@ -70,6 +70,7 @@ namespace UnityEngine
         public static int vSyncCount { get; set; } = 1;
 
         public static int GetQualityLevel() { return s_Level; }
+        public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges)
         {
             s_Level = Mathf.Clamp(index, 0, names.Length - 1);

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+// What the start registers for this part of the game.
+public static class LevelScenes
+{
+	public static void Register()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+// What the start registers for this part of the game.
+public static class StoryObjects
+{
+	public static void Register()
+	{
+	}
+}

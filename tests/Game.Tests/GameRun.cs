@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// Starts the game as Game/Program.cs does, on a fresh world with a save folder of its own.
+public static class GameRun
+{
+	public static string Begin(string scene, string input = null)
+	{
+		EngineLoop.Reset();
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
+		Program.Start(scene, input);
+		return dir;
+	}
+
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+			EngineLoop.Step();
+	}
+
+	// Presses NAME (a key, a Rewired action or an axis) for one frame, `after` frames from now.
+	public static void Press(string name, int after = 1)
+	{
+		InputFeed.Add(Time.frameCount + after, name);
+	}
+}
