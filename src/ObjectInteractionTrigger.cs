@@ -297,7 +297,7 @@ public class ObjectInteractionTrigger : MonoBehaviour
                 // moved and success stays false.
                 if (playerManager.HasExamineObject() && playerManager.GetExamineObject().IsItemEquipped())
                     if (playerManager.GetExamineObject().GetInventoryItem() == item)
-                        doPut = playerManager.ReleaseExamineObject();
+                        doPut = playerManager.ReleaseExamineObject(false);
                     else
                         doPut = playerInventory.RemoveItem(item);
                 else
@@ -447,7 +447,7 @@ public class ObjectInteractionTrigger : MonoBehaviour
                 else if (playerManager.GetExamineObject().IsItemTool())
                     playerManager.InventoryExamineObject();
                 else
-                    playerManager.ReleaseExamineObject();
+                    playerManager.ReleaseExamineObject(false);
 
             if (GetSoundFX)
             {
@@ -464,7 +464,7 @@ public class ObjectInteractionTrigger : MonoBehaviour
             // examine it.
             currentObj.gameObject.layer = LayerMask.NameToLayer("Clues");
             DebugLogging.Log("ObjectInteractionTrigger: resetting currentObj layer to clues");
-            playerManager.FindExamineObject(currentObj);
+            playerManager.FindExamineObject(currentObj, UIAction.Examine);
             gameDataManager.SetPlayerData("inserted_" + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.ToLower() + "_" + currentObj.name.ToLower(), false);
             // Cleared last because the key above is built from currentObj.name.
             currentObj = null;

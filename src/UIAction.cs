@@ -62,4 +62,5 @@ public enum UIAction
     UseMedication = 54,
     Drink = 55,
     Hold = 56,
+    PlantActivated = 57,
 }

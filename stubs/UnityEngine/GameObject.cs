@@ -22,7 +22,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            EngineCore.RegisterGameObject(this, false);
+            EngineCore.RegisterGameObject(this, components != null && Array.IndexOf(components, typeof(RectTransform)) >= 0);
             if (components != null)
                 foreach (Type t in components) AddComponent(t);
         }
