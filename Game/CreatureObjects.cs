@@ -1,9 +1,214 @@
+using System;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.AI;
 
-// What the start registers for this part of the game.
+// What the start registers for the creatures and robots (and the environment): the objects put into
+// the levels, built as their scripts find their parts (children by name, components, tags).
 public static class CreatureObjects
 {
 	public static void Register()
 	{
+		// Health reads its damage per hit from this asset when none is set on it.
+		Resources.RegisterAsset("HealthValues/default_health_values", () => ScriptableObject.CreateInstance<HealthValues>());
+		Scenes.AddTo("CaveMain", BuildCaveMain);
+	}
+
+	// Near where the level puts the player when it is started on its own: X units to the right, Z ahead.
+	static Vector3 NearSpawn(string level, float x, float z)
+	{
+		return LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(x, 0f, z);
+	}
+
+	static void BuildCaveMain()
+	{
+		Navigation();
+		Transform critters = new GameObject("Critters").transform;
+		EnemyCritterOnNavMesh critter = Critter("Critter1", critters, NearSpawn("CaveMain", 0f, 90f));
+		Watch.Add("Critter1", () => Describe(critter));
+
+		MiningDroidTurret turret = Turret("MiningDroidTurret1", NearSpawn("CaveMain", 10f, 40f));
+		Watch.Add("MiningDroidTurret1", () => turret.GetTurretDetectionState() + ", " + Bearing(turret.transform) + " degrees off the player");
+	}
+
+	// A mining droid's turret standing alone, facing back along the level toward where the player comes
+	// from, with its pool of rounds (each hurts the player it hits).
+	public static MiningDroidTurret Turret(string name, Vector3 position)
+	{
+		HelmetBottom();
+		GameObject go = Scenes.Make(name, null, typeof(MiningDroidTurret), typeof(BoxCollider));
+		go.transform.position = position;
+		go.transform.rotation = Quaternion.LookRotation(Vector3.back);
+		Transform point = new GameObject("TurretPoint").transform;
+		point.SetParent(new GameObject("Weapon").transform, false);
+		point.parent.SetParent(go.transform, false);
+		GameObject round = Scenes.Make("DroidRound", null, typeof(Rigidbody), typeof(SphereCollider), typeof(Projectile),
+			typeof(PlayerCollisionDamage));
+		MiningDroidTurret t = go.GetComponent<MiningDroidTurret>();
+		t.ProjectilePrefab = round;
+		Wire(go);
+		t.TestPositionCube = null;
+		go.SetActive(true);
+		return t;
+	}
+
+	// Where the turret aims on the player: the bottom of his helmet. The player prefab lacks it for
+	// now, so it is added as the scene wakes (after the player is made, before the turret wakes).
+	static void HelmetBottom()
+	{
+		Later.Run(() =>
+		{
+			GameObject p = GameObject.FindWithTag("Player");
+			Transform helmet = p ? p.transform.Find("Neck/PlayerCamera/PlayerHelmet") : null;
+			if (helmet && !helmet.Find("BottomHelmetPosition"))
+				new GameObject("BottomHelmetPosition").transform.SetParent(helmet, false);
+		});
+	}
+
+	// How far (in whole degrees, rounded to tens) T faces away from the player.
+	public static int Bearing(Transform t)
+	{
+		GameObject p = GameObject.FindWithTag("Player");
+		if (!p)
+			return -1;
+		float a = Vector3.Angle(t.forward, p.transform.position - t.position);
+		return Mathf.RoundToInt(a / 10f) * 10;
+	}
+
+	// A critter's health and where it is heading, for the output.
+	static string Describe(EnemyCritterOnNavMesh c)
+	{
+		Health h = c.GetHealth();
+		if (h.IsDead())
+			return "dead" + (c.navAgent.enabled ? "" : ", at rest");
+		string s = "health " + h.Amount.ToString("f0");
+		if (c.navAgent.hasPath)
+		{
+			Vector3 d = c.navAgent.destination;
+			GameObject p = GameObject.FindWithTag("Player");
+			s += (p && (d - p.transform.position).sqrMagnitude < 0.01f) ? ", heading for the player" : ", heading for " + d;
+		}
+		return s;
+	}
+
+	// An enemy critter on the navigation mesh: body, health, agent and the child points its script looks up.
+	public static EnemyCritterOnNavMesh Critter(string name, Transform parent, Vector3 position)
+	{
+		GameObject go = Scenes.Make(name, parent, typeof(Rigidbody), typeof(BoxCollider), typeof(Animator), typeof(NavMeshAgent),
+			typeof(GameDataSerializable), typeof(Health), typeof(EnemyCritterOnNavMesh));
+		go.tag = "EnemyCritter";
+		go.transform.position = position;
+		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		foreach (string child in new[] { "LowestPoint", "HighestPoint", "Armature", "TerrainRaycasterLF", "TerrainRaycasterRF",
+			"TerrainRaycasterRB", "TerrainRaycasterLB" })
+			new GameObject(child).transform.SetParent(go.transform, false);
+		go.transform.Find("HighestPoint").localPosition = Vector3.up;
+		go.transform.Find("LowestPoint").localPosition = Vector3.down * 0.5f;
+		EnemyCritterOnNavMesh c = go.GetComponent<EnemyCritterOnNavMesh>();
+		c.navAgent = go.GetComponent<NavMeshAgent>();
+		c.navAgentTransform = go.transform;
+		// It patrols only while the player is within 60 units; farther off it waits.
+		c.IdlePatrolDistance = 60f;
+		Wire(go);
+		// What a critter may have but this one has not: a corpse, a dead mesh to swap in, test cubes.
+		c.DeadGO = null;
+		c.DeadMeshTransform = null;
+		c.TestPositionCube = c.TestPositionCubeRed = null;
+		go.SetActive(true);
+		return c;
+	}
+
+	// Blank engine objects for each script's references, a one-second sound in each empty list of
+	// sounds the script picks from, and no sound that plays on awake.
+	public static void Wire(GameObject go)
+	{
+		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			Scenes.Wire(mb);
+			for (Type t = mb.GetType(); t != null && t.Assembly == typeof(Scenes).Assembly; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (f.FieldType == typeof(AudioClip[]) && (f.GetValue(mb) == null || ((AudioClip[])f.GetValue(mb)).Length == 0))
+						f.SetValue(mb, new AudioClip[] { new AudioClip() });
+					if (f.FieldType == typeof(AudioClip[]))
+						foreach (AudioClip c in (AudioClip[])f.GetValue(mb))
+							Sound(c, f.Name);
+					else if (f.FieldType == typeof(AudioClip))
+						Sound((AudioClip)f.GetValue(mb), f.Name);
+				}
+			}
+		}
+		foreach (AudioSource a in go.GetComponentsInChildren<AudioSource>(true))
+			a.playOnAwake = false;
+	}
+
+	static void Sound(AudioClip c, string name)
+	{
+		if (c != null && c.length == 0f)
+		{
+			c.length = 1f;
+			c.name = name;
+		}
+	}
+
+	// The navigation manager that hands each agent the destination its script queued.
+	static void Navigation()
+	{
+		Scenes.Make("NavigationMeshManager", null, typeof(NavigationMeshManager)).SetActive(true);
+	}
+}
+
+// Writes a line to the output whenever what it watches changes, so a run shows how the game's objects go.
+public class Watch : MonoBehaviour
+{
+	public string Label;
+	public Func<string> Read;
+	string last;
+
+	public static Watch Add(string label, Func<string> read)
+	{
+		Watch w = new GameObject("Watch " + label).AddComponent<Watch>();
+		w.Label = label;
+		w.Read = read;
+		return w;
+	}
+
+	void LateUpdate()
+	{
+		string now;
+		try
+		{
+			now = Read();
+		}
+		catch (Exception e)
+		{
+			now = e.GetType().Name;
+		}
+		if (now != last)
+		{
+			last = now;
+			Debug.Log(Label + ": " + now);
+		}
+	}
+}
+
+// Runs an action when the scene's objects wake, in the order they were made.
+public class Later : MonoBehaviour
+{
+	public Action Do;
+
+	public static void Run(Action a)
+	{
+		GameObject go = new GameObject("Later");
+		go.SetActive(false);
+		go.AddComponent<Later>().Do = a;
+		go.SetActive(true);
+	}
+
+	void Awake()
+	{
+		if (Do != null)
+			Do();
 	}
 }

@@ -5,8 +5,10 @@ using UnityEngine;
 // What the start registers for the levels the main menu lists: each level holds its own script,
 // the CullingManager that puts the player at a spawn point (objects tagged "SpawnPoint": one named
 // SpawnPointIntroduction for a new game and one named SpawnPoint<Level> for each level the player
-// may come from), and a LoadPlayerTest that makes the managers and the player when the level is
-// started on its own.
+// may come from), a LoadPlayerTest that makes the managers and the player when the level is
+// started on its own, a save console (SaveGameConsole) and a way out to the next level of the menu's
+// list (SceneHandler), both near SpawnPointIntroduction (looking along +z: the console half right
+// behind, the way out half left behind).
 public static class LevelScenes
 {
 	static readonly Type[] LevelScripts = { typeof(Hibernation), typeof(LandingSite), typeof(Bioreserve), typeof(Storage2),
@@ -51,8 +53,12 @@ public static class LevelScenes
 		if (level == "Hibernation")
 			SpawnPoint(level, "SpawnPointTerminalRecoveryUnit");
 
-		GameObject culling = Scenes.Make("CullingManager", null, typeof(CullingManager));
-		culling.SetActive(true);
+		GameObject culling = Scenes.Make("CullingManager", null, typeof(CullingManager), typeof(ShadowRenderManager));
+		Wake(culling);
+
+		BuildResources(level);
+		BuildSaveConsole(level);
+		BuildWayOut(level, MenuScenes.LevelNames[(index + 1) % MenuScenes.LevelNames.Length]);
 
 		GameObject levelGo = Scenes.Make(level, null, script);
 		Component levelScript = levelGo.GetComponent(script);
@@ -66,8 +72,88 @@ public static class LevelScenes
 			else
 				((Canyon)levelScript).StormTimeOfDay = storm.GetComponent<TimeOfDay>();
 		}
+		if (script == typeof(Lab1))
+		{
+			// Edna's dialogue zone, whose answers the level fills with the data packets' keys.
+			GameObject edna = Scenes.Make("PlayerEdnaDialogue", null, typeof(PlayerDialogueZone));
+			edna.transform.position = NearSpawn(level, 0f, 15f);
+			PlayerDialogueZone zone = edna.GetComponent<PlayerDialogueZone>();
+			zone.Answer = new string[8];
+			zone.AnswerOptions = new string[] { "A", "B", "C", "D", "E", "F" };
+			((Lab1)levelScript).PlayerEdnaDialogue = zone;
+			Wake(edna);
+		}
 		Scenes.Wire(levelScript);
 		levelGo.SetActive(true);
+	}
+
+	// Where an object stands: DISTANCE away from SpawnPointIntroduction, DEGREES clockwise from +z.
+	public static Vector3 NearSpawn(string level, float degrees, float distance)
+	{
+		float r = degrees * Mathf.Deg2Rad;
+		return SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * distance;
+	}
+
+	static GameObject Usable(string name, Vector3 at, params Type[] components)
+	{
+		GameObject go = Scenes.Make(name, null, components);
+		go.transform.position = at;
+		go.AddComponent<BoxCollider>().size = new Vector3(0.8f, 4f, 0.8f);
+		go.AddComponent<Activatable>();
+		return go;
+	}
+
+	static void Wake(GameObject go)
+	{
+		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(true))
+			Scenes.Wire(mb);
+		foreach (AudioSource a in go.GetComponentsInChildren<AudioSource>(true))
+			a.playOnAwake = false;
+		go.SetActive(true);
+	}
+
+	// The level's resources, which ResourceManager finds by name: its water tower and battery pack, and
+	// the handles (with their dials) that move water and energy between levels; away behind the spawn point.
+	static void BuildResources(string level)
+	{
+		GameObject water = Scenes.Make("WaterTower1", null, typeof(WaterResource));
+		water.transform.position = NearSpawn(level, 180f, 20f);
+		Wake(water);
+		GameObject battery = Scenes.Make("BatteryPack1", null, typeof(BatteryCells));
+		battery.transform.position = NearSpawn(level, 180f, 21f);
+		Wake(battery);
+
+		GameObject waterDial = Usable("WaterTransferDial", NearSpawn(level, 180f, 22f), typeof(WaterTransferDial));
+		GameObject waterHandle = Usable("WaterTransferHandle", NearSpawn(level, 180f, 23f), typeof(WaterTransferHandle));
+		waterHandle.GetComponent<WaterTransferHandle>().WaterDial = waterDial.GetComponent<WaterTransferDial>();
+		Wake(waterDial);
+		Wake(waterHandle);
+		GameObject energyDial = Usable("EnergyTransferDial", NearSpawn(level, 180f, 24f), typeof(EnergyTransferDial));
+		GameObject energyHandle = Usable("EnergyTransferHandle", NearSpawn(level, 180f, 25f), typeof(EnergyTransferHandle));
+		energyHandle.GetComponent<EnergyTransferHandle>().EnergyDial = energyDial.GetComponent<EnergyTransferDial>();
+		Wake(energyDial);
+		Wake(energyHandle);
+	}
+
+	// The save console: Save Game, Load Game, Exit on its screen.
+	static void BuildSaveConsole(string level)
+	{
+		GameObject console = Usable("SaveGameConsole", NearSpawn(level, 135f, 2f), typeof(SaveGameConsole), typeof(GameDataSerializable));
+		console.GetComponent<GameDataSerializable>().GUID = level + "-save-game-console";
+		GameObject screen = Scenes.Make("Screen", console.transform, typeof(TextMeshProUGUI));
+		screen.SetActive(true);
+		Wake(console);
+		TextEcho.Watch(screen.GetComponent<TextMeshProUGUI>(), "SaveConsole");
+	}
+
+	// The way out: activated, then activated again within 4 s, it loads the next level.
+	static void BuildWayOut(string level, string next)
+	{
+		GameObject exit = Usable("SceneHandler" + next, NearSpawn(level, -135f, 2f), typeof(SceneHandler));
+		SceneHandler handler = exit.GetComponent<SceneHandler>();
+		handler.SceneName = next;
+		handler.RequireAccess = false;
+		Wake(exit);
 	}
 
 	static void SpawnPoint(string level, string name)

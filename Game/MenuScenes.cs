@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Rewired;
 using Rewired.UI.ControlMapper;
 using TMPro;
@@ -16,6 +17,9 @@ public static class MenuScenes
 	public const string PlayerDataMgrPrefab = "Prefabs/PlayerDataMgr";
 	public const string RewiredInputMgrPrefab = "Prefabs/RewiredInputMgr";
 	public const string ControlMapperPrefab = "Prefabs/ControlMapper";
+	// The escape menu's options tablet (EscapeMenu.SettingsTablet): a ComputerInterface whose name holds
+	// "SettingsTablet", with the settings of JSON/<lang>_ComputerInterfaceOptions' "SettingsTablet" entry.
+	public const string SettingsTabletPrefab = "Prefabs/SettingsTablet";
 
 	// The levels the main menu lists, by scene name.
 	public static readonly string[] LevelNames = { "Hibernation", "LandingSite", "Bioreserve1", "Storage2", "CaveSmall",
@@ -31,7 +35,11 @@ public static class MenuScenes
 		Resources.RegisterPrefab(PlayerDataMgrPrefab, BuildPlayerDataMgr);
 		Resources.RegisterPrefab(RewiredInputMgrPrefab, BuildRewiredInputMgr);
 		Resources.RegisterPrefab(ControlMapperPrefab, BuildControlMapper);
+		Resources.RegisterPrefab(SettingsTabletPrefab, BuildSettingsTablet);
 		Scenes.Register("Introduction", BuildIntroduction);
+		Scenes.Register("Death", () => BuildRestart("Death", false));
+		Scenes.Register("ExitGame", () => BuildRestart("ExitGame", false));
+		Scenes.Register("EscapeLoadGame", () => BuildRestart("EscapeLoadGame", true));
 	}
 
 	// The Rewired input manager's action names, so an input file can say "Interact" or "MenuDown".
@@ -134,19 +142,39 @@ public static class MenuScenes
 		return Active(Scenes.Make("ControlMapper", null, typeof(ControlMapper)));
 	}
 
+	static GameObject BuildSettingsTablet()
+	{
+		GameObject tablet = Scenes.Make("SettingsTablet", null, typeof(ComputerInterface), typeof(Rigidbody), typeof(BoxCollider));
+		tablet.GetComponent<ComputerInterface>().TerminalDescription = "Settings";
+		tablet.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.05f);
+		GameObject screen = Scenes.Make("ScreenText", tablet.transform, typeof(TextMeshPro));
+		tablet.GetComponent<ComputerInterface>().ScreenText = screen.GetComponent<TextMeshPro>();
+		Active(screen);
+		return Active(tablet);
+	}
+
 	// The main menu: MainMenu with the camera, the options tablet and the prefabs it instantiates.
 	static void BuildIntroduction()
 	{
 		GameObject menuGo = Scenes.Make("MainMenu", null, typeof(MainMenu));
 		MainMenu menu = menuGo.GetComponent<MainMenu>();
 
+		// Where the player waits while the menu shows; the player's parts find the CullingManager.
+		GameObject spawn = new GameObject("SpawnPointIntroduction");
+		spawn.tag = "SpawnPoint";
+		menu.PlayerSpawn = spawn.transform;
+		GameObject culling = Scenes.Make("CullingManager", null, typeof(CullingManager));
+		// TimeUtility records the time scale the scene starts with, which the player's menus restore.
+		GameObject time = Scenes.Make("TimeUtility", null, typeof(TimeUtility));
+
 		GameObject camera = Scenes.Make("MainCamera", null, typeof(Camera), typeof(DeluxeTonemapper),
-			typeof(VolumetricFogAndMist.VolumetricFog), typeof(HxVolumetricCamera), typeof(TiltShift), typeof(LensFlareManager));
+			typeof(VolumetricFogAndMist.VolumetricFog), typeof(HxVolumetricCamera), typeof(TiltShift), typeof(LensFlareManager), typeof(Smaa.SMAA), typeof(GameSettingsHandler));
 		camera.tag = "MainCamera";
 		menu.MainCamera = camera.GetComponent<Camera>();
 		menu.TiltShiftEffect = camera.GetComponent<TiltShift>();
 
 		GameObject tablet = Scenes.Make("IntroductionTablet", null, typeof(ComputerInterface));
+		tablet.GetComponent<ComputerInterface>().TerminalDescription = "Options";
 		menu.IntroductionTablet = tablet.transform;
 		GameObject sebastian = Scenes.Make("Sebastian", null, typeof(Person), typeof(GameDataSerializable));
 		sebastian.GetComponent<GameDataSerializable>().GUID = "sebastian";
@@ -159,22 +187,105 @@ public static class MenuScenes
 		menu.MenuSelectionAudio = audio.GetComponent<SceneChangeAudio>();
 		menu.HeartbeatSound = audio.GetComponent<SceneChangeAudio>();
 
+		// The menu room's light, with its lens flare (LensFlareManager on the camera takes flares off).
+		GameObject light = Scenes.Make("MenuLight", null, typeof(Light));
+		light.GetComponent<Light>().flare = new Flare();
+		menu.LightDisabledLights = new Light[] { light.GetComponent<Light>() };
+
 		menu.GameDataMgr = Prefab(GameDataMgrPrefab);
 		menu.PlayerDataMgr = Prefab(PlayerDataMgrPrefab);
 		menu.RewiredInputMgr = Prefab(RewiredInputMgrPrefab);
 		menu.ControlMapperObj = Prefab(ControlMapperPrefab);
 
+		// The menu's own subtitle line (named apart from the helmet's SubtitleText, which the robotic voice
+		// finds by name).
+		GameObject subtitle = new GameObject("IntroductionSubtitles", typeof(RectTransform));
+		subtitle.transform.SetParent(menuGo.transform, false);
+		menu.SubtitleText = subtitle.AddComponent<TextMeshProUGUI>();
 		Scenes.Wire(menu);
+		TextEcho.Watch(menu.MenuText, "Menu");
+		TextEcho.Watch(menu.SubtitleText, "Subtitle");
 		foreach (AudioSource a in menuGo.GetComponentsInChildren<AudioSource>(true))
+		{
 			a.playOnAwake = false;
+			// Each of the menu's sources has its clip (the menu waits for some to be played out).
+			if (a.clip == null)
+				a.clip = new AudioClip { name = a.name };
+		}
 		menu.MainMenuCanvas.SetActive(false);
 
+		// The main quarters robot's remote voice, which the player finds (PlayerInteractiveRobot) once it
+		// is shown as a game begins.
+		GameObject mq = Scenes.Make("InteractiveRobotMainQuartersRemote", null, typeof(InteractiveRobot), typeof(BoxCollider));
+		mq.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
+		GameObject head = Scenes.Make("Head", mq.transform, typeof(Light), typeof(RobotSpeechLight));
+		Scenes.Make("Lens", head.transform, typeof(InteractiveRobotAperture));
+
 		// MainMenu.Awake makes the managers the others find, so it wakes first.
+		time.SetActive(true);
 		menuGo.SetActive(true);
+		culling.SetActive(true);
+		Active(light);
 		Active(camera);
 		Active(splash);
 		Active(audio);
 		Active(sebastian);
 		Active(tablet);
+		foreach (MonoBehaviour mb in mq.GetComponentsInChildren<MonoBehaviour>(true))
+			Scenes.Wire(mb);
+		foreach (Transform t in mq.GetComponentsInChildren<Transform>(true))
+			t.gameObject.SetActive(true);
+		TextEcho.Watch(tablet.GetComponent<ComputerInterface>().ScreenText, "Tablet");
+		// The key binding screen (Rewired's ControlMapper, made by MainMenu.Awake) as it opens and closes.
+		TextEcho.Watch(menuGo, "KeyBinding", () =>
+		{
+			ControlMapper mapper = UnityEngine.Object.FindObjectOfType<ControlMapper>();
+			return mapper == null ? null : mapper.isOpen ? "open" : "closed";
+		});
+	}
+
+	// Death and ExitGame: a RestartManager takes down the managers and the player and, after a
+	// moment, loads the main menu. EscapeLoadGame: it makes them anew and loads the newest save.
+	static void BuildRestart(string scene, bool escapeLoadGame)
+	{
+		GameObject go = Scenes.Make("RestartManager", null, typeof(RestartManager));
+		RestartManager restart = go.GetComponent<RestartManager>();
+		restart.HandleEscapeLoadGame = escapeLoadGame;
+		restart.GameDataMgr = Prefab(GameDataMgrPrefab);
+		restart.PlayerDataMgr = Prefab(PlayerDataMgrPrefab);
+		restart.RewiredInputMgr = Prefab(RewiredInputMgrPrefab);
+		restart.PlayerSpawn = new GameObject("PlayerSpawn").transform;
+		go.SetActive(true);
+	}
+}
+
+// Plays the screen's part for a run: writes a text to the output each time it changes (rich-text
+// tags taken out), so what the menus show can be read from the log.
+public class TextEcho : MonoBehaviour
+{
+	public Func<string> Read;
+	public string Label;
+	string last;
+
+	public static void Watch(TMP_Text text, string label)
+	{
+		Watch(text.gameObject, label, () => text.enabled && text.gameObject.activeInHierarchy ? text.text : null);
+	}
+
+	public static void Watch(GameObject host, string label, Func<string> read)
+	{
+		TextEcho echo = host.AddComponent<TextEcho>();
+		echo.Read = read;
+		echo.Label = label;
+	}
+
+	public void LateUpdate()
+	{
+		string now = Read();
+		if (now == last)
+			return;
+		last = now;
+		if (!string.IsNullOrEmpty(now))
+			Debug.Log("[" + Label + "] " + Regex.Replace(Regex.Replace(Regex.Replace(now, "<[^>]*>", ""), "[ \\t]+", " ").Trim(), " ?\n ?", " | "));
 	}
 }

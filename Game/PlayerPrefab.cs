@@ -4,6 +4,7 @@ using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
 
 // What the start registers for the player: the player prefab that MainMenu and the levels' LoadPlayerTest
 // load ("Player Mac" off Windows, "Player PC" on it), with each part its scripts find by name or type.
@@ -13,6 +14,212 @@ public static class PlayerPrefab
 	{
 		Resources.RegisterPrefab("Player Mac", Build);
 		Resources.RegisterPrefab("Player PC", Build);
+		RegisterItems();
+	}
+
+	// The items of the player's jobs, each a prefab under Resources/RuntimeSpawn, the folder GameDataManager
+	// respawns a saved item from (the one held in the inventory comes back with it after a load).
+	static void RegisterItems()
+	{
+		Item("FirstAid1", typeof(FirstAid));
+		Item("FoodPack1", typeof(FoodPack));
+		Item("WaterBottle1", typeof(WaterBottle));
+		Item("Hammer1", typeof(ItemTool)).Parts = go => Node(go.transform, "ImpactDistortion", typeof(ParticleSystem));
+		Item("FireExtinguisher1", typeof(PowerConsumer), typeof(ItemShooter)).Parts = go =>
+		{
+			go.GetComponent<PowerConsumer>().TypeOfAmmo = AmmoType.Chemicals;
+			Node(go.transform, "Particle System", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+		};
+		Item("AmmoChemicals1", typeof(Ammo)).Ammo = AmmoType.Chemicals;
+		Item("OxygenTank1", typeof(Medicine)).Type = ItemType.Medicine_Oxygen;
+		Item("CZPentacid1", typeof(Medicine)).Type = ItemType.Medicine_CZPentacid;
+		Scenes.AddTo(Level, () => PlaceItems(Level, ItemNames));
+		Scenes.AddTo(Level, PlaceLadder);
+		Scenes.AddTo(BodyLevel, () => PlaceItems(BodyLevel, BodyItemNames));
+		Scenes.AddTo(BodyLevel, PlaceDamageZone);
+	}
+
+	// The levels of the player's jobs and the items around the spawn point of a new game (the player looks along
+	// +z there), each 2 units away at eye height, the Nth at ItemDegrees[N] clockwise from straight ahead.
+	// The player, the inventory: Bioreserve1. The body: CaveSmall, whose air is bad and whose rock radiates.
+	public const string Level = "Bioreserve1";
+
+	public const string BodyLevel = "CaveSmall";
+
+	public static readonly string[] ItemNames = { "FirstAid1", "FoodPack1", "WaterBottle1", "Hammer1", "FireExtinguisher1", "AmmoChemicals1" };
+
+	public static readonly string[] BodyItemNames = { "FirstAid1", "FoodPack1", "WaterBottle1", "OxygenTank1", "CZPentacid1" };
+
+	public static readonly float[] ItemDegrees = { 0f, 30f, -30f, 60f, -60f, 90f };
+
+	public static Vector3 ItemPosition(string level, int i)
+	{
+		float r = ItemDegrees[i] * Mathf.Deg2Rad;
+		return LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * 2f;
+	}
+
+	static void PlaceItems(string level, string[] names)
+	{
+		Watch.Add("Player", DescribePlayer);
+		Watch.Add("Body", DescribeBody);
+		Watch.Add("Inventory", DescribeInventory);
+		for (int i = 0; i < names.Length; i++)
+		{
+			ItemPrefab item = items.Find(p => p.Name == names[i]);
+			GameObject go = MakeItem(item);
+			go.transform.position = ItemPosition(level, i);
+			go.GetComponent<GameDataSerializable>().GUID = level.ToLower() + "-" + item.Name.ToLower();
+			go.SetActive(true);
+		}
+	}
+
+	// A burning patch 4 to 8 units to the right of the spawn point: it hurts the head and torso while the
+	// player stands in it.
+	public static Vector3 DamageZonePosition()
+	{
+		return LevelScenes.SpawnPosition(BodyLevel, "SpawnPointIntroduction") + new Vector3(6f, 0f, 0f);
+	}
+
+	static void PlaceDamageZone()
+	{
+		GameObject go = new GameObject("FireDamageZone1");
+		go.SetActive(false);
+		go.transform.position = DamageZonePosition();
+		Add(go, typeof(BoxCollider), typeof(ParticleSystem), typeof(ParticleSystemRenderer), typeof(TriggerDamageZone));
+		go.GetComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
+		go.GetComponent<BoxCollider>().isTrigger = true;
+		TriggerDamageZone zone = go.GetComponent<TriggerDamageZone>();
+		zone.PlayerDamageBodyParts = new HealthBodyPart[] { HealthBodyPart.Head, HealthBodyPart.Torso };
+		zone.DamageType = HealthDamageType.Fire;
+		go.SetActive(true);
+	}
+
+	static PlayerManager FindPlayer()
+	{
+		GameObject p = GameObject.FindWithTag("Player");
+		return p ? p.GetComponent<PlayerManager>() : null;
+	}
+
+	// What a run shows of the player, its body and its inventory (a Watch writes each whenever it changes).
+	static string DescribePlayer()
+	{
+		PlayerManager pm = FindPlayer();
+		if (!pm)
+			return "none";
+		Transform t = pm.GetTransform();
+		PhysicsFPSWalker w = pm.GetPhysicsFPSWalker();
+		Vector3 p = t.position;
+		string s = string.Format("at ({0:0}, {1:0.0}, {2:0}) facing {3:0} looking {4:0}", p.x, p.y, p.z,
+			Mathf.Round(t.eulerAngles.y / 5f) * 5f % 360f, Mathf.Round(Mathf.DeltaAngle(0f, pm.GetCameraTransform().localEulerAngles.x) / 5f) * 5f);
+		if (w.IsCrouching()) s += ", crouching";
+		if (w.IsProne()) s += ", prone";
+		if (w.IsClimbingLadder()) s += ", climbing";
+		if (pm.HasExamineObject()) s += ", holding " + pm.GetExamineObject().GetTransform().name;
+		if (pm.IsShowingExamineCamera()) s += ", examining";
+		return s;
+	}
+
+	static string DescribeBody()
+	{
+		PlayerManager pm = FindPlayer();
+		if (!pm)
+			return "none";
+		PlayerAttributes a = pm.GetPlayerAttributes();
+		return string.Format("health {0:0} stamina {1:0} oxygen {2:0} radiation {3:0}{4}{5}", a.GetHealth(), a.GetStamina(), a.GetOxygen(),
+			a.GetRadiation(), a.IsDying() ? ", dying" : "", pm.GetHealthMenu().IsMenuOpen() ? ", health menu open" : "");
+	}
+
+	static string DescribeInventory()
+	{
+		PlayerManager pm = FindPlayer();
+		if (!pm)
+			return "none";
+		PlayerInventory inv = pm.GetPlayerInventory();
+		List<string> names = new List<string>();
+		foreach (InventoryItem ii in inv.GetInventoryItems())
+			if (ii)
+				names.Add(ii.name);
+		return string.Format("[{0}] ammo energy {1:0} fuel {2:0} battery {3:0} chemicals {4:0}", string.Join(", ", names),
+			inv.GetAmmoEnergyUnits(), inv.GetAmmoFuelUnits(), inv.GetAmmoBatteryUnits(), inv.GetAmmoChemicalsUnits());
+	}
+
+	// A ladder behind the spawn point, 2 units away; the player climbs it from eye height to 4 units above.
+	public static Vector3 LadderPosition()
+	{
+		return LevelScenes.SpawnPosition(Level, "SpawnPointIntroduction") + new Vector3(0f, 0f, -2f);
+	}
+
+	static void PlaceLadder()
+	{
+		GameObject go = new GameObject("Ladder1");
+		go.SetActive(false);
+		go.transform.position = LadderPosition();
+		Add(go, typeof(BoxCollider), typeof(GameDataSerializable), typeof(Ladder), typeof(Activatable));
+		go.GetComponent<BoxCollider>().size = new Vector3(0.8f, 4f, 0.2f);
+		go.GetComponent<BoxCollider>().center = new Vector3(0f, 1f, 0f);
+		go.GetComponent<GameDataSerializable>().GUID = Level.ToLower() + "-ladder1";
+		go.GetComponent<Ladder>().LadderClimbSpeed = 6f;
+		Node(go.transform, "BottomPosition").transform.localPosition = new Vector3(0f, 0f, 0.6f);
+		Node(go.transform, "TopPosition").transform.localPosition = new Vector3(0f, 4f, 0.6f);
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			Scenes.Wire(mb);
+		go.SetActive(true);
+	}
+
+
+	static readonly List<ItemPrefab> items = new List<ItemPrefab>();
+
+	sealed class ItemPrefab
+	{
+		public string Name;
+		public Type[] Types;
+		public Action<GameObject> Parts;
+		public AmmoType Ammo;
+		public ItemType Type;
+	}
+
+	static ItemPrefab Item(string name, params Type[] types)
+	{
+		ItemPrefab item = new ItemPrefab { Name = name, Types = types };
+		items.Add(item);
+		Resources.RegisterPrefab("RuntimeSpawn/" + name, () => BuildItem(item));
+		return item;
+	}
+
+	// An item as the levels hold it: a body the player's sight finds, a mesh, and its script. Ammo is a pickup
+	// the player activates, not an inventory item.
+	static GameObject BuildItem(ItemPrefab item)
+	{
+		GameObject go = MakeItem(item);
+		go.SetActive(true);
+		return go;
+	}
+
+	// The item, inactive: a level wakes it once it stands in place with its own GUID.
+	static GameObject MakeItem(ItemPrefab item)
+	{
+		GameObject go = new GameObject(item.Name);
+		go.SetActive(false);
+		go.layer = LayerMask.NameToLayer("Clues");
+		Add(go, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer), typeof(GameDataSerializable));
+		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		if (item.Ammo == AmmoType.None)
+			Add(go, typeof(InventoryItem));
+		if (item.Ammo == AmmoType.None)
+			go.GetComponent<InventoryItem>().InventoryItemType = item.Type;
+		else
+			go.GetComponent<Rigidbody>().isKinematic = true;
+		Add(go, item.Types);
+		Add(go, typeof(Activatable));
+		if (item.Ammo != AmmoType.None)
+			go.GetComponent<Ammo>().Type = item.Ammo;
+		if (item.Parts != null)
+			item.Parts(go);
+		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(true))
+			Wire(mb, go);
+		foreach (AudioSource a in go.GetComponentsInChildren<AudioSource>(true))
+			a.playOnAwake = false;
+		return go;
 	}
 
 	static GameObject Build()
@@ -21,43 +228,101 @@ public static class PlayerPrefab
 		root.tag = "Player";
 		root.layer = LayerMask.NameToLayer("PlayerLayer");
 		Transform r = root.transform;
-		Add(root, typeof(Rigidbody), typeof(CapsuleCollider), typeof(PhysicsFPSWalker), typeof(PlayerManager),
+		// PlayerManager first: the others' Awake take their parts from it.
+		Add(root, typeof(Rigidbody), typeof(CapsuleCollider), typeof(PlayerManager), typeof(PhysicsFPSWalker),
 			typeof(SceneManagerHelper), typeof(PlayerAttributes), typeof(PlayerAudio), typeof(PlayerUI), typeof(Conversations),
 			typeof(Person), typeof(PlayerProfile), typeof(PlayerDatagraph), typeof(PlayerTalk), typeof(PlayerInteractiveRobot),
 			typeof(PlayerEventManager), typeof(GameDataSerializable));
 		root.GetComponent<GameDataSerializable>().GUID = "player";
+		CapsuleCollider body = root.GetComponent<CapsuleCollider>();
+		body.height = 2f;
+		body.radius = 0.5f;
+		Node(r, "Particle System Ambient Dust", typeof(ParticleSystem));
+		Node(r, "SceneChangeVisual/Text", typeof(TextMeshProUGUI));
 
-		// The neck and the camera with what hangs under it.
-		Node(r, "Neck", typeof(Headbob));
-		GameObject camera = Node(r, "Neck/PlayerCamera", typeof(Camera), typeof(MouseController), typeof(DynamicFogPresets), typeof(SphereCollider));
+		// The neck and the camera with its image effects, and what hangs under it.
+		GameObject neck = Node(r, "Neck", typeof(Headbob));
+		neck.transform.localPosition = new Vector3(0f, 0.8f, 0f);
+		GameObject camera = Node(r, "Neck/PlayerCamera", typeof(Camera), typeof(MouseController), typeof(GameSettingsHandler),
+			typeof(DynamicFogPresets), typeof(SphereCollider), typeof(VignetteAndChromaticAberration), typeof(BlurOptimized),
+			typeof(DeluxeTonemapper), typeof(AmplifyBloom.AmplifyBloomBase), typeof(AmplifyColorBase), typeof(AmplifyMotionEffect),
+			typeof(TiltShift), typeof(BlurBehind), typeof(DeluxeEyeAdaptation), typeof(NoiseAndGrain), typeof(Fisheye),
+			typeof(DepthOfFieldDeprecated), typeof(GlitchEffect), typeof(UnityEngine.AzureSky.AzureSkyFogScattering),
+			typeof(DynamicFogAndMist.DynamicFog), typeof(VolumetricFogAndMist.VolumetricFog), typeof(Smaa.SMAA), typeof(HBAO));
 		camera.tag = "MainCamera";
-		Node(r, "Neck/PlayerCamera/Flashlight", typeof(Light), typeof(Flashlight));
-		Node(r, "Neck/PlayerCamera/ExamineCamera", typeof(Camera), typeof(ExamineCamera));
-		Node(r, "Neck/PlayerCamera/HelmetPhotographGallery", typeof(PlayerCamera));
-		Node(r, "Neck/PlayerCamera/PlayerHelmet", typeof(PlayerHelmet), typeof(ProjectionMap), typeof(VisualTransition));
-		foreach (string n in new[] { "ExamineFocus", "ExamineMoveRight", "ExamineMoveLeft", "ExamineThrow" })
-			Node(r, "Neck/PlayerCamera/PlayerHelmet/" + n);
-		Node(r, "Neck/PlayerCamera/ItemTools/WorldCollider", typeof(BoxCollider));
-
 		// The menus on the menu camera.
-		Node(r, "Neck/PlayerCamera/MenuUICamera", typeof(Camera), typeof(HealthMenu), typeof(MenuUIHandler), typeof(EscapeMenu));
-		string help = "Neck/PlayerCamera/MenuUICamera/Canvas/EscapeMenuUI/Panel/HelpInformationPanel";
+		string menu = "Neck/PlayerCamera/MenuUICamera";
+		Node(r, menu, typeof(Camera), typeof(Fisheye), typeof(Bloom), typeof(VignetteAndChromaticAberration), typeof(DeluxeTonemapper),
+			typeof(AmplifyColorBase), typeof(NoiseAndGrain), typeof(ObjectiveManager), typeof(HealthMenu), typeof(MenuUIHandler), typeof(EscapeMenu));
+		Node(r, menu + "/Canvas/ControlsUI");
+		Node(r, menu + "/Canvas/BlurBackground", typeof(Image));
+		string help = menu + "/Canvas/EscapeMenuUI/Panel/HelpInformationPanel";
 		Node(r, help + "/LeftHandInformation", typeof(TextMeshProUGUI));
 		Node(r, help + "/RightHandInformation", typeof(TextMeshProUGUI));
 		Meter(r, help + "/ProgressBar");
+		HealthMenu healthMenu = Node(r, menu).GetComponent<HealthMenu>();
+		healthMenu.HealthPanel = Node(r, menu + "/Canvas/HealthUI").transform;
+		Node(r, menu + "/Canvas/HealthUI/NeuralTextPanel/EnvironmentalConditionsText", typeof(TextMeshProUGUI));
+		healthMenu.ConstitutionMeter = Meter(r, menu + "/Canvas/HealthUI/ConstitutionMeter").GetComponent<PowerMeter>();
+		Node(r, menu + "/Canvas/HealthUI/ConstitutionMeter/Image/ResolveMeter", typeof(Image));
+
+		DynamicFogPresets fog = camera.GetComponent<DynamicFogPresets>();
+		fog.PresetSettings = new DynamicFogPresetSceneSetting[] { new DynamicFogPresetSceneSetting() };
+		fog.PresetSettings[0].sceneNames = MenuScenes.LevelNames;
+		fog.PresetSettings[0].presetSetting = new DynamicFogPresetSetting();
+		EscapeMenu escape = Node(r, menu).GetComponent<EscapeMenu>();
+		escape.EscapePanel = Node(r, menu + "/Canvas/EscapeMenuUI/Panel").transform;
+		escape.MenuOptions = new TextMeshProUGUI[4];
+		for (int i = 0; i < escape.MenuOptions.Length; i++)
+			escape.MenuOptions[i] = Node(r, menu + "/Canvas/EscapeMenuUI/Panel/MenuOption" + (i + 1), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 
 		// The helmet's HUD.
 		string hud = "Neck/PlayerCamera/HelmetHUD/HUDCanvas";
 		Node(r, hud, typeof(Canvas));
-		foreach (string n in new[] { "FavThrowButton", "FavThrowText", "FavThrowLabelText" })
+		foreach (string n in new[] { "FavThrowButton", "FavThrowText", "FavThrowLabelText", "InvestigateHUDPanel/InvestigateText",
+			"BarPanel/MeterPanel/PlayerTimerText", "BarPanel/MeterPanel/StaminaBarBackground/Text", "BarPanel/MeterPanel/ConstitutionBarBackground/Text",
+			"SebastianSubtitleText", "LeftConsole/LeftConsoleText", "Datagraph/DatagraphPanel/DatagraphText" })
 			Node(r, hud + "/" + n, typeof(TextMeshProUGUI));
 		foreach (string n in new[] { "ScanlinesHUD", "ScanlinesInvestigateHUD", "CombatStatus", "InvestigateHUDPanel",
-			"SoftLockPanel/TopSoftLock", "SoftLockPanel/BottomSoftLock", "SoftLockPanel/LeftSoftLock", "SoftLockPanel/RightSoftLock" })
+			"SoftLockPanel/TopSoftLock", "SoftLockPanel/BottomSoftLock", "SoftLockPanel/LeftSoftLock", "SoftLockPanel/RightSoftLock",
+			"ScreenFlash", "BarPanel/MeterPanel/StaminaBar", "BarPanel/MeterPanel/ConstitutionBar", "BarPanel/MeterPanel/ConstitutionBar/ResolveBar",
+			"BarPanel/MeterPanel/StaminaBarBackground", "BarPanel/MeterPanel/ConstitutionBarBackground", "HUDDamageRadiation",
+			"HUDDamageHealthParent/HUDDamageHealth", "HUDDamagePoisonParent/HUDDamagePoison", "HUDDamageHealthDirectionParent/HUDDamageHealthDirection",
+			"HelmetDirt", "SebastianSubtitleTextBackground", "LeftConsole/LeftConsoleTextBackground", "LeftConsole/LeftConsoleTextEdge",
+			"Datagraph/DatagraphBackgroundImageTop", "Datagraph/DatagraphBackgroundImageBottom", "LeftHUD/LeftPanelGlow" })
 			Node(r, hud + "/" + n, typeof(Image));
-		Node(r, hud + "/InvestigateHUDPanel/InvestigateText", typeof(TextMeshProUGUI));
-		Node(r, hud + "/QuickInventoryMenu", typeof(QuickInventoryMenu));
+		// What the managers find on the HUD: GameTask's focus panel, TextManager's acuity text, RoboticVoice's
+		// subtitles, answer and full screen texts.
+		foreach (string n in new[] { "FocusPanel/FocusSlotHoldPanel/CurrentPuzzleClue", "AcuityDescription", "Subtitles/SubtitleText",
+			"PlayerTalkPanel/QuestionPanel/Answer Text/AnswerTextInstruction", "FullScreen/FullScreenText" })
+			Node(r, hud + "/" + n, typeof(TextMeshProUGUI));
+		foreach (string n in new[] { "FocusPanel/FocusSlotHoldPanel", "FocusPanel/FocusSlotHoldPanel/CurrentPuzzleClueCursor",
+			"FocusPanel/FocusSlotTarget", "FocusPanel/FocusSlotTargetOuter", "Subtitles/SubtitleTextBackground", "Answer Text Gradient",
+			"FullScreen/FullScreenTextBackground", "FullScreen/FullScreenText/UpGradient", "FullScreen/FullScreenText/DownGradient",
+			"PlayerTalkPanel/QuestionPanel/TalkTextBackgroundPanel/TalkTextBackgroundPanelEdge" })
+			Node(r, hud + "/" + n, typeof(Image));
+		Node(r, hud + "/PlayerTalkPanel/QuestionPanel/Answer Text", typeof(TextMeshProUGUI));
+		Meter(r, hud + "/HelmetPowerMeter");
+		Meter(r, hud + "/HelmetFilterMeter");
 		Node(r, "Neck/PlayerCamera/AutoAssistCanvas/Target", typeof(TextMeshProUGUI));
 		Node(r, "Neck/PlayerCamera/SoftLockCanvas/Target", typeof(TextMeshProUGUI));
+
+		// The quick inventory menu: the centre slot and four panels of three slots.
+		string quick = hud + "/QuickInventoryMenu";
+		Node(r, quick, typeof(QuickInventoryMenu));
+		Node(r, quick + "/InventorySlotCenterBackground", typeof(Image));
+		foreach (string n in new[] { "QuickInventoryInstructionsGradient", "QuickInventoryInstructionCurrent" })
+		{
+			Node(r, quick + "/QuickInventoryInstructionPanel/" + n + "/QuickInventoryInstructions", typeof(TextMeshProUGUI));
+			Node(r, quick + "/QuickInventoryInstructionPanel/" + n + "/QuickInventoryLine", typeof(Image));
+		}
+		Slot(r, quick + "/InventorySlotCenter");
+		foreach (string n in new[] { "LeftPanel", "RightPanel", "TopPanel", "BottomPanel" })
+		{
+			Node(r, quick + "/" + n, typeof(Image));
+			for (int i = 1; i < 4; i++)
+				Slot(r, quick + "/" + n + "/InventorySlot" + i);
+		}
 
 		// The health meters and the object icons (PlayerManager.LoadHealthMeters, LoadObjectIcons).
 		for (int i = 1; i < 6; i++)
@@ -75,13 +340,78 @@ public static class PlayerPrefab
 			}
 		}
 
+		// PlayerUI's action prompts and examine screen.
+		string ui = "Neck/PlayerCamera/PlayerUICanvas";
+		PlayerUI playerUI = root.GetComponent<PlayerUI>();
+		playerUI.ActionsUI = (RectTransform)Node(r, ui + "/ActionsUI").transform;
+		Node(r, ui + "/ActionsUI/KeyOptionName", typeof(TextMeshProUGUI));
+		Node(r, ui + "/ActionsUI/KeyOptionGradient", typeof(Image));
+		Node(r, ui + "/InteractWorldUIAction/InteractWorldSpriteUIAction", typeof(TextMeshProUGUI));
+		Node(r, ui + "/InteractWorldUIAction", typeof(TextMeshProUGUI));
+		Node(r, ui + "/InteractWorldUIActionGradient", typeof(Image));
+		Node(r, ui + "/InteractWorldUIActionLine", typeof(Image));
+		playerUI.ExamineScreenPanel = (RectTransform)Node(r, ui + "/ExamineScreenPanel").transform;
+		for (int i = 1; i < 5; i++)
+			Node(r, ui + "/ExamineScreenPanel/ItemSlotUIAction" + i, typeof(TextMeshProUGUI));
+		Node(r, ui + "/ExamineScreenPanel/ItemSlotUICenter", typeof(TextMeshProUGUI));
+		playerUI.HelmetSmartHealInstructionUnderline = Node(r, ui + "/SmartHeal/Underline", typeof(Image)).GetComponent<Image>();
+		Node(r, ui + "/SmartHeal", typeof(Image));
+		playerUI.ReloadText = Node(r, ui + "/Reload/ReloadText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		Node(r, ui + "/Reload", typeof(Image));
+
+		// The talk panel, the prologue screen.
+		PlayerTalk talk = root.GetComponent<PlayerTalk>();
+		talk.QuestionPanel = (RectTransform)Node(r, hud + "/PlayerTalkPanel/QuestionPanel").transform;
+		talk.TalkTextBackgroundPanel = (RectTransform)Node(r, hud + "/PlayerTalkPanel/QuestionPanel/TalkTextBackgroundPanel").transform;
+		talk.TalkText = Node(r, hud + "/PlayerTalkPanel/QuestionPanel/TalkText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		talk.TalkTextInstructions = Node(r, hud + "/PlayerTalkPanel/QuestionPanel/TalkTextInstructions", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		talk.TalkTextGUIFade = Node(r, hud + "/PlayerTalkPanel/QuestionPanel", typeof(GUIFade)).GetComponent<GUIFade>();
+		talk.TalkTextGUIFade.GUIFadeGroups = new GUIFadeGroup[] { new GUIFadeGroup() };
+		talk.TalkTextGUIFade.GUIFadeGroups[0].fadeTextMeshProUGUI = talk.TalkText;
+		root.GetComponent<SceneManagerHelper>().PrologueText = Node(r, ui + "/Prologue/PrologueText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		Node(r, ui + "/Prologue", typeof(Image));
+
+		// The camera's own scripts, after the HUD they find.
+		Node(r, "Neck/PlayerCamera/Flashlight", typeof(Light), typeof(Flashlight));
+		Node(r, "Neck/PlayerCamera/Helmet Ambient Light", typeof(Light));
+		Node(r, "Neck/PlayerCamera/BlacklightTexture", typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material();
+		Node(r, "Neck/PlayerCamera/ExamineCamera", typeof(Camera), typeof(ExamineCamera), typeof(VignetteAndChromaticAberration),
+			typeof(DeluxeTonemapper), typeof(AmplifyBloom.AmplifyBloomBase), typeof(AmplifyColorBase), typeof(NoiseAndGrain), typeof(Smaa.SMAA));
+		Node(r, "Neck/PlayerCamera/HelmetPhotographGallery", typeof(PlayerCamera));
+		GameObject helmetGo = Node(r, "Neck/PlayerCamera/PlayerHelmet", typeof(GameDataSerializable), typeof(PowerConsumer), typeof(PlayerHelmet), typeof(ProjectionMap), typeof(VisualTransition));
+		helmetGo.GetComponent<GameDataSerializable>().GUID = "player-helmet";
+		foreach (string n in new[] { "ExamineFocus", "ExamineMoveRight", "ExamineMoveLeft", "ExamineThrow" })
+			Node(r, "Neck/PlayerCamera/PlayerHelmet/" + n);
+		Node(r, "Neck/PlayerCamera/ItemTools/WorldCollider", typeof(BoxCollider));
+
+		PlayerHelmet helmet = Node(r, "Neck/PlayerCamera/PlayerHelmet").GetComponent<PlayerHelmet>();
+		helmet.LeftConsoleText = Node(r, hud + "/LeftConsole/LeftConsoleText").GetComponent<TextMeshProUGUI>();
+		helmet.DatagraphText = Node(r, hud + "/Datagraph/DatagraphPanel/DatagraphText").GetComponent<TextMeshProUGUI>();
+		helmet.LeftHUDTexts = new TextMeshProUGUI[4];
+		for (int i = 0; i < helmet.LeftHUDTexts.Length; i++)
+		{
+			helmet.LeftHUDTexts[i] = Node(r, hud + "/LeftHUD/LeftHUDText" + (i + 1), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			Node(helmet.LeftHUDTexts[i].transform, "LeftVerticalLine", typeof(Image));
+		}
+
 		// The player's own children.
 		Node(r, "PlayerInventory", typeof(PlayerInventory));
 		Node(r, "PlayerAttributesFeedback", typeof(PlayerAttributesFeedback), typeof(PlayerImageEffects));
 		Node(r, "PlayerVocals", typeof(PlayerVocalAudio));
+		Node(r, "PlayerVocals").GetComponent<PlayerVocalAudio>().VisibleBreath =
+			Node(r, "PlayerVocals/VisibleBreath", typeof(ParticleSystem), typeof(ParticleSystemRenderer)).GetComponent<ParticleSystem>();
 		Node(r, "PlayerHistory", typeof(PlayerHistory));
 
 		PlayerManager pm = root.GetComponent<PlayerManager>();
+		// What the player's sight, feet and datagraph take in: the level's layers, not the player's own.
+		int world = LayerMask.GetMask("Default", "Concrete", "Clues", "TerrainLayer", "Water", "InteractIgnorePickUp");
+		pm.ActivateLayerMasks = world;
+		pm.PickUpLayerMasks = world;
+		pm.KeyOptionLayerMask = world;
+		root.GetComponent<PhysicsFPSWalker>().GroundedLayerMask = LayerMask.GetMask("Default", "Concrete", "TerrainLayer");
+		root.GetComponent<PlayerAudio>().FootstepLayerMask = LayerMask.GetMask("Default", "Concrete", "TerrainLayer");
+		root.GetComponent<PlayerDatagraph>().ClueLayerMask = LayerMask.GetMask("Clues");
+		root.GetComponent<PlayerDatagraph>().BlockDatagraphLayerMask = LayerMask.GetMask("BlockDatagraph");
 		pm.Reticule = Node(r, hud + "/Reticule", typeof(Image)).GetComponent<Image>();
 		pm.InnerReticule = Node(r, hud + "/InnerReticule", typeof(Image)).GetComponent<Image>();
 		pm.miningDeviceCollider = Tool(r, "MiningDevice");
@@ -98,12 +428,25 @@ public static class PlayerPrefab
 		pm.powerSledgeCollider = Tool(r, "PowerSledge");
 		pm.scrapShieldCollider = Tool(r, "ScrapShield");
 
-		// The engine's own objects that the scripts reference (clips, sources, lights...) get blanks.
+		// The menus' texts and meters on their panels.
+		Wire(healthMenu, root, healthMenu.HealthPanel);
+		Wire(escape, root, escape.EscapePanel);
+
+		// The rest as the prefab's inspector holds it: the player's own parts where a field names one, blanks
+		// for the engine's objects (clips, sources, texts...).
 		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-			Wire(mb);
+			Wire(mb, root);
 		foreach (AudioSource a in root.GetComponentsInChildren<AudioSource>(true))
 			a.playOnAwake = false;
 		return root;
+	}
+
+	// A quick inventory slot: its image, text and selection mark.
+	static void Slot(Transform r, string path)
+	{
+		Node(r, path, typeof(RawImage));
+		Node(r, path + "/InventorySlotText", typeof(TextMeshProUGUI));
+		Node(r, path + "/InventorySlotSelected", typeof(Image));
 	}
 
 	// A tool's placement under the camera's ItemTools, with the collider PlayerManager turns on while it is held.
@@ -121,17 +464,37 @@ public static class PlayerPrefab
 		return go;
 	}
 
-	// Scenes.Wire, with a RectTransform object for each RectTransform field first.
-	static void Wire(MonoBehaviour c)
+	// Scenes.Wire, after the fields it leaves: RectTransforms and UI texts and images get an object of their own
+	// under a canvas-like parent, a PowerMeter its images, a field of one of the player's own scripts that part.
+	static void Wire(MonoBehaviour c, GameObject root)
+	{
+		Wire(c, root, c.transform);
+	}
+
+	static void Wire(MonoBehaviour c, GameObject root, Transform under)
 	{
 		for (Type t = c.GetType(); t != null && t.Assembly == typeof(PlayerPrefab).Assembly; t = t.BaseType)
 		{
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (f.FieldType != typeof(RectTransform) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)))
+				Type ft = f.FieldType;
+				if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), true) || f.IsStatic)
 					continue;
-				if ((UnityEngine.Object)f.GetValue(c) == null)
-					f.SetValue(c, Node(c.transform, f.Name, typeof(RectTransform)).transform);
+				if (ft == typeof(AudioClip[]) && (f.GetValue(c) == null || ((AudioClip[])f.GetValue(c)).Length == 0))
+				{
+					AudioClip clip = new AudioClip();
+					clip.name = f.Name;
+					f.SetValue(c, new AudioClip[] { clip });
+					continue;
+				}
+				if (!typeof(Component).IsAssignableFrom(ft) || (UnityEngine.Object)f.GetValue(c) != null)
+					continue;
+				if (IsUI(ft) && !ft.IsAbstract)
+					f.SetValue(c, ft == typeof(RectTransform) ? (object)Node(under, f.Name, ft).transform : Node(under, f.Name, ft).GetComponent(ft));
+				else if (ft == typeof(PowerMeter))
+					f.SetValue(c, Meter(under, f.Name).GetComponent<PowerMeter>());
+				else if (ft.Assembly == typeof(PlayerPrefab).Assembly && root.GetComponentInChildren(ft, true) != null)
+					f.SetValue(c, root.GetComponentInChildren(ft, true));
 			}
 		}
 		Scenes.Wire(c);
@@ -160,7 +523,7 @@ public static class PlayerPrefab
 			Transform next = t.Find(names[i]);
 			if (next == null)
 			{
-				bool rect = t is RectTransform || names[i].Contains("Canvas") || (i == names.Length - 1 && Array.Exists(components, IsUI));
+				bool rect = t is RectTransform || names[i].Contains("Canvas") || Array.Exists(components, IsUI);
 				GameObject go = rect ? new GameObject(names[i], typeof(RectTransform)) : new GameObject(names[i]);
 				go.layer = parent.gameObject.layer;
 				go.transform.SetParent(t, false);

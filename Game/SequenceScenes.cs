@@ -1,9 +1,222 @@
+using System;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
-// What the start registers for this part of the game.
+// What the start registers for the sequences and games: the scenes of their own that the scripts load
+// by name (Credits, Dream, and the VR helmet's games VR1 and VR2), each with its script and the parts
+// it finds, and the managers and player that a scene started on its own makes (LoadPlayerTest).
 public static class SequenceScenes
 {
+	public static readonly string[] CreditLines = { "Made by a small team", "Music\\nby friends", "Thank you for testing" };
+
 	public static void Register()
 	{
+		Scenes.Register("Credits", BuildCredits);
+		Scenes.Register("VR1", BuildFootball);
+		Scenes.Register("VR2", BuildNines);
+	}
+
+	// The managers and the player (when the scene is started on its own), the spawn points the culling
+	// manager puts the player at, and the culling manager that scripts find by name.
+	static void Stage(string scene, Vector3 spawn)
+	{
+		GameObject loader = Scenes.Make("LoadPlayerTest", null, typeof(LoadPlayerTest));
+		LoadPlayerTest lpt = loader.GetComponent<LoadPlayerTest>();
+		lpt.GameDataMgr = MenuScenes.Prefab(MenuScenes.GameDataMgrPrefab);
+		lpt.PlayerDataMgr = MenuScenes.Prefab(MenuScenes.PlayerDataMgrPrefab);
+		lpt.RewiredInputMgr = MenuScenes.Prefab(MenuScenes.RewiredInputMgrPrefab);
+		lpt.LastSceneNameSpawn = scene;
+		loader.SetActive(true);
+		foreach (string name in new[] { "SpawnPointIntroduction", "SpawnPointVR" })
+		{
+			GameObject sp = new GameObject(name);
+			sp.tag = "SpawnPoint";
+			sp.transform.position = spawn;
+		}
+		Wake(Scenes.Make("CullingManager", null, typeof(CullingManager), typeof(ShadowRenderManager)));
+		// The time scale the scene starts with, which the player's menus restore.
+		Wake(Scenes.Make("TimeUtility", null, typeof(TimeUtility)));
+
+		// What every playable scene holds: its water and energy (ResourceManager finds them by name)
+		// and the main quarters robot's remote (PlayerInteractiveRobot).
+		Wake(Node("WaterTower1", null, spawn + new Vector3(0f, 0f, -20f), typeof(WaterResource)));
+		Wake(Node("BatteryPack1", null, spawn + new Vector3(1f, 0f, -20f), typeof(BatteryCells)));
+		GameObject waterDial = Node("WaterTransferDial", null, spawn + new Vector3(2f, 0f, -20f), typeof(BoxCollider), typeof(Activatable), typeof(WaterTransferDial));
+		GameObject waterHandle = Node("WaterTransferHandle", null, spawn + new Vector3(3f, 0f, -20f), typeof(BoxCollider), typeof(Activatable), typeof(WaterTransferHandle));
+		waterHandle.GetComponent<WaterTransferHandle>().WaterDial = waterDial.GetComponent<WaterTransferDial>();
+		GameObject energyDial = Node("EnergyTransferDial", null, spawn + new Vector3(4f, 0f, -20f), typeof(BoxCollider), typeof(Activatable), typeof(EnergyTransferDial));
+		GameObject energyHandle = Node("EnergyTransferHandle", null, spawn + new Vector3(5f, 0f, -20f), typeof(BoxCollider), typeof(Activatable), typeof(EnergyTransferHandle));
+		energyHandle.GetComponent<EnergyTransferHandle>().EnergyDial = energyDial.GetComponent<EnergyTransferDial>();
+		foreach (GameObject go in new[] { waterDial, waterHandle, energyDial, energyHandle })
+			Wake(go);
+		GameObject mq = Node("InteractiveRobotMainQuartersRemote", null, spawn + new Vector3(-3f, 0f, -3f), typeof(InteractiveRobot), typeof(BoxCollider));
+		mq.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
+		Node("Lens", Node("Head", mq.transform, mq.transform.position + Vector3.up, typeof(Light), typeof(RobotSpeechLight)).transform,
+			mq.transform.position + Vector3.up, typeof(InteractiveRobotAperture));
+		foreach (Transform t in mq.GetComponentsInChildren<Transform>(true))
+			t.gameObject.SetActive(true);
+		mq.SetActive(false);
+		Wake(mq);
+	}
+
+	static GameObject Wake(GameObject go)
+	{
+		CreatureObjects.Wire(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	static GameObject Node(string name, Transform parent, Vector3 position, params Type[] components)
+	{
+		GameObject go = Scenes.Make(name, parent, components);
+		go.transform.position = position;
+		return go;
+	}
+
+	// The credits: a tunnel, the music playlist and the credits fading one after another.
+	static void BuildCredits()
+	{
+		Stage("Credits", Vector3.zero);
+		GameObject tunnel = Wake(Node("Tunnel", null, new Vector3(0f, 2f, 3f), typeof(TunnelEffect.TunnelFX2)));
+		GameObject go = Node("CreditsText", null, new Vector3(0f, 2f, 2f), typeof(RectTransform), typeof(TextMeshProUGUI), typeof(CreditsSequence));
+		CreditsSequence credits = go.GetComponent<CreditsSequence>();
+		credits.Tunnel = tunnel.GetComponent<TunnelEffect.TunnelFX2>();
+		credits.CreditsScroll = (string[])CreditLines.Clone();
+		credits.CreditsMusicPlaylist = new AudioClip[] { Clip("CreditsTheme1", 8f), Clip("CreditsTheme2", 8f) };
+		Wake(go);
+		TextMeshProUGUI text = go.GetComponent<TextMeshProUGUI>();
+		Watch.Add("Credits", () => text.color.a < 0.5f ? "" : text.text.Replace("\n", " / "));
+		Watch.Add("Credits music", () => credits.PlaylistSpeaker.isPlaying ? credits.PlaylistSpeaker.clip.name : "");
+	}
+
+	public static AudioClip Clip(string name, float seconds)
+	{
+		AudioClip c = new AudioClip();
+		c.name = name;
+		c.length = seconds;
+		return c;
+	}
+
+	// Two Minute QB: the field with the line, two receivers and a defender, and the ball on its spawn.
+	static void BuildFootball()
+	{
+		Stage("VR1", Vector3.zero);
+		Transform field = Wake(Node("Field", null, Vector3.zero, typeof(BoxCollider))).transform;
+		Collider wall = Wake(Node("PlayerWall", null, new Vector3(0f, 1f, 2f), typeof(BoxCollider))).GetComponent<Collider>();
+		Transform endZone = Node("EndZone", null, new Vector3(0f, 0f, 100f)).transform;
+		Transform homeEndZone = Node("HomeEndZone", null, new Vector3(0f, 0f, -10f)).transform;
+
+		GameObject gameGo = Node("VR_QBGame", null, Vector3.zero, typeof(VR_QBGame));
+		VR_QBGame game = gameGo.GetComponent<VR_QBGame>();
+		game.Field = field;
+		game.PlayerWall = wall;
+		game.OL = new VR_OL[] { Player<VR_OL>("OL1", new Vector3(0f, 1f, 5f)) };
+		game.OL[0].PlayerWall = wall;
+		game.WR = new VR_WR[] { Receiver("WR1", -15f, endZone, wall), Receiver("WR2", 15f, endZone, wall) };
+		VR_DB db = Player<VR_DB>("DB1", new Vector3(0f, 1f, 20f));
+		db.WR = game.WR[0].transform;
+		db.PlayerWall = wall;
+		db.HomeEndZonePoint = homeEndZone;
+		db.VisitorEndZonePoint = endZone;
+		db.MaxSpeed = 6f;
+		game.DB = new VR_DB[] { db };
+
+		Transform spawn = Node("BallSpawn", null, new Vector3(0f, 0f, 2f)).transform;
+		GameObject ball = Ball("Football", spawn.position, typeof(VR_QBBall));
+		ball.tag = "VRBall";
+		VR_QBBall qb = ball.GetComponent<VR_QBBall>();
+		qb.Field = field;
+		qb.OL = game.OL;
+		qb.WR = game.WR;
+		qb.DB = game.DB;
+		qb.QBGame = game;
+		qb.BallSpawn = spawn;
+		qb.PlayerWall = wall;
+
+		foreach (MonoBehaviour p in new MonoBehaviour[] { game.OL[0], game.WR[0], game.WR[1], db })
+			Wake(p.gameObject);
+		WakeBall(ball);
+		Wake(gameGo);
+		// The scoreboard: the clock every half minute, the score when it changes.
+		string clock = "";
+		Watch.Add("Two Minute QB clock", () =>
+		{
+			string first = game.ScoreText.text.Split('\n')[0];
+			if (first.Length == 5 && first[2] == ':' && (first.EndsWith("00") || first.EndsWith("30")))
+				clock = first;
+			return clock;
+		});
+		Watch.Add("Two Minute QB", () =>
+		{
+			string[] lines = game.ScoreText.text.Split('\n');
+			if (lines.Length < 7)
+				return lines[0];
+			return lines[1] + ", " + lines[3].Replace("\t", " ") + ", " + lines[4] + ", " + lines[5] + (game.IsPlaying() ? "" : ", game over");
+		});
+		Watch.Add("Two Minute QB best", () => game.HighScoreText.text.Replace("\n", " ").Replace("\t", " "));
+	}
+
+	// A ball the player picks up (examines) and throws: a throwable body on the Clues layer, as the items are.
+	static GameObject Ball(string name, Vector3 at, Type script)
+	{
+		GameObject ball = Node(name, null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
+			typeof(GameDataSerializable), typeof(RigidbodyAudio), script);
+		ball.layer = LayerMask.NameToLayer("Clues");
+		ball.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		ball.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		ball.GetComponent<RigidbodyAudio>().Throwable = true;
+		return ball;
+	}
+
+	// Wakes the ball without what a thrown object may have but a ball has not (a line said on examining it).
+	static void WakeBall(GameObject ball)
+	{
+		CreatureObjects.Wire(ball);
+		ball.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
+		ball.SetActive(true);
+	}
+
+	static T Player<T>(string name, Vector3 at) where T : MonoBehaviour
+	{
+		return Node(name, null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer), typeof(T)).GetComponent<T>();
+	}
+
+	// A receiver lined up X units aside, with his short, medium and deep route ends and the end zone.
+	static VR_WR Receiver(string name, float x, Transform endZone, Collider wall)
+	{
+		VR_WR wr = Player<VR_WR>(name, new Vector3(x, 1f, 4f));
+		wr.ShortRouteEndPoint = Node(name + "Short", null, new Vector3(x * 0.5f, 0f, 15f)).transform;
+		wr.MediumRouteEndPoint = Node(name + "Medium", null, new Vector3(x * 1.5f, 0f, 35f)).transform;
+		wr.DeepRouteEndPoint = Node(name + "Deep", null, new Vector3(x, 0f, 70f)).transform;
+		wr.EndZonePoint = endZone;
+		wr.PlayerWall = wall;
+		wr.AccelerationSpeed = 4f;
+		wr.PlantFoodSpeed = 2f;
+		wr.SprintSpeed = 8f;
+		return wr;
+	}
+
+	// Nines: nine flag poles, each with its score sign, and the ball on its stand.
+	static void BuildNines()
+	{
+		Stage("VR2", Vector3.zero);
+		Transform spawn = Node("NinesBallSpawn", null, new Vector3(0f, 0f, 2f)).transform;
+		GameObject ball = Ball("NinesBall", spawn.position, typeof(NinesBall));
+		GameObject managerGo = Node("NinesGameManager", null, Vector3.zero, typeof(NinesGameManager));
+		NinesGameManager nines = managerGo.GetComponent<NinesGameManager>();
+		nines.Flags = new Transform[9];
+		for (int i = 0; i < 9; i++)
+		{
+			GameObject flag = Node("Flag" + (i + 1), null, new Vector3((i % 3 - 1) * 20f, 0f, 20f + (i / 3) * 20f));
+			Node("Score", flag.transform, flag.transform.position + Vector3.up * 3f, typeof(RectTransform), typeof(Text)).SetActive(true);
+			flag.SetActive(true);
+			nines.Flags[i] = flag.transform;
+		}
+		nines.NinesBall = ball.transform;
+		nines.NinesBallSpawn = spawn;
+		WakeBall(ball);
+		Wake(managerGo);
+		Watch.Add("Nines", () => nines.ScoreText.text.Replace("\n", " / "));
 	}
 }

@@ -1,9 +1,384 @@
+using System;
+using System.Text.RegularExpressions;
+using TMPro;
 using UnityEngine;
 
-// What the start registers for this part of the game.
+// What the start registers for the world interaction, the terminals and the tasks: the objects of the
+// Hibernation level (the main quarters) that the player uses, each around the spawn point of a new game
+// (SpawnPointIntroduction, looking along +z) so that the player's sight finds it after a turn: the hatch
+// door with its pin entry straight ahead, the light switch to the right, the battery insert to the left,
+// a battery behind, the elevator and the cargo transport half right and half left, a wall computer and the hacking
+// device behind, a little to the right and to the left (the level's save console and way out stand between).
 public static class WorldObjects
 {
+	public const string Level = "Hibernation";
+
+	// The terminals and the datagraph are in the laboratory.
+	public const string Lab = "Lab1";
+
 	public static void Register()
 	{
+		// TimeUtility records the time scale the level starts with, which the menus restore on closing.
+		foreach (string level in MenuScenes.LevelNames)
+			Scenes.AddTo(level, () => Wake(Make("TimeUtility", null, Vector3.zero, typeof(TimeUtility))));
+		Scenes.AddTo(Level, BuildHibernation);
+		Scenes.AddTo(Lab, BuildLab);
+	}
+
+	// Where an object stands: DISTANCE away from the spawn point, DEGREES clockwise from straight ahead.
+	public static Vector3 Around(string level, float degrees, float distance)
+	{
+		float r = degrees * Mathf.Deg2Rad;
+		return LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * distance;
+	}
+
+	static void BuildHibernation()
+	{
+		BuildHatch(Around(Level, 0f, 1.5f), Around(Level, 0f, 3f));
+		BuildLightswitch(Around(Level, 90f, 2f));
+		BuildBatteryInsert(Around(Level, -90f, 2f));
+		BuildBattery(Around(Level, 180f, 1.5f));
+		BuildElevator(Around(Level, 45f, 2f));
+		BuildCargoTransport(Around(Level, -45f, 2.5f));
+		BuildWallComputer(Around(Level, 157f, 2f));
+		BuildHackingDevice(Around(Level, -157f, 2f));
+		WatchHibernation();
+	}
+
+	// A run's output shows how these objects go (Watch writes a line whenever what it reads changes).
+	static void WatchHibernation()
+	{
+		PinEntry pin = Find<PinEntry>("PinEntryHatch");
+		TMP_Text keyScreen = pin.transform.Find("KeyScreen").GetComponent<TMP_Text>();
+		Watch.Add("Hatch pin pad", () => Plain(keyScreen.text) + (pin.IsUnlocked() ? " (unlocked)" : pin.IsActive() ? " (entering)" : ""));
+		StandardDoor door = Find<StandardDoor>("HatchDoor");
+		Watch.Add("Hatch door", () => door.GetDoorState().ToString());
+		ElevatorControl elevator = GameObject.Find("Elevator1Elevator").transform.Find("Controls").GetComponent<ElevatorControl>();
+		Watch.Add("Elevator", () => elevator.AtTop() ? "at the top" : elevator.AtBottom() ? "at the bottom" : "moving");
+		Light lamp = GameObject.Find("WallLamp").transform.Find("Light").GetComponent<Light>();
+		Watch.Add("Lamp", () => lamp.enabled ? "on" : "off");
+		Renderer screen = GameObject.Find("WallComputer1").transform.Find("Screen").GetComponent<Renderer>();
+		Watch.Add("Wall computer", () => screen.enabled ? "on" : "off");
+		BatteryInsert insert = Find<BatteryInsert>("BatteryInsert1");
+		Watch.Add("Battery insert", () => insert.HasPower() ? "powered" : "no power");
+		CargoTransport cargo = Find<CargoTransport>("CargoTransport");
+		Watch.Add("Cargo transport", () => cargo.IsActivated() ? "running" : "stopped");
+		TMP_Text hacking = GameObject.Find("HackingLabel").GetComponent<TMP_Text>();
+		Watch.Add("Hacking device", () => Plain(hacking.text));
+		WatchHud("HUD");
+	}
+
+	// The HUD line that tells of a task done or a place found.
+	public static void WatchHud(string label)
+	{
+		Watch.Add(label, () =>
+		{
+			TMP_Text text = PlayerPart<PlayerProfile>().AcuityText;
+			return text.enabled ? Plain(text.text) : "";
+		});
+	}
+
+	// A component of the player (who joins the scene once its objects wake).
+	public static T PlayerPart<T>() where T : Component
+	{
+		return GameObject.FindWithTag("Player").GetComponentInChildren<T>(true);
+	}
+
+	public static T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find(name).GetComponent<T>();
+	}
+
+	// A text as it reads on screen: rich-text tags out, lines joined with " | ".
+	public static string Plain(string text)
+	{
+		if (text == null)
+			return "";
+		return Regex.Replace(Regex.Replace(Regex.Replace(text, "<[^>]*>", ""), "[ \\t]+", " ").Trim(), " ?\n ?", " | ");
+	}
+
+	// The hacking device, a tool that reads the pin of the pin entry the player looks at.
+	static void BuildHackingDevice(Vector3 at)
+	{
+		GameObject device = Make("HackingDevice", null, at, typeof(HackingDevice), typeof(ItemTool), typeof(InventoryItem), typeof(Activatable), typeof(MeshRenderer));
+		Box(device, new Vector3(0.3f, 4f, 0.3f));
+		device.layer = LayerMask.NameToLayer("Clues");
+		device.GetComponent<GameDataSerializable>().GUID = "hibernation-hacking-device";
+		Make("ImpactDistortion", device.transform, at, typeof(ParticleSystem));
+		GameObject canvas = Make("Canvas", device.transform, at, typeof(Canvas));
+		Make("HackingLabel", canvas.transform, at, typeof(TextMeshProUGUI));
+		Make("HackingAttemptsLabel", canvas.transform, at, typeof(TextMeshProUGUI));
+		StatusLight("StatusLight", device.transform, at);
+		Wire(device);
+		HackingDevice hd = device.GetComponent<HackingDevice>();
+		hd.StartHackingSound.length = 0.2f;
+		hd.HackedSound.length = 0.2f;
+		hd.ErrorSound.length = 0.2f;
+		hd.HackingSound.length = 0.1f;
+		Wake(device);
+	}
+
+	// The laboratory: a terminal straight ahead (its menu in Resources/JSON/Story: news, the lab door's
+	// release, the datagraph sync, exit), the lab door it releases, a water bottle to the right whose
+	// datagraph the helmet shows, and a media transfer zone to the left.
+	static void BuildLab()
+	{
+		BuildTerminal("LabTerminal1", Around(Lab, 0f, 1.5f));
+		GameObject door = Make("LabDoor1", null, Around(Lab, 30f, 4f), typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
+		Box(door, new Vector3(1.2f, 4f, 0.2f));
+		door.GetComponent<GameDataSerializable>().GUID = "lab-door-1";
+		door.GetComponent<Rigidbody>().isKinematic = true;
+		door.GetComponent<StandardDoor>().PostOpenPDK = "opened_lab_door_1";
+		Wire(door);
+		door.GetComponent<StandardDoor>().PrepareOpenPosition = null;
+		door.GetComponent<StandardDoor>().OpenSound.length = 1f;
+		door.GetComponent<StandardDoor>().CloseSound.length = 1f;
+		Wake(door);
+
+		GameObject bottle = Make("WaterBottle", null, Around(Lab, 90f, 1.5f), typeof(InventoryItem), typeof(MeshRenderer));
+		Box(bottle, new Vector3(0.3f, 4f, 0.3f));
+		bottle.layer = LayerMask.NameToLayer("Clues");
+		bottle.GetComponent<GameDataSerializable>().GUID = "lab-water-bottle";
+		Wake(Wire(bottle));
+
+		GameObject media = Make("MediaTransferLab", null, Around(Lab, -90f, 1.5f), typeof(Activatable), typeof(MediaTransfer), typeof(GameDataSerializable));
+		Box(media, new Vector3(0.6f, 4f, 0.6f));
+		media.GetComponent<GameDataSerializable>().GUID = "lab-media-transfer";
+		Texture2D photo = new Texture2D();
+		photo.name = "LabResearchNotes";
+		media.GetComponent<MediaTransfer>().MediaImages = new Texture2D[] { photo };
+		GameObject canvas = Make("Canvas", media.transform, media.transform.position, typeof(Canvas));
+		Make("ImageLabel", canvas.transform, media.transform.position, typeof(TextMeshProUGUI));
+		Wake(Wire(media));
+
+		TMP_Text screen = Find<ComputerInterface>("LabTerminal1").ScreenText;
+		Watch.Add("[LabTerminal1]", () => screen.enabled ? Plain(screen.text) : "");
+		StandardDoor labDoor = door.GetComponent<StandardDoor>();
+		Watch.Add("Lab door", () => labDoor.GetDoorState().ToString());
+		Watch.Add("Datagraph", () =>
+		{
+			TMP_Text text = PlayerPart<PlayerHelmet>().DatagraphText;
+			return text.enabled ? Plain(text.text) : "";
+		});
+		MediaTransfer mt = media.GetComponent<MediaTransfer>();
+		Watch.Add("Media transfer", () => mt.Imported() ? "imported" : "not imported");
+	}
+
+	// A wall terminal: what its screen shows is its entry (by name) in ComputerInterfaceOptions.
+	static GameObject BuildTerminal(string name, Vector3 at)
+	{
+		GameObject terminal = Make(name, null, at, typeof(Activatable), typeof(ComputerInterface));
+		Box(terminal, new Vector3(0.8f, 4f, 0.2f));
+		ComputerInterface ci = terminal.GetComponent<ComputerInterface>();
+		ci.TerminalDescription = "Laboratory Terminal";
+		ci.ScreenText = Make("ScreenText", terminal.transform, at, typeof(TextMeshPro)).GetComponent<TextMeshPro>();
+		// Where the player's camera goes when focussing on the terminal, for each field of view setting.
+		GameObject fov = Make("FOVCameraPositions", terminal.transform, at);
+		foreach (string f in new[] { "75", "85", "95", "105" })
+			Make(f + "FOV", fov.transform, at + new Vector3(0f, 0f, -0.8f));
+		Wire(terminal);
+		return Wake(terminal);
+	}
+
+	// A wall computer that only switches on once the main quarters have power again.
+	static void BuildWallComputer(Vector3 at)
+	{
+		GameObject computer = Make("WallComputer1", null, at, typeof(Activatable), typeof(Activate_wallcomputer1), typeof(GameDataSerializable));
+		Box(computer, new Vector3(0.6f, 4f, 0.6f));
+		computer.GetComponent<GameDataSerializable>().GUID = "hibernation-wall-computer-1";
+		Activatable a = computer.GetComponent<Activatable>();
+		a.PrerequisitePDK = "restored_hibernation_power";
+		a.AttemptedPDK = "tried_hibernation_wall_computer";
+		a.OnActivatePDK = "used_hibernation_wall_computer";
+		Activate_wallcomputer1 wc = computer.GetComponent<Activate_wallcomputer1>();
+		wc.Screen = Make("Screen", computer.transform, at, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+		wc.ScreenLight = Make("ScreenLight", computer.transform, at, typeof(Light)).GetComponent<Light>();
+		Wire(computer);
+		wc.OnSound.length = 0.3f;
+		wc.OffSound.length = 0.3f;
+		Wake(computer);
+	}
+
+	// The hatch door, locked by the pin entry in front of it.
+	static void BuildHatch(Vector3 pinAt, Vector3 doorAt)
+	{
+		GameObject pin = Make("PinEntryHatch", null, pinAt, typeof(PinEntry), typeof(Activatable), typeof(Health), typeof(GameDataSerializable));
+		Box(pin, new Vector3(0.6f, 4f, 0.2f));
+		pin.GetComponent<GameDataSerializable>().GUID = "hibernation-pin-entry-hatch";
+		PinEntry pe = pin.GetComponent<PinEntry>();
+		pe.PassCodeKeyName = "hibernation_hatch";
+		pe.UnlockPDK = "unlocked_hibernation_hatch";
+		pe.FailedPinEntryPDK = "failed_hibernation_hatch_pin";
+		string[] keys = { "Cursor", "Keypad1", "Keypad2", "Keypad3", "Keypad4", "Keypad5", "Keypad6",
+			"KeypadA", "KeypadB", "KeypadC", "KeypadD", "KeypadE", "KeypadF", "KeypadExit" };
+		for (int i = 0; i < keys.Length; i++)
+			Make(keys[i], pin.transform, Vector3.zero).transform.localPosition = new Vector3((i % 3) * 0.1f, -(i / 3) * 0.1f, 0f);
+		Make("KeyScreen", pin.transform, Vector3.zero, typeof(TextMeshPro));
+		Wake(Wire(pin));
+
+		GameObject door = Make("HatchDoor", null, doorAt, typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
+		Box(door, new Vector3(1.2f, 4f, 0.2f));
+		door.GetComponent<GameDataSerializable>().GUID = "hibernation-hatch-door";
+		door.GetComponent<Rigidbody>().isKinematic = true;
+		StandardDoor sd = door.GetComponent<StandardDoor>();
+		sd.PinEntryPanel = pe;
+		sd.PostOpenPDK = "opened_hibernation_hatch";
+		Wire(door);
+		sd.PrepareOpenPosition = null;
+		sd.OpenSound.length = 1f;
+		sd.CloseSound.length = 1f;
+		Wake(door);
+	}
+
+	// A wall lamp and the switch that turns it on and off.
+	static void BuildLightswitch(Vector3 at)
+	{
+		GameObject lamp = Make("WallLamp", null, at + new Vector3(0f, 1.5f, 0.5f), typeof(MeshRenderer));
+		Material glow = new Material();
+		glow.name = "LampGlow";
+		glow.shader = Shader.Find("Self-Illumin/Diffuse");
+		glow.color = new Color(1f, 0.8f, 0.4f, 1f);
+		lamp.GetComponent<MeshRenderer>().sharedMaterials = new Material[] { glow };
+		GameObject light = Make("Light", lamp.transform, lamp.transform.position, typeof(Light));
+		light.GetComponent<Light>().intensity = 1.5f;
+		light.GetComponent<Light>().range = 10f;
+		Wake(Wire(lamp));
+		// The room's shadow rendering light, which the switch waits on before it applies its saved state.
+		GameObject clamp = Make("ClampLight1", null, at + new Vector3(0f, 3f, 0f));
+		GameObject shadowLight = Make("Light", clamp.transform, clamp.transform.position, typeof(Light), typeof(ShadowRenderCheck));
+		Wake(Wire(clamp));
+
+		GameObject sw = Make("Lightswitch", null, at, typeof(Activatable), typeof(Lightswitch), typeof(PowerConsumer), typeof(GameDataSerializable));
+		Box(sw, new Vector3(0.2f, 4f, 0.4f));
+		sw.GetComponent<GameDataSerializable>().GUID = "hibernation-lightswitch";
+		Lightswitch ls = sw.GetComponent<Lightswitch>();
+		ls.Lights = new Light[] { light.GetComponent<Light>() };
+		ls.GameDataSerial = sw.GetComponent<GameDataSerializable>();
+		ls.PowerCon = sw.GetComponent<PowerConsumer>();
+		ls.ShadowRender = shadowLight.GetComponent<ShadowRenderCheck>();
+		Wake(Wire(sw));
+	}
+
+	// The battery insert: its doors, status light and the object interaction trigger a battery is put in.
+	static void BuildBatteryInsert(Vector3 at)
+	{
+		GameObject insert = Make("BatteryInsert1", null, at, typeof(BatteryInsert));
+		Make("BatteryInsert1DoorLeft", insert.transform, at + new Vector3(0f, 0f, -0.1f));
+		Make("BatteryInsert1DoorRight", insert.transform, at + new Vector3(0f, 0f, 0.1f));
+		StatusLight("StatusLight", insert.transform, at + new Vector3(0f, 0.3f, 0f));
+		GameObject trigger = Make("ObjectInteractionTriggerBattery", insert.transform, at, typeof(ObjectInteractionTrigger), typeof(Activatable), typeof(GameDataSerializable));
+		Box(trigger, new Vector3(0.4f, 4f, 0.6f)).isTrigger = true;
+		trigger.GetComponent<GameDataSerializable>().GUID = "hibernation-battery-insert-trigger";
+		ObjectInteractionTrigger oit = trigger.GetComponent<ObjectInteractionTrigger>();
+		oit.ObjectPrefabNames = new string[] { "BatteryCell" };
+		oit.OneTimeTriggerPDK = "restored_hibernation_power";
+		Make("PreparationPosition", trigger.transform, at + new Vector3(0.3f, 0f, 0f));
+		Make("FinalPosition", trigger.transform, at);
+		Wake(Wire(insert));
+	}
+
+	// A charged battery cell the player can pick up.
+	static void BuildBattery(Vector3 at)
+	{
+		GameObject cell = Make("BatteryCell", null, at, typeof(Battery), typeof(InventoryItem), typeof(MeshRenderer));
+		Box(cell, new Vector3(0.3f, 4f, 0.3f));
+		cell.layer = LayerMask.NameToLayer("Clues");
+		cell.GetComponent<GameDataSerializable>().GUID = "hibernation-battery-cell";
+		cell.GetComponent<Battery>().InitialBatteryState = BatteryState.Charged;
+		StatusLight("StatusLight", cell.transform, at);
+		Wake(Wire(cell));
+	}
+
+	// The elevator body with its controls; it starts at the bottom.
+	static void BuildElevator(Vector3 at)
+	{
+		GameObject top = Make("ElevatorTop", null, at + new Vector3(0f, 6f, 0f));
+		GameObject bottom = Make("ElevatorBottom", null, at);
+		Wake(top);
+		Wake(bottom);
+		GameObject body = Make("Elevator1Elevator", null, at, typeof(GameDataSerializable));
+		body.GetComponent<GameDataSerializable>().GUID = "hibernation-elevator";
+		GameObject controls = Make("Controls", body.transform, at, typeof(Activatable), typeof(ElevatorControl));
+		Box(controls, new Vector3(0.4f, 4f, 0.4f));
+		ElevatorControl ec = controls.GetComponent<ElevatorControl>();
+		ec.TopPosition = top.transform;
+		ec.BottomPosition = bottom.transform;
+		ec.StartAtBottom = true;
+		ec.MaxTravelDuration = 3f;
+		GameObject monitor = Make("ElevatorPlayerMonitor", body.transform, at, typeof(ElevatorPlayerMonitor));
+		Box(monitor, new Vector3(2f, 3f, 2f)).isTrigger = true;
+		monitor.layer = LayerMask.NameToLayer("Ignore Raycast");
+		monitor.GetComponent<ElevatorPlayerMonitor>().Elevator = ec;
+		Wire(body);
+		ec.ButtonSound.length = 0.5f;
+		ec.StopSound.length = 0.5f;
+		ec.ErrorSound.length = 0.5f;
+		Wake(body);
+	}
+
+	// The cargo transport: the vehicle, its onboard controls and the volume that knows whether the player rides.
+	static void BuildCargoTransport(Vector3 at)
+	{
+		GameObject vehicle = Make("CargoTransport", null, at, typeof(CargoTransport), typeof(Rigidbody), typeof(GameDataSerializable));
+		Box(vehicle, new Vector3(2f, 1f, 3f)).isTrigger = true;
+		vehicle.layer = LayerMask.NameToLayer("Ignore Raycast");
+		vehicle.GetComponent<GameDataSerializable>().GUID = "hibernation-cargo-transport";
+		CargoTransport ct = vehicle.GetComponent<CargoTransport>();
+		ct.InnerCargoTransport = Make("InnerCargoTransport", vehicle.transform, at).transform;
+		ct.Raycaster = Make("Raycaster", vehicle.transform, at + new Vector3(0f, 0f, 1.5f)).transform;
+		ct.RearRaycaster = Make("RearRaycaster", vehicle.transform, at + new Vector3(0f, 0f, -1.5f)).transform;
+		GameObject monitor = Make("PlayerMonitor", vehicle.transform, at, typeof(CargoTransportPlayerMonitor));
+		Box(monitor, new Vector3(2f, 3f, 3f)).isTrigger = true;
+		monitor.layer = LayerMask.NameToLayer("Ignore Raycast");
+		GameObject controls = Make("Controls", vehicle.transform, at, typeof(Activatable), typeof(CargoTransportControls), typeof(GameDataSerializable));
+		Box(controls, new Vector3(0.4f, 4f, 0.4f));
+		controls.GetComponent<GameDataSerializable>().GUID = "hibernation-cargo-transport-controls";
+		CargoTransportControls ctc = controls.GetComponent<CargoTransportControls>();
+		ctc.Transport = ct;
+		ctc.PlayerMonitor = monitor.GetComponent<CargoTransportPlayerMonitor>();
+		ctc.StatusLight = StatusLight("StatusLight", controls.transform, at).GetComponent<DoorStatusLight>();
+		Wake(Wire(vehicle));
+	}
+
+	static GameObject StatusLight(string name, Transform parent, Vector3 at)
+	{
+		return Make(name, parent, at, typeof(DoorStatusLight), typeof(MeshRenderer));
+	}
+
+	// An inactive object at AT with the given components (Scenes.Make, placed).
+	public static GameObject Make(string name, Transform parent, Vector3 at, params Type[] components)
+	{
+		GameObject go = Scenes.Make(name, parent, components);
+		go.transform.position = at;
+		return go;
+	}
+
+	// A box collider of SIZE on the object: what the player's sight finds.
+	public static BoxCollider Box(GameObject go, Vector3 size)
+	{
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		return box;
+	}
+
+	// Wires the engine references of every script in the tree (blank clips, sources, texts...) and keeps the
+	// scene's audio sources from playing on awake.
+	public static GameObject Wire(GameObject root)
+	{
+		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
+			Scenes.Wire(mb);
+		foreach (AudioSource a in root.GetComponentsInChildren<AudioSource>(true))
+			a.playOnAwake = false;
+		return root;
+	}
+
+	// Wakes the tree once its references are set.
+	public static GameObject Wake(GameObject root)
+	{
+		foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+			if (t != root.transform)
+				t.gameObject.SetActive(true);
+		root.SetActive(true);
+		return root;
 	}
 }

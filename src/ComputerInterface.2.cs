@@ -379,8 +379,8 @@ public class ComputerInterface : MonoBehaviour
                     {
                         foreach (JSONNode dialogNode in pair.Value)
                         {
-                            string audio = dialogNode["audio"].ToString();
-                            string subtitle = dialogNode["dialog"].ToString();
+                            string audio = dialogNode["audio"].Value;
+                            string subtitle = dialogNode["dialog"].Value;
                             // Drops a file extension so keys match AudioClip names. An index of 0
                             // means a name that starts with a dot and is left unchanged.
                             if (audio.IndexOf(".") > 0)

@@ -273,10 +273,9 @@ public class Conversations : MonoBehaviour
                 }
                 catch (Exception ) {}
                 FamilyStoryline storyline;
-                // Unlike the main loader, this has no try/catch around incoming and segue.
-                // ToString() is called directly on those nodes, and any exception here stops the
-                // load of all remaining family entries.
-                storyline = new FamilyStoryline("family_storyline", family.Count, _storyline_["incoming"].ToString(), responses.ToArray(), timelimit, gameDataManager, playerManager, _storyline_["segue"].ToString(), this, pdk);
+                // Unlike the main loader, this has no try/catch around incoming and segue, and any
+                // exception here stops the load of all remaining family entries.
+                storyline = new FamilyStoryline("family_storyline", family.Count, _storyline_["incoming"].Value, responses.ToArray(), timelimit, gameDataManager, playerManager, _storyline_["segue"].Value, this, pdk);
                 family.Add(storyline);
             }
         }

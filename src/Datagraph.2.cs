@@ -84,7 +84,7 @@ public class Datagraph
                 if (!(objNode is SimpleJSON.JSONNode)) 
                     objNode = Boo.Lang.Runtime.RuntimeServices.Coerce(objNode, typeof(SimpleJSON.JSONNode));
                 SimpleJSON.JSONNode descNode = (SimpleJSON.JSONNode)objNode;
-                string descVal = descNode.ToString();
+                string descVal = descNode.Value;
                 desc.Add(descVal);
             }
                 

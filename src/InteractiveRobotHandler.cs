@@ -101,8 +101,8 @@ public class InteractiveRobotHandler {
 		JSONNode greetingList = jsonData [jsonKeyName] ["greetings"];
 		if (greetingList != null) {
 			foreach (JSONNode greeting in greetingList) {
-				string txt = greeting ["txt"].ToString ();
-				string aud= greeting ["audio"].ToString ();
+				string txt = greeting ["txt"].Value;
+				string aud= greeting ["audio"].Value;
 				// Greetings whose audio already exists are skipped, so a duplicate is neither
 				// stored nor counted as hello or goodbye.
 				if (!dialogue.ContainsKey (aud)) {
@@ -199,11 +199,11 @@ public class InteractiveRobotHandler {
 		JSONNode quests = jsonData [jsonKeyName]["question_answer"];
 
 		foreach (string key in quests.Keys) {
-			string questionText = quests [key]["question_text"].ToString ();
-			string answerText = quests [key]["answer_text"].ToString ();
+			string questionText = quests [key]["question_text"].Value;
+			string answerText = quests [key]["answer_text"].Value;
 
 			// audio might have a variation so we need to remove them from string
-			string audio = quests [key]["audio"].ToString ();
+			string audio = quests [key]["audio"].Value;
 
 			// rank for questions are used to identify which questions are raised throughout the game
 			int rank = quests [key]["rank"].AsInt;
@@ -211,7 +211,7 @@ public class InteractiveRobotHandler {
 			// asked PDK used to identify which PDK can appear in order to provide special dialogue
 			string asked_pdk = string.Empty;
 			if (quests [key]["asked_pdk"] != null) {
-				asked_pdk = quests [key]["asked_pdk"].ToString ();
+				asked_pdk = quests [key]["asked_pdk"].Value;
 			}
 
 			// remove variation from audio string in order to be a literal audio name

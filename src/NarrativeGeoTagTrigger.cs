@@ -166,8 +166,8 @@ public class NarrativeGeoTagTrigger : UnityEngine.MonoBehaviour {
                             // Subtitle entries are keyed by audio name with the file extension
                             // removed, so "EN119.wav" is stored as "EN119"; a later entry with the
                             // same name replaces the earlier one.
-                            string audio = subtitle["audio"].ToString();
-                            string dialog = subtitle["dialog"].ToString();
+                            string audio = subtitle["audio"].Value;
+                            string dialog = subtitle["dialog"].Value;
                             // IndexOf > 0 leaves a name that begins with a dot untouched.
                             if (audio.IndexOf(".") > 0) audio = audio.Substring(0, audio.IndexOf(".")); // cleanup left over file extension
                             if (!string.IsNullOrEmpty(audio) && audio != string.Empty) {

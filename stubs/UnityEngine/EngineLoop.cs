@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop (stand-in-only host API): Step runs one frame, Run runs frames until Application.Quit, Reset clears the engine.
+// Stand-in for Unity's player loop (stand-in-only host API): Step runs one frame (its physics step only moves bodies by their velocity), Run runs frames until Application.Quit, Reset clears the engine.
 using System;
 using UnityEngine.SceneManagement;
 
@@ -37,6 +37,7 @@ namespace UnityEngine
                     try
                     {
                         EngineCore.RunPhase(EngineCore.Phase.FixedUpdate);
+                        MoveBodies(fdt);
                         Coroutines.RunFixedPass();
                     }
                     finally
@@ -60,6 +61,14 @@ namespace UnityEngine
             {
                 InFrame = false;
             }
+        }
+
+        // The one part of the physics step the stand-in takes: each awake, non-kinematic body of an active object moves by its velocity (no gravity, no collisions).
+        static void MoveBodies(float step)
+        {
+            foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
+                if (!rb.isKinematic && !rb.IsSleeping() && rb.velocity != Vector3.zero)
+                    rb.position += rb.velocity * step;
         }
 
         /// Steps frames until Application.Quit() was called or maxFrames were run; on a quit, calls OnApplicationQuit and saves PlayerPrefs as Unity does. Returns the number of frames run.

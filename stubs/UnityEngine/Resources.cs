@@ -66,13 +66,18 @@ namespace UnityEngine
 
         static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
+        // The files of each folder of the Resources tree, listed once (they don't change while the game runs).
+        static readonly Dictionary<string, string[]> s_DirFiles = new Dictionary<string, string[]>();
+
         static string FindFile(string path)
         {
             string full = Path.Combine(Root, path);
             string dir = Path.GetDirectoryName(full);
             string name = Path.GetFileName(full);
-            if (!Directory.Exists(dir)) return null;
-            foreach (string f in Directory.GetFiles(dir))
+            string[] files;
+            if (!s_DirFiles.TryGetValue(dir, out files)) s_DirFiles[dir] = files = Directory.Exists(dir) ? Directory.GetFiles(dir) : null;
+            if (files == null) return null;
+            foreach (string f in files)
             {
                 if (f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
                 if (string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) return f;

@@ -30,8 +30,12 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            s_Width = width;
-            s_Height = height;
+            // A size of zero (no resolution saved yet) is not a display mode: the display keeps its own.
+            if (width > 0 && height > 0)
+            {
+                s_Width = width;
+                s_Height = height;
+            }
             s_FullScreen = fullscreen;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Physics: gravity and ignored collider pairs are held; every query (rays, sphere and box casts, overlaps) finds no hit.
+// Stand-in for Unity's UnityEngine.Physics: gravity and ignored collider pairs are held; every query (rays, sphere and box casts, overlaps) finds no hit, save the sphere cast along a Ray (the player's sight), which hits collider boxes (SightCast.cs).
 using System;
 using System.Collections.Generic;
 
@@ -54,7 +54,7 @@ namespace UnityEngine
         // ---- sphere casts ----
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return Miss(out hitInfo); }
         public static bool SphereCast(Ray ray, float radius, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return false; }
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return Miss(out hitInfo); }
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return SightCast.SphereCast(ray, radius, out hitInfo, maxDistance, layerMask, queryTriggerInteraction); }
 
         public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return 0; }
         public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return 0; }

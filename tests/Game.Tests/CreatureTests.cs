@@ -1,0 +1,109 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// Job 12, creatures and robots, as the start puts them into the levels (Game/CreatureObjects.cs).
+// The engine stand-in raises no collisions: where a hit or a touch happens, the test raises it as
+// the engine would, to the scripts of the object touched.
+public class CreatureTests
+{
+	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
+
+	static T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find(name).GetComponent<T>();
+	}
+
+	// A collision of A with B as the engine reports it to A's scripts, touching at B's position.
+	public static void Collide(GameObject a, GameObject b)
+	{
+		Collision col = new Collision();
+		col.collider = b.GetComponent<Collider>();
+		ContactPoint cp = new ContactPoint();
+		cp.point = b.transform.position;
+		cp.thisCollider = a.GetComponent<Collider>();
+		cp.otherCollider = col.collider;
+		col.contacts = new ContactPoint[] { cp };
+		a.SendMessage("OnCollisionEnter", col, SendMessageOptions.DontRequireReceiver);
+	}
+
+	// One of the player's ion bolts (the ion emulsifier's shot) striking WHAT: both sides hear of it.
+	static void IonBoltHits(GameObject what)
+	{
+		GameObject bolt = new GameObject("IonBolt", typeof(Rigidbody), typeof(SphereCollider), typeof(Projectile));
+		bolt.transform.position = what.transform.position;
+		bolt.GetComponent<Projectile>().Fire();
+		Collide(what, bolt);
+		Collide(bolt, what);
+	}
+
+	// The player's flames reaching WHAT: the particle collision its scripts hear of.
+	static void FlamesReach(GameObject what)
+	{
+		GameObject flames = new GameObject("FlamethrowerParticles");
+		flames.transform.position = Player.transform.position;
+		what.SendMessage("OnParticleCollision", flames, SendMessageOptions.DontRequireReceiver);
+	}
+
+	[Fact]
+	public void CritterReachedByThePlayersFlamesChargesAtHimBitesAndDiesOfHisShots()
+	{
+		GameRun.Begin("CaveMain");
+		GameRun.Frames(240);
+		EnemyCritterOnNavMesh critter = Find<EnemyCritterOnNavMesh>("Critter1");
+		Health health = critter.GetHealth();
+		Transform player = Player.transform;
+		PlayerAttributes body = Player.GetPlayerAttributes();
+		Assert.False(critter.navAgent.hasPath);
+
+		// Far off it waits; the flames turn it on the player, and it charges at him.
+		FlamesReach(critter.gameObject);
+		GameRun.Frames(30);
+		Assert.Equal(player.position, critter.navAgent.destination);
+
+		// It reaches him and bites.
+		float before = body.GetHealth();
+		Collide(critter.gameObject, player.gameObject);
+		Assert.True(body.GetHealth() < before);
+
+		// Each ion bolt takes 15 of its 100 (HealthValues' ion damage); the seventh kills it.
+		for (int i = 0; i < 6; i++)
+		{
+			IonBoltHits(critter.gameObject);
+			GameRun.Frames(30);
+		}
+		Assert.Equal(10f, health.Amount, 3);
+		Assert.False(health.IsDead());
+		IonBoltHits(critter.gameObject);
+		Assert.True(health.IsDead());
+		Assert.Equal(1, GameDataManager.GetInstance().GetPlayerData("health_death_count", 0));
+
+		// The body falls and comes to rest; its agent is switched off.
+		GameRun.Frames(600);
+		Assert.False(critter.navAgent.enabled);
+	}
+
+	// How far T faces away from the player, in degrees.
+	static float OffPlayer(Transform t)
+	{
+		return Vector3.Angle(t.forward, Player.transform.position - t.position);
+	}
+
+	[Fact]
+	public void MiningTurretTargetsThePlayerWithinSightAndTurnsToHimTillHeGoesOutOfRange()
+	{
+		GameRun.Begin("CaveMain");
+		GameRun.Frames(60);
+		MiningDroidTurret turret = Find<MiningDroidTurret>("MiningDroidTurret1");
+		Assert.Equal(TurretDetectionState.Targeting, turret.GetTurretDetectionState());
+		float off = OffPlayer(turret.transform);
+		GameRun.Frames(300);
+		Assert.True(OffPlayer(turret.transform) < off / 2f);
+
+		// He backs off beyond its 80 units of sight: it stands down.
+		PlayerTests.Hold("MoveVertical", -1f, 600);
+		GameRun.Frames(60);
+		Assert.True(Vector3.Distance(turret.transform.position, Player.transform.position) > turret.SightDistance);
+		Assert.Equal(TurretDetectionState.Inactive, turret.GetTurretDetectionState());
+	}
+}

@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Job 6, the body and its health, in the cave level the start builds for it (Game/PlayerPrefab.cs): bad air,
+// radiating rock, a fire patch to the right of the spawn point and the items around it.
+public class HealthTests
+{
+	const string Level = PlayerPrefab.BodyLevel;
+
+	static PlayerAttributes Body { get { return PlayerTests.Player.GetPlayerAttributes(); } }
+
+	// Looks at the Nth item, takes it into the hands, uses it (its first slot action) and drops it.
+	static void UseItem(string name)
+	{
+		PlayerTests.Face(PlayerPrefab.ItemDegrees[System.Array.IndexOf(PlayerPrefab.BodyItemNames, name)]);
+		Assert.Equal(name, PlayerTests.Player.GetDisplayKeyOption().GetTransform().name);
+		GameRun.Press("Interact");
+		GameRun.Frames(40);
+		GameRun.Press("SlotUp");
+		GameRun.Frames(40);
+		GameRun.Press("SlotDown");
+		GameRun.Frames(40);
+	}
+
+	// Steps right into the fire patch and, unless STAY, back out of it after a second and a half.
+	static void StepIntoTheFire(bool stay)
+	{
+		PlayerTests.Hold("MoveHorizontal", 1f, 25);
+		GameRun.Frames(90);
+		if (!stay)
+		{
+			PlayerTests.Hold("MoveHorizontal", -1f, 25);
+			GameRun.Frames(90);
+		}
+	}
+
+	[Fact]
+	public void FireZoneBurnsThePlayerOnlyWhileInside()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		float health = Body.GetHealth();
+		float head = Body.GetHeadHealth();
+
+		StepIntoTheFire(false);
+		float burnt = Body.GetHealth();
+		Assert.True(burnt < health - 10f);
+		Assert.True(Body.GetHeadHealth() < head);
+		GameRun.Frames(180);
+		Assert.Equal(burnt, Body.GetHealth());
+	}
+
+	[Fact]
+	public void FoodWaterAndFirstAidHealTheBurntPlayer()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		StepIntoTheFire(false);
+
+		float health = Body.GetHealth();
+		UseItem("FoodPack1");
+		Assert.True(Body.GetHealth() > health);
+		health = Body.GetHealth();
+		UseItem("WaterBottle1");
+		Assert.True(Body.GetHealth() > health);
+		health = Body.GetHealth();
+		UseItem("FirstAid1");
+		Assert.True(Body.GetHealth() >= health + 50f || Body.GetHealth() == 100f);
+	}
+
+	[Fact]
+	public void BadAirTakesOxygenAndTheTankGivesItBack()
+	{
+		GameRun.Begin(Level);
+		float oxygen = Body.GetOxygen();
+		GameRun.Frames(700);
+		float breathed = Body.GetOxygen();
+		Assert.True(breathed < oxygen);
+		UseItem("OxygenTank1");
+		Assert.True(Body.GetOxygen() > breathed + 5f);
+	}
+
+	[Fact]
+	public void RockRadiatesThePlayerAndCZPentacidCleansIt()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(1000);
+		float radiation = Body.GetRadiation();
+		Assert.True(radiation >= 30f);
+		UseItem("CZPentacid1");
+		Assert.True(Body.GetRadiation() < radiation - 15f);
+	}
+
+	[Fact]
+	public void InvestigatingTiresThePlayerWhoRecoversAfterwards()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(300);
+		Assert.Equal(100f, Body.GetStamina());
+		GameRun.Press("Investigate");
+		GameRun.Frames(600);
+		Assert.True(PlayerTests.Player.IsInvestigating());
+		Assert.True(Body.GetStamina() < 95f);
+		GameRun.Press("Investigate");
+		GameRun.Frames(300);
+		Assert.False(PlayerTests.Player.IsInvestigating());
+		Assert.Equal(100f, Body.GetStamina());
+	}
+
+	[Fact]
+	public void HealthMenuShowsTheBurntBody()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		StepIntoTheFire(false);
+		HealthMenu menu = PlayerTests.Player.GetHealthMenu();
+
+		GameRun.Press("HealthMenu");
+		GameRun.Frames(30);
+		Assert.True(menu.IsMenuOpen());
+		Assert.True(menu.HealthPanel.gameObject.activeSelf);
+		Assert.Equal(Body.GetHealth(), menu.HealthMeter.Value);
+		Assert.Equal(Body.GetOxygen(), menu.OxygenMeter.Value);
+		Assert.True(menu.HeadRed.color.a > 0f);
+		Assert.True(menu.HeadRed.color.a > menu.LeftLegRed.color.a);
+		Assert.Contains("Current Effects", PlayerTests.Text("EnvironmentalConditionsText"));
+
+		GameRun.Press("HealthMenu");
+		GameRun.Frames(30);
+		Assert.False(menu.IsMenuOpen());
+		Assert.False(menu.HealthPanel.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void DyingInTheFireLoadsTheDeathScene()
+	{
+		GameRun.Begin(Level);
+		List<string> loaded = new List<string>();
+		SceneManager.sceneLoaded += (s, m) => loaded.Add(s.name);
+		GameRun.Frames(60);
+		StepIntoTheFire(true);
+		GameRun.Frames(900);
+		Assert.Equal(0f, Body.GetHealth());
+		Assert.True(Body.IsDying());
+		GameRun.Frames(900);
+		Assert.Contains("Death", loaded);
+	}
+}

@@ -1,0 +1,231 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// What a run writes (Debug.Log goes to standard output), kept while it lives for a test to read.
+public sealed class RunOutput : IDisposable
+{
+	readonly TextWriter saved = Console.Out;
+	readonly StringWriter captured = new StringWriter();
+
+	public RunOutput()
+	{
+		Console.SetOut(captured);
+	}
+
+	public string Text { get { return captured.ToString(); } }
+
+	public void Dispose()
+	{
+		Console.SetOut(saved);
+	}
+}
+
+// The main menu (job 1) as the start builds the Introduction scene (Game/MenuScenes.cs), driven by
+// the keys a player presses.
+public class MenuTests
+{
+	// The menu takes input once its 2.5 s fade-in is over.
+	public const int FadeIn = 200;
+
+	public static MainMenu Menu { get { return UnityEngine.Object.FindObjectOfType<MainMenu>(); } }
+
+	public static string MenuText { get { return Menu.MenuText.text; } }
+
+	public static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
+
+	public static void Press(string name)
+	{
+		GameRun.Press(name);
+		GameRun.Frames(3);
+	}
+
+	// Runs frames until COND holds, at most MAX; says whether it came to hold.
+	public static bool Until(Func<bool> cond, int max)
+	{
+		for (int i = 0; i < max && !cond(); i++)
+			GameRun.Frames(1);
+		return cond();
+	}
+
+	// A later run of the game on the save folder DIR (what was kept in files is all that is left).
+	public static void Again(string dir, string scene)
+	{
+		EngineLoop.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
+		Program.Start(scene, null);
+	}
+
+	[Fact]
+	public void IntroductionRunsAndShowsItsOptions()
+	{
+		using (RunOutput output = new RunOutput())
+		{
+			GameRun.Begin("Introduction");
+			GameRun.Frames(600);
+			Assert.DoesNotContain("Exception:", output.Text);
+		}
+		Assert.Equal("Introduction", SceneManager.GetActiveScene().name);
+		foreach (string option in new[] { "> Begin Journey", "Options", "Key Binding", "Exit Game" })
+			Assert.Contains(option, MenuText);
+		// No saves yet: neither Continue nor Previous; the level entries show only in test mode.
+		Assert.DoesNotContain("Load Save", MenuText);
+		Assert.DoesNotContain("Hibernation", MenuText);
+		// The player waits, inactive, for a game to begin.
+		Assert.Null(Player);
+	}
+
+	[Fact]
+	public void UpAndDownMoveTheSelectionAndWrapAroundTheShownOptions()
+	{
+		GameRun.Begin("Introduction");
+		GameRun.Frames(FadeIn);
+		Press("MenuDown");
+		Assert.Contains("> Options", MenuText);
+		Press("MenuUp");
+		Press("MenuUp");
+		Assert.Contains("> Exit Game", MenuText);
+		Press("MenuDown");
+		Assert.Contains("> Begin Journey", MenuText);
+	}
+
+	[Fact]
+	public void NoInputIsTakenDuringTheFadeIn()
+	{
+		GameRun.Begin("Introduction");
+		GameRun.Frames(30);
+		Press("MenuDown");
+		GameRun.Frames(FadeIn);
+		Assert.Contains("> Begin Journey", MenuText);
+	}
+
+	[Fact]
+	public void ExitQuitsTheGame()
+	{
+		GameRun.Begin("Introduction");
+		GameRun.Frames(FadeIn);
+		Press("MenuUp");
+		Assert.False(Application.QuitRequested);
+		Press("Interact");
+		Assert.True(Application.QuitRequested);
+	}
+
+	[Fact]
+	public void BeginStartsANewGameInTheFirstLevelAtItsIntroductionSpawnPoint()
+	{
+		string dir = GameRun.Begin("Introduction");
+		GameRun.Frames(FadeIn);
+		Press("Interact");
+		Assert.True(Until(() => SceneManager.GetActiveScene().name == "Hibernation", 600));
+		Assert.True(Until(() => Player != null && Player.transform.position == LevelScenes.SpawnPosition("Hibernation", "SpawnPointIntroduction"), 120));
+		// The level's own script runs; the new game's saves will go to slot 1.
+		Assert.True(Until(() => GameDataManager.GetInstance().GetPlayerData("start_hibernation_music", false), 120));
+		GameDataManager data = GameDataManager.GetInstance();
+		data.StartCoroutine(data.Save());
+		GameRun.Frames(1);
+		Assert.True(File.Exists(Path.Combine(dir, "save_1.hvn")));
+	}
+
+	[Fact]
+	public void KeyBindingOpensTheControlMapperAndCancelClosesIt()
+	{
+		GameRun.Begin("Introduction");
+		GameRun.Frames(FadeIn);
+		Press("MenuDown");
+		Press("MenuDown");
+		Press("Interact");
+		GameRun.Frames(10);
+		Rewired.UI.ControlMapper.ControlMapper mapper = UnityEngine.Object.FindObjectOfType<Rewired.UI.ControlMapper.ControlMapper>();
+		Assert.True(mapper.isOpen);
+		// While it is open the menu takes no keys, the cursor shows; Cancel closes it.
+		Press("MenuDown");
+		Assert.Contains("> Key Binding", MenuText);
+		Assert.True(Cursor.visible);
+		Press("Cancel");
+		Assert.False(mapper.isOpen);
+	}
+
+	[Fact]
+	public void TestModeListsTheLevelsAndALevelEntryLoadsThatLevel()
+	{
+		GameRun.Begin("Introduction");
+		GameRun.Frames(FadeIn);
+		foreach (string key in new[] { "M", "I", "G", "O" })
+			Press(key);
+		Assert.Contains("Cyririx Facility", MenuText);
+		// Up from the first entry wraps to the last: Dream, Credits, Cyririx Facility, Lab1.
+		for (int i = 0; i < 4; i++)
+			Press("MenuUp");
+		Assert.Contains("> Lab1", MenuText);
+		Press("Interact");
+		Assert.True(Until(() => SceneManager.GetActiveScene().name == "Lab1", 600));
+		Assert.True(Until(() => GameDataManager.GetInstance().GetPlayerData("start_laboratory_music", false), 300));
+	}
+}
+
+// The player loop rules the game leans on, seen through the game's scripts that rely on them.
+public class PlayerLoopTests
+{
+	// LensFlareManager (on the menu's camera) checks once a second whether to take the lights' flares off.
+	[Fact]
+	public void ACoroutineWaitingForSecondsResumesOnlyWhenTheyHavePassed()
+	{
+		GameRun.Begin("Introduction");
+		GameRun.Frames(10);
+		Light light = GameObject.Find("MenuLight").GetComponent<Light>();
+		UnityEngine.Object.FindObjectOfType<LensFlareManager>().RemoveFlares = true;
+		GameRun.Frames(40);
+		Assert.NotNull(light.flare);
+		GameRun.Frames(20);
+		Assert.Null(light.flare);
+	}
+
+	// A save loaded from the escape menu: RestartManager makes the game's managers anew and loads the save
+	// at once, in the same frame; GameTime reads the game clock in its Start, so it must start from the
+	// loaded clock, and its Update then moves it on.
+	[Fact]
+	public void StartRunsAfterTheFrameThatMadeTheObjectAndBeforeItsFirstUpdate()
+	{
+		GameRun.Begin("Hibernation");
+		GameRun.Frames(5);
+		GameDataManager data = GameDataManager.GetInstance();
+		data.SetPlayerData("master_clock_hours", 5);
+		data.SetPlayerData("master_clock_minutes", 30);
+		data.SetFilenameIndex(1);
+		data.StartCoroutine(data.Save());
+		data.SetPlayerData("master_clock_hours", 9);
+		GameDataManager.GetInstance().SetPlayerData("escape_menu_load_type", "save");
+		MenuTests.Player.GetComponent<SceneManagerHelper>().LoadLevel("EscapeLoadGame");
+		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "EscapeLoadGame", 60));
+		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "Hibernation", 600));
+		GameTime clock = GameDataManager.GetInstance().GetComponent<GameTime>();
+		Assert.Equal(5, clock.GetHours());
+		Assert.Equal(30, clock.GetMinutes());
+		float t = clock.GetTime();
+		GameRun.Frames(1);
+		Assert.True(clock.GetTime() > t);
+	}
+
+	// Death: RestartManager destroys the managers and the player, then the main menu makes new ones. The
+	// destroyed manager must read as null, so that the menu and GameDataManager.GetInstance find the new.
+	[Fact]
+	public void ADestroyedObjectReadsAsNull()
+	{
+		GameRun.Begin("Hibernation");
+		GameRun.Frames(5);
+		GameDataManager before = GameDataManager.GetInstance();
+		before.SetPlayerData("unsaved_before_death", true);
+		MenuTests.Player.GetComponent<SceneManagerHelper>().LoadLevel("Death");
+		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "Death", 60));
+		GameRun.Frames(2);
+		Assert.True(before == null);
+		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "Introduction", 400));
+		GameRun.Frames(5);
+		GameDataManager after = GameDataManager.GetInstance();
+		Assert.True(after != null);
+		Assert.Same(GameObject.FindWithTag("GameDataManager").GetComponent<GameDataManager>(), after);
+		Assert.False(after.GetPlayerData("unsaved_before_death", false));
+	}
+}

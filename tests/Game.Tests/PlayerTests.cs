@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Job 5, the player, as the start makes it in a level (Game/PlayerPrefab.cs, the levels' LoadPlayerTest).
+public class PlayerTests
+{
+	public const string Level = PlayerPrefab.Level;
+
+	public static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
+
+	// Holds NAME at VALUE for FRAMES frames from the next frame on, then releases it and runs past it.
+	public static void Hold(string name, float value, int frames)
+	{
+		InputFeed.Add(Time.frameCount + 1, name, value);
+		InputFeed.Add(Time.frameCount + 1 + frames, name, 0f);
+		GameRun.Frames(frames + 1);
+	}
+
+	// Turns the player to look DEGREES clockwise from the level's +z, as the mouse controller takes a turn made
+	// from outside (ResetTargets), and lets the sight find what is there.
+	public static void Face(float degrees)
+	{
+		Player.GetTransform().eulerAngles = new Vector3(0f, degrees, 0f);
+		Player.GetMouseController().ResetTargets();
+		GameRun.Frames(3);
+	}
+
+	public static string Text(string name)
+	{
+		foreach (TMPro.TMP_Text t in Player.GetComponentsInChildren<TMPro.TMP_Text>(true))
+			if (t.name == name)
+				return t.text;
+		return null;
+	}
+
+	// What ACTION writes to standard output (the engine's log).
+	public static string Logged(Action action)
+	{
+		TextWriter was = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(was);
+		}
+		return log.ToString();
+	}
+
+	// The exceptions logged from the scripts on the player (the first frame of each trace names its class).
+	public static List<string> PlayerExceptions(string log)
+	{
+		HashSet<string> scripts = new HashSet<string>();
+		foreach (MonoBehaviour mb in Player.GetComponentsInChildren<MonoBehaviour>(true))
+			scripts.Add(mb.GetType().Name);
+		List<string> found = new List<string>();
+		string[] lines = log.Split('\n');
+		for (int i = 0; i + 1 < lines.Length; i++)
+		{
+			if (!lines[i].StartsWith("Exception: "))
+				continue;
+			string at = lines[i + 1].Trim();
+			if (!at.StartsWith("at "))
+				continue;
+			string type = at.Substring(3).Split('.', '(')[0];
+			if (scripts.Contains(type))
+				found.Add(lines[i].Trim() + " " + at);
+		}
+		return found;
+	}
+
+	[Fact]
+	public void PlayerMadeByTheStartWakesWithEveryPartAndRuns()
+	{
+		string log = Logged(() =>
+		{
+			GameRun.Begin(Level);
+			GameRun.Frames(300);
+		});
+		PlayerManager pm = Player;
+		Assert.NotNull(pm.GetPhysicsFPSWalker());
+		Assert.NotNull(pm.GetMouseController());
+		Assert.NotNull(pm.GetHeadbob());
+		Assert.NotNull(pm.GetPlayerCamera());
+		Assert.NotNull(pm.GetExamineCamera());
+		Assert.NotNull(pm.GetPlayerUI());
+		Assert.NotNull(pm.GetPlayerHelmet());
+		Assert.NotNull(pm.GetPlayerAttributes());
+		Assert.NotNull(pm.GetPlayerAudio());
+		Assert.NotNull(pm.GetQuickInventoryMenu());
+		Assert.Equal("PlayerInventory", pm.GetPlayerInventory().name);
+		Assert.True(pm.GetPlayerInventory().gameObject.activeInHierarchy);
+		Assert.Equal(Level, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Empty(PlayerExceptions(log));
+	}
+
+	[Fact]
+	public void LookingAndMovingFromInputTurnAndMoveThePlayer()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(30);
+		Transform player = Player.GetTransform();
+		Transform camera = Player.GetCameraTransform();
+		float yaw = player.eulerAngles.y;
+		float pitch = camera.localEulerAngles.x;
+
+		Hold("LookHorizontal", 5f, 30);
+		Hold("LookVertical", 3f, 20);
+		Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, player.eulerAngles.y)) > 10f);
+		Assert.True(Mathf.DeltaAngle(pitch, camera.localEulerAngles.x) < -5f);
+
+		Vector3 start = player.position;
+		Vector3 forward = player.forward;
+		Hold("MoveVertical", 1f, 60);
+		Vector3 moved = player.position - start;
+		Assert.True(Vector3.Dot(moved, forward) > 2f);
+		GameRun.Frames(180);
+		Vector3 stopped = player.position;
+		GameRun.Frames(30);
+		Assert.True((player.position - stopped).magnitude < 0.01f);
+	}
+
+	[Fact]
+	public void CrouchAndJumpReachTheWalker()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(120);
+		PhysicsFPSWalker walker = Player.GetPhysicsFPSWalker();
+		CapsuleCollider body = Player.GetComponent<CapsuleCollider>();
+		float standing = body.height;
+
+		float y = Player.GetTransform().position.y;
+		GameRun.Press("Jump");
+		GameRun.Frames(40);
+		Assert.True(Player.GetTransform().position.y > y);
+		GameRun.Frames(60);
+
+		GameRun.Press("Crouch");
+		GameRun.Frames(300);
+		Assert.True(walker.IsCrouching());
+		Assert.True(body.height < standing);
+
+		GameRun.Press("Crouch");
+		GameRun.Frames(300);
+		Assert.False(walker.IsCrouching());
+		Assert.Equal(standing, body.height, 2);
+	}
+
+	[Fact]
+	public void ClimbingTheLadderInSightTakesThePlayerUp()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		Face(180f);
+		Assert.Equal("Ladder1", Player.GetDisplayKeyOption().GetTransform().name);
+		PhysicsFPSWalker walker = Player.GetPhysicsFPSWalker();
+
+		GameRun.Press("Interact");
+		GameRun.Frames(80);
+		Assert.True(walker.GetRigidbody().isKinematic);
+		float y = Player.GetTransform().position.y;
+		InputFeed.Add(Time.frameCount + 1, "MoveVertical", 1f);
+		GameRun.Frames(30);
+		Assert.True(walker.IsClimbingLadder());
+		GameRun.Frames(30);
+		InputFeed.Add(Time.frameCount + 1, "MoveVertical", 0f);
+		GameRun.Frames(2);
+		Assert.True(Player.GetTransform().position.y > y + 0.5f);
+		Assert.False(walker.IsClimbingLadder());
+	}
+
+	[Fact]
+	public void ExaminingTheItemInSightHoldsItAndSetsTheHelmetTexts()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(330);
+		Assert.Contains("Help Menu", Text("HelmetInstructions"));
+		Face(0f);
+		Assert.Equal("FirstAid1", Player.GetDisplayKeyOption().GetTransform().name);
+		Assert.True(Player.GetPlayerUI().IsShowing());
+
+		GameRun.Press("Interact");
+		GameRun.Frames(30);
+		Assert.True(Player.IsShowingExamineCamera());
+		Assert.Equal("FirstAid1", Player.GetExamineObject().GetTransform().name);
+		Assert.Contains("Carry Item", Text("HelmetInstructions"));
+		Assert.Contains("Use First Aid", Text("ItemSlotUIAction1"));
+		Assert.Contains("Drop", Text("ItemSlotUIAction2"));
+		Assert.Contains("Inventory", Text("ItemSlotUIAction4"));
+	}
+}

@@ -1,0 +1,124 @@
+using System;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+// Job 15, sequences and games, in the scenes the start registers for them (Game/SequenceScenes.cs).
+public class SequenceTests
+{
+	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
+
+	static T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find(name).GetComponent<T>();
+	}
+
+	static GameDataManager Data { get { return GameDataManager.GetInstance(); } }
+
+	// Runs frames until DONE holds, at most MAX; the frames run.
+	static int Until(Func<bool> done, int max)
+	{
+		int n = 0;
+		while (!done() && n < max)
+		{
+			GameRun.Frames(1);
+			n++;
+		}
+		return n;
+	}
+
+	[Fact]
+	public void CreditsPlayTheirMusicFadeEachCreditInAndOutAndMarkTheSequenceFinished()
+	{
+		GameRun.Begin("Credits");
+		CreditsSequence credits = Find<CreditsSequence>("CreditsText");
+		TextMeshProUGUI text = credits.GetComponent<TextMeshProUGUI>();
+		GameRun.Frames(120);
+		Assert.False(credits.PlaylistSpeaker.isPlaying);
+
+		// The music starts after WaitToStart (3 s), the first credit fades in two seconds later.
+		Until(() => credits.PlaylistSpeaker.isPlaying, 120);
+		Assert.Equal("CreditsTheme1", credits.PlaylistSpeaker.clip.name);
+		Until(() => text.color.a > 0.99f, 200);
+		Assert.Equal(SequenceScenes.CreditLines[0], text.text);
+
+		// A credit's written \n becomes a line break.
+		Until(() => text.text != SequenceScenes.CreditLines[0], 400);
+		Assert.Equal("Music\nby friends", text.text);
+		Assert.False(Data.HasPlayerDataValue("finished_credits_sequence"));
+
+		Until(() => text.text.StartsWith("Thank you so much"), 600);
+		Assert.Equal(Color.white, text.color);
+		Assert.True(Data.GetPlayerData("finished_credits_sequence", false));
+		Assert.Equal("CreditsTheme2", credits.PlaylistSpeaker.clip.name);
+	}
+
+	// The ball the player holds, thrown: fire held a third of a second, then let go.
+	static void Throw()
+	{
+		PlayerTests.Hold("Fire", 1f, 20);
+		GameRun.Frames(2);
+	}
+
+	// The player picks up the ball in front of him.
+	static void PickUp(GameObject ball)
+	{
+		KeyOption ko = Player.GetDisplayKeyOption();
+		RaycastHit h; bool hh = Physics.SphereCast(new Ray(Player.GetCameraTransform().position, Player.GetCameraTransform().forward), 0.1f, out h, 10f, (int)Player.ActivateLayerMasks);
+		Console.Error.WriteLine("DBG hit " + hh + " " + (hh ? h.transform.name : "") + " mask " + (int)Player.ActivateLayerMasks + " layer " + ball.layer + " col " + ball.GetComponent<Collider>().enabled + " " + ball.GetComponent<Collider>().bounds + " active " + ball.activeInHierarchy);
+		Console.Error.WriteLine("DBG cam " + Player.GetCameraTransform().position + " fwd " + Player.GetCameraTransform().forward + " player " + Player.transform.position + " ball " + ball.transform.position + " sight " + (ko != null ? ko.GetTransform().name : "none"));
+		GameRun.Press("Interact");
+		GameRun.Frames(30);
+		Assert.True(Player.HasExamineObject());
+		Assert.True(Player.CompareExamineObject(ball.transform));
+	}
+
+	[Fact]
+	public void TwoMinuteQuarterbackRunsFromTheWhistleToTheFinalScoreAndKeepsTheBest()
+	{
+		GameRun.Begin("VR1");
+		VR_QBGame game = Find<VR_QBGame>("VR_QBGame");
+		GameObject ball = GameObject.FindWithTag("VRBall");
+		VR_OL line = Find<VR_OL>("OL1");
+		VR_WR receiver = Find<VR_WR>("WR1");
+		VR_DB defender = Find<VR_DB>("DB1");
+		Vector3 lineStart = line.transform.position;
+		Until(() => game.ScoreText.text.StartsWith("02:00"), 200);
+		Assert.Equal("No best performance available", game.HighScoreText.text);
+
+		// The snap: the line drives forward for BlockDuration, the receivers run their routes.
+		GameRun.Frames(120);
+		Assert.Equal(lineStart.z + line.BlockSpeed * line.BlockDuration, line.transform.position.z, 1);
+		Assert.True(receiver.transform.position.z > 6f);
+
+		// A throw caught downfield: the play resets 3.5 s later and counts an attempt.
+		PickUp(ball);
+		Throw();
+		Assert.False(Player.HasExamineObject());
+		CreatureTests.Collide(ball, receiver.gameObject);
+		CreatureTests.Collide(receiver.gameObject, ball);
+		Assert.Equal(receiver.transform, ball.transform.parent);
+		GameRun.Frames(240);
+		Assert.Null(ball.transform.parent);
+		Assert.Equal(lineStart, line.transform.position);
+		Assert.Contains("1 of 1 COMPs", game.ScoreText.text);
+
+		// The next one is picked off by the defender.
+		GameRun.Frames(120);
+		PickUp(ball);
+		Throw();
+		CreatureTests.Collide(ball, defender.gameObject);
+		GameRun.Frames(240);
+		Assert.Contains("1 INTs", game.ScoreText.text);
+		Assert.Contains("1 of 2 COMPs", game.ScoreText.text);
+
+		// Time runs out: the whistle, the final score, and the performance kept as the best.
+		Until(() => !game.IsPlaying(), 7200);
+		GameRun.Frames(120);
+		Assert.Contains("Press [<color=orange>Tab</color>] to play again", game.ScoreText.text);
+		Assert.Equal(2, Data.GetPlayerData("vr1_hs_attempts", 0));
+		Assert.Equal(1, Data.GetPlayerData("vr1_hs_catches", 0));
+		Assert.Equal(1, Data.GetPlayerData("vr1_hs_interceptions", 0));
+		Assert.StartsWith("Best Performance:", game.HighScoreText.text);
+	}
+}

@@ -1,0 +1,120 @@
+using System;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+// Job 10, conversations and story: the home messages (Conversations, Storyline), MQ's conversation at the
+// landing site (LocalTriggerZone, InteractiveRobot, PlayerInteractiveRobot, PlayerTalk), the Central AI's and
+// MQ's subtitles (RoboticVoice) and the landing site's geotag (NarrativeGeoTagTrigger).
+public class StoryTests
+{
+	static GameDataManager Data { get { return GameDataManager.GetInstance(); } }
+
+	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
+
+	static JSONManager Json { get { return GameObject.FindWithTag("GameDataManager").GetComponent<JSONManager>(); } }
+
+	// A text of the helmet's HUD, by name.
+	static TextMeshProUGUI Hud(string name)
+	{
+		foreach (TextMeshProUGUI t in UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>(true))
+			if (t.name == name)
+				return t;
+		return null;
+	}
+
+	static RoboticVoice Voice { get { return GameObject.FindWithTag("PlayerDataManager").GetComponent<RoboticVoice>(); } }
+
+	// The home messages come from the dialogue JSON through JSONManager into the player's Conversations (its
+	// ConversationJSON listener); answering one brings the next once its delay has passed, and switching the
+	// language reloads them in that language.
+	[Fact]
+	public void HomeMessagesLoadThroughJsonAndAdvanceOnAReply()
+	{
+		GameRun.Begin(StoryObjects.Level);
+		GameRun.Frames(10);
+		Conversations conversations = Player.GetConversations();
+		Assert.True(conversations.HasMainStorylines());
+		Storyline first = conversations.GetCurrentMainStoryline();
+		Assert.Equal("Sebastian, are you safe? Write when you can.", first.GetIncomingText());
+		Assert.Equal("gemma@home", first.GetFromAddress());
+		Assert.Equal(new[] { "I'm fine, don't worry.", "Things are bad here." }, first.GetPresetResponses());
+		Assert.Equal("The kids ask about you every day.", conversations.GetCurrentFamilyStoryline().GetIncomingText());
+
+		GameTime time = Data.GetComponent<GameTime>();
+		first.SaveSelectedResponseIndex(0, time.GetGameDateTime(), (int)time.GetTotalTime());
+		Assert.True(first.DidReply());
+		Assert.Same(first, conversations.GetCurrentMainStoryline());
+		GameRun.Frames(60 * 7);
+		Assert.Equal("Good to hear from you. Stay safe out there.", conversations.GetCurrentMainStoryline().GetIncomingText());
+
+		Json.LoadJSON("de");
+		Assert.Equal("Schön, von dir zu hören. Pass auf dich auf.", Player.GetConversations().GetCurrentMainStoryline().GetIncomingText());
+	}
+
+	// The Central AI speaks with its subtitle (robot speech JSON), in the language loaded.
+	[Fact]
+	public void CentralAISpeechShowsItsSubtitle()
+	{
+		GameRun.Begin(StoryObjects.Level);
+		GameRun.Frames(30);
+		AudioSource speaker = Player.GetPlayerHelmet().GetInEarRightAudioSpeaker();
+		Voice.PlaySpeech("AccessDenied", speaker, true);
+		GameRun.Frames(5);
+		Assert.Contains("Access denied.", Voice.GetSubtitleText());
+		Assert.Contains("Central AI", Voice.GetSubtitleText());
+
+		// The placeholder clip has no length of its own; it is stopped where the real one would have ended.
+		speaker.Stop();
+		Json.LoadJSON("de");
+		Voice.PlaySpeech("AccessDenied", speaker, true);
+		GameRun.Frames(5);
+		Assert.Contains("Zugriff verweigert.", Voice.GetSubtitleText());
+	}
+
+	// At the landing site MQ opens a conversation: the talk menu offers its question, choosing it plays MQ's
+	// answer with its subtitle and offers the follow-up; after that one the conversation ends and the zone's
+	// exit keys are set.
+	[Fact]
+	public void MQConversationAtTheLandingSite()
+	{
+		GameRun.Begin(StoryObjects.Level);
+		GameRun.Frames(180);
+		PlayerInteractiveRobot pir = Player.GetPlayerInteractiveRobot();
+		PlayerTalk talk = pir.GetPlayerTalk();
+		Assert.True(talk.IsShowing());
+		Assert.Contains("MQ, can you hear me out here?", talk.TalkText.text);
+
+		GameRun.Press("Cancel");
+		GameRun.Frames(10);
+		Assert.Contains("Loud and clear, Sebastian.", Hud("Answer Text").text);
+		GameRun.Frames(240);
+		Assert.Contains("Where do I find shelter?", talk.TalkText.text);
+		Assert.True(Data.HasPlayerDataValue("mq_landing_shelter"));
+
+		GameRun.Press("Cancel");
+		GameRun.Frames(10);
+		Assert.Contains("The storage annex is north of the landing site.", Hud("Answer Text").text);
+		GameRun.Frames(300);
+		Assert.False(talk.IsShowing());
+		Assert.Equal(InteractiveRobotState.Idle, pir.GetInteractiveRobotState());
+		Assert.True(Data.HasPlayerDataValue("talked_to_mq_at_landing"));
+	}
+
+	// Standing in the geotag's zone and holding View for a second and a half plays its recording with the
+	// subtitle from the playback subtitles, and marks the visit.
+	[Fact]
+	public void GeotagPlaysItsRecordingWithSubtitle()
+	{
+		GameRun.Begin(StoryObjects.GeotagLevel);
+		GameRun.Frames(30);
+		NarrativeGeoTagTrigger geotag = GameObject.Find("NarrativeGeoTagTriggerCanyon").GetComponent<NarrativeGeoTagTrigger>();
+		geotag.OnTriggerEnter(Player.GetPlayerCollider());
+		InputFeed.Add(Time.frameCount + 1, "Interact", 1f);
+		InputFeed.Add(Time.frameCount + 120, "Interact", 0f);
+		GameRun.Frames(130);
+		Assert.True(Data.HasPlayerDataValue("heard_canyon_geotag"));
+		Assert.Contains("Log entry one. The pumps are failing again.", Voice.GetSubtitleText());
+		Assert.True(geotag.IsVisited());
+	}
+}
