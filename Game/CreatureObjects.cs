@@ -12,6 +12,61 @@ public static class CreatureObjects
 		// Health reads its damage per hit from this asset when none is set on it.
 		Resources.RegisterAsset("HealthValues/default_health_values", () => ScriptableObject.CreateInstance<HealthValues>());
 		Scenes.AddTo("CaveMain", BuildCaveMain);
+		Scenes.AddTo("Lab1", BuildLab);
+		Scenes.AddTo("LandingSite", () => BuildStorm("LandingSite"));
+		Scenes.AddTo("Canyon", () => BuildStorm("Canyon"));
+		Scenes.AddTo("Storage1", BuildStorage);
+	}
+
+	// The storage: a fire burning ahead of the player (its flames hurt him, a fire extinguisher's cold
+	// spray puts it out and a flamethrower's flames light it again).
+	static void BuildStorage()
+	{
+		GameObject root = Scenes.Make("Fire1", null, typeof(AudioSource), typeof(Cullee));
+		root.transform.position = NearSpawn("Storage1", 0f, 8f);
+		GameObject core = Scenes.Make("Core", root.transform, typeof(ParticleSystem), typeof(BoxCollider), typeof(TriggerDamageZone));
+		core.GetComponent<BoxCollider>().isTrigger = true;
+		core.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+		core.GetComponent<ParticleSystem>().startSize = 2f;
+		core.GetComponent<TriggerDamageZone>().PlayerDamageBodyParts = new[] { HealthBodyPart.LeftLeg, HealthBodyPart.RightLeg, HealthBodyPart.Torso };
+		foreach (string n in new[] { "FlickerParticles", "Smoke", "Distortion" })
+			Scenes.Make(n, root.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>().startSize = 1f;
+		Scenes.Make("Light", root.transform, typeof(Light));
+		for (int i = 1; i <= 3; i++)
+			Scenes.Make("Plane" + i, root.transform, typeof(MeshRenderer));
+		GameObject fire = Scenes.Make("InteractiveFire", root.transform, typeof(GameDataSerializable), typeof(InteractiveFire));
+		fire.GetComponent<GameDataSerializable>().GUID = "storage1-fire-1";
+		fire.GetComponent<InteractiveFire>().StopBurningPDK = "put_out_storage_fire";
+		foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+			if (t != root.transform)
+			{
+				Wire(t.gameObject);
+				t.gameObject.SetActive(true);
+			}
+		Wire(root);
+		root.SetActive(true);
+		InteractiveFire f = fire.GetComponent<InteractiveFire>();
+		AudioSource sound = root.GetComponent<AudioSource>();
+		Watch.Add("Fire1", () => root.transform.Find("Light").GetComponent<Light>().enabled ? (sound.volume >= 1f ? "burning" : "flaring up") : (sound.volume > 0f ? "dying down" : "out"));
+	}
+
+	// The outdoor sand storm of the surface levels: its ground dust and the storm's own particles; it
+	// follows the player, eases the fog toward its heavy or light look and takes his air when his helmet
+	// is open. With it, the sky's time of day (the level's TimeOfDay) and the fog.
+	static void BuildStorm(string level)
+	{
+		GameObject go = Scenes.Make("OutdoorStorm", null, typeof(ParticleSystem), typeof(OutdoorStorm));
+		GameObject sand = Scenes.Make("Sandstorm_Particles_Efficient", go.transform, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+		sand.SetActive(true);
+		OutdoorStorm storm = go.GetComponent<OutdoorStorm>();
+		Wire(go);
+		go.SetActive(true);
+		Watch.Add("OutdoorStorm", () => ((ParticleSystem.MainModule)sand.GetComponent<ParticleSystem>().main).startColor.color.a >= 0.425f ? "heavy" : "light");
+		Watch.Add("TimeOfDay", () =>
+		{
+			TimeOfDay t = UnityEngine.Object.FindObjectOfType<TimeOfDay>();
+			return t ? (t.InStorm() ? "ion storm" : "clear") + ", sky weather profile " + t.SkyController.GetWeatherNumber() : "";
+		});
 	}
 
 	// Near where the level puts the player when it is started on its own: X units to the right, Z ahead.
@@ -26,6 +81,8 @@ public static class CreatureObjects
 		Transform critters = new GameObject("Critters").transform;
 		EnemyCritterOnNavMesh critter = Critter("Critter1", critters, NearSpawn("CaveMain", 0f, 90f));
 		Watch.Add("Critter1", () => Describe(critter));
+		EnemyCritterOnNavMesh second = Critter("Critter2", critters, NearSpawn("CaveMain", -30f, 95f));
+		Watch.Add("Critter2", () => Describe(second));
 
 		MiningDroidTurret turret = Turret("MiningDroidTurret1", NearSpawn("CaveMain", 10f, 40f));
 		Watch.Add("MiningDroidTurret1", () => turret.GetTurretDetectionState() + ", " + Bearing(turret.transform) + " degrees off the player");
@@ -89,6 +146,74 @@ public static class CreatureObjects
 			s += (p && (d - p.transform.position).sqrMagnitude < 0.01f) ? ", heading for the player" : ", heading for " + d;
 		}
 		return s;
+	}
+
+	// The lab: the ground shakes now and then (Earthquake, tagged so triggers find it), and the first time
+	// the player comes through the trigger ahead of him.
+	static void BuildLab()
+	{
+		GameObject quakeGo = Scenes.Make("Earthquake", null, typeof(Earthquake));
+		quakeGo.tag = "Earthquake";
+		Earthquake quake = quakeGo.GetComponent<Earthquake>();
+		quake.EarthquakeSoundEnd = SequenceScenes.Clip("EarthquakeRumble", 8f);
+		Wire(quakeGo);
+		quakeGo.SetActive(true);
+
+		GameObject trigger = Scenes.Make("EarthquakeTrigger1", null, typeof(BoxCollider), typeof(GameDataSerializable), typeof(EarthquakeTrigger));
+		trigger.transform.position = NearSpawn("Lab1", 0f, 10f);
+		trigger.GetComponent<BoxCollider>().isTrigger = true;
+		trigger.GetComponent<BoxCollider>().size = new Vector3(6f, 4f, 2f);
+		trigger.GetComponent<GameDataSerializable>().GUID = "lab1-earthquake-trigger-1";
+		EarthquakeTrigger et = trigger.GetComponent<EarthquakeTrigger>();
+		et.OnlyOnce = true;
+		et.OnTriggerPDK = "felt_first_lab_tremor";
+		et.ReduceEnergyPlayerVocal = PlayerVocalAudioType.None;
+		Wire(trigger);
+		trigger.SetActive(true);
+		Watch.Add("Earthquake", () => quake.IsShaking() ? "the ground shakes" : "still");
+
+		Navigation();
+		SecurityBotOnNavMesh bot = SecurityBot("SecurityBot1", NearSpawn("Lab1", 5f, 25f));
+		Watch.Add("SecurityBot1", () => bot.IsTargetingPlayer() ? "targeting the player" :
+			bot.GetComponent<NavMeshAgent>().hasPath && (bot.GetComponent<NavMeshAgent>().destination - GameObject.FindWithTag("Player").transform.position).magnitude < 1.5f ? "coming to the player" : "on its rounds");
+	}
+
+	// A hovering security robot: its torso with the lens it looks through, its engine, lightning
+	// emitter and laser; it speaks as an interactive robot, hovers by its altitude curve and patrols.
+	public static SecurityBotOnNavMesh SecurityBot(string name, Vector3 position)
+	{
+		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(NavMeshAgent), typeof(Health),
+			typeof(PowerConsumer), typeof(GameDataSerializable), typeof(InteractiveRobot), typeof(SecurityBotOnNavMesh));
+		go.tag = "SentryRobot";
+		go.transform.position = position;
+		go.transform.rotation = Quaternion.LookRotation(Vector3.back);
+		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		go.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
+		Transform torso = Child(go.transform, "Torso");
+		Child(torso, "Lens", typeof(InteractiveRobotAperture));
+		Child(torso, "Sparks", typeof(ParticleSystem));
+		Child(torso, "scanplane1", typeof(MeshRenderer));
+		Child(torso, "electrocoupler1");
+		Child(go.transform, "Head", typeof(Light), typeof(RobotSpeechLight));
+		Transform engine = Child(go.transform, "Engine");
+		Child(engine, "Thrust", typeof(ParticleSystem));
+		Child(engine, "SmokeTrail", typeof(ParticleSystem));
+		Child(Child(go.transform, "LightningEmitter", typeof(ParticleSystem)), "LightningEmitterLight", typeof(Light));
+		Child(Child(go.transform, "Laser Housing"), "Laser", typeof(ParticleSystem));
+		SecurityBotOnNavMesh bot = go.GetComponent<SecurityBotOnNavMesh>();
+		// It bobs half a unit up and down every two seconds.
+		bot.FlyingHoverAltitudeCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 0.5f), new Keyframe(2f, 0f));
+		Wire(go);
+		bot.ScanLight = torso.Find("Lens").gameObject.AddComponent<Light>();
+		go.SetActive(true);
+		return bot;
+	}
+
+	static Transform Child(Transform parent, string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		go.transform.SetParent(parent, false);
+		return go.transform;
 	}
 
 	// An enemy critter on the navigation mesh: body, health, agent and the child points its script looks up.

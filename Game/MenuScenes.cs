@@ -214,13 +214,6 @@ public static class MenuScenes
 		}
 		menu.MainMenuCanvas.SetActive(false);
 
-		// The main quarters robot's remote voice, which the player finds (PlayerInteractiveRobot) once it
-		// is shown as a game begins.
-		GameObject mq = Scenes.Make("InteractiveRobotMainQuartersRemote", null, typeof(InteractiveRobot), typeof(BoxCollider));
-		mq.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
-		GameObject head = Scenes.Make("Head", mq.transform, typeof(Light), typeof(RobotSpeechLight));
-		Scenes.Make("Lens", head.transform, typeof(InteractiveRobotAperture));
-
 		// MainMenu.Awake makes the managers the others find, so it wakes first.
 		time.SetActive(true);
 		menuGo.SetActive(true);
@@ -231,17 +224,30 @@ public static class MenuScenes
 		Active(audio);
 		Active(sebastian);
 		Active(tablet);
+		MainQuartersRemote();
+		TextEcho.Watch(tablet.GetComponent<ComputerInterface>().ScreenText, "Tablet");
+		// The key binding screen (Rewired's ControlMapper, made by MainMenu.Awake) as it opens and closes.
+		bool opened = false;
+		TextEcho.Watch(menuGo, "KeyBinding", () =>
+		{
+			ControlMapper mapper = UnityEngine.Object.FindObjectOfType<ControlMapper>();
+			opened |= mapper != null && mapper.isOpen;
+			return !opened ? null : mapper.isOpen ? "open" : "closed";
+		});
+	}
+
+	// The main quarters robot's remote voice, which the player finds (PlayerInteractiveRobot) once it
+	// is shown as a game begins.
+	static void MainQuartersRemote()
+	{
+		GameObject mq = Scenes.Make("InteractiveRobotMainQuartersRemote", null, typeof(InteractiveRobot), typeof(BoxCollider));
+		mq.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
+		GameObject head = Scenes.Make("Head", mq.transform, typeof(Light), typeof(RobotSpeechLight));
+		Scenes.Make("Lens", head.transform, typeof(InteractiveRobotAperture));
 		foreach (MonoBehaviour mb in mq.GetComponentsInChildren<MonoBehaviour>(true))
 			Scenes.Wire(mb);
 		foreach (Transform t in mq.GetComponentsInChildren<Transform>(true))
 			t.gameObject.SetActive(true);
-		TextEcho.Watch(tablet.GetComponent<ComputerInterface>().ScreenText, "Tablet");
-		// The key binding screen (Rewired's ControlMapper, made by MainMenu.Awake) as it opens and closes.
-		TextEcho.Watch(menuGo, "KeyBinding", () =>
-		{
-			ControlMapper mapper = UnityEngine.Object.FindObjectOfType<ControlMapper>();
-			return mapper == null ? null : mapper.isOpen ? "open" : "closed";
-		});
 	}
 
 	// Death and ExitGame: a RestartManager takes down the managers and the player and, after a
@@ -254,8 +260,14 @@ public static class MenuScenes
 		restart.GameDataMgr = Prefab(GameDataMgrPrefab);
 		restart.PlayerDataMgr = Prefab(PlayerDataMgrPrefab);
 		restart.RewiredInputMgr = Prefab(RewiredInputMgrPrefab);
-		restart.PlayerSpawn = new GameObject("PlayerSpawn").transform;
+		// The player EscapeLoadGame makes waits at its spawn point, and its parts find the CullingManager.
+		GameObject spawn = new GameObject("PlayerSpawn");
+		spawn.tag = "SpawnPoint";
+		restart.PlayerSpawn = spawn.transform;
+		Scenes.Make("CullingManager", null, typeof(CullingManager)).SetActive(true);
 		go.SetActive(true);
+		if (escapeLoadGame)
+			MainQuartersRemote();
 	}
 }
 

@@ -24,13 +24,22 @@ public static class PlayerPrefab
 		Item("FirstAid1", typeof(FirstAid));
 		Item("FoodPack1", typeof(FoodPack));
 		Item("WaterBottle1", typeof(WaterBottle));
-		Item("Hammer1", typeof(ItemTool)).Parts = go => Node(go.transform, "ImpactDistortion", typeof(ParticleSystem));
+		Item("Hammer1", typeof(ItemTool)).Parts = go =>
+		{
+			Node(go.transform, "ImpactDistortion", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+			// The swing: wind up and strike over 0.4 s each.
+			ItemTool tool = go.GetComponent<ItemTool>();
+			tool.StartAnimationSpeed = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1f));
+			tool.EndAnimationSpeed = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1f));
+		};
 		Item("FireExtinguisher1", typeof(PowerConsumer), typeof(ItemShooter)).Parts = go =>
 		{
 			go.GetComponent<PowerConsumer>().TypeOfAmmo = AmmoType.Chemicals;
 			Node(go.transform, "Particle System", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
 		};
 		Item("AmmoChemicals1", typeof(Ammo)).Ammo = AmmoType.Chemicals;
+		Item("AmmoChemicals2", typeof(Ammo)).Ammo = AmmoType.Chemicals;
+		Item("AmmoEnergy1", typeof(Ammo)).Ammo = AmmoType.Energy;
 		Item("OxygenTank1", typeof(Medicine)).Type = ItemType.Medicine_Oxygen;
 		Item("CZPentacid1", typeof(Medicine)).Type = ItemType.Medicine_CZPentacid;
 		Scenes.AddTo(Level, () => PlaceItems(Level, ItemNames));
@@ -46,11 +55,12 @@ public static class PlayerPrefab
 
 	public const string BodyLevel = "CaveSmall";
 
-	public static readonly string[] ItemNames = { "FirstAid1", "FoodPack1", "WaterBottle1", "Hammer1", "FireExtinguisher1", "AmmoChemicals1" };
+	public static readonly string[] ItemNames = { "FirstAid1", "FoodPack1", "WaterBottle1", "Hammer1", "FireExtinguisher1", "AmmoChemicals1",
+		"AmmoChemicals2", "AmmoEnergy1" };
 
 	public static readonly string[] BodyItemNames = { "FirstAid1", "FoodPack1", "WaterBottle1", "OxygenTank1", "CZPentacid1" };
 
-	public static readonly float[] ItemDegrees = { 0f, 30f, -30f, 60f, -60f, 90f };
+	public static readonly float[] ItemDegrees = { 0f, 30f, -30f, 60f, -60f, 90f, -90f, 110f };
 
 	public static Vector3 ItemPosition(string level, int i)
 	{
@@ -110,11 +120,11 @@ public static class PlayerPrefab
 		PhysicsFPSWalker w = pm.GetPhysicsFPSWalker();
 		Vector3 p = t.position;
 		string s = string.Format("at ({0:0}, {1:0.0}, {2:0}) facing {3:0} looking {4:0}", p.x, p.y, p.z,
-			Mathf.Round(t.eulerAngles.y / 5f) * 5f % 360f, Mathf.Round(Mathf.DeltaAngle(0f, pm.GetCameraTransform().localEulerAngles.x) / 5f) * 5f);
+			Mathf.Round(t.eulerAngles.y / 15f) * 15f % 360f, Mathf.Round(Mathf.DeltaAngle(0f, pm.GetCameraTransform().localEulerAngles.x) / 5f) * 5f);
 		if (w.IsCrouching()) s += ", crouching";
 		if (w.IsProne()) s += ", prone";
 		if (w.IsClimbingLadder()) s += ", climbing";
-		if (pm.HasExamineObject()) s += ", holding " + pm.GetExamineObject().GetTransform().name;
+		if (pm.HasExamineObject()) s += ", holding " + TransformUtil.GetBaseName(pm.GetExamineObject().GetTransform().name);
 		if (pm.IsShowingExamineCamera()) s += ", examining";
 		return s;
 	}
@@ -138,7 +148,7 @@ public static class PlayerPrefab
 		List<string> names = new List<string>();
 		foreach (InventoryItem ii in inv.GetInventoryItems())
 			if (ii)
-				names.Add(ii.name);
+				names.Add(TransformUtil.GetBaseName(ii.name));
 		return string.Format("[{0}] ammo energy {1:0} fuel {2:0} battery {3:0} chemicals {4:0}", string.Join(", ", names),
 			inv.GetAmmoEnergyUnits(), inv.GetAmmoFuelUnits(), inv.GetAmmoBatteryUnits(), inv.GetAmmoChemicalsUnits());
 	}
@@ -165,7 +175,6 @@ public static class PlayerPrefab
 			Scenes.Wire(mb);
 		go.SetActive(true);
 	}
-
 
 	static readonly List<ItemPrefab> items = new List<ItemPrefab>();
 
@@ -204,11 +213,15 @@ public static class PlayerPrefab
 		Add(go, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer), typeof(GameDataSerializable));
 		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
 		if (item.Ammo == AmmoType.None)
+		{
 			Add(go, typeof(InventoryItem));
-		if (item.Ammo == AmmoType.None)
 			go.GetComponent<InventoryItem>().InventoryItemType = item.Type;
+		}
 		else
+		{
+			Add(go, typeof(Cullee));
 			go.GetComponent<Rigidbody>().isKinematic = true;
+		}
 		Add(go, item.Types);
 		Add(go, typeof(Activatable));
 		if (item.Ammo != AmmoType.None)
@@ -241,8 +254,7 @@ public static class PlayerPrefab
 		Node(r, "SceneChangeVisual/Text", typeof(TextMeshProUGUI));
 
 		// The neck and the camera with its image effects, and what hangs under it.
-		GameObject neck = Node(r, "Neck", typeof(Headbob));
-		neck.transform.localPosition = new Vector3(0f, 0.8f, 0f);
+		Node(r, "Neck", typeof(Headbob));
 		GameObject camera = Node(r, "Neck/PlayerCamera", typeof(Camera), typeof(MouseController), typeof(GameSettingsHandler),
 			typeof(DynamicFogPresets), typeof(SphereCollider), typeof(VignetteAndChromaticAberration), typeof(BlurOptimized),
 			typeof(DeluxeTonemapper), typeof(AmplifyBloom.AmplifyBloomBase), typeof(AmplifyColorBase), typeof(AmplifyMotionEffect),
@@ -275,6 +287,17 @@ public static class PlayerPrefab
 		escape.MenuOptions = new TextMeshProUGUI[4];
 		for (int i = 0; i < escape.MenuOptions.Length; i++)
 			escape.MenuOptions[i] = Node(r, menu + "/Canvas/EscapeMenuUI/Panel/MenuOption" + (i + 1), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+
+		// The inventory menu: a label per slot (five gear slots, nineteen others), the selected item's
+		// description and the instructions.
+		PlayerInventory inventory = Node(r, "PlayerInventory", typeof(PlayerInventory)).GetComponent<PlayerInventory>();
+		string invMenu = menu + "/Canvas/InventoryUI";
+		inventory.InventoryPanel = (RectTransform)Node(r, invMenu).transform;
+		inventory.InventorySlotTexts = new TextMeshProUGUI[24];
+		for (int i = 0; i < inventory.InventorySlotTexts.Length; i++)
+			inventory.InventorySlotTexts[i] = Node(r, invMenu + "/Slots/InventorySlot" + (i + 1), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		inventory.InventoryDescriptionText = Node(r, invMenu + "/InventoryDescriptionText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		inventory.InstructionText = Node(r, invMenu + "/InstructionText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 
 		// The helmet's HUD.
 		string hud = "Neck/PlayerCamera/HelmetHUD/HUDCanvas";

@@ -35,7 +35,16 @@ public static class Scenes
 			List<Action> more;
 			if (additions.TryGetValue(scene, out more))
 				foreach (Action a in more)
-					a();
+				{
+					try
+					{
+						a();
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
+				}
 		});
 	}
 
@@ -85,7 +94,7 @@ public static class Scenes
 	{
 		if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 		{
-			GameObject go = new GameObject(name);
+			GameObject go = type == typeof(RectTransform) ? new GameObject(name, type) : new GameObject(name);
 			go.transform.SetParent(parent, false);
 			if (type == typeof(GameObject))
 				return go;

@@ -15,18 +15,25 @@ public static class SequenceScenes
 		Scenes.Register("Credits", BuildCredits);
 		Scenes.Register("VR1", BuildFootball);
 		Scenes.Register("VR2", BuildNines);
+		Scenes.Register("Dream", BuildDream);
 	}
 
 	// The managers and the player (when the scene is started on its own), the spawn points the culling
 	// manager puts the player at, and the culling manager that scripts find by name.
 	static void Stage(string scene, Vector3 spawn)
 	{
+		Stage(scene, spawn, scene);
+	}
+
+	// LAST: the scene the player is taken to have come from (where a dream returns him).
+	static void Stage(string scene, Vector3 spawn, string last)
+	{
 		GameObject loader = Scenes.Make("LoadPlayerTest", null, typeof(LoadPlayerTest));
 		LoadPlayerTest lpt = loader.GetComponent<LoadPlayerTest>();
 		lpt.GameDataMgr = MenuScenes.Prefab(MenuScenes.GameDataMgrPrefab);
 		lpt.PlayerDataMgr = MenuScenes.Prefab(MenuScenes.PlayerDataMgrPrefab);
 		lpt.RewiredInputMgr = MenuScenes.Prefab(MenuScenes.RewiredInputMgrPrefab);
-		lpt.LastSceneNameSpawn = scene;
+		lpt.LastSceneNameSpawn = last;
 		loader.SetActive(true);
 		foreach (string name in new[] { "SpawnPointIntroduction", "SpawnPointVR" })
 		{
@@ -78,6 +85,8 @@ public static class SequenceScenes
 	static void BuildCredits()
 	{
 		Stage("Credits", Vector3.zero);
+		// No gravity here: the player and the things around him drift (GravityManager sets it as it wakes).
+		Wake(Node("GravityManager", null, Vector3.zero, typeof(GravityManager)));
 		GameObject tunnel = Wake(Node("Tunnel", null, new Vector3(0f, 2f, 3f), typeof(TunnelEffect.TunnelFX2)));
 		GameObject go = Node("CreditsText", null, new Vector3(0f, 2f, 2f), typeof(RectTransform), typeof(TextMeshProUGUI), typeof(CreditsSequence));
 		CreditsSequence credits = go.GetComponent<CreditsSequence>();
@@ -88,6 +97,59 @@ public static class SequenceScenes
 		TextMeshProUGUI text = go.GetComponent<TextMeshProUGUI>();
 		Watch.Add("Credits", () => text.color.a < 0.5f ? "" : text.text.Replace("\n", " / "));
 		Watch.Add("Credits music", () => credits.PlaylistSpeaker.isPlaying ? credits.PlaylistSpeaker.clip.name : "");
+	}
+
+	// The dream: the room with its monitor, floating things and the door's bell; ringing it ends the
+	// dream (explosion, float up, fall) and brings the player back to the level he came from.
+	static void BuildDream()
+	{
+		Stage("Dream", Vector3.zero, "LandingSite");
+		Material sky = new Material();
+		sky.shader = Shader.Find("Skybox/Blended");
+		sky.name = "DreamSky";
+		sky.SetFloat("_Blend", 0f);
+		RenderSettings.skybox = sky;
+
+		GameObject bell = Node("DreamDoorBell", null, new Vector3(0f, 0f, 2f), typeof(BoxCollider), typeof(Activatable),
+			typeof(GameDataSerializable), typeof(AnimateButton));
+		bell.GetComponent<GameDataSerializable>().GUID = "dream-door-bell";
+		AnimateButton button = bell.GetComponent<AnimateButton>();
+		button.SetPDKOnPress = "finished_dream";
+		button.PressDownSound = Clip("DoorBell", 0.5f);
+		button.DownPosition = Node("DownPosition", bell.transform, bell.transform.position + Vector3.forward * 0.05f).transform;
+		Wake(bell);
+
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject thing = Node("FloatingThing" + (i + 1), null, new Vector3(-3f + 2f * i, 0f, 6f), typeof(Rigidbody), typeof(BoxCollider), typeof(AntiGravityRigidbody));
+			Wake(thing).GetComponent<AntiGravityRigidbody>().EnableAntiGravityAudio = null;
+		}
+
+		GameObject monitor = Node("DreamMonitor", null, new Vector3(3f, 1f, 4f), typeof(RectTransform), typeof(TextMeshProUGUI), typeof(SideScrollText));
+		Wake(monitor);
+		GameObject go = Node("DreamSequence", null, Vector3.zero, typeof(DreamSequence));
+		DreamSequence dream = go.GetComponent<DreamSequence>();
+		dream.IsDemo = false;
+		dream.TextSideScroll = monitor.GetComponent<SideScrollText>();
+		dream.SceneAudioTransition = Wake(Node("SceneAudioTransition", null, Vector3.zero, typeof(AudioSource), typeof(SceneChangeAudio))).GetComponent<SceneChangeAudio>();
+		dream.ExplosionCenter = Node("ExplosionCenter", null, new Vector3(0f, 0f, 8f)).transform;
+		Wake(go);
+		dream.RocketShip.gameObject.SetActive(false);
+		bool exploded = false;
+		Watch.Add("Dream", () =>
+		{
+			GameDataManager gdm = GameDataManager.GetInstance();
+			if (!gdm.HasPlayerDataValue("starting_dream_scene"))
+				return "";
+			if (!gdm.HasPlayerDataValue("finished_dream"))
+				return "the monitor scrolls its text, the door waits";
+			if (dream.OniMaskDecalTransform.gameObject.activeSelf)
+			{
+				exploded = true;
+				return "the bell rang: explosion, the room floats up" + (dream.RocketShip.gameObject.activeSelf ? ", a rocket ship" : "");
+			}
+			return exploded ? "black, falling; back to the level" : "the bell rang";
+		});
 	}
 
 	public static AudioClip Clip(string name, float seconds)
@@ -161,7 +223,7 @@ public static class SequenceScenes
 	static GameObject Ball(string name, Vector3 at, Type script)
 	{
 		GameObject ball = Node(name, null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
-			typeof(GameDataSerializable), typeof(RigidbodyAudio), script);
+			typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), script);
 		ball.layer = LayerMask.NameToLayer("Clues");
 		ball.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
 		ball.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();

@@ -49,6 +49,9 @@ public static class StoryObjects
 		ltz.ExamineCameraFocus = null;
 		ltz.FollowTransform = null;
 		WorldObjects.Wake(zone);
+
+		WorldObjects.WatchHudText("Talk menu", "TalkText");
+		WorldObjects.WatchHudText("MQ says", "Answer Text");
 	}
 
 	// A recording left in the canyon, around the spawn point (its subtitle in the playback subtitles).
@@ -64,6 +67,7 @@ public static class StoryObjects
 		ngt.GeoTags = new GeoTagAudio[] { recording };
 		ngt.SetPDKOnVisit = "heard_canyon_geotag";
 		WorldObjects.Wake(WorldObjects.Wire(geotag));
+		WorldObjects.WatchHudText("Subtitle", "SubtitleText");
 	}
 
 	// The recordings these parts' speech plays (MQ's lines, the geotag's recording): clips of a few seconds,

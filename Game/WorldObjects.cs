@@ -3,18 +3,24 @@ using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 
-// What the start registers for the world interaction, the terminals and the tasks: the objects of the
-// Hibernation level (the main quarters) that the player uses, each around the spawn point of a new game
-// (SpawnPointIntroduction, looking along +z) so that the player's sight finds it after a turn: the hatch
-// door with its pin entry straight ahead, the light switch to the right, the battery insert to the left,
-// a battery behind, the elevator and the cargo transport half right and half left, a wall computer and the hacking
-// device behind, a little to the right and to the left (the level's save console and way out stand between).
+// What the start registers for the world interaction, the terminals and the tasks. The objects the player
+// uses stand around the spawn point of a new game (SpawnPointIntroduction, looking along +z), so that the
+// player's sight finds each after a turn. In the main quarters (Hibernation): the hatch door with its pin
+// pad straight ahead, the light switch to the right, the battery insert to the left, a battery behind, the
+// elevator and the cargo transport half right and half left, a wall computer and the hacking device behind,
+// a little to the right and to the left (the level's save console and way out stand between). In the
+// laboratory (Lab1): a terminal, the lab door it releases, a water bottle to examine and a media transfer
+// zone. In the Cyririx facility: the navigation joystick and the rings it turns. Every level also gets the
+// TimeUtility that keeps the time scale the menus restore. Watch lines in the output tell how they go.
 public static class WorldObjects
 {
 	public const string Level = "Hibernation";
 
 	// The terminals and the datagraph are in the laboratory.
 	public const string Lab = "Lab1";
+
+	// The facility's navigation joystick is in the Cyririx facility.
+	public const string Facility = "Cyririx Facility";
 
 	public static void Register()
 	{
@@ -23,6 +29,35 @@ public static class WorldObjects
 			Scenes.AddTo(level, () => Wake(Make("TimeUtility", null, Vector3.zero, typeof(TimeUtility))));
 		Scenes.AddTo(Level, BuildHibernation);
 		Scenes.AddTo(Lab, BuildLab);
+		Scenes.AddTo(Facility, BuildFacility);
+	}
+
+	// The facility's joystick straight ahead of the spawn point; each push turns one of the four rings it
+	// steers (their CyririxFacilityControllers) a step.
+	static void BuildFacility()
+	{
+		Vector3 at = Around(Facility, 0f, 1.5f);
+		string[] rings = { "Up", "Down", "Left", "Right" };
+		CyririxFacilityController[] controllers = new CyririxFacilityController[4];
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject ring = Make("FacilityRing" + rings[i], null, Around(Facility, 0f, 10f + 2f * i), typeof(CyririxFacilityController));
+			controllers[i] = ring.GetComponent<CyririxFacilityController>();
+			controllers[i].RotationStep = i < 2 ? new Vector3(0f, i == 0 ? 15f : -15f, 0f) : new Vector3(i == 2 ? 15f : -15f, 0f, 0f);
+			Wire(ring);
+			controllers[i].Target = ring.transform;
+			Wake(ring);
+			Transform t = ring.transform;
+			Watch.Add("Ring " + rings[i], () => t.localEulerAngles.ToString());
+		}
+		GameObject joystick = Make("CyririxFacilityJoystick1", null, at, typeof(Activatable), typeof(CyririxFacilityJoystick));
+		Box(joystick, new Vector3(0.4f, 4f, 0.4f));
+		CyririxFacilityJoystick js = joystick.GetComponent<CyririxFacilityJoystick>();
+		js.UpController = controllers[0];
+		js.DownController = controllers[1];
+		js.LeftController = controllers[2];
+		js.RightController = controllers[3];
+		Wake(Wire(joystick));
 	}
 
 	// Where an object stands: DISTANCE away from the spawn point, DEGREES clockwise from straight ahead.
@@ -50,7 +85,7 @@ public static class WorldObjects
 	{
 		PinEntry pin = Find<PinEntry>("PinEntryHatch");
 		TMP_Text keyScreen = pin.transform.Find("KeyScreen").GetComponent<TMP_Text>();
-		Watch.Add("Hatch pin pad", () => Plain(keyScreen.text) + (pin.IsUnlocked() ? " (unlocked)" : pin.IsActive() ? " (entering)" : ""));
+		Watch.Add("Hatch pin pad", () => Plain(keyScreen.text) + (pin.IsUnlocked() ? " (unlocked)" : keyScreen.text.Contains("color=red") ? " (wrong pin)" : pin.IsActive() ? " (entering)" : ""));
 		StandardDoor door = Find<StandardDoor>("HatchDoor");
 		Watch.Add("Hatch door", () => door.GetDoorState().ToString());
 		ElevatorControl elevator = GameObject.Find("Elevator1Elevator").transform.Find("Controls").GetComponent<ElevatorControl>();
@@ -75,6 +110,25 @@ public static class WorldObjects
 		{
 			TMP_Text text = PlayerPart<PlayerProfile>().AcuityText;
 			return text.enabled ? Plain(text.text) : "";
+		});
+	}
+
+	// A text of the player's HUD, by name.
+	public static TMP_Text HudText(string name)
+	{
+		foreach (TMP_Text t in UnityEngine.Object.FindObjectsOfType<TMP_Text>(true))
+			if (t.name == name)
+				return t;
+		return null;
+	}
+
+	// Watches a text of the player's HUD while it shows.
+	public static void WatchHudText(string label, string name)
+	{
+		Watch.Add(label, () =>
+		{
+			TMP_Text text = HudText(name);
+			return text.enabled && text.gameObject.activeInHierarchy ? Plain(text.text) : "";
 		});
 	}
 
@@ -367,6 +421,14 @@ public static class WorldObjects
 	{
 		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
 			Scenes.Wire(mb);
+		// References these objects leave empty in the scene: what Seb says on a refused or first look, a
+		// trigger's moving parent.
+		foreach (Activatable a in root.GetComponentsInChildren<Activatable>(true))
+			a.SebDialogueNotWorking = null;
+		foreach (RigidbodyAudio r in root.GetComponentsInChildren<RigidbodyAudio>(true))
+			r.OnExamineSebDialogue = null;
+		foreach (ObjectInteractionTrigger t in root.GetComponentsInChildren<ObjectInteractionTrigger>(true))
+			t.NonStaticParent = null;
 		foreach (AudioSource a in root.GetComponentsInChildren<AudioSource>(true))
 			a.playOnAwake = false;
 		return root;

@@ -24,14 +24,15 @@ public partial class InputHandler
 
 	/// <summary>
 	/// The quick inventory menu's keys: LookLeft equips or sets the throwable, Examine closes the
-	/// menu (the quick menu button that opened it), Up/Down/Left/Right are the keyboard's arrows
+	/// menu (the key its prompt shows as Exit; the quick menu button toggles it through PlayerManager,
+	/// so it is not that button, which would close the menu on the press that opens it), Up/Down/Left/Right are the keyboard's arrows
 	/// and Look/LookVertical the controller's stick; Heal and InspectItem put the held item back
 	/// in the inventory and Reset and Drop drop it.
 	/// </summary>
 	public static class Inputs
 	{
 		public const int LookLeft = Action.Interact;
-		public const int Examine = Action.QuickMenu;
+		public const int Examine = Action.SlotDown;
 		public const int Up = Action.MenuUp;
 		public const int Down = Action.MenuDown;
 		public const int Left = Action.MenuLeft;

@@ -261,9 +261,9 @@ public class VR_QBGame : MonoBehaviour
         {
             gameDataManager.SetPlayerData("vr1_hs_qbr", tmpPerf);
             gameDataManager.SetPlayerData("vr1_hs_tds", tds);
-            gameDataManager.SetPlayerData("vr1_hs_yards", totalyards);
-            gameDataManager.SetPlayerData("vr1_hs_attempts", attempts);
-            gameDataManager.SetPlayerData("vr1_hs_catches", catches);
+            gameDataManager.SetPlayerData("vr1_hs_yards", (int)totalyards);
+            gameDataManager.SetPlayerData("vr1_hs_attempts", (int)attempts);
+            gameDataManager.SetPlayerData("vr1_hs_catches", (int)catches);
             gameDataManager.SetPlayerData("vr1_hs_interceptions", interceptions);
 
             hsQBR = tmpPerf;

@@ -54,8 +54,8 @@ namespace UnityEngine
                 EngineCore.RunPhase(EngineCore.Phase.LateUpdate);
                 Coroutines.RunEndOfFramePass();
                 EngineCore.ProcessDestroys();
+                // What a new scene's Awake destroys goes at the end of its first frame, after the Starts, as in Unity.
                 SceneManager.ProcessPending();
-                EngineCore.ProcessDestroys();
             }
             finally
             {
@@ -101,6 +101,7 @@ namespace UnityEngine
             PlayerPrefs.ResetMemory();
             Application.QuitRequested = false;
             Random.InitState(0);
+            Physics.gravity = new Vector3(0f, -9.81f, 0f);
         }
     }
 }

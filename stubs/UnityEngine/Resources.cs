@@ -66,23 +66,25 @@ namespace UnityEngine
 
         static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
-        // The files of each folder of the Resources tree, listed once (they don't change while the game runs).
-        static readonly Dictionary<string, string[]> s_DirFiles = new Dictionary<string, string[]>();
+        // The files of each folder of the Resources tree by name without extension (the first of a name),
+        // listed once: they don't change while the game runs.
+        static readonly Dictionary<string, Dictionary<string, string>> s_DirFiles = new Dictionary<string, Dictionary<string, string>>();
 
         static string FindFile(string path)
         {
             string full = Path.Combine(Root, path);
             string dir = Path.GetDirectoryName(full);
-            string name = Path.GetFileName(full);
-            string[] files;
-            if (!s_DirFiles.TryGetValue(dir, out files)) s_DirFiles[dir] = files = Directory.Exists(dir) ? Directory.GetFiles(dir) : null;
-            if (files == null) return null;
-            foreach (string f in files)
+            Dictionary<string, string> files;
+            if (!s_DirFiles.TryGetValue(dir, out files))
             {
-                if (f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
-                if (string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) return f;
+                s_DirFiles[dir] = files = Directory.Exists(dir) ? new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) : null;
+                if (files != null)
+                    foreach (string f in Directory.GetFiles(dir))
+                        if (!f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase) && !files.ContainsKey(Path.GetFileNameWithoutExtension(f)))
+                            files[Path.GetFileNameWithoutExtension(f)] = f;
             }
-            return null;
+            string file;
+            return files != null && files.TryGetValue(Path.GetFileName(full), out file) ? file : null;
         }
 
         static GameObject LoadPrefab(string path)

@@ -28,7 +28,7 @@ public class CreatureTests
 	}
 
 	// One of the player's ion bolts (the ion emulsifier's shot) striking WHAT: both sides hear of it.
-	static void IonBoltHits(GameObject what)
+	public static void IonBoltHits(GameObject what)
 	{
 		GameObject bolt = new GameObject("IonBolt", typeof(Rigidbody), typeof(SphereCollider), typeof(Projectile));
 		bolt.transform.position = what.transform.position;
@@ -83,6 +83,17 @@ public class CreatureTests
 		Assert.False(critter.navAgent.enabled);
 	}
 
+	static int Until(Func<bool> done, int max)
+	{
+		int n = 0;
+		while (!done() && n < max)
+		{
+			GameRun.Frames(1);
+			n++;
+		}
+		return n;
+	}
+
 	// How far T faces away from the player, in degrees.
 	static float OffPlayer(Transform t)
 	{
@@ -105,5 +116,37 @@ public class CreatureTests
 		GameRun.Frames(60);
 		Assert.True(Vector3.Distance(turret.transform.position, Player.transform.position) > turret.SightDistance);
 		Assert.Equal(TurretDetectionState.Inactive, turret.GetTurretDetectionState());
+	}
+
+	[Fact]
+	public void SecurityBotHoversOnItsCurveAndComesToThePlayerInViewToGreetHim()
+	{
+		GameRun.Begin("Lab1");
+		SecurityBotOnNavMesh bot = Find<SecurityBotOnNavMesh>("SecurityBot1");
+		UnityEngine.AI.NavMeshAgent agent = bot.GetComponent<UnityEngine.AI.NavMeshAgent>();
+		InteractiveRobot robot = bot.GetComponent<InteractiveRobot>();
+		Transform player = Player.transform;
+
+		// It hovers: its height follows FlyingHoverAltitudeCurve (0, up 0.5 at 1 s, back to 0 at 2 s), eased.
+		// (Over two of its 2 s rounds, once it has settled.)
+		GameRun.Frames(240);
+		float high = 0f, low = 1f;
+		for (int f = 0; f < 240; f++)
+		{
+			GameRun.Frames(1);
+			high = Mathf.Max(high, agent.baseOffset);
+			low = Mathf.Min(low, agent.baseOffset);
+		}
+		Console.WriteLine("HOVER " + low + " " + high);
+		Assert.InRange(high, 0.15f, 0.5f);
+		Assert.InRange(low, 0f, high - 0.1f);
+
+		// The player stands 25 units off, in its view: it heads for the spot just before him.
+		Until(() => agent.hasPath && (agent.destination - (player.position + player.forward)).magnitude < 0.01f, 300);
+		Assert.Equal(player.position + player.forward, agent.destination);
+
+		// Within 25 units it greets him.
+		Until(() => robot.IsPlaying(), 600);
+		Assert.True(robot.IsPlaying());
 	}
 }

@@ -59,6 +59,19 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void TheStartRunsTheIntroductionForTheFramesAskedAndEndsWell()
+	{
+		EngineLoop.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		using (RunOutput output = new RunOutput())
+		{
+			Assert.Equal(0, Program.Main(new[] { "--frames", "90" }));
+			Assert.Contains("Ran 90 frames; scene Introduction", output.Text);
+			Assert.Contains("[Menu] > Begin Journey | Options | Key Binding | Exit Game", output.Text);
+		}
+	}
+
+	[Fact]
 	public void IntroductionRunsAndShowsItsOptions()
 	{
 		using (RunOutput output = new RunOutput())
@@ -154,14 +167,28 @@ public class MenuTests
 		GameRun.Frames(FadeIn);
 		foreach (string key in new[] { "M", "I", "G", "O" })
 			Press(key);
-		Assert.Contains("Cyririx Facility", MenuText);
-		// Up from the first entry wraps to the last: Dream, Credits, Cyririx Facility, Lab1.
-		for (int i = 0; i < 4; i++)
-			Press("MenuUp");
-		Assert.Contains("> Lab1", MenuText);
-		Press("Interact");
-		Assert.True(Until(() => SceneManager.GetActiveScene().name == "Lab1", 600));
-		Assert.True(Until(() => GameDataManager.GetInstance().GetPlayerData("start_laboratory_music", false), 300));
+		try
+		{
+			Assert.True(PlayerManager.IsEditor);
+			Assert.Contains("Cyririx Facility", MenuText);
+			// Up from the first entry wraps to the last: Dream, Credits, Cyririx Facility, Lab1.
+			for (int i = 0; i < 4; i++)
+				Press("MenuUp");
+			Assert.Contains("> Lab1", MenuText);
+			Press("Interact");
+			Assert.True(Until(() => SceneManager.GetActiveScene().name == "Lab1", 600));
+			Assert.True(Until(() => GameDataManager.GetInstance().GetPlayerData("start_laboratory_music", false), 300));
+		}
+		finally
+		{
+			// Test mode sets the game's static editor flag: a new menu's test mode typed on and off again
+			// clears it for the tests after.
+			GameRun.Begin("Introduction");
+			GameRun.Frames(FadeIn);
+			foreach (string key in new[] { "M", "I", "G", "O", "M", "I", "G", "O" })
+				Press(key);
+		}
+		Assert.False(PlayerManager.IsEditor);
 	}
 }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -36,23 +35,6 @@ public class PlayerTests
 		return null;
 	}
 
-	// What ACTION writes to standard output (the engine's log).
-	public static string Logged(Action action)
-	{
-		TextWriter was = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetOut(was);
-		}
-		return log.ToString();
-	}
-
 	// The exceptions logged from the scripts on the player (the first frame of each trace names its class).
 	public static List<string> PlayerExceptions(string log)
 	{
@@ -78,11 +60,13 @@ public class PlayerTests
 	[Fact]
 	public void PlayerMadeByTheStartWakesWithEveryPartAndRuns()
 	{
-		string log = Logged(() =>
+		string log;
+		using (RunOutput output = new RunOutput())
 		{
 			GameRun.Begin(Level);
 			GameRun.Frames(300);
-		});
+			log = output.Text;
+		}
 		PlayerManager pm = Player;
 		Assert.NotNull(pm.GetPhysicsFPSWalker());
 		Assert.NotNull(pm.GetMouseController());

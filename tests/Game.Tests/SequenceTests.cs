@@ -63,10 +63,6 @@ public class SequenceTests
 	// The player picks up the ball in front of him.
 	static void PickUp(GameObject ball)
 	{
-		KeyOption ko = Player.GetDisplayKeyOption();
-		RaycastHit h; bool hh = Physics.SphereCast(new Ray(Player.GetCameraTransform().position, Player.GetCameraTransform().forward), 0.1f, out h, 10f, (int)Player.ActivateLayerMasks);
-		Console.Error.WriteLine("DBG hit " + hh + " " + (hh ? h.transform.name : "") + " mask " + (int)Player.ActivateLayerMasks + " layer " + ball.layer + " col " + ball.GetComponent<Collider>().enabled + " " + ball.GetComponent<Collider>().bounds + " active " + ball.activeInHierarchy);
-		Console.Error.WriteLine("DBG cam " + Player.GetCameraTransform().position + " fwd " + Player.GetCameraTransform().forward + " player " + Player.transform.position + " ball " + ball.transform.position + " sight " + (ko != null ? ko.GetTransform().name : "none"));
 		GameRun.Press("Interact");
 		GameRun.Frames(30);
 		Assert.True(Player.HasExamineObject());
@@ -98,9 +94,10 @@ public class SequenceTests
 		CreatureTests.Collide(ball, receiver.gameObject);
 		CreatureTests.Collide(receiver.gameObject, ball);
 		Assert.Equal(receiver.transform, ball.transform.parent);
-		GameRun.Frames(240);
+		GameRun.Frames(215);
 		Assert.Null(ball.transform.parent);
 		Assert.Equal(lineStart, line.transform.position);
+		GameRun.Frames(60);
 		Assert.Contains("1 of 1 COMPs", game.ScoreText.text);
 
 		// The next one is picked off by the defender.
@@ -108,7 +105,7 @@ public class SequenceTests
 		PickUp(ball);
 		Throw();
 		CreatureTests.Collide(ball, defender.gameObject);
-		GameRun.Frames(240);
+		GameRun.Frames(300);
 		Assert.Contains("1 INTs", game.ScoreText.text);
 		Assert.Contains("1 of 2 COMPs", game.ScoreText.text);
 
@@ -120,5 +117,79 @@ public class SequenceTests
 		Assert.Equal(1, Data.GetPlayerData("vr1_hs_catches", 0));
 		Assert.Equal(1, Data.GetPlayerData("vr1_hs_interceptions", 0));
 		Assert.StartsWith("Best Performance:", game.HighScoreText.text);
+	}
+
+	// The thrown ball comes down and rolls to a stop at WHERE, on the ground below its stand.
+	static void Lands(GameObject ball, Vector3 where)
+	{
+		Rigidbody rb = ball.GetComponent<Rigidbody>();
+		rb.velocity = Vector3.zero;
+		rb.angularVelocity = Vector3.zero;
+		ball.transform.position = where;
+	}
+
+	[Fact]
+	public void NinesScoresEachThrowByItsNearestPoleAndKeepsTheBestAverageAfterNine()
+	{
+		GameRun.Begin("VR2");
+		GameRun.Frames(60);
+		NinesGameManager nines = Find<NinesGameManager>("NinesGameManager");
+		GameObject ball = GameObject.Find("NinesBall");
+		Assert.Contains("0 of 9 throws completed", nines.ScoreText.text);
+
+		// Nine throws, each landing 2 units (on the ground) from a pole not scored yet: 2.00 every time.
+		for (int i = 0; i < 9; i++)
+		{
+			PickUp(ball);
+			Throw();
+			Vector3 pole = nines.Flags[i].position;
+			Lands(ball, new Vector3(pole.x + 2f, -0.5f, pole.z));
+			Until(() => nines.Flags[i].GetComponentInChildren<UnityEngine.UI.Text>().text != "", 60);
+			Assert.Equal("2.00", nines.Flags[i].GetComponentInChildren<UnityEngine.UI.Text>().text);
+			if (i < 8)
+			{
+				Assert.Contains((i + 1) + " of 9 throws completed", nines.ScoreText.text);
+				GameRun.Frames(30);
+				Assert.Equal(nines.NinesBallSpawn.position, ball.transform.position);
+			}
+		}
+		Assert.StartsWith("Final Score: 2.00\nNo one is this good.", nines.ScoreText.text);
+		Assert.Equal(2f, Data.GetPlayerData("vr2_score", 0f), 3);
+
+		// Tab starts a new round with every pole open again.
+		GameRun.Press("Menu");
+		GameRun.Frames(30);
+		Assert.Contains("0 of 9 throws completed", nines.ScoreText.text);
+		Assert.Equal("", nines.Flags[0].GetComponentInChildren<UnityEngine.UI.Text>().text);
+	}
+
+	[Fact]
+	public void DreamWaitsForTheDoorBellThenBlowsUpFloatsTheRoomAndWakesThePlayerBackInHisLevel()
+	{
+		GameRun.Begin("Dream");
+		GameRun.Frames(600);
+		DreamSequence dream = Find<DreamSequence>("DreamSequence");
+		Assert.True(Data.GetPlayerData("starting_dream_scene", false));
+		// The monitor scrolls its welcome across, a few letters at a time.
+		string shown = dream.TextSideScroll.GetComponent<TextMeshProUGUI>().text;
+		Assert.True(shown.Trim().Length > 5);
+		Assert.Contains(shown.Trim(), "Congratulations on joining Nomoni! Your trip to Naic will begin on board the Ibis-9.");
+		Assert.False(dream.OniMaskDecalTransform.gameObject.activeSelf);
+
+		// He rings the bell at the door before him.
+		GameRun.Press("Interact");
+		Until(() => dream.OniMaskDecalTransform.gameObject.activeSelf, 200);
+		Assert.True(Data.GetPlayerData("finished_dream", false));
+		GameRun.Frames(90);
+		Assert.Equal(1f, RenderSettings.skybox.GetFloat("_Blend"));
+		Rigidbody thing = GameObject.Find("FloatingThing1").GetComponent<Rigidbody>();
+		Assert.True(thing.velocity.y > 0f);
+		Until(() => dream.RocketShip.gameObject.activeSelf, 120);
+
+		// Black, the health restored, and back to the level he came from.
+		Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Dream", 900);
+		Assert.Equal("LandingSite", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.True(Data.GetPlayerData("handled_dream", false));
+		Assert.Equal(100f, Player.GetPlayerAttributes().GetHeadHealth());
 	}
 }

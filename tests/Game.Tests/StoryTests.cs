@@ -73,7 +73,7 @@ public class StoryTests
 	}
 
 	// At the landing site MQ opens a conversation: the talk menu offers its question, choosing it plays MQ's
-	// answer with its subtitle and offers the follow-up; after that one the conversation ends and the zone's
+	// answer with its subtitle (MQ's speech light pulsing while it speaks) and offers the follow-up; after that one the conversation ends and the zone's
 	// exit keys are set.
 	[Fact]
 	public void MQConversationAtTheLandingSite()
@@ -85,10 +85,17 @@ public class StoryTests
 		Assert.True(talk.IsShowing());
 		Assert.Contains("MQ, can you hear me out here?", talk.TalkText.text);
 
+		Light speechLight = GameObject.Find("InteractiveRobotMainQuartersRemote").GetComponentInChildren<RobotSpeechLight>().GetComponent<Light>();
+		Assert.False(speechLight.enabled);
 		GameRun.Press("Cancel");
 		GameRun.Frames(10);
 		Assert.Contains("Loud and clear, Sebastian.", Hud("Answer Text").text);
+		Assert.True(speechLight.enabled);
+		float intensity = speechLight.intensity;
+		GameRun.Frames(5);
+		Assert.NotEqual(intensity, speechLight.intensity);
 		GameRun.Frames(240);
+		Assert.False(speechLight.enabled);
 		Assert.Contains("Where do I find shelter?", talk.TalkText.text);
 		Assert.True(Data.HasPlayerDataValue("mq_landing_shelter"));
 

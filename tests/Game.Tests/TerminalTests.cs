@@ -21,8 +21,8 @@ public class TerminalTests
 		GameRun.Frames(frames);
 	}
 
-	// The terminal opens on its menu (from its JSON entry), the cursor walks down to "Lab Door", choosing
-	// it releases the lab door, and Escape logs out.
+	// The player spawns looking at the terminal: Interact opens it on its menu (from its JSON entry), the
+	// cursor walks down to "Lab Door", choosing it releases the lab door, and Escape logs out.
 	[Fact]
 	public void TerminalMenuReleasesTheLabDoor()
 	{
@@ -30,8 +30,7 @@ public class TerminalTests
 		GameRun.Frames(Landed);
 		ComputerInterface ci = GameObject.Find("LabTerminal1").GetComponent<ComputerInterface>();
 
-		WorldTests.Activate("LabTerminal1");
-		GameRun.Frames(60);
+		Press("Interact", 60);
 		Assert.Equal(ScreenState.Menu, ci.GetScreenState());
 		Assert.True(Player.IsFocussedOnTerminal());
 		Assert.Contains("Laboratory Terminal", Screen);

@@ -301,4 +301,31 @@ public class WorldTests
 		}
 		Assert.Equal("<color=green>" + code + "</color>", label.text);
 	}
+
+	// In the Cyririx facility the player pushes the joystick in sight: each push turns the ring that direction
+	// steers one step (its CyririxFacilityController) while the stick tilts and comes back.
+	[Fact]
+	public void FacilityJoystickTurnsItsRings()
+	{
+		GameRun.Begin(WorldObjects.Facility);
+		GameRun.Frames(120);
+		Assert.Equal("CyririxFacilityJoystick1", Player.GetActivateRaycastHit().transform.name);
+		CyririxFacilityJoystick joystick = Find<CyririxFacilityJoystick>("CyririxFacilityJoystick1");
+		CyririxFacilityController up = Find<CyririxFacilityController>("FacilityRingUp");
+
+		Player.StartCoroutine(Player.HandleUIAction(UIAction.PushUp));
+		GameRun.Frames(10);
+		Assert.True(joystick.IsMoving());
+		Assert.True(up.IsRotating());
+		GameRun.Frames(300);
+		Assert.False(joystick.IsMoving());
+		Assert.False(up.IsRotating());
+		Assert.Equal(15f, up.transform.localEulerAngles.y, 3);
+		Assert.Equal(Quaternion.identity, Find<CyririxFacilityController>("FacilityRingDown").transform.localRotation);
+
+		Player.StartCoroutine(Player.HandleUIAction(UIAction.PushRight));
+		GameRun.Frames(300);
+		Assert.Equal(345f, Find<CyririxFacilityController>("FacilityRingRight").transform.localEulerAngles.x, 3);
+		Assert.Equal(15f, up.transform.localEulerAngles.y, 3);
+	}
 }

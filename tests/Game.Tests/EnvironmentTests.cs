@@ -1,0 +1,214 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// Job 13, the environment, as the start puts it into the levels (Game/CreatureObjects.cs, Game/SequenceScenes.cs).
+// The engine stand-in raises no triggers: where the player enters one, the test raises it.
+public class EnvironmentTests
+{
+	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
+
+	static T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find(name).GetComponent<T>();
+	}
+
+	static GameDataManager Data { get { return GameDataManager.GetInstance(); } }
+
+	// The player's body entering the trigger WHAT, as the engine reports it.
+	static void PlayerEnters(GameObject what)
+	{
+		what.SendMessage("OnTriggerEnter", Player.GetPlayerCollider(), SendMessageOptions.DontRequireReceiver);
+	}
+
+	static int Until(Func<bool> done, int max)
+	{
+		int n = 0;
+		while (!done() && n < max)
+		{
+			GameRun.Frames(1);
+			n++;
+		}
+		return n;
+	}
+
+	// The largest turn about any one axis from A to B, in degrees.
+	static float Off(Vector3 a, Vector3 b)
+	{
+		return Mathf.Max(Mathf.Abs(Mathf.DeltaAngle(a.x, b.x)), Mathf.Max(Mathf.Abs(Mathf.DeltaAngle(a.y, b.y)), Mathf.Abs(Mathf.DeltaAngle(a.z, b.z))));
+	}
+
+	[Fact]
+	public void EarthquakeShakesThePlayersHeadHardAtFirstThenDyingAwayOnceOnly()
+	{
+		GameRun.Begin("Lab1");
+		GameRun.Frames(120);
+		Earthquake quake = Find<Earthquake>("Earthquake");
+		Transform neck = Player.GetHeadbob().transform;
+		Assert.False(quake.IsShaking());
+
+		PlayerEnters(GameObject.Find("EarthquakeTrigger1"));
+		GameRun.Frames(2);
+		Assert.True(quake.IsShaking());
+		Assert.Equal(1, Data.GetPlayerData("tremor_count", 0));
+
+		// The head shakes by Headbob's ShakeCurve (1 at the start, easing to 0) over 85% of half the
+		// rumble's 8 s: it jerks hard at first and hardly at all near the end.
+		float early = 0f, late = 0f;
+		Vector3 rest = neck.localEulerAngles, lateRest = rest;
+		for (int f = 0; f < 200; f++)
+		{
+			GameRun.Frames(1);
+			if (f == 185)
+				lateRest = neck.localEulerAngles;
+			if (f < 60)
+				early = Mathf.Max(early, Off(rest, neck.localEulerAngles));
+			else if (f > 185)
+				late = Mathf.Max(late, Off(lateRest, neck.localEulerAngles));
+		}
+		Assert.True(early > 1f);
+		Assert.True(late < early / 20f);
+
+		// Once only: a second entry does nothing more.
+		GameRun.Frames(600);
+		PlayerEnters(GameObject.Find("EarthquakeTrigger1"));
+		GameRun.Frames(2);
+		Assert.Equal(1, Data.GetPlayerData("tremor_count", 0));
+		Assert.True(Data.GetPlayerData("felt_first_lab_tremor", false));
+	}
+
+	[Fact]
+	public void GravityGoesAwayWhenTheGameEndsInTheCredits()
+	{
+		GameRun.Begin("LandingSite");
+		GameRun.Frames(60);
+		Assert.True(Physics.gravity.y < -1f);
+		Assert.Equal(GravityType.Normal, Player.GetPhysicsFPSWalker().GetGravityType());
+		// What the game's ending does: the player's SceneManagerHelper loads the credits.
+		Player.GetComponent<SceneManagerHelper>().LoadLevel("Credits");
+		Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Credits", 600);
+		GameRun.Frames(10);
+		Assert.Equal(Vector3.zero, Physics.gravity);
+		Assert.Equal(GravityType.Zero, Player.GetPhysicsFPSWalker().GetGravityType());
+	}
+
+
+	[Fact]
+	public void SurfaceWeatherFogThenTheSandStormTakingAirThenAnIonStormAndALighterSandStorm()
+	{
+		GameRun.Begin("LandingSite");
+		OutdoorStorm storm = Find<OutdoorStorm>("OutdoorStorm");
+		// Sounds start filtered; outdoors, with no helmet on, the audio filter manager passes them clear.
+		AudioSource wind = storm.transform.Find("AudioManager_Default_outdoor_wind").GetComponent<AudioSource>();
+		Assert.Equal("Filtered", wind.outputAudioMixerGroup.name);
+		GameRun.Frames(60);
+		Assert.Equal("Unfiltered", wind.outputAudioMixerGroup.name);
+		Transform player = Player.transform;
+		TimeOfDay sky = UnityEngine.Object.FindObjectOfType<TimeOfDay>();
+		ParticleSystem sand = storm.transform.Find("Sandstorm_Particles_Efficient").GetComponent<ParticleSystem>();
+
+		// The fog on the player's camera took the level's preset as the level loaded.
+		DynamicFogPresets fog = Player.GetDynamicFogPresets();
+		VolumetricFogAndMist.VolumetricFog volumetric = fog.GetComponent<VolumetricFogAndMist.VolumetricFog>();
+		DynamicFogPresetSetting preset = fog.GetDayPresetSetting().presetSetting;
+		Assert.True(fog.IsInitialized());
+		Assert.True(volumetric.enabled);
+		Assert.Equal(preset.height, volumetric.height);
+		Assert.Equal(preset.maxDistance, volumetric.maxFogLength);
+
+		// The storm keeps to the player, heavy at first (its sand half opaque).
+		Assert.Equal(player.position, storm.transform.position);
+		Assert.Equal(0.5f, sand.main.startColor.color.a, 2);
+		Assert.False(sky.InStorm());
+
+		// Every 55 s out here with no closed helmet costs 6 of his air at once, on top of his breathing.
+		GameRun.Frames(3220);
+		float before = Player.GetPlayerAttributes().GetOxygen();
+		GameRun.Frames(40);
+		float after = Player.GetPlayerAttributes().GetOxygen();
+		Assert.InRange(before - after, 6f, 7f);
+
+		// At 120 s the sky turns to an ion storm and the sand storm eases to its light look.
+		Until(() => sky.InStorm(), 4200);
+		Assert.Equal(sky.StormProfile, sky.SkyController.GetWeatherNumber());
+		Assert.True(Data.GetPlayerData("sky_controller_in_storm", false));
+		GameRun.Frames(300);
+		Assert.Equal(0.35f, sand.main.startColor.color.a, 2);
+		float limit = Data.GetPlayerData("current_storm_time_limit", 0f);
+		Assert.InRange(limit, 120f, 300f);
+	}
+
+	// The spray of a tool reaching WHAT: the spray's particles hurt (or, for a fire, cool or light) it.
+	static GameObject Spray(HealthDamageType type)
+	{
+		GameObject spray = new GameObject(type + "Spray");
+		spray.SetActive(false);
+		spray.AddComponent<ParticleSystem>();
+		spray.AddComponent<ParticleSystemHealthDamage>().DamageType = type;
+		spray.SetActive(true);
+		return spray;
+	}
+
+	[Fact]
+	public void FireBurnsThePlayerTillTheExtinguishersSprayPutsItOutForGood()
+	{
+		GameRun.Begin("Storage1");
+		GameRun.Frames(60);
+		GameObject fire = GameObject.Find("Fire1");
+		Light light = fire.transform.Find("Light").GetComponent<Light>();
+		AudioSource sound = fire.GetComponent<AudioSource>();
+		TriggerDamageZone flames = fire.transform.Find("Core").GetComponent<TriggerDamageZone>();
+		Assert.True(light.enabled);
+		Assert.True(flames.enabled);
+
+		// Stepping into it burns him.
+		float health = Player.GetPlayerAttributes().GetHealth();
+		PlayerEnters(flames.gameObject);
+		GameRun.Frames(2);
+		Assert.True(Player.GetPlayerAttributes().GetHealth() < health);
+		flames.SendMessage("OnTriggerExit", Player.GetPlayerCollider());
+
+		// The cold spray reaches it: the light and the flames' harm go at once, the roar fades over 2 s.
+		Spray(HealthDamageType.Cold).GetComponent<ParticleSystemHealthDamage>().OnParticleCollision(fire);
+		GameRun.Frames(2);
+		Assert.False(light.enabled);
+		Assert.False(flames.enabled);
+		Assert.True(sound.volume > 0.9f);
+		Until(() => sound.volume <= 0f, 180);
+		GameRun.Frames(2);
+		Assert.True(Data.GetPlayerData("put_out_storage_fire", false));
+
+		// Back in the storage later, it is still out.
+		Player.GetComponent<SceneManagerHelper>().LoadLevel("Storage1");
+		GameRun.Frames(300);
+		fire = GameObject.Find("Fire1");
+		Assert.False(fire.transform.Find("Light").GetComponent<Light>().enabled);
+		Assert.False(fire.transform.Find("Core").GetComponent<TriggerDamageZone>().enabled);
+	}
+
+	[Fact]
+	public void MusicPlaysTheLevelsThemeThenFadesToCombatMusicWhenAFightStarts()
+	{
+		GameRun.Begin("CaveMain");
+		GameMusicManager musicManager = Data.GetComponent<GameMusicManager>();
+		AudioSource music = Data.transform.Find("AudioManager_Narration_cinematicaudio").GetComponent<AudioSource>();
+		Until(() => music.isPlaying, 900);
+		Assert.Equal("CaveMainTheme", music.clip.name);
+		Assert.Equal("CaveMain", musicManager.GetCurrentCinematicTheme().ThemeSetting.LevelName);
+		// It fades in toward the theme's volume.
+		float start = music.volume;
+		GameRun.Frames(60);
+		Assert.True(music.volume > start);
+
+		// The player shoots two critters: the fight fades the theme out and the combat music loops.
+		CreatureTests.IonBoltHits(GameObject.Find("Critter1"));
+		CreatureTests.IonBoltHits(GameObject.Find("Critter2"));
+		GameRun.Frames(60);
+		Assert.True(Player.IsEngagedInCombat());
+		Assert.True(music.volume < start + 0.01f || music.clip != musicManager.CombatThemes[0]);
+		int n = Until(() => music.clip == musicManager.CombatThemes[0], 600);
+		Assert.InRange(n, 120, 600);
+		Assert.True(music.isPlaying);
+		Assert.True(music.loop);
+	}
+}
