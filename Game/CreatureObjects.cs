@@ -173,7 +173,7 @@ public static class CreatureObjects
 		Watch.Add("Earthquake", () => quake.IsShaking() ? "the ground shakes" : "still");
 
 		Navigation();
-		SecurityBotOnNavMesh bot = SecurityBot("SecurityBot1", NearSpawn("Lab1", 5f, 25f));
+		SecurityBotOnNavMesh bot = SecurityBot("SecurityBot1", NearSpawn("Lab1", 5f, 20f));
 		Watch.Add("SecurityBot1", () => bot.IsTargetingPlayer() ? "targeting the player" :
 			bot.GetComponent<NavMeshAgent>().hasPath && (bot.GetComponent<NavMeshAgent>().destination - GameObject.FindWithTag("Player").transform.position).magnitude < 1.5f ? "coming to the player" : "on its rounds");
 	}

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text.Json.Nodes;
 using UnityEngine;
 
 // What the start registers for the conversations and the story: the main quarters robot (MQ) that every
@@ -16,7 +15,6 @@ public static class StoryObjects
 
 	public static void Register()
 	{
-		RegisterJoinedJson();
 		RegisterSpeech();
 		foreach (string level in MenuScenes.LevelNames)
 		{
@@ -90,31 +88,6 @@ public static class StoryObjects
 			clip.length = seconds;
 			return clip;
 		});
-	}
-
-	// The game's JSON files (Resources/JSON/<lang>_<name>.json) hold the menus' and localisation's entries;
-	// the entries these parts' objects need (the MQ robot's speech, the terminals' menus, the conversations)
-	// are in Resources/JSON/Story/<lang>_<name>.json. JSONManager loads one file of each name, so the start
-	// hands it the two files' top-level entries together.
-	static void RegisterJoinedJson()
-	{
-		string dir = Path.Combine(AppContext.BaseDirectory, "Resources", "JSON", "Story");
-		if (!Directory.Exists(dir))
-			return;
-		foreach (string file in Directory.GetFiles(dir, "*.json"))
-		{
-			string name = Path.GetFileNameWithoutExtension(file);
-			string extra = file;
-			Resources.RegisterAsset("JSON/" + name, () => Join(Path.Combine(dir, "..", name + ".json"), extra));
-		}
-	}
-
-	static UnityEngine.Object Join(string baseFile, string extraFile)
-	{
-		JsonObject all = File.Exists(baseFile) ? (JsonObject)JsonNode.Parse(File.ReadAllText(baseFile)) : new JsonObject();
-		foreach (var entry in (JsonObject)JsonNode.Parse(File.ReadAllText(extraFile)))
-			all[entry.Key] = entry.Value == null ? null : entry.Value.DeepClone();
-		return new TextAsset(all.ToJsonString());
 	}
 
 	// The MQ robot beside the spawn point of a new game, with its head (the speech light) and lens.
