@@ -18,10 +18,34 @@ public static class CreatureObjects
 		Scenes.AddTo("Storage1", BuildStorage);
 	}
 
-	// The storage: a fire burning ahead of the player (its flames hurt him, a fire extinguisher's cold
-	// spray puts it out and a flamethrower's flames light it again).
+	// An explosive charge (NXT3): armed by the player (its fuse lit), it goes off 2 s after it lands
+	// from a throw or a drop; the blast hurts the player by his distance from it.
+	public static Explosive ExplosiveCharge(string name, Vector3 position)
+	{
+		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
+			typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), typeof(Activatable), typeof(Explosive));
+		go.transform.position = position;
+		go.layer = LayerMask.NameToLayer("Clues");
+		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		go.GetComponent<RigidbodyAudio>().Throwable = true;
+		Child(go.transform, "Fuse", typeof(ParticleSystem));
+		Child(go.transform, "FuseLight", typeof(Light));
+		Child(go.transform, "HealthDamageTypeNXT3Explosion", typeof(ParticleSystem));
+		Wire(go);
+		go.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
+		Explosive e = go.GetComponent<Explosive>();
+		e.DeadGO = null;
+		go.SetActive(true);
+		return e;
+	}
+
+	// The storage: an explosive charge at the player's feet, and a fire burning ahead of him (its flames
+	// hurt him, a fire extinguisher's cold spray puts it out, a flamethrower's flames light it again).
 	static void BuildStorage()
 	{
+		Explosive charge = ExplosiveCharge("nxt3explosive1", NearSpawn("Storage1", 0f, 2f));
+		Watch.Add("nxt3explosive1", () => charge.IsPlayerActivated() ? "armed" : "safe");
 		GameObject root = Scenes.Make("Fire1", null, typeof(AudioSource), typeof(Cullee));
 		root.transform.position = NearSpawn("Storage1", 0f, 8f);
 		GameObject core = Scenes.Make("Core", root.transform, typeof(ParticleSystem), typeof(BoxCollider), typeof(TriggerDamageZone));
@@ -45,7 +69,6 @@ public static class CreatureObjects
 			}
 		Wire(root);
 		root.SetActive(true);
-		InteractiveFire f = fire.GetComponent<InteractiveFire>();
 		AudioSource sound = root.GetComponent<AudioSource>();
 		Watch.Add("Fire1", () => root.transform.Find("Light").GetComponent<Light>().enabled ? (sound.volume >= 1f ? "burning" : "flaring up") : (sound.volume > 0f ? "dying down" : "out"));
 	}

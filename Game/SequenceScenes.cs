@@ -16,6 +16,83 @@ public static class SequenceScenes
 		Scenes.Register("VR1", BuildFootball);
 		Scenes.Register("VR2", BuildNines);
 		Scenes.Register("Dream", BuildDream);
+		Scenes.AddTo("Storage2", BuildBombPuzzle);
+		Scenes.AddTo("Storage2", BuildApparition);
+	}
+
+	// An apparition in the storage: a button on the wall to the player's left wakes it; it shows
+	// (her body, her light, her particles) for a few seconds ten units ahead, then is gone for good.
+	static void BuildApparition()
+	{
+		GameObject button = Node("WallButton", null, LevelScenes.NearSpawn("Storage2", -90f, 2f), typeof(BoxCollider), typeof(Activatable),
+			typeof(GameDataSerializable), typeof(AnimateButton));
+		button.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		button.GetComponent<GameDataSerializable>().GUID = "storage2-wall-button";
+		AnimateButton press = button.GetComponent<AnimateButton>();
+		press.SetPDKOnPress = "pressed_storage_button";
+		press.PressDownSound = Clip("ButtonPress", 0.3f);
+		press.DownPosition = Node("DownPosition", button.transform, button.transform.position + Vector3.left * 0.05f).transform;
+		Wake(button);
+
+		GameObject go = Node("Apparition1", null, LevelScenes.NearSpawn("Storage2", 0f, 10f), typeof(GameDataSerializable), typeof(ApparitionEvent));
+		go.GetComponent<GameDataSerializable>().GUID = "storage2-apparition-1";
+		Node("Body", go.transform, go.transform.position, typeof(SkinnedMeshRenderer), typeof(CapsuleCollider));
+		Node("Mist", go.transform, go.transform.position, typeof(ParticleSystem));
+		Node("SovitenLight", go.transform, go.transform.position + Vector3.up * 2f, typeof(Light));
+		ApparitionEvent apparition = go.GetComponent<ApparitionEvent>();
+		apparition.OnTriggerPDK = "pressed_storage_button";
+		apparition.OnDisappearPDK = "saw_storage_apparition";
+		apparition.ShowApparitionPhrase = PlayerVocalAudioType.None;
+		foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+			t.gameObject.SetActive(true);
+		go.SetActive(false);
+		Wake(go);
+		apparition.ShowApparitionSebDialogue = null;
+		apparition.Respawn = null;
+		apparition.MaintRadio = null;
+		SkinnedMeshRenderer body = go.GetComponentInChildren<SkinnedMeshRenderer>();
+		Watch.Add("Apparition1", () => body.enabled ? "she is there" : GameDataManager.GetInstance().GetPlayerData("saw_storage_apparition", false) ? "gone" : "unseen");
+	}
+
+	// A puzzle: the bomb's control panel with two dials before the player, each to be turned (a quarter
+	// turn each time he uses it) to the position of its code; both dialed in, the bomb is defused.
+	static void BuildBombPuzzle()
+	{
+		GameObject panelGo = Node("BombControlPanel", null, LevelScenes.NearSpawn("Storage2", 0f, 4f), typeof(BombControlPanel));
+		BombControlPanel panel = panelGo.GetComponent<BombControlPanel>();
+		panel.DefusedPDK = "defused_storage_bomb";
+		Node("CountdownLabel", Node("Canvas", panelGo.transform, panelGo.transform.position, typeof(RectTransform)).transform,
+			panelGo.transform.position, typeof(RectTransform), typeof(TextMeshProUGUI));
+		foreach (Transform t in panelGo.GetComponentsInChildren<Transform>(true))
+			t.gameObject.SetActive(true);
+		panelGo.SetActive(false);
+		Wake(panelGo);
+		foreach (string side in new[] { "Left", "Right" })
+		{
+			float degrees = side == "Left" ? -30f : 30f;
+			GameObject dialGo = Node(side + "Dial", null, LevelScenes.NearSpawn("Storage2", degrees, 2f), typeof(BoxCollider), typeof(Activatable),
+				typeof(GameDataSerializable), typeof(BombControlPanelDial));
+			dialGo.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+			dialGo.GetComponent<GameDataSerializable>().GUID = "storage2-bomb-" + side.ToLowerInvariant() + "-dial";
+			BombControlPanelDial dial = dialGo.GetComponent<BombControlPanelDial>();
+			dial.ControlPanel = panel;
+			dial.DialCodeName = "StorageBomb" + side;
+			dial.RotateAxis = new Vector3(0f, 0f, 1f);
+			dial.RotateDegrees = 90f;
+			dial.Duration = 0.5f;
+			dial.TextLabel = Node("Label", dialGo.transform, dialGo.transform.position, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			dial.TextLabel.gameObject.SetActive(true);
+			Wake(dialGo);
+			string at = "";
+			Watch.Add(side + "Dial", () =>
+			{
+				int z = Mathf.RoundToInt(dial.transform.localEulerAngles.z) % 360;
+				if (z % 90 == 0)
+					at = ", turned to " + z;
+				return dial.TextLabel.text + at;
+			});
+		}
+		Watch.Add("Bomb", () => GameDataManager.GetInstance().GetPlayerData("defused_storage_bomb", false) ? "defused" : "armed");
 	}
 
 	// The managers and the player (when the scene is started on its own), the spawn points the culling

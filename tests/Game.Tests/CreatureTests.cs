@@ -142,6 +142,41 @@ public class CreatureTests
 		// The player stands 20 units off, in its view: it heads for the spot just before him.
 		Until(() => agent.hasPath && (agent.destination - (player.position + player.forward)).magnitude < 0.01f, 300);
 		Assert.Equal(player.position + player.forward, agent.destination);
+	}
 
+	[Fact]
+	public void ArmedChargeDroppedByThePlayerGoesOffTwoSecondsAfterLandingAndHurtsHimNearby()
+	{
+		GameRun.Begin("Storage1");
+		GameRun.Frames(120);
+		Explosive charge = Find<Explosive>("nxt3explosive1");
+		PlayerAttributes body = Player.GetPlayerAttributes();
+
+		// He picks the charge up before him, arms it (its fuse lit) and drops it at his feet.
+		GameRun.Press("Interact");
+		GameRun.Frames(30);
+		GameRun.Press("SlotLeft");
+		GameRun.Frames(10);
+		Assert.True(charge.IsPlayerActivated());
+		GameRun.Press("SlotDown");
+		GameRun.Frames(10);
+		Assert.False(Player.HasExamineObject());
+		float torso = body.GetTorsoHealth();
+
+		// It falls to the ground a step before him, and goes off 2 s later: 85 off every part of him
+		// within 3.5 units.
+		Rigidbody rb = charge.GetComponent<Rigidbody>();
+		rb.velocity = Vector3.zero;
+		rb.angularVelocity = Vector3.zero;
+		charge.transform.position = Player.transform.position + Player.transform.forward + Vector3.down;
+		GameObject ground = new GameObject("Ground", typeof(BoxCollider));
+		ground.transform.position = charge.transform.position + Vector3.down;
+		Collide(charge.gameObject, ground);
+		Assert.True(Vector3.Distance(charge.transform.position, Player.transform.position) < 3.5f);
+		GameRun.Frames(100);
+		Assert.False(GameDataManager.GetInstance().GetData(charge.GetComponent<GameDataSerializable>().GUID + "_exploded", false));
+		GameRun.Frames(40);
+		Assert.True(GameDataManager.GetInstance().GetData(charge.GetComponent<GameDataSerializable>().GUID + "_exploded", false));
+		Assert.Equal(Mathf.Max(0f, torso - 85f), body.GetTorsoHealth(), 1);
 	}
 }

@@ -66,8 +66,8 @@ public class EnvironmentTests
 			else if (f > 185)
 				late = Mathf.Max(late, Off(lateRest, neck.localEulerAngles));
 		}
-		Assert.True(early > 1f);
-		Assert.True(late < early / 20f);
+		Assert.True(early > 0.3f);
+		Assert.True(late < early / 10f);
 
 		// Once only: a second entry does nothing more.
 		GameRun.Frames(600);

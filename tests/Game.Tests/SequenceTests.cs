@@ -192,4 +192,66 @@ public class SequenceTests
 		Assert.True(Data.GetPlayerData("handled_dream", false));
 		Assert.Equal(100f, Player.GetPlayerAttributes().GetHeadHealth());
 	}
+
+	[Fact]
+	public void BombPuzzleIsSolvedByTurningEachDialToItsCode()
+	{
+		GameRun.Begin("Storage2");
+		GameRun.Frames(120);
+		BombControlPanelDial left = Find<BombControlPanelDial>("LeftDial");
+		BombControlPanelDial right = Find<BombControlPanelDial>("RightDial");
+		Assert.False(Data.GetPlayerData("defused_storage_bomb", false));
+
+		foreach (BombControlPanelDial dial in new[] { left, right })
+		{
+			// He faces the dial and turns it a quarter at a time to its code's position.
+			PlayerTests.Face(dial == left ? -30f : 30f);
+			int turns = KeyCodeManager.GetDialCode(dial.DialCodeName).position / 90;
+			for (int i = 0; i < turns; i++)
+			{
+				Assert.False(dial.isDialedIn());
+				GameRun.Press("Interact");
+				GameRun.Frames(45);
+			}
+			Assert.True(dial.isDialedIn());
+		}
+		Assert.True(Data.GetPlayerData("defused_storage_bomb", false));
+		Assert.StartsWith("<color=green>", left.TextLabel.text);
+		Assert.StartsWith("<color=green>", right.TextLabel.text);
+
+		// One more turn and the code is lost again.
+		GameRun.Press("Interact");
+		GameRun.Frames(45);
+		Assert.False(Data.GetPlayerData("defused_storage_bomb", false));
+		Assert.StartsWith("<color=red>", left.TextLabel.text);
+	}
+
+	[Fact]
+	public void ApparitionWokenByTheButtonShowsForAWhileIrradiatingThePlayerThenIsGoneForGood()
+	{
+		GameRun.Begin("Storage2");
+		GameRun.Frames(120);
+		SkinnedMeshRenderer body = GameObject.Find("Apparition1").GetComponentInChildren<SkinnedMeshRenderer>();
+		Light light = GameObject.Find("Apparition1").transform.Find("SovitenLight").GetComponent<Light>();
+		PlayerAttributes attributes = Player.GetPlayerAttributes();
+		Assert.False(body.enabled);
+		float radiation = attributes.GetRadiation();
+
+		// He presses the button on the wall to his left.
+		PlayerTests.Face(-90f);
+		GameRun.Press("Interact");
+		Until(() => body.enabled, 300);
+		Assert.True(light.enabled);
+		Assert.True(attributes.GetRadiation() > radiation);
+		Assert.False(Data.HasPlayerDataValue("saw_storage_apparition"));
+
+		// After ShowApparitionDuration (3.75 s) she is gone, and stays gone.
+		int shown = Until(() => !body.enabled, 600);
+		Assert.InRange(shown, 220, 260);
+		Assert.False(light.enabled);
+		Until(() => Data.HasPlayerDataValue("saw_storage_apparition"), 300);
+		Assert.True(Data.GetData(GameObject.Find("Apparition1"), false));
+		GameRun.Frames(120);
+		Assert.False(body.enabled);
+	}
 }
