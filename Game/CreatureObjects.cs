@@ -115,7 +115,6 @@ public static class CreatureObjects
 	// from, with its pool of rounds (each hurts the player it hits).
 	public static MiningDroidTurret Turret(string name, Vector3 position)
 	{
-		HelmetBottom();
 		GameObject go = Scenes.Make(name, null, typeof(MiningDroidTurret), typeof(BoxCollider));
 		go.transform.position = position;
 		go.transform.rotation = Quaternion.LookRotation(Vector3.back);
@@ -130,19 +129,6 @@ public static class CreatureObjects
 		t.TestPositionCube = null;
 		go.SetActive(true);
 		return t;
-	}
-
-	// Where the turret aims on the player: the bottom of his helmet. The player prefab lacks it for
-	// now, so it is added as the scene wakes (after the player is made, before the turret wakes).
-	static void HelmetBottom()
-	{
-		Later.Run(() =>
-		{
-			GameObject p = GameObject.FindWithTag("Player");
-			Transform helmet = p ? p.transform.Find("Neck/PlayerCamera/PlayerHelmet") : null;
-			if (helmet && !helmet.Find("BottomHelmetPosition"))
-				new GameObject("BottomHelmetPosition").transform.SetParent(helmet, false);
-		});
 	}
 
 	// How far (in whole degrees, rounded to tens) T faces away from the player.

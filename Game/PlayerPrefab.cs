@@ -405,6 +405,8 @@ public static class PlayerPrefab
 		helmetGo.GetComponent<GameDataSerializable>().GUID = "player-helmet";
 		foreach (string n in new[] { "ExamineFocus", "ExamineMoveRight", "ExamineMoveLeft", "ExamineThrow" })
 			Node(r, "Neck/PlayerCamera/PlayerHelmet/" + n);
+		// The bottom of the helmet: where the head bobs from and where a turret aims.
+		r.Find("Neck").GetComponent<Headbob>().BottomHelmetPosition = Node(r, "Neck/PlayerCamera/PlayerHelmet/BottomHelmetPosition").transform;
 		Node(r, "Neck/PlayerCamera/ItemTools/WorldCollider", typeof(BoxCollider));
 
 		PlayerHelmet helmet = Node(r, "Neck/PlayerCamera/PlayerHelmet").GetComponent<PlayerHelmet>();
