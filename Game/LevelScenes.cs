@@ -38,13 +38,7 @@ public static class LevelScenes
 	static void BuildLevel(string level, int index, Type script)
 	{
 		// The managers and the player come first: the level's scripts find them as they wake.
-		GameObject loader = Scenes.Make("LoadPlayerTest", null, typeof(LoadPlayerTest));
-		LoadPlayerTest lpt = loader.GetComponent<LoadPlayerTest>();
-		lpt.GameDataMgr = MenuScenes.Prefab(MenuScenes.GameDataMgrPrefab);
-		lpt.PlayerDataMgr = MenuScenes.Prefab(MenuScenes.PlayerDataMgrPrefab);
-		lpt.RewiredInputMgr = MenuScenes.Prefab(MenuScenes.RewiredInputMgrPrefab);
-		lpt.LastSceneNameSpawn = level;
-		loader.SetActive(true);
+		Loader(level);
 
 		SpawnPoint(level, "SpawnPointIntroduction");
 		foreach (string other in MenuScenes.LevelNames)
@@ -56,7 +50,7 @@ public static class LevelScenes
 		GameObject culling = Scenes.Make("CullingManager", null, typeof(CullingManager), typeof(ShadowRenderManager));
 		Wake(culling);
 
-		BuildResources(level);
+		BuildResources(SpawnPosition(level, "SpawnPointIntroduction"));
 		BuildSaveConsole(level);
 		BuildWayOut(level, MenuScenes.LevelNames[(index + 1) % MenuScenes.LevelNames.Length]);
 
@@ -114,25 +108,40 @@ public static class LevelScenes
 
 	// The level's resources, which ResourceManager finds by name: its water tower and battery pack, and
 	// the handles (with their dials) that move water and energy between levels; away behind the spawn point.
-	static void BuildResources(string level)
+	// What every playable scene holds: its water and energy, which ResourceManager finds by name, in a row
+	// behind the spawn point.
+	public static void BuildResources(Vector3 spawn)
 	{
 		GameObject water = Scenes.Make("WaterTower1", null, typeof(WaterResource));
-		water.transform.position = NearSpawn(level, 180f, 20f);
+		water.transform.position = spawn + new Vector3(0f, 0f, -20f);
 		Wake(water);
 		GameObject battery = Scenes.Make("BatteryPack1", null, typeof(BatteryCells));
-		battery.transform.position = NearSpawn(level, 180f, 21f);
+		battery.transform.position = spawn + new Vector3(0f, 0f, -21f);
 		Wake(battery);
 
-		GameObject waterDial = Usable("WaterTransferDial", NearSpawn(level, 180f, 22f), typeof(WaterTransferDial));
-		GameObject waterHandle = Usable("WaterTransferHandle", NearSpawn(level, 180f, 23f), typeof(WaterTransferHandle));
+		GameObject waterDial = Usable("WaterTransferDial", spawn + new Vector3(0f, 0f, -22f), typeof(WaterTransferDial));
+		GameObject waterHandle = Usable("WaterTransferHandle", spawn + new Vector3(0f, 0f, -23f), typeof(WaterTransferHandle));
 		waterHandle.GetComponent<WaterTransferHandle>().WaterDial = waterDial.GetComponent<WaterTransferDial>();
 		Wake(waterDial);
 		Wake(waterHandle);
-		GameObject energyDial = Usable("EnergyTransferDial", NearSpawn(level, 180f, 24f), typeof(EnergyTransferDial));
-		GameObject energyHandle = Usable("EnergyTransferHandle", NearSpawn(level, 180f, 25f), typeof(EnergyTransferHandle));
+		GameObject energyDial = Usable("EnergyTransferDial", spawn + new Vector3(0f, 0f, -24f), typeof(EnergyTransferDial));
+		GameObject energyHandle = Usable("EnergyTransferHandle", spawn + new Vector3(0f, 0f, -25f), typeof(EnergyTransferHandle));
 		energyHandle.GetComponent<EnergyTransferHandle>().EnergyDial = energyDial.GetComponent<EnergyTransferDial>();
 		Wake(energyDial);
 		Wake(energyHandle);
+	}
+
+	// The managers and the player (when the scene is started on its own) that LoadPlayerTest makes;
+	// LAST is the scene the player is taken to have come from.
+	public static void Loader(string last)
+	{
+		GameObject loader = Scenes.Make("LoadPlayerTest", null, typeof(LoadPlayerTest));
+		LoadPlayerTest lpt = loader.GetComponent<LoadPlayerTest>();
+		lpt.GameDataMgr = MenuScenes.Prefab(MenuScenes.GameDataMgrPrefab);
+		lpt.PlayerDataMgr = MenuScenes.Prefab(MenuScenes.PlayerDataMgrPrefab);
+		lpt.RewiredInputMgr = MenuScenes.Prefab(MenuScenes.RewiredInputMgrPrefab);
+		lpt.LastSceneNameSpawn = last;
+		loader.SetActive(true);
 	}
 
 	// The save console: Save Game, Load Game, Exit on its screen.

@@ -224,7 +224,7 @@ public static class MenuScenes
 		Active(audio);
 		Active(sebastian);
 		Active(tablet);
-		MainQuartersRemote();
+		MainQuartersRemote(Vector3.zero);
 		TextEcho.Watch(tablet.GetComponent<ComputerInterface>().ScreenText, "Tablet");
 		// The key binding screen (Rewired's ControlMapper, made by MainMenu.Awake) as it opens and closes.
 		bool opened = false;
@@ -238,9 +238,10 @@ public static class MenuScenes
 
 	// The main quarters robot's remote voice, which the player finds (PlayerInteractiveRobot) once it
 	// is shown as a game begins.
-	static void MainQuartersRemote()
+	public static void MainQuartersRemote(Vector3 position)
 	{
 		GameObject mq = Scenes.Make("InteractiveRobotMainQuartersRemote", null, typeof(InteractiveRobot), typeof(BoxCollider));
+		mq.transform.position = position;
 		mq.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
 		GameObject head = Scenes.Make("Head", mq.transform, typeof(Light), typeof(RobotSpeechLight));
 		Scenes.Make("Lens", head.transform, typeof(InteractiveRobotAperture));
@@ -267,7 +268,7 @@ public static class MenuScenes
 		Scenes.Make("CullingManager", null, typeof(CullingManager)).SetActive(true);
 		go.SetActive(true);
 		if (escapeLoadGame)
-			MainQuartersRemote();
+			MainQuartersRemote(Vector3.zero);
 	}
 }
 

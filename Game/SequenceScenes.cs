@@ -105,13 +105,7 @@ public static class SequenceScenes
 	// LAST: the scene the player is taken to have come from (where a dream returns him).
 	static void Stage(string scene, Vector3 spawn, string last)
 	{
-		GameObject loader = Scenes.Make("LoadPlayerTest", null, typeof(LoadPlayerTest));
-		LoadPlayerTest lpt = loader.GetComponent<LoadPlayerTest>();
-		lpt.GameDataMgr = MenuScenes.Prefab(MenuScenes.GameDataMgrPrefab);
-		lpt.PlayerDataMgr = MenuScenes.Prefab(MenuScenes.PlayerDataMgrPrefab);
-		lpt.RewiredInputMgr = MenuScenes.Prefab(MenuScenes.RewiredInputMgrPrefab);
-		lpt.LastSceneNameSpawn = last;
-		loader.SetActive(true);
+		LevelScenes.Loader(last);
 		foreach (string name in new[] { "SpawnPointIntroduction", "SpawnPointVR" })
 		{
 			GameObject sp = new GameObject(name);
@@ -122,26 +116,10 @@ public static class SequenceScenes
 		// The time scale the scene starts with, which the player's menus restore.
 		Wake(Scenes.Make("TimeUtility", null, typeof(TimeUtility)));
 
-		// What every playable scene holds: its water and energy (ResourceManager finds them by name)
-		// and the main quarters robot's remote (PlayerInteractiveRobot).
-		Wake(Node("WaterTower1", null, spawn + new Vector3(0f, 0f, -20f), typeof(WaterResource)));
-		Wake(Node("BatteryPack1", null, spawn + new Vector3(1f, 0f, -20f), typeof(BatteryCells)));
-		GameObject waterDial = Node("WaterTransferDial", null, spawn + new Vector3(2f, 0f, -20f), typeof(BoxCollider), typeof(Activatable), typeof(WaterTransferDial));
-		GameObject waterHandle = Node("WaterTransferHandle", null, spawn + new Vector3(3f, 0f, -20f), typeof(BoxCollider), typeof(Activatable), typeof(WaterTransferHandle));
-		waterHandle.GetComponent<WaterTransferHandle>().WaterDial = waterDial.GetComponent<WaterTransferDial>();
-		GameObject energyDial = Node("EnergyTransferDial", null, spawn + new Vector3(4f, 0f, -20f), typeof(BoxCollider), typeof(Activatable), typeof(EnergyTransferDial));
-		GameObject energyHandle = Node("EnergyTransferHandle", null, spawn + new Vector3(5f, 0f, -20f), typeof(BoxCollider), typeof(Activatable), typeof(EnergyTransferHandle));
-		energyHandle.GetComponent<EnergyTransferHandle>().EnergyDial = energyDial.GetComponent<EnergyTransferDial>();
-		foreach (GameObject go in new[] { waterDial, waterHandle, energyDial, energyHandle })
-			Wake(go);
-		GameObject mq = Node("InteractiveRobotMainQuartersRemote", null, spawn + new Vector3(-3f, 0f, -3f), typeof(InteractiveRobot), typeof(BoxCollider));
-		mq.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
-		Node("Lens", Node("Head", mq.transform, mq.transform.position + Vector3.up, typeof(Light), typeof(RobotSpeechLight)).transform,
-			mq.transform.position + Vector3.up, typeof(InteractiveRobotAperture));
-		foreach (Transform t in mq.GetComponentsInChildren<Transform>(true))
-			t.gameObject.SetActive(true);
-		mq.SetActive(false);
-		Wake(mq);
+		// What every playable scene holds: its water and energy, and the main quarters robot's remote
+		// (PlayerInteractiveRobot).
+		LevelScenes.BuildResources(spawn);
+		MenuScenes.MainQuartersRemote(spawn + new Vector3(-3f, 0f, -3f));
 	}
 
 	static GameObject Wake(GameObject go)
