@@ -5,7 +5,7 @@ using UnityEngine.AI;
 
 // What the start registers for the creatures and robots (and the environment): the objects put into
 // the levels, built as their scripts find their parts (children by name, components, tags).
-public static class CreatureObjects
+public static partial class CreatureObjects
 {
 	public static void Register()
 	{
@@ -16,6 +16,9 @@ public static class CreatureObjects
 		Scenes.AddTo("LandingSite", () => BuildStorm("LandingSite"));
 		Scenes.AddTo("Canyon", () => BuildStorm("Canyon"));
 		Scenes.AddTo("Storage1", BuildStorage);
+		RegisterProtector();
+		RegisterCompanion();
+		RegisterEmp();
 	}
 
 	// An explosive charge (NXT3): armed by the player (its fuse lit), it goes off 2 s after it lands

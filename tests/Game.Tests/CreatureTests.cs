@@ -5,7 +5,7 @@ using Xunit;
 // Job 12, creatures and robots, as the start puts them into the levels (Game/CreatureObjects.cs).
 // The engine stand-in raises no collisions: where a hit or a touch happens, the test raises it as
 // the engine would, to the scripts of the object touched.
-public class CreatureTests
+public partial class CreatureTests
 {
 	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Physics: gravity and ignored collider pairs are held; every query (rays, sphere and box casts, overlaps) finds no hit, save the sphere cast along a Ray (the player's sight), which hits collider boxes (SightCast.cs).
+// Stand-in for Unity's UnityEngine.Physics: gravity and ignored collider pairs are held; rays and the sphere cast along a Ray hit collider boxes, and an overlap sphere finds the boxes it touches (SightCast.cs); every other query (lines, other sphere casts, box casts) finds no hit.
 using System;
 using System.Collections.Generic;
 
@@ -37,10 +37,10 @@ namespace UnityEngine
         static bool Miss(out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
 
         // ---- rays ----
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return Miss(out hitInfo); }
-        public static bool Raycast(Ray ray, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return Miss(out hitInfo); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { RaycastHit hitInfo; return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction); }
+        public static bool Raycast(Ray ray, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { RaycastHit hitInfo; return Raycast(ray, out hitInfo, maxDistance, layerMask, queryTriggerInteraction); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return SightCast.SphereCast(ray, 0f, out hitInfo, maxDistance, layerMask, queryTriggerInteraction); }
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return new RaycastHit[0]; }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Inf, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return new RaycastHit[0]; }
@@ -68,7 +68,7 @@ namespace UnityEngine
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction) { return new RaycastHit[0]; }
 
         // ---- overlaps ----
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = Q) { return new Collider[0]; }
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = Q) { return SightCast.OverlapSphere(position, radius, layerMask, queryTriggerInteraction); }
 
         public static bool CheckSphere(Vector3 position, float radius, int layerMask = Def, QueryTriggerInteraction queryTriggerInteraction = Q) { return false; }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's sphere cast along a Ray (Physics.SphereCast(Ray, radius, out hit, ...), the player's line of sight): hits the nearest enabled collider of an active object on the mask whose box, grown by the radius, the ray enters within the distance; as in Unity, a collider the cast starts inside is not hit.
+// Stand-in for Unity's rays and sphere casts along a Ray (Physics.Raycast, Physics.SphereCast(Ray, radius, out hit, ...)) and overlap spheres: a cast hits the nearest enabled collider of an active object on the mask whose box, grown by the radius, the ray enters within the distance; as in Unity, a collider the cast starts inside is not hit. An overlap sphere finds each such collider whose box it touches.
 using System;
 
 namespace UnityEngine
@@ -30,6 +30,16 @@ namespace UnityEngine
                 }
             }
             return found;
+        }
+
+        internal static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction query)
+        {
+            var found = new System.Collections.Generic.List<Collider>();
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && query == QueryTriggerInteraction.Ignore)
+                    && (Vector3.Max(c.bounds.min, Vector3.Min(c.bounds.max, position)) - position).sqrMagnitude <= radius * radius)
+                    found.Add(c);
+            return found.ToArray();
         }
 
         // Slab test: the distance at which the ray enters the box, and the normal of the face it enters by.
