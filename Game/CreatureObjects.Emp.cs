@@ -6,5 +6,50 @@ public static partial class CreatureObjects
 {
 	static void RegisterEmp()
 	{
+		Scenes.AddTo("Lab1", BuildEmp);
+	}
+
+	// The lab: an EMP bomb lies behind the player, and a second security bot stands farther back, facing
+	// away. Picked up, armed (it ticks, its shield pulses) and let go, the bomb goes off once its pulse finds
+	// a robot or critter within its reach: each is stunned for 10 s, and the player is shaken (and, close
+	// by, hurt). The bomb finds a robot's Health through the robot's Cullee.
+	static void BuildEmp()
+	{
+		GameObject bot = SecurityBot("SecurityBot2", NearSpawn("Lab1", 0f, -9f)).gameObject;
+		bot.AddComponent<Cullee>();
+		Health health = bot.GetComponent<Health>();
+		EMPBombTrigger bomb = EmpBomb("EMPBomb1", NearSpawn("Lab1", 0f, -1.5f));
+		string guid = bomb.GetComponent<GameDataSerializable>().GUID;
+		Watch.Add("EMPBomb1", () =>
+		{
+			bool spent = GameDataManager.GetInstance().GetData(guid + "_did_explode", false);
+			bool shaken = spent && GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetHeadbob().IsShaking();
+			return (spent ? "gone off" : bomb.IsActivated() ? "armed" : "safe") + "; SecurityBot2 " + (health.IsStunned() ? "stunned" : "working")
+				+ (shaken ? "; the player shaken" : "");
+		});
+	}
+
+	// An EMP bomb: the trigger the player arms on the body he picks up, the bomb itself on its EMPTrigger
+	// child, and the force shield (its light, its pulsing Shield) that swells when it goes off. It weighs
+	// 10: the player's drop tosses it off at 5.6 units a second (with no gravity or floor in the stand-in,
+	// it sails on).
+	public static EMPBombTrigger EmpBomb(string name, Vector3 position)
+	{
+		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
+			typeof(ParticleSystem), typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), typeof(Activatable), typeof(EMPBombTrigger));
+		go.transform.position = position;
+		go.layer = LayerMask.NameToLayer("Clues");
+		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		go.GetComponent<Rigidbody>().mass = 10f;
+		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		go.GetComponent<RigidbodyAudio>().Throwable = true;
+		Child(go.transform, "EMPTrigger", typeof(EMPBomb));
+		Transform shield = Child(go.transform, "ForceShield", typeof(Light));
+		shield.GetComponent<Light>().enabled = false;
+		Child(shield, "Shield");
+		Wire(go);
+		go.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
+		go.SetActive(true);
+		return go.GetComponent<EMPBombTrigger>();
 	}
 }

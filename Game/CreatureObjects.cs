@@ -16,6 +16,12 @@ public static partial class CreatureObjects
 		Scenes.AddTo("LandingSite", () => BuildStorm("LandingSite"));
 		Scenes.AddTo("Canyon", () => BuildStorm("Canyon"));
 		Scenes.AddTo("Storage1", BuildStorage);
+		// The security bot's speech: clips of its own lines.
+		foreach (string key in new[] { "SecurityBot_h1", "SecurityBot_g1", "WarningYouAreNotProperlyEquipped", "HelloNataliya", "HelloLeif" })
+		{
+			string k = key;
+			Resources.RegisterAsset("Audio/Dialogue/SecurityBot/" + k, () => new AudioClip { name = k, length = 2f });
+		}
 		RegisterProtector();
 		RegisterCompanion();
 		RegisterEmp();
@@ -74,6 +80,14 @@ public static partial class CreatureObjects
 		root.SetActive(true);
 		AudioSource sound = root.GetComponent<AudioSource>();
 		Watch.Add("Fire1", () => root.transform.Find("Light").GetComponent<Light>().enabled ? (sound.volume >= 1f ? "burning" : "flaring up") : (sound.volume > 0f ? "dying down" : "out"));
+
+		// On the player's right, a terminal that brings back the level's power (its menu item activates the
+		// level's power trigger): the level loses its power as it starts, and its lights go dark till then.
+		// Turned to face him (where the player's camera goes when he focusses on it comes round with it).
+		WorldObjects.BuildTerminal("StorageTerminal1", "Storage Terminal", NearSpawn("Storage1", 2f, 0f)).transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		GameObject power = WorldObjects.Make("TriggerLevelPower1", null, NearSpawn("Storage1", 0f, -30f), typeof(Activatable), typeof(TriggerLevelPower));
+		power.GetComponent<TriggerLevelPower>().RestoredPowerPDK = "restored_storage1_power";
+		WorldObjects.Wake(WorldObjects.Wire(power));
 	}
 
 	// The outdoor sand storm of the surface levels: its ground dust and the storm's own particles; it
@@ -112,6 +126,7 @@ public static partial class CreatureObjects
 
 		MiningDroidTurret turret = Turret("MiningDroidTurret1", NearSpawn("CaveMain", 10f, 40f));
 		Watch.Add("MiningDroidTurret1", () => turret.GetTurretDetectionState() + ", " + Bearing(turret.transform) + " degrees off the player");
+		Watch.Add("MiningDroidTurret1 rounds", Rounds);
 	}
 
 	// A mining droid's turret standing alone, facing back along the level toward where the player comes
@@ -128,10 +143,28 @@ public static partial class CreatureObjects
 			typeof(PlayerCollisionDamage));
 		MiningDroidTurret t = go.GetComponent<MiningDroidTurret>();
 		t.ProjectilePrefab = round;
+		// The turret does not push its rounds: each flies off with the turret's speed, for its time limit.
+		round.GetComponent<Projectile>().Speed = t.ProjectileSpeed;
+		round.GetComponent<Projectile>().LifeTime = t.ProjectileTimeLimit;
 		Wire(go);
 		t.TestPositionCube = null;
 		go.SetActive(true);
 		return t;
+	}
+
+	// How many turret rounds are in flight, and whether one is at the player (within a unit and a half).
+	static string Rounds()
+	{
+		int n = 0;
+		bool at = false;
+		GameObject p = GameObject.FindWithTag("Player");
+		foreach (Projectile r in UnityEngine.Object.FindObjectsOfType<Projectile>())
+			if (r.GetComponent<PlayerCollisionDamage>())
+			{
+				n++;
+				at |= p && Vector3.Distance(r.transform.position, p.transform.position) < 1.5f;
+			}
+		return n + " in flight" + (at ? ", one at the player" : "");
 	}
 
 	// How far (in whole degrees, rounded to tens) T faces away from the player.
@@ -200,7 +233,7 @@ public static partial class CreatureObjects
 		go.transform.position = position;
 		go.transform.rotation = Quaternion.LookRotation(Vector3.back);
 		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
-		go.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
+		go.GetComponent<InteractiveRobot>().JSONKeyName = "SecurityBot";
 		Transform torso = Child(go.transform, "Torso");
 		Child(torso, "Lens", typeof(InteractiveRobotAperture));
 		Child(torso, "Sparks", typeof(ParticleSystem));

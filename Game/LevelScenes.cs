@@ -49,6 +49,7 @@ public static class LevelScenes
 
 		GameObject culling = Scenes.Make("CullingManager", null, typeof(CullingManager), typeof(ShadowRenderManager));
 		Wake(culling);
+		Watch.Add("Lights", () => culling.GetComponent<ShadowRenderManager>().GetLightState().ToString());
 
 		BuildResources(SpawnPosition(level, "SpawnPointIntroduction"));
 		BuildSaveConsole(level);
@@ -58,7 +59,7 @@ public static class LevelScenes
 		Component levelScript = levelGo.GetComponent(script);
 		if (script == typeof(LandingSite) || script == typeof(Canyon))
 		{
-			GameObject storm = Scenes.Make("StormTimeOfDay", null, typeof(TimeOfDay));
+			GameObject storm = Scenes.Make("TimeOfDay", null, typeof(TimeOfDay));
 			Scenes.Wire(storm.GetComponent<TimeOfDay>());
 			storm.SetActive(true);
 			if (script == typeof(LandingSite))

@@ -177,7 +177,7 @@ public static class WorldObjects
 	// datagraph the helmet shows, and a media transfer zone to the left.
 	static void BuildLab()
 	{
-		BuildTerminal("LabTerminal1", Around(Lab, 0f, 1.5f));
+		BuildTerminal("LabTerminal1", "Laboratory Terminal", Around(Lab, 0f, 1.5f));
 		GameObject door = Make("LabDoor1", null, Around(Lab, 30f, 4f), typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
 		Box(door, new Vector3(1.2f, 4f, 0.2f));
 		door.GetComponent<GameDataSerializable>().GUID = "lab-door-1";
@@ -219,12 +219,12 @@ public static class WorldObjects
 	}
 
 	// A wall terminal: what its screen shows is its entry (by name) in ComputerInterfaceOptions.
-	static GameObject BuildTerminal(string name, Vector3 at)
+	public static GameObject BuildTerminal(string name, string description, Vector3 at)
 	{
 		GameObject terminal = Make(name, null, at, typeof(Activatable), typeof(ComputerInterface));
 		Box(terminal, new Vector3(0.8f, 4f, 0.2f));
 		ComputerInterface ci = terminal.GetComponent<ComputerInterface>();
-		ci.TerminalDescription = "Laboratory Terminal";
+		ci.TerminalDescription = description;
 		ci.ScreenText = Make("ScreenText", terminal.transform, at, typeof(TextMeshPro)).GetComponent<TextMeshPro>();
 		// Where the player's camera goes when focussing on the terminal, for each field of view setting.
 		GameObject fov = Make("FOVCameraPositions", terminal.transform, at);

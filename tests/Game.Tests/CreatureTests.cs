@@ -101,15 +101,28 @@ public partial class CreatureTests
 	}
 
 	[Fact]
-	public void MiningTurretTargetsThePlayerWithinSightAndTurnsToHimTillHeGoesOutOfRange()
+	public void MiningTurretTargetsThePlayerWithinSightTurnsToHimAndShootsHimTillHeGoesOutOfRange()
 	{
 		GameRun.Begin("CaveMain");
 		GameRun.Frames(60);
 		MiningDroidTurret turret = Find<MiningDroidTurret>("MiningDroidTurret1");
-		Assert.Equal(TurretDetectionState.Targeting, turret.GetTurretDetectionState());
+		Assert.Contains(turret.GetTurretDetectionState(), new[] { TurretDetectionState.Targeting, TurretDetectionState.Firing });
 		float off = OffPlayer(turret.transform);
 		GameRun.Frames(300);
 		Assert.True(OffPlayer(turret.transform) < off / 2f);
+
+		// It sees him and fires a round at him; the round reaches him and hurts him.
+		Until(() => UnityEngine.Object.FindObjectOfType<PlayerCollisionDamage>() != null, 900);
+		Assert.Equal(TurretDetectionState.Firing, turret.GetTurretDetectionState());
+		GameObject round = UnityEngine.Object.FindObjectOfType<PlayerCollisionDamage>().gameObject;
+		Func<float> apart = () => Vector3.Distance(round.transform.position, Player.transform.position);
+		Until(() => apart() < 1.5f, 120);
+		Assert.True(apart() < 1.5f);
+		PlayerAttributes body = Player.GetPlayerAttributes();
+		float before = body.GetHealth();
+		Collide(round, Player.gameObject);
+		Assert.True(body.GetHealth() < before);
+		Assert.False(round.activeSelf);
 
 		// He backs off beyond its 80 units of sight: it stands down.
 		PlayerTests.Hold("MoveVertical", -1f, 600);

@@ -94,7 +94,7 @@ public class EnvironmentTests
 
 
 	[Fact]
-	public void SurfaceWeatherFogThenTheSandStormTakingAirThenAnIonStormAndALighterSandStorm()
+	public void SurfaceWeatherTheSandStormTakingAirThenAnIonStormAndALighterSandStorm()
 	{
 		GameRun.Begin("LandingSite");
 		OutdoorStorm storm = Find<OutdoorStorm>("OutdoorStorm");
@@ -106,15 +106,6 @@ public class EnvironmentTests
 		Transform player = Player.transform;
 		TimeOfDay sky = UnityEngine.Object.FindObjectOfType<TimeOfDay>();
 		ParticleSystem sand = storm.transform.Find("Sandstorm_Particles_Efficient").GetComponent<ParticleSystem>();
-
-		// The fog on the player's camera took the level's preset as the level loaded.
-		DynamicFogPresets fog = Player.GetDynamicFogPresets();
-		VolumetricFogAndMist.VolumetricFog volumetric = fog.GetComponent<VolumetricFogAndMist.VolumetricFog>();
-		DynamicFogPresetSetting preset = fog.GetDayPresetSetting().presetSetting;
-		Assert.True(fog.IsInitialized());
-		Assert.True(volumetric.enabled);
-		Assert.Equal(preset.height, volumetric.height);
-		Assert.Equal(preset.maxDistance, volumetric.maxFogLength);
 
 		// The storm keeps to the player, heavy at first (its sand half opaque).
 		Assert.Equal(player.position, storm.transform.position);
@@ -136,6 +127,29 @@ public class EnvironmentTests
 		Assert.Equal(0.35f, sand.main.startColor.color.a, 2);
 		float limit = Data.GetPlayerData("current_storm_time_limit", 0f);
 		Assert.InRange(limit, 120f, 300f);
+	}
+
+	// Indoors the fog on the player's camera takes the level's preset as the level loads; out on the surface,
+	// under the level's sky (its TimeOfDay), the camera's fog is switched off.
+	[Fact]
+	public void FogTakesTheLevelsPresetIndoorsAndGivesWayToTheSkyOutside()
+	{
+		GameRun.Begin("Storage1");
+		GameRun.Frames(60);
+		DynamicFogPresets fog = Player.GetDynamicFogPresets();
+		VolumetricFogAndMist.VolumetricFog volumetric = fog.GetComponent<VolumetricFogAndMist.VolumetricFog>();
+		DynamicFogPresetSetting preset = fog.GetDayPresetSetting().presetSetting;
+		Assert.True(fog.IsInitialized());
+		Assert.True(volumetric.enabled);
+		Assert.Equal(preset.height, volumetric.height);
+		Assert.Equal(preset.maxDistance, volumetric.maxFogLength);
+
+		Player.GetComponent<SceneManagerHelper>().LoadLevel("LandingSite");
+		GameRun.Frames(300);
+		fog = Player.GetDynamicFogPresets();
+		Assert.True(fog.IsInitialized());
+		Assert.False(fog.GetComponent<VolumetricFogAndMist.VolumetricFog>().enabled);
+		Assert.False(fog.GetComponent<DynamicFogAndMist.DynamicFog>().enabled);
 	}
 
 	// The spray of a tool reaching WHAT: the spray's particles hurt (or, for a fire, cool or light) it.
@@ -210,5 +224,25 @@ public class EnvironmentTests
 		Assert.InRange(n, 120, 600);
 		Assert.True(music.isPlaying);
 		Assert.True(music.loop);
+	}
+
+	// The storage loses its power as it starts: the light loop takes the level dark. The terminal beside the
+	// player brings it back (its restored-power key set), and the lights light up again.
+	[Fact]
+	public void LightsGoDarkWithTheLevelsPowerAndLightUpAgainWhenTheTerminalRestoresIt()
+	{
+		GameRun.Begin("Storage1");
+		ShadowRenderManager lights = Find<ShadowRenderManager>("CullingManager");
+		// He turns right to the terminal (67 frames at 5 make a quarter turn).
+		InputFeed.Add(400, "LookHorizontal", 5f);
+		InputFeed.Add(467, "LookHorizontal", 0f);
+		GameRun.Frames(500);
+		Assert.Equal(LightState.Dark, lights.GetLightState());
+		// Interact opens its menu (once his view has come to it) and chooses "Storage Power".
+		GameRun.Press("Interact");
+		GameRun.Frames(100);
+		GameRun.Press("Interact");
+		Assert.True(Until(() => Data.GetPlayerData("restored_storage1_power", false), 300) < 300);
+		Assert.True(Until(() => lights.GetLightState() == LightState.Illuminated, 600) < 600);
 	}
 }

@@ -20,7 +20,8 @@ namespace UnityEngine
         public ContactPoint[] contacts { get; set; }
 
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
+        // As in Unity: the transform of the body the collider belongs to, else the collider's own.
+        public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null; } }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
     }
 
@@ -31,7 +32,8 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
 
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
+        // As in Unity: the transform of the body the collider belongs to, else the collider's own.
+        public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null; } }
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 }
