@@ -146,6 +146,8 @@ public static partial class CreatureObjects
 		// The turret does not push its rounds: each flies off with the turret's speed, for its time limit.
 		round.GetComponent<Projectile>().Speed = t.ProjectileSpeed;
 		round.GetComponent<Projectile>().LifeTime = t.ProjectileTimeLimit;
+		// Rounds in flight are no ground or wall to the player's walker.
+		round.layer = LayerMask.NameToLayer("Ignore Raycast");
 		Wire(go);
 		t.TestPositionCube = null;
 		go.SetActive(true);
