@@ -13,10 +13,7 @@ public static partial class CreatureObjects
 	static void RegisterProtector()
 	{
 		foreach (string key in new[] { "UnauthorizedAccess", "PleaseEvacuateTheArea", "YouAreTrespassing" })
-		{
-			string k = key;
-			Resources.RegisterAsset("Audio/Dialogue/ProtectorBot/" + k, () => new AudioClip { name = k, length = 2f });
-		}
+			StoryObjects.Clip("Audio/Dialogue/ProtectorBot/" + key, 2f);
 		Scenes.AddTo(ProtectorLevel, BuildProtectorArea);
 	}
 

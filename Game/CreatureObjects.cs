@@ -18,10 +18,7 @@ public static partial class CreatureObjects
 		Scenes.AddTo("Storage1", BuildStorage);
 		// The security bot's speech: clips of its own lines.
 		foreach (string key in new[] { "SecurityBot_h1", "SecurityBot_g1", "WarningYouAreNotProperlyEquipped", "HelloNataliya", "HelloLeif" })
-		{
-			string k = key;
-			Resources.RegisterAsset("Audio/Dialogue/SecurityBot/" + k, () => new AudioClip { name = k, length = 2f });
-		}
+			StoryObjects.Clip("Audio/Dialogue/SecurityBot/" + key, 2f);
 		RegisterProtector();
 		RegisterCompanion();
 		RegisterEmp();

@@ -79,7 +79,8 @@ public static class StoryObjects
 		Clip("Audio/NarrativeGeoTags/EN001", 4f);
 	}
 
-	static void Clip(string path, float seconds)
+	// A recording of SECONDS the scripts load from PATH.
+	public static void Clip(string path, float seconds)
 	{
 		Resources.RegisterAsset(path, () =>
 		{

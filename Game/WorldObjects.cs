@@ -36,12 +36,12 @@ public static class WorldObjects
 	// steers (their CyririxFacilityControllers) a step.
 	static void BuildFacility()
 	{
-		Vector3 at = Around(Facility, 0f, 1.5f);
+		Vector3 at = LevelScenes.NearSpawn(Facility, 0f, 1.5f);
 		string[] rings = { "Up", "Down", "Left", "Right" };
 		CyririxFacilityController[] controllers = new CyririxFacilityController[4];
 		for (int i = 0; i < 4; i++)
 		{
-			GameObject ring = Make("FacilityRing" + rings[i], null, Around(Facility, 0f, 10f + 2f * i), typeof(CyririxFacilityController));
+			GameObject ring = Make("FacilityRing" + rings[i], null, LevelScenes.NearSpawn(Facility, 0f, 10f + 2f * i), typeof(CyririxFacilityController));
 			controllers[i] = ring.GetComponent<CyririxFacilityController>();
 			controllers[i].RotationStep = i < 2 ? new Vector3(0f, i == 0 ? 15f : -15f, 0f) : new Vector3(i == 2 ? 15f : -15f, 0f, 0f);
 			Wire(ring);
@@ -60,23 +60,16 @@ public static class WorldObjects
 		Wake(Wire(joystick));
 	}
 
-	// Where an object stands: DISTANCE away from the spawn point, DEGREES clockwise from straight ahead.
-	public static Vector3 Around(string level, float degrees, float distance)
-	{
-		float r = degrees * Mathf.Deg2Rad;
-		return LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * distance;
-	}
-
 	static void BuildHibernation()
 	{
-		BuildHatch(Around(Level, 0f, 1.5f), Around(Level, 0f, 3f));
-		BuildLightswitch(Around(Level, 90f, 2f));
-		BuildBatteryInsert(Around(Level, -90f, 2f));
-		BuildBattery(Around(Level, 180f, 1.5f));
-		BuildElevator(Around(Level, 45f, 2f));
-		BuildCargoTransport(Around(Level, -45f, 2.5f));
-		BuildWallComputer(Around(Level, 157f, 2f));
-		BuildHackingDevice(Around(Level, -157f, 2f));
+		BuildHatch(LevelScenes.NearSpawn(Level, 0f, 1.5f), LevelScenes.NearSpawn(Level, 0f, 3f));
+		BuildLightswitch(LevelScenes.NearSpawn(Level, 90f, 2f));
+		BuildBatteryInsert(LevelScenes.NearSpawn(Level, -90f, 2f));
+		BuildBattery(LevelScenes.NearSpawn(Level, 180f, 1.5f));
+		BuildElevator(LevelScenes.NearSpawn(Level, 45f, 2f));
+		BuildCargoTransport(LevelScenes.NearSpawn(Level, -45f, 2.5f));
+		BuildWallComputer(LevelScenes.NearSpawn(Level, 157f, 2f));
+		BuildHackingDevice(LevelScenes.NearSpawn(Level, -157f, 2f));
 		WatchHibernation();
 	}
 
@@ -177,8 +170,8 @@ public static class WorldObjects
 	// datagraph the helmet shows, and a media transfer zone to the left.
 	static void BuildLab()
 	{
-		BuildTerminal("LabTerminal1", "Laboratory Terminal", Around(Lab, 0f, 1.5f));
-		GameObject door = Make("LabDoor1", null, Around(Lab, 30f, 4f), typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
+		BuildTerminal("LabTerminal1", "Laboratory Terminal", LevelScenes.NearSpawn(Lab, 0f, 1.5f));
+		GameObject door = Make("LabDoor1", null, LevelScenes.NearSpawn(Lab, 30f, 4f), typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
 		Box(door, new Vector3(1.2f, 4f, 0.2f));
 		door.GetComponent<GameDataSerializable>().GUID = "lab-door-1";
 		door.GetComponent<Rigidbody>().isKinematic = true;
@@ -189,13 +182,13 @@ public static class WorldObjects
 		door.GetComponent<StandardDoor>().CloseSound.length = 1f;
 		Wake(door);
 
-		GameObject bottle = Make("WaterBottle", null, Around(Lab, 90f, 1.5f), typeof(InventoryItem), typeof(MeshRenderer));
+		GameObject bottle = Make("WaterBottle", null, LevelScenes.NearSpawn(Lab, 90f, 1.5f), typeof(InventoryItem), typeof(MeshRenderer));
 		Box(bottle, new Vector3(0.3f, 4f, 0.3f));
 		bottle.layer = LayerMask.NameToLayer("Clues");
 		bottle.GetComponent<GameDataSerializable>().GUID = "lab-water-bottle";
 		Wake(Wire(bottle));
 
-		GameObject media = Make("MediaTransferLab", null, Around(Lab, -90f, 1.5f), typeof(Activatable), typeof(MediaTransfer), typeof(GameDataSerializable));
+		GameObject media = Make("MediaTransferLab", null, LevelScenes.NearSpawn(Lab, -90f, 1.5f), typeof(Activatable), typeof(MediaTransfer), typeof(GameDataSerializable));
 		Box(media, new Vector3(0.6f, 4f, 0.6f));
 		media.GetComponent<GameDataSerializable>().GUID = "lab-media-transfer";
 		Texture2D photo = new Texture2D();

@@ -20,7 +20,7 @@ public partial class CreatureTests
 
 		// He steps to his right, into its sight: it rolls up to him and, within 5 units, says its hello out loud.
 		PlayerTests.Hold("MoveHorizontal", 1f, 6);
-		Until(voice.IsPlaying, 900);
+		GameRun.Until(voice.IsPlaying, 900);
 		Assert.InRange(toPlayer(), 3f, 5f);
 		Assert.Equal("MainQuartersRobot_h1", voice.GetDialogueAudioSource().clip.name);
 
@@ -28,7 +28,7 @@ public partial class CreatureTests
 		// him, it stays there though it still sees him.
 		GameRun.Frames(360);
 		Assert.True(toPlayer() < 5f);
-		Until(() => robot.IsCloseEnough(robot.transform.position, home), 900);
+		GameRun.Until(() => robot.IsCloseEnough(robot.transform.position, home), 900);
 		GameRun.Frames(60);
 		Vector3 rest = robot.transform.position;
 		Assert.True(robot.IsCloseEnough(rest, home));

@@ -26,7 +26,7 @@ public partial class CreatureTests
 		// the bot is stunned, the player, over 5 units off, only shaken.
 		float health = body.GetHealth();
 		GameRun.Press("SlotDown");
-		Assert.InRange(Until(() => bot.IsStunned(), 200), 60, 180);
+		Assert.InRange(GameRun.Until(() => bot.IsStunned(), 200), 60, 180);
 		Assert.True(Player.GetHeadbob().IsShaking());
 		Assert.Equal(health, body.GetHealth());
 		Assert.True(GameDataManager.GetInstance().GetData(bomb.GetComponent<GameDataSerializable>().GUID + "_did_explode", false));

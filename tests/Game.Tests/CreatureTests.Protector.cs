@@ -22,13 +22,13 @@ public partial class CreatureTests
 		// He floats right into the area through the beam: the laser trips, and the area tells the bot where he is.
 		PlayerTests.Hold("MoveHorizontal", 1f, 150);
 		Assert.True(bot.IsAttacking());
-		Until(() => bot.IsTargetingPlayer(), 120);
+		GameRun.Until(() => bot.IsTargetingPlayer(), 120);
 		Assert.True(bot.IsTargetingPlayer());
 
 		// It comes close, warns him and fires: three full hits on his head and on his torso (15 each); then
 		// the lasers are reset.
 		float head = body.GetHeadHealth(), torso = body.GetTorsoHealth();
-		Until(() => body.GetHeadHealth() < head, 1200);
+		GameRun.Until(() => body.GetHeadHealth() < head, 1200);
 		Assert.True((bot.transform.position - Player.transform.position).sqrMagnitude < 120f);
 		Assert.Equal(head - 45f, body.GetHeadHealth(), 1);
 		Assert.Equal(torso - 45f, body.GetTorsoHealth(), 1);

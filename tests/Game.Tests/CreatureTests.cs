@@ -83,17 +83,6 @@ public partial class CreatureTests
 		Assert.False(critter.navAgent.enabled);
 	}
 
-	static int Until(Func<bool> done, int max)
-	{
-		int n = 0;
-		while (!done() && n < max)
-		{
-			GameRun.Frames(1);
-			n++;
-		}
-		return n;
-	}
-
 	// How far T faces away from the player, in degrees.
 	static float OffPlayer(Transform t)
 	{
@@ -112,11 +101,11 @@ public partial class CreatureTests
 		Assert.True(OffPlayer(turret.transform) < off / 2f);
 
 		// It sees him and fires a round at him; the round reaches him and hurts him.
-		Until(() => UnityEngine.Object.FindObjectOfType<PlayerCollisionDamage>() != null, 900);
+		GameRun.Until(() => UnityEngine.Object.FindObjectOfType<PlayerCollisionDamage>() != null, 900);
 		Assert.Equal(TurretDetectionState.Firing, turret.GetTurretDetectionState());
 		GameObject round = UnityEngine.Object.FindObjectOfType<PlayerCollisionDamage>().gameObject;
 		Func<float> apart = () => Vector3.Distance(round.transform.position, Player.transform.position);
-		Until(() => apart() < 1.5f, 120);
+		GameRun.Until(() => apart() < 1.5f, 120);
 		Assert.True(apart() < 1.5f);
 		PlayerAttributes body = Player.GetPlayerAttributes();
 		float before = body.GetHealth();
@@ -153,7 +142,7 @@ public partial class CreatureTests
 		Assert.InRange(low, 0f, high - 0.1f);
 
 		// The player stands 20 units off, in its view: it heads for the spot just before him.
-		Until(() => agent.hasPath && (agent.destination - (player.position + player.forward)).magnitude < 0.01f, 300);
+		GameRun.Until(() => agent.hasPath && (agent.destination - (player.position + player.forward)).magnitude < 0.01f, 300);
 		Assert.Equal(player.position + player.forward, agent.destination);
 	}
 

@@ -21,17 +21,6 @@ public class EnvironmentTests
 		what.SendMessage("OnTriggerEnter", Player.GetPlayerCollider(), SendMessageOptions.DontRequireReceiver);
 	}
 
-	static int Until(Func<bool> done, int max)
-	{
-		int n = 0;
-		while (!done() && n < max)
-		{
-			GameRun.Frames(1);
-			n++;
-		}
-		return n;
-	}
-
 	// The largest turn about any one axis from A to B, in degrees.
 	static float Off(Vector3 a, Vector3 b)
 	{
@@ -86,7 +75,7 @@ public class EnvironmentTests
 		Assert.Equal(GravityType.Normal, Player.GetPhysicsFPSWalker().GetGravityType());
 		// What the game's ending does: the player's SceneManagerHelper loads the credits.
 		Player.GetComponent<SceneManagerHelper>().LoadLevel("Credits");
-		Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Credits", 600);
+		GameRun.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Credits", 600);
 		GameRun.Frames(10);
 		Assert.Equal(Vector3.zero, Physics.gravity);
 		Assert.Equal(GravityType.Zero, Player.GetPhysicsFPSWalker().GetGravityType());
@@ -120,7 +109,7 @@ public class EnvironmentTests
 		Assert.InRange(before - after, 6f, 7f);
 
 		// At 120 s the sky turns to an ion storm and the sand storm eases to its light look.
-		Until(() => sky.InStorm(), 4200);
+		GameRun.Until(() => sky.InStorm(), 4200);
 		Assert.Equal(sky.StormProfile, sky.SkyController.GetWeatherNumber());
 		Assert.True(Data.GetPlayerData("sky_controller_in_storm", false));
 		GameRun.Frames(300);
@@ -188,7 +177,7 @@ public class EnvironmentTests
 		Assert.False(light.enabled);
 		Assert.False(flames.enabled);
 		Assert.True(sound.volume > 0.9f);
-		Until(() => sound.volume <= 0f, 180);
+		GameRun.Until(() => sound.volume <= 0f, 180);
 		GameRun.Frames(2);
 		Assert.True(Data.GetPlayerData("put_out_storage_fire", false));
 
@@ -206,7 +195,7 @@ public class EnvironmentTests
 		GameRun.Begin("CaveMain");
 		GameMusicManager musicManager = Data.GetComponent<GameMusicManager>();
 		AudioSource music = Data.transform.Find("AudioManager_Narration_cinematicaudio").GetComponent<AudioSource>();
-		Until(() => music.isPlaying, 900);
+		GameRun.Until(() => music.isPlaying, 900);
 		Assert.Equal("CaveMainTheme", music.clip.name);
 		Assert.Equal("CaveMain", musicManager.GetCurrentCinematicTheme().ThemeSetting.LevelName);
 		// It fades in toward the theme's volume.
@@ -220,7 +209,7 @@ public class EnvironmentTests
 		GameRun.Frames(60);
 		Assert.True(Player.IsEngagedInCombat());
 		Assert.True(music.volume < start + 0.01f || music.clip != musicManager.CombatThemes[0]);
-		int n = Until(() => music.clip == musicManager.CombatThemes[0], 600);
+		int n = GameRun.Until(() => music.clip == musicManager.CombatThemes[0], 600);
 		Assert.InRange(n, 120, 600);
 		Assert.True(music.isPlaying);
 		Assert.True(music.loop);
@@ -242,7 +231,7 @@ public class EnvironmentTests
 		GameRun.Press("Interact");
 		GameRun.Frames(100);
 		GameRun.Press("Interact");
-		Assert.True(Until(() => Data.GetPlayerData("restored_storage1_power", false), 300) < 300);
-		Assert.True(Until(() => lights.GetLightState() == LightState.Illuminated, 600) < 600);
+		Assert.True(GameRun.Until(() => Data.GetPlayerData("restored_storage1_power", false), 300) < 300);
+		Assert.True(GameRun.Until(() => lights.GetLightState() == LightState.Illuminated, 600) < 600);
 	}
 }

@@ -20,6 +20,18 @@ public static class GameRun
 			EngineLoop.Step();
 	}
 
+	// Runs frames until DONE holds, MAX at the most; gives the number of frames run.
+	public static int Until(Func<bool> done, int max)
+	{
+		int n = 0;
+		while (!done() && n < max)
+		{
+			Frames(1);
+			n++;
+		}
+		return n;
+	}
+
 	// Presses NAME (a key, a Rewired action or an axis) for one frame, `after` frames from now.
 	public static void Press(string name, int after = 1)
 	{

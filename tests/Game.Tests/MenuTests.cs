@@ -45,8 +45,7 @@ public class MenuTests
 	// Runs frames until COND holds, at most MAX; says whether it came to hold.
 	public static bool Until(Func<bool> cond, int max)
 	{
-		for (int i = 0; i < max && !cond(); i++)
-			GameRun.Frames(1);
+		GameRun.Until(cond, max);
 		return cond();
 	}
 

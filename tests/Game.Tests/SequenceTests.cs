@@ -16,17 +16,6 @@ public class SequenceTests
 	static GameDataManager Data { get { return GameDataManager.GetInstance(); } }
 
 	// Runs frames until DONE holds, at most MAX; the frames run.
-	static int Until(Func<bool> done, int max)
-	{
-		int n = 0;
-		while (!done() && n < max)
-		{
-			GameRun.Frames(1);
-			n++;
-		}
-		return n;
-	}
-
 	[Fact]
 	public void CreditsPlayTheirMusicFadeEachCreditInAndOutAndMarkTheSequenceFinished()
 	{
@@ -37,17 +26,17 @@ public class SequenceTests
 		Assert.False(credits.PlaylistSpeaker.isPlaying);
 
 		// The music starts after WaitToStart (3 s), the first credit fades in two seconds later.
-		Until(() => credits.PlaylistSpeaker.isPlaying, 120);
+		GameRun.Until(() => credits.PlaylistSpeaker.isPlaying, 120);
 		Assert.Equal("CreditsTheme1", credits.PlaylistSpeaker.clip.name);
-		Until(() => text.color.a > 0.99f, 200);
+		GameRun.Until(() => text.color.a > 0.99f, 200);
 		Assert.Equal(SequenceScenes.CreditLines[0], text.text);
 
 		// A credit's written \n becomes a line break.
-		Until(() => text.text != SequenceScenes.CreditLines[0], 400);
+		GameRun.Until(() => text.text != SequenceScenes.CreditLines[0], 400);
 		Assert.Equal("Music\nby friends", text.text);
 		Assert.False(Data.HasPlayerDataValue("finished_credits_sequence"));
 
-		Until(() => text.text.StartsWith("Thank you so much"), 600);
+		GameRun.Until(() => text.text.StartsWith("Thank you so much"), 600);
 		Assert.Equal(Color.white, text.color);
 		Assert.True(Data.GetPlayerData("finished_credits_sequence", false));
 		Assert.Equal("CreditsTheme2", credits.PlaylistSpeaker.clip.name);
@@ -79,7 +68,7 @@ public class SequenceTests
 		VR_WR receiver = Find<VR_WR>("WR1");
 		VR_DB defender = Find<VR_DB>("DB1");
 		Vector3 lineStart = line.transform.position;
-		Until(() => game.ScoreText.text.StartsWith("02:00"), 200);
+		GameRun.Until(() => game.ScoreText.text.StartsWith("02:00"), 200);
 		Assert.Equal("No best performance available", game.HighScoreText.text);
 
 		// The snap: the line drives forward for BlockDuration, the receivers run their routes.
@@ -110,7 +99,7 @@ public class SequenceTests
 		Assert.Contains("1 of 2 COMPs", game.ScoreText.text);
 
 		// Time runs out: the whistle, the final score, and the performance kept as the best.
-		Until(() => !game.IsPlaying(), 7200);
+		GameRun.Until(() => !game.IsPlaying(), 7200);
 		GameRun.Frames(120);
 		Assert.Contains("Press [<color=orange>Tab</color>] to play again", game.ScoreText.text);
 		Assert.Equal(2, Data.GetPlayerData("vr1_hs_attempts", 0));
@@ -144,7 +133,7 @@ public class SequenceTests
 			Throw();
 			Vector3 pole = nines.Flags[i].position;
 			Lands(ball, new Vector3(pole.x + 2f, -0.5f, pole.z));
-			Until(() => nines.Flags[i].GetComponentInChildren<UnityEngine.UI.Text>().text != "", 60);
+			GameRun.Until(() => nines.Flags[i].GetComponentInChildren<UnityEngine.UI.Text>().text != "", 60);
 			Assert.Equal("2.00", nines.Flags[i].GetComponentInChildren<UnityEngine.UI.Text>().text);
 			if (i < 8)
 			{
@@ -178,16 +167,16 @@ public class SequenceTests
 
 		// He rings the bell at the door before him.
 		GameRun.Press("Interact");
-		Until(() => dream.OniMaskDecalTransform.gameObject.activeSelf, 200);
+		GameRun.Until(() => dream.OniMaskDecalTransform.gameObject.activeSelf, 200);
 		Assert.True(Data.GetPlayerData("finished_dream", false));
 		GameRun.Frames(90);
 		Assert.Equal(1f, RenderSettings.skybox.GetFloat("_Blend"));
 		Rigidbody thing = GameObject.Find("FloatingThing1").GetComponent<Rigidbody>();
 		Assert.True(thing.velocity.y > 0f);
-		Until(() => dream.RocketShip.gameObject.activeSelf, 120);
+		GameRun.Until(() => dream.RocketShip.gameObject.activeSelf, 120);
 
 		// Black, the health restored, and back to the level he came from.
-		Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Dream", 900);
+		GameRun.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Dream", 900);
 		Assert.Equal("LandingSite", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.True(Data.GetPlayerData("handled_dream", false));
 		Assert.Equal(100f, Player.GetPlayerAttributes().GetHeadHealth());
@@ -240,16 +229,16 @@ public class SequenceTests
 		// He presses the button on the wall to his left.
 		PlayerTests.Face(-90f);
 		GameRun.Press("Interact");
-		Until(() => body.enabled, 300);
+		GameRun.Until(() => body.enabled, 300);
 		Assert.True(light.enabled);
 		Assert.True(attributes.GetRadiation() > radiation);
 		Assert.False(Data.HasPlayerDataValue("saw_storage_apparition"));
 
 		// After ShowApparitionDuration (3.75 s) she is gone, and stays gone.
-		int shown = Until(() => !body.enabled, 600);
+		int shown = GameRun.Until(() => !body.enabled, 600);
 		Assert.InRange(shown, 220, 260);
 		Assert.False(light.enabled);
-		Until(() => Data.HasPlayerDataValue("saw_storage_apparition"), 300);
+		GameRun.Until(() => Data.HasPlayerDataValue("saw_storage_apparition"), 300);
 		Assert.True(Data.GetData(GameObject.Find("Apparition1"), false));
 		GameRun.Frames(120);
 		Assert.False(body.enabled);
