@@ -82,6 +82,14 @@ public static class LevelScenes
 		levelGo.SetActive(true);
 	}
 
+	// The level's ground (its terrain or floor): under every spawn point and what stands around them; its top at y 1,
+	// where the player (standing at y 2) has his feet.
+	public static Bounds GroundBounds(string level)
+	{
+		Vector3 spawn = SpawnPosition(level, "SpawnPointIntroduction");
+		return new Bounds(new Vector3(spawn.x, 0.5f, 45f), new Vector3(80f, 1f, 170f));
+	}
+
 	// Where an object stands: DISTANCE away from SpawnPointIntroduction, DEGREES clockwise from +z.
 	public static Vector3 NearSpawn(string level, float degrees, float distance)
 	{
