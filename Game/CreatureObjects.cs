@@ -22,6 +22,7 @@ public static partial class CreatureObjects
 		RegisterProtector();
 		RegisterCompanion();
 		RegisterEmp();
+		RegisterNavigation();
 	}
 
 	// An explosive charge (NXT3): armed by the player (its fuse lit), it goes off 2 s after it lands
@@ -244,6 +245,8 @@ public static partial class CreatureObjects
 		Child(engine, "SmokeTrail", typeof(ParticleSystem));
 		Child(Child(go.transform, "LightningEmitter", typeof(ParticleSystem)), "LightningEmitterLight", typeof(Light));
 		Child(Child(go.transform, "Laser Housing"), "Laser", typeof(ParticleSystem));
+		// Its agent holds it a unit above the ground, where it is placed.
+		go.GetComponent<NavMeshAgent>().baseOffset = 1f;
 		SecurityBotOnNavMesh bot = go.GetComponent<SecurityBotOnNavMesh>();
 		// It bobs half a unit up and down every two seconds.
 		bot.FlyingHoverAltitudeCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 0.5f), new Keyframe(2f, 0f));
@@ -275,6 +278,8 @@ public static partial class CreatureObjects
 		go.transform.Find("LowestPoint").localPosition = Vector3.down * 0.5f;
 		EnemyCritterOnNavMesh c = go.GetComponent<EnemyCritterOnNavMesh>();
 		c.navAgent = go.GetComponent<NavMeshAgent>();
+		// Its agent holds it a unit above the ground, where it is placed.
+		c.navAgent.baseOffset = 1f;
 		c.navAgentTransform = go.transform;
 		// It patrols only while the player is within 60 units; farther off it waits.
 		c.IdlePatrolDistance = 60f;

@@ -193,7 +193,7 @@ public class CompanionBotOnNavMesh : MonoBehaviour
   public virtual void SetFollowPlayer(bool follow)
   {
     FollowPlayer = follow;
-    gameDataManager.GetData(gameDataSerializable.GUID + "_follow_player", follow);
+    gameDataManager.SetData(gameDataSerializable.GUID + "_follow_player", follow);
   }
 
   public virtual void SetDead()

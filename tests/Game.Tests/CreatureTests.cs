@@ -56,10 +56,10 @@ public partial class CreatureTests
 		PlayerAttributes body = Player.GetPlayerAttributes();
 		Assert.False(critter.navAgent.hasPath);
 
-		// Far off it waits; the flames turn it on the player, and it charges at him.
+		// Far off it waits; the flames turn it on the player, and it charges at him (the ground under him).
 		FlamesReach(critter.gameObject);
 		GameRun.Frames(30);
-		Assert.Equal(player.position, critter.navAgent.destination);
+		Assert.Equal(player.position + Vector3.down, critter.navAgent.destination);
 
 		// It reaches him and bites.
 		float before = body.GetHealth();
@@ -128,22 +128,24 @@ public partial class CreatureTests
 		UnityEngine.AI.NavMeshAgent agent = bot.GetComponent<UnityEngine.AI.NavMeshAgent>();
 		Transform player = Player.transform;
 
-		// It hovers: its height follows FlyingHoverAltitudeCurve (0, up 0.5 at 1 s, back to 0 at 2 s), eased.
-		// (Over two of its 2 s rounds, once it has settled.)
+		// It hovers: its height over where it is placed follows FlyingHoverAltitudeCurve (0, up 0.5 at 1 s, back
+		// to 0 at 2 s), eased. (Over two of its 2 s rounds, once it has settled.)
+		float placed = bot.transform.position.y;
 		GameRun.Frames(240);
 		float high = 0f, low = 1f;
 		for (int f = 0; f < 240; f++)
 		{
 			GameRun.Frames(1);
-			high = Mathf.Max(high, agent.baseOffset);
-			low = Mathf.Min(low, agent.baseOffset);
+			high = Mathf.Max(high, bot.transform.position.y - placed);
+			low = Mathf.Min(low, bot.transform.position.y - placed);
 		}
 		Assert.InRange(high, 0.15f, 0.5f);
 		Assert.InRange(low, 0f, high - 0.1f);
 
-		// The player stands 20 units off, in its view: it heads for the spot just before him.
-		GameRun.Until(() => agent.hasPath && (agent.destination - (player.position + player.forward)).magnitude < 0.01f, 300);
-		Assert.Equal(player.position + player.forward, agent.destination);
+		// The player stands 20 units off, in its view: it heads for the spot just before him (on the ground).
+		Vector3 before = player.position + player.forward + Vector3.down;
+		GameRun.Until(() => agent.hasPath && (agent.destination - before).magnitude < 0.01f, 300);
+		Assert.Equal(before, agent.destination);
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AudioSource and AudioClip: a source holds its clip and settings; Play marks it playing until Stop (or until a clip of known length has run out); nothing is heard.
+// Stand-in for Unity's UnityEngine.AudioSource and AudioClip: a source holds its clip and settings; Play marks it playing until Stop or, unless it loops, until its clip's length has passed (a blank placeholder's, of one second; one of length 0 ends at once); nothing is heard.
 using System;
 using UnityEngine.Audio;
 
@@ -8,8 +8,8 @@ namespace UnityEngine
     {
         public AudioClip() { }
 
-        // Seconds of sound; a blank placeholder has none.
-        public float length { get; set; }
+        // Seconds of sound; a blank placeholder lasts one.
+        public float length { get; set; } = 1f;
         public int samples { get; set; }
         public int frequency { get; set; } = 44100;
     }
@@ -45,7 +45,7 @@ namespace UnityEngine
         {
             get
             {
-                if (m_Playing && !loop && ClipLength > 0f && m_Time + Elapsed >= ClipLength)
+                if (m_Playing && !loop && m_Time + Elapsed >= ClipLength)
                 {
                     m_Playing = false;
                     m_Time = 0f;
