@@ -17,7 +17,7 @@ public static partial class CreatureObjects
 	// him from it while he stands at the spawn point; a step to his right brings him into its sight.
 	static void BuildCompanion()
 	{
-		CompanionRobot robot = Companion("CompanionRobot1", NearSpawn(CompanionLevel, 8f, -6f));
+		CompanionRobot robot = Companion("CompanionRobot1", NearSpawnXZ(CompanionLevel, 8f, -6f));
 		Watch.Add("CompanionRobot1", () => Describe(robot));
 	}
 

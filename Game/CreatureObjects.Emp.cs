@@ -15,10 +15,10 @@ public static partial class CreatureObjects
 	// by, hurt). The bomb finds a robot's Health through the robot's Cullee.
 	static void BuildEmp()
 	{
-		GameObject bot = SecurityBot("SecurityBot2", NearSpawn("Lab1", 0f, -9f)).gameObject;
+		GameObject bot = SecurityBot("SecurityBot2", NearSpawnXZ("Lab1", 0f, -9f)).gameObject;
 		bot.AddComponent<Cullee>();
 		Health health = bot.GetComponent<Health>();
-		EMPBombTrigger bomb = EmpBomb("EMPBomb1", NearSpawn("Lab1", 0f, -1.5f));
+		EMPBombTrigger bomb = EmpBomb("EMPBomb1", NearSpawnXZ("Lab1", 0f, -1.5f));
 		string guid = bomb.GetComponent<GameDataSerializable>().GUID;
 		Watch.Add("EMPBomb1", () =>
 		{
@@ -48,7 +48,6 @@ public static partial class CreatureObjects
 		shield.GetComponent<Light>().enabled = false;
 		Child(shield, "Shield");
 		Wire(go);
-		go.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
 		go.SetActive(true);
 		return go.GetComponent<EMPBombTrigger>();
 	}

@@ -20,24 +20,24 @@ public static partial class CreatureObjects
 	static void BuildProtectorArea()
 	{
 		GameObject area = Scenes.Make("ProtectorBotArea1", null, typeof(BoxCollider), typeof(MonitorPlayerTrigger));
-		area.transform.position = NearSpawn(ProtectorLevel, 14f, 0f);
+		area.transform.position = NearSpawnXZ(ProtectorLevel, 14f, 0f);
 		area.GetComponent<BoxCollider>().isTrigger = true;
 		area.GetComponent<BoxCollider>().size = new Vector3(16f, 8f, 16f);
 		area.SetActive(true);
 		GameObject floor = Scenes.Make("ProtectorBotAreaFloor", null, typeof(BoxCollider));
-		floor.transform.position = NearSpawn(ProtectorLevel, 14f, 0f) + Vector3.down * 4.5f;
+		floor.transform.position = NearSpawnXZ(ProtectorLevel, 14f, 0f) + Vector3.down * 4.5f;
 		floor.GetComponent<BoxCollider>().size = new Vector3(16f, 1f, 16f);
 		floor.SetActive(true);
 
 		// The beam runs across the way in, 9 units to the right of the spawn point.
-		CautionLaser one = CautionLaser("CautionLaser1", NearSpawn(ProtectorLevel, 9f, -4f));
-		CautionLaser two = CautionLaser("CautionLaser2", NearSpawn(ProtectorLevel, 9f, 4f));
+		CautionLaser one = CautionLaser("CautionLaser1", NearSpawnXZ(ProtectorLevel, 9f, -4f));
+		CautionLaser two = CautionLaser("CautionLaser2", NearSpawnXZ(ProtectorLevel, 9f, 4f));
 		one.TargetCautionLaser = two.transform;
 		two.TargetCautionLaser = one.transform;
 		one.gameObject.SetActive(true);
 		two.gameObject.SetActive(true);
 
-		ProtectorBot bot = ProtectorBot("ProtectorBot1", NearSpawn(ProtectorLevel, 18f, 5f), area.GetComponent<BoxCollider>(), new[] { one, two });
+		ProtectorBot bot = ProtectorBot("ProtectorBot1", NearSpawnXZ(ProtectorLevel, 18f, 5f), area.GetComponent<BoxCollider>(), new[] { one, two });
 		LightningBolt bolt = bot.GetComponentInChildren<LightningBolt>();
 		Watch.Add("ProtectorBot1", () =>
 		{

@@ -39,7 +39,6 @@ public static partial class CreatureObjects
 		Child(go.transform, "FuseLight", typeof(Light));
 		Child(go.transform, "HealthDamageTypeNXT3Explosion", typeof(ParticleSystem));
 		Wire(go);
-		go.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
 		Explosive e = go.GetComponent<Explosive>();
 		e.DeadGO = null;
 		go.SetActive(true);
@@ -50,10 +49,10 @@ public static partial class CreatureObjects
 	// hurt him, a fire extinguisher's cold spray puts it out, a flamethrower's flames light it again).
 	static void BuildStorage()
 	{
-		Explosive charge = ExplosiveCharge("nxt3explosive1", NearSpawn("Storage1", 0f, 2f));
+		Explosive charge = ExplosiveCharge("nxt3explosive1", NearSpawnXZ("Storage1", 0f, 2f));
 		Watch.Add("nxt3explosive1", () => charge.IsPlayerActivated() ? "armed" : "safe");
 		GameObject root = Scenes.Make("Fire1", null, typeof(AudioSource), typeof(Cullee));
-		root.transform.position = NearSpawn("Storage1", 0f, 8f);
+		root.transform.position = NearSpawnXZ("Storage1", 0f, 8f);
 		GameObject core = Scenes.Make("Core", root.transform, typeof(ParticleSystem), typeof(BoxCollider), typeof(TriggerDamageZone));
 		core.GetComponent<BoxCollider>().isTrigger = true;
 		core.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
@@ -67,24 +66,17 @@ public static partial class CreatureObjects
 		GameObject fire = Scenes.Make("InteractiveFire", root.transform, typeof(GameDataSerializable), typeof(InteractiveFire));
 		fire.GetComponent<GameDataSerializable>().GUID = "storage1-fire-1";
 		fire.GetComponent<InteractiveFire>().StopBurningPDK = "put_out_storage_fire";
-		foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
-			if (t != root.transform)
-			{
-				Wire(t.gameObject);
-				t.gameObject.SetActive(true);
-			}
-		Wire(root);
-		root.SetActive(true);
+		Scenes.Wake(Wire(root));
 		AudioSource sound = root.GetComponent<AudioSource>();
 		Watch.Add("Fire1", () => root.transform.Find("Light").GetComponent<Light>().enabled ? (sound.volume >= 1f ? "burning" : "flaring up") : (sound.volume > 0f ? "dying down" : "out"));
 
 		// On the player's right, a terminal that brings back the level's power (its menu item activates the
 		// level's power trigger): the level loses its power as it starts, and its lights go dark till then.
 		// Turned to face him (where the player's camera goes when he focusses on it comes round with it).
-		WorldObjects.BuildTerminal("StorageTerminal1", "Storage Terminal", NearSpawn("Storage1", 2f, 0f)).transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-		GameObject power = WorldObjects.Make("TriggerLevelPower1", null, NearSpawn("Storage1", 0f, -30f), typeof(Activatable), typeof(TriggerLevelPower));
+		WorldObjects.BuildTerminal("StorageTerminal1", "Storage Terminal", NearSpawnXZ("Storage1", 2f, 0f)).transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		GameObject power = WorldObjects.Make("TriggerLevelPower1", null, NearSpawnXZ("Storage1", 0f, -30f), typeof(Activatable), typeof(TriggerLevelPower));
 		power.GetComponent<TriggerLevelPower>().RestoredPowerPDK = "restored_storage1_power";
-		WorldObjects.Wake(WorldObjects.Wire(power));
+		Scenes.Wake(WorldObjects.Wire(power));
 	}
 
 	// The outdoor sand storm of the surface levels: its ground dust and the storm's own particles; it
@@ -106,8 +98,9 @@ public static partial class CreatureObjects
 		});
 	}
 
-	// Near where the level puts the player when it is started on its own: X units to the right, Z ahead.
-	static Vector3 NearSpawn(string level, float x, float z)
+	// Near where the level puts the player when it is started on its own: X units to the right, Z ahead
+	// (LevelScenes.NearSpawn places by a bearing and a distance).
+	static Vector3 NearSpawnXZ(string level, float x, float z)
 	{
 		return LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(x, 0f, z);
 	}
@@ -116,12 +109,12 @@ public static partial class CreatureObjects
 	{
 		Navigation();
 		Transform critters = new GameObject("Critters").transform;
-		EnemyCritterOnNavMesh critter = Critter("Critter1", critters, NearSpawn("CaveMain", 0f, 90f));
+		EnemyCritterOnNavMesh critter = Critter("Critter1", critters, NearSpawnXZ("CaveMain", 0f, 90f));
 		Watch.Add("Critter1", () => Describe(critter));
-		EnemyCritterOnNavMesh second = Critter("Critter2", critters, NearSpawn("CaveMain", -30f, 95f));
+		EnemyCritterOnNavMesh second = Critter("Critter2", critters, NearSpawnXZ("CaveMain", -30f, 95f));
 		Watch.Add("Critter2", () => Describe(second));
 
-		MiningDroidTurret turret = Turret("MiningDroidTurret1", NearSpawn("CaveMain", 10f, 40f));
+		MiningDroidTurret turret = Turret("MiningDroidTurret1", NearSpawnXZ("CaveMain", 10f, 40f));
 		Watch.Add("MiningDroidTurret1", () => turret.GetTurretDetectionState() + ", " + Bearing(turret.transform) + " degrees off the player");
 		Watch.Add("MiningDroidTurret1 rounds", Rounds);
 	}
@@ -204,7 +197,7 @@ public static partial class CreatureObjects
 		quakeGo.SetActive(true);
 
 		GameObject trigger = Scenes.Make("EarthquakeTrigger1", null, typeof(BoxCollider), typeof(GameDataSerializable), typeof(EarthquakeTrigger));
-		trigger.transform.position = NearSpawn("Lab1", 0f, 10f);
+		trigger.transform.position = NearSpawnXZ("Lab1", 0f, 10f);
 		trigger.GetComponent<BoxCollider>().isTrigger = true;
 		trigger.GetComponent<BoxCollider>().size = new Vector3(6f, 4f, 2f);
 		trigger.GetComponent<GameDataSerializable>().GUID = "lab1-earthquake-trigger-1";
@@ -217,7 +210,7 @@ public static partial class CreatureObjects
 		Watch.Add("Earthquake", () => quake.IsShaking() ? "the ground shakes" : "still");
 
 		Navigation();
-		SecurityBotOnNavMesh bot = SecurityBot("SecurityBot1", NearSpawn("Lab1", 5f, 20f));
+		SecurityBotOnNavMesh bot = SecurityBot("SecurityBot1", NearSpawnXZ("Lab1", 5f, 20f));
 		Watch.Add("SecurityBot1", () => bot.IsTargetingPlayer() ? "targeting the player" :
 			bot.GetComponent<NavMeshAgent>().hasPath && (bot.GetComponent<NavMeshAgent>().destination - GameObject.FindWithTag("Player").transform.position).magnitude < 1.5f ? "coming to the player" : "on its rounds");
 	}
@@ -287,19 +280,18 @@ public static partial class CreatureObjects
 		return c;
 	}
 
-	// Blank engine objects for each script's references, a one-second sound in each empty list of
-	// sounds the script picks from, and no sound that plays on awake.
-	public static void Wire(GameObject go)
+	// Scenes.Wire, with a sound in each empty list of sounds the script picks from (Scenes.FillSounds), and
+	// each blank sound one second long.
+	public static GameObject Wire(GameObject go)
 	{
+		Scenes.Wire(go);
 		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(true))
 		{
-			Scenes.Wire(mb);
+			Scenes.FillSounds(mb);
 			for (Type t = mb.GetType(); t != null && t.Assembly == typeof(Scenes).Assembly; t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
-					if (f.FieldType == typeof(AudioClip[]) && (f.GetValue(mb) == null || ((AudioClip[])f.GetValue(mb)).Length == 0))
-						f.SetValue(mb, new AudioClip[] { new AudioClip() });
 					if (f.FieldType == typeof(AudioClip[]))
 						foreach (AudioClip c in (AudioClip[])f.GetValue(mb))
 							Sound(c, f.Name);
@@ -308,8 +300,7 @@ public static partial class CreatureObjects
 				}
 			}
 		}
-		foreach (AudioSource a in go.GetComponentsInChildren<AudioSource>(true))
-			a.playOnAwake = false;
+		return go;
 	}
 
 	static void Sound(AudioClip c, string name)
@@ -325,59 +316,5 @@ public static partial class CreatureObjects
 	static void Navigation()
 	{
 		Scenes.Make("NavigationMeshManager", null, typeof(NavigationMeshManager)).SetActive(true);
-	}
-}
-
-// Writes a line to the output whenever what it watches changes, so a run shows how the game's objects go.
-public class Watch : MonoBehaviour
-{
-	public string Label;
-	public Func<string> Read;
-	string last;
-
-	public static Watch Add(string label, Func<string> read)
-	{
-		Watch w = new GameObject("Watch " + label).AddComponent<Watch>();
-		w.Label = label;
-		w.Read = read;
-		return w;
-	}
-
-	void LateUpdate()
-	{
-		string now;
-		try
-		{
-			now = Read();
-		}
-		catch (Exception e)
-		{
-			now = e.GetType().Name;
-		}
-		if (now != last)
-		{
-			last = now;
-			Debug.Log(Label + ": " + now);
-		}
-	}
-}
-
-// Runs an action when the scene's objects wake, in the order they were made.
-public class Later : MonoBehaviour
-{
-	public Action Do;
-
-	public static void Run(Action a)
-	{
-		GameObject go = new GameObject("Later");
-		go.SetActive(false);
-		go.AddComponent<Later>().Do = a;
-		go.SetActive(true);
-	}
-
-	void Awake()
-	{
-		if (Do != null)
-			Do();
 	}
 }

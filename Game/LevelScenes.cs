@@ -48,7 +48,7 @@ public static class LevelScenes
 			SpawnPoint(level, "SpawnPointTerminalRecoveryUnit");
 
 		GameObject culling = Scenes.Make("CullingManager", null, typeof(CullingManager), typeof(ShadowRenderManager));
-		Wake(culling);
+		Scenes.Wake(Scenes.Wire(culling));
 		Watch.Add("Lights", () => culling.GetComponent<ShadowRenderManager>().GetLightState().ToString());
 
 		BuildResources(SpawnPosition(level, "SpawnPointIntroduction"));
@@ -76,7 +76,7 @@ public static class LevelScenes
 			zone.Answer = new string[8];
 			zone.AnswerOptions = new string[] { "A", "B", "C", "D", "E", "F" };
 			((Lab1)levelScript).PlayerEdnaDialogue = zone;
-			Wake(edna);
+			Scenes.Wake(Scenes.Wire(edna));
 		}
 		Scenes.Wire(levelScript);
 		levelGo.SetActive(true);
@@ -106,15 +106,6 @@ public static class LevelScenes
 		return go;
 	}
 
-	static void Wake(GameObject go)
-	{
-		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(true))
-			Scenes.Wire(mb);
-		foreach (AudioSource a in go.GetComponentsInChildren<AudioSource>(true))
-			a.playOnAwake = false;
-		go.SetActive(true);
-	}
-
 	// The level's resources, which ResourceManager finds by name: its water tower and battery pack, and
 	// the handles (with their dials) that move water and energy between levels; away behind the spawn point.
 	// What every playable scene holds: its water and energy, which ResourceManager finds by name, in a row
@@ -123,21 +114,21 @@ public static class LevelScenes
 	{
 		GameObject water = Scenes.Make("WaterTower1", null, typeof(WaterResource));
 		water.transform.position = spawn + new Vector3(0f, 0f, -20f);
-		Wake(water);
+		Scenes.Wake(Scenes.Wire(water));
 		GameObject battery = Scenes.Make("BatteryPack1", null, typeof(BatteryCells));
 		battery.transform.position = spawn + new Vector3(0f, 0f, -21f);
-		Wake(battery);
+		Scenes.Wake(Scenes.Wire(battery));
 
 		GameObject waterDial = Usable("WaterTransferDial", spawn + new Vector3(0f, 0f, -22f), typeof(WaterTransferDial));
 		GameObject waterHandle = Usable("WaterTransferHandle", spawn + new Vector3(0f, 0f, -23f), typeof(WaterTransferHandle));
 		waterHandle.GetComponent<WaterTransferHandle>().WaterDial = waterDial.GetComponent<WaterTransferDial>();
-		Wake(waterDial);
-		Wake(waterHandle);
+		Scenes.Wake(Scenes.Wire(waterDial));
+		Scenes.Wake(Scenes.Wire(waterHandle));
 		GameObject energyDial = Usable("EnergyTransferDial", spawn + new Vector3(0f, 0f, -24f), typeof(EnergyTransferDial));
 		GameObject energyHandle = Usable("EnergyTransferHandle", spawn + new Vector3(0f, 0f, -25f), typeof(EnergyTransferHandle));
 		energyHandle.GetComponent<EnergyTransferHandle>().EnergyDial = energyDial.GetComponent<EnergyTransferDial>();
-		Wake(energyDial);
-		Wake(energyHandle);
+		Scenes.Wake(Scenes.Wire(energyDial));
+		Scenes.Wake(Scenes.Wire(energyHandle));
 	}
 
 	// The managers and the player (when the scene is started on its own) that LoadPlayerTest makes;
@@ -160,8 +151,8 @@ public static class LevelScenes
 		console.GetComponent<GameDataSerializable>().GUID = level + "-save-game-console";
 		GameObject screen = Scenes.Make("Screen", console.transform, typeof(TextMeshProUGUI));
 		screen.SetActive(true);
-		Wake(console);
-		TextEcho.Watch(screen.GetComponent<TextMeshProUGUI>(), "SaveConsole");
+		Scenes.Wake(Scenes.Wire(console));
+		Watch.Shown(screen.GetComponent<TextMeshProUGUI>(), "SaveConsole");
 	}
 
 	// The way out: activated, then activated again within 4 s, it loads the next level.
@@ -171,13 +162,11 @@ public static class LevelScenes
 		SceneHandler handler = exit.GetComponent<SceneHandler>();
 		handler.SceneName = next;
 		handler.RequireAccess = false;
-		Wake(exit);
+		Scenes.Wake(Scenes.Wire(exit));
 	}
 
 	static void SpawnPoint(string level, string name)
 	{
-		GameObject sp = new GameObject(name);
-		sp.tag = "SpawnPoint";
-		sp.transform.position = SpawnPosition(level, name);
+		Scenes.SpawnPoint(name, SpawnPosition(level, name));
 	}
 }

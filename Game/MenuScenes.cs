@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using Rewired;
 using Rewired.UI.ControlMapper;
 using TMPro;
@@ -83,19 +82,6 @@ public static class MenuScenes
 		return ((GameObject)Resources.Load(path, typeof(GameObject))).transform;
 	}
 
-	// Wires the object's components and wakes it. The scene's audio sources don't play on awake
-	// (AudioManager reports those that do).
-	static GameObject Active(GameObject go)
-	{
-		foreach (Component c in go.GetComponents(typeof(Component)))
-			if (!(c is Transform))
-				Scenes.Wire(c);
-		foreach (AudioSource a in go.GetComponentsInChildren<AudioSource>(true))
-			a.playOnAwake = false;
-		go.SetActive(true);
-		return go;
-	}
-
 	// GameDataMgr: the game's data and the managers found on it by tag or through GameDataManager.
 	static GameObject BuildGameDataMgr()
 	{
@@ -117,9 +103,9 @@ public static class MenuScenes
 		music.AlternateThemes = new AudioClip[] { new AudioClip() };
 		music.CombatThemes = new AudioClip[] { new AudioClip() };
 		GameObject canvas = Scenes.Make("Canvas", root.transform, typeof(Canvas));
-		Active(Scenes.Make("FullScreenColorImage", canvas.transform, typeof(Image)));
-		Active(canvas);
-		return Active(root);
+		Scenes.Wake(Scenes.Wire(Scenes.Make("FullScreenColorImage", canvas.transform, typeof(Image))));
+		Scenes.Wake(Scenes.Wire(canvas));
+		return Scenes.Wake(Scenes.Wire(root));
 	}
 
 	static GameObject BuildPlayerDataMgr()
@@ -127,19 +113,19 @@ public static class MenuScenes
 		GameObject root = Scenes.Make("PlayerDataMgr", null, typeof(RoboticVoice), typeof(ResourceManager),
 			typeof(NarrativePlayerDataKeyManager), typeof(GameStats), typeof(HealthDamageParticleManager));
 		root.tag = "PlayerDataManager";
-		return Active(root);
+		return Scenes.Wake(Scenes.Wire(root));
 	}
 
 	static GameObject BuildRewiredInputMgr()
 	{
 		GameObject root = Scenes.Make("RewiredInputMgr", null, typeof(InputManager), typeof(InputHandler));
 		root.tag = "RewiredInputManager";
-		return Active(root);
+		return Scenes.Wake(Scenes.Wire(root));
 	}
 
 	static GameObject BuildControlMapper()
 	{
-		return Active(Scenes.Make("ControlMapper", null, typeof(ControlMapper)));
+		return Scenes.Wake(Scenes.Wire(Scenes.Make("ControlMapper", null, typeof(ControlMapper))));
 	}
 
 	static GameObject BuildSettingsTablet()
@@ -149,8 +135,8 @@ public static class MenuScenes
 		tablet.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.05f);
 		GameObject screen = Scenes.Make("ScreenText", tablet.transform, typeof(TextMeshPro));
 		tablet.GetComponent<ComputerInterface>().ScreenText = screen.GetComponent<TextMeshPro>();
-		Active(screen);
-		return Active(tablet);
+		Scenes.Wake(Scenes.Wire(screen));
+		return Scenes.Wake(Scenes.Wire(tablet));
 	}
 
 	// The main menu: MainMenu with the camera, the options tablet and the prefabs it instantiates.
@@ -160,9 +146,7 @@ public static class MenuScenes
 		MainMenu menu = menuGo.GetComponent<MainMenu>();
 
 		// Where the player waits while the menu shows; the player's parts find the CullingManager.
-		GameObject spawn = new GameObject("SpawnPointIntroduction");
-		spawn.tag = "SpawnPoint";
-		menu.PlayerSpawn = spawn.transform;
+		menu.PlayerSpawn = Scenes.SpawnPoint("SpawnPointIntroduction", Vector3.zero);
 		GameObject culling = Scenes.Make("CullingManager", null, typeof(CullingManager));
 		// TimeUtility records the time scale the scene starts with, which the player's menus restore.
 		GameObject time = Scenes.Make("TimeUtility", null, typeof(TimeUtility));
@@ -203,8 +187,8 @@ public static class MenuScenes
 		subtitle.transform.SetParent(menuGo.transform, false);
 		menu.SubtitleText = subtitle.AddComponent<TextMeshProUGUI>();
 		Scenes.Wire(menu);
-		TextEcho.Watch(menu.MenuText, "Menu");
-		TextEcho.Watch(menu.SubtitleText, "Subtitle");
+		Watch.Shown(menu.MenuText, "Menu");
+		Watch.Shown(menu.SubtitleText, "Subtitle");
 		foreach (AudioSource a in menuGo.GetComponentsInChildren<AudioSource>(true))
 		{
 			a.playOnAwake = false;
@@ -218,17 +202,17 @@ public static class MenuScenes
 		time.SetActive(true);
 		menuGo.SetActive(true);
 		culling.SetActive(true);
-		Active(light);
-		Active(camera);
-		Active(splash);
-		Active(audio);
-		Active(sebastian);
-		Active(tablet);
+		Scenes.Wake(Scenes.Wire(light));
+		Scenes.Wake(Scenes.Wire(camera));
+		Scenes.Wake(Scenes.Wire(splash));
+		Scenes.Wake(Scenes.Wire(audio));
+		Scenes.Wake(Scenes.Wire(sebastian));
+		Scenes.Wake(Scenes.Wire(tablet));
 		MainQuartersRemote(Vector3.zero);
-		TextEcho.Watch(tablet.GetComponent<ComputerInterface>().ScreenText, "Tablet");
+		Watch.Shown(tablet.GetComponent<ComputerInterface>().ScreenText, "Tablet");
 		// The key binding screen (Rewired's ControlMapper, made by MainMenu.Awake) as it opens and closes.
 		bool opened = false;
-		TextEcho.Watch(menuGo, "KeyBinding", () =>
+		Watch.Shown(menuGo, "KeyBinding", () =>
 		{
 			ControlMapper mapper = UnityEngine.Object.FindObjectOfType<ControlMapper>();
 			opened |= mapper != null && mapper.isOpen;
@@ -262,43 +246,10 @@ public static class MenuScenes
 		restart.PlayerDataMgr = Prefab(PlayerDataMgrPrefab);
 		restart.RewiredInputMgr = Prefab(RewiredInputMgrPrefab);
 		// The player EscapeLoadGame makes waits at its spawn point, and its parts find the CullingManager.
-		GameObject spawn = new GameObject("PlayerSpawn");
-		spawn.tag = "SpawnPoint";
-		restart.PlayerSpawn = spawn.transform;
+		restart.PlayerSpawn = Scenes.SpawnPoint("PlayerSpawn", Vector3.zero);
 		Scenes.Make("CullingManager", null, typeof(CullingManager)).SetActive(true);
 		go.SetActive(true);
 		if (escapeLoadGame)
 			MainQuartersRemote(Vector3.zero);
-	}
-}
-
-// Plays the screen's part for a run: writes a text to the output each time it changes (rich-text
-// tags taken out), so what the menus show can be read from the log.
-public class TextEcho : MonoBehaviour
-{
-	public Func<string> Read;
-	public string Label;
-	string last;
-
-	public static void Watch(TMP_Text text, string label)
-	{
-		Watch(text.gameObject, label, () => text.enabled && text.gameObject.activeInHierarchy ? text.text : null);
-	}
-
-	public static void Watch(GameObject host, string label, Func<string> read)
-	{
-		TextEcho echo = host.AddComponent<TextEcho>();
-		echo.Read = read;
-		echo.Label = label;
-	}
-
-	public void LateUpdate()
-	{
-		string now = Read();
-		if (now == last)
-			return;
-		last = now;
-		if (!string.IsNullOrEmpty(now))
-			Debug.Log("[" + Label + "] " + Regex.Replace(Regex.Replace(Regex.Replace(now, "<[^>]*>", ""), "[ \\t]+", " ").Trim(), " ?\n ?", " | "));
 	}
 }

@@ -62,12 +62,6 @@ public static class PlayerPrefab
 
 	public static readonly float[] ItemDegrees = { 0f, 30f, -30f, 60f, -60f, 90f, -90f, 110f };
 
-	public static Vector3 ItemPosition(string level, int i)
-	{
-		float r = ItemDegrees[i] * Mathf.Deg2Rad;
-		return LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * 2f;
-	}
-
 	static void PlaceItems(string level, string[] names)
 	{
 		Watch.Add("Player", DescribePlayer);
@@ -77,7 +71,7 @@ public static class PlayerPrefab
 		{
 			ItemPrefab item = items.Find(p => p.Name == names[i]);
 			GameObject go = MakeItem(item);
-			go.transform.position = ItemPosition(level, i);
+			go.transform.position = LevelScenes.NearSpawn(level, ItemDegrees[i], 2f);
 			go.GetComponent<GameDataSerializable>().GUID = level.ToLower() + "-" + item.Name.ToLower();
 			go.SetActive(true);
 		}
@@ -171,8 +165,7 @@ public static class PlayerPrefab
 		go.GetComponent<Ladder>().LadderClimbSpeed = 6f;
 		Node(go.transform, "BottomPosition").transform.localPosition = new Vector3(0f, 0f, 0.6f);
 		Node(go.transform, "TopPosition").transform.localPosition = new Vector3(0f, 4f, 0.6f);
-		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-			Scenes.Wire(mb);
+		Scenes.Wire(go);
 		go.SetActive(true);
 	}
 
@@ -505,13 +498,6 @@ public static class PlayerPrefab
 				Type ft = f.FieldType;
 				if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), true) || f.IsStatic)
 					continue;
-				if (ft == typeof(AudioClip[]) && (f.GetValue(c) == null || ((AudioClip[])f.GetValue(c)).Length == 0))
-				{
-					AudioClip clip = new AudioClip();
-					clip.name = f.Name;
-					f.SetValue(c, new AudioClip[] { clip });
-					continue;
-				}
 				if (!typeof(Component).IsAssignableFrom(ft) || (UnityEngine.Object)f.GetValue(c) != null)
 					continue;
 				if (IsUI(ft) && !ft.IsAbstract)
@@ -522,6 +508,7 @@ public static class PlayerPrefab
 					f.SetValue(c, root.GetComponentInChildren(ft, true));
 			}
 		}
+		Scenes.FillSounds(c);
 		Scenes.Wire(c);
 	}
 

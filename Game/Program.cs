@@ -2,8 +2,9 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// The start: plays Unity's part and no more. It registers each scene the scripts load by name (Scenes.cs)
-// and the prefabs they load (Prefabs.cs), loads the first scene and runs frames until Application.Quit or N frames.
+// The start: plays Unity's part and no more. It registers each scene the scripts load by name and the prefabs
+// they load (Scenes.RegisterAll: a class per part of the game, MenuScenes.cs, PlayerPrefab.cs, ...), loads the
+// first scene and runs frames until Application.Quit or N frames.
 // dotnet run --project Game -- [Scene] [--frames N] [--input FILE]
 public static class Program
 {

@@ -24,21 +24,21 @@ public static class SequenceScenes
 	// (her body, her light, her particles) for a few seconds ten units ahead, then is gone for good.
 	static void BuildApparition()
 	{
-		GameObject button = Node("WallButton", null, LevelScenes.NearSpawn("Storage2", -90f, 2f), typeof(BoxCollider), typeof(Activatable),
+		GameObject button = WorldObjects.Make("WallButton", null, LevelScenes.NearSpawn("Storage2", -90f, 2f), typeof(BoxCollider), typeof(Activatable),
 			typeof(GameDataSerializable), typeof(AnimateButton));
 		button.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
 		button.GetComponent<GameDataSerializable>().GUID = "storage2-wall-button";
 		AnimateButton press = button.GetComponent<AnimateButton>();
 		press.SetPDKOnPress = "pressed_storage_button";
 		press.PressDownSound = Clip("ButtonPress", 0.3f);
-		press.DownPosition = Node("DownPosition", button.transform, button.transform.position + Vector3.left * 0.05f).transform;
-		Wake(button);
+		press.DownPosition = WorldObjects.Make("DownPosition", button.transform, button.transform.position + Vector3.left * 0.05f).transform;
+		Scenes.Wake(CreatureObjects.Wire(button));
 
-		GameObject go = Node("Apparition1", null, LevelScenes.NearSpawn("Storage2", 0f, 10f), typeof(GameDataSerializable), typeof(ApparitionEvent));
+		GameObject go = WorldObjects.Make("Apparition1", null, LevelScenes.NearSpawn("Storage2", 0f, 10f), typeof(GameDataSerializable), typeof(ApparitionEvent));
 		go.GetComponent<GameDataSerializable>().GUID = "storage2-apparition-1";
-		Node("Body", go.transform, go.transform.position, typeof(SkinnedMeshRenderer), typeof(CapsuleCollider));
-		Node("Mist", go.transform, go.transform.position, typeof(ParticleSystem));
-		Node("SovitenLight", go.transform, go.transform.position + Vector3.up * 2f, typeof(Light));
+		WorldObjects.Make("Body", go.transform, go.transform.position, typeof(SkinnedMeshRenderer), typeof(CapsuleCollider));
+		WorldObjects.Make("Mist", go.transform, go.transform.position, typeof(ParticleSystem));
+		WorldObjects.Make("SovitenLight", go.transform, go.transform.position + Vector3.up * 2f, typeof(Light));
 		ApparitionEvent apparition = go.GetComponent<ApparitionEvent>();
 		apparition.OnTriggerPDK = "pressed_storage_button";
 		apparition.OnDisappearPDK = "saw_storage_apparition";
@@ -46,7 +46,7 @@ public static class SequenceScenes
 		foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
 			t.gameObject.SetActive(true);
 		go.SetActive(false);
-		Wake(go);
+		Scenes.Wake(CreatureObjects.Wire(go));
 		apparition.ShowApparitionSebDialogue = null;
 		apparition.Respawn = null;
 		apparition.MaintRadio = null;
@@ -58,19 +58,19 @@ public static class SequenceScenes
 	// turn each time he uses it) to the position of its code; both dialed in, the bomb is defused.
 	static void BuildBombPuzzle()
 	{
-		GameObject panelGo = Node("BombControlPanel", null, LevelScenes.NearSpawn("Storage2", 0f, 4f), typeof(BombControlPanel));
+		GameObject panelGo = WorldObjects.Make("BombControlPanel", null, LevelScenes.NearSpawn("Storage2", 0f, 4f), typeof(BombControlPanel));
 		BombControlPanel panel = panelGo.GetComponent<BombControlPanel>();
 		panel.DefusedPDK = "defused_storage_bomb";
-		Node("CountdownLabel", Node("Canvas", panelGo.transform, panelGo.transform.position, typeof(RectTransform)).transform,
+		WorldObjects.Make("CountdownLabel", WorldObjects.Make("Canvas", panelGo.transform, panelGo.transform.position, typeof(RectTransform)).transform,
 			panelGo.transform.position, typeof(RectTransform), typeof(TextMeshProUGUI));
 		foreach (Transform t in panelGo.GetComponentsInChildren<Transform>(true))
 			t.gameObject.SetActive(true);
 		panelGo.SetActive(false);
-		Wake(panelGo);
+		Scenes.Wake(CreatureObjects.Wire(panelGo));
 		foreach (string side in new[] { "Left", "Right" })
 		{
 			float degrees = side == "Left" ? -30f : 30f;
-			GameObject dialGo = Node(side + "Dial", null, LevelScenes.NearSpawn("Storage2", degrees, 2f), typeof(BoxCollider), typeof(Activatable),
+			GameObject dialGo = WorldObjects.Make(side + "Dial", null, LevelScenes.NearSpawn("Storage2", degrees, 2f), typeof(BoxCollider), typeof(Activatable),
 				typeof(GameDataSerializable), typeof(BombControlPanelDial));
 			dialGo.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
 			dialGo.GetComponent<GameDataSerializable>().GUID = "storage2-bomb-" + side.ToLowerInvariant() + "-dial";
@@ -80,9 +80,9 @@ public static class SequenceScenes
 			dial.RotateAxis = new Vector3(0f, 0f, 1f);
 			dial.RotateDegrees = 90f;
 			dial.Duration = 0.5f;
-			dial.TextLabel = Node("Label", dialGo.transform, dialGo.transform.position, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			dial.TextLabel = WorldObjects.Make("Label", dialGo.transform, dialGo.transform.position, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 			dial.TextLabel.gameObject.SetActive(true);
-			Wake(dialGo);
+			Scenes.Wake(CreatureObjects.Wire(dialGo));
 			string at = "";
 			Watch.Add(side + "Dial", () =>
 			{
@@ -107,14 +107,10 @@ public static class SequenceScenes
 	{
 		LevelScenes.Loader(last);
 		foreach (string name in new[] { "SpawnPointIntroduction", "SpawnPointVR" })
-		{
-			GameObject sp = new GameObject(name);
-			sp.tag = "SpawnPoint";
-			sp.transform.position = spawn;
-		}
-		Wake(Scenes.Make("CullingManager", null, typeof(CullingManager), typeof(ShadowRenderManager)));
+			Scenes.SpawnPoint(name, spawn);
+		Scenes.Wake(CreatureObjects.Wire(Scenes.Make("CullingManager", null, typeof(CullingManager), typeof(ShadowRenderManager))));
 		// The time scale the scene starts with, which the player's menus restore.
-		Wake(Scenes.Make("TimeUtility", null, typeof(TimeUtility)));
+		Scenes.Wake(CreatureObjects.Wire(Scenes.Make("TimeUtility", null, typeof(TimeUtility))));
 
 		// What every playable scene holds: its water and energy, and the main quarters robot's remote
 		// (PlayerInteractiveRobot).
@@ -122,33 +118,19 @@ public static class SequenceScenes
 		MenuScenes.MainQuartersRemote(spawn + new Vector3(-3f, 0f, -3f));
 	}
 
-	static GameObject Wake(GameObject go)
-	{
-		CreatureObjects.Wire(go);
-		go.SetActive(true);
-		return go;
-	}
-
-	static GameObject Node(string name, Transform parent, Vector3 position, params Type[] components)
-	{
-		GameObject go = Scenes.Make(name, parent, components);
-		go.transform.position = position;
-		return go;
-	}
-
 	// The credits: a tunnel, the music playlist and the credits fading one after another.
 	static void BuildCredits()
 	{
 		Stage("Credits", Vector3.zero);
 		// No gravity here: the player and the things around him drift (GravityManager sets it as it wakes).
-		Wake(Node("GravityManager", null, Vector3.zero, typeof(GravityManager)));
-		GameObject tunnel = Wake(Node("Tunnel", null, new Vector3(0f, 2f, 3f), typeof(TunnelEffect.TunnelFX2)));
-		GameObject go = Node("CreditsText", null, new Vector3(0f, 2f, 2f), typeof(RectTransform), typeof(TextMeshProUGUI), typeof(CreditsSequence));
+		Scenes.Wake(CreatureObjects.Wire(WorldObjects.Make("GravityManager", null, Vector3.zero, typeof(GravityManager))));
+		GameObject tunnel = Scenes.Wake(CreatureObjects.Wire(WorldObjects.Make("Tunnel", null, new Vector3(0f, 2f, 3f), typeof(TunnelEffect.TunnelFX2))));
+		GameObject go = WorldObjects.Make("CreditsText", null, new Vector3(0f, 2f, 2f), typeof(RectTransform), typeof(TextMeshProUGUI), typeof(CreditsSequence));
 		CreditsSequence credits = go.GetComponent<CreditsSequence>();
 		credits.Tunnel = tunnel.GetComponent<TunnelEffect.TunnelFX2>();
 		credits.CreditsScroll = (string[])CreditLines.Clone();
 		credits.CreditsMusicPlaylist = new AudioClip[] { Clip("CreditsTheme1", 8f), Clip("CreditsTheme2", 8f) };
-		Wake(go);
+		Scenes.Wake(CreatureObjects.Wire(go));
 		TextMeshProUGUI text = go.GetComponent<TextMeshProUGUI>();
 		Watch.Add("Credits", () => text.color.a < 0.5f ? "" : text.text.Replace("\n", " / "));
 		Watch.Add("Credits music", () => credits.PlaylistSpeaker.isPlaying ? credits.PlaylistSpeaker.clip.name : "");
@@ -165,30 +147,30 @@ public static class SequenceScenes
 		sky.SetFloat("_Blend", 0f);
 		RenderSettings.skybox = sky;
 
-		GameObject bell = Node("DreamDoorBell", null, new Vector3(0f, 0f, 2f), typeof(BoxCollider), typeof(Activatable),
+		GameObject bell = WorldObjects.Make("DreamDoorBell", null, new Vector3(0f, 0f, 2f), typeof(BoxCollider), typeof(Activatable),
 			typeof(GameDataSerializable), typeof(AnimateButton));
 		bell.GetComponent<GameDataSerializable>().GUID = "dream-door-bell";
 		AnimateButton button = bell.GetComponent<AnimateButton>();
 		button.SetPDKOnPress = "finished_dream";
 		button.PressDownSound = Clip("DoorBell", 0.5f);
-		button.DownPosition = Node("DownPosition", bell.transform, bell.transform.position + Vector3.forward * 0.05f).transform;
-		Wake(bell);
+		button.DownPosition = WorldObjects.Make("DownPosition", bell.transform, bell.transform.position + Vector3.forward * 0.05f).transform;
+		Scenes.Wake(CreatureObjects.Wire(bell));
 
 		for (int i = 0; i < 4; i++)
 		{
-			GameObject thing = Node("FloatingThing" + (i + 1), null, new Vector3(-3f + 2f * i, 0f, 6f), typeof(Rigidbody), typeof(BoxCollider), typeof(AntiGravityRigidbody));
-			Wake(thing).GetComponent<AntiGravityRigidbody>().EnableAntiGravityAudio = null;
+			GameObject thing = WorldObjects.Make("FloatingThing" + (i + 1), null, new Vector3(-3f + 2f * i, 0f, 6f), typeof(Rigidbody), typeof(BoxCollider), typeof(AntiGravityRigidbody));
+			Scenes.Wake(CreatureObjects.Wire(thing)).GetComponent<AntiGravityRigidbody>().EnableAntiGravityAudio = null;
 		}
 
-		GameObject monitor = Node("DreamMonitor", null, new Vector3(3f, 1f, 4f), typeof(RectTransform), typeof(TextMeshProUGUI), typeof(SideScrollText));
-		Wake(monitor);
-		GameObject go = Node("DreamSequence", null, Vector3.zero, typeof(DreamSequence));
+		GameObject monitor = WorldObjects.Make("DreamMonitor", null, new Vector3(3f, 1f, 4f), typeof(RectTransform), typeof(TextMeshProUGUI), typeof(SideScrollText));
+		Scenes.Wake(CreatureObjects.Wire(monitor));
+		GameObject go = WorldObjects.Make("DreamSequence", null, Vector3.zero, typeof(DreamSequence));
 		DreamSequence dream = go.GetComponent<DreamSequence>();
 		dream.IsDemo = false;
 		dream.TextSideScroll = monitor.GetComponent<SideScrollText>();
-		dream.SceneAudioTransition = Wake(Node("SceneAudioTransition", null, Vector3.zero, typeof(AudioSource), typeof(SceneChangeAudio))).GetComponent<SceneChangeAudio>();
-		dream.ExplosionCenter = Node("ExplosionCenter", null, new Vector3(0f, 0f, 8f)).transform;
-		Wake(go);
+		dream.SceneAudioTransition = Scenes.Wake(CreatureObjects.Wire(WorldObjects.Make("SceneAudioTransition", null, Vector3.zero, typeof(AudioSource), typeof(SceneChangeAudio)))).GetComponent<SceneChangeAudio>();
+		dream.ExplosionCenter = WorldObjects.Make("ExplosionCenter", null, new Vector3(0f, 0f, 8f)).transform;
+		Scenes.Wake(CreatureObjects.Wire(go));
 		dream.RocketShip.gameObject.SetActive(false);
 		bool exploded = false;
 		Watch.Add("Dream", () =>
@@ -219,12 +201,12 @@ public static class SequenceScenes
 	static void BuildFootball()
 	{
 		Stage("VR1", Vector3.zero);
-		Transform field = Wake(Node("Field", null, Vector3.zero, typeof(BoxCollider))).transform;
-		Collider wall = Wake(Node("PlayerWall", null, new Vector3(0f, 1f, 2f), typeof(BoxCollider))).GetComponent<Collider>();
-		Transform endZone = Node("EndZone", null, new Vector3(0f, 0f, 100f)).transform;
-		Transform homeEndZone = Node("HomeEndZone", null, new Vector3(0f, 0f, -10f)).transform;
+		Transform field = Scenes.Wake(CreatureObjects.Wire(WorldObjects.Make("Field", null, Vector3.zero, typeof(BoxCollider)))).transform;
+		Collider wall = Scenes.Wake(CreatureObjects.Wire(WorldObjects.Make("PlayerWall", null, new Vector3(0f, 1f, 2f), typeof(BoxCollider)))).GetComponent<Collider>();
+		Transform endZone = WorldObjects.Make("EndZone", null, new Vector3(0f, 0f, 100f)).transform;
+		Transform homeEndZone = WorldObjects.Make("HomeEndZone", null, new Vector3(0f, 0f, -10f)).transform;
 
-		GameObject gameGo = Node("VR_QBGame", null, Vector3.zero, typeof(VR_QBGame));
+		GameObject gameGo = WorldObjects.Make("VR_QBGame", null, Vector3.zero, typeof(VR_QBGame));
 		VR_QBGame game = gameGo.GetComponent<VR_QBGame>();
 		game.Field = field;
 		game.PlayerWall = wall;
@@ -239,7 +221,7 @@ public static class SequenceScenes
 		db.MaxSpeed = 6f;
 		game.DB = new VR_DB[] { db };
 
-		Transform spawn = Node("BallSpawn", null, new Vector3(0f, 0f, 2f)).transform;
+		Transform spawn = WorldObjects.Make("BallSpawn", null, new Vector3(0f, 0f, 2f)).transform;
 		GameObject ball = Ball("Football", spawn.position, typeof(VR_QBBall));
 		ball.tag = "VRBall";
 		VR_QBBall qb = ball.GetComponent<VR_QBBall>();
@@ -252,9 +234,9 @@ public static class SequenceScenes
 		qb.PlayerWall = wall;
 
 		foreach (MonoBehaviour p in new MonoBehaviour[] { game.OL[0], game.WR[0], game.WR[1], db })
-			Wake(p.gameObject);
-		WakeBall(ball);
-		Wake(gameGo);
+			Scenes.Wake(CreatureObjects.Wire(p.gameObject));
+		Scenes.Wake(CreatureObjects.Wire(ball));
+		Scenes.Wake(CreatureObjects.Wire(gameGo));
 		// The scoreboard: the clock every half minute, the score when it changes.
 		string clock = "";
 		Watch.Add("Two Minute QB clock", () =>
@@ -277,7 +259,7 @@ public static class SequenceScenes
 	// A ball the player picks up (examines) and throws: a throwable body on the Clues layer, as the items are.
 	static GameObject Ball(string name, Vector3 at, Type script)
 	{
-		GameObject ball = Node(name, null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
+		GameObject ball = WorldObjects.Make(name, null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
 			typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), script);
 		ball.layer = LayerMask.NameToLayer("Clues");
 		ball.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
@@ -286,26 +268,18 @@ public static class SequenceScenes
 		return ball;
 	}
 
-	// Wakes the ball without what a thrown object may have but a ball has not (a line said on examining it).
-	static void WakeBall(GameObject ball)
-	{
-		CreatureObjects.Wire(ball);
-		ball.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
-		ball.SetActive(true);
-	}
-
 	static T Player<T>(string name, Vector3 at) where T : MonoBehaviour
 	{
-		return Node(name, null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer), typeof(T)).GetComponent<T>();
+		return WorldObjects.Make(name, null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer), typeof(T)).GetComponent<T>();
 	}
 
 	// A receiver lined up X units aside, with his short, medium and deep route ends and the end zone.
 	static VR_WR Receiver(string name, float x, Transform endZone, Collider wall)
 	{
 		VR_WR wr = Player<VR_WR>(name, new Vector3(x, 1f, 4f));
-		wr.ShortRouteEndPoint = Node(name + "Short", null, new Vector3(x * 0.5f, 0f, 15f)).transform;
-		wr.MediumRouteEndPoint = Node(name + "Medium", null, new Vector3(x * 1.5f, 0f, 35f)).transform;
-		wr.DeepRouteEndPoint = Node(name + "Deep", null, new Vector3(x, 0f, 70f)).transform;
+		wr.ShortRouteEndPoint = WorldObjects.Make(name + "Short", null, new Vector3(x * 0.5f, 0f, 15f)).transform;
+		wr.MediumRouteEndPoint = WorldObjects.Make(name + "Medium", null, new Vector3(x * 1.5f, 0f, 35f)).transform;
+		wr.DeepRouteEndPoint = WorldObjects.Make(name + "Deep", null, new Vector3(x, 0f, 70f)).transform;
 		wr.EndZonePoint = endZone;
 		wr.PlayerWall = wall;
 		wr.AccelerationSpeed = 4f;
@@ -318,22 +292,22 @@ public static class SequenceScenes
 	static void BuildNines()
 	{
 		Stage("VR2", Vector3.zero);
-		Transform spawn = Node("NinesBallSpawn", null, new Vector3(0f, 0f, 2f)).transform;
+		Transform spawn = WorldObjects.Make("NinesBallSpawn", null, new Vector3(0f, 0f, 2f)).transform;
 		GameObject ball = Ball("NinesBall", spawn.position, typeof(NinesBall));
-		GameObject managerGo = Node("NinesGameManager", null, Vector3.zero, typeof(NinesGameManager));
+		GameObject managerGo = WorldObjects.Make("NinesGameManager", null, Vector3.zero, typeof(NinesGameManager));
 		NinesGameManager nines = managerGo.GetComponent<NinesGameManager>();
 		nines.Flags = new Transform[9];
 		for (int i = 0; i < 9; i++)
 		{
-			GameObject flag = Node("Flag" + (i + 1), null, new Vector3((i % 3 - 1) * 20f, 0f, 20f + (i / 3) * 20f));
-			Node("Score", flag.transform, flag.transform.position + Vector3.up * 3f, typeof(RectTransform), typeof(Text)).SetActive(true);
+			GameObject flag = WorldObjects.Make("Flag" + (i + 1), null, new Vector3((i % 3 - 1) * 20f, 0f, 20f + (i / 3) * 20f));
+			WorldObjects.Make("Score", flag.transform, flag.transform.position + Vector3.up * 3f, typeof(RectTransform), typeof(Text)).SetActive(true);
 			flag.SetActive(true);
 			nines.Flags[i] = flag.transform;
 		}
 		nines.NinesBall = ball.transform;
 		nines.NinesBallSpawn = spawn;
-		WakeBall(ball);
-		Wake(managerGo);
+		Scenes.Wake(CreatureObjects.Wire(ball));
+		Scenes.Wake(CreatureObjects.Wire(managerGo));
 		Watch.Add("Nines", () => nines.ScoreText.text.Replace("\n", " / "));
 	}
 }

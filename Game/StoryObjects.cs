@@ -46,7 +46,7 @@ public static class StoryObjects
 		ltz.SebDialoguePostCentralAI = null;
 		ltz.ExamineCameraFocus = null;
 		ltz.FollowTransform = null;
-		WorldObjects.Wake(zone);
+		Scenes.Wake(zone);
 
 		WorldObjects.WatchHudText("Talk menu", "TalkText");
 		WorldObjects.WatchHudText("MQ says", "Answer Text");
@@ -64,7 +64,7 @@ public static class StoryObjects
 		recording.assetName = "EN001";
 		ngt.GeoTags = new GeoTagAudio[] { recording };
 		ngt.SetPDKOnVisit = "heard_canyon_geotag";
-		WorldObjects.Wake(WorldObjects.Wire(geotag));
+		Scenes.Wake(WorldObjects.Wire(geotag));
 		WorldObjects.WatchHudText("Subtitle", "SubtitleText");
 	}
 
@@ -82,13 +82,7 @@ public static class StoryObjects
 	// A recording of SECONDS the scripts load from PATH.
 	public static void Clip(string path, float seconds)
 	{
-		Resources.RegisterAsset(path, () =>
-		{
-			AudioClip clip = new AudioClip();
-			clip.name = Path.GetFileName(path);
-			clip.length = seconds;
-			return clip;
-		});
+		Resources.RegisterAsset(path, () => SequenceScenes.Clip(Path.GetFileName(path), seconds));
 	}
 
 	// The MQ robot beside the spawn point of a new game, with its head (the speech light) and lens.
@@ -100,7 +94,7 @@ public static class StoryObjects
 		mq.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
 		GameObject head = Scenes.Make("Head", mq.transform, typeof(Light), typeof(RobotSpeechLight));
 		head.transform.localPosition = new Vector3(0f, 1f, 0f);
-		GameObject lens = Scenes.Make("Lens", head.transform, typeof(InteractiveRobotAperture));
-		return WorldObjects.Wake(WorldObjects.Wire(mq));
+		Scenes.Make("Lens", head.transform, typeof(InteractiveRobotAperture));
+		return Scenes.Wake(WorldObjects.Wire(mq));
 	}
 }

@@ -26,7 +26,7 @@ public static class WorldObjects
 	{
 		// TimeUtility records the time scale the level starts with, which the menus restore on closing.
 		foreach (string level in MenuScenes.LevelNames)
-			Scenes.AddTo(level, () => Wake(Make("TimeUtility", null, Vector3.zero, typeof(TimeUtility))));
+			Scenes.AddTo(level, () => Scenes.Wake(Make("TimeUtility", null, Vector3.zero, typeof(TimeUtility))));
 		Scenes.AddTo(Level, BuildHibernation);
 		Scenes.AddTo(Lab, BuildLab);
 		Scenes.AddTo(Facility, BuildFacility);
@@ -46,7 +46,7 @@ public static class WorldObjects
 			controllers[i].RotationStep = i < 2 ? new Vector3(0f, i == 0 ? 15f : -15f, 0f) : new Vector3(i == 2 ? 15f : -15f, 0f, 0f);
 			Wire(ring);
 			controllers[i].Target = ring.transform;
-			Wake(ring);
+			Scenes.Wake(ring);
 			Transform t = ring.transform;
 			Watch.Add("Ring " + rings[i], () => t.localEulerAngles.ToString());
 		}
@@ -57,7 +57,7 @@ public static class WorldObjects
 		js.DownController = controllers[1];
 		js.LeftController = controllers[2];
 		js.RightController = controllers[3];
-		Wake(Wire(joystick));
+		Scenes.Wake(Wire(joystick));
 	}
 
 	static void BuildHibernation()
@@ -162,7 +162,7 @@ public static class WorldObjects
 		hd.HackedSound.length = 0.2f;
 		hd.ErrorSound.length = 0.2f;
 		hd.HackingSound.length = 0.1f;
-		Wake(device);
+		Scenes.Wake(device);
 	}
 
 	// The laboratory: a terminal straight ahead (its menu in Resources/JSON/Story: news, the lab door's
@@ -180,13 +180,13 @@ public static class WorldObjects
 		door.GetComponent<StandardDoor>().PrepareOpenPosition = null;
 		door.GetComponent<StandardDoor>().OpenSound.length = 1f;
 		door.GetComponent<StandardDoor>().CloseSound.length = 1f;
-		Wake(door);
+		Scenes.Wake(door);
 
 		GameObject bottle = Make("WaterBottle", null, LevelScenes.NearSpawn(Lab, 90f, 1.5f), typeof(InventoryItem), typeof(MeshRenderer));
 		Box(bottle, new Vector3(0.3f, 4f, 0.3f));
 		bottle.layer = LayerMask.NameToLayer("Clues");
 		bottle.GetComponent<GameDataSerializable>().GUID = "lab-water-bottle";
-		Wake(Wire(bottle));
+		Scenes.Wake(Wire(bottle));
 
 		GameObject media = Make("MediaTransferLab", null, LevelScenes.NearSpawn(Lab, -90f, 1.5f), typeof(Activatable), typeof(MediaTransfer), typeof(GameDataSerializable));
 		Box(media, new Vector3(0.6f, 4f, 0.6f));
@@ -196,7 +196,7 @@ public static class WorldObjects
 		media.GetComponent<MediaTransfer>().MediaImages = new Texture2D[] { photo };
 		GameObject canvas = Make("Canvas", media.transform, media.transform.position, typeof(Canvas));
 		Make("ImageLabel", canvas.transform, media.transform.position, typeof(TextMeshProUGUI));
-		Wake(Wire(media));
+		Scenes.Wake(Wire(media));
 
 		TMP_Text screen = Find<ComputerInterface>("LabTerminal1").ScreenText;
 		Watch.Add("[LabTerminal1]", () => screen.enabled ? Plain(screen.text) : "");
@@ -224,7 +224,7 @@ public static class WorldObjects
 		foreach (string f in new[] { "75", "85", "95", "105" })
 			Make(f + "FOV", fov.transform, at + new Vector3(0f, 0f, -0.8f));
 		Wire(terminal);
-		return Wake(terminal);
+		return Scenes.Wake(terminal);
 	}
 
 	// A wall computer that only switches on once the main quarters have power again.
@@ -243,7 +243,7 @@ public static class WorldObjects
 		Wire(computer);
 		wc.OnSound.length = 0.3f;
 		wc.OffSound.length = 0.3f;
-		Wake(computer);
+		Scenes.Wake(computer);
 	}
 
 	// The hatch door, locked by the pin entry in front of it.
@@ -261,7 +261,7 @@ public static class WorldObjects
 		for (int i = 0; i < keys.Length; i++)
 			Make(keys[i], pin.transform, Vector3.zero).transform.localPosition = new Vector3((i % 3) * 0.1f, -(i / 3) * 0.1f, 0f);
 		Make("KeyScreen", pin.transform, Vector3.zero, typeof(TextMeshPro));
-		Wake(Wire(pin));
+		Scenes.Wake(Wire(pin));
 
 		GameObject door = Make("HatchDoor", null, doorAt, typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
 		Box(door, new Vector3(1.2f, 4f, 0.2f));
@@ -274,7 +274,7 @@ public static class WorldObjects
 		sd.PrepareOpenPosition = null;
 		sd.OpenSound.length = 1f;
 		sd.CloseSound.length = 1f;
-		Wake(door);
+		Scenes.Wake(door);
 	}
 
 	// A wall lamp and the switch that turns it on and off.
@@ -289,11 +289,11 @@ public static class WorldObjects
 		GameObject light = Make("Light", lamp.transform, lamp.transform.position, typeof(Light));
 		light.GetComponent<Light>().intensity = 1.5f;
 		light.GetComponent<Light>().range = 10f;
-		Wake(Wire(lamp));
+		Scenes.Wake(Wire(lamp));
 		// The room's shadow rendering light, which the switch waits on before it applies its saved state.
 		GameObject clamp = Make("ClampLight1", null, at + new Vector3(0f, 3f, 0f));
 		GameObject shadowLight = Make("Light", clamp.transform, clamp.transform.position, typeof(Light), typeof(ShadowRenderCheck));
-		Wake(Wire(clamp));
+		Scenes.Wake(Wire(clamp));
 
 		GameObject sw = Make("Lightswitch", null, at, typeof(Activatable), typeof(Lightswitch), typeof(PowerConsumer), typeof(GameDataSerializable));
 		Box(sw, new Vector3(0.2f, 4f, 0.4f));
@@ -303,7 +303,7 @@ public static class WorldObjects
 		ls.GameDataSerial = sw.GetComponent<GameDataSerializable>();
 		ls.PowerCon = sw.GetComponent<PowerConsumer>();
 		ls.ShadowRender = shadowLight.GetComponent<ShadowRenderCheck>();
-		Wake(Wire(sw));
+		Scenes.Wake(Wire(sw));
 	}
 
 	// The battery insert: its doors, status light and the object interaction trigger a battery is put in.
@@ -321,7 +321,7 @@ public static class WorldObjects
 		oit.OneTimeTriggerPDK = "restored_hibernation_power";
 		Make("PreparationPosition", trigger.transform, at + new Vector3(0.3f, 0f, 0f));
 		Make("FinalPosition", trigger.transform, at);
-		Wake(Wire(insert));
+		Scenes.Wake(Wire(insert));
 	}
 
 	// A charged battery cell the player can pick up.
@@ -333,7 +333,7 @@ public static class WorldObjects
 		cell.GetComponent<GameDataSerializable>().GUID = "hibernation-battery-cell";
 		cell.GetComponent<Battery>().InitialBatteryState = BatteryState.Charged;
 		StatusLight("StatusLight", cell.transform, at);
-		Wake(Wire(cell));
+		Scenes.Wake(Wire(cell));
 	}
 
 	// The elevator body with its controls; it starts at the bottom.
@@ -341,8 +341,8 @@ public static class WorldObjects
 	{
 		GameObject top = Make("ElevatorTop", null, at + new Vector3(0f, 6f, 0f));
 		GameObject bottom = Make("ElevatorBottom", null, at);
-		Wake(top);
-		Wake(bottom);
+		Scenes.Wake(top);
+		Scenes.Wake(bottom);
 		GameObject body = Make("Elevator1Elevator", null, at, typeof(GameDataSerializable));
 		body.GetComponent<GameDataSerializable>().GUID = "hibernation-elevator";
 		GameObject controls = Make("Controls", body.transform, at, typeof(Activatable), typeof(ElevatorControl));
@@ -360,7 +360,7 @@ public static class WorldObjects
 		ec.ButtonSound.length = 0.5f;
 		ec.StopSound.length = 0.5f;
 		ec.ErrorSound.length = 0.5f;
-		Wake(body);
+		Scenes.Wake(body);
 	}
 
 	// The cargo transport: the vehicle, its onboard controls and the volume that knows whether the player rides.
@@ -384,7 +384,7 @@ public static class WorldObjects
 		ctc.Transport = ct;
 		ctc.PlayerMonitor = monitor.GetComponent<CargoTransportPlayerMonitor>();
 		ctc.StatusLight = StatusLight("StatusLight", controls.transform, at).GetComponent<DoorStatusLight>();
-		Wake(Wire(vehicle));
+		Scenes.Wake(Wire(vehicle));
 	}
 
 	static GameObject StatusLight(string name, Transform parent, Vector3 at)
@@ -408,32 +408,15 @@ public static class WorldObjects
 		return box;
 	}
 
-	// Wires the engine references of every script in the tree (blank clips, sources, texts...) and keeps the
-	// scene's audio sources from playing on awake.
+	// Scenes.Wire, leaving empty the references these objects leave empty in the scene: what Seb says on a
+	// refused look, a trigger's moving parent.
 	public static GameObject Wire(GameObject root)
 	{
-		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-			Scenes.Wire(mb);
-		// References these objects leave empty in the scene: what Seb says on a refused or first look, a
-		// trigger's moving parent.
+		Scenes.Wire(root);
 		foreach (Activatable a in root.GetComponentsInChildren<Activatable>(true))
 			a.SebDialogueNotWorking = null;
-		foreach (RigidbodyAudio r in root.GetComponentsInChildren<RigidbodyAudio>(true))
-			r.OnExamineSebDialogue = null;
 		foreach (ObjectInteractionTrigger t in root.GetComponentsInChildren<ObjectInteractionTrigger>(true))
 			t.NonStaticParent = null;
-		foreach (AudioSource a in root.GetComponentsInChildren<AudioSource>(true))
-			a.playOnAwake = false;
-		return root;
-	}
-
-	// Wakes the tree once its references are set.
-	public static GameObject Wake(GameObject root)
-	{
-		foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
-			if (t != root.transform)
-				t.gameObject.SetActive(true);
-		root.SetActive(true);
 		return root;
 	}
 }
