@@ -62,30 +62,41 @@ public class OptionsTests
 		Assert.Equal(Smaa.QualityPreset.Ultra, CameraAntiAliasing.Quality);
 	}
 
+	// The tablet's languages in its list's order, with what the central AI's "AccessDenied" says in each.
+	static readonly string[,] Languages = {
+		{ "en", "Access denied." }, { "ja", "アクセスが拒否されました。" }, { "it", "Accesso negato." },
+		{ "de", "Zugriff verweigert." }, { "fr", "Accès refusé." }, { "ca", "Accés denegat." },
+		{ "es", "Acceso denegado." }, { "zh-CN", "拒绝访问。" }, { "ru", "Доступ запрещён." },
+		{ "ko", "접근이 거부되었습니다." }
+	};
+
 	[Fact]
 	public void TheLanguageChosenLoadsItsTextsNowAndInTheNextRun()
 	{
 		string dir = GameRun.Begin("Introduction");
 		OpenOptions();
 		RoboticVoice voice = GameObject.FindWithTag("PlayerDataManager").GetComponent<RoboticVoice>();
+		JSONManager json = UnityEngine.Object.FindObjectOfType<JSONManager>();
 		Assert.Equal("Access denied.", voice.GetText("AccessDenied"));
 		Assert.Contains("> Language", TabletText);
 		Choose(0);
-		// en, ja, it, de: de.
-		Choose(3);
-		Assert.Equal("de", JSONManager.language);
-		Assert.Equal("Zugriff verweigert.", voice.GetText("AccessDenied"));
-		// Back on the tablet's menu (the list's Exit is four up), its entries are German.
-		for (int i = 0; i < 4; i++)
-			MenuTests.Press("MenuUp");
-		Choose(0);
-		Assert.Contains("Sprache", TabletText);
-		Assert.Contains("Beenden", TabletText);
+		// Down the list, choosing each language in turn: all of its files load, and its texts are used.
+		for (int i = 1; i < Languages.GetLength(0); i++)
+		{
+			Choose(1);
+			Assert.Equal(Languages[i, 0], JSONManager.language);
+			Assert.True(json.IsInitialized());
+			Assert.Equal(Languages[i, 1], voice.GetText("AccessDenied"));
+		}
+		// Back on the tablet's menu (the list's Exit is one down from ko), its entries are Korean.
+		Choose(1);
+		Assert.Contains("언어", TabletText);
+		Assert.Contains("나가기", TabletText);
 
 		MenuTests.Again(dir, "Introduction");
 		GameRun.Frames(30);
-		Assert.Equal("de", JSONManager.language);
+		Assert.Equal("ko", JSONManager.language);
 		voice = GameObject.FindWithTag("PlayerDataManager").GetComponent<RoboticVoice>();
-		Assert.Equal("Zugriff verweigert.", voice.GetText("AccessDenied"));
+		Assert.Equal("접근이 거부되었습니다.", voice.GetText("AccessDenied"));
 	}
 }
