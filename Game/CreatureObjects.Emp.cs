@@ -15,7 +15,7 @@ public static partial class CreatureObjects
 	// by, hurt). The bomb finds a robot's Health through the robot's Cullee.
 	static void BuildEmp()
 	{
-		GameObject bot = SecurityBot("SecurityBot2", NearSpawnXZ("Lab1", 0f, -9f)).gameObject;
+		GameObject bot = SecurityBot("SecurityBot2", NearSpawnXZ("Lab1", 0f, -8f)).gameObject;
 		bot.AddComponent<Cullee>();
 		Health health = bot.GetComponent<Health>();
 		EMPBombTrigger bomb = EmpBomb("EMPBomb1", NearSpawnXZ("Lab1", 0f, -1.5f));

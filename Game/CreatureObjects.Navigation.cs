@@ -35,16 +35,15 @@ public static partial class CreatureObjects
 	static void WatchCritter()
 	{
 		EnemyCritterOnNavMesh critter = GameObject.Find("Critter1").GetComponent<EnemyCritterOnNavMesh>();
-		PlayerAttributes body = GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetPlayerAttributes();
 		Watch.Add("Critter1 to the player", () => Mathf.RoundToInt(Field<float>(critter, "playerDistance") / 5f) * 5 + " units");
-		Watch.Add("Player's health", () => body.GetHealth().ToString("f0"));
+		Watch.Add("Player's health", () => GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetPlayerAttributes().GetHealth().ToString("f0"));
 	}
 
 	// The lab: its security bot on the mesh, which the level lists, and how SecurityBot1 comes to the player.
 	static void BuildLabSecurityBot()
 	{
-		CompanionBotOnNavMesh bot = CompanionBot("LabSecurityBot1", NearSpawn("Lab1", -10f, 60f), "SecurityBot",
-			NearSpawn("Lab1", 10f, 60f), NearSpawn("Lab1", -10f, 75f));
+		CompanionBotOnNavMesh bot = CompanionBot("LabSecurityBot1", NearSpawnXZ("Lab1", -10f, 60f), "SecurityBot",
+			NearSpawnXZ("Lab1", 10f, 60f), NearSpawnXZ("Lab1", -10f, 75f));
 		bot.DoSecurity = true;
 		bot.CheckForAccessToken = true;
 		bot.RequestedAccessTokenPDK = "lab1_security_requested_access_token";
@@ -66,8 +65,8 @@ public static partial class CreatureObjects
 	static void BuildMQBot()
 	{
 		Navigation();
-		CompanionBotOnNavMesh bot = CompanionBot("CompanionBotMainQuarters", NearSpawn(MQBotLevel, -10f, 20f), "MainQuartersRobot",
-			NearSpawn(MQBotLevel, 10f, 20f), NearSpawn(MQBotLevel, -10f, 30f));
+		CompanionBotOnNavMesh bot = CompanionBot("CompanionBotMainQuarters", NearSpawnXZ(MQBotLevel, -10f, 20f), "MainQuartersRobot",
+			NearSpawnXZ(MQBotLevel, 10f, 20f), NearSpawnXZ(MQBotLevel, -10f, 30f));
 		bot.gameObject.SetActive(true);
 		GameObject go = Scenes.Make("CompanionBotManager", null, typeof(CompanionBotManager));
 		CompanionBotManager manager = go.GetComponent<CompanionBotManager>();

@@ -22,7 +22,7 @@ public partial class CreatureTests
 		Assert.True(bomb.IsActivated());
 		Assert.False(bot.IsStunned());
 
-		// Let go, it goes off within its next pulse (the bot 9 units off is in its reach of 8 and its box):
+		// Let go, it goes off within its next pulse (the bot 8 units off is in its reach of 8 and its box):
 		// the bot is stunned, the player, over 5 units off, only shaken.
 		float health = body.GetHealth();
 		GameRun.Press("SlotDown");
