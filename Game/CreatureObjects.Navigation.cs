@@ -35,7 +35,11 @@ public static partial class CreatureObjects
 	static void WatchCritter()
 	{
 		EnemyCritterOnNavMesh critter = GameObject.Find("Critter1").GetComponent<EnemyCritterOnNavMesh>();
-		Watch.Add("Critter1 to the player", () => Mathf.RoundToInt(Field<float>(critter, "playerDistance") / 5f) * 5 + " units");
+		Watch.Add("Critter1 to the player", () =>
+		{
+			float d = Field<float>(critter, "playerDistance");
+			return d > 0f ? Mathf.RoundToInt(d / 5f) * 5 + " units" : "";
+		});
 		Watch.Add("Player's health", () => GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetPlayerAttributes().GetHealth().ToString("f0"));
 	}
 
@@ -55,8 +59,9 @@ public static partial class CreatureObjects
 		Watch.Add("SecurityBot1 way", () =>
 		{
 			SecurityRobotState state = Field<SecurityRobotState>(security, "state");
-			return state + (state == SecurityRobotState.MovingTowardsPlayer && security.ReachedDestination() ? ", arrived " +
-				Mathf.RoundToInt(Field<float>(security, "playerDistance")) + " units from the player" : "");
+			Vector3 to = security.GetComponent<NavMeshAgent>().destination - GameObject.FindWithTag("Player").transform.position;
+			bool arrived = state == SecurityRobotState.MovingTowardsPlayer && new Vector2(to.x, to.z).magnitude < 2f && security.ReachedDestination();
+			return state + (arrived ? ", arrived " + Mathf.RoundToInt(Field<float>(security, "playerDistance")) + " units from the player" : "");
 		});
 	}
 
