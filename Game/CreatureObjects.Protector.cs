@@ -41,9 +41,7 @@ public static partial class CreatureObjects
 		LightningBolt bolt = bot.GetComponentInChildren<LightningBolt>();
 		Watch.Add("ProtectorBot1", () =>
 		{
-			Transform player = GameObject.FindWithTag("Player").transform;
-			string s = !bot.IsTargetingPlayer() ? "patrolling its area"
-				: (bot.transform.position - player.position).sqrMagnitude < 120f ? "close to the player" : "targeting the player";
+			string s = !bot.IsTargetingPlayer() ? "patrolling its area" : (bool)Own(bot, "isCloseToPlayer") ? "close to the player" : "targeting the player";
 			return s + (bolt.enabled ? ", firing its shock" : bot.ScanLight.enabled ? ", scanning" : "");
 		});
 		Watch.Add("Caution lasers", () => bot.IsAttacking() ? "tripped" : "clear");

@@ -75,8 +75,8 @@ public static partial class CreatureObjects
 			}
 		Wire(root);
 		root.SetActive(true);
-		AudioSource sound = root.GetComponent<AudioSource>();
-		Watch.Add("Fire1", () => root.transform.Find("Light").GetComponent<Light>().enabled ? (sound.volume >= 1f ? "burning" : "flaring up") : (sound.volume > 0f ? "dying down" : "out"));
+		InteractiveFire burning = fire.GetComponent<InteractiveFire>();
+		Watch.Add("Fire1", () => (bool)Own(burning, "isBurning") ? "burning" : "out");
 
 		// On the player's right, a terminal that brings back the level's power (its menu item activates the
 		// level's power trigger): the level loses its power as it starts, and its lights go dark till then.
@@ -98,7 +98,7 @@ public static partial class CreatureObjects
 		OutdoorStorm storm = go.GetComponent<OutdoorStorm>();
 		Wire(go);
 		go.SetActive(true);
-		Watch.Add("OutdoorStorm", () => ((ParticleSystem.MainModule)sand.GetComponent<ParticleSystem>().main).startColor.color.a >= 0.425f ? "heavy" : "light");
+		Watch.Add("OutdoorStorm", () => Own(storm, "stormState").ToString().ToLowerInvariant());
 		Watch.Add("TimeOfDay", () =>
 		{
 			TimeOfDay t = UnityEngine.Object.FindObjectOfType<TimeOfDay>();
@@ -151,7 +151,7 @@ public static partial class CreatureObjects
 		return t;
 	}
 
-	// How many turret rounds are in flight, and whether one is at the player (within a unit and a half).
+	// How many turret rounds are in flight, and whether one is aimed at the player (its target, as the turret set it).
 	static string Rounds()
 	{
 		int n = 0;
@@ -161,9 +161,9 @@ public static partial class CreatureObjects
 			if (r.GetComponent<PlayerCollisionDamage>())
 			{
 				n++;
-				at |= p && Vector3.Distance(r.transform.position, p.transform.position) < 1.5f;
+				at |= p && (Transform)Own(r, "target") == p.transform;
 			}
-		return n + " in flight" + (at ? ", one at the player" : "");
+		return n + " in flight" + (at ? ", one aimed at the player" : "");
 	}
 
 	// How far (in whole degrees, rounded to tens) T faces away from the player.
@@ -219,7 +219,7 @@ public static partial class CreatureObjects
 		Navigation();
 		SecurityBotOnNavMesh bot = SecurityBot("SecurityBot1", NearSpawn("Lab1", 5f, 20f));
 		Watch.Add("SecurityBot1", () => bot.IsTargetingPlayer() ? "targeting the player" :
-			bot.GetComponent<NavMeshAgent>().hasPath && (bot.GetComponent<NavMeshAgent>().destination - GameObject.FindWithTag("Player").transform.position).magnitude < 1.5f ? "coming to the player" : "on its rounds");
+			(SecurityRobotState)Own(bot, "state") == SecurityRobotState.MovingTowardsPlayer ? "coming to the player" : "on its rounds");
 	}
 
 	// A hovering security robot: its torso with the lens it looks through, its engine, lightning
@@ -251,6 +251,12 @@ public static partial class CreatureObjects
 		bot.ScanLight = torso.Find("Lens").gameObject.AddComponent<Light>();
 		go.SetActive(true);
 		return bot;
+	}
+
+	// A field the game's object keeps to itself (its state, a flag), as its own code set it.
+	public static object Own(object o, string field)
+	{
+		return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 	}
 
 	static Transform Child(Transform parent, string name, params Type[] components)
@@ -345,15 +351,7 @@ public class Watch : MonoBehaviour
 
 	void LateUpdate()
 	{
-		string now;
-		try
-		{
-			now = Read();
-		}
-		catch (Exception e)
-		{
-			now = e.GetType().Name;
-		}
+		string now = Read();
 		if (now != last)
 		{
 			last = now;

@@ -68,18 +68,45 @@ public static class LevelScenes
 				((Canyon)levelScript).StormTimeOfDay = storm.GetComponent<TimeOfDay>();
 		}
 		if (script == typeof(Lab1))
-		{
-			// Edna's dialogue zone, whose answers the level fills with the data packets' keys.
-			GameObject edna = Scenes.Make("PlayerEdnaDialogue", null, typeof(PlayerDialogueZone));
-			edna.transform.position = NearSpawn(level, 0f, 15f);
-			PlayerDialogueZone zone = edna.GetComponent<PlayerDialogueZone>();
-			zone.Answer = new string[8];
-			zone.AnswerOptions = new string[] { "A", "B", "C", "D", "E", "F" };
-			((Lab1)levelScript).PlayerEdnaDialogue = zone;
-			Wake(edna);
-		}
+			BuildEdnaDialogue(level, (Lab1)levelScript);
 		Scenes.Wire(levelScript);
 		levelGo.SetActive(true);
+	}
+
+	// Edna's dialogue zone half right ahead of the spawn point, whose answers the level fills with the data packets' keys:
+	// Interact brings the player's view to it as to a terminal and opens it; Move steps through the letters of
+	// the data packets' codes, Interact chooses one (the last, Exit, closes it).
+	static void BuildEdnaDialogue(string level, Lab1 lab)
+	{
+		GameObject edna = Usable("EdnaPlayerDialogueZone", NearSpawn(level, 60f, 2.5f), typeof(PlayerDialogueZone));
+		edna.transform.rotation = Quaternion.Euler(0f, 60f, 0f);
+		PlayerDialogueZone zone = edna.GetComponent<PlayerDialogueZone>();
+		zone.Answer = new string[8];
+		zone.AnswerOptions = new string[] { "O", "A", "I", "U", "K", "M", "T", "G", "Exit" };
+		zone.Question = "[<color=orange>Edna</color>] Sebastian, what is the code of the data packets?";
+		zone.AnswerTextOptions = new TextMeshProUGUI[zone.AnswerOptions.Length];
+		zone.AnswerOptionVocals = new AudioClip[zone.AnswerOptions.Length];
+		for (int i = 0; i < zone.AnswerOptions.Length; i++)
+		{
+			zone.AnswerTextOptions[i] = Scenes.Make("Option" + i, edna.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			zone.AnswerOptionVocals[i] = SequenceScenes.Clip("Letter_" + zone.AnswerOptions[i], 0.5f);
+		}
+		GameObject fov = Scenes.Make("FOVCameraPositions", edna.transform);
+		foreach (string f in new[] { "75", "85", "95", "105" })
+			Scenes.Make(f + "FOV", fov.transform).transform.localPosition = new Vector3(0f, 0f, -0.8f);
+		foreach (Transform t in edna.GetComponentsInChildren<Transform>(true))
+			t.gameObject.SetActive(t != edna.transform);
+		lab.PlayerEdnaDialogue = zone;
+		Wake(edna);
+		Watch.Add("Edna", () =>
+		{
+			if (!zone.Background.enabled)
+				return "";
+			string options = "";
+			foreach (TextMeshProUGUI o in zone.AnswerTextOptions)
+				options += o.text.StartsWith("<u>") ? " [" + WorldObjects.Plain(o.text) + "]" : " " + o.text;
+			return WorldObjects.Plain(zone.QuestionText.text) + " |" + options + " | " + zone.SelectAnswersText.text;
+		});
 	}
 
 	// The level's ground (its terrain or floor): under every spawn point and what stands around them; its top at y 1,

@@ -190,7 +190,6 @@ public static class SequenceScenes
 		dream.ExplosionCenter = Node("ExplosionCenter", null, new Vector3(0f, 0f, 8f)).transform;
 		Wake(go);
 		dream.RocketShip.gameObject.SetActive(false);
-		bool exploded = false;
 		Watch.Add("Dream", () =>
 		{
 			GameDataManager gdm = GameDataManager.GetInstance();
@@ -199,11 +198,11 @@ public static class SequenceScenes
 			if (!gdm.HasPlayerDataValue("finished_dream"))
 				return "the monitor scrolls its text, the door waits";
 			if (dream.OniMaskDecalTransform.gameObject.activeSelf)
-			{
-				exploded = true;
 				return "the bell rang: explosion, the room floats up" + (dream.RocketShip.gameObject.activeSelf ? ", a rocket ship" : "");
-			}
-			return exploded ? "black, falling; back to the level" : "the bell rang";
+			if (gdm.HasPlayerDataValue("handled_dream"))
+				return "black, falling; back to the level";
+			Image screen = GameObject.Find("Canvas/FullScreenColorImage").GetComponent<Image>();
+			return screen.enabled && screen.color == Color.black ? "black, falling" : "the bell rang";
 		});
 	}
 

@@ -4,8 +4,9 @@ using UnityEngine;
 
 // What the start registers for the conversations and the story: the main quarters robot (MQ) that every
 // playable level holds (PlayerInteractiveRobot finds it by name: the robot itself in Hibernation, its remote
-// voice elsewhere), and at the landing site, around the spawn point of a new game, the zone where MQ starts a
-// conversation, and in the canyon a narrative geotag.
+// voice elsewhere) and the facility speaker the Central AI's announcements play through; the zones where MQ
+// starts a conversation, at the landing site around the spawn point of a new game and in the main quarters
+// around the robot; and in the canyon a narrative geotag.
 public static class StoryObjects
 {
 	public const string Level = "LandingSite";
@@ -20,24 +21,36 @@ public static class StoryObjects
 		{
 			string l = level;
 			Scenes.AddTo(l, () => BuildMQ(l));
+			Scenes.AddTo(l, () => BuildSpeaker(l));
 		}
 		Scenes.AddTo(Level, BuildLandingSite);
+		Scenes.AddTo("Hibernation", () => MQZone("LocalTriggerZoneMQMainQuarters", MainQuartersMQ, 5f, "mq_main_quarters_purpose",
+			"talked_to_mq_in_main_quarters"));
 		Scenes.AddTo(GeotagLevel, BuildGeotag);
 	}
 
+	// Where the robot itself stands in the main quarters: 5 units to the player's left, past the battery insert.
+	static Vector3 MainQuartersMQ { get { return LevelScenes.NearSpawn("Hibernation", -90f, 5f); } }
+
+	// MQ's first question out here (rank 1 in its speech) opens the player talk menu.
 	static void BuildLandingSite()
 	{
-		Vector3 spawn = LevelScenes.SpawnPosition(Level, "SpawnPointIntroduction");
+		MQZone("LocalTriggerZoneMQLanding", LevelScenes.SpawnPosition(Level, "SpawnPointIntroduction"), 6f, "mq_landing_welcome",
+			"talked_to_mq_at_landing");
+	}
 
-		// MQ's first question out here (rank 1 in its speech) opens the player talk menu.
-		GameObject zone = WorldObjects.Make("LocalTriggerZoneMQLanding", null, spawn, typeof(LocalTriggerZone), typeof(GameDataSerializable));
-		WorldObjects.Box(zone, new Vector3(6f, 6f, 6f)).isTrigger = true;
-		zone.GetComponent<GameDataSerializable>().GUID = "landing-mq-zone";
+	// A zone of SIZE round AT where MQ opens a conversation with its question KEY (rank 1 in its speech) as the
+	// player comes into it; its answer may bring follow-up questions, with More and Bye. EXIT is set once done.
+	static void MQZone(string name, Vector3 at, float size, string key, string exit)
+	{
+		GameObject zone = WorldObjects.Make(name, null, at, typeof(LocalTriggerZone), typeof(GameDataSerializable));
+		WorldObjects.Box(zone, new Vector3(size, 6f, size)).isTrigger = true;
+		zone.GetComponent<GameDataSerializable>().GUID = name;
 		LocalTriggerZone ltz = zone.GetComponent<LocalTriggerZone>();
-		ltz.PlayerDataKey = "mq_landing_welcome";
+		ltz.PlayerDataKey = key;
 		ltz.PlayerTalkMenuName = "MQ";
 		ltz.CheckForMQsHeadInInventory = false;
-		ltz.PlayerTalkExitPDKs = new string[] { "talked_to_mq_at_landing" };
+		ltz.PlayerTalkExitPDKs = new string[] { exit };
 		WorldObjects.Wire(zone);
 		ltz.PreInteractiveBotStatementSebDialogue = null;
 		ltz.PostInteractiveBotStatementSebDialogue = null;
@@ -47,9 +60,17 @@ public static class StoryObjects
 		ltz.ExamineCameraFocus = null;
 		ltz.FollowTransform = null;
 		WorldObjects.Wake(zone);
+	}
 
-		WorldObjects.WatchHudText("Talk menu", "TalkText");
-		WorldObjects.WatchHudText("MQ says", "Answer Text");
+	// The level's facility speaker, on the ceiling above the spawn point of a new game: ResourceManager plays
+	// the Central AI's announcements (low energy or water) through the speaker nearest the player, with their
+	// subtitles.
+	static void BuildSpeaker(string level)
+	{
+		GameObject speaker = Scenes.Make("SpeakerUnit", null, typeof(SpeakerUnit));
+		speaker.transform.position = LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(0f, 3f, 0f);
+		speaker.SetActive(true);
+		WorldObjects.WatchHudText("Subtitle", "SubtitleText");
 	}
 
 	// A recording left in the canyon, around the spawn point (its subtitle in the playback subtitles).
@@ -65,7 +86,6 @@ public static class StoryObjects
 		ngt.GeoTags = new GeoTagAudio[] { recording };
 		ngt.SetPDKOnVisit = "heard_canyon_geotag";
 		WorldObjects.Wake(WorldObjects.Wire(geotag));
-		WorldObjects.WatchHudText("Subtitle", "SubtitleText");
 	}
 
 	// The recordings these parts' speech plays (MQ's lines, the geotag's recording): clips of a few seconds,
@@ -73,7 +93,8 @@ public static class StoryObjects
 	static void RegisterSpeech()
 	{
 		string[] mq = { "MainQuartersRobot_h1", "MainQuartersRobot_g1", "MainQuartersRobot_MoreQuestions", "CollisionMessage1",
-			"BuyCargoInsurance", "HatchRequiresMagLockKey", "mq_landing_welcome", "mq_landing_shelter" };
+			"BuyCargoInsurance", "HatchRequiresMagLockKey", "mq_landing_welcome", "mq_landing_shelter", "IonStormApproaching",
+			"mq_main_quarters_purpose", "informed_of_data_packets", "mq_main_quarters_power" };
 		foreach (string key in mq)
 			Clip("Audio/Dialogue/MainQuartersRobot/" + key, 3f);
 		Clip("Audio/NarrativeGeoTags/EN001", 4f);
@@ -91,16 +112,25 @@ public static class StoryObjects
 		});
 	}
 
-	// The MQ robot beside the spawn point of a new game, with its head (the speech light) and lens.
+	// The MQ robot beside the spawn point of a new game (the robot itself in the main quarters stands apart),
+	// with its head (the speech light) and lens. The level's sky (TimeOfDay) has it warn of an ion storm. Its
+	// talk menu and answers show in the output.
 	static GameObject BuildMQ(string level)
 	{
 		string name = level == "Hibernation" ? "InteractiveRobotMainQuarters" : "InteractiveRobotMainQuartersRemote";
 		GameObject mq = Scenes.Make(name, null, typeof(InteractiveRobot), typeof(BoxCollider));
 		mq.transform.position = LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(-3f, 0f, 3f);
 		mq.GetComponent<InteractiveRobot>().JSONKeyName = "MainQuartersRobot";
+		if (level == "Hibernation")
+			mq.transform.position = MainQuartersMQ;
 		GameObject head = Scenes.Make("Head", mq.transform, typeof(Light), typeof(RobotSpeechLight));
 		head.transform.localPosition = new Vector3(0f, 1f, 0f);
 		GameObject lens = Scenes.Make("Lens", head.transform, typeof(InteractiveRobotAperture));
+		TimeOfDay sky = UnityEngine.Object.FindObjectOfType<TimeOfDay>();
+		if (sky)
+			sky.InteractiveBot = mq.GetComponent<InteractiveRobot>();
+		WorldObjects.WatchHudText("Talk menu", "TalkText");
+		WorldObjects.WatchHudText("MQ says", "Answer Text");
 		return WorldObjects.Wake(WorldObjects.Wire(mq));
 	}
 }

@@ -11,7 +11,8 @@ using UnityEngine;
 // a little to the right and to the left (the level's save console and way out stand between). In the
 // laboratory (Lab1): a terminal, the lab door it releases, a water bottle to examine and a media transfer
 // zone. In the Cyririx facility: the navigation joystick and the rings it turns. Every level also gets the
-// TimeUtility that keeps the time scale the menus restore. Watch lines in the output tell how they go.
+// TimeUtility that keeps the time scale the menus restore, and the player's HUD (a task done, a place found, the
+// objectives' checklist) is echoed in each. Watch lines in the output tell how they go.
 public static class WorldObjects
 {
 	public const string Level = "Hibernation";
@@ -27,6 +28,12 @@ public static class WorldObjects
 		// TimeUtility records the time scale the level starts with, which the menus restore on closing.
 		foreach (string level in MenuScenes.LevelNames)
 			Scenes.AddTo(level, () => Wake(Make("TimeUtility", null, Vector3.zero, typeof(TimeUtility))));
+		foreach (string level in MenuScenes.LevelNames)
+			Scenes.AddTo(level, () =>
+			{
+				WatchHud("HUD");
+				WatchHudText("Objectives", "CurrentPuzzleClue");
+			});
 		Scenes.AddTo(Level, BuildHibernation);
 		Scenes.AddTo(Lab, BuildLab);
 		Scenes.AddTo(Facility, BuildFacility);
@@ -93,7 +100,6 @@ public static class WorldObjects
 		Watch.Add("Cargo transport", () => cargo.IsActivated() ? "running" : "stopped");
 		TMP_Text hacking = GameObject.Find("HackingLabel").GetComponent<TMP_Text>();
 		Watch.Add("Hacking device", () => Plain(hacking.text));
-		WatchHud("HUD");
 	}
 
 	// The HUD line that tells of a task done or a place found.
