@@ -118,6 +118,17 @@ public class EnvironmentTests
 		Assert.InRange(limit, 120f, 300f);
 	}
 
+	// Out in the canyon MQ warns of an ion storm as it comes (the game is saved just before one).
+	[Fact]
+	public void MQWarnsOfAnApproachingIonStorm()
+	{
+		GameRun.Begin("Canyon");
+		Data.SetPlayerData("sky_controller_storm_counter", 118f);
+		TimeOfDay sky = UnityEngine.Object.FindObjectOfType<TimeOfDay>();
+		Assert.True(GameRun.Until(() => sky.InStorm(), 600) < 600);
+		Assert.True(GameRun.Until(() => WorldObjects.HudText("Answer Text").text.Contains("An ion storm is approaching."), 300) < 300);
+	}
+
 	// Indoors the fog on the player's camera takes the level's preset as the level loads; out on the surface,
 	// under the level's sky (its TimeOfDay), the camera's fog is switched off.
 	[Fact]

@@ -108,6 +108,90 @@ public class StoryTests
 		Assert.True(Data.HasPlayerDataValue("talked_to_mq_at_landing"));
 	}
 
+	// The Central AI announces the main quarters' low energy through the level's facility speaker, with its subtitle.
+	[Fact]
+	public void CentralAIAnnouncesLowEnergyThroughTheLevelsSpeaker()
+	{
+		GameRun.Begin("Hibernation");
+		SpeakerUnit speaker = UnityEngine.Object.FindObjectOfType<SpeakerUnit>();
+		Assert.True(GameRun.Until(() => Voice.HasSubtitles() && Voice.GetSubtitleText().Contains("Main quarters energy reserves are low."), 900) < 900);
+		GameRun.Frames(2);
+		Assert.Equal("MainQuartersLowEnergy", speaker.GetSpeakerAudio().clip.name);
+	}
+
+	// The zone round MQ in the main quarters, as the player comes into it.
+	internal static void EnterMQsZone()
+	{
+		foreach (LocalTriggerZone zone in UnityEngine.Object.FindObjectsOfType<LocalTriggerZone>())
+			if (zone.PlayerDataKey == "mq_main_quarters_purpose")
+				zone.OnTriggerEnter(Player.GetPlayerCollider());
+	}
+
+	// In the main quarters MQ's first question opens the talk as the player comes up to it; after MQ's answer the
+	// menu offers several choices to navigate (the follow-ups, More and Bye), and Bye ends the talk.
+	[Fact]
+	public void MQsTalkInTheMainQuartersOffersFollowUpsMoreAndBye()
+	{
+		GameRun.Begin("Hibernation");
+		GameRun.Frames(60);
+		PlayerTalk talk = Player.GetPlayerInteractiveRobot().GetPlayerTalk();
+		EnterMQsZone();
+		Assert.True(GameRun.Until(() => talk.IsShowing(), 300) < 300);
+		Assert.Contains("MQ, what does NAIC-29 want from me?", talk.TalkText.text);
+
+		GameRun.Press("Cancel");
+		Assert.True(GameRun.Until(() => talk.IsShowing() && talk.TalkText.text.Contains("Bye"), 600) < 600);
+		Assert.Contains("Where are the data packets kept?", talk.TalkText.text);
+		Assert.Contains("Why is the power out?", talk.TalkText.text);
+		Assert.Contains("Navigate", talk.TalkTextInstructions.text);
+		// (A choice is taken 0.6 s after MQ's last answer at the soonest.)
+		GameRun.Frames(40);
+		for (int i = 0; i < 3; i++)
+		{
+			InputFeed.Add(Time.frameCount + 1, "MoveVertical", -1f);
+			InputFeed.Add(Time.frameCount + 2, "MoveVertical", 0f);
+			GameRun.Frames(5);
+		}
+		Assert.Equal(3, talk.GetQuestionIndex());
+		GameRun.Press("Cancel");
+		Assert.True(GameRun.Until(() => Data.HasPlayerDataValue("talked_to_mq_in_main_quarters"), 600) < 600);
+		Assert.False(talk.IsShowing());
+	}
+
+	// In the laboratory Interact on Edna's dialogue zone opens it: her question and the letters of the codes, then
+	// Exit. Move steps along them, Interact puts a letter into the code, and Exit closes it.
+	[Fact]
+	public void EdnasDialogueOpensByInteract()
+	{
+		GameRun.Begin("Lab1");
+		GameRun.Frames(120);
+		PlayerDialogueZone edna = GameObject.Find("EdnaPlayerDialogueZone").GetComponent<PlayerDialogueZone>();
+		// He turns right to it (45 frames at 5 make 60 degrees).
+		InputFeed.Add(Time.frameCount + 1, "LookHorizontal", 5f);
+		InputFeed.Add(Time.frameCount + 46, "LookHorizontal", 0f);
+		GameRun.Frames(100);
+		GameRun.Press("Interact");
+		GameRun.Frames(60);
+		Assert.True(edna.QuestionText.enabled);
+		Assert.Equal("Exit", edna.AnswerTextOptions[8].text);
+
+		InputFeed.Add(Time.frameCount + 1, "MoveHorizontal", 1f);
+		InputFeed.Add(Time.frameCount + 2, "MoveHorizontal", 0f);
+		GameRun.Frames(5);
+		GameRun.Press("Interact");
+		GameRun.Frames(5);
+		Assert.Equal("A-------", edna.SelectAnswersText.text);
+		for (int i = 0; i < 2; i++)
+		{
+			InputFeed.Add(Time.frameCount + 1, "MoveHorizontal", -1f);
+			InputFeed.Add(Time.frameCount + 2, "MoveHorizontal", 0f);
+			GameRun.Frames(5);
+		}
+		GameRun.Press("Interact");
+		GameRun.Frames(60);
+		Assert.False(edna.QuestionText.enabled);
+	}
+
 	// Standing in the geotag's zone and holding View for a second and a half plays its recording with the
 	// subtitle from the playback subtitles, and marks the visit.
 	[Fact]

@@ -51,6 +51,28 @@ public class TaskTests
 		Assert.Contains("[ ] Quadrant 7 Bioreserve", clue.text);
 	}
 
+	// The objectives' checklist shows while the player investigates once he has been told of the data packets:
+	// MQ tells of them in the main quarters, answering his first question there.
+	[Fact]
+	public void ObjectivesShowOnceMQHasToldOfTheDataPackets()
+	{
+		GameRun.Begin(WorldObjects.Level);
+		GameRun.Frames(60);
+		TextMeshProUGUI clue = GameObject.Find("HUDCanvas/FocusPanel/FocusSlotHoldPanel/CurrentPuzzleClue").GetComponent<TextMeshProUGUI>();
+		GameRun.Press("Investigate");
+		GameRun.Frames(100);
+		Assert.True(Player.IsInvestigating());
+		Assert.False(clue.enabled);
+
+		StoryTests.EnterMQsZone();
+		GameRun.Until(() => Player.GetPlayerInteractiveRobot().GetPlayerTalk().IsShowing(), 300);
+		GameRun.Press("Cancel");
+		Assert.True(GameRun.Until(() => Data.HasPlayerDataValue("informed_of_data_packets"), 300) < 300);
+		GameRun.Frames(5);
+		Assert.True(clue.enabled);
+		Assert.Contains("Find Naic-29 Secure Terminals", clue.text);
+	}
+
 	// A key that completes no task leaves the HUD as it was.
 	[Fact]
 	public void KeysOutsideTheTaskListShowNothing()
