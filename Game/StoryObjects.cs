@@ -59,7 +59,7 @@ public static class StoryObjects
 		ltz.SebDialoguePostCentralAI = null;
 		ltz.ExamineCameraFocus = null;
 		ltz.FollowTransform = null;
-		WorldObjects.Wake(zone);
+		Scenes.Wake(zone);
 	}
 
 	// The level's facility speaker, on the ceiling above the spawn point of a new game: ResourceManager plays
@@ -85,7 +85,7 @@ public static class StoryObjects
 		recording.assetName = "EN001";
 		ngt.GeoTags = new GeoTagAudio[] { recording };
 		ngt.SetPDKOnVisit = "heard_canyon_geotag";
-		WorldObjects.Wake(WorldObjects.Wire(geotag));
+		Scenes.Wake(WorldObjects.Wire(geotag));
 	}
 
 	// The recordings these parts' speech plays (MQ's lines, the geotag's recording): clips of a few seconds,
@@ -103,13 +103,7 @@ public static class StoryObjects
 	// A recording of SECONDS the scripts load from PATH.
 	public static void Clip(string path, float seconds)
 	{
-		Resources.RegisterAsset(path, () =>
-		{
-			AudioClip clip = new AudioClip();
-			clip.name = Path.GetFileName(path);
-			clip.length = seconds;
-			return clip;
-		});
+		Resources.RegisterAsset(path, () => SequenceScenes.Clip(Path.GetFileName(path), seconds));
 	}
 
 	// The MQ robot beside the spawn point of a new game (the robot itself in the main quarters stands apart),
@@ -125,12 +119,12 @@ public static class StoryObjects
 			mq.transform.position = MainQuartersMQ;
 		GameObject head = Scenes.Make("Head", mq.transform, typeof(Light), typeof(RobotSpeechLight));
 		head.transform.localPosition = new Vector3(0f, 1f, 0f);
-		GameObject lens = Scenes.Make("Lens", head.transform, typeof(InteractiveRobotAperture));
+		Scenes.Make("Lens", head.transform, typeof(InteractiveRobotAperture));
 		TimeOfDay sky = UnityEngine.Object.FindObjectOfType<TimeOfDay>();
 		if (sky)
 			sky.InteractiveBot = mq.GetComponent<InteractiveRobot>();
 		WorldObjects.WatchHudText("Talk menu", "TalkText");
 		WorldObjects.WatchHudText("MQ says", "Answer Text");
-		return WorldObjects.Wake(WorldObjects.Wire(mq));
+		return Scenes.Wake(WorldObjects.Wire(mq));
 	}
 }
