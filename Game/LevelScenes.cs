@@ -160,6 +160,19 @@ public static class LevelScenes
 		console.GetComponent<GameDataSerializable>().GUID = level + "-save-game-console";
 		GameObject screen = Scenes.Make("Screen", console.transform, typeof(TextMeshProUGUI));
 		screen.SetActive(true);
+		// Where the player's camera goes as he uses it, for each field of view setting: before its screen, which faces
+		// the spawn point.
+		Vector3 at = console.transform.position;
+		Vector3 front = (SpawnPosition(level, "SpawnPointIntroduction") - at).normalized;
+		Transform fov = new GameObject("FOVCameraPositions").transform;
+		fov.SetParent(console.transform, false);
+		foreach (string f in new[] { "75", "85", "95", "105" })
+		{
+			Transform t = new GameObject(f + "FOV").transform;
+			t.SetParent(fov, false);
+			t.position = at + front * 0.8f;
+			t.rotation = Quaternion.LookRotation(-front);
+		}
 		Wake(console);
 		TextEcho.Watch(screen.GetComponent<TextMeshProUGUI>(), "SaveConsole");
 	}

@@ -36,10 +36,17 @@ public static class MenuScenes
 		Resources.RegisterPrefab(RewiredInputMgrPrefab, BuildRewiredInputMgr);
 		Resources.RegisterPrefab(ControlMapperPrefab, BuildControlMapper);
 		Resources.RegisterPrefab(SettingsTabletPrefab, BuildSettingsTablet);
+		Scenes.Register("InputDetection", BuildInputDetection);
 		Scenes.Register("Introduction", BuildIntroduction);
 		Scenes.Register("Death", () => BuildRestart("Death", false));
 		Scenes.Register("ExitGame", () => BuildRestart("ExitGame", false));
 		Scenes.Register("EscapeLoadGame", () => BuildRestart("EscapeLoadGame", true));
+		// The escape menu's settings tablet as it shows in the main quarters (put away while the menu keeps it).
+		Scenes.AddTo("Hibernation", () => Watch.Add("Settings tablet", () =>
+		{
+			GameObject shown = GameObject.Find("SettingsTablet(Clone)");
+			return shown ? WorldObjects.Plain(shown.GetComponent<ComputerInterface>().ScreenText.text) : "put away";
+		}));
 	}
 
 	// The Rewired input manager's action names, so an input file can say "Interact" or "MenuDown".
@@ -151,6 +158,30 @@ public static class MenuScenes
 		tablet.GetComponent<ComputerInterface>().ScreenText = screen.GetComponent<TextMeshPro>();
 		Active(screen);
 		return Active(tablet);
+	}
+
+	// The game's first scene: the input manager that InputDetection finds by tag, and InputDetection with its
+	// music and sound (SceneChangeAudio) and the meter it hides; then the quote, and on to the main menu.
+	static void BuildInputDetection()
+	{
+		UnityEngine.Object.Instantiate(Prefab(RewiredInputMgrPrefab));
+		GameObject go = Scenes.Make("InputDetection", null, typeof(AudioSource), typeof(InputDetection));
+		InputDetection detection = go.GetComponent<InputDetection>();
+		detection.BackgroundMusic = Active(Scenes.Make("BackgroundMusic", null, typeof(AudioSource), typeof(SceneChangeAudio))).GetComponent<SceneChangeAudio>();
+		detection.OGERSoundFX = Active(Scenes.Make("OGERSoundFX", null, typeof(AudioSource), typeof(SceneChangeAudio))).GetComponent<SceneChangeAudio>();
+		GameObject meter = Scenes.Make("WaitResetPowerMeter", go.transform, typeof(PowerMeter));
+		new GameObject("Image", typeof(RectTransform), typeof(Image)).transform.SetParent(meter.transform, false);
+		// Its texts on the screen's canvas (UIUtility scales the OGER text by its RectTransform).
+		foreach (string n in new[] { "ResolutionText", "QualityText", "QuoteText", "InstructionText", "QuoteTextOGER" })
+		{
+			GameObject text = new GameObject(n, typeof(RectTransform), typeof(TextMeshProUGUI));
+			text.transform.SetParent(go.transform, false);
+			typeof(InputDetection).GetField(n).SetValue(detection, text.GetComponent<TextMeshProUGUI>());
+		}
+		detection.WaitResetPowerMeter = Active(meter).GetComponent<PowerMeter>();
+		Active(go);
+		TextEcho.Watch(detection.QuoteText, "Quote");
+		TextEcho.Watch(detection.InstructionText, "Instructions");
 	}
 
 	// The main menu: MainMenu with the camera, the options tablet and the prefabs it instantiates.

@@ -42,6 +42,10 @@ public static class PlayerPrefab
 		Item("AmmoEnergy1", typeof(Ammo)).Ammo = AmmoType.Energy;
 		Item("OxygenTank1", typeof(Medicine)).Type = ItemType.Medicine_Oxygen;
 		Item("CZPentacid1", typeof(Medicine)).Type = ItemType.Medicine_CZPentacid;
+		// The lab suit's helmet (its name makes it a powered one), which the player first finds in the main quarters.
+		Item("OldLabSuit1", typeof(PowerConsumer)).Type = ItemType.Helmet;
+		Scenes.AddTo(WorldObjects.Level, PlaceHelmet);
+		Scenes.AddTo("LandingSite", WatchHelmet);
 		Scenes.AddTo(Level, () => PlaceItems(Level, ItemNames));
 		Scenes.AddTo(Level, PlaceLadder);
 		Scenes.AddTo(BodyLevel, () => PlaceItems(BodyLevel, BodyItemNames));
@@ -73,6 +77,15 @@ public static class PlayerPrefab
 		Watch.Add("Player", DescribePlayer);
 		Watch.Add("Body", DescribeBody);
 		Watch.Add("Inventory", DescribeInventory);
+		// How far the head has bobbed from its rest, to each side and down.
+		Vector3 low = Vector3.zero, high = Vector3.zero;
+		Watch.Add("Head", () =>
+		{
+			Vector3 p = FindPlayer().GetHeadbob().transform.localPosition;
+			low = Vector3.Min(low, p);
+			high = Vector3.Max(high, p);
+			return string.Format("bobbed left {0:0.00}, right {1:0.00}, down {2:0.00}", Mathf.Abs(low.x), high.x, Mathf.Abs(low.y));
+		});
 		for (int i = 0; i < names.Length; i++)
 		{
 			ItemPrefab item = items.Find(p => p.Name == names[i]);
@@ -81,6 +94,29 @@ public static class PlayerPrefab
 			go.GetComponent<GameDataSerializable>().GUID = level.ToLower() + "-" + item.Name.ToLower();
 			go.SetActive(true);
 		}
+	}
+
+	// The helmet in the main quarters: 2 units from the spawn point, HelmetDegrees clockwise from straight ahead, at eye height.
+	public const float HelmetDegrees = 22f;
+
+	static void PlaceHelmet()
+	{
+		GameObject go = MakeItem(items.Find(p => p.Name == "OldLabSuit1"));
+		go.transform.position = LevelScenes.NearSpawn(WorldObjects.Level, HelmetDegrees, 2f);
+		go.GetComponent<GameDataSerializable>().GUID = "hibernation-oldlabsuit1";
+		go.SetActive(true);
+		WatchHelmet();
+	}
+
+	// The helmet worn, as it goes here and out of doors (LandingSite).
+	static void WatchHelmet()
+	{
+		Watch.Add("Helmet", () =>
+		{
+			PlayerHelmet h = FindPlayer().GetPlayerHelmet();
+			return !h.HasHelmet() ? "none" : string.Format("{0} {1}, filter {2:0.0}, power {3:0.00}", h.GetInventoryItem().name, h.GetHelmetState(),
+				h.GetFilterCapacity(), h.GetHelmetPowerConsumer().GetRemainingPower());
+		});
 	}
 
 	// A burning patch 4 to 8 units to the right of the spawn point: it hurts the head and torso while the
@@ -254,7 +290,21 @@ public static class PlayerPrefab
 		Node(r, "SceneChangeVisual/Text", typeof(TextMeshProUGUI));
 
 		// The neck and the camera with its image effects, and what hangs under it.
-		Node(r, "Neck", typeof(Headbob));
+		Headbob bob = Node(r, "Neck", typeof(Headbob)).GetComponent<Headbob>();
+		// The head's poses beside the neck, which moves to each in turn: at rest (StartPosition); for each gait the head
+		// low to the left (First) and to the right (Second), further and faster as he runs, less crouching and prone;
+		// a jump's lift and its landing.
+		bob.StartPosition = Pose(r, "StartPosition", 0f, 0f, 0f);
+		bob.WalkFirstPosition = Pose(r, "WalkFirstPosition", -0.03f, -0.04f, 1f);
+		bob.WalkSecondPosition = Pose(r, "WalkSecondPosition", 0.03f, -0.04f, -1f);
+		bob.RunFirstPosition = Pose(r, "RunFirstPosition", -0.05f, -0.07f, 1.5f);
+		bob.RunSecondPosition = Pose(r, "RunSecondPosition", 0.05f, -0.07f, -1.5f);
+		bob.CrouchFirstPosition = Pose(r, "CrouchFirstPosition", -0.02f, -0.03f, 0.8f);
+		bob.CrouchSecondPosition = Pose(r, "CrouchSecondPosition", 0.02f, -0.03f, -0.8f);
+		bob.ProneFirstPosition = Pose(r, "ProneFirstPosition", -0.015f, -0.02f, 0.5f);
+		bob.ProneSecondPosition = Pose(r, "ProneSecondPosition", 0.015f, -0.02f, -0.5f);
+		bob.JumpFirstPosition = Pose(r, "JumpFirstPosition", 0f, 0.03f, 0f);
+		bob.JumpSecondPosition = Pose(r, "JumpSecondPosition", 0f, -0.12f, 0f);
 		GameObject camera = Node(r, "Neck/PlayerCamera", typeof(Camera), typeof(MouseController), typeof(GameSettingsHandler),
 			typeof(DynamicFogPresets), typeof(SphereCollider), typeof(VignetteAndChromaticAberration), typeof(BlurOptimized),
 			typeof(DeluxeTonemapper), typeof(AmplifyBloom.AmplifyBloomBase), typeof(AmplifyColorBase), typeof(AmplifyMotionEffect),
@@ -287,6 +337,7 @@ public static class PlayerPrefab
 		escape.MenuOptions = new TextMeshProUGUI[4];
 		for (int i = 0; i < escape.MenuOptions.Length; i++)
 			escape.MenuOptions[i] = Node(r, menu + "/Canvas/EscapeMenuUI/Panel/MenuOption" + (i + 1), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		escape.SettingsTablet = MenuScenes.Prefab(MenuScenes.SettingsTabletPrefab);
 
 		// The inventory menu: a label per slot (five gear slots, nineteen others), the selected item's
 		// description and the instructions.
@@ -328,6 +379,12 @@ public static class PlayerPrefab
 		Meter(r, hud + "/HelmetPowerMeter");
 		Meter(r, hud + "/HelmetFilterMeter");
 		Node(r, "Neck/PlayerCamera/AutoAssistCanvas/Target", typeof(TextMeshProUGUI));
+		// The auto-assist marker's canvas as a screen-space canvas fits the camera's view 1 unit ahead (at the default field
+		// of view, 85): the marker set on it lies in the direction of what it marks.
+		RectTransform assist = (RectTransform)r.Find("Neck/PlayerCamera/AutoAssistCanvas");
+		assist.localPosition = new Vector3(0f, 0f, 1f);
+		assist.sizeDelta = new Vector2(1920f, 1080f);
+		assist.localScale = Vector3.one * (2f * Mathf.Tan(42.5f * Mathf.Deg2Rad) / 1080f);
 		Node(r, "Neck/PlayerCamera/SoftLockCanvas/Target", typeof(TextMeshProUGUI));
 
 		// The quick inventory menu: the centre slot and four panels of three slots.
@@ -410,6 +467,11 @@ public static class PlayerPrefab
 		Node(r, "Neck/PlayerCamera/ItemTools/WorldCollider", typeof(BoxCollider));
 
 		PlayerHelmet helmet = Node(r, "Neck/PlayerCamera/PlayerHelmet").GetComponent<PlayerHelmet>();
+		// The helmet the player wears (the one whose name the helmet item's holds) and the pose it opens to.
+		helmet.Helmets = new Transform[] { Node(helmetGo.transform, "OldLabSuit").transform };
+		helmet.HelmetsOpened = new Transform[] { Node(helmetGo.transform, "OldLabSuitOpened").transform };
+		helmet.HelmetsOpened[0].localPosition = new Vector3(0f, 0.25f, 0.1f);
+		helmet.HelmetsOpened[0].localRotation = Quaternion.Euler(-60f, 0f, 0f);
 		helmet.LeftConsoleText = Node(r, hud + "/LeftConsole/LeftConsoleText").GetComponent<TextMeshProUGUI>();
 		helmet.DatagraphText = Node(r, hud + "/Datagraph/DatagraphPanel/DatagraphText").GetComponent<TextMeshProUGUI>();
 		helmet.LeftHUDTexts = new TextMeshProUGUI[4];
@@ -472,6 +534,15 @@ public static class PlayerPrefab
 		Node(r, path, typeof(RawImage));
 		Node(r, path + "/InventorySlotText", typeof(TextMeshProUGUI));
 		Node(r, path + "/InventorySlotSelected", typeof(Image));
+	}
+
+	// A head pose under HeadbobPositions (at the player's origin, as the neck is): X to the right, Y up, ROLL degrees to the left.
+	static Transform Pose(Transform r, string name, float x, float y, float roll)
+	{
+		Transform t = Node(r, "HeadbobPositions/" + name).transform;
+		t.localPosition = new Vector3(x, y, 0f);
+		t.localRotation = Quaternion.Euler(0f, 0f, roll);
+		return t;
 	}
 
 	// A tool's placement under the camera's ItemTools, with the collider PlayerManager turns on while it is held.

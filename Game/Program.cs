@@ -9,7 +9,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		string scene = "Introduction";
+		string scene = "InputDetection";
 		int frames = 600;
 		string input = null;
 		for (int i = 0; i < args.Length; i++)

@@ -93,6 +93,8 @@ public static class WorldObjects
 		Watch.Add("Cargo transport", () => cargo.IsActivated() ? "running" : "stopped");
 		TMP_Text hacking = GameObject.Find("HackingLabel").GetComponent<TMP_Text>();
 		Watch.Add("Hacking device", () => Plain(hacking.text));
+		ItemTool hackingTool = Find<ItemTool>("HackingDevice");
+		Watch.Add("Hacking device swing", () => (hackingTool.InUse() ? "swinging" : "at rest") + ", stamina " + PlayerPart<PlayerAttributes>().GetStamina().ToString("0"));
 		WatchHud("HUD");
 	}
 
@@ -162,6 +164,10 @@ public static class WorldObjects
 		hd.HackedSound.length = 0.2f;
 		hd.ErrorSound.length = 0.2f;
 		hd.HackingSound.length = 0.1f;
+		// Its swing as a held tool, as the hammer's: wind up and strike over 0.4 s each.
+		ItemTool tool = device.GetComponent<ItemTool>();
+		tool.StartAnimationSpeed = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1f));
+		tool.EndAnimationSpeed = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1f));
 		Wake(device);
 	}
 
