@@ -76,6 +76,24 @@ public class DataTests
 		Assert.True(Data.HasPlayerDataValue("loaded_save_from_main_menu"));
 	}
 
+	// After a load from the console, one Interact at it only opens it (the camera goes to its screen) and saves nothing.
+	[Fact]
+	public void AfterALoadOneInteractOpensTheConsoleWithoutSaving()
+	{
+		BeginAt(new Vector3(0f, 0f, -1.5f));
+		UseConsole(0);
+		MenuTests.Press("MenuDown");
+		MenuTests.Press("Interact");
+		Assert.True(MenuTests.Until(() => Scene == "EscapeLoadGame", 120));
+		Assert.True(MenuTests.Until(() => Scene == "Hibernation" && MenuTests.Player != null, 600));
+		GameRun.Frames(60);
+		SaveGameConsole console = Object.FindObjectOfType<SaveGameConsole>();
+		MenuTests.Press("Interact");
+		Assert.True(MenuTests.Until(() => console.IsActive(), 60));
+		GameRun.Frames(10);
+		Assert.DoesNotContain("saved", console.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+	}
+
 	[Fact]
 	public void PreviousLoadsTheSaveBeforeTheNewest()
 	{

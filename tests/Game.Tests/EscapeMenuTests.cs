@@ -44,6 +44,29 @@ public class EscapeMenuTests
 		Assert.Equal(1f, Time.timeScale);
 	}
 
+	// Options: the player holds the settings tablet (its Interact is on SlotLeft while held); Esc logs it out and
+	// puts it away, and Esc opens the menu again.
+	[Fact]
+	public void OptionsShowsTheSettingsTabletWhichEscPutsAway()
+	{
+		Open();
+		MenuTests.Press("MenuDown");
+		MenuTests.Press("Interact");
+		PlayerManager pm = MenuTests.Player.GetComponent<PlayerManager>();
+		Assert.False(Menu.IsMenuOpen());
+		Assert.True(MenuTests.Until(() => pm.IsShowingExamineCamera(), 60));
+		ComputerInterface tablet = pm.GetExamineObject().GetComputerInterface();
+		Assert.StartsWith("SettingsTablet", tablet.name);
+		GameRun.Frames(120);
+		MenuTests.Press("SlotLeft");
+		Assert.True(MenuTests.Until(() => tablet.GetMenuState() == ScreenState.Menu, 60));
+		MenuTests.Press("Esc");
+		Assert.True(MenuTests.Until(() => !tablet.gameObject.activeSelf, 120));
+		Assert.False(pm.HasExamineObject());
+		MenuTests.Press("Esc");
+		Assert.True(Menu.IsMenuOpen());
+	}
+
 	[Fact]
 	public void ResumeClosesTheMenu()
 	{

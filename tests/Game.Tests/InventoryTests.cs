@@ -100,6 +100,25 @@ public class InventoryTests
 		Assert.True(Player.GetPlayerAttributes().GetStamina() <= stamina - 2f);
 	}
 
+	// Interact while holding a tool puts it away and picks up the item looked at (the auto-assist marker shows the way).
+	[Fact]
+	public void InteractWhileHoldingAToolPicksUpTheItemInSight()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		InventoryItem hammer = InLevel<InventoryItem>("Hammer1");
+		LookAt("Hammer1");
+		Press("Interact", 40);
+		Press("SlotLeft", 120);
+		Assert.True(Player.GetExamineObject().IsItemEquipped());
+
+		PlayerTests.Face(PlayerPrefab.ItemDegrees[Array.IndexOf(PlayerPrefab.ItemNames, "FirstAid1")]);
+		GameRun.Frames(30);
+		Press("Interact", 40);
+		Assert.True(Inventory.Contains(hammer));
+		Assert.Equal("FirstAid1", Player.GetExamineObject().GetTransform().name);
+	}
+
 	[Fact]
 	public void QuickMenuEquipsTheExtinguisherWhichFiresWhileTheButtonIsHeld()
 	{

@@ -64,7 +64,7 @@ public class MenuTests
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
 		using (RunOutput output = new RunOutput())
 		{
-			Assert.Equal(0, Program.Main(new[] { "--frames", "90" }));
+			Assert.Equal(0, Program.Main(new[] { "Introduction", "--frames", "90" }));
 			Assert.Contains("Ran 90 frames; scene Introduction", output.Text);
 			Assert.Contains("[Menu] > Begin Journey | Options | Key Binding | Exit Game", output.Text);
 		}

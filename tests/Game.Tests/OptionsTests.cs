@@ -35,6 +35,23 @@ public class OptionsTests
 		GameRun.Frames(35);
 	}
 
+	// The start with no scene named begins with the game's first screen (InputDetection): the quote, then on
+	// Interact the main menu.
+	[Fact]
+	public void TheStartBeginsWithTheQuoteAndGoesOnToTheMainMenu()
+	{
+		EngineLoop.Reset();
+		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")));
+		GameRun.Press("Interact", 200);
+		using (RunOutput output = new RunOutput())
+		{
+			Assert.Equal(0, Program.Main(new[] { "--frames", "700" }));
+			Assert.Contains("[Quote] \"Before humanity knew what to do with the stars", output.Text);
+			Assert.Contains("[Menu] > Begin Journey", output.Text);
+			Assert.Contains("Ran 700 frames; scene Introduction", output.Text);
+		}
+	}
+
 	[Fact]
 	public void ASettingChosenOnTheTabletIsAppliedAndKeptForTheNextRun()
 	{

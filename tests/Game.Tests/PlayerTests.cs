@@ -159,6 +159,30 @@ public class PlayerTests
 		Assert.False(walker.IsClimbingLadder());
 	}
 
+	// The helmet in the main quarters: taken, it is put on and closes; SlotUp opens and closes it, and worn it
+	// draws on its power.
+	[Fact]
+	public void TheHelmetTakenIsWornAndOpensAndClosesOnSlotUp()
+	{
+		GameRun.Begin(WorldObjects.Level);
+		GameRun.Frames(60);
+		Face(PlayerPrefab.HelmetDegrees);
+		Assert.Equal("OldLabSuit1", Player.GetDisplayKeyOption().GetTransform().name);
+		GameRun.Press("Interact");
+		GameRun.Frames(40);
+		GameRun.Press("SlotRight");
+		GameRun.Frames(90);
+		PlayerHelmet helmet = Player.GetPlayerHelmet();
+		Assert.True(helmet.HasHelmet());
+		Assert.True(helmet.IsClosed());
+		GameRun.Press("SlotUp");
+		Assert.True(MenuTests.Until(helmet.IsOpen, 30));
+		GameRun.Frames(60);
+		GameRun.Press("SlotUp");
+		Assert.True(MenuTests.Until(helmet.IsClosed, 30));
+		Assert.True(MenuTests.Until(() => helmet.GetHelmetPowerConsumer().GetRemainingPower() < 100f, 700));
+	}
+
 	[Fact]
 	public void ExaminingTheItemInSightHoldsItAndSetsTheHelmetTexts()
 	{
