@@ -86,6 +86,8 @@ public class EscapeMenuTests
 		DataTests.UseConsole(0);
 		Vector3 saved = player.position;
 		MenuTests.Press("Cancel");
+		// The camera comes back from the console's screen before the player takes keys again.
+		Assert.True(MenuTests.Until(() => !MenuTests.Player.GetComponent<PlayerManager>().IsBusyFocussingOnTerminal(), 60));
 		player.position = console + new Vector3(5f, 0f, 5f);
 
 		MenuTests.Press("Esc");
