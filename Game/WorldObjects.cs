@@ -27,10 +27,9 @@ public static class WorldObjects
 	{
 		// TimeUtility records the time scale the level starts with, which the menus restore on closing.
 		foreach (string level in MenuScenes.LevelNames)
-			Scenes.AddTo(level, () => Scenes.Wake(Make("TimeUtility", null, Vector3.zero, typeof(TimeUtility))));
-		foreach (string level in MenuScenes.LevelNames)
 			Scenes.AddTo(level, () =>
 			{
+				Scenes.Wake(Make("TimeUtility", null, Vector3.zero, typeof(TimeUtility)));
 				WatchHud("HUD");
 				WatchHudText("Objectives", "CurrentPuzzleClue");
 			});
@@ -100,6 +99,8 @@ public static class WorldObjects
 		Watch.Add("Cargo transport", () => cargo.IsActivated() ? "running" : "stopped");
 		TMP_Text hacking = GameObject.Find("HackingLabel").GetComponent<TMP_Text>();
 		Watch.Add("Hacking device", () => Plain(hacking.text));
+		ItemTool hackingTool = Find<ItemTool>("HackingDevice");
+		Watch.Add("Hacking device swing", () => (hackingTool.InUse() ? "swinging" : "at rest") + ", stamina " + PlayerPart<PlayerAttributes>().GetStamina().ToString("0"));
 	}
 
 	// The HUD line that tells of a task done or a place found.
@@ -168,6 +169,10 @@ public static class WorldObjects
 		hd.HackedSound.length = 0.2f;
 		hd.ErrorSound.length = 0.2f;
 		hd.HackingSound.length = 0.1f;
+		// Its swing as a held tool, as the hammer's: wind up and strike over 0.4 s each.
+		ItemTool tool = device.GetComponent<ItemTool>();
+		tool.StartAnimationSpeed = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1f));
+		tool.EndAnimationSpeed = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1f));
 		Scenes.Wake(device);
 	}
 
