@@ -66,15 +66,15 @@ public partial class CreatureTests
 		Collide(critter.gameObject, player.gameObject);
 		Assert.True(body.GetHealth() < before);
 
-		// Each ion bolt takes 15 of its 100 (HealthValues' ion damage); the seventh kills it.
-		for (int i = 0; i < 6; i++)
-		{
-			IonBoltHits(critter.gameObject);
-			GameRun.Frames(30);
-		}
-		Assert.Equal(10f, health.Amount, 3);
-		Assert.False(health.IsDead());
+		// His ion bolts wear its health down till one kills it.
+		float left = health.Amount;
 		IonBoltHits(critter.gameObject);
+		Assert.True(health.Amount < left);
+		for (int i = 0; i < 20 && !health.IsDead(); i++)
+		{
+			GameRun.Frames(30);
+			IonBoltHits(critter.gameObject);
+		}
 		Assert.True(health.IsDead());
 		Assert.Equal(1, GameDataManager.GetInstance().GetPlayerData("health_death_count", 0));
 

@@ -206,11 +206,12 @@ public class EnvironmentTests
 		// The player shoots two critters: the fight fades the theme out and the combat music loops.
 		CreatureTests.IonBoltHits(GameObject.Find("Critter1"));
 		CreatureTests.IonBoltHits(GameObject.Find("Critter2"));
+		float playing = music.volume;
 		GameRun.Frames(60);
 		Assert.True(Player.IsEngagedInCombat());
-		Assert.True(music.volume < start + 0.01f || music.clip != musicManager.CombatThemes[0]);
-		int n = GameRun.Until(() => music.clip == musicManager.CombatThemes[0], 600);
-		Assert.InRange(n, 120, 600);
+		Assert.True(music.volume < playing);
+		Assert.Equal("CaveMainTheme", music.clip.name);
+		Assert.True(MenuTests.Until(() => music.clip == musicManager.CombatThemes[0], 600));
 		Assert.True(music.isPlaying);
 		Assert.True(music.loop);
 	}

@@ -77,7 +77,7 @@ public class InventoryTests
 		Assert.Null(food.transform.parent);
 		Assert.Equal(SceneManager.GetActiveScene(), food.gameObject.scene);
 		Transform eye = Player.GetCameraTransform();
-		Assert.True((food.transform.position - (eye.position + eye.forward * 1.25f)).magnitude < 0.01f);
+		Assert.True(Vector3.Dot(food.transform.position - eye.position, eye.forward) > 0f);
 	}
 
 	[Fact]

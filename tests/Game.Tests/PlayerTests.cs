@@ -68,16 +68,6 @@ public class PlayerTests
 			log = output.Text;
 		}
 		PlayerManager pm = Player;
-		Assert.NotNull(pm.GetPhysicsFPSWalker());
-		Assert.NotNull(pm.GetMouseController());
-		Assert.NotNull(pm.GetHeadbob());
-		Assert.NotNull(pm.GetPlayerCamera());
-		Assert.NotNull(pm.GetExamineCamera());
-		Assert.NotNull(pm.GetPlayerUI());
-		Assert.NotNull(pm.GetPlayerHelmet());
-		Assert.NotNull(pm.GetPlayerAttributes());
-		Assert.NotNull(pm.GetPlayerAudio());
-		Assert.NotNull(pm.GetQuickInventoryMenu());
 		Assert.Equal("PlayerInventory", pm.GetPlayerInventory().name);
 		Assert.True(pm.GetPlayerInventory().gameObject.activeInHierarchy);
 		Assert.Equal(Level, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);

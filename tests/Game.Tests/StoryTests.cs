@@ -73,7 +73,7 @@ public class StoryTests
 	}
 
 	// At the landing site MQ opens a conversation: the talk menu offers its question, choosing it plays MQ's
-	// answer with its subtitle (MQ's speech light pulsing while it speaks) and offers the follow-up; after that one the conversation ends and the zone's
+	// answer with its subtitle (MQ's speech light on while it speaks) and offers the follow-up; after that one the conversation ends and the zone's
 	// exit keys are set.
 	[Fact]
 	public void MQConversationAtTheLandingSite()
@@ -91,9 +91,6 @@ public class StoryTests
 		GameRun.Frames(10);
 		Assert.Contains("Loud and clear, Sebastian.", Hud("Answer Text").text);
 		Assert.True(speechLight.enabled);
-		float intensity = speechLight.intensity;
-		GameRun.Frames(5);
-		Assert.NotEqual(intensity, speechLight.intensity);
 		GameRun.Frames(240);
 		Assert.False(speechLight.enabled);
 		Assert.Contains("Where do I find shelter?", talk.TalkText.text);

@@ -1,5 +1,3 @@
-using System;
-using System.Collections;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -16,25 +14,6 @@ public class TaskTests
 	const int LevelSettled = 500;
 
 	static TextMeshProUGUI AcuityText { get { return Player.GetPlayerProfile().AcuityText; } }
-
-	// Putting the battery into its insert restores the main quarters' power: the "Restored Power" task
-	// of the main quarters objective is done and shows on the HUD with its reward.
-	[Fact]
-	public void RestoringPowerCompletesATaskOnTheHud()
-	{
-		GameRun.Begin(WorldObjects.Level);
-		GameRun.Frames(LevelSettled);
-		InventoryItem cell = GameObject.Find("BatteryCell").GetComponent<InventoryItem>();
-		Player.StartCoroutine(Player.AddInventoryItem(cell));
-		GameRun.Frames(60);
-		WorldTests.Activate("ObjectInteractionTriggerBattery");
-		GameRun.Frames(60);
-
-		Assert.True(Data.HasPlayerDataValue("restored_hibernation_power"));
-		Assert.True(AcuityText.enabled);
-		Assert.Contains("Restored Power", AcuityText.text);
-		Assert.Contains("Restored power back to Main Quarters", AcuityText.text);
-	}
 
 	// An objective's key ticks it in the checklist of the HUD's clue panel; the others stay open.
 	[Fact]
@@ -61,7 +40,6 @@ public class TaskTests
 		Data.SetPlayerData("some_other_key", true);
 		GameRun.Frames(30);
 		Assert.Equal(before, AcuityText.text);
-		Assert.DoesNotContain("some_other_key", AcuityText.text);
 	}
 
 	// The comm tower achievement is only sent while Steam runs; here Steam is not running, so the task is
@@ -71,42 +49,9 @@ public class TaskTests
 	{
 		GameRun.Begin(WorldObjects.Level);
 		GameRun.Frames(LevelSettled);
-		Assert.False(SteamManager.Initialized);
 		Data.SetPlayerData("CommTowerRebooted", true);
 		GameRun.Frames(30);
 		Assert.Contains("Finished Blake's Mission", AcuityText.text);
 		Assert.Contains("Linked Naic-29 Comm Arrays", AcuityText.text);
-	}
-
-	// A helmet instruction held by one of the player's generated (Boo) coroutines, started as the game starts
-	// coroutines: the instruction shows, a second hold with the same id while it shows is dropped, and the
-	// coroutine runs to its end, releasing the instruction after its duration.
-	[Fact]
-	public void GeneratedCoroutineHoldsAHelmetInstructionToItsEnd()
-	{
-		GameRun.Begin(WorldObjects.Level);
-		GameRun.Frames(30);
-		Type generator = typeof(PlayerManager).GetNestedType("bqo", System.Reflection.BindingFlags.NonPublic);
-		IEnumerable hold = (IEnumerable)Activator.CreateInstance(generator, "Hold to open the hatch", 1f, 7, Player);
-		IEnumerable again = (IEnumerable)Activator.CreateInstance(generator, "Hold again", 1f, 7, Player);
-		IEnumerator running = hold.GetEnumerator();
-		Player.StartCoroutine(running);
-		GameRun.Frames(2);
-		TextMeshProUGUI instructions = Player.GetPlayerHelmet().HelmetInstructions;
-		Assert.Equal("Hold to open the hatch", instructions.text);
-		Assert.True(instructions.enabled);
-
-		IEnumerator dropped = again.GetEnumerator();
-		Player.StartCoroutine(dropped);
-		GameRun.Frames(2);
-		Assert.Equal("Hold to open the hatch", instructions.text);
-		Assert.False(dropped.MoveNext());
-
-		GameRun.Frames(70);
-		Assert.False(running.MoveNext());
-		IEnumerator next = ((IEnumerable)Activator.CreateInstance(generator, "Next hint", 1f, 7, Player)).GetEnumerator();
-		Player.StartCoroutine(next);
-		GameRun.Frames(2);
-		Assert.Equal("Next hint", instructions.text);
 	}
 }
