@@ -308,7 +308,6 @@ public class GameDataManager : MonoBehaviour
 	public virtual bool GetData(string key) { return GetPlayerData(key, false); }
 	public virtual bool GetData(GameObject go) { return GetPlayerData(GetGUID(go), false); }
 	public virtual bool HasData(string key) { return HasPlayerDataValue(key); }
-	public virtual bool HasData(GameObject go) { return HasPlayerDataValue(GetGUID(go)); }
 	// The value passed only names the type the caller keeps; presence of the key decides.
 	public virtual bool HasData<T>(string key, T v) { return HasPlayerDataValue(key); }
 	public virtual bool HasData<T>(GameObject go, T v) { return HasPlayerDataValue(GetGUID(go)); }

@@ -1,27 +1,10 @@
-using System.Reflection;
 using Action = RewiredConsts.Action;
 
 /// <summary>
-/// Action ids under the names the quick inventory menu and the item hints use, and the key prompt
-/// of an action given by its name.
+/// Action ids under the names the quick inventory menu and the item hints use.
 /// </summary>
 public partial class InputHandler
 {
-	/// <summary>
-	/// The prompt of the action named so in RewiredConsts.Action (e.g. "Crouch"); null, as for an
-	/// unbound action, when there is no action of that name.
-	/// </summary>
-	public static string GetInputTypeDescription(string actionName)
-	{
-		FieldInfo field = typeof(Action).GetField(actionName, BindingFlags.Public | BindingFlags.Static);
-		if (field == null || field.FieldType != typeof(int))
-		{
-			DebugLogging.LogWarning("InputHandler: no input action named " + actionName);
-			return null;
-		}
-		return GetInputTypeDescription((int)field.GetValue(null));
-	}
-
 	/// <summary>
 	/// The quick inventory menu's keys: LookLeft equips or sets the throwable, Examine closes the
 	/// menu (the key its prompt shows as Exit; the quick menu button toggles it through PlayerManager,

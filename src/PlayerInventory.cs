@@ -23,8 +23,6 @@ public class PlayerInventory : MonoBehaviour, InventoryItemListener
 	[Tooltip("Spoken by the player when there is nothing to examine (at least one clip)")]
 	public AudioClip[] ErrorSound;
 	public AudioClip NavigateMenuSound;
-	[Tooltip("Where items fly to when they are put away; this object when not set")]
-	public Transform InventoryAnchor;
 
 	[Header("Inventory menu")]
 	public RectTransform InventoryPanel;
@@ -166,11 +164,6 @@ public class PlayerInventory : MonoBehaviour, InventoryItemListener
 	public virtual Transform GetTransform()
 	{
 		return _transform;
-	}
-
-	public virtual Transform GetInventoryAnchor()
-	{
-		return InventoryAnchor ? InventoryAnchor : _transform;
 	}
 
 	// *************************************************************************************************
@@ -566,7 +559,7 @@ public class PlayerInventory : MonoBehaviour, InventoryItemListener
 		{
 			desc.Add(menuName);
 			if (dgo.descriptions != null && dgo.descriptions.Length > 0)
-				foreach (string d in dgo.descriptions) desc.Add(d.Trim('"'));
+				foreach (string d in dgo.descriptions) desc.Add(d);
 			else desc.Add(string.Empty);
 		}
 		ii.SetMenuName(menuName);
