@@ -126,34 +126,6 @@ namespace Boo.Lang.Runtime
             return string.Concat(lhs, rhs);
         }
 
-        public static object op_Addition(object lhs, object rhs)
-        {
-            if (lhs is string || rhs is string)
-                return string.Concat(lhs, rhs);
-            if (lhs != null && rhs != null && IsNumeric(lhs) && IsNumeric(rhs))
-            {
-                switch (PromotedCode(lhs, rhs))
-                {
-                    case TypeCode.Double: return Convert.ToDouble(lhs) + Convert.ToDouble(rhs);
-                    case TypeCode.Single: return Convert.ToSingle(lhs) + Convert.ToSingle(rhs);
-                    case TypeCode.Decimal: return Convert.ToDecimal(lhs) + Convert.ToDecimal(rhs);
-                    case TypeCode.UInt64: return Convert.ToUInt64(lhs) + Convert.ToUInt64(rhs);
-                    case TypeCode.Int64: return Convert.ToInt64(lhs) + Convert.ToInt64(rhs);
-                    case TypeCode.UInt32: return Convert.ToUInt32(lhs) + Convert.ToUInt32(rhs);
-                    default: return Convert.ToInt32(lhs) + Convert.ToInt32(rhs);
-                }
-            }
-            if (lhs is Array && rhs is Array)
-            {
-                Type element = lhs.GetType().GetElementType();
-                return AddArrays(element, (Array)lhs, (Array)rhs);
-            }
-            MethodInfo op = FindBinaryOperator("op_Addition", lhs, rhs);
-            if (op != null)
-                return op.Invoke(null, new object[] { lhs, rhs });
-            throw new InvalidOperationException("Operator + is not defined for " + TypeName(lhs) + " and " + TypeName(rhs) + ".");
-        }
-
         public static Array AddArrays(Type elementType, Array lhs, Array rhs)
         {
             int lhsLength = lhs == null ? 0 : lhs.Length;
@@ -232,24 +204,6 @@ namespace Boo.Lang.Runtime
                 default:
                     return false;
             }
-        }
-
-        static TypeCode PromotedCode(object lhs, object rhs)
-        {
-            TypeCode a = Type.GetTypeCode(lhs.GetType());
-            TypeCode b = Type.GetTypeCode(rhs.GetType());
-            TypeCode[] order = { TypeCode.Double, TypeCode.Single, TypeCode.Decimal, TypeCode.UInt64, TypeCode.Int64, TypeCode.UInt32 };
-            foreach (TypeCode code in order)
-            {
-                if (a == code || b == code)
-                    return code;
-            }
-            return TypeCode.Int32;
-        }
-
-        static string TypeName(object value)
-        {
-            return value == null ? "null" : value.GetType().FullName;
         }
     }
 }

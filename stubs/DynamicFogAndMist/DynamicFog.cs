@@ -23,12 +23,9 @@ namespace DynamicFogAndMist
         public float skyNoiseStrength = 0.1f;
         public float skyAlpha = 1f;
 
-        // Counts how often the settings were pushed to the (absent) fog material.
-        public int materialUpdates;
-
+        // Pushes the settings to the fog material, which is absent here.
         public void UpdateMaterialProperties()
         {
-            materialUpdates++;
         }
     }
 }

@@ -191,8 +191,8 @@ namespace Rewired
 
 namespace Rewired.Data
 {
-    /// <summary>Rewired's input data; the game imports the namespace but reads none of it.</summary>
-    public class UserData
+    /// <summary>Rewired's input data: the game only imports the namespace; it holds one internal marker.</summary>
+    internal static class NamespaceMarker
     {
     }
 }

@@ -76,11 +76,6 @@ namespace SimpleJSON
             get { return 0; }
         }
 
-        public virtual IEnumerable<JSONNode> Children
-        {
-            get { return new JSONNode[0]; }
-        }
-
         public virtual IEnumerable<string> Keys
         {
             get { return new List<string>(); }
@@ -103,22 +98,6 @@ namespace SimpleJSON
         public virtual int AsInt
         {
             get { return (int)AsDouble; }
-        }
-
-        public virtual long AsLong
-        {
-            get { return (long)AsDouble; }
-        }
-
-        public virtual bool AsBool
-        {
-            get
-            {
-                bool v;
-                if (bool.TryParse(Value, out v))
-                    return v;
-                return !string.IsNullOrEmpty(Value);
-            }
         }
 
         public virtual JSONArray AsArray
@@ -213,11 +192,6 @@ namespace SimpleJSON
             return base.GetHashCode();
         }
 
-        public static implicit operator JSONNode(string s)
-        {
-            return s == null ? null : new JSONString(s);
-        }
-
         public static implicit operator string(JSONNode d)
         {
             return (d == null) ? null : d.Value;
@@ -268,11 +242,6 @@ namespace SimpleJSON
             get { return dict.Count; }
         }
 
-        public override IEnumerable<JSONNode> Children
-        {
-            get { return new List<JSONNode>(dict.Values); }
-        }
-
         public override IEnumerable<string> Keys
         {
             get { return new List<string>(dict.Keys); }
@@ -281,19 +250,6 @@ namespace SimpleJSON
         public override IEnumerator<KeyValuePair<string, JSONNode>> GetEnumerator()
         {
             return dict.GetEnumerator();
-        }
-
-        public virtual void Add(string aKey, JSONNode aItem)
-        {
-            this[aKey] = aItem;
-        }
-
-        public virtual JSONNode Remove(string aKey)
-        {
-            JSONNode node;
-            if (aKey == null || !dict.Remove(aKey, out node))
-                return null;
-            return node;
         }
 
         internal override void WriteTo(StringBuilder sb)
@@ -345,11 +301,6 @@ namespace SimpleJSON
             get { return list.Count; }
         }
 
-        public override IEnumerable<JSONNode> Children
-        {
-            get { return new List<JSONNode>(list); }
-        }
-
         public override IEnumerator<KeyValuePair<string, JSONNode>> GetEnumerator()
         {
             foreach (JSONNode node in list)
@@ -359,15 +310,6 @@ namespace SimpleJSON
         public virtual void Add(JSONNode aItem)
         {
             list.Add(aItem ?? new JSONNull());
-        }
-
-        public virtual JSONNode Remove(int aIndex)
-        {
-            if (aIndex < 0 || aIndex >= list.Count)
-                return null;
-            JSONNode node = list[aIndex];
-            list.RemoveAt(aIndex);
-            return node;
         }
 
         internal override void WriteTo(StringBuilder sb)
@@ -455,11 +397,6 @@ namespace SimpleJSON
             }
         }
 
-        public override bool AsBool
-        {
-            get { return data; }
-        }
-
         public override double AsDouble
         {
             get { return data ? 1.0 : 0.0; }
@@ -477,11 +414,6 @@ namespace SimpleJSON
         {
             get { return "null"; }
             set { }
-        }
-
-        public override bool AsBool
-        {
-            get { return false; }
         }
 
         public override bool IsNull

@@ -1,7 +1,7 @@
-// Stand-in for Thinksquirrel's Tasty UI library: the game only imports its namespace, so it holds a single empty marker.
+// Stand-in for Thinksquirrel's Tasty UI library: the game only imports its namespace, so it holds one internal marker.
 namespace Thinksquirrel.TastyUI
 {
-    public static class TastyUIMarker
+    internal static class NamespaceMarker
     {
     }
 }

@@ -23,20 +23,11 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
-        public static bool isFocused { get { return true; } }
         public static bool isMobilePlatform { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static string version { get { return "1.0"; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; } = true;
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
-
-        public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
     }

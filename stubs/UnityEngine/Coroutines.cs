@@ -1,8 +1,7 @@
-// Stand-in for Unity's coroutine and Invoke schedulers: runs IEnumerator coroutines with Unity's yield rules and timed Invoke/InvokeRepeating calls.
+// Stand-in for Unity's coroutine scheduler: runs IEnumerator coroutines with Unity's yield rules.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -34,7 +33,6 @@ namespace UnityEngine
             }
             Coroutine c = new Coroutine();
             c.m_Owner = owner;
-            c.m_Routine = routine;
             c.m_MethodName = name;
             c.m_Stack.Add(routine);
             s_All.Add(c);
@@ -167,19 +165,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            if (routine == null) return;
-            foreach (Coroutine c in s_All.ToArray())
-                if (c.m_Owner == (object)owner && ReferenceEquals(c.m_Routine, routine)) Finish(c);
-        }
-
-        internal static void Stop(MonoBehaviour owner, Coroutine routine)
-        {
-            if (routine == null) return;
-            if (s_All.Contains(routine)) Finish(routine);
-        }
-
         internal static void StopByName(MonoBehaviour owner, string name)
         {
             foreach (Coroutine c in s_All.ToArray())
@@ -201,74 +186,5 @@ namespace UnityEngine
             s_FixedStep = 0;
             s_EndPass = 0;
         }
-    }
-
-    internal static class Invoker
-    {
-        sealed class Entry
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public double next;
-            public float repeat;
-            public bool dead;
-        }
-
-        static readonly List<Entry> s_Entries = new List<Entry>();
-
-        internal static void Add(MonoBehaviour owner, string method, float time, float repeatRate)
-        {
-            if (!Object.IsAlive(owner)) return;
-            Entry e = new Entry();
-            e.owner = owner;
-            e.method = method;
-            e.next = Time.s_Time + Math.Max(0f, time);
-            e.repeat = repeatRate;
-            s_Entries.Add(e);
-        }
-
-        internal static void Cancel(MonoBehaviour owner, string method)
-        {
-            for (int i = s_Entries.Count - 1; i >= 0; i--)
-            {
-                Entry e = s_Entries[i];
-                if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method))
-                {
-                    e.dead = true;
-                    s_Entries.RemoveAt(i);
-                }
-            }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (Entry e in s_Entries)
-                if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) return true;
-            return false;
-        }
-
-        internal static void Run()
-        {
-            if (s_Entries.Count == 0) return;
-            double now = Time.s_Time;
-            foreach (Entry e in s_Entries.ToArray())
-            {
-                if (e.dead) continue;
-                if (!Object.IsAlive(e.owner)) { e.dead = true; s_Entries.Remove(e); continue; }
-                if (e.next > now + 1e-7) continue;
-                if (e.repeat > 0f) e.next += e.repeat;
-                else { e.dead = true; s_Entries.Remove(e); }
-                if (!e.owner.m_GameObject.activeInHierarchy) continue;
-                MethodInfo m = EngineCore.FindMethod(e.owner.GetType(), e.method);
-                if (m == null)
-                {
-                    Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
-                    continue;
-                }
-                EngineCore.Call(e.owner, m, null);
-            }
-        }
-
-        internal static void Clear() { s_Entries.Clear(); }
     }
 }

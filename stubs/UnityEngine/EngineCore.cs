@@ -28,7 +28,6 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<Type, Methods> s_Methods = new Dictionary<Type, Methods>();
-        static readonly Dictionary<string, MethodInfo[]> s_NamedMethods = new Dictionary<string, MethodInfo[]>();
         const BindingFlags kDeclared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         internal static MethodInfo FindMethod(Type type, string name)
@@ -104,18 +103,6 @@ namespace UnityEngine
             GameObject[] all = s_GameObjects.ToArray();
             foreach (GameObject go in all)
                 if (!go.m_Destroyed && !go.m_IsAsset) yield return go;
-        }
-
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (GameObject go in s_GameObjects)
-            {
-                if (go.m_Transform.m_Parent != null || go.m_IsAsset || go.m_Destroyed || go.m_SceneHandle != t.m_GameObject.m_SceneHandle) continue;
-                if (go == t.m_GameObject) return i;
-                i++;
-            }
-            return 0;
         }
 
         internal static void MoveToScene(GameObject go, int handle)
@@ -226,19 +213,12 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(go.m_Transform)) return go.m_Transform;
                 return null;
             }
-            if (type.IsDefined(typeof(DisallowMultipleComponent), true))
-            {
-                Component existing = go.GetComponent(type);
-                if (existing != null) return existing;
-            }
             foreach (RequireComponentAttribute rc in (RequireComponentAttribute[])type.GetCustomAttributes(typeof(RequireComponentAttribute), true))
             {
-                foreach (Type req in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                {
-                    if (req == null || req == typeof(Transform) || go.GetComponent(req) != null) continue;
-                    if (req.IsAbstract) continue;
-                    AddComponent(go, req);
-                }
+                Type req = rc.m_Type0;
+                if (req == null || req == typeof(Transform) || go.GetComponent(req) != null) continue;
+                if (req.IsAbstract) continue;
+                AddComponent(go, req);
             }
             Component c = CreateComponent(go, type);
             if (c == null) return null;
@@ -615,7 +595,6 @@ namespace UnityEngine
                 Call(mb, m.OnDisable, null);
             }
             Coroutines.StopAll(mb);
-            Invoker.Cancel(mb, null);
             if (mb.m_DestroyCalled) return;
             mb.m_DestroyCalled = true;
             if (mb.m_AwakeCalled) Call(mb, m.OnDestroy, null);
@@ -860,7 +839,6 @@ namespace UnityEngine
             s_BuildSceneHandle = -1;
             s_BehavioursDirty = false;
             Coroutines.Clear();
-            Invoker.Clear();
         }
     }
 }

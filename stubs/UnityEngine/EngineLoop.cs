@@ -49,7 +49,6 @@ namespace UnityEngine
 
                 EngineCore.RunPendingStarts();
                 EngineCore.RunPhase(EngineCore.Phase.Update);
-                Invoker.Run();
                 Coroutines.RunUpdatePass();
                 EngineCore.RunPhase(EngineCore.Phase.LateUpdate);
                 Coroutines.RunEndOfFramePass();

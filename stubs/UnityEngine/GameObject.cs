@@ -55,8 +55,6 @@ namespace UnityEngine
 
         public bool activeSelf { get { return m_ActiveSelf; } }
 
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-
         public bool activeInHierarchy
         {
             get
@@ -192,8 +190,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren<T>(false, results); }
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
@@ -201,8 +197,6 @@ namespace UnityEngine
             CollectInChildren(typeof(T), includeInactive, list, false);
             foreach (Component c in list) results.Add((T)(object)c);
         }
-
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
 
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
@@ -227,47 +221,12 @@ namespace UnityEngine
 
         // ---- messages ----
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = EngineCore.SendMessageTo(this, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = Broadcast(this, methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        static bool Broadcast(GameObject go, string methodName, object parameter)
-        {
-            if (!go.activeInHierarchy) return false;
-            bool received = EngineCore.SendMessageTo(go, methodName, parameter);
-            foreach (Transform child in go.m_Transform.m_Children.ToArray())
-                received |= Broadcast(child.m_GameObject, methodName, parameter);
-            return received;
-        }
-
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                received |= EngineCore.SendMessageTo(t.m_GameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
         }
 
         // ---- static lookups ----
@@ -288,11 +247,6 @@ namespace UnityEngine
             foreach (GameObject go in EngineCore.LiveGameObjects())
                 if (go.activeInHierarchy && go.m_Tag == tag) list.Add(go);
             return list.ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            return new GameObject(type.ToString());
         }
     }
 }

@@ -84,9 +84,6 @@ namespace UnityEngine
 
         public static void Clear() { s_Tracks.Clear(); }
 
-        /// Every name the feed knows.
-        internal static IEnumerable<string> Names { get { return s_Tracks.Keys; } }
-
         internal static float GetValueAt(string name, int frame)
         {
             Track t;

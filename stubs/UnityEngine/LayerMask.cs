@@ -17,7 +17,7 @@ namespace UnityEngine
             null, null, null, null, null, null, null, null
         };
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
+        public int value { get { return m_Mask; } }
 
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
@@ -27,8 +27,6 @@ namespace UnityEngine
             m.m_Mask = intVal;
             return m;
         }
-
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? (s_Names[layer] ?? "") : ""; }
 
         public static int NameToLayer(string layerName)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.MonoBehaviour: lifecycle methods found by reflection and run by EngineLoop; coroutines and Invoke.
+// Stand-in for Unity's UnityEngine.MonoBehaviour: lifecycle methods found by reflection and run by EngineLoop; coroutines.
 using System;
 using System.Collections;
 
@@ -12,11 +12,6 @@ namespace UnityEngine
         internal bool m_PendingAwake;
         internal bool m_DestroyCalled;
         internal bool m_StartQueued;
-
-        public bool useGUILayout { get; set; } = true;
-        public bool runInEditMode { get; set; }
-
-        public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -32,18 +27,7 @@ namespace UnityEngine
             return Coroutines.Start(this, routine, methodName);
         }
 
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
         public void StopCoroutine(string methodName) { Coroutines.StopByName(this, methodName); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
-
-        public void Invoke(string methodName, float time) { Invoker.Add(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Invoker.Add(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Invoker.Cancel(this, null); }
-        public void CancelInvoke(string methodName) { Invoker.Cancel(this, methodName); }
-        public bool IsInvoking() { return Invoker.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Invoker.IsInvoking(this, methodName); }
     }
 }

@@ -23,8 +23,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() { return m_InstanceID; }
 
         public override int GetHashCode() { return m_InstanceID; }
@@ -70,17 +68,6 @@ namespace UnityEngine
             EngineCore.MarkDestroy(obj);
         }
 
-        public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            if (!IsAlive(obj)) return;
-            EngineCore.DestroyNow(obj);
-        }
-
-        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
         internal Object CloneShallow()
         {
             Object o = (Object)MemberwiseClone();
@@ -96,49 +83,14 @@ namespace UnityEngine
             return EngineCore.Clone(original, null, false, null, null);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return EngineCore.Clone(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return EngineCore.Clone(original, parent, instantiateInWorldSpace, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return EngineCore.Clone(original, null, false, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return EngineCore.Clone(original, parent, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)EngineCore.Clone(original, null, false, null, null);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)EngineCore.Clone(original, parent, false, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)EngineCore.Clone(original, parent, worldPositionStays, null, null);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)EngineCore.Clone(original, null, false, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)EngineCore.Clone(original, parent, true, position, rotation);
         }
 
         // ---- lookups ----
@@ -158,25 +110,9 @@ namespace UnityEngine
             return EngineCore.TypedArray<Object>(type, EngineCore.FindObjects(type, false));
         }
 
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-        {
-            return EngineCore.TypedArray<Object>(type, EngineCore.FindObjects(type, includeInactive));
-        }
-
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
             return Resources.FindObjectsOfTypeAll(type);
-        }
-
-        public static Object FindObjectOfType(Type type, bool includeInactive)
-        {
-            foreach (Object o in EngineCore.FindObjects(type, includeInactive)) return o;
-            return null;
-        }
-
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T), includeInactive);
         }
 
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object

@@ -14,22 +14,7 @@ namespace UnityEngine
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; }
-                throw new IndexOutOfRangeException("Invalid Quaternion index!");
-            }
-            set
-            {
-                switch (index) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Quaternion index!"); }
-            }
-        }
-
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-        public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
 
         internal Quaternion Normalized()
         {
@@ -37,9 +22,6 @@ namespace UnityEngine
             if (n < 1e-12) return identity;
             return new Quaternion((float)(x / n), (float)(y / n), (float)(z / n), (float)(w / n));
         }
-
-        public Quaternion normalized { get { return Normalized(); } }
-        public static Quaternion Normalize(Quaternion q) { return q.Normalized(); }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
@@ -178,8 +160,6 @@ namespace UnityEngine
             Vector3 u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
         }
-
-        public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {

@@ -64,16 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float a = Range(0f, 2f * Mathf.PI);
-                float r = (float)Math.Sqrt(value);
-                return new Vector2(r * (float)Math.Cos(a), r * (float)Math.Sin(a));
-            }
-        }
-
         public static Quaternion rotation
         {
             get

@@ -5,12 +5,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object m_Asset;
-        public Object asset { get { return m_Asset; } }
-    }
-
     public sealed class Resources
     {
         static readonly Dictionary<string, Func<GameObject>> s_Builders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
@@ -164,8 +158,6 @@ namespace UnityEngine
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             path = Norm(path);
@@ -188,16 +180,6 @@ namespace UnityEngine
             Object result = LoadAsset(path, t);
             if (result != null) s_Assets[key] = result;
             return result;
-        }
-
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            Object[] all = LoadAll(path, typeof(T));
-            T[] r = new T[all.Length];
-            for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
-            return r;
         }
 
         // Everything loadable at PATH (a file or a folder of the Resources tree, prefabs and registered assets under it).
@@ -238,25 +220,6 @@ namespace UnityEngine
                 if (o != null && t.IsInstanceOfType(o)) list.Add(o);
             }
             return EngineCore.TypedArray<Object>(t, list);
-        }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest r = new ResourceRequest();
-            r.m_Asset = Load(path, type);
-            r.Finish();
-            return r;
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Finish();
-            return op;
         }
 
         public static Object[] FindObjectsOfTypeAll(Type type) { return EngineCore.TypedArray<Object>(type, EngineCore.FindObjectsAll(type)); }

@@ -14,13 +14,10 @@ namespace UnityEngine.SceneManagement
 
         internal SceneManager.SceneData Data { get { return SceneManager.GetData(m_Handle); } }
 
-        public string name { get { SceneManager.SceneData d = Data; return d == null ? null : d.name; } set { SceneManager.SceneData d = Data; if (d != null) d.name = value; } }
+        public string name { get { SceneManager.SceneData d = Data; return d == null ? null : d.name; } }
         public int buildIndex { get { SceneManager.SceneData d = Data; return d == null ? -1 : d.buildIndex; } }
-        public bool isLoaded { get { SceneManager.SceneData d = Data; return d != null && d.loaded; } }
         public bool IsValid() { return Data != null; }
 
-        public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
-        public static bool operator !=(Scene lhs, Scene rhs) { return lhs.m_Handle != rhs.m_Handle; }
         public bool Equals(Scene other) { return m_Handle == other.m_Handle; }
         public override bool Equals(object other) { return other is Scene && Equals((Scene)other); }
         public override int GetHashCode() { return m_Handle; }
@@ -55,7 +52,6 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         static SceneManager() { ResetScenes(); }
 
@@ -73,7 +69,6 @@ namespace UnityEngine.SceneManagement
         {
             sceneLoaded = null;
             sceneUnloaded = null;
-            activeSceneChanged = null;
             s_Loading = false;
             s_Scenes.Clear();
             s_Pending.Clear();
@@ -90,33 +85,9 @@ namespace UnityEngine.SceneManagement
             s_Builders[name] = build;
         }
 
-        public static int sceneCount
-        {
-            get
-            {
-                int n = 0;
-                foreach (SceneData d in s_Scenes.Values) if (d.handle != DontDestroyOnLoadHandle && d.loaded) n++;
-                return n;
-            }
-        }
-
-        public static int sceneCountInBuildSettings { get { return s_Registered.Count; } }
-
         public static Scene GetActiveScene() { return new Scene(s_Active); }
 
-        static string NameOf(int index)
-        {
-            if (index < 0 || index >= s_Registered.Count)
-            {
-                Debug.LogError("Scene with build index " + index + " couldn't be loaded because it is not in the build settings.");
-                return null;
-            }
-            return s_Registered[index];
-        }
-
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { string n = NameOf(sceneBuildIndex); if (n != null) LoadScene(n, mode); }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
@@ -129,8 +100,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { string n = NameOf(sceneBuildIndex); return n == null ? null : LoadSceneAsync(n, mode); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -159,12 +128,6 @@ namespace UnityEngine.SceneManagement
             }
             UnityAction<Scene> h = sceneUnloaded;
             if (h != null) { try { h(new Scene(handle)); } catch (Exception e) { Debug.LogException(e); } }
-        }
-
-        static void RaiseActiveChanged(Scene old, Scene now)
-        {
-            UnityAction<Scene, Scene> h = activeSceneChanged;
-            if (h != null) { try { h(old, now); } catch (Exception e) { Debug.LogException(e); } }
         }
 
         // Called by EngineLoop at the end of each frame.
@@ -211,7 +174,6 @@ namespace UnityEngine.SceneManagement
             if (!s_Builders.TryGetValue(sceneName ?? "", out build))
                 Debug.LogWarning("Scene '" + sceneName + "' is not registered; loading an empty scene.");
             else sceneName = s_Registered[buildIndex];
-            Scene old = GetActiveScene();
             if (mode == LoadSceneMode.Single)
             {
                 foreach (SceneData d in new List<SceneData>(s_Scenes.Values))
@@ -222,7 +184,6 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
             {
                 s_Active = nd.handle;
-                Time.s_LevelLoadTime = Time.s_Time;
             }
             Scene scene = new Scene(nd.handle);
             if (build != null)
@@ -254,7 +215,6 @@ namespace UnityEngine.SceneManagement
                 }
             }
             if (buildIndex >= 0) EngineCore.CallLevelWasLoaded(buildIndex);
-            if (mode == LoadSceneMode.Single) RaiseActiveChanged(old, scene);
         }
     }
 }

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public static class ScreenCapture
     {
-        public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
         public static void CaptureScreenshot(string filename, int superSize) { Debug.Log("CaptureScreenshot: " + filename); }
     }
 }

@@ -6,25 +6,6 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = a.GetType(className, false);
-                if (t == null)
-                    foreach (Type c in SafeTypes(a)) if (c.Name == className) { t = c; break; }
-                if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            }
-            Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
-            return null;
-        }
-
-        static Type[] SafeTypes(System.Reflection.Assembly a)
-        {
-            try { return a.GetTypes(); }
-            catch (System.Reflection.ReflectionTypeLoadException e) { return Array.FindAll(e.Types, t => t != null); }
-        }
-
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -63,8 +44,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(m_Bytes, start, m_Bytes.Length - start);
             }
         }
-
-        public byte[] bytes { get { return m_Bytes; } }
 
         public override string ToString() { return text; }
     }

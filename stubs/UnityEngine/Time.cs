@@ -7,19 +7,14 @@ namespace UnityEngine
         internal static double s_Time;
         internal static double s_UnscaledTime;
         internal static double s_FixedTime;
-        internal static double s_LevelLoadTime;
         internal static bool s_InFixedStep;
         static float s_TimeScale = 1f;
 
         public static float time { get { return s_InFixedStep ? (float)s_FixedTime : (float)s_Time; } }
-        public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
         public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : (Time.frameCount == 0 ? 0f : FrameSeconds * s_TimeScale); } }
-        public static float unscaledTime { get { return (float)s_UnscaledTime; } }
-        public static float unscaledDeltaTime { get { return Time.frameCount == 0 ? 0f : FrameSeconds; } }
         public static float fixedDeltaTime { get; set; } = FrameSeconds;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float maximumParticleDeltaTime { get; set; } = 0.03f;
-        public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
         public static int frameCount { get; internal set; }
 
         public static float timeScale
@@ -30,7 +25,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_Time = 0; s_UnscaledTime = 0; s_FixedTime = 0; s_LevelLoadTime = 0;
+            s_Time = 0; s_UnscaledTime = 0; s_FixedTime = 0;
             s_InFixedStep = false; s_TimeScale = 1f; frameCount = 0; fixedDeltaTime = FrameSeconds;
         }
     }

@@ -46,25 +46,11 @@ namespace UnityEngine
             get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
         }
 
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value); }
-        }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
-        public Vector3 back { get { return rotation * Vector3.back; } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        }
+        public Vector3 up { get { return rotation * Vector3.up; } }
 
         // ---- hierarchy ----
         public Transform parent
@@ -82,8 +68,6 @@ namespace UnityEngine
                 return t;
             }
         }
-
-        public int childCount { get { return m_Children.Count; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 
@@ -117,29 +101,6 @@ namespace UnityEngine
             EngineCore.OnHierarchyActiveChanged(m_GameObject, wasActive);
         }
 
-        public Transform GetChild(int index) { return m_Children[index]; }
-
-        public int GetSiblingIndex()
-        {
-            if (m_Parent != null) return m_Parent.m_Children.IndexOf(this);
-            return EngineCore.RootIndex(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null) return;
-            List<Transform> list = m_Parent.m_Children;
-            list.Remove(this);
-            if (index < 0) index = 0;
-            if (index > list.Count) index = list.Count;
-            list.Insert(index, this);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
-        }
-
         public Transform Find(string n)
         {
             if (n == null) return null;
@@ -166,8 +127,6 @@ namespace UnityEngine
             return m_Parent == null ? v : m_Parent.TransformPoint(v);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
@@ -175,12 +134,8 @@ namespace UnityEngine
             return new Vector3(m_LocalScale.x != 0 ? v.x / m_LocalScale.x : v.x, m_LocalScale.y != 0 ? v.y / m_LocalScale.y : v.y, m_LocalScale.z != 0 ? v.z / m_LocalScale.z : v.z);
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
 
         // ---- movement ----
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
@@ -190,17 +145,6 @@ namespace UnityEngine
             if (relativeTo == Space.World) position += translation;
             else position += TransformDirection(translation);
         }
-
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            if (relativeTo != null) position += relativeTo.TransformDirection(translation);
-            else position += translation;
-        }
-
-        public void Translate(float x, float y, float z, Transform relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
@@ -229,7 +173,6 @@ namespace UnityEngine
         }
 
         public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -244,7 +187,6 @@ namespace UnityEngine
     {
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
         public Vector2 anchoredPosition

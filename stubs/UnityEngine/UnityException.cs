@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public class UnityException : Exception
     {
-        public UnityException() : base("A Unity Runtime error occurred!") { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

@@ -31,18 +31,8 @@ namespace UnityEngine
     {
         List<AnimationState> m_States = new List<AnimationState>();
 
-        public AnimationClip clip { get; set; }
         public WrapMode wrapMode { get; set; }
         public bool animatePhysics { get; set; }
-
-        public bool isPlaying
-        {
-            get
-            {
-                foreach (AnimationState s in m_States) if (s.enabled) return true;
-                return false;
-            }
-        }
 
         AnimationState Find(string name)
         {
@@ -99,11 +89,6 @@ namespace UnityEngine
         public void Blend(string animation, float targetWeight, float fadeLength)
         {
             State(animation).enabled = true;
-        }
-
-        public void Stop()
-        {
-            foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0f; }
         }
 
         public void Stop(string name)

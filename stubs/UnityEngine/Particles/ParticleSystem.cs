@@ -148,7 +148,6 @@ namespace UnityEngine
         }
 
         public void Stop() { Stop(true, ParticleSystemStopBehavior.StopEmitting); }
-        public void Stop(bool withChildren) { Stop(withChildren, ParticleSystemStopBehavior.StopEmitting); }
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
             foreach (ParticleSystem ps in Targets(withChildren))
@@ -156,17 +155,6 @@ namespace UnityEngine
                 ps.m_Playing = false;
                 ps.m_Paused = false;
                 if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) ps.Clear(false);
-            }
-        }
-
-        public void Pause() { Pause(true); }
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Targets(withChildren))
-            {
-                if (!ps.isPlaying) continue;
-                ps.m_Paused = true;
-                ps.m_PausedAt = Time.time;
             }
         }
 
@@ -192,7 +180,6 @@ namespace UnityEngine
             }
         }
 
-        public bool IsAlive() { return IsAlive(true); }
         public bool IsAlive(bool withChildren)
         {
             foreach (ParticleSystem ps in Targets(withChildren))

@@ -43,7 +43,6 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
     }
 
     public class ReflectionProbe : Behaviour
