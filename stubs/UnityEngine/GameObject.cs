@@ -122,20 +122,6 @@ namespace UnityEngine
             return EngineCore.TypedArray<Component>(type, list);
         }
 
-        public T[] GetComponents<T>()
-        {
-            List<T> list = new List<T>();
-            GetComponents<T>(list);
-            return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            foreach (Component c in m_Components)
-                if (Object.IsAlive(c) && c is T) results.Add((T)(object)c);
-        }
-
         void CollectInChildren(Type type, bool includeInactive, List<Component> result, bool firstOnly)
         {
             if (!includeInactive && !activeInHierarchy && !m_IsAsset) return;

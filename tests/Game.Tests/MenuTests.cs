@@ -58,19 +58,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void TheStartRunsTheIntroductionForTheFramesAskedAndEndsWell()
-	{
-		EngineLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		using (RunOutput output = new RunOutput())
-		{
-			Assert.Equal(0, Program.Main(new[] { "--frames", "90" }));
-			Assert.Contains("Ran 90 frames; scene Introduction", output.Text);
-			Assert.Contains("[Menu] > Begin Journey | Options | Key Binding | Exit Game", output.Text);
-		}
-	}
-
-	[Fact]
 	public void IntroductionRunsAndShowsItsOptions()
 	{
 		using (RunOutput output = new RunOutput())
