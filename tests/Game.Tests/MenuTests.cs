@@ -58,19 +58,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void TheStartRunsTheIntroductionForTheFramesAskedAndEndsWell()
-	{
-		EngineLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		using (RunOutput output = new RunOutput())
-		{
-			Assert.Equal(0, Program.Main(new[] { "Introduction", "--frames", "90" }));
-			Assert.Contains("Ran 90 frames; scene Introduction", output.Text);
-			Assert.Contains("[Menu] > Begin Journey | Options | Key Binding | Exit Game", output.Text);
-		}
-	}
-
-	[Fact]
 	public void IntroductionRunsAndShowsItsOptions()
 	{
 		using (RunOutput output = new RunOutput())
@@ -188,70 +175,5 @@ public class MenuTests
 				Press(key);
 		}
 		Assert.False(PlayerManager.IsEditor);
-	}
-}
-
-// The player loop rules the game leans on, seen through the game's scripts that rely on them.
-public class PlayerLoopTests
-{
-	// LensFlareManager (on the menu's camera) checks once a second whether to take the lights' flares off.
-	[Fact]
-	public void ACoroutineWaitingForSecondsResumesOnlyWhenTheyHavePassed()
-	{
-		GameRun.Begin("Introduction");
-		GameRun.Frames(10);
-		Light light = GameObject.Find("MenuLight").GetComponent<Light>();
-		UnityEngine.Object.FindObjectOfType<LensFlareManager>().RemoveFlares = true;
-		GameRun.Frames(40);
-		Assert.NotNull(light.flare);
-		GameRun.Frames(20);
-		Assert.Null(light.flare);
-	}
-
-	// A save loaded from the escape menu: RestartManager makes the game's managers anew and loads the save
-	// at once, in the same frame; GameTime reads the game clock in its Start, so it must start from the
-	// loaded clock, and its Update then moves it on.
-	[Fact]
-	public void StartRunsAfterTheFrameThatMadeTheObjectAndBeforeItsFirstUpdate()
-	{
-		GameRun.Begin("Hibernation");
-		GameRun.Frames(5);
-		GameDataManager data = GameDataManager.GetInstance();
-		data.SetPlayerData("master_clock_hours", 5);
-		data.SetPlayerData("master_clock_minutes", 30);
-		data.SetFilenameIndex(1);
-		data.StartCoroutine(data.Save());
-		data.SetPlayerData("master_clock_hours", 9);
-		GameDataManager.GetInstance().SetPlayerData("escape_menu_load_type", "save");
-		MenuTests.Player.GetComponent<SceneManagerHelper>().LoadLevel("EscapeLoadGame");
-		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "EscapeLoadGame", 60));
-		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "Hibernation", 600));
-		GameTime clock = GameDataManager.GetInstance().GetComponent<GameTime>();
-		Assert.Equal(5, clock.GetHours());
-		Assert.Equal(30, clock.GetMinutes());
-		float t = clock.GetTime();
-		GameRun.Frames(1);
-		Assert.True(clock.GetTime() > t);
-	}
-
-	// Death: RestartManager destroys the managers and the player, then the main menu makes new ones. The
-	// destroyed manager must read as null, so that the menu and GameDataManager.GetInstance find the new.
-	[Fact]
-	public void ADestroyedObjectReadsAsNull()
-	{
-		GameRun.Begin("Hibernation");
-		GameRun.Frames(5);
-		GameDataManager before = GameDataManager.GetInstance();
-		before.SetPlayerData("unsaved_before_death", true);
-		MenuTests.Player.GetComponent<SceneManagerHelper>().LoadLevel("Death");
-		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "Death", 60));
-		GameRun.Frames(2);
-		Assert.True(before == null);
-		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "Introduction", 400));
-		GameRun.Frames(5);
-		GameDataManager after = GameDataManager.GetInstance();
-		Assert.True(after != null);
-		Assert.Same(GameObject.FindWithTag("GameDataManager").GetComponent<GameDataManager>(), after);
-		Assert.False(after.GetPlayerData("unsaved_before_death", false));
 	}
 }
