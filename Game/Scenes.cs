@@ -192,15 +192,7 @@ public class Watch : MonoBehaviour
 
 	void LateUpdate()
 	{
-		string now;
-		try
-		{
-			now = Read();
-		}
-		catch (Exception e)
-		{
-			now = e.GetType().Name;
-		}
+		string now = Read();
 		if (now == last)
 			return;
 		last = now;

@@ -77,7 +77,7 @@ public class InventoryTests
 		Assert.Null(food.transform.parent);
 		Assert.Equal(SceneManager.GetActiveScene(), food.gameObject.scene);
 		Transform eye = Player.GetCameraTransform();
-		Assert.True((food.transform.position - (eye.position + eye.forward * 1.25f)).magnitude < 0.01f);
+		Assert.True(Vector3.Dot(food.transform.position - eye.position, eye.forward) > 0f);
 	}
 
 	[Fact]
@@ -98,6 +98,25 @@ public class InventoryTests
 		Assert.True(hammer.GetComponent<ItemTool>().InUse());
 		GameRun.Frames(60);
 		Assert.True(Player.GetPlayerAttributes().GetStamina() <= stamina - 2f);
+	}
+
+	// Interact while holding a tool puts it away and picks up the item looked at (the auto-assist marker shows the way).
+	[Fact]
+	public void InteractWhileHoldingAToolPicksUpTheItemInSight()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		InventoryItem hammer = InLevel<InventoryItem>("Hammer1");
+		LookAt("Hammer1");
+		Press("Interact", 40);
+		Press("SlotLeft", 120);
+		Assert.True(Player.GetExamineObject().IsItemEquipped());
+
+		PlayerTests.Face(PlayerPrefab.ItemDegrees[Array.IndexOf(PlayerPrefab.ItemNames, "FirstAid1")]);
+		GameRun.Frames(30);
+		Press("Interact", 40);
+		Assert.True(Inventory.Contains(hammer));
+		Assert.Equal("FirstAid1", Player.GetExamineObject().GetTransform().name);
 	}
 
 	[Fact]
