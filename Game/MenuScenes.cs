@@ -89,6 +89,9 @@ public static class MenuScenes
 		return ((GameObject)Resources.Load(path, typeof(GameObject))).transform;
 	}
 
+	// How long each music theme plays; GameMusicManager starts the next 5 s after one ends.
+	const float ThemeSeconds = 20f;
+
 	// GameDataMgr: the game's data and the managers found on it by tag or through GameDataManager.
 	static GameObject BuildGameDataMgr()
 	{
@@ -104,10 +107,12 @@ public static class MenuScenes
 			music.CinematicThemes[i].ThemeSetting = new CinematicThemeSetting();
 			music.CinematicThemes[i].ThemeSetting.Theme = new AudioClip();
 			music.CinematicThemes[i].ThemeSetting.Theme.name = LevelNames[i] + "Theme";
+			music.CinematicThemes[i].ThemeSetting.Theme.length = ThemeSeconds;
 			music.CinematicThemes[i].ThemeSetting.LevelName = LevelNames[i];
 			music.CinematicThemes[i].ThemeSetting.GUID = "theme-" + LevelNames[i];
 		}
 		music.AlternateThemes = new AudioClip[] { new AudioClip() };
+		music.AlternateThemes[0].length = ThemeSeconds;
 		music.CombatThemes = new AudioClip[] { new AudioClip() };
 		GameObject canvas = Scenes.Make("Canvas", root.transform, typeof(Canvas));
 		Scenes.Wake(Scenes.Wire(Scenes.Make("FullScreenColorImage", canvas.transform, typeof(Image))));

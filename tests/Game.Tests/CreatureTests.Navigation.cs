@@ -69,6 +69,7 @@ public partial class CreatureTests
 		player.position = UnityEngine.Object.FindObjectOfType<SaveGameConsole>().transform.position + new Vector3(0f, 0f, -1.5f);
 		DataTests.UseConsole(0);
 		MenuTests.Press("Cancel");
+		Assert.True(MenuTests.Until(() => !MenuTests.Player.GetComponent<PlayerManager>().IsBusyFocussingOnTerminal(), 60));
 		MenuTests.Press("Esc");
 		MenuTests.Press("MenuDown");
 		MenuTests.Press("MenuDown");
@@ -125,8 +126,8 @@ public partial class CreatureTests
 		GameRun.Until(() => source.isPlaying, 900);
 		Assert.Equal(CreatureObjects.MusicLevel + "Theme", source.clip.name);
 
-		// The theme ends; five seconds later the alternate theme plays, and then the level's theme again.
-		Assert.InRange(GameRun.Until(() => source.clip == music.AlternateThemes[0], 900), 300, 480);
-		Assert.InRange(GameRun.Until(() => source.clip.name == CreatureObjects.MusicLevel + "Theme", 900), 300, 480);
+		// The theme (20 s) ends; five seconds later the alternate theme plays, and after it the level's theme again.
+		Assert.InRange(GameRun.Until(() => source.clip == music.AlternateThemes[0], 1800), 1470, 1560);
+		Assert.InRange(GameRun.Until(() => source.clip.name == CreatureObjects.MusicLevel + "Theme", 1800), 1470, 1560);
 	}
 }

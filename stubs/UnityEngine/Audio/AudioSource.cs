@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AudioSource and AudioClip: a source holds its clip and settings; Play marks it playing until Stop or, unless it loops, until its clip's length has passed (a blank placeholder's, of one second; one of length 0 ends at once); nothing is heard.
+// Stand-in for Unity's UnityEngine.AudioSource and AudioClip: a source holds its clip and settings; Play marks it playing until Stop or, unless it loops, until its clip's length has passed (a blank placeholder, of length 0, ends at once); nothing is heard.
 using System;
 using UnityEngine.Audio;
 
@@ -8,8 +8,8 @@ namespace UnityEngine
     {
         public AudioClip() { }
 
-        // Seconds of sound; a blank placeholder lasts one.
-        public float length { get; set; } = 1f;
+        // Seconds of sound; a blank placeholder has none.
+        public float length { get; set; }
         public int samples { get; set; }
         public int frequency { get; set; } = 44100;
     }
