@@ -332,10 +332,7 @@ public static class WorldObjects
 		oit.OneTimeTriggerPDK = "restored_hibernation_power";
 		Make("PreparationPosition", trigger.transform, at + new Vector3(0.3f, 0f, 0f));
 		Make("FinalPosition", trigger.transform, at);
-		Wire(insert);
-		// Its doors' sound outlasts their slide: while it plays, the insert takes no other open or close.
-		insert.GetComponent<BatteryInsert>().DoorSound.length = 1f;
-		Scenes.Wake(insert);
+		Scenes.Wake(Wire(insert));
 	}
 
 	// A charged battery cell the player can pick up.

@@ -150,14 +150,15 @@ public class InventoryTests
 	{
 		GameRun.Begin(Level);
 		GameRun.Frames(60);
+		// Each pickup's sound (a second) passes before the player takes the next.
 		LookAt("AmmoChemicals1");
-		Press("Interact", 30);
+		Press("Interact", 70);
 		Assert.Equal(60f, Inventory.GetAmmoChemicalsUnits());
 		LookAt("AmmoChemicals2");
-		Press("Interact", 30);
+		Press("Interact", 70);
 		Assert.Equal(120f, Inventory.GetAmmoChemicalsUnits());
 		LookAt("AmmoEnergy1");
-		Press("Interact", 30);
+		Press("Interact", 70);
 		Assert.Equal(60f, Inventory.GetAmmoEnergyUnits());
 		Assert.Equal(120f, Inventory.GetAmmoChemicalsUnits());
 		Assert.Equal(0f, Inventory.GetAmmoFuelUnits());

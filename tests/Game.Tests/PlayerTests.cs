@@ -164,12 +164,13 @@ public class PlayerTests
 		GameRun.Frames(90);
 		PlayerHelmet helmet = Player.GetPlayerHelmet();
 		Assert.True(helmet.HasHelmet());
-		Assert.True(helmet.IsClosed());
+		// It swings for three quarters of its sound (a second).
+		Assert.True(MenuTests.Until(helmet.IsClosed, 120));
 		GameRun.Press("SlotUp");
-		Assert.True(MenuTests.Until(helmet.IsOpen, 30));
+		Assert.True(MenuTests.Until(helmet.IsOpen, 60));
 		GameRun.Frames(60);
 		GameRun.Press("SlotUp");
-		Assert.True(MenuTests.Until(helmet.IsClosed, 30));
+		Assert.True(MenuTests.Until(helmet.IsClosed, 150));
 		Assert.True(MenuTests.Until(() => helmet.GetHelmetPowerConsumer().GetRemainingPower() < 100f, 700));
 	}
 

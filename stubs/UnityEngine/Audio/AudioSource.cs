@@ -8,8 +8,8 @@ namespace UnityEngine
     {
         public AudioClip() { }
 
-        // Seconds of sound; a blank placeholder has none.
-        public float length { get; set; }
+        // Seconds of sound; a blank placeholder lasts one (a clip of length 0 ends at once).
+        public float length { get; set; } = 1f;
         public int samples { get; set; }
         public int frequency { get; set; } = 44100;
     }
