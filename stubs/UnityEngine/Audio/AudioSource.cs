@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AudioSource and AudioClip: a source holds its clip and settings; Play marks it playing until Stop or, unless it loops, until its clip's length has passed (a blank placeholder, of length 0, ends at once); nothing is heard.
+// Stand-in for Unity's UnityEngine.AudioSource and AudioClip: a source holds its clip and settings; Play marks it playing until Stop or, unless it loops, until its clip's length has passed (a blank placeholder lasts a second; a clip of length 0 ends at once); nothing is heard.
 using System;
 using UnityEngine.Audio;
 
