@@ -45,6 +45,10 @@ public static partial class CreatureObjects
 		Rigidbody body = go.GetComponent<Rigidbody>();
 		body.mass = 5f;
 		body.drag = 5f;
+		// It stands on the ground (its box down to its wheels, 1 unit under it) and rolls: no friction.
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = new Vector3(1f, 2f, 1f);
+		box.sharedMaterial = new PhysicMaterial("Wheels") { dynamicFriction = 0f };
 		Transform head = Child(go.transform, "Head", typeof(Light), typeof(RobotSpeechLight));
 		head.localPosition = Vector3.up;
 		Child(go.transform, "LeftWheel");

@@ -31,8 +31,7 @@ public static partial class CreatureObjects
 
 	// An EMP bomb: the trigger the player arms on the body he picks up, the bomb itself on its EMPTrigger
 	// child, and the force shield (its light, its pulsing Shield) that swells when it goes off. It weighs
-	// 10: the player's drop tosses it off at 5.6 units a second (with no gravity or floor in the stand-in,
-	// it sails on).
+	// 10: the player's drop tosses it off at 5.6 units a second; it lies on a stand.
 	public static EMPBombTrigger EmpBomb(string name, Vector3 position)
 	{
 		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
@@ -50,6 +49,7 @@ public static partial class CreatureObjects
 		Wire(go);
 		go.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
 		go.SetActive(true);
+		LevelScenes.Stand(go);
 		return go.GetComponent<EMPBombTrigger>();
 	}
 }

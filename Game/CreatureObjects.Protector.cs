@@ -4,8 +4,8 @@ using UnityEngine;
 // What the start registers for the protector bot: in the Cyririx facility, to the right of the spawn point,
 // the area it guards (a MonitorPlayerTrigger that tells it where the player is while he is inside, and the
 // floor its hover ray keeps it above), a pair of caution lasers across the way in, and the bot patrolling the
-// area. The facility has no gravity, as the stand-in has none, so the bot's hover force (which holds it up
-// against gravity) keeps it level; its warnings are clips of its own speech.
+// area. The facility has no gravity, so the bot's hover force (which holds it up against gravity) keeps it
+// level; its warnings are clips of its own speech.
 public static partial class CreatureObjects
 {
 	public const string ProtectorLevel = "Cyririx Facility";
@@ -47,11 +47,14 @@ public static partial class CreatureObjects
 			return s + (bolt.enabled ? ", firing its shock" : bot.ScanLight.enabled ? ", scanning" : "");
 		});
 		Watch.Add("Caution lasers", () => bot.IsAttacking() ? "tripped" : "clear");
-		Watch.Add("Player's head and torso", () =>
-		{
-			PlayerAttributes body = GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetPlayerAttributes();
-			return body.GetHeadHealth().ToString("f0") + ", " + body.GetTorsoHealth().ToString("f0");
-		});
+		Watch.Add("Player's head and torso", HeadAndTorso);
+	}
+
+	// What a shock or a round leaves of the player's head and torso.
+	static string HeadAndTorso()
+	{
+		PlayerAttributes body = GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetPlayerAttributes();
+		return body.GetHeadHealth().ToString("f0") + ", " + body.GetTorsoHealth().ToString("f0");
 	}
 
 	// A hovering caution laser beacon; its beam runs to the beacon it targets.

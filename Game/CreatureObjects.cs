@@ -43,6 +43,7 @@ public static partial class CreatureObjects
 		Explosive e = go.GetComponent<Explosive>();
 		e.DeadGO = null;
 		go.SetActive(true);
+		LevelScenes.Stand(go);
 		return e;
 	}
 
@@ -124,6 +125,7 @@ public static partial class CreatureObjects
 		MiningDroidTurret turret = Turret("MiningDroidTurret1", NearSpawn("CaveMain", 10f, 40f));
 		Watch.Add("MiningDroidTurret1", () => turret.GetTurretDetectionState() + ", " + Bearing(turret.transform) + " degrees off the player");
 		Watch.Add("MiningDroidTurret1 rounds", Rounds);
+		Watch.Add("Player's head and torso", HeadAndTorso);
 	}
 
 	// A mining droid's turret standing alone, facing back along the level toward where the player comes
@@ -143,6 +145,8 @@ public static partial class CreatureObjects
 		// The turret does not push its rounds: each flies off with the turret's speed, for its time limit.
 		round.GetComponent<Projectile>().Speed = t.ProjectileSpeed;
 		round.GetComponent<Projectile>().LifeTime = t.ProjectileTimeLimit;
+		// It flies straight: no gravity on it.
+		round.GetComponent<Rigidbody>().useGravity = false;
 		// Rounds in flight are no ground or wall to the player's walker.
 		round.layer = LayerMask.NameToLayer("Ignore Raycast");
 		Wire(go);

@@ -39,6 +39,7 @@ public static class LevelScenes
 	{
 		// The managers and the player come first: the level's scripts find them as they wake.
 		Loader(level);
+		Ground("Ground", GroundBounds(level));
 
 		SpawnPoint(level, "SpawnPointIntroduction");
 		foreach (string other in MenuScenes.LevelNames)
@@ -87,7 +88,30 @@ public static class LevelScenes
 	public static Bounds GroundBounds(string level)
 	{
 		Vector3 spawn = SpawnPosition(level, "SpawnPointIntroduction");
-		return new Bounds(new Vector3(spawn.x, 0.5f, 45f), new Vector3(80f, 1f, 170f));
+		return new Bounds(new Vector3(spawn.x, 0.5f, 45f), new Vector3(200f, 1f, 300f));
+	}
+
+	// A floor (a terrain, on the layer the player's feet and the tools' rays take for the ground) filling AREA.
+	public static GameObject Ground(string name, Bounds area)
+	{
+		GameObject ground = new GameObject(name);
+		ground.layer = LayerMask.NameToLayer("TerrainLayer");
+		ground.transform.position = area.center;
+		ground.AddComponent<BoxCollider>().size = area.size;
+		return ground;
+	}
+
+	// A stand under ITEM, from the floor below it up to the item's box, as a shelf would hold it; on Ignore
+	// Raycast, so that the player's sight and feet pass it by.
+	public static void Stand(GameObject item)
+	{
+		Bounds b = item.GetComponent<Collider>().bounds;
+		RaycastHit floor;
+		Physics.Raycast(b.center, Vector3.down, out floor);
+		GameObject stand = new GameObject(item.name + "Stand");
+		stand.layer = LayerMask.NameToLayer("Ignore Raycast");
+		stand.transform.position = new Vector3(b.center.x, (floor.point.y + b.min.y) / 2f, b.center.z);
+		stand.AddComponent<BoxCollider>().size = new Vector3(b.size.x, b.min.y - floor.point.y, b.size.z);
 	}
 
 	// Where an object stands: DISTANCE away from SpawnPointIntroduction, DEGREES clockwise from +z.

@@ -49,7 +49,8 @@ public static class PlayerPrefab
 	}
 
 	// The levels of the player's jobs and the items around the spawn point of a new game (the player looks along
-	// +z there), each 2 units away at eye height, the Nth at ItemDegrees[N] clockwise from straight ahead.
+	// +z there), each 3 units away at eye height on a stand (the player passes between two), the Nth at
+	// ItemDegrees[N] clockwise from straight ahead.
 	// The player, the inventory: Bioreserve1. The body: CaveSmall, whose air is bad and whose rock radiates.
 	public const string Level = "Bioreserve1";
 
@@ -65,7 +66,7 @@ public static class PlayerPrefab
 	public static Vector3 ItemPosition(string level, int i)
 	{
 		float r = ItemDegrees[i] * Mathf.Deg2Rad;
-		return LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * 2f;
+		return LevelScenes.SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * 3f;
 	}
 
 	static void PlaceItems(string level, string[] names)
@@ -80,6 +81,7 @@ public static class PlayerPrefab
 			go.transform.position = ItemPosition(level, i);
 			go.GetComponent<GameDataSerializable>().GUID = level.ToLower() + "-" + item.Name.ToLower();
 			go.SetActive(true);
+			LevelScenes.Stand(go);
 		}
 	}
 
@@ -212,6 +214,8 @@ public static class PlayerPrefab
 		go.layer = LayerMask.NameToLayer("Clues");
 		Add(go, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer), typeof(GameDataSerializable));
 		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		// 10 kg: a drop (PlayerManager.DropForce, an impulse of 50) tosses it a few metres.
+		go.GetComponent<Rigidbody>().mass = 10f;
 		if (item.Ammo == AmmoType.None)
 		{
 			Add(go, typeof(InventoryItem));
@@ -250,6 +254,8 @@ public static class PlayerPrefab
 		CapsuleCollider body = root.GetComponent<CapsuleCollider>();
 		body.height = 2f;
 		body.radius = 0.5f;
+		// A walker's body slides on what it stands on: the walker alone sets how fast he goes.
+		body.sharedMaterial = new PhysicMaterial("Player") { dynamicFriction = 0f };
 		Node(r, "Particle System Ambient Dust", typeof(ParticleSystem));
 		Node(r, "SceneChangeVisual/Text", typeof(TextMeshProUGUI));
 
@@ -434,6 +440,10 @@ public static class PlayerPrefab
 		pm.PickUpLayerMasks = world;
 		pm.KeyOptionLayerMask = world;
 		root.GetComponent<PhysicsFPSWalker>().GroundedLayerMask = LayerMask.GetMask("Default", "Concrete", "TerrainLayer");
+		// The fastest fall: a downward velocity, so negative (the sign decides which way ConstrainVelocities sends him).
+		root.GetComponent<PhysicsFPSWalker>().MaxDownwardsVelocity = -10f;
+		// The jump is a force over one physics step (1/60 s) that gives the velocity PlayerDirection works out.
+		root.GetComponent<PhysicsFPSWalker>().JumpForceModifier = 60f;
 		root.GetComponent<PlayerAudio>().FootstepLayerMask = LayerMask.GetMask("Default", "Concrete", "TerrainLayer");
 		root.GetComponent<PlayerDatagraph>().ClueLayerMask = LayerMask.GetMask("Clues");
 		root.GetComponent<PlayerDatagraph>().BlockDatagraphLayerMask = LayerMask.GetMask("BlockDatagraph");

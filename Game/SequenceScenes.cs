@@ -97,15 +97,17 @@ public static class SequenceScenes
 
 	// The managers and the player (when the scene is started on its own), the spawn points the culling
 	// manager puts the player at, and the culling manager that scripts find by name.
-	static void Stage(string scene, Vector3 spawn)
+	static GameObject Stage(string scene, Vector3 spawn)
 	{
-		Stage(scene, spawn, scene);
+		return Stage(scene, spawn, scene);
 	}
 
-	// LAST: the scene the player is taken to have come from (where a dream returns him).
-	static void Stage(string scene, Vector3 spawn, string last)
+	// LAST: the scene the player is taken to have come from (where a dream returns him). Gives the floor,
+	// where the player (standing at the spawn point) has his feet and what falls comes to rest.
+	static GameObject Stage(string scene, Vector3 spawn, string last)
 	{
 		LevelScenes.Loader(last);
+		GameObject floor = LevelScenes.Ground("Floor", new Bounds(spawn + new Vector3(0f, -1.5f, 40f), new Vector3(120f, 1f, 160f)));
 		foreach (string name in new[] { "SpawnPointIntroduction", "SpawnPointVR" })
 		{
 			GameObject sp = new GameObject(name);
@@ -120,6 +122,7 @@ public static class SequenceScenes
 		// (PlayerInteractiveRobot).
 		LevelScenes.BuildResources(spawn);
 		MenuScenes.MainQuartersRemote(spawn + new Vector3(-3f, 0f, -3f));
+		return floor;
 	}
 
 	static GameObject Wake(GameObject go)
@@ -218,8 +221,9 @@ public static class SequenceScenes
 	// Two Minute QB: the field with the line, two receivers and a defender, and the ball on its spawn.
 	static void BuildFootball()
 	{
-		Stage("VR1", Vector3.zero);
-		Transform field = Wake(Node("Field", null, Vector3.zero, typeof(BoxCollider))).transform;
+		// The field is the floor: the ball landing on it is an incomplete pass.
+		Transform field = Stage("VR1", Vector3.zero).transform;
+		field.name = "Field";
 		Collider wall = Wake(Node("PlayerWall", null, new Vector3(0f, 1f, 2f), typeof(BoxCollider))).GetComponent<Collider>();
 		Transform endZone = Node("EndZone", null, new Vector3(0f, 0f, 100f)).transform;
 		Transform homeEndZone = Node("HomeEndZone", null, new Vector3(0f, 0f, -10f)).transform;
@@ -228,10 +232,10 @@ public static class SequenceScenes
 		VR_QBGame game = gameGo.GetComponent<VR_QBGame>();
 		game.Field = field;
 		game.PlayerWall = wall;
-		game.OL = new VR_OL[] { Player<VR_OL>("OL1", new Vector3(0f, 1f, 5f)) };
+		game.OL = new VR_OL[] { Player<VR_OL>("OL1", new Vector3(0f, -0.5f, 5f)) };
 		game.OL[0].PlayerWall = wall;
 		game.WR = new VR_WR[] { Receiver("WR1", -15f, endZone, wall), Receiver("WR2", 15f, endZone, wall) };
-		VR_DB db = Player<VR_DB>("DB1", new Vector3(0f, 1f, 20f));
+		VR_DB db = Player<VR_DB>("DB1", new Vector3(0f, -0.5f, 20f));
 		db.WR = game.WR[0].transform;
 		db.PlayerWall = wall;
 		db.HomeEndZonePoint = homeEndZone;
@@ -292,6 +296,7 @@ public static class SequenceScenes
 		CreatureObjects.Wire(ball);
 		ball.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
 		ball.SetActive(true);
+		LevelScenes.Stand(ball);
 	}
 
 	static T Player<T>(string name, Vector3 at) where T : MonoBehaviour
@@ -302,7 +307,7 @@ public static class SequenceScenes
 	// A receiver lined up X units aside, with his short, medium and deep route ends and the end zone.
 	static VR_WR Receiver(string name, float x, Transform endZone, Collider wall)
 	{
-		VR_WR wr = Player<VR_WR>(name, new Vector3(x, 1f, 4f));
+		VR_WR wr = Player<VR_WR>(name, new Vector3(x, -0.5f, 4f));
 		wr.ShortRouteEndPoint = Node(name + "Short", null, new Vector3(x * 0.5f, 0f, 15f)).transform;
 		wr.MediumRouteEndPoint = Node(name + "Medium", null, new Vector3(x * 1.5f, 0f, 35f)).transform;
 		wr.DeepRouteEndPoint = Node(name + "Deep", null, new Vector3(x, 0f, 70f)).transform;

@@ -371,6 +371,7 @@ public static class WorldObjects
 		vehicle.layer = LayerMask.NameToLayer("Ignore Raycast");
 		vehicle.GetComponent<GameDataSerializable>().GUID = "hibernation-cargo-transport";
 		CargoTransport ct = vehicle.GetComponent<CargoTransport>();
+		ct.CollisionSounds = new AudioClip[] { new AudioClip() };
 		ct.InnerCargoTransport = Make("InnerCargoTransport", vehicle.transform, at).transform;
 		ct.Raycaster = Make("Raycaster", vehicle.transform, at + new Vector3(0f, 0f, 1.5f)).transform;
 		ct.RearRaycaster = Make("RearRaycaster", vehicle.transform, at + new Vector3(0f, 0f, -1.5f)).transform;

@@ -258,9 +258,9 @@ public partial class PlayerManager : MonoBehaviour
 			inventoryItem.Start();
 			RegisterSpawnItem(si);
 			KeyOption keyOption = new KeyOption(gameObject.transform);
-			// The key option is registered even if the item then fails to fit, so the next scene
-			// load discards it as stale.
-			keyOptionObjMapping.Add(gameObject.transform, keyOption);
+			// The key option is registered (in place of one the sight may have made for it) even if
+			// the item then fails to fit, so the next scene load discards it as stale.
+			keyOptionObjMapping[gameObject.transform] = keyOption;
 			if (!inventoryItem.IsConsumableEmpty() && playerInventory.HasSpace(inventoryItem))
 			{
 				playerInventory.AddItem(inventoryItem);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop (stand-in-only host API): Step runs one frame (its physics step only moves bodies by their velocity, slowed by their drag), Run runs frames until Application.Quit, Reset clears the engine.
+// Stand-in for Unity's player loop (stand-in-only host API): Step runs one frame (its physics step is Simulation.Step: gravity, collisions and triggers), Run runs frames until Application.Quit, Reset clears the engine.
 using System;
 using UnityEngine.SceneManagement;
 
@@ -37,7 +37,7 @@ namespace UnityEngine
                     try
                     {
                         EngineCore.RunPhase(EngineCore.Phase.FixedUpdate);
-                        MoveBodies(fdt);
+                        Simulation.Step(fdt);
                         Coroutines.RunFixedPass();
                     }
                     finally
@@ -61,17 +61,6 @@ namespace UnityEngine
             {
                 InFrame = false;
             }
-        }
-
-        // The one part of the physics step the stand-in takes: each awake, non-kinematic body of an active object moves by its velocity, slowed by its drag (no gravity, no collisions).
-        static void MoveBodies(float step)
-        {
-            foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
-                if (!rb.isKinematic && !rb.IsSleeping() && rb.velocity != Vector3.zero)
-                {
-                    rb.velocity *= Mathf.Clamp01(1f - rb.drag * step);
-                    rb.position += rb.velocity * step;
-                }
         }
 
         /// Steps frames until Application.Quit() was called or maxFrames were run; on a quit, calls OnApplicationQuit and saves PlayerPrefs as Unity does. Returns the number of frames run.
@@ -105,6 +94,7 @@ namespace UnityEngine
             Application.QuitRequested = false;
             Random.InitState(0);
             Physics.gravity = new Vector3(0f, -9.81f, 0f);
+            Simulation.Reset();
         }
     }
 }

@@ -23,9 +23,11 @@ public partial class CreatureTests
 		Assert.False(bot.IsStunned());
 
 		// Let go, it goes off within its next pulse (the bot 9 units off is in its reach of 8 and its box):
-		// the bot is stunned, the player, over 5 units off, only shaken.
+		// the bot is stunned, the player, who steps back from where it comes to rest, over 5 units off, only shaken.
 		float health = body.GetHealth();
 		GameRun.Press("SlotDown");
+		InputFeed.Add(Time.frameCount + 2, "MoveVertical", -1f);
+		InputFeed.Add(Time.frameCount + 32, "MoveVertical", 0f);
 		Assert.InRange(GameRun.Until(() => bot.IsStunned(), 200), 60, 180);
 		Assert.True(Player.GetHeadbob().IsShaking());
 		Assert.Equal(health, body.GetHealth());

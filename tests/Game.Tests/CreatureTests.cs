@@ -100,20 +100,19 @@ public partial class CreatureTests
 		GameRun.Frames(300);
 		Assert.True(OffPlayer(turret.transform) < off / 2f);
 
-		// It sees him and fires a round at him; the round reaches him and hurts him.
+		// It sees him and fires a round at him; the round strikes him, hurts him and is spent.
 		GameRun.Until(() => UnityEngine.Object.FindObjectOfType<PlayerCollisionDamage>() != null, 900);
 		Assert.Equal(TurretDetectionState.Firing, turret.GetTurretDetectionState());
 		GameObject round = UnityEngine.Object.FindObjectOfType<PlayerCollisionDamage>().gameObject;
-		Func<float> apart = () => Vector3.Distance(round.transform.position, Player.transform.position);
-		GameRun.Until(() => apart() < 1.5f, 120);
-		Assert.True(apart() < 1.5f);
 		PlayerAttributes body = Player.GetPlayerAttributes();
 		float before = body.GetHealth();
-		Collide(round, Player.gameObject);
+		GameRun.Until(() => !round.activeSelf, 120);
 		Assert.True(body.GetHealth() < before);
-		Assert.False(round.activeSelf);
 
-		// He backs off beyond its 80 units of sight: it stands down.
+		// He backs off to his left rear (straight back, the level's water and energy handles stand in his way)
+		// beyond its 80 units of sight: it stands down.
+		InputFeed.Add(Time.frameCount + 1, "MoveHorizontal", -1f);
+		InputFeed.Add(Time.frameCount + 601, "MoveHorizontal", 0f);
 		PlayerTests.Hold("MoveVertical", -1f, 600);
 		GameRun.Frames(60);
 		Assert.True(Vector3.Distance(turret.transform.position, Player.transform.position) > turret.SightDistance);

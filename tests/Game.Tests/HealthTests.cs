@@ -14,7 +14,9 @@ public class HealthTests
 	// Looks at the Nth item, takes it into the hands, uses it (its first slot action) and drops it.
 	static void UseItem(string name)
 	{
-		PlayerTests.Face(PlayerPrefab.ItemDegrees[System.Array.IndexOf(PlayerPrefab.BodyItemNames, name)]);
+		// From where he stands (the fire's harm slowed his steps back): toward the item.
+		Vector3 to = PlayerPrefab.ItemPosition(Level, System.Array.IndexOf(PlayerPrefab.BodyItemNames, name)) - PlayerTests.Player.transform.position;
+		PlayerTests.Face(Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
 		Assert.Equal(name, PlayerTests.Player.GetDisplayKeyOption().GetTransform().name);
 		GameRun.Press("Interact");
 		GameRun.Frames(40);

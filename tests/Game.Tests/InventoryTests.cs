@@ -76,8 +76,11 @@ public class InventoryTests
 		Assert.True(food.gameObject.activeInHierarchy);
 		Assert.Null(food.transform.parent);
 		Assert.Equal(SceneManager.GetActiveScene(), food.gameObject.scene);
+		// Put before his eyes, it falls from there to the ground.
 		Transform eye = Player.GetCameraTransform();
-		Assert.True((food.transform.position - (eye.position + eye.forward * 1.25f)).magnitude < 0.01f);
+		Vector3 put = eye.position + eye.forward * 1.25f;
+		Assert.True(new Vector2(food.transform.position.x - put.x, food.transform.position.z - put.z).magnitude < 0.01f);
+		Assert.True(food.transform.position.y < put.y);
 	}
 
 	[Fact]
@@ -177,7 +180,8 @@ public class InventoryTests
 	public void WhatIsHeldComesBackAfterASaveAndALoad()
 	{
 		GameRun.Begin(Level);
-		GameRun.Frames(60);
+		// Past the save on arriving in the level (7.5 s after it loads).
+		GameRun.Frames(480);
 		Take("FirstAid1");
 		Take("Hammer1");
 		Data.StartCoroutine(Data.Save());

@@ -121,9 +121,10 @@ public class PlayerTests
 
 		float y = Player.GetTransform().position.y;
 		GameRun.Press("Jump");
-		GameRun.Frames(40);
-		Assert.True(Player.GetTransform().position.y > y);
-		GameRun.Frames(60);
+		GameRun.Frames(20);
+		Assert.True(Player.GetTransform().position.y > y + 0.5f);
+		GameRun.Frames(80);
+		Assert.Equal(y, Player.GetTransform().position.y, 2);
 
 		GameRun.Press("Crouch");
 		GameRun.Frames(300);

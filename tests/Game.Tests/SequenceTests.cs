@@ -169,10 +169,11 @@ public class SequenceTests
 		GameRun.Press("Interact");
 		GameRun.Until(() => dream.OniMaskDecalTransform.gameObject.activeSelf, 200);
 		Assert.True(Data.GetPlayerData("finished_dream", false));
-		GameRun.Frames(90);
-		Assert.Equal(1f, RenderSettings.skybox.GetFloat("_Blend"));
 		Rigidbody thing = GameObject.Find("FloatingThing1").GetComponent<Rigidbody>();
+		GameRun.Frames(2);
 		Assert.True(thing.velocity.y > 0f);
+		GameRun.Frames(88);
+		Assert.Equal(1f, RenderSettings.skybox.GetFloat("_Blend"));
 		GameRun.Until(() => dream.RocketShip.gameObject.activeSelf, 120);
 
 		// Black, the health restored, and back to the level he came from.

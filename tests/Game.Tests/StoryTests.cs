@@ -56,7 +56,8 @@ public class StoryTests
 	[Fact]
 	public void CentralAISpeechShowsItsSubtitle()
 	{
-		GameRun.Begin(StoryObjects.Level);
+		// In the storage: at the landing site MQ's talk menu opens as he arrives.
+		GameRun.Begin("Storage1");
 		GameRun.Frames(30);
 		AudioSource speaker = Player.GetPlayerHelmet().GetInEarRightAudioSpeaker();
 		Voice.PlaySpeech("AccessDenied", speaker, true);

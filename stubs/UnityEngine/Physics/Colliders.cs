@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Collider and its shapes (Box, Sphere, Capsule, Mesh) and PhysicMaterial: hold the values set on them; bounds come from the shape and the transform; nothing collides.
+// Stand-in for Unity's UnityEngine.Collider and its shapes (Box, Sphere, Capsule, Mesh) and PhysicMaterial: hold the values set on them; bounds come from the shape and the transform, and the physics step (Simulation.cs) and the casts (SightCast.cs) take each collider as its bounds.
 using System;
 
 namespace UnityEngine
@@ -87,5 +87,8 @@ namespace UnityEngine
     {
         public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
+
+        // The friction a body resting on this material meets (Unity's default 0.6).
+        public float dynamicFriction { get; set; } = 0.6f;
     }
 }

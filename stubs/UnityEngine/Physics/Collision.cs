@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Collision, ContactPoint and RaycastHit: plain records of a contact or a hit, filled by whoever raises them (tests or scripts).
+// Stand-in for Unity's UnityEngine.Collision, ContactPoint and RaycastHit: plain records of a contact or a hit, filled by the physics step (Simulation.cs) and the casts (SightCast.cs).
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Rigidbody and its enums: holds the values set on it; forces change the velocity it holds; no physics is simulated.
+// Stand-in for Unity's UnityEngine.Rigidbody and its enums: holds the values set on it; forces change the velocity it holds, and the physics step (Simulation.cs) moves it; a force or a velocity other than zero wakes it.
 using System;
 
 namespace UnityEngine
@@ -20,8 +20,13 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         bool m_Sleeping;
+        internal Vector3 m_Velocity;
 
-        public Vector3 velocity { get; set; }
+        public Vector3 velocity
+        {
+            get { return m_Velocity; }
+            set { m_Velocity = value; if (value != Vector3.zero) m_Sleeping = false; }
+        }
         public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
