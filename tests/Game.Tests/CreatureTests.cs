@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // Job 12, creatures and robots, as the start puts them into the levels (Game/CreatureObjects.cs).
-// The engine stand-in raises no collisions: where a hit or a touch happens, the test raises it as
-// the engine would, to the scripts of the object touched.
+// The engine stand-in raises collisions as bodies touch; a critter's bite and an ion bolt's hit, whose
+// moves the test does not play out, the test raises as the engine would, to the scripts of the object touched.
 public partial class CreatureTests
 {
 	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
@@ -15,7 +15,7 @@ public partial class CreatureTests
 	}
 
 	// A collision of A with B as the engine reports it to A's scripts, touching at B's position.
-	public static void Collide(GameObject a, GameObject b)
+	static void Collide(GameObject a, GameObject b)
 	{
 		Collision col = new Collision();
 		col.collider = b.GetComponent<Collider>();
@@ -164,15 +164,13 @@ public partial class CreatureTests
 		Assert.False(Player.HasExamineObject());
 		float torso = body.GetTorsoHealth();
 
-		// It falls to the ground a step before him, and goes off 2 s later: 85 off every part of him
-		// within 3.5 units.
+		// It falls to the ground a step before him (the engine tells it it has landed), and goes off 2 s later:
+		// 85 off every part of him within 3.5 units.
 		Rigidbody rb = charge.GetComponent<Rigidbody>();
 		rb.velocity = Vector3.zero;
 		rb.angularVelocity = Vector3.zero;
-		charge.transform.position = Player.transform.position + Player.transform.forward + Vector3.down;
-		GameObject ground = new GameObject("Ground", typeof(BoxCollider));
-		ground.transform.position = charge.transform.position + Vector3.down;
-		Collide(charge.gameObject, ground);
+		charge.transform.position = Player.transform.position + Player.transform.forward + Vector3.down * 0.5f;
+		GameRun.Frames(10);
 		Assert.True(Vector3.Distance(charge.transform.position, Player.transform.position) < 3.5f);
 		GameRun.Frames(100);
 		Assert.False(GameDataManager.GetInstance().GetData(charge.GetComponent<GameDataSerializable>().GUID + "_exploded", false));

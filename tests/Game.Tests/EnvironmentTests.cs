@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Job 13, the environment, as the start puts it into the levels (Game/CreatureObjects.cs, Game/SequenceScenes.cs).
-// The engine stand-in raises no triggers: where the player enters one, the test raises it.
+// Where the player enters a trigger, the test puts him into it and the engine stand-in raises it.
 public class EnvironmentTests
 {
 	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
@@ -15,10 +15,19 @@ public class EnvironmentTests
 
 	static GameDataManager Data { get { return GameDataManager.GetInstance(); } }
 
-	// The player's body entering the trigger WHAT, as the engine reports it.
+	// The player stepping into the trigger WHAT (standing where it stands, on his feet): the engine tells it.
 	static void PlayerEnters(GameObject what)
 	{
-		what.SendMessage("OnTriggerEnter", Player.GetPlayerCollider(), SendMessageOptions.DontRequireReceiver);
+		Vector3 at = what.transform.position;
+		Player.transform.position = new Vector3(at.x, Player.transform.position.y, at.z);
+		GameRun.Frames(1);
+	}
+
+	// The player stepping back out to the spawn point of SCENE.
+	static void PlayerLeaves(string scene)
+	{
+		Player.transform.position = LevelScenes.SpawnPosition(scene, "SpawnPointIntroduction");
+		GameRun.Frames(1);
 	}
 
 	// The largest turn about any one axis from A to B, in degrees.
@@ -60,6 +69,7 @@ public class EnvironmentTests
 
 		// Once only: a second entry does nothing more.
 		GameRun.Frames(600);
+		PlayerLeaves("Lab1");
 		PlayerEnters(GameObject.Find("EarthquakeTrigger1"));
 		GameRun.Frames(2);
 		Assert.Equal(1, Data.GetPlayerData("tremor_count", 0));
@@ -169,7 +179,7 @@ public class EnvironmentTests
 		PlayerEnters(flames.gameObject);
 		GameRun.Frames(2);
 		Assert.True(Player.GetPlayerAttributes().GetHealth() < health);
-		flames.SendMessage("OnTriggerExit", Player.GetPlayerCollider());
+		PlayerLeaves("Storage1");
 
 		// The cold spray reaches it: the light and the flames' harm go at once, the roar fades over 2 s.
 		Spray(HealthDamageType.Cold).GetComponent<ParticleSystemHealthDamage>().OnParticleCollision(fire);

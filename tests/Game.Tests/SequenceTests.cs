@@ -49,6 +49,14 @@ public class SequenceTests
 		GameRun.Frames(2);
 	}
 
+	// The thrown ball reaches WHO (put where he is, at rest): the engine tells both of the touch.
+	static void Reaches(GameObject ball, Transform who)
+	{
+		ball.GetComponent<Rigidbody>().velocity = Vector3.zero;
+		ball.transform.position = who.position;
+		GameRun.Frames(1);
+	}
+
 	// The player picks up the ball in front of him.
 	static void PickUp(GameObject ball)
 	{
@@ -80,8 +88,8 @@ public class SequenceTests
 		PickUp(ball);
 		Throw();
 		Assert.False(Player.HasExamineObject());
-		CreatureTests.Collide(ball, receiver.gameObject);
-		CreatureTests.Collide(receiver.gameObject, ball);
+		// It reaches the receiver downfield (put where he runs): the engine tells both of the catch.
+		Reaches(ball, receiver.transform);
 		Assert.Equal(receiver.transform, ball.transform.parent);
 		GameRun.Frames(215);
 		Assert.Null(ball.transform.parent);
@@ -93,7 +101,7 @@ public class SequenceTests
 		GameRun.Frames(120);
 		PickUp(ball);
 		Throw();
-		CreatureTests.Collide(ball, defender.gameObject);
+		Reaches(ball, defender.transform);
 		GameRun.Frames(300);
 		Assert.Contains("1 INTs", game.ScoreText.text);
 		Assert.Contains("1 of 2 COMPs", game.ScoreText.text);

@@ -116,8 +116,8 @@ public class StoryTests
 	{
 		GameRun.Begin(StoryObjects.GeotagLevel);
 		GameRun.Frames(30);
+		// He stands in its zone from his arrival.
 		NarrativeGeoTagTrigger geotag = GameObject.Find("NarrativeGeoTagTriggerCanyon").GetComponent<NarrativeGeoTagTrigger>();
-		geotag.OnTriggerEnter(Player.GetPlayerCollider());
 		InputFeed.Add(Time.frameCount + 1, "Interact", 1f);
 		InputFeed.Add(Time.frameCount + 120, "Interact", 0f);
 		GameRun.Frames(130);

@@ -194,13 +194,14 @@ public class WorldTests
 		GameRun.Frames(30);
 		CargoTransport transport = Find<CargoTransport>("CargoTransport");
 		CargoTransportPlayerMonitor monitor = Find<CargoTransportPlayerMonitor>("CargoTransport/PlayerMonitor");
-		Collider playerCollider = Player.GetComponent<Collider>();
 
 		Activate("CargoTransport/Controls");
 		GameRun.Frames(5);
 		Assert.False(transport.IsActivated());
 
-		monitor.OnTriggerEnter(playerCollider);
+		// He steps aboard (into its monitored volume).
+		Player.transform.position = monitor.transform.position;
+		GameRun.Frames(1);
 		Activate("CargoTransport/Controls");
 		GameRun.Frames(5);
 		Assert.False(transport.IsActivated());
@@ -212,7 +213,8 @@ public class WorldTests
 		Assert.True(Find<Activatable>("CargoTransport/Controls").IsActivated());
 		Assert.Equal(transport.transform, Player.transform.parent);
 
-		monitor.OnTriggerExit(playerCollider);
+		// He steps off.
+		Player.transform.position = LevelScenes.SpawnPosition(WorldObjects.Level, "SpawnPointIntroduction");
 		GameRun.Frames(5);
 		Assert.False(transport.IsActivated());
 		Assert.False(monitor.IsPlayerInCollider());
