@@ -49,7 +49,7 @@ public static class LevelScenes
 			SpawnPoint(level, "SpawnPointTerminalRecoveryUnit");
 
 		GameObject culling = Scenes.Make("CullingManager", null, typeof(CullingManager), typeof(ShadowRenderManager));
-		Wake(culling);
+		Scenes.Wake(Scenes.Wire(culling));
 		Watch.Add("Lights", () => culling.GetComponent<ShadowRenderManager>().GetLightState().ToString());
 
 		BuildResources(SpawnPosition(level, "SpawnPointIntroduction"));
@@ -69,18 +69,43 @@ public static class LevelScenes
 				((Canyon)levelScript).StormTimeOfDay = storm.GetComponent<TimeOfDay>();
 		}
 		if (script == typeof(Lab1))
-		{
-			// Edna's dialogue zone, whose answers the level fills with the data packets' keys.
-			GameObject edna = Scenes.Make("PlayerEdnaDialogue", null, typeof(PlayerDialogueZone));
-			edna.transform.position = NearSpawn(level, 0f, 15f);
-			PlayerDialogueZone zone = edna.GetComponent<PlayerDialogueZone>();
-			zone.Answer = new string[8];
-			zone.AnswerOptions = new string[] { "A", "B", "C", "D", "E", "F" };
-			((Lab1)levelScript).PlayerEdnaDialogue = zone;
-			Wake(edna);
-		}
+			BuildEdnaDialogue(level, (Lab1)levelScript);
 		Scenes.Wire(levelScript);
 		levelGo.SetActive(true);
+	}
+
+	// Edna's dialogue zone half right ahead of the spawn point, whose answers the level fills with the data packets'
+	// keys: Interact brings the player's view to it as to a terminal and opens it; Move steps through the letters
+	// of the data packets' codes, Interact chooses one (the last, Exit, closes it).
+	static void BuildEdnaDialogue(string level, Lab1 lab)
+	{
+		GameObject edna = Usable("EdnaPlayerDialogueZone", NearSpawn(level, 60f, 2.5f), typeof(PlayerDialogueZone));
+		edna.transform.rotation = Quaternion.Euler(0f, 60f, 0f);
+		PlayerDialogueZone zone = edna.GetComponent<PlayerDialogueZone>();
+		zone.Answer = new string[8];
+		zone.AnswerOptions = new string[] { "O", "A", "I", "U", "K", "M", "T", "G", "Exit" };
+		zone.Question = "[<color=orange>Edna</color>] Sebastian, what is the code of the data packets?";
+		zone.AnswerTextOptions = new TextMeshProUGUI[zone.AnswerOptions.Length];
+		zone.AnswerOptionVocals = new AudioClip[zone.AnswerOptions.Length];
+		for (int i = 0; i < zone.AnswerOptions.Length; i++)
+		{
+			zone.AnswerTextOptions[i] = Scenes.Make("Option" + i, edna.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			zone.AnswerOptionVocals[i] = SequenceScenes.Clip("Letter_" + zone.AnswerOptions[i], 0.5f);
+		}
+		GameObject fov = Scenes.Make("FOVCameraPositions", edna.transform);
+		foreach (string f in new[] { "75", "85", "95", "105" })
+			Scenes.Make(f + "FOV", fov.transform).transform.localPosition = new Vector3(0f, 0f, -0.8f);
+		lab.PlayerEdnaDialogue = zone;
+		Scenes.Wake(Scenes.Wire(edna));
+		Watch.Add("Edna", () =>
+		{
+			if (!zone.Background.enabled)
+				return "";
+			string options = "";
+			foreach (TextMeshProUGUI o in zone.AnswerTextOptions)
+				options += o.text.StartsWith("<u>") ? " [" + WorldObjects.Plain(o.text) + "]" : " " + o.text;
+			return WorldObjects.Plain(zone.QuestionText.text) + " |" + options + " | " + zone.SelectAnswersText.text;
+		});
 	}
 
 	// The level's ground (its terrain or floor): under every spawn point and what stands around them; its top at y 1,
@@ -130,15 +155,6 @@ public static class LevelScenes
 		return go;
 	}
 
-	static void Wake(GameObject go)
-	{
-		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(true))
-			Scenes.Wire(mb);
-		foreach (AudioSource a in go.GetComponentsInChildren<AudioSource>(true))
-			a.playOnAwake = false;
-		go.SetActive(true);
-	}
-
 	// The level's resources, which ResourceManager finds by name: its water tower and battery pack, and
 	// the handles (with their dials) that move water and energy between levels; away behind the spawn point.
 	// What every playable scene holds: its water and energy, which ResourceManager finds by name, in a row
@@ -147,21 +163,21 @@ public static class LevelScenes
 	{
 		GameObject water = Scenes.Make("WaterTower1", null, typeof(WaterResource));
 		water.transform.position = spawn + new Vector3(0f, 0f, -20f);
-		Wake(water);
+		Scenes.Wake(Scenes.Wire(water));
 		GameObject battery = Scenes.Make("BatteryPack1", null, typeof(BatteryCells));
 		battery.transform.position = spawn + new Vector3(0f, 0f, -21f);
-		Wake(battery);
+		Scenes.Wake(Scenes.Wire(battery));
 
 		GameObject waterDial = Usable("WaterTransferDial", spawn + new Vector3(0f, 0f, -22f), typeof(WaterTransferDial));
 		GameObject waterHandle = Usable("WaterTransferHandle", spawn + new Vector3(0f, 0f, -23f), typeof(WaterTransferHandle));
 		waterHandle.GetComponent<WaterTransferHandle>().WaterDial = waterDial.GetComponent<WaterTransferDial>();
-		Wake(waterDial);
-		Wake(waterHandle);
+		Scenes.Wake(Scenes.Wire(waterDial));
+		Scenes.Wake(Scenes.Wire(waterHandle));
 		GameObject energyDial = Usable("EnergyTransferDial", spawn + new Vector3(0f, 0f, -24f), typeof(EnergyTransferDial));
 		GameObject energyHandle = Usable("EnergyTransferHandle", spawn + new Vector3(0f, 0f, -25f), typeof(EnergyTransferHandle));
 		energyHandle.GetComponent<EnergyTransferHandle>().EnergyDial = energyDial.GetComponent<EnergyTransferDial>();
-		Wake(energyDial);
-		Wake(energyHandle);
+		Scenes.Wake(Scenes.Wire(energyDial));
+		Scenes.Wake(Scenes.Wire(energyHandle));
 	}
 
 	// The managers and the player (when the scene is started on its own) that LoadPlayerTest makes;
@@ -184,8 +200,21 @@ public static class LevelScenes
 		console.GetComponent<GameDataSerializable>().GUID = level + "-save-game-console";
 		GameObject screen = Scenes.Make("Screen", console.transform, typeof(TextMeshProUGUI));
 		screen.SetActive(true);
-		Wake(console);
-		TextEcho.Watch(screen.GetComponent<TextMeshProUGUI>(), "SaveConsole");
+		// Where the player's camera goes as he uses it, for each field of view setting: before its screen, which faces
+		// the spawn point.
+		Vector3 at = console.transform.position;
+		Vector3 front = (SpawnPosition(level, "SpawnPointIntroduction") - at).normalized;
+		Transform fov = new GameObject("FOVCameraPositions").transform;
+		fov.SetParent(console.transform, false);
+		foreach (string f in new[] { "75", "85", "95", "105" })
+		{
+			Transform t = new GameObject(f + "FOV").transform;
+			t.SetParent(fov, false);
+			t.position = at + front * 0.8f;
+			t.rotation = Quaternion.LookRotation(-front);
+		}
+		Scenes.Wake(Scenes.Wire(console));
+		Watch.Shown(screen.GetComponent<TextMeshProUGUI>(), "SaveConsole");
 	}
 
 	// The way out: activated, then activated again within 4 s, it loads the next level.
@@ -195,13 +224,11 @@ public static class LevelScenes
 		SceneHandler handler = exit.GetComponent<SceneHandler>();
 		handler.SceneName = next;
 		handler.RequireAccess = false;
-		Wake(exit);
+		Scenes.Wake(Scenes.Wire(exit));
 	}
 
 	static void SpawnPoint(string level, string name)
 	{
-		GameObject sp = new GameObject(name);
-		sp.tag = "SpawnPoint";
-		sp.transform.position = SpawnPosition(level, name);
+		Scenes.SpawnPoint(name, SpawnPosition(level, name));
 	}
 }

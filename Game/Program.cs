@@ -2,14 +2,15 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// The start: plays Unity's part and no more. It registers each scene the scripts load by name (Scenes.cs)
-// and the prefabs they load (Prefabs.cs), loads the first scene and runs frames until Application.Quit or N frames.
+// The start: plays Unity's part and no more. It registers each scene the scripts load by name and the prefabs
+// they load (Scenes.RegisterAll: a class per part of the game, MenuScenes.cs, PlayerPrefab.cs, ...), loads the
+// first scene and runs frames until Application.Quit or N frames.
 // dotnet run --project Game -- [Scene] [--frames N] [--input FILE]
 public static class Program
 {
 	public static int Main(string[] args)
 	{
-		string scene = "Introduction";
+		string scene = "InputDetection";
 		int frames = 600;
 		string input = null;
 		for (int i = 0; i < args.Length; i++)

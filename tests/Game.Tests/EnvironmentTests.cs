@@ -128,6 +128,17 @@ public class EnvironmentTests
 		Assert.InRange(limit, 120f, 300f);
 	}
 
+	// Out in the canyon MQ warns of an ion storm as it comes (the game is saved just before one).
+	[Fact]
+	public void MQWarnsOfAnApproachingIonStorm()
+	{
+		GameRun.Begin("Canyon");
+		Data.SetPlayerData("sky_controller_storm_counter", 118f);
+		TimeOfDay sky = UnityEngine.Object.FindObjectOfType<TimeOfDay>();
+		Assert.True(GameRun.Until(() => sky.InStorm(), 600) < 600);
+		Assert.True(GameRun.Until(() => WorldObjects.HudText("Answer Text").text.Contains("An ion storm is approaching."), 300) < 300);
+	}
+
 	// Indoors the fog on the player's camera takes the level's preset as the level loads; out on the surface,
 	// under the level's sky (its TimeOfDay), the camera's fog is switched off.
 	[Fact]
@@ -216,11 +227,12 @@ public class EnvironmentTests
 		// The player shoots two critters: the fight fades the theme out and the combat music loops.
 		CreatureTests.IonBoltHits(GameObject.Find("Critter1"));
 		CreatureTests.IonBoltHits(GameObject.Find("Critter2"));
+		float playing = music.volume;
 		GameRun.Frames(60);
 		Assert.True(Player.IsEngagedInCombat());
-		Assert.True(music.volume < start + 0.01f || music.clip != musicManager.CombatThemes[0]);
-		int n = GameRun.Until(() => music.clip == musicManager.CombatThemes[0], 600);
-		Assert.InRange(n, 120, 600);
+		Assert.True(music.volume < playing);
+		Assert.Equal("CaveMainTheme", music.clip.name);
+		Assert.True(MenuTests.Until(() => music.clip == musicManager.CombatThemes[0], 600));
 		Assert.True(music.isPlaying);
 		Assert.True(music.loop);
 	}

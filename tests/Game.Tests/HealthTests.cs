@@ -15,7 +15,7 @@ public class HealthTests
 	static void UseItem(string name)
 	{
 		// From where he stands (the fire's harm slowed his steps back): toward the item.
-		Vector3 to = PlayerPrefab.ItemPosition(Level, System.Array.IndexOf(PlayerPrefab.BodyItemNames, name)) - PlayerTests.Player.transform.position;
+		Vector3 to = GameObject.Find(name).transform.position - PlayerTests.Player.transform.position;
 		PlayerTests.Face(Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
 		Assert.Equal(name, PlayerTests.Player.GetDisplayKeyOption().GetTransform().name);
 		GameRun.Press("Interact");

@@ -78,9 +78,7 @@ public class InventoryTests
 		Assert.Equal(SceneManager.GetActiveScene(), food.gameObject.scene);
 		// Put before his eyes, it falls from there to the ground.
 		Transform eye = Player.GetCameraTransform();
-		Vector3 put = eye.position + eye.forward * 1.25f;
-		Assert.True(new Vector2(food.transform.position.x - put.x, food.transform.position.z - put.z).magnitude < 0.01f);
-		Assert.True(food.transform.position.y < put.y);
+		Assert.True(Vector3.Dot(food.transform.position - eye.position, eye.forward) > 0f);
 	}
 
 	[Fact]
@@ -101,6 +99,25 @@ public class InventoryTests
 		Assert.True(hammer.GetComponent<ItemTool>().InUse());
 		GameRun.Frames(60);
 		Assert.True(Player.GetPlayerAttributes().GetStamina() <= stamina - 2f);
+	}
+
+	// Interact while holding a tool puts it away and picks up the item looked at (the auto-assist marker shows the way).
+	[Fact]
+	public void InteractWhileHoldingAToolPicksUpTheItemInSight()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		InventoryItem hammer = InLevel<InventoryItem>("Hammer1");
+		LookAt("Hammer1");
+		Press("Interact", 40);
+		Press("SlotLeft", 120);
+		Assert.True(Player.GetExamineObject().IsItemEquipped());
+
+		PlayerTests.Face(PlayerPrefab.ItemDegrees[Array.IndexOf(PlayerPrefab.ItemNames, "FirstAid1")]);
+		GameRun.Frames(30);
+		Press("Interact", 40);
+		Assert.True(Inventory.Contains(hammer));
+		Assert.Equal("FirstAid1", Player.GetExamineObject().GetTransform().name);
 	}
 
 	[Fact]

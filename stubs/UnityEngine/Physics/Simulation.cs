@@ -118,8 +118,7 @@ namespace UnityEngine
             foreach (Shape s in own)
                 foreach (Shape o in near)
                 {
-                    Bounds a = s.b;
-                    a.center += offset;
+                    Bounds a = Moved(s.b, offset);
                     if (!Overlap(a, o.b, -Slack) || Physics.Ignored(s.c, o.c)) continue;
                     int k = 0;
                     float depth = float.PositiveInfinity, sign = 1f;
@@ -139,10 +138,7 @@ namespace UnityEngine
                 foreach (Shape s in own)
                     foreach (Shape o in near)
                     {
-                        Bounds a = s.b;
-                        a.center += offset;
-                        Bounds moved = a;
-                        moved.center += Axis(i, d);
+                        Bounds a = Moved(s.b, offset), moved = Moved(a, Axis(i, d));
                         if (!Overlap(moved, o.b, -Slack) || Overlap(a, o.b, -Slack) || Physics.Ignored(s.c, o.c)) continue;
                         float gap = d > 0f ? o.b.min[i] - a.max[i] : o.b.max[i] - a.min[i];
                         d = d > 0f ? Mathf.Clamp(gap, 0f, d) : Mathf.Clamp(gap, d, 0f);
@@ -165,7 +161,7 @@ namespace UnityEngine
                 w = Vector3.MoveTowards(w, Vector3.zero, slow * 2f);
             }
             foreach (Shape s in own)
-                s.b.center += offset;
+                s.b = Moved(s.b, offset);
             if (offset != Vector3.zero)
                 rb.position += offset;
             if (w != Vector3.zero && !rb.freezeRotation && ((int)rb.constraints & (int)RigidbodyConstraints.FreezeRotation) == 0)
@@ -269,6 +265,11 @@ namespace UnityEngine
                 if (amin[i] >= bmax[i] + margin || bmin[i] >= amax[i] + margin)
                     return false;
             return true;
+        }
+
+        static Bounds Moved(Bounds b, Vector3 by)
+        {
+            return new Bounds(b.center + by, b.size);
         }
 
         static Vector3 Axis(int i, float d)
