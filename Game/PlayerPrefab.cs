@@ -92,7 +92,8 @@ public static class PlayerPrefab
 		}
 	}
 
-	// The helmet in the main quarters: 2 units from the spawn point, HelmetDegrees clockwise from straight ahead, at eye height.
+	// The helmet in the main quarters: 2 units from the spawn point, HelmetDegrees clockwise from straight ahead, at eye height
+	// on a stand.
 	public const float HelmetDegrees = 22f;
 
 	static void PlaceHelmet()
@@ -101,6 +102,7 @@ public static class PlayerPrefab
 		go.transform.position = LevelScenes.NearSpawn(WorldObjects.Level, HelmetDegrees, 2f);
 		go.GetComponent<GameDataSerializable>().GUID = "hibernation-oldlabsuit1";
 		go.SetActive(true);
+		LevelScenes.Stand(go);
 		WatchHelmet();
 	}
 
