@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // Job 12, creatures and robots, as the start puts them into the levels (Game/CreatureObjects.cs).
-// The engine stand-in raises no collisions: where a hit or a touch happens, the test raises it as
-// the engine would, to the scripts of the object touched.
+// The engine stand-in raises collisions as bodies touch; a critter's bite and an ion bolt's hit, whose
+// moves the test does not play out, the test raises as the engine would, to the scripts of the object touched.
 public partial class CreatureTests
 {
 	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
@@ -15,7 +15,7 @@ public partial class CreatureTests
 	}
 
 	// A collision of A with B as the engine reports it to A's scripts, touching at B's position.
-	public static void Collide(GameObject a, GameObject b)
+	static void Collide(GameObject a, GameObject b)
 	{
 		Collision col = new Collision();
 		col.collider = b.GetComponent<Collider>();
@@ -100,20 +100,19 @@ public partial class CreatureTests
 		GameRun.Frames(300);
 		Assert.True(OffPlayer(turret.transform) < off / 2f);
 
-		// It sees him and fires a round at him; the round reaches him and hurts him.
+		// It sees him and fires a round at him; the round strikes him, hurts him and is spent.
 		GameRun.Until(() => UnityEngine.Object.FindObjectOfType<PlayerCollisionDamage>() != null, 900);
 		Assert.Equal(TurretDetectionState.Firing, turret.GetTurretDetectionState());
 		GameObject round = UnityEngine.Object.FindObjectOfType<PlayerCollisionDamage>().gameObject;
-		Func<float> apart = () => Vector3.Distance(round.transform.position, Player.transform.position);
-		GameRun.Until(() => apart() < 1.5f, 120);
-		Assert.True(apart() < 1.5f);
 		PlayerAttributes body = Player.GetPlayerAttributes();
 		float before = body.GetHealth();
-		Collide(round, Player.gameObject);
+		GameRun.Until(() => !round.activeSelf, 120);
 		Assert.True(body.GetHealth() < before);
-		Assert.False(round.activeSelf);
 
-		// He backs off beyond its 80 units of sight: it stands down.
+		// He backs off to his left rear (straight back, the level's water and energy handles stand in his way)
+		// beyond its 80 units of sight: it stands down.
+		InputFeed.Add(Time.frameCount + 1, "MoveHorizontal", -1f);
+		InputFeed.Add(Time.frameCount + 601, "MoveHorizontal", 0f);
 		PlayerTests.Hold("MoveVertical", -1f, 600);
 		GameRun.Frames(60);
 		Assert.True(Vector3.Distance(turret.transform.position, Player.transform.position) > turret.SightDistance);
@@ -167,15 +166,13 @@ public partial class CreatureTests
 		Assert.False(Player.HasExamineObject());
 		float torso = body.GetTorsoHealth();
 
-		// It falls to the ground a step before him, and goes off 2 s later: 85 off every part of him
-		// within 3.5 units.
+		// It falls to the ground a step before him (the engine tells it it has landed), and goes off 2 s later:
+		// 85 off every part of him within 3.5 units.
 		Rigidbody rb = charge.GetComponent<Rigidbody>();
 		rb.velocity = Vector3.zero;
 		rb.angularVelocity = Vector3.zero;
-		charge.transform.position = Player.transform.position + Player.transform.forward + Vector3.down;
-		GameObject ground = new GameObject("Ground", typeof(BoxCollider));
-		ground.transform.position = charge.transform.position + Vector3.down;
-		Collide(charge.gameObject, ground);
+		charge.transform.position = Player.transform.position + Player.transform.forward + Vector3.down * 0.5f;
+		GameRun.Frames(10);
 		Assert.True(Vector3.Distance(charge.transform.position, Player.transform.position) < 3.5f);
 		GameRun.Frames(100);
 		Assert.False(GameDataManager.GetInstance().GetData(charge.GetComponent<GameDataSerializable>().GUID + "_exploded", false));

@@ -76,6 +76,7 @@ public class InventoryTests
 		Assert.True(food.gameObject.activeInHierarchy);
 		Assert.Null(food.transform.parent);
 		Assert.Equal(SceneManager.GetActiveScene(), food.gameObject.scene);
+		// Put before his eyes, it falls from there to the ground.
 		Transform eye = Player.GetCameraTransform();
 		Assert.True(Vector3.Dot(food.transform.position - eye.position, eye.forward) > 0f);
 	}
@@ -197,7 +198,8 @@ public class InventoryTests
 	public void WhatIsHeldComesBackAfterASaveAndALoad()
 	{
 		GameRun.Begin(Level);
-		GameRun.Frames(60);
+		// Past the save on arriving in the level (7.5 s after it loads).
+		GameRun.Frames(480);
 		Take("FirstAid1");
 		Take("Hammer1");
 		Data.StartCoroutine(Data.Save());

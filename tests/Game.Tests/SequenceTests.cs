@@ -48,6 +48,14 @@ public class SequenceTests
 		GameRun.Frames(2);
 	}
 
+	// The thrown ball reaches WHO (put where he is, at rest): the engine tells both of the touch.
+	static void Reaches(GameObject ball, Transform who)
+	{
+		ball.GetComponent<Rigidbody>().velocity = Vector3.zero;
+		ball.transform.position = who.position;
+		GameRun.Frames(1);
+	}
+
 	// The player picks up the ball in front of him.
 	static void PickUp(GameObject ball)
 	{
@@ -79,8 +87,8 @@ public class SequenceTests
 		PickUp(ball);
 		Throw();
 		Assert.False(Player.HasExamineObject());
-		CreatureTests.Collide(ball, receiver.gameObject);
-		CreatureTests.Collide(receiver.gameObject, ball);
+		// It reaches the receiver downfield (put where he runs): the engine tells both of the catch.
+		Reaches(ball, receiver.transform);
 		Assert.Equal(receiver.transform, ball.transform.parent);
 		GameRun.Frames(215);
 		Assert.Null(ball.transform.parent);
@@ -92,7 +100,7 @@ public class SequenceTests
 		GameRun.Frames(120);
 		PickUp(ball);
 		Throw();
-		CreatureTests.Collide(ball, defender.gameObject);
+		Reaches(ball, defender.transform);
 		GameRun.Frames(300);
 		Assert.Contains("1 INTs", game.ScoreText.text);
 		Assert.Contains("1 of 2 COMPs", game.ScoreText.text);
@@ -168,10 +176,11 @@ public class SequenceTests
 		GameRun.Press("Interact");
 		GameRun.Until(() => dream.OniMaskDecalTransform.gameObject.activeSelf, 200);
 		Assert.True(Data.GetPlayerData("finished_dream", false));
-		GameRun.Frames(90);
-		Assert.Equal(1f, RenderSettings.skybox.GetFloat("_Blend"));
 		Rigidbody thing = GameObject.Find("FloatingThing1").GetComponent<Rigidbody>();
+		GameRun.Frames(2);
 		Assert.True(thing.velocity.y > 0f);
+		GameRun.Frames(88);
+		Assert.Equal(1f, RenderSettings.skybox.GetFloat("_Blend"));
 		GameRun.Until(() => dream.RocketShip.gameObject.activeSelf, 120);
 
 		// Black, the health restored, and back to the level he came from.

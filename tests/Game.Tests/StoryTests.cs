@@ -56,7 +56,8 @@ public class StoryTests
 	[Fact]
 	public void CentralAISpeechShowsItsSubtitle()
 	{
-		GameRun.Begin(StoryObjects.Level);
+		// In the storage: at the landing site MQ's talk menu opens as he arrives.
+		GameRun.Begin("Storage1");
 		GameRun.Frames(30);
 		AudioSource speaker = Player.GetPlayerHelmet().GetInEarRightAudioSpeaker();
 		Voice.PlaySpeech("AccessDenied", speaker, true);
@@ -196,8 +197,8 @@ public class StoryTests
 	{
 		GameRun.Begin(StoryObjects.GeotagLevel);
 		GameRun.Frames(30);
+		// He stands in its zone from his arrival.
 		NarrativeGeoTagTrigger geotag = GameObject.Find("NarrativeGeoTagTriggerCanyon").GetComponent<NarrativeGeoTagTrigger>();
-		geotag.OnTriggerEnter(Player.GetPlayerCollider());
 		InputFeed.Add(Time.frameCount + 1, "Interact", 1f);
 		InputFeed.Add(Time.frameCount + 120, "Interact", 0f);
 		GameRun.Frames(130);
