@@ -31,7 +31,7 @@ public static partial class CreatureObjects
 		Watch.Add("FirstAid1", () => kit.GetUnitsLeft() + " units");
 	}
 
-	// The critter as its script measures its way to the player, and the player's health.
+	// The critter as its script measures its way to the player, its bites, and the player's health.
 	static void WatchCritter()
 	{
 		EnemyCritterOnNavMesh critter = GameObject.Find("Critter1").GetComponent<EnemyCritterOnNavMesh>();
@@ -41,6 +41,12 @@ public static partial class CreatureObjects
 			return d > 0f ? Mathf.RoundToInt(d / 5f) * 5 + " units" : "";
 		});
 		Watch.Add("Player's health", () => GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetPlayerAttributes().GetHealth().ToString("f0"));
+		// Each bite, as the critter registers its hit on the player (the time of its last).
+		Watch.Add("Critter1 bit the player", () =>
+		{
+			float t = Field<float>(critter, "lastTimeTargetAttackHit");
+			return t > 0f ? "at " + t.ToString("f1") + " s" : "";
+		});
 	}
 
 	// The lab: its security bot on the mesh, which the level lists, and how SecurityBot1 comes to the player.

@@ -34,6 +34,8 @@ public static partial class CreatureObjects
 		go.transform.position = position;
 		go.layer = LayerMask.NameToLayer("Clues");
 		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		// 10 kg, as the items: a drop (an impulse of 50) tosses it a step or a few.
+		go.GetComponent<Rigidbody>().mass = 10f;
 		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
 		go.GetComponent<RigidbodyAudio>().Throwable = true;
 		Child(go.transform, "Fuse", typeof(ParticleSystem));
@@ -47,12 +49,34 @@ public static partial class CreatureObjects
 		return e;
 	}
 
+	// A lit emergency flare (its smoke going) that the player can take up, hold and throw; a critter it strikes
+	// takes an ion burn (Health.OnCollisionEnter).
+	public static GameObject Flare(string name, Vector3 position)
+	{
+		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
+			typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), typeof(Activatable), typeof(EmergencyFlare));
+		go.transform.position = position;
+		go.layer = LayerMask.NameToLayer("Clues");
+		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		go.GetComponent<Rigidbody>().mass = 10f;
+		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		go.GetComponent<RigidbodyAudio>().Throwable = true;
+		go.GetComponent<EmergencyFlare>().Smoke = Child(go.transform, "Smoke", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		Wire(go);
+		go.SetActive(true);
+		LevelScenes.Stand(go);
+		return go;
+	}
+
 	// The storage: an explosive charge at the player's feet, and a fire burning ahead of him (its flames
 	// hurt him, a fire extinguisher's cold spray puts it out, a flamethrower's flames light it again).
 	static void BuildStorage()
 	{
 		Explosive charge = ExplosiveCharge("nxt3explosive1", NearSpawnXZ("Storage1", 0f, 2f));
-		Watch.Add("nxt3explosive1", () => charge.IsPlayerActivated() ? "armed" : "safe");
+		// Armed, its 2 s fuse running from its first touch once let go, gone off: as the charge keeps them.
+		Watch.Add("nxt3explosive1", () => (bool)Own(charge, "exploded") ? "gone off" : !charge.IsPlayerActivated() ? "safe" :
+			(bool)Own(charge, "isWaitingToExplode") ? "armed, its fuse running" : "armed");
+		Watch.Add("Player's head and torso", HeadAndTorso);
 		GameObject root = Scenes.Make("Fire1", null, typeof(AudioSource), typeof(Cullee));
 		root.transform.position = NearSpawnXZ("Storage1", 0f, 8f);
 		GameObject core = Scenes.Make("Core", root.transform, typeof(ParticleSystem), typeof(BoxCollider), typeof(TriggerDamageZone));
@@ -114,6 +138,7 @@ public static partial class CreatureObjects
 		EnemyCritterOnNavMesh critter = Critter("Critter1", critters, NearSpawnXZ("CaveMain", 0f, 90f));
 		Watch.Add("Critter1", () => Describe(critter));
 		EnemyCritterOnNavMesh second = Critter("Critter2", critters, NearSpawnXZ("CaveMain", -30f, 95f));
+		Flare("EmergencyFlare1", NearSpawnXZ("CaveMain", 1.5f, 60f));
 		Watch.Add("Critter2", () => Describe(second));
 
 		MiningDroidTurret turret = Turret("MiningDroidTurret1", NearSpawnXZ("CaveMain", 10f, 40f));
@@ -279,6 +304,15 @@ public static partial class CreatureObjects
 			new GameObject(child).transform.SetParent(go.transform, false);
 		go.transform.Find("HighestPoint").localPosition = Vector3.up;
 		go.transform.Find("LowestPoint").localPosition = Vector3.down * 0.5f;
+		// Its body, from its lowest point to its highest and 2.5 units across whichever way it faces: its leap lands a unit and
+		// a half before the player's eyes, and it bites him from there.
+		go.GetComponent<BoxCollider>().center = new Vector3(0f, 0.25f, 0f);
+		go.GetComponent<BoxCollider>().size = new Vector3(2.5f, 1.5f, 2.5f);
+		// Its feet at the corners of its body: the four casts down from them give the slope of the ground it turns by.
+		go.transform.Find("TerrainRaycasterLF").localPosition = new Vector3(-1.25f, -0.5f, 1.25f);
+		go.transform.Find("TerrainRaycasterRF").localPosition = new Vector3(1.25f, -0.5f, 1.25f);
+		go.transform.Find("TerrainRaycasterRB").localPosition = new Vector3(1.25f, -0.5f, -1.25f);
+		go.transform.Find("TerrainRaycasterLB").localPosition = new Vector3(-1.25f, -0.5f, -1.25f);
 		EnemyCritterOnNavMesh c = go.GetComponent<EnemyCritterOnNavMesh>();
 		c.navAgent = go.GetComponent<NavMeshAgent>();
 		// Its agent holds it a unit above the ground, where it is placed.

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // Navigation agents that move and sounds that end, as the start joins them (Game/CreatureObjects.Navigation.cs):
-// the critter and the security bot come up to the player, MQ's rounds and its following him, a first aid kit
+// the critter and the security bot come up to the player (the critter bites him, and burns itself on a flare he holds), MQ's rounds and its following him, a first aid kit
 // used twice, the level's music moving on.
 public partial class CreatureTests
 {
@@ -16,17 +16,58 @@ public partial class CreatureTests
 	}
 
 	[Fact]
-	public void CritterComesUpToThePlayerWalkingTowardIt()
+	public void CritterComesUpToThePlayerWalkingTowardItAndBitesHim()
 	{
 		GameRun.Begin("CaveMain");
 		EnemyCritterOnNavMesh critter = Find<EnemyCritterOnNavMesh>("Critter1");
 		Vector3 home = critter.transform.position;
 		GameRun.Frames(60);
 		PlayerTests.Hold("MoveVertical", 1f, 740);
-		float nearest = 100f;
-		GameRun.Until(() => (nearest = Mathf.Min(nearest, Apart(critter, Player))) < 2f, 1800);
-		Assert.True(nearest < 2f);
+		// It comes up to him (its body is 2.5 units across), and its leap touches him: it bites (it marks its hit on
+		// him) and his health falls.
+		PlayerAttributes body = Player.GetPlayerAttributes();
+		Func<float> bitten = () => (float)CreatureObjects.Own(critter, "lastTimeTargetAttackHit");
+		float nearest = 100f, before = body.GetHealth();
+		GameRun.Until(() =>
+		{
+			nearest = Mathf.Min(nearest, Apart(critter, Player));
+			if (bitten() > 0f)
+				return true;
+			before = body.GetHealth();
+			return false;
+		}, 2400);
+		Assert.True(nearest < 3f);
 		Assert.True(Vector3.Distance(home, Player.transform.position) > 20f);
+		Assert.True(bitten() > 0f);
+		Assert.True(body.GetHealth() < before);
+	}
+
+	[Fact]
+	public void CritterStruckByTheFlareThePlayerTossesAtItTakesAnIonBurn()
+	{
+		GameRun.Begin("CaveMain");
+		EnemyCritterOnNavMesh critter = Find<EnemyCritterOnNavMesh>("Critter1");
+		Health health = critter.GetHealth();
+
+		// He walks up toward the critter, stops short of the lit flare on his right, turns to it, takes it up and
+		// turns back.
+		GameRun.Frames(60);
+		PlayerTests.Hold("MoveVertical", 1f, 655);
+		GameRun.Frames(44);
+		PlayerTests.Hold("LookHorizontal", 5f, 20);
+		GameRun.Frames(19);
+		GameRun.Press("Interact");
+		GameRun.Frames(39);
+		PlayerTests.Hold("LookHorizontal", -5f, 20);
+		Assert.Equal("EmergencyFlare1", Player.GetExamineObject().GetTransform().name);
+
+		// The critter comes for him; a few units off he tosses the flare at it: it burns.
+		Func<Vector3> off = () => critter.transform.position - Player.transform.position;
+		Assert.Equal(100f, health.Amount);
+		GameRun.Until(() => new Vector2(off().x, off().z).magnitude < 4f && off().y < 0.5f, 1800);
+		GameRun.Press("SlotDown");
+		GameRun.Until(() => health.Amount < 100f, 60);
+		Assert.True(health.Amount < 100f);
 	}
 
 	[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 public partial class CreatureTests
 {
 	[Fact]
-	public void ProtectorBotTargetsThePlayerInItsAreaComesCloseAndShocksHimOnceHeTripsTheCautionLaser()
+	public void ProtectorBotTargetsThePlayerInItsAreaComesCloseAndShocksHimOnceHeTripsTheCautionLaserAndLeavesHimBeOutsideIt()
 	{
 		GameRun.Begin(CreatureObjects.ProtectorLevel);
 		GameRun.Frames(1);
@@ -34,5 +34,17 @@ public partial class CreatureTests
 		Assert.Equal(torso - 45f, body.GetTorsoHealth(), 1);
 		GameRun.Frames(60);
 		Assert.False(bot.IsAttacking());
+
+		// He floats back left out of the area: the area tells the bot he has gone; it goes back to its patrol and
+		// shocks him no more.
+		InputFeed.Add(Time.frameCount + 1, "MoveHorizontal", -1f);
+		GameRun.Until(() => !bot.IsTargetingPlayer(), 1200);
+		InputFeed.Add(Time.frameCount + 1, "MoveHorizontal", 0f);
+		Assert.False(bot.IsTargetingPlayer());
+		Assert.False(bot.ProtectorBotArea.bounds.Contains(Player.transform.position));
+		head = body.GetHeadHealth();
+		GameRun.Frames(600);
+		Assert.False(bot.IsTargetingPlayer());
+		Assert.True(body.GetHeadHealth() >= head);
 	}
 }

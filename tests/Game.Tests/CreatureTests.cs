@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // Job 12, creatures and robots, as the start puts them into the levels (Game/CreatureObjects.cs).
-// The engine stand-in raises collisions as bodies touch; a critter's bite and an ion bolt's hit, whose
-// moves the test does not play out, the test raises as the engine would, to the scripts of the object touched.
+// The engine stand-in raises collisions as bodies touch; an ion bolt's hit, whose flight the test does not play
+// out, the test raises as the engine would, to the scripts of the object touched.
 public partial class CreatureTests
 {
 	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
@@ -46,25 +46,19 @@ public partial class CreatureTests
 	}
 
 	[Fact]
-	public void CritterReachedByThePlayersFlamesChargesAtHimBitesAndDiesOfHisShots()
+	public void CritterReachedByThePlayersFlamesChargesAtHimAndDiesOfHisShots()
 	{
 		GameRun.Begin("CaveMain");
 		GameRun.Frames(240);
 		EnemyCritterOnNavMesh critter = Find<EnemyCritterOnNavMesh>("Critter1");
 		Health health = critter.GetHealth();
 		Transform player = Player.transform;
-		PlayerAttributes body = Player.GetPlayerAttributes();
 		Assert.False(critter.navAgent.hasPath);
 
 		// Far off it waits; the flames turn it on the player, and it charges at him (the ground under him).
 		FlamesReach(critter.gameObject);
 		GameRun.Frames(30);
 		Assert.Equal(player.position + Vector3.down, critter.navAgent.destination);
-
-		// It reaches him and bites.
-		float before = body.GetHealth();
-		Collide(critter.gameObject, player.gameObject);
-		Assert.True(body.GetHealth() < before);
 
 		// His ion bolts wear its health down till one kills it.
 		float left = health.Amount;
@@ -148,36 +142,34 @@ public partial class CreatureTests
 	}
 
 	[Fact]
-	public void ArmedChargeDroppedByThePlayerGoesOffTwoSecondsAfterLandingAndHurtsHimNearby()
+	public void ArmedChargeDroppedByThePlayerLandsAndGoesOffTwoSecondsAfterItLeavesHisHandsHurtingHim()
 	{
 		GameRun.Begin("Storage1");
 		GameRun.Frames(120);
 		Explosive charge = Find<Explosive>("nxt3explosive1");
 		PlayerAttributes body = Player.GetPlayerAttributes();
+		string exploded = charge.GetComponent<GameDataSerializable>().GUID + "_exploded";
 
-		// He picks the charge up before him, arms it (its fuse lit) and drops it at his feet.
+		// He picks the charge up before him and arms it (its fuse lit).
 		GameRun.Press("Interact");
 		GameRun.Frames(30);
 		GameRun.Press("SlotLeft");
 		GameRun.Frames(10);
 		Assert.True(charge.IsPlayerActivated());
-		GameRun.Press("SlotDown");
-		GameRun.Frames(10);
-		Assert.False(Player.HasExamineObject());
 		float torso = body.GetTorsoHealth();
 
-		// It falls to the ground a step before him (the engine tells it it has landed), and goes off 2 s later:
-		// 85 off every part of him within 3.5 units.
-		Rigidbody rb = charge.GetComponent<Rigidbody>();
-		rb.velocity = Vector3.zero;
-		rb.angularVelocity = Vector3.zero;
-		charge.transform.position = Player.transform.position + Player.transform.forward + Vector3.down * 0.5f;
-		GameRun.Frames(10);
+		// He looks down a little and drops it: it is tossed a step and a half ahead and lands on the ground, its fuse
+		// running from its first touch (him, as it leaves his hands); 2 s later it goes off: 85 off every part of
+		// him within 3.5 units.
+		PlayerTests.Hold("LookVertical", -3f, 20);
+		GameRun.Press("SlotDown");
+		GameRun.Frames(60);
+		Assert.False(Player.HasExamineObject());
+		Assert.True(charge.transform.position.y < Player.transform.position.y - 0.5f);
 		Assert.True(Vector3.Distance(charge.transform.position, Player.transform.position) < 3.5f);
-		GameRun.Frames(100);
-		Assert.False(GameDataManager.GetInstance().GetData(charge.GetComponent<GameDataSerializable>().GUID + "_exploded", false));
-		GameRun.Frames(40);
-		Assert.True(GameDataManager.GetInstance().GetData(charge.GetComponent<GameDataSerializable>().GUID + "_exploded", false));
+		Assert.False(GameDataManager.GetInstance().GetData(exploded, false));
+		GameRun.Frames(90);
+		Assert.True(GameDataManager.GetInstance().GetData(exploded, false));
 		Assert.Equal(Mathf.Max(0f, torso - 85f), body.GetTorsoHealth(), 1);
 	}
 }

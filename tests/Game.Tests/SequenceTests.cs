@@ -115,6 +115,49 @@ public class SequenceTests
 		Assert.StartsWith("Best Performance:", game.HighScoreText.text);
 	}
 
+	[Fact]
+	public void FootballThrownToTheReceiverOnTheRightIsCaughtForACompletion()
+	{
+		GameRun.Begin("VR1");
+		VR_QBGame game = Find<VR_QBGame>("VR_QBGame");
+		GameObject ball = GameObject.FindWithTag("VRBall");
+		GameRun.Frames(99);
+		PickUp(ball);
+
+		// He turns right and down a little, to the receiver stopped at the end of his short route, and throws:
+		// the ball's first touch is the receiver's, a catch.
+		GameRun.Frames(10);
+		PlayerTests.Hold("LookHorizontal", 5f, 30);
+		GameRun.Frames(9);
+		PlayerTests.Hold("LookVertical", -3f, 25);
+		GameRun.Frames(34);
+		Throw();
+		GameRun.Until(() => ball.transform.parent != null, 60);
+		Assert.Equal(Find<VR_WR>("WR2").transform, ball.transform.parent);
+		GameRun.Until(() => game.ScoreText.text.Contains("1 of 1 COMPs"), 300);
+		Assert.Contains("1 of 1 COMPs", game.ScoreText.text);
+	}
+
+	[Fact]
+	public void NinesThrowComesToRestAndIsScoredByItsNearestPole()
+	{
+		GameRun.Begin("VR2");
+		NinesGameManager nines = Find<NinesGameManager>("NinesGameManager");
+		GameObject ball = GameObject.Find("NinesBall");
+		GameRun.Frames(99);
+		PickUp(ball);
+
+		// He looks down before his feet and throws: the ball strikes the ground, comes to rest, and the nearest
+		// pole (straight ahead) scores it.
+		GameRun.Frames(10);
+		PlayerTests.Hold("LookVertical", -3f, 85);
+		GameRun.Frames(54);
+		Throw();
+		GameRun.Until(() => nines.ScoreText.text.Contains("1 of 9 throws completed"), 300);
+		Assert.Contains("1 of 9 throws completed", nines.ScoreText.text);
+		Assert.NotEqual("", nines.Flags[1].GetComponentInChildren<UnityEngine.UI.Text>().text);
+	}
+
 	// The thrown ball comes down and rolls to a stop at WHERE, on the ground below its stand.
 	static void Lands(GameObject ball, Vector3 where)
 	{
