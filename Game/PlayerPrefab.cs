@@ -50,6 +50,9 @@ public static class PlayerPrefab
 		Scenes.AddTo(Level, PlaceLadder);
 		Scenes.AddTo(BodyLevel, () => PlaceItems(BodyLevel, BodyItemNames));
 		Scenes.AddTo(BodyLevel, PlaceDamageZone);
+		// Where the gravity the level sets takes the player: down to the floor in the storage, afloat in the facility.
+		foreach (string level in new[] { "Storage1", WorldObjects.Facility })
+			Scenes.AddTo(level, () => Watch.Add("Player", DescribePlayer));
 	}
 
 	// The levels of the player's jobs and the items around the spawn point of a new game (the player looks along

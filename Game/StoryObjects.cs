@@ -73,11 +73,11 @@ public static class StoryObjects
 		WorldObjects.WatchHudText("Subtitle", "SubtitleText");
 	}
 
-	// A recording left in the canyon, around the spawn point (its subtitle in the playback subtitles).
+	// A recording left in the canyon, its zone 8 units ahead of the spawn point (its subtitle in the playback subtitles); the
+	// helmet's left HUD offers it while the player stands in the zone.
 	static void BuildGeotag()
 	{
-		Vector3 spawn = LevelScenes.SpawnPosition(GeotagLevel, "SpawnPointIntroduction");
-		GameObject geotag = WorldObjects.Make("NarrativeGeoTagTriggerCanyon", null, spawn, typeof(NarrativeGeoTagTrigger));
+		GameObject geotag = WorldObjects.Make("NarrativeGeoTagTriggerCanyon", null, LevelScenes.NearSpawn(GeotagLevel, 0f, 8f), typeof(NarrativeGeoTagTrigger));
 		WorldObjects.Box(geotag, new Vector3(6f, 6f, 6f)).isTrigger = true;
 		geotag.GetComponent<GameDataSerializable>().GUID = "canyon-geotag";
 		NarrativeGeoTagTrigger ngt = geotag.GetComponent<NarrativeGeoTagTrigger>();
@@ -86,6 +86,7 @@ public static class StoryObjects
 		ngt.GeoTags = new GeoTagAudio[] { recording };
 		ngt.SetPDKOnVisit = "heard_canyon_geotag";
 		Scenes.Wake(WorldObjects.Wire(geotag));
+		WorldObjects.WatchHudText("Left HUD", "LeftHUDText1");
 	}
 
 	// The recordings these parts' speech plays (MQ's lines, the geotag's recording): clips of a few seconds,

@@ -96,7 +96,8 @@ public static class WorldObjects
 		BatteryInsert insert = Find<BatteryInsert>("BatteryInsert1");
 		Watch.Add("Battery insert", () => insert.HasPower() ? "powered" : "no power");
 		CargoTransport cargo = Find<CargoTransport>("CargoTransport");
-		Watch.Add("Cargo transport", () => cargo.IsActivated() ? "running" : "stopped");
+		CargoTransportPlayerMonitor aboard = cargo.GetComponentInChildren<CargoTransportPlayerMonitor>();
+		Watch.Add("Cargo transport", () => (cargo.IsActivated() ? "running" : "stopped") + (aboard.IsPlayerInCollider() ? ", the player aboard" : ""));
 		TMP_Text hacking = GameObject.Find("HackingLabel").GetComponent<TMP_Text>();
 		Watch.Add("Hacking device", () => Plain(hacking.text));
 		ItemTool hackingTool = Find<ItemTool>("HackingDevice");

@@ -91,6 +91,22 @@ public class EnvironmentTests
 		Assert.Equal(GravityType.Zero, Player.GetPhysicsFPSWalker().GetGravityType());
 	}
 
+	// The Cyririx facility sets no gravity and gives the player drag: pushed up off the floor, he drifts up and comes to
+	// rest in the air.
+	[Fact]
+	public void InTheFacilitysZeroGravityThePlayerFloatsUpAndComesToRestInTheAir()
+	{
+		GameRun.Begin(WorldObjects.Facility);
+		GameRun.Frames(120);
+		float floor = Player.transform.position.y;
+		PlayerTests.Hold("LookVertical", 3f, 30);
+		PlayerTests.Hold("MoveVertical", 1f, 60);
+		GameRun.Frames(300);
+		float afloat = Player.transform.position.y;
+		Assert.True(afloat > floor + 1f);
+		GameRun.Frames(120);
+		Assert.Equal(afloat, Player.transform.position.y, 1);
+	}
 
 	[Fact]
 	public void SurfaceWeatherTheSandStormTakingAirThenAnIonStormAndALighterSandStorm()

@@ -190,15 +190,15 @@ public class StoryTests
 		Assert.False(edna.QuestionText.enabled);
 	}
 
-	// Standing in the geotag's zone and holding View for a second and a half plays its recording with the
+	// Walking into the geotag's zone and holding View for a second and a half there plays its recording with the
 	// subtitle from the playback subtitles, and marks the visit.
 	[Fact]
 	public void GeotagPlaysItsRecordingWithSubtitle()
 	{
 		GameRun.Begin(StoryObjects.GeotagLevel);
 		GameRun.Frames(30);
-		// He stands in its zone from his arrival.
 		NarrativeGeoTagTrigger geotag = GameObject.Find("NarrativeGeoTagTriggerCanyon").GetComponent<NarrativeGeoTagTrigger>();
+		PlayerTests.Hold("MoveVertical", 1f, 100);
 		InputFeed.Add(Time.frameCount + 1, "Interact", 1f);
 		InputFeed.Add(Time.frameCount + 120, "Interact", 0f);
 		GameRun.Frames(130);

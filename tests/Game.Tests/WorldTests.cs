@@ -149,6 +149,31 @@ public class WorldTests
 		Assert.True(Data.GetPlayerData("inserted_hibernation_batterycell", false));
 	}
 
+	// Saved with the battery in its insert and loaded from the escape menu: the battery lies in the trigger as the level
+	// wakes, the trigger takes it for its object again, and the insert has power.
+	[Fact]
+	public void BatteryInItsInsertGivesPowerAgainAfterALoad()
+	{
+		GameRun.Begin(WorldObjects.Level);
+		// Past the save on arriving in the level (7.5 s after it loads).
+		GameRun.Frames(480);
+		Player.StartCoroutine(Player.AddInventoryItem(Find<InventoryItem>("BatteryCell")));
+		GameRun.Frames(60);
+		Activate("ObjectInteractionTriggerBattery");
+		GameRun.Frames(150);
+		Assert.True(Find<BatteryInsert>("BatteryInsert1").HasPower());
+		Data.StartCoroutine(Data.Save());
+		GameRun.Frames(30);
+
+		foreach (string key in new[] { "Esc", "MenuDown", "MenuDown", "Interact" })
+			MenuTests.Press(key);
+		Assert.True(MenuTests.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "EscapeLoadGame", 300));
+		Assert.True(MenuTests.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == WorldObjects.Level, 900));
+		GameRun.Frames(150);
+		Assert.Equal("BatteryCell", Find<ObjectInteractionTrigger>("ObjectInteractionTriggerBattery").GetCurrentObject().name);
+		Assert.True(Find<BatteryInsert>("BatteryInsert1").HasPower());
+	}
+
 	// Without a battery in the inventory the put fails: nothing is placed and there is no power.
 	[Fact]
 	public void BatteryInsertWithoutABatteryStaysUnpowered()
@@ -212,6 +237,10 @@ public class WorldTests
 		Assert.True(transport.IsActivated());
 		Assert.True(Find<Activatable>("CargoTransport/Controls").IsActivated());
 		Assert.Equal(transport.transform, Player.transform.parent);
+		// It lifts off, carrying him.
+		float y = Player.transform.position.y;
+		GameRun.Frames(60);
+		Assert.True(Player.transform.position.y > y + 0.5f);
 
 		// He steps off.
 		Player.transform.position = LevelScenes.SpawnPosition(WorldObjects.Level, "SpawnPointIntroduction");
