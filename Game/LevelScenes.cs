@@ -113,7 +113,7 @@ public static class LevelScenes
 	public static Bounds GroundBounds(string level)
 	{
 		Vector3 spawn = SpawnPosition(level, "SpawnPointIntroduction");
-		return new Bounds(new Vector3(spawn.x, 0.5f, 45f), new Vector3(200f, 1f, 300f));
+		return new Bounds(new Vector3(spawn.x, 0.5f, 45f), new Vector3(300f, 1f, 400f));
 	}
 
 	// A floor (a terrain, on the layer the player's feet and the tools' rays take for the ground) filling AREA.

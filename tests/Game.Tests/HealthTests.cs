@@ -95,6 +95,35 @@ public class HealthTests
 		Assert.True(Body.GetRadiation() < radiation - 15f);
 	}
 
+	// Running (Run held) costs him stamina till he is exhausted and slows to a walk; stopped, he gets it back.
+	[Fact]
+	public void RunningTiresThePlayerTillHeSlowsToAWalk()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(300);
+		PhysicsFPSWalker walker = PlayerTests.Player.GetPhysicsFPSWalker();
+		Transform player = PlayerTests.Player.transform;
+		InputFeed.Add(Time.frameCount + 1, "Run", 1f);
+		InputFeed.Add(Time.frameCount + 1, "MoveHorizontal", -1f);
+		GameRun.Frames(60);
+		Assert.True(walker.IsRunning());
+		float x = player.position.x;
+		GameRun.Frames(30);
+		float running = x - player.position.x;
+		Assert.True(Body.GetStamina() < 100f);
+
+		Assert.True(MenuTests.Until(() => Body.IsExhausted(), 900));
+		GameRun.Frames(60);
+		Assert.False(walker.IsRunning());
+		x = player.position.x;
+		GameRun.Frames(30);
+		Assert.True(x - player.position.x < running / 2f);
+
+		InputFeed.Add(Time.frameCount + 1, "Run", 0f);
+		InputFeed.Add(Time.frameCount + 1, "MoveHorizontal", 0f);
+		Assert.True(MenuTests.Until(() => Body.GetStamina() == 100f, 600));
+	}
+
 	[Fact]
 	public void InvestigatingTiresThePlayerWhoRecoversAfterwards()
 	{

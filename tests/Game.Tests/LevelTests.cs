@@ -35,6 +35,20 @@ public class LevelTests
 		MenuTests.Player.GetComponent<PlayerManager>().StartCoroutine(GameObject.Find(name).GetComponent<Activatable>().HandleActivate());
 	}
 
+	// Arriving in a level, once he stands on its ground, the game is saved (7.5 s after the level loads) and
+	// the location is marked found.
+	[Fact]
+	public void ArrivingInALevelSavesTheGameOnceHeStandsOnItsGround()
+	{
+		string dir = GameRun.Begin("LandingSite");
+		GameRun.Frames(400);
+		Assert.True(MenuTests.Player.GetComponent<PhysicsFPSWalker>().IsGrounded());
+		Assert.False(File.Exists(Path.Combine(dir, "save_1.hvn")));
+		Assert.True(MenuTests.Until(() => File.Exists(Path.Combine(dir, "save_1.hvn")), 120));
+		Assert.True(File.Exists(Path.Combine(dir, "autosave_1.hvn")));
+		Assert.True(Data.GetPlayerData("loaded_LandingSite", false));
+	}
+
 	[Fact]
 	public void LoadLevelTakesThePlayerToEachLevelAtTheSpawnPointForTheLevelItCameFrom()
 	{

@@ -127,6 +127,30 @@ public class PlayerTests
 		Assert.Equal(standing, body.height, 2);
 	}
 
+	// Dropped, the item he held is tossed ahead, falls to the ground and comes to rest there; looking down at it,
+	// he takes it again.
+	[Fact]
+	public void ADroppedItemComesToRestOnTheGroundWhereHeTakesItAgain()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		GameObject aid = GameObject.Find("FirstAid1");
+		GameRun.Press("Interact");
+		GameRun.Frames(60);
+		Assert.True(Player.CompareExamineObject(aid.transform));
+		GameRun.Press("SlotDown");
+		GameRun.Frames(120);
+		Assert.False(Player.HasExamineObject());
+		Assert.True(aid.GetComponent<Rigidbody>().IsSleeping());
+		Assert.Equal(LevelScenes.GroundBounds(Level).max.y + 0.2f, aid.transform.position.y, 2);
+
+		Hold("LookVertical", -3f, 20);
+		GameRun.Frames(60);
+		GameRun.Press("Interact");
+		GameRun.Frames(40);
+		Assert.True(Player.CompareExamineObject(aid.transform));
+	}
+
 	[Fact]
 	public void ClimbingTheLadderInSightTakesThePlayerUp()
 	{
