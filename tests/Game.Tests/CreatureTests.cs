@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // Job 12, creatures and robots, as the start puts them into the levels (Game/CreatureObjects.cs).
-// The engine stand-in raises collisions as bodies touch; a critter's bite and an ion bolt's hit, whose
-// moves the test does not play out, the test raises as the engine would, to the scripts of the object touched.
+// The engine stand-in raises collisions as bodies touch; an ion bolt's hit, whose flight the test does not play
+// out, the test raises as the engine would, to the scripts of the object touched.
 public partial class CreatureTests
 {
 	static PlayerManager Player { get { return GameObject.FindWithTag("Player").GetComponent<PlayerManager>(); } }
@@ -61,10 +61,9 @@ public partial class CreatureTests
 		GameRun.Frames(30);
 		Assert.Equal(player.position + Vector3.down, critter.navAgent.destination);
 
-		// It reaches him and bites.
+		// It reaches him and bites (the engine tells it it has touched him).
 		float before = body.GetHealth();
-		Collide(critter.gameObject, player.gameObject);
-		Assert.True(body.GetHealth() < before);
+		Assert.True(MenuTests.Until(() => body.GetHealth() < before, 900));
 
 		// His ion bolts wear its health down till one kills it.
 		float left = health.Amount;
