@@ -41,13 +41,11 @@ public class CargoTransportPlayerMonitor : MonoBehaviour
 			watcher.HandlePlayerOutside();
 	}
 
-	// The player's collider may sit on a child of the object tagged Player, and the player may ride
-	// as a child of the vehicle, so the tag is looked for up the parents.
+	// The player's collider may sit on a child of the object tagged Player, so the tag is looked for on
+	// the body it belongs to; what he holds has a body of its own and does not count.
 	private static bool IsPlayer(Collider other)
 	{
-		for (Transform t = other.transform; t; t = t.parent)
-			if (t.CompareTag("Player"))
-				return true;
-		return false;
+		Rigidbody body = other.attachedRigidbody;
+		return body && body.CompareTag("Player");
 	}
 }
