@@ -34,14 +34,7 @@ public static partial class CreatureObjects
 	// 10: the player's drop tosses it off at 5.6 units a second; it lies on a stand.
 	public static EMPBombTrigger EmpBomb(string name, Vector3 position)
 	{
-		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
-			typeof(ParticleSystem), typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), typeof(Activatable), typeof(EMPBombTrigger));
-		go.transform.position = position;
-		go.layer = LayerMask.NameToLayer("Clues");
-		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
-		go.GetComponent<Rigidbody>().mass = 10f;
-		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
-		go.GetComponent<RigidbodyAudio>().Throwable = true;
+		GameObject go = Throwable(name, position, typeof(ParticleSystem), typeof(EMPBombTrigger));
 		Child(go.transform, "EMPTrigger", typeof(EMPBomb));
 		Transform shield = Child(go.transform, "ForceShield", typeof(Light));
 		shield.GetComponent<Light>().enabled = false;

@@ -25,19 +25,28 @@ public static partial class CreatureObjects
 		RegisterNavigation();
 	}
 
+	// A thing the player takes up, holds and throws (a charge, a flare, a bomb): a 0.4 box with the scripts
+	// given, among the clues his sight finds; 10 kg, as the items: a drop (an impulse of 50) tosses it a step or a few.
+	static GameObject Throwable(string name, Vector3 position, params Type[] scripts)
+	{
+		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
+			typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), typeof(Activatable));
+		foreach (Type t in scripts)
+			go.AddComponent(t);
+		go.transform.position = position;
+		go.layer = LayerMask.NameToLayer("Clues");
+		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		go.GetComponent<Rigidbody>().mass = 10f;
+		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		go.GetComponent<RigidbodyAudio>().Throwable = true;
+		return go;
+	}
+
 	// An explosive charge (NXT3): armed by the player (its fuse lit), it goes off 2 s after it lands
 	// from a throw or a drop; the blast hurts the player by his distance from it.
 	public static Explosive ExplosiveCharge(string name, Vector3 position)
 	{
-		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
-			typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), typeof(Activatable), typeof(Explosive));
-		go.transform.position = position;
-		go.layer = LayerMask.NameToLayer("Clues");
-		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
-		// 10 kg, as the items: a drop (an impulse of 50) tosses it a step or a few.
-		go.GetComponent<Rigidbody>().mass = 10f;
-		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
-		go.GetComponent<RigidbodyAudio>().Throwable = true;
+		GameObject go = Throwable(name, position, typeof(Explosive));
 		Child(go.transform, "Fuse", typeof(ParticleSystem));
 		Child(go.transform, "FuseLight", typeof(Light));
 		Child(go.transform, "HealthDamageTypeNXT3Explosion", typeof(ParticleSystem));
@@ -53,14 +62,7 @@ public static partial class CreatureObjects
 	// takes an ion burn (Health.OnCollisionEnter).
 	public static GameObject Flare(string name, Vector3 position)
 	{
-		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
-			typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), typeof(Activatable), typeof(EmergencyFlare));
-		go.transform.position = position;
-		go.layer = LayerMask.NameToLayer("Clues");
-		go.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
-		go.GetComponent<Rigidbody>().mass = 10f;
-		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
-		go.GetComponent<RigidbodyAudio>().Throwable = true;
+		GameObject go = Throwable(name, position, typeof(EmergencyFlare));
 		go.GetComponent<EmergencyFlare>().Smoke = Child(go.transform, "Smoke", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		Wire(go);
 		go.SetActive(true);

@@ -35,6 +35,18 @@ public class InventoryTests
 		Press("SlotRight", 90);
 	}
 
+	// A new game in the player's level, the hammer taken and held.
+	static InventoryItem HoldHammer()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		InventoryItem hammer = InLevel<InventoryItem>("Hammer1");
+		LookAt("Hammer1");
+		Press("Interact", 40);
+		Press("SlotLeft", 120);
+		return hammer;
+	}
+
 	static T InLevel<T>(string name) where T : Component
 	{
 		return GameObject.Find(name).GetComponent<T>();
@@ -84,12 +96,7 @@ public class InventoryTests
 	[Fact]
 	public void HeldHammerSwingsWhenFired()
 	{
-		GameRun.Begin(Level);
-		GameRun.Frames(60);
-		InventoryItem hammer = InLevel<InventoryItem>("Hammer1");
-		LookAt("Hammer1");
-		Press("Interact", 40);
-		Press("SlotLeft", 120);
+		InventoryItem hammer = HoldHammer();
 		Assert.True(Inventory.Contains(hammer));
 		Assert.True(Player.GetExamineObject().IsItemEquipped());
 		Assert.Equal("ItemTools", hammer.transform.parent.name);
@@ -105,12 +112,7 @@ public class InventoryTests
 	[Fact]
 	public void InteractWhileHoldingAToolPicksUpTheItemInSight()
 	{
-		GameRun.Begin(Level);
-		GameRun.Frames(60);
-		InventoryItem hammer = InLevel<InventoryItem>("Hammer1");
-		LookAt("Hammer1");
-		Press("Interact", 40);
-		Press("SlotLeft", 120);
+		InventoryItem hammer = HoldHammer();
 		Assert.True(Player.GetExamineObject().IsItemEquipped());
 
 		PlayerTests.Face(PlayerPrefab.ItemDegrees[Array.IndexOf(PlayerPrefab.ItemNames, "FirstAid1")]);
