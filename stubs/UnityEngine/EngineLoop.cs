@@ -21,7 +21,6 @@ namespace UnityEngine
                 Time.frameCount++;
                 float scaled = Time.FrameSeconds * Time.timeScale;
                 Time.s_Time += scaled;
-                Time.s_UnscaledTime += Time.FrameSeconds;
 
                 EngineCore.RunPendingStarts();
 

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public const float FrameSeconds = 1f / 60f;
         internal static double s_Time;
-        internal static double s_UnscaledTime;
         internal static double s_FixedTime;
         internal static bool s_InFixedStep;
         static float s_TimeScale = 1f;
@@ -25,7 +24,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_Time = 0; s_UnscaledTime = 0; s_FixedTime = 0;
+            s_Time = 0; s_FixedTime = 0;
             s_InFixedStep = false; s_TimeScale = 1f; frameCount = 0; fixedDeltaTime = FrameSeconds;
         }
     }
