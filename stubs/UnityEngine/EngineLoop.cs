@@ -11,7 +11,7 @@ namespace UnityEngine
         /// True while Step is running a frame.
         internal static bool InFrame { get; private set; }
 
-        /// Runs one frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, then destroys and scene loads.
+        /// Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, end-of-frame coroutines, then destroys and scene loads.
         public static void Step()
         {
             if (InFrame) return;
