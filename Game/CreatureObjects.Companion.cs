@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 
 // What the start registers for the companion robot: in the main quarters (Hibernation), a wheeled robot that
@@ -24,7 +23,7 @@ public static partial class CreatureObjects
 	// What the robot is doing (its state, which it keeps to itself), for the output.
 	static string Describe(CompanionRobot robot)
 	{
-		switch ((CompanionRobotState)typeof(CompanionRobot).GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(robot))
+		switch ((CompanionRobotState)Own(robot, "state"))
 		{
 			case CompanionRobotState.AtHome: return "at home";
 			case CompanionRobotState.MovingTowardsPlayer: return "coming to the player";

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -37,14 +36,14 @@ public static partial class CreatureObjects
 		EnemyCritterOnNavMesh critter = GameObject.Find("Critter1").GetComponent<EnemyCritterOnNavMesh>();
 		Watch.Add("Critter1 to the player", () =>
 		{
-			float d = Field<float>(critter, "playerDistance");
+			float d = (float)Own(critter, "playerDistance");
 			return d > 0f ? Mathf.RoundToInt(d / 5f) * 5 + " units" : "";
 		});
 		Watch.Add("Player's health", () => GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetPlayerAttributes().GetHealth().ToString("f0"));
 		// Each bite, as the critter registers its hit on the player (the time of its last).
 		Watch.Add("Critter1 bit the player", () =>
 		{
-			float t = Field<float>(critter, "lastTimeTargetAttackHit");
+			float t = (float)Own(critter, "lastTimeTargetAttackHit");
 			return t > 0f ? "at " + t.ToString("f1") + " s" : "";
 		});
 	}
@@ -64,10 +63,10 @@ public static partial class CreatureObjects
 		SecurityBotOnNavMesh security = GameObject.Find("SecurityBot1").GetComponent<SecurityBotOnNavMesh>();
 		Watch.Add("SecurityBot1 way", () =>
 		{
-			SecurityRobotState state = Field<SecurityRobotState>(security, "state");
+			SecurityRobotState state = (SecurityRobotState)Own(security, "state");
 			Vector3 to = security.GetComponent<NavMeshAgent>().destination - GameObject.FindWithTag("Player").transform.position;
 			bool arrived = state == SecurityRobotState.MovingTowardsPlayer && new Vector2(to.x, to.z).magnitude < 2f && security.ReachedDestination();
-			return state + (arrived ? ", arrived " + Mathf.RoundToInt(Field<float>(security, "playerDistance")) + " units from the player" : "");
+			return state + (arrived ? ", arrived " + Mathf.RoundToInt((float)Own(security, "playerDistance")) + " units from the player" : "");
 		});
 	}
 
@@ -120,12 +119,12 @@ public static partial class CreatureObjects
 	// him it measures itself (its squared distance).
 	static string Describe(CompanionBotOnNavMesh bot)
 	{
-		switch (Field<CompanionRobotState>(bot, "state"))
+		switch ((CompanionRobotState)Own(bot, "state"))
 		{
 			case CompanionRobotState.AtHome: return "at home";
 			case CompanionRobotState.MovingTowardsPatrolPoint: return "on its rounds";
 			case CompanionRobotState.MovingTowardsPlayer:
-				float off = Mathf.Sqrt(Field<float>(bot, "playerDistance"));
+				float off = Mathf.Sqrt((float)Own(bot, "playerDistance"));
 				return (bot.FollowPlayer ? "following the player" : "coming to the player") + (off > 0f ? ", " + Mathf.RoundToInt(off) + " units off" : "");
 			case CompanionRobotState.ConversingWithPlayer: return "talking with the player";
 			case CompanionRobotState.MovingTowardsHome: return "going home";
@@ -139,14 +138,9 @@ public static partial class CreatureObjects
 		Watch.Add("Music", () =>
 		{
 			GameMusicManager music = Object.FindObjectOfType<GameMusicManager>();
-			AudioClip clip = Field<AudioSource>(music, "musicAudioSource").clip;
+			AudioClip clip = ((AudioSource)Own(music, "musicAudioSource")).clip;
 			int alternate = System.Array.IndexOf(music.AlternateThemes, clip);
 			return clip == null ? "none" : alternate >= 0 ? "alternate theme " + (alternate + 1) : clip.name;
 		});
-	}
-
-	static T Field<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 	}
 }
