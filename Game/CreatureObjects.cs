@@ -79,23 +79,8 @@ public static partial class CreatureObjects
 		Watch.Add("nxt3explosive1", () => (bool)Own(charge, "exploded") ? "gone off" : !charge.IsPlayerActivated() ? "safe" :
 			(bool)Own(charge, "isWaitingToExplode") ? "armed, its fuse running" : "armed");
 		Watch.Add("Player's head and torso", HeadAndTorso);
-		GameObject root = Scenes.Make("Fire1", null, typeof(AudioSource), typeof(Cullee));
-		root.transform.position = NearSpawnXZ("Storage1", 0f, 8f);
-		GameObject core = Scenes.Make("Core", root.transform, typeof(ParticleSystem), typeof(BoxCollider), typeof(TriggerDamageZone));
-		core.GetComponent<BoxCollider>().isTrigger = true;
-		core.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
-		core.GetComponent<ParticleSystem>().startSize = 2f;
-		core.GetComponent<TriggerDamageZone>().PlayerDamageBodyParts = new[] { HealthBodyPart.LeftLeg, HealthBodyPart.RightLeg, HealthBodyPart.Torso };
-		foreach (string n in new[] { "FlickerParticles", "Smoke", "Distortion" })
-			Scenes.Make(n, root.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>().startSize = 1f;
-		Scenes.Make("Light", root.transform, typeof(Light));
-		for (int i = 1; i <= 3; i++)
-			Scenes.Make("Plane" + i, root.transform, typeof(MeshRenderer));
-		GameObject fire = Scenes.Make("InteractiveFire", root.transform, typeof(GameDataSerializable), typeof(InteractiveFire));
-		fire.GetComponent<GameDataSerializable>().GUID = "storage1-fire-1";
-		fire.GetComponent<InteractiveFire>().StopBurningPDK = "put_out_storage_fire";
-		Scenes.Wake(Wire(root));
-		InteractiveFire burning = fire.GetComponent<InteractiveFire>();
+		InteractiveFire burning = Fire("Fire1", NearSpawnXZ("Storage1", 0f, 8f), "storage1-fire-1");
+		burning.StopBurningPDK = "put_out_storage_fire";
 		Watch.Add("Fire1", () => (bool)Own(burning, "isBurning") ? "burning" : "out");
 
 		// On the player's right, a terminal that brings back the level's power (its menu item activates the
@@ -245,6 +230,28 @@ public static partial class CreatureObjects
 		SecurityBotOnNavMesh bot = SecurityBot("SecurityBot1", NearSpawnXZ("Lab1", 5f, 20f));
 		Watch.Add("SecurityBot1", () => bot.IsTargetingPlayer() ? "targeting the player" :
 			(SecurityRobotState)Own(bot, "state") == SecurityRobotState.MovingTowardsPlayer ? "coming to the player" : "on its rounds");
+	}
+
+	// A fire (an InteractiveFire under NAME at POSITION, saved under GUID): its flames hurt the player, a fire
+	// extinguisher's cold spray puts it out, a flamethrower's flames light it again.
+	public static InteractiveFire Fire(string name, Vector3 position, string guid)
+	{
+		GameObject root = Scenes.Make(name, null, typeof(AudioSource), typeof(Cullee));
+		root.transform.position = position;
+		GameObject core = Scenes.Make("Core", root.transform, typeof(ParticleSystem), typeof(BoxCollider), typeof(TriggerDamageZone));
+		core.GetComponent<BoxCollider>().isTrigger = true;
+		core.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+		core.GetComponent<ParticleSystem>().startSize = 2f;
+		core.GetComponent<TriggerDamageZone>().PlayerDamageBodyParts = new[] { HealthBodyPart.LeftLeg, HealthBodyPart.RightLeg, HealthBodyPart.Torso };
+		foreach (string n in new[] { "FlickerParticles", "Smoke", "Distortion" })
+			Scenes.Make(n, root.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>().startSize = 1f;
+		Scenes.Make("Light", root.transform, typeof(Light));
+		for (int i = 1; i <= 3; i++)
+			Scenes.Make("Plane" + i, root.transform, typeof(MeshRenderer));
+		GameObject fire = Scenes.Make("InteractiveFire", root.transform, typeof(GameDataSerializable), typeof(InteractiveFire));
+		fire.GetComponent<GameDataSerializable>().GUID = guid;
+		Scenes.Wake(Wire(root));
+		return fire.GetComponent<InteractiveFire>();
 	}
 
 	// A hovering security robot: its torso with the lens it looks through, its engine, lightning

@@ -148,7 +148,7 @@ public static class PlayerPrefab
 	}
 
 	// What a run shows of the player, its body and its inventory (a Watch writes each whenever it changes).
-	static string DescribePlayer()
+	public static string DescribePlayer()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)
@@ -526,6 +526,12 @@ public static class PlayerPrefab
 		// The menus' texts and meters on their panels.
 		Wire(healthMenu, root, healthMenu.HealthPanel);
 		Wire(escape, root, escape.EscapePanel);
+
+		// The helmet's transmission panel, and the parts that show on it: the transmissions, remembered pins and codes.
+		Node(r, hud + "/TextTransmissionBackground/ScanLines", typeof(Image));
+		Node(r, hud + "/TextTransmissionBackground", typeof(Image));
+		Node(r, hud + "/TextTransmission", typeof(TextMeshProUGUI));
+		Add(root, typeof(PlayerMemory), typeof(PlayerTransmissionText));
 
 		// The rest as the prefab's inspector holds it: the player's own parts where a field names one, blanks
 		// for the engine's objects (clips, sources, texts...).
