@@ -45,6 +45,7 @@ public static class StoryEvents
 	{
 		Vector3 spawn = LevelScenes.SpawnPosition(Quarters, "SpawnPointIntroduction");
 		GameObject area = WorldObjects.Make("MainQuartersCullingArea", null, spawn, typeof(CullingArea));
+		area.layer = LayerMask.NameToLayer("Ignore Raycast");
 		WorldObjects.Box(area, new Vector3(60f, 10f, 60f)).isTrigger = true;
 		Wake(area);
 		MonitorPanel intro = Monitor("MonitorPanelGameIntro", LevelScenes.NearSpawn(Quarters, 20f, 5f), MonitorDisplayType.GameIntroState);
@@ -156,7 +157,7 @@ public static class StoryEvents
 	}
 
 	// MQ's environment: once the story turns (the key the test mode's Backslash sets), the facility's power hums
-	// down, the hatch opens and the room's light flickers; after that MQ leaves its head, which the player can take
+	// down, the hatch opens and the wall light flickers; after that MQ leaves its head, which the player can take
 	// (its inventory key keeps it from coming back).
 	static void BuildMQEnvironment()
 	{
@@ -167,11 +168,13 @@ public static class StoryEvents
 		turn.onTriggerPDK = "mq_environment_turn_1";
 		turn.powerDownFacilityAudio = true;
 		turn.openStandardDoor = new[] { WorldObjects.Find<StandardDoor>("HatchDoor") };
-		ShadowRenderCheck light = GameObject.Find("ClampLight1").GetComponentInChildren<ShadowRenderCheck>();
+		GameObject fixture = WorldObjects.Make("oldlablight1MainQuarters", null, spawn + new Vector3(0f, 4f, 2f));
+		ShadowRenderCheck light = Scenes.Make("Light", fixture.transform, typeof(Light), typeof(ShadowRenderCheck)).GetComponent<ShadowRenderCheck>();
+		Wake(fixture);
 		turn.flickerLight = new[] { light };
 		env.GetComponent<MQEnvironmentController>().MQEnvironmentEvents = new[] { turn };
 		Wake(env);
-		Watch.Add("Room light", () => light.IsBusy() ? "flickering" : "steady");
+		Watch.Add("Wall light", () => light.IsBusy() ? "flickering" : "steady");
 		Key("mq_environment_turn_1");
 
 		InteractiveRobot mq = WorldObjects.Find<InteractiveRobot>("InteractiveRobotMainQuarters");
@@ -197,18 +200,19 @@ public static class StoryEvents
 		ms.SwapMaterial.name = "MQEyeDark";
 		eye.materials = new[] { ms.SourceMaterial };
 		ms.SwapRenderers = new[] { eye };
-		Watch.Add("MQ's head", () => (head.activeSelf ? "left on the floor" : "on MQ") + ", its eye " + eye.materials[0].name);
+		Watch.Add("MQ's head", () => (head.activeSelf ? "left on the floor" : GameDataManager.GetInstance().GetPlayerData("inventory_mq_head", false) ? "taken" : "on MQ")
+			+ ", its eye " + eye.materials[0].name);
 		Key("inventory_mq_head");
 	}
 
-	// A note behind the spawn point (the reboot code written on it) that Sebastian takes for a clue, and at the
-	// circuit board further on his memory of the code once he has found it.
+	// At the end of the orientation's row a note (the reboot code written on it) that Sebastian takes for a clue,
+	// and at the circuit board past it his memory of the code once he has found it.
 	static void BuildMemory()
 	{
-		GameObject note = WorldObjects.Make("Notepad1", null, LevelScenes.NearSpawn(Quarters, 180f, 5f), typeof(InventoryItem),
+		GameObject note = WorldObjects.Make("Notepad1", null, LevelScenes.NearSpawn(Quarters, 55.7f, 18.6f), typeof(InventoryItem),
 			typeof(ExaminePlayerDataKeyTrigger), typeof(LabNotepad), typeof(MeshRenderer));
 		note.layer = LayerMask.NameToLayer("Clues");
-		WorldObjects.Box(note, new Vector3(0.4f, 4f, 0.4f));
+		WorldObjects.Box(note, new Vector3(0.6f, 4f, 0.6f));
 		note.GetComponent<GameDataSerializable>().GUID = "main-quarters-notepad-1";
 		note.GetComponent<ExaminePlayerDataKeyTrigger>().PlayerDataKeyName = "found_main_quarters_reboot_code";
 		note.GetComponent<ExaminePlayerDataKeyTrigger>().VocalSnippet = PlayerVocalAudioType.Phrase_HolyWhatWasThat_Ex;
@@ -217,7 +221,7 @@ public static class StoryEvents
 		Wake(note);
 		Watch.Add("Notepad1", () => label.text);
 		Key("found_main_quarters_reboot_code");
-		GameObject board = Zone("PlayerMemoryTriggerCircuitBoard", LevelScenes.NearSpawn(Quarters, 180f, 9f), 3f, typeof(PlayerMemoryTrigger));
+		GameObject board = Zone("PlayerMemoryTriggerCircuitBoard", LevelScenes.NearSpawn(Quarters, 57f, 21f), 4f, typeof(PlayerMemoryTrigger));
 		board.GetComponent<PlayerMemoryTrigger>().MemoryUnlockPDK = "replaced_main_spooky_circuit_board";
 		Wake(board);
 	}
@@ -504,10 +508,12 @@ public static class StoryEvents
 			Scenes.Make(f + "FOV", fov.transform).transform.localPosition = at;
 	}
 
-	// A trigger volume NAME of SIZE at AT with the given components, its GUID its name.
+	// A trigger volume NAME of SIZE at AT with the given components, its GUID its name; on Ignore Raycast, as the
+	// player's sight passes through it.
 	static GameObject Zone(string name, Vector3 at, float size, params Type[] components)
 	{
 		GameObject go = WorldObjects.Make(name, null, at, components);
+		go.layer = LayerMask.NameToLayer("Ignore Raycast");
 		WorldObjects.Box(go, new Vector3(size, 4f, size)).isTrigger = true;
 		if (!go.GetComponent<GameDataSerializable>())
 			go.AddComponent<GameDataSerializable>();
