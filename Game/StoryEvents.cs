@@ -244,10 +244,10 @@ public static class StoryEvents
 	}
 
 	// The bioreserve's ventilation: the facility speakers warn of its malfunction until the player pulls the vent
-	// lever to his left (which marks it pulled); the rusted vent cover beside it wants the hammer.
+	// lever behind him (which marks it pulled); the rusted vent cover in the floor before it wants the hammer.
 	static void BuildVenting()
 	{
-		GameObject panel = WorldObjects.Make("VentLeverPanel", null, LevelScenes.NearSpawn("Bioreserve1", -90f, 2f));
+		GameObject panel = WorldObjects.Make("VentLeverPanel", null, LevelScenes.NearSpawn("Bioreserve1", 165f, 2.5f));
 		Scenes.Make("StatusLight", panel.transform, typeof(DoorStatusLight), typeof(MeshRenderer));
 		GameObject lever = WorldObjects.Make("VentLever", panel.transform, panel.transform.position, typeof(Activatable), typeof(LeverHandler),
 			typeof(PlayerInteractionEvent), typeof(GameDataSerializable));
@@ -255,6 +255,7 @@ public static class StoryEvents
 		lever.GetComponent<GameDataSerializable>().GUID = "bioreserve-vent-lever";
 		lever.GetComponent<PlayerInteractionEvent>().EventName = "pulled_bioreserve_vent_lever";
 		LeverHandler lh = lever.GetComponent<LeverHandler>();
+		lh.StartOff = true;
 		lh.OnPosition = Place("VentLeverOn", lever.transform.position + new Vector3(0f, -0.3f, 0f));
 		lh.OffPosition = Place("VentLeverOff", lever.transform.position);
 		Wake(panel);
@@ -265,9 +266,9 @@ public static class StoryEvents
 		Watch.Add("Vent lever", () => lh.IsOn() ? "on" : "off");
 		Key("pulled_bioreserve_vent_lever");
 
-		GameObject cover = WorldObjects.Make("VentCover", null, LevelScenes.NearSpawn("Bioreserve1", -120f, 2f), typeof(Activatable),
-			typeof(InventoryItemEvent), typeof(GameDataSerializable));
-		WorldObjects.Box(cover, new Vector3(0.3f, 4f, 0.3f));
+		GameObject cover = WorldObjects.Make("VentCover", null, LevelScenes.NearSpawn("Bioreserve1", 165f, 1.5f) + new Vector3(0f, -0.7f, 0f),
+			typeof(Activatable), typeof(Animate_door), typeof(InventoryItemEvent), typeof(GameDataSerializable));
+		WorldObjects.Box(cover, new Vector3(0.8f, 0.6f, 0.8f));
 		cover.GetComponent<GameDataSerializable>().GUID = "bioreserve-vent-cover";
 		cover.GetComponent<Activatable>().PrerequisitePDK = "opened_bioreserve_vent_cover";
 		InventoryItemEvent iie = cover.GetComponent<InventoryItemEvent>();
