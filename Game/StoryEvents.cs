@@ -276,6 +276,7 @@ public static class StoryEvents
 		iie.InventoryConsoleHint = "Something heavy could knock this cover loose";
 		iie.InventoryItemConsoleHint = "The hammer should do it";
 		Wake(cover);
+		iie.InventorySebDialogue = iie.InventoryItemSebDialogue = null;
 		WatchHelmet();
 	}
 
@@ -331,9 +332,13 @@ public static class StoryEvents
 		GameObject steps = WorldObjects.Make("ApparitionFootsteps1", null, At(9f), typeof(AudioSource), typeof(GameDataSerializable), typeof(ApparitionFootsteps));
 		steps.GetComponent<GameDataSerializable>().GUID = "storage2-footsteps-1";
 		steps.GetComponent<ApparitionFootsteps>().OnShowFootstepsPDK = reached;
+		// The prints lie on the floor, their tops pointing back to the player: each step goes the other way, into the freezer.
 		Transform left = Scenes.Make("LeftFoot", steps.transform).transform, right = Scenes.Make("RightFoot", steps.transform).transform;
+		left.position = steps.transform.position + new Vector3(0f, -0.9f, 0.15f);
+		right.position = steps.transform.position + new Vector3(0f, -0.9f, -0.15f);
+		left.rotation = right.rotation = Quaternion.LookRotation(Vector3.down, Vector3.left);
 		Wake(steps);
-		Watch.Add("Footprints", () => left.gameObject.activeSelf ? string.Format("left at {0:0.0}, right at {1:0.0}", left.position.y, right.position.y) : "none");
+		Watch.Add("Footprints", () => left.gameObject.activeSelf ? string.Format("left at {0:0.0}, right at {1:0.0}", left.position.x, right.position.x) : "none");
 
 		GameObject sign = WorldObjects.Make("FreezerSign", null, At(10f) + Vector3.up, typeof(TextMeshPro), typeof(TextMeshProTrigger), typeof(GameDataSerializable));
 		sign.GetComponent<GameDataSerializable>().GUID = "storage2-freezer-sign";
@@ -354,7 +359,7 @@ public static class StoryEvents
 		boe.OnPendullumEndDest = Place("HangingLampSwingFore", lamp.transform.position + new Vector3(0f, 0f, 0.5f));
 		boe.OnFallDest = Place("HangingLampFloor", At(10f) + new Vector3(0f, -1f, 2f));
 		Wake(lamp);
-		Watch.Add("Hanging lamp", () => lamp.transform.position.y < At(10f).y ? "fallen" : Mathf.Abs(lamp.transform.position.z - At(10f).z - 2f) > 0.25f ? "swaying" : "hanging");
+		Watch.Add("Hanging lamp", () => boe.DidFall() ? (lamp.transform.position.y < At(10f).y ? "fallen" : "falling") : (bool)CreatureObjects.Own(boe, "isSwaying") ? "swaying" : "hanging");
 
 		InteractiveFire fire = CreatureObjects.Fire("FreezerFire", At(14f) + new Vector3(0f, 0f, 3f), "storage2-freezer-fire");
 		GameObject sparks = WorldObjects.Make("ElementalEventFreezer", null, At(14f), typeof(GameDataSerializable), typeof(ElementalEvent));
@@ -366,6 +371,7 @@ public static class StoryEvents
 		GameObject seal = WorldObjects.Make("FreezerSeal", null, At(13f), typeof(MeshRenderer));
 		Wake(seal);
 		GameObject renderers = WorldObjects.Make("PlayerRendererEventFreezer", null, At(13f), typeof(GameDataSerializable), typeof(PlayerRendererEvent));
+		renderers.GetComponent<GameDataSerializable>().GUID = "storage2-freezer-renderers";
 		renderers.GetComponent<PlayerRendererEvent>().DisableObjectPlayerDataKey = inside;
 		renderers.GetComponent<PlayerRendererEvent>().DisableObjectsByPlayerDataKey = new[] { seal };
 		Wake(renderers);
@@ -408,6 +414,7 @@ public static class StoryEvents
 		remark.GetComponent<PlayerVocalAudioTrigger>().VocalSound = PlayerVocalAudioType.Phrase_BigThatsNotGood;
 		remark.GetComponent<PlayerVocalAudioTrigger>().PostVocalSoundPDK = "remarked_on_storage_cold";
 		Wake(remark);
+		remark.GetComponent<PlayerVocalAudioTrigger>().SebDialogue = null;
 		GameObject vent = WorldObjects.Make("LowVent", null, At(6f) + new Vector3(0f, 0f, 2f), typeof(GameDataSerializable), typeof(Cullee),
 			typeof(SebastianInteractionTrigger));
 		vent.GetComponent<GameDataSerializable>().GUID = "storage2-low-vent";
@@ -426,8 +433,10 @@ public static class StoryEvents
 		foreach (string k in new[] { reached, inside, hum, body, timer, "freezer_hold_started", "freezer_hold_completed", "remarked_on_storage_cold",
 			"noticed_work_terminal" })
 			Key(k);
+		Watch.Add("Player", PlayerPrefab.DescribePlayer);
 		Watch.Add("Player UI", () => (bool)CreatureObjects.Own(WorldObjects.PlayerPart<PlayerManager>(), "playerUIEnabled") ? "enabled" : "locked");
-		Watch.Add("FreezerFire", () => (bool)CreatureObjects.Own(fire, "isBurning") ? "burning" : "out");
+		TriggerDamageZone flames = fire.transform.parent.GetComponentInChildren<TriggerDamageZone>();
+		Watch.Add("FreezerFire", () => flames.enabled ? "burning" : "out");
 		WatchHelmet();
 	}
 
