@@ -34,7 +34,6 @@ public static class StoryEvents
 		Scenes.AddTo("Bioreserve1", BuildVenting);
 		Scenes.AddTo("Storage1", BuildCrates);
 		Scenes.AddTo(Freezer, BuildFreezer);
-		Scenes.AddTo("CaveMain", BuildCritterWatch);
 		Scenes.AddTo(Lab, BuildLab);
 	}
 
@@ -423,6 +422,25 @@ public static class StoryEvents
 		Wake(vent);
 		Wake(WorldObjects.Make("WorkTerminal1", null, At(18f), typeof(WorkTerminal)));
 
+		Rigidbody[] crates = new Rigidbody[2];
+		for (int i = 0; i < crates.Length; i++)
+		{
+			GameObject crate = WorldObjects.Make("FreezerCrate" + (i + 1), null, At(13f + i) + new Vector3(0f, -0.5f, -3f), typeof(Rigidbody),
+				typeof(AntiGravityRigidbody));
+			WorldObjects.Box(crate, new Vector3(0.8f, 0.8f, 0.8f));
+			crates[i] = crate.GetComponent<Rigidbody>();
+			crates[i].isKinematic = true;
+			crate.GetComponent<AntiGravityRigidbody>().EnableAntiGravityOnPDK = inside;
+			Wake(crate);
+		}
+		GameObject loose = WorldObjects.Make("RigidbodiesPDKTriggerCrate", null, At(13f), typeof(RigidbodiesPDKTrigger), typeof(PlayerMonitorObjectEvent));
+		loose.GetComponent<RigidbodiesPDKTrigger>().Rigidbodies = new[] { crates[0] };
+		loose.GetComponent<RigidbodiesPDKTrigger>().PlayerDataKeyName = "freezer_crate_loose";
+		loose.GetComponent<PlayerMonitorObjectEvent>().WatchForNonKinematicRigidbodies = crates;
+		loose.GetComponent<PlayerMonitorObjectEvent>().PlayerDataKeyName = "freezer_crates_afloat";
+		Wake(loose);
+		Watch.Add("Freezer crates", () => crates[0].isKinematic ? "at rest" : crates[0].position.y > At(13f).y ? "afloat, rising" : "afloat");
+
 		GameObject intact = WorldObjects.Make("FreezerDoor", null, At(15f), typeof(MeshRenderer));
 		Wake(intact);
 		GameObject broken = WorldObjects.Make("FreezerDoorBroken", null, At(15f), typeof(MeshRenderer), typeof(GameObjectSwapEvent));
@@ -431,7 +449,7 @@ public static class StoryEvents
 		Wake(broken);
 		Watch.Add("Freezer door", () => broken.activeSelf ? "broken" : intact.activeSelf ? "intact" : "none");
 		foreach (string k in new[] { reached, inside, hum, body, timer, "freezer_hold_started", "freezer_hold_completed", "remarked_on_storage_cold",
-			"noticed_work_terminal" })
+			"noticed_work_terminal", "freezer_crate_loose", "freezer_crates_afloat" })
 			Key(k);
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
 		Watch.Add("Player UI", () => (bool)CreatureObjects.Own(WorldObjects.PlayerPart<PlayerManager>(), "playerUIEnabled") ? "enabled" : "locked");
@@ -444,23 +462,6 @@ public static class StoryEvents
 	static Vector3 At(float distance)
 	{
 		return LevelScenes.NearSpawn(Freezer, 90f, distance);
-	}
-
-	// The critters of the main cave: once one is caught up (its body no longer held by its agent) the cave marks
-	// it, and once both are knocked loose the hunt is marked over.
-	static void BuildCritterWatch()
-	{
-		Rigidbody first = GameObject.Find("Critter1").GetComponent<Rigidbody>(), second = GameObject.Find("Critter2").GetComponent<Rigidbody>();
-		GameObject caught = WorldObjects.Make("RigidbodiesPDKTriggerCritters", null, first.position, typeof(RigidbodiesPDKTrigger));
-		caught.GetComponent<RigidbodiesPDKTrigger>().Rigidbodies = new[] { first };
-		caught.GetComponent<RigidbodiesPDKTrigger>().PlayerDataKeyName = "caught_cave_critter";
-		Wake(caught);
-		GameObject both = WorldObjects.Make("PlayerMonitorObjectEventCritters", null, first.position, typeof(PlayerMonitorObjectEvent));
-		both.GetComponent<PlayerMonitorObjectEvent>().WatchForNonKinematicRigidbodies = new[] { first, second };
-		both.GetComponent<PlayerMonitorObjectEvent>().PlayerDataKeyName = "knocked_loose_cave_critters";
-		Wake(both);
-		Key("caught_cave_critter");
-		Key("knocked_loose_cave_critters");
 	}
 
 	// The laboratory: behind the spawn point a terminal whose entries set off its events (a transmission that the
