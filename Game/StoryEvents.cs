@@ -68,8 +68,31 @@ public static class StoryEvents
 		arrival.PlayerVocal = PlayerVocalAudioType.Phrase_ICanDoThis;
 		Scenes.Wake(sp);
 		Watch.Add("Eyelids", () => top.localPosition.y < -275f ? "shut" : "open");
+		BuildBatteryShelf();
 		Watch.Add("Dizzy", () => WorldObjects.PlayerPart<PlayerImageEffects>().IsEnablingDizzyEffect().ToString());
 		WatchHelmet();
+	}
+
+	// The shelf the main quarters' battery lies on: a hint icon floats over the battery until it is taken, and the
+	// shelf marks itself emptied (Sebastian remarks on it).
+	static void BuildBatteryShelf()
+	{
+		GameObject battery = GameObject.Find("BatteryCell");
+		battery.AddComponent<FloatingIcon>().StopOnPDK = "took_main_quarters_battery";
+		GameObject shelf = Zone("MonitorObjectsZoneBatteryShelf", battery.transform.position, 1f, typeof(MonitorObjectsZone));
+		MonitorObjectsZone moz = shelf.GetComponent<MonitorObjectsZone>();
+		moz.ObjectNames = new[] { "BatteryCell" };
+		moz.SetPDKOnEmpty = "took_main_quarters_battery";
+		moz.OnEmptyVocalAudio = PlayerVocalAudioType.Phrase_ICanDoThis;
+		Wake(shelf);
+		Key("took_main_quarters_battery");
+		Watch.Add("Hint icon", () =>
+		{
+			foreach (ObjectIcon icon in (ObjectIcon[])CreatureObjects.Own(WorldObjects.PlayerPart<PlayerManager>(), "floatingIcons"))
+				if (icon != null && icon.InUse())
+					return "over " + icon.GetKeyOption().GetTransform().name;
+			return "none";
+		});
 	}
 
 	// A wall monitor: its screen shows what its display type writes.
@@ -85,11 +108,10 @@ public static class StoryEvents
 		return m;
 	}
 
-	// MQ's orientation to the player's right: a zone where MQ asks him to jump, one further on where it asks him
+	// MQ's orientation along a row to the player's right: a zone where MQ asks him to jump, one further on where it asks him
 	// to crouch (its floor lights go out and the speaker chimes as each is done), round both the orientation
 	// zone that praises him once both are done; on the way in MQ speaks of the monitors, a helmet tip on
-	// crouching, and past them a prompt that holds him until he presses Interact; the zone where MQ's remark on
-	// its purpose is re-armed once told.
+	// crouching, a prompt that holds him until he presses Interact, and the mark that he has entered it.
 	static void BuildOrientation()
 	{
 		InteractiveRobot mq = WorldObjects.Find<InteractiveRobot>("InteractiveRobotMainQuarters");
@@ -118,7 +140,7 @@ public static class StoryEvents
 		voice.GetComponent<AIVoiceTrigger>().OnTriggerAddPlayerDataKey = "heard_mq_on_monitors";
 		Wake(voice);
 		Key("heard_mq_on_monitors");
-		GameObject tip = Zone("HelmetInstructionTipZoneCrouch", LevelScenes.NearSpawn(Quarters, Row, 13f), 2f, typeof(HelmetInstructionTipZone));
+		GameObject tip = Zone("HelmetInstructionTipZoneCrouch", LevelScenes.NearSpawn(Quarters, Row, 13f), 4f, typeof(HelmetInstructionTipZone));
 		tip.GetComponent<HelmetInstructionTipZone>().OnlyOncePDKName = "tip_crouch_main_quarters";
 		Wake(tip);
 		GameObject prompt = Zone("InputEventTriggerInteract", LevelScenes.NearSpawn(Quarters, Row, 3.5f), 2f, typeof(AudioSource),
@@ -128,9 +150,11 @@ public static class StoryEvents
 		iet.HoldInstruction = "to use what is before you";
 		iet.PrerequisitePDK = "did_game_intro";
 		Wake(prompt);
-		GameObject rearm = Zone("AIPlayerDataKeyTriggerPurpose", LevelScenes.NearSpawn(Quarters, -90f, 9f), 2f, typeof(AIPlayerDataKeyTrigger));
-		rearm.GetComponent<AIPlayerDataKeyTrigger>().PlayerDataKey = "talked_to_mq_in_main_quarters";
-		Wake(rearm);
+		GameObject entered = Zone("AIPlayerDataKeyTriggerOrientation", LevelScenes.NearSpawn(Quarters, Row, 6f), 2f, typeof(AIPlayerDataKeyTrigger));
+		entered.GetComponent<AIPlayerDataKeyTrigger>().PlayerDataKey = "entered_mq_orientation";
+		entered.GetComponent<AIPlayerDataKeyTrigger>().Remove = false;
+		Wake(entered);
+		Key("entered_mq_orientation");
 	}
 
 	// A zone NAME of MQ's orientation DISTANCE along its row: MQ asks for the move (the input ACTION, which the
@@ -469,7 +493,10 @@ public static class StoryEvents
 	// memory, and the shelf's jars that the earthquake trigger's tremor throws down.
 	static void BuildLab()
 	{
-		WorldObjects.BuildTerminal("EventTerminal1", "Event Terminal", LevelScenes.NearSpawn(Lab, 180f, 1.5f)).transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+		GameObject terminal = WorldObjects.BuildTerminal("EventTerminal1", "Event Terminal", LevelScenes.NearSpawn(Lab, 180f, 1.5f));
+		terminal.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+		TMP_Text screen = terminal.GetComponent<ComputerInterface>().ScreenText;
+		Watch.Add("[EventTerminal1]", () => screen.enabled ? WorldObjects.Plain(screen.text) : "");
 		GameObject tracking = WorldObjects.Make("InterfaceEventTrackingTransmission", null, LevelScenes.NearSpawn(Lab, 180f, 3f), typeof(InterfaceEventTracking));
 		InterfaceEventTracking iet = tracking.GetComponent<InterfaceEventTracking>();
 		iet.EventTrackingName = "en121_transmission";
