@@ -198,7 +198,7 @@ public class Watch : MonoBehaviour
 			return;
 		last = now;
 		if (!Screen)
-			Debug.Log(Time.frameCount + " " + Label + ": " + now);
+			Debug.Log(Label + ": " + now);
 		else if (!string.IsNullOrEmpty(now))
 			Debug.Log("[" + Label + "] " + WorldObjects.Plain(now));
 	}
