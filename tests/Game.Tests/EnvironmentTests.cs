@@ -16,7 +16,7 @@ public class EnvironmentTests
 	static GameDataManager Data { get { return GameDataManager.GetInstance(); } }
 
 	// The player stepping into the trigger WHAT (standing where it stands, on his feet): the engine tells it.
-	static void PlayerEnters(GameObject what)
+	public static void PlayerEnters(GameObject what)
 	{
 		Vector3 at = what.transform.position;
 		Player.transform.position = new Vector3(at.x, Player.transform.position.y, at.z);
