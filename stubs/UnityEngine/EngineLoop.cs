@@ -1,4 +1,5 @@
-// Stand-in for Unity's player loop (stand-in-only host API): Step runs one frame (its physics step is Simulation.Step: gravity, collisions and triggers), Run runs frames until Application.Quit, Reset clears the engine.
+// Stand-in for Unity's player loop (stand-in-only host API): Step runs one frame (its physics step is Simulation.Step: gravity, collisions and triggers; after LateUpdate,
+// ParticleCollisions.Step and Visibility.Step send the particle collision and visibility messages), Run runs frames until Application.Quit, Reset clears the engine.
 using System;
 using UnityEngine.SceneManagement;
 
@@ -11,7 +12,7 @@ namespace UnityEngine
         /// True while Step is running a frame.
         internal static bool InFrame { get; private set; }
 
-        /// Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, end-of-frame coroutines, then destroys and scene loads.
+        /// Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, particle collisions and visibility, end-of-frame coroutines, then destroys and scene loads.
         public static void Step()
         {
             if (InFrame) return;
@@ -50,6 +51,8 @@ namespace UnityEngine
                 EngineCore.RunPhase(EngineCore.Phase.Update);
                 Coroutines.RunUpdatePass();
                 EngineCore.RunPhase(EngineCore.Phase.LateUpdate);
+                ParticleCollisions.Step();
+                Visibility.Step();
                 Coroutines.RunEndOfFramePass();
                 EngineCore.ProcessDestroys();
                 // What a new scene's Awake destroys goes at the end of its first frame, after the Starts, as in Unity.
@@ -93,6 +96,7 @@ namespace UnityEngine
             Random.InitState(0);
             Physics.gravity = new Vector3(0f, -9.81f, 0f);
             Simulation.Reset();
+            Visibility.Reset();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.ParticleSystem, its modules, MinMaxCurve/MinMaxGradient, ParticleSystemRenderer and ParticleCollisionEvent: settings are held (modules are handles onto the system, as in Unity); Play/Stop/Pause/Emit keep state; emitted particles stay where emitted and die when their lifetime is over.
+// Stand-in for Unity's UnityEngine.ParticleSystem, its modules, MinMaxCurve/MinMaxGradient, ParticleSystemRenderer and ParticleCollisionEvent: settings are held (modules are handles onto the system, as in Unity); Play/Stop/Pause/Emit keep state; emitted particles stay where emitted and die when their lifetime is over; with its collision module's messages on, an emitting system tells what its emission reaches (ParticleCollisions.cs).
 using System;
 using System.Collections.Generic;
 
@@ -78,6 +78,15 @@ namespace UnityEngine
             public bool enabled { get { return m_PS.m_ForceEnabled; } set { m_PS.m_ForceEnabled = value; } }
         }
 
+        public struct CollisionModule
+        {
+            readonly ParticleSystem m_PS;
+            internal CollisionModule(ParticleSystem ps) { m_PS = ps; }
+
+            public bool enabled { get { return m_PS.m_CollisionEnabled; } set { m_PS.m_CollisionEnabled = value; } }
+            public bool sendCollisionMessages { get { return m_PS.m_SendCollisionMessages; } set { m_PS.m_SendCollisionMessages = value; } }
+        }
+
         // ---- settings (value fields, so a copy of the component carries its own) ----
         float m_Duration = 5f;
         bool m_Loop = true;
@@ -91,6 +100,8 @@ namespace UnityEngine
         MinMaxCurve m_RateOverTime = 10f;
         MinMaxCurve m_VelX = 0f;
         bool m_ForceEnabled;
+        internal bool m_CollisionEnabled;
+        internal bool m_SendCollisionMessages;
 
         // ---- state ----
         bool m_Playing;
@@ -104,6 +115,7 @@ namespace UnityEngine
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public VelocityOverLifetimeModule velocityOverLifetime { get { return new VelocityOverLifetimeModule(this); } }
         public ForceOverLifetimeModule forceOverLifetime { get { return new ForceOverLifetimeModule(this); } }
+        public CollisionModule collision { get { return new CollisionModule(this); } }
 
         // ---- the older direct settings ----
         public bool enableEmission { get { return m_EmissionEnabled; } set { m_EmissionEnabled = value; } }
@@ -239,7 +251,7 @@ namespace UnityEngine
     {
     }
 
-    // Particles collide with nothing here; the type is kept for the buffers scripts allocate.
+    // Collision messages carry no events here; the type is kept for the buffers scripts allocate.
     public struct ParticleCollisionEvent
     {
     }
