@@ -79,8 +79,11 @@ public static partial class CreatureObjects
 		Watch.Add("nxt3explosive1", () => (bool)Own(charge, "exploded") ? "gone off" : !charge.IsPlayerActivated() ? "safe" :
 			(bool)Own(charge, "isWaitingToExplode") ? "armed, its fuse running" : "armed");
 		Watch.Add("Player's head and torso", HeadAndTorso);
-		GameObject root = Scenes.Make("Fire1", null, typeof(AudioSource), typeof(Cullee));
+		GameObject root = Scenes.Make("Fire1", null, typeof(AudioSource), typeof(Cullee), typeof(BoxCollider));
 		root.transform.position = NearSpawnXZ("Storage1", 0f, 8f);
+		// What burns: a heap on the floor, which a spray reaches (particles pass through the flames' trigger).
+		root.GetComponent<BoxCollider>().size = Vector3.one;
+		root.GetComponent<BoxCollider>().center = new Vector3(0f, -0.5f, 0f);
 		GameObject core = Scenes.Make("Core", root.transform, typeof(ParticleSystem), typeof(BoxCollider), typeof(TriggerDamageZone));
 		core.GetComponent<BoxCollider>().isTrigger = true;
 		core.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
@@ -322,6 +325,8 @@ public static partial class CreatureObjects
 		c.navAgentTransform = go.transform;
 		// It patrols only while the player is within 60 units; farther off it waits.
 		c.IdlePatrolDistance = 60f;
+		// A culled object, as the game's creatures are: a spray reaches its health through it.
+		go.AddComponent<Cullee>();
 		Wire(go);
 		// What a critter may have but this one has not: a corpse, a dead mesh to swap in, test cubes.
 		c.DeadGO = null;

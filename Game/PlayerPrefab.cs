@@ -35,7 +35,15 @@ public static class PlayerPrefab
 		Item("FireExtinguisher1", typeof(PowerConsumer), typeof(ItemShooter)).Parts = go =>
 		{
 			go.GetComponent<PowerConsumer>().TypeOfAmmo = AmmoType.Chemicals;
-			Node(go.transform, "Particle System", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+			// Its cold spray, 10 units long and a unit wide, tells what it reaches: a fire it puts out, a creature it hurts.
+			ParticleSystem spray = Node(go.transform, "Particle System", typeof(ParticleSystem), typeof(ParticleSystemRenderer),
+				typeof(ParticleSystemHealthDamage)).GetComponent<ParticleSystem>();
+			spray.startSpeed = 10f;
+			spray.startLifetime = 1f;
+			ParticleSystem.CollisionModule collision = spray.collision;
+			collision.enabled = true;
+			collision.sendCollisionMessages = true;
+			spray.GetComponent<ParticleSystemHealthDamage>().DamageType = HealthDamageType.Cold;
 		};
 		Item("AmmoChemicals1", typeof(Ammo)).Ammo = AmmoType.Chemicals;
 		Item("AmmoChemicals2", typeof(Ammo)).Ammo = AmmoType.Chemicals;
@@ -85,14 +93,18 @@ public static class PlayerPrefab
 			return string.Format("bobbed left {0:0.00}, right {1:0.00}, down {2:0.00}", Mathf.Abs(low.x), high.x, Mathf.Abs(low.y));
 		});
 		for (int i = 0; i < names.Length; i++)
-		{
-			ItemPrefab item = items.Find(p => p.Name == names[i]);
-			GameObject go = MakeItem(item);
-			go.transform.position = LevelScenes.NearSpawn(level, ItemDegrees[i], 3f);
-			go.GetComponent<GameDataSerializable>().GUID = level.ToLower() + "-" + item.Name.ToLower();
-			go.SetActive(true);
-			LevelScenes.Stand(go);
-		}
+			PlaceItem(level, names[i], LevelScenes.NearSpawn(level, ItemDegrees[i], 3f));
+	}
+
+	// The item NAME of LEVEL at AT on a stand, with its own GUID.
+	public static GameObject PlaceItem(string level, string name, Vector3 at)
+	{
+		GameObject go = MakeItem(items.Find(p => p.Name == name));
+		go.transform.position = at;
+		go.GetComponent<GameDataSerializable>().GUID = level.ToLower() + "-" + name.ToLower();
+		go.SetActive(true);
+		LevelScenes.Stand(go);
+		return go;
 	}
 
 	// The helmet in the main quarters: 2 units from the spawn point, HelmetDegrees clockwise from straight ahead, at eye height

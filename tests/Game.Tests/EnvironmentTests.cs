@@ -178,17 +178,6 @@ public class EnvironmentTests
 		Assert.False(fog.GetComponent<DynamicFogAndMist.DynamicFog>().enabled);
 	}
 
-	// The spray of a tool reaching WHAT: the spray's particles hurt (or, for a fire, cool or light) it.
-	static GameObject Spray(HealthDamageType type)
-	{
-		GameObject spray = new GameObject(type + "Spray");
-		spray.SetActive(false);
-		spray.AddComponent<ParticleSystem>();
-		spray.AddComponent<ParticleSystemHealthDamage>().DamageType = type;
-		spray.SetActive(true);
-		return spray;
-	}
-
 	[Fact]
 	public void FireBurnsThePlayerTillTheExtinguishersSprayPutsItOutForGood()
 	{
@@ -208,9 +197,12 @@ public class EnvironmentTests
 		Assert.True(Player.GetPlayerAttributes().GetHealth() < health);
 		PlayerLeaves("Storage1");
 
-		// The cold spray reaches it: the light and the flames' harm go at once, the roar fades over 2 s.
-		Spray(HealthDamageType.Cold).GetComponent<ParticleSystemHealthDamage>().OnParticleCollision(fire);
-		GameRun.Frames(2);
+		// He takes the extinguisher and, 5 units before the fire, sprays it: the light and the flames' harm go at once, the
+		// roar fades over 2 s.
+		EngineObjectsTests.HoldExtinguisher();
+		Player.transform.position = fire.transform.position + new Vector3(0f, 0f, -5f);
+		PlayerTests.Face(0f);
+		EngineObjectsTests.Spray(4);
 		Assert.False(light.enabled);
 		Assert.False(flames.enabled);
 		Assert.True(sound.volume > 0.9f);
