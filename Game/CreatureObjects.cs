@@ -293,13 +293,16 @@ public static partial class CreatureObjects
 		return go.transform;
 	}
 
-	// An enemy critter on the navigation mesh: body, health, agent and the child points its script looks up.
+	// An enemy critter on the navigation mesh: its agent, which moves on the mesh, and as the agent's child half a unit
+	// above it the body (health, the script and the child points it looks up), which leaps off it and lands back on it.
 	public static EnemyCritterOnNavMesh Critter(string name, Transform parent, Vector3 position)
 	{
-		GameObject go = Scenes.Make(name, parent, typeof(Rigidbody), typeof(BoxCollider), typeof(Animator), typeof(NavMeshAgent),
+		GameObject agent = Scenes.Make(name + "Agent", parent, typeof(NavMeshAgent));
+		agent.transform.position = position + Vector3.down * 0.5f;
+		GameObject go = Scenes.Make(name, agent.transform, typeof(Rigidbody), typeof(BoxCollider), typeof(Animator),
 			typeof(GameDataSerializable), typeof(Health), typeof(EnemyCritterOnNavMesh));
 		go.tag = "EnemyCritter";
-		go.transform.position = position;
+		go.transform.localPosition = Vector3.up * 0.5f;
 		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
 		foreach (string child in new[] { "LowestPoint", "HighestPoint", "Armature", "TerrainRaycasterLF", "TerrainRaycasterRF",
 			"TerrainRaycasterRB", "TerrainRaycasterLB" })
@@ -316,10 +319,10 @@ public static partial class CreatureObjects
 		go.transform.Find("TerrainRaycasterRB").localPosition = new Vector3(1.25f, -0.5f, -1.25f);
 		go.transform.Find("TerrainRaycasterLB").localPosition = new Vector3(-1.25f, -0.5f, -1.25f);
 		EnemyCritterOnNavMesh c = go.GetComponent<EnemyCritterOnNavMesh>();
-		c.navAgent = go.GetComponent<NavMeshAgent>();
-		// Its agent holds it a unit above the ground, where it is placed.
-		c.navAgent.baseOffset = 1f;
-		c.navAgentTransform = go.transform;
+		c.navAgent = agent.GetComponent<NavMeshAgent>();
+		// Its agent stands half a unit above the ground, the body at POSITION.
+		c.navAgent.baseOffset = 0.5f;
+		c.navAgentTransform = agent.transform;
 		// It patrols only while the player is within 60 units; farther off it waits.
 		c.IdlePatrolDistance = 60f;
 		Wire(go);
@@ -328,6 +331,7 @@ public static partial class CreatureObjects
 		c.DeadMeshTransform = null;
 		c.TestPositionCube = c.TestPositionCubeRed = null;
 		go.SetActive(true);
+		agent.SetActive(true);
 		return c;
 	}
 

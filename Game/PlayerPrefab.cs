@@ -316,6 +316,8 @@ public static class PlayerPrefab
 			typeof(DepthOfFieldDeprecated), typeof(GlitchEffect), typeof(UnityEngine.AzureSky.AzureSkyFogScattering),
 			typeof(DynamicFogAndMist.DynamicFog), typeof(VolumetricFogAndMist.VolumetricFog), typeof(Smaa.SMAA), typeof(HBAO));
 		camera.tag = "MainCamera";
+		// The head's collider (PlayerManager turns it off at a terminal) is a trigger: the body alone stands him on the ground.
+		camera.GetComponent<SphereCollider>().isTrigger = true;
 		// The menus on the menu camera.
 		string menu = "Neck/PlayerCamera/MenuUICamera";
 		Node(r, menu, typeof(Camera), typeof(Fisheye), typeof(Bloom), typeof(VignetteAndChromaticAberration), typeof(DeluxeTonemapper),

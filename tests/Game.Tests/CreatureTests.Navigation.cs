@@ -40,6 +40,16 @@ public partial class CreatureTests
 		Assert.True(Vector3.Distance(home, Player.transform.position) > 20f);
 		Assert.True(bitten() > 0f);
 		Assert.True(body.GetHealth() < before);
+
+		// It lands back on its agent, which has come up to him: it stays by him, its body half a unit above the agent.
+		float farthest = 0f;
+		GameRun.Until(() =>
+		{
+			farthest = Mathf.Max(farthest, Apart(critter, Player));
+			return false;
+		}, 90);
+		Assert.True(farthest < 8f);
+		Assert.Equal(0.5f, critter.transform.position.y - critter.navAgent.transform.position.y, 2);
 	}
 
 	[Fact]

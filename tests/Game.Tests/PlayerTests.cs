@@ -127,6 +127,30 @@ public class PlayerTests
 		Assert.Equal(standing, body.height, 2);
 	}
 
+	// Crouch held lowers him to 1.5 and, held on, lays him prone at 1.4 (his head does not push him up off the ground);
+	// Jump stands him up.
+	[Fact]
+	public void HeldCrouchLaysHimProneAndJumpStandsHimUp()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(120);
+		PhysicsFPSWalker walker = Player.GetPhysicsFPSWalker();
+		Transform player = Player.GetTransform();
+		InputFeed.Add(Time.frameCount + 1, "Crouch", 1f);
+		GameRun.Until(walker.IsCrouching, 300);
+		Assert.Equal(1.5f, player.position.y, 1);
+		GameRun.Until(walker.IsProne, 300);
+		InputFeed.Add(Time.frameCount + 1, "Crouch", 0f);
+		GameRun.Frames(30);
+		Assert.Equal(1.4f, player.position.y, 1);
+
+		GameRun.Press("Jump");
+		GameRun.Until(() => !walker.IsProne(), 450);
+		GameRun.Frames(30);
+		Assert.False(walker.IsCrouching());
+		Assert.Equal(2f, player.position.y, 1);
+	}
+
 	// Dropped, the item he held is tossed ahead, falls to the ground and comes to rest there; looking down at it,
 	// he takes it again.
 	[Fact]

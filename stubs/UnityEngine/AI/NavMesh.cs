@@ -142,9 +142,10 @@ namespace UnityEngine.AI
             velocity = Vector3.zero;
         }
 
+        // Stands the agent at NEWPOSITION on the mesh: its transform its baseOffset above.
         public bool Warp(Vector3 newPosition)
         {
-            transform.position = newPosition;
+            transform.position = newPosition + Vector3.up * baseOffset;
             ResetPath();
             return true;
         }
