@@ -121,6 +121,16 @@ public static class SequenceScenes
 		return floor;
 	}
 
+	// A VR game's stage, its floor the field: a throw at full power carries the ball up to about 480 units, so the field
+	// reaches 500 units every way from the spawn point, and every throw lands on it.
+	static GameObject Field(string scene)
+	{
+		GameObject floor = Stage(scene, Vector3.zero);
+		floor.transform.position = new Vector3(0f, -1.5f, 0f);
+		floor.GetComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
+		return floor;
+	}
+
 	// The credits: a tunnel, the music playlist and the credits fading one after another.
 	static void BuildCredits()
 	{
@@ -203,7 +213,7 @@ public static class SequenceScenes
 	static void BuildFootball()
 	{
 		// The field is the floor: the ball landing on it is an incomplete pass.
-		Transform field = Stage("VR1", Vector3.zero).transform;
+		Transform field = Field("VR1").transform;
 		field.name = "Field";
 		Collider wall = Scenes.Wake(CreatureObjects.Wire(WorldObjects.Make("PlayerWall", null, new Vector3(0f, 1f, 2f), typeof(BoxCollider)))).GetComponent<Collider>();
 		Transform endZone = WorldObjects.Make("EndZone", null, new Vector3(0f, 0f, 100f)).transform;
@@ -295,7 +305,7 @@ public static class SequenceScenes
 	// Nines: nine flag poles, each with its score sign, and the ball on its stand.
 	static void BuildNines()
 	{
-		Stage("VR2", Vector3.zero);
+		Field("VR2");
 		Transform spawn = WorldObjects.Make("NinesBallSpawn", null, new Vector3(0f, 0f, 2f)).transform;
 		GameObject ball = Ball("NinesBall", spawn.position, typeof(NinesBall));
 		GameObject managerGo = WorldObjects.Make("NinesGameManager", null, Vector3.zero, typeof(NinesGameManager));

@@ -105,14 +105,35 @@ public class SequenceTests
 		Assert.Contains("1 INTs", game.ScoreText.text);
 		Assert.Contains("1 of 2 COMPs", game.ScoreText.text);
 
+		// One thrown straight ahead at full power flies far downfield and lands on the field: an incomplete pass, and
+		// the ball comes back to its spawn.
+		PickUp(ball);
+		Vector3 spawn = Find<VR_QBBall>("Football").BallSpawn.position;
+		float farthest = 0f;
+		PlayerTests.Hold("Fire", 1f, 150);
+		GameRun.Until(() =>
+		{
+			farthest = Mathf.Max(farthest, ball.transform.position.z);
+			return ball.transform.position == spawn;
+		}, 600);
+		Assert.True(farthest > 200f);
+		GameRun.Frames(60);
+		Assert.Contains("1 of 3 COMPs", game.ScoreText.text);
+
 		// Time runs out: the whistle, the final score, and the performance kept as the best.
 		GameRun.Until(() => !game.IsPlaying(), 7200);
 		GameRun.Frames(120);
 		Assert.Contains("Press [<color=orange>Tab</color>] to play again", game.ScoreText.text);
-		Assert.Equal(2, Data.GetPlayerData("vr1_hs_attempts", 0));
+		Assert.Equal(3, Data.GetPlayerData("vr1_hs_attempts", 0));
 		Assert.Equal(1, Data.GetPlayerData("vr1_hs_catches", 0));
 		Assert.Equal(1, Data.GetPlayerData("vr1_hs_interceptions", 0));
 		Assert.StartsWith("Best Performance:", game.HighScoreText.text);
+
+		// Tab plays again: the clock starts anew, and he takes the ball again.
+		GameRun.Press("Menu");
+		GameRun.Until(() => game.ScoreText.text.StartsWith("02:00"), 300);
+		Assert.True(game.IsPlaying());
+		PickUp(ball);
 	}
 
 	[Fact]
@@ -156,6 +177,26 @@ public class SequenceTests
 		GameRun.Until(() => nines.ScoreText.text.Contains("1 of 9 throws completed"), 300);
 		Assert.Contains("1 of 9 throws completed", nines.ScoreText.text);
 		Assert.NotEqual("", nines.Flags[1].GetComponentInChildren<UnityEngine.UI.Text>().text);
+	}
+
+	// Thrown straight ahead, the ball flies far beyond the poles, lands on the field and is scored by its nearest pole.
+	[Fact]
+	public void NinesThrowStraightAheadLandsOnTheFieldAndIsScored()
+	{
+		GameRun.Begin("VR2");
+		NinesGameManager nines = Find<NinesGameManager>("NinesGameManager");
+		GameObject ball = GameObject.Find("NinesBall");
+		GameRun.Frames(99);
+		PickUp(ball);
+		Throw();
+		float farthest = 0f;
+		GameRun.Until(() =>
+		{
+			farthest = Mathf.Max(farthest, ball.transform.position.z);
+			return nines.ScoreText.text.Contains("1 of 9 throws completed");
+		}, 600);
+		Assert.True(farthest > 200f);
+		Assert.Contains("1 of 9 throws completed", nines.ScoreText.text);
 	}
 
 	// The thrown ball comes down and rolls to a stop at WHERE, on the ground below its stand.
