@@ -522,6 +522,7 @@ public class GameDataManager : MonoBehaviour
 		{
 			SetPlayerData("saved_position", player.transform.position);
 			SetPlayerData("saved_rotation", player.transform.eulerAngles);
+			SetPlayerData("saved_helmet_state", player.GetComponent<PlayerManager>().GetPlayerHelmet().GetHelmetState());
 		}
 		SetPlayerData("total_play_time", GetPlayerData("total_play_time", 0f) + (Time.time - playTimeMark));
 		playTimeMark = Time.time;

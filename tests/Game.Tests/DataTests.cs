@@ -56,7 +56,14 @@ public class DataTests
 	[Fact]
 	public void ASaveMadeAtTheConsoleIsContinuedFromTheMainMenuOfALaterRun()
 	{
-		string dir = BeginAt(new Vector3(0f, 0f, -1.5f));
+		// He puts on the helmet and opens it, then goes to the console.
+		string dir = GameRun.Begin("Hibernation");
+		GameRun.Frames(60);
+		PlayerHelmet helmet = PlayerTests.PutOnHelmet();
+		Assert.True(MenuTests.Until(helmet.IsClosed, 120));
+		GameRun.Press("SlotUp");
+		Assert.True(MenuTests.Until(helmet.IsOpen, 60));
+		WalkTo(new Vector3(0f, 0f, -1.5f));
 		string code = Data.GetPlayerData("main_quarters_reboot_code", string.Empty);
 		Assert.Equal(8, code.Length);
 		UseConsole(0);
@@ -74,6 +81,8 @@ public class DataTests
 		Assert.True(MenuTests.Until(() => MenuTests.Player != null && Player.position == saved, 60));
 		Assert.Equal(code, Data.GetPlayerData("main_quarters_reboot_code", string.Empty));
 		Assert.True(Data.HasPlayerDataValue("loaded_save_from_main_menu"));
+		// The helmet comes back open, as it was saved.
+		Assert.True(MenuTests.Until(() => MenuTests.Player.GetComponent<PlayerManager>().GetPlayerHelmet().IsOpen(), 120));
 	}
 
 	// After a load from the console, one Interact at it only opens it (the camera goes to its screen) and saves nothing.

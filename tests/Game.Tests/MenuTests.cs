@@ -49,10 +49,12 @@ public class MenuTests
 		return cond();
 	}
 
-	// A later run of the game on the save folder DIR (what was kept in files is all that is left).
+	// A later run of the game on the save folder DIR (what was kept in files is all that is left, and the game's
+	// once-a-run flag for loading the saved inventory is down again).
 	public static void Again(string dir, string scene)
 	{
 		EngineLoop.Reset();
+		GameDataManager.LoadedPlayerInventoryItems = false;
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
 		Program.Start(scene, null);
 	}

@@ -198,13 +198,9 @@ public class PlayerTests
 		Assert.False(walker.IsClimbingLadder());
 	}
 
-	// The helmet in the main quarters: taken, it is put on and closes; SlotUp opens and closes it, and worn it
-	// draws on its power.
-	[Fact]
-	public void TheHelmetTakenIsWornAndOpensAndClosesOnSlotUp()
+	// The helmet in the main quarters (the player at its spawn point), taken and put on.
+	public static PlayerHelmet PutOnHelmet()
 	{
-		GameRun.Begin(WorldObjects.Level);
-		GameRun.Frames(60);
 		Face(PlayerPrefab.HelmetDegrees);
 		Assert.Equal("OldLabSuit1", Player.GetDisplayKeyOption().GetTransform().name);
 		GameRun.Press("Interact");
@@ -213,6 +209,17 @@ public class PlayerTests
 		GameRun.Frames(90);
 		PlayerHelmet helmet = Player.GetPlayerHelmet();
 		Assert.True(helmet.HasHelmet());
+		return helmet;
+	}
+
+	// The helmet in the main quarters: taken, it is put on and closes; SlotUp opens and closes it, and worn it
+	// draws on its power.
+	[Fact]
+	public void TheHelmetTakenIsWornAndOpensAndClosesOnSlotUp()
+	{
+		GameRun.Begin(WorldObjects.Level);
+		GameRun.Frames(60);
+		PlayerHelmet helmet = PutOnHelmet();
 		// It swings for three quarters of its sound (a second).
 		Assert.True(MenuTests.Until(helmet.IsClosed, 120));
 		GameRun.Press("SlotUp");
