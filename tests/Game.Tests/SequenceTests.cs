@@ -177,26 +177,20 @@ public class SequenceTests
 		GameRun.Until(() => nines.ScoreText.text.Contains("1 of 9 throws completed"), 300);
 		Assert.Contains("1 of 9 throws completed", nines.ScoreText.text);
 		Assert.NotEqual("", nines.Flags[1].GetComponentInChildren<UnityEngine.UI.Text>().text);
-	}
 
-	// Thrown straight ahead, the ball flies far beyond the poles, lands on the field and is scored by its nearest pole.
-	[Fact]
-	public void NinesThrowStraightAheadLandsOnTheFieldAndIsScored()
-	{
-		GameRun.Begin("VR2");
-		NinesGameManager nines = Find<NinesGameManager>("NinesGameManager");
-		GameObject ball = GameObject.Find("NinesBall");
-		GameRun.Frames(99);
+		// Back at its stand, the ball is taken again and thrown straight ahead: it flies far beyond the poles, lands on
+		// the field, and is scored too.
+		PlayerTests.Hold("LookVertical", 3f, 85);
 		PickUp(ball);
 		Throw();
 		float farthest = 0f;
 		GameRun.Until(() =>
 		{
 			farthest = Mathf.Max(farthest, ball.transform.position.z);
-			return nines.ScoreText.text.Contains("1 of 9 throws completed");
+			return nines.ScoreText.text.Contains("2 of 9 throws completed");
 		}, 600);
 		Assert.True(farthest > 200f);
-		Assert.Contains("1 of 9 throws completed", nines.ScoreText.text);
+		Assert.Contains("2 of 9 throws completed", nines.ScoreText.text);
 	}
 
 	// The thrown ball comes down and rolls to a stop at WHERE, on the ground below its stand.
