@@ -2,7 +2,7 @@ using UnityEngine;
 
 // What the engine's two messages reach: in the storage, a fire extinguisher before the fire (its spray puts the
 // fire out) and a status display on the player's left whose readout runs only while he looks at it; in the cave,
-// a fire extinguisher on the critter's way, whose spray hurts it.
+// a fire extinguisher on the player's left where he stops short of the critter, whose spray hurts it.
 public static class EngineObjects
 {
 	public static void Register()
@@ -12,7 +12,7 @@ public static class EngineObjects
 			Extinguisher("Storage1", LevelScenes.NearSpawn("Storage1", 45f, 3f));
 			StatusDisplay("StatusDisplay1", LevelScenes.NearSpawn("Storage1", -90f, 4f));
 		});
-		Scenes.AddTo("CaveMain", () => Extinguisher("CaveMain", LevelScenes.SpawnPosition("CaveMain", "SpawnPointIntroduction") + new Vector3(-1.5f, 0f, 60f)));
+		Scenes.AddTo("CaveMain", () => Extinguisher("CaveMain", LevelScenes.SpawnPosition("CaveMain", "SpawnPointIntroduction") + new Vector3(-2f, 0f, 57.5f)));
 	}
 
 	// The extinguisher on a stand, and whether it sprays.

@@ -35,7 +35,8 @@ public class EngineObjectsTests
 		GameRun.Begin("CaveMain");
 		GameRun.Frames(60);
 		EnemyCritterOnNavMesh critter = GameObject.Find("Critter1").GetComponent<EnemyCritterOnNavMesh>();
-		Player.transform.position = critter.transform.position + new Vector3(-1.5f, 0f, -25f);
+		Vector3 at = GameObject.Find("FireExtinguisher1").transform.position;
+		Player.transform.position = new Vector3(at.x + 2f, Player.transform.position.y, at.z);
 		HoldExtinguisher();
 
 		// Facing it 6 units off: the spray hurts it, and it breaks off its approach (its own reaction to the hit).
