@@ -303,14 +303,14 @@ public static class StoryEvents
 		WatchHelmet();
 	}
 
-	// Two damaged supply crates beside the storage's charge: once its blast has broken both, the storage is marked
+	// Two damaged supply crates behind the player in the storage: once the charge.s blast has broken both, the storage is marked
 	// cleared.
 	static void BuildCrates()
 	{
 		Health[] crates = new Health[2];
 		for (int i = 0; i < crates.Length; i++)
 		{
-			GameObject crate = WorldObjects.Make("SupplyCrate" + (i + 1), null, LevelScenes.NearSpawn("Storage1", i == 0 ? 40f : -40f, 3f),
+			GameObject crate = WorldObjects.Make("SupplyCrate" + (i + 1), null, LevelScenes.NearSpawn("Storage1", i == 0 ? 120f : -120f, 3f),
 				typeof(Rigidbody), typeof(GameDataSerializable), typeof(Health), typeof(Cullee));
 			WorldObjects.Box(crate, new Vector3(0.8f, 0.8f, 0.8f));
 			crate.GetComponent<Rigidbody>().isKinematic = true;

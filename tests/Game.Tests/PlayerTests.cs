@@ -127,6 +127,30 @@ public class PlayerTests
 		Assert.Equal(standing, body.height, 2);
 	}
 
+	// Crouch held lowers him to 1.5 and, held on, lays him prone at 1.4 (his head does not push him up off the ground);
+	// Jump stands him up.
+	[Fact]
+	public void HeldCrouchLaysHimProneAndJumpStandsHimUp()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(120);
+		PhysicsFPSWalker walker = Player.GetPhysicsFPSWalker();
+		Transform player = Player.GetTransform();
+		InputFeed.Add(Time.frameCount + 1, "Crouch", 1f);
+		GameRun.Until(walker.IsCrouching, 300);
+		Assert.Equal(1.5f, player.position.y, 1);
+		GameRun.Until(walker.IsProne, 300);
+		InputFeed.Add(Time.frameCount + 1, "Crouch", 0f);
+		GameRun.Frames(30);
+		Assert.Equal(1.4f, player.position.y, 1);
+
+		GameRun.Press("Jump");
+		GameRun.Until(() => !walker.IsProne(), 450);
+		GameRun.Frames(30);
+		Assert.False(walker.IsCrouching());
+		Assert.Equal(2f, player.position.y, 1);
+	}
+
 	// Dropped, the item he held is tossed ahead, falls to the ground and comes to rest there; looking down at it,
 	// he takes it again.
 	[Fact]
@@ -174,13 +198,9 @@ public class PlayerTests
 		Assert.False(walker.IsClimbingLadder());
 	}
 
-	// The helmet in the main quarters: taken, it is put on and closes; SlotUp opens and closes it, and worn it
-	// draws on its power.
-	[Fact]
-	public void TheHelmetTakenIsWornAndOpensAndClosesOnSlotUp()
+	// The helmet in the main quarters (the player at its spawn point), taken and put on.
+	public static PlayerHelmet PutOnHelmet()
 	{
-		GameRun.Begin(WorldObjects.Level);
-		GameRun.Frames(60);
 		Face(PlayerPrefab.HelmetDegrees);
 		Assert.Equal("OldLabSuit1", Player.GetDisplayKeyOption().GetTransform().name);
 		GameRun.Press("Interact");
@@ -189,6 +209,17 @@ public class PlayerTests
 		GameRun.Frames(90);
 		PlayerHelmet helmet = Player.GetPlayerHelmet();
 		Assert.True(helmet.HasHelmet());
+		return helmet;
+	}
+
+	// The helmet in the main quarters: taken, it is put on and closes; SlotUp opens and closes it, and worn it
+	// draws on its power.
+	[Fact]
+	public void TheHelmetTakenIsWornAndOpensAndClosesOnSlotUp()
+	{
+		GameRun.Begin(WorldObjects.Level);
+		GameRun.Frames(60);
+		PlayerHelmet helmet = PutOnHelmet();
 		// It swings for three quarters of its sound (a second).
 		Assert.True(MenuTests.Until(helmet.IsClosed, 120));
 		GameRun.Press("SlotUp");
