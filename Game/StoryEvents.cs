@@ -3,11 +3,11 @@ using TMPro;
 using UnityEngine;
 
 // What the start registers for the story's events: in the main quarters the new game's wake-up (the wall
-// monitors, the arrival at the spawn point), MQ's orientation talks, MQ's environment and head, a note and the
-// memory it brings back; at the landing site the remote MQ; in the bioreserve the venting malfunction and its
-// lever; in the first storage two crates the charge can break; in the second storage the freezer's chain of
-// events; in the main cave the critters' watches; in the laboratory a terminal's events, the transmission on the
-// HUD, a keepsake and the objects a tremor knocks down. Each sets or waits on the story keys its code names.
+// monitors, the arrival at the spawn point, the battery shelf), MQ's orientation talks, MQ's environment and head,
+// a note and the memory it brings back; at the landing site the remote MQ; in the bioreserve the venting
+// malfunction and its lever; in the first storage two crates the charge can break; in the second storage the
+// freezer's chain of events; in the laboratory a terminal's events, the transmission on the HUD, a keepsake and
+// the objects a tremor knocks down. Each sets or waits on the story keys its code names.
 public static class StoryEvents
 {
 	const string Quarters = "Hibernation";
@@ -303,8 +303,8 @@ public static class StoryEvents
 		WatchHelmet();
 	}
 
-	// Two damaged supply crates behind the player in the storage: once the charge.s blast has broken both, the storage is marked
-	// cleared.
+	// Two damaged supply crates behind the player in the storage: once the charge's blast has broken both, the
+	// storage is marked cleared.
 	static void BuildCrates()
 	{
 		Health[] crates = new Health[2];
