@@ -488,28 +488,27 @@ public static class StoryEvents
 		return LevelScenes.NearSpawn(Freezer, 90f, distance);
 	}
 
-	// The laboratory: behind the spawn point a terminal whose entries set off its events (a transmission that the
-	// Central AI announces and the helmet types out, a logged event), a keepsake on the right that brings back a
-	// memory, and the shelf's jars that the earthquake trigger's tremor throws down.
+	// The laboratory: half left of the spawn point a terminal whose entries set off its events (a transmission that
+	// the Central AI announces and the helmet types out, a logged event), a keepsake past it that brings back a
+	// memory, and the shelf's jar that the earthquake trigger's tremor throws down.
 	static void BuildLab()
 	{
-		GameObject terminal = WorldObjects.BuildTerminal("EventTerminal1", "Event Terminal", LevelScenes.NearSpawn(Lab, 180f, 1.5f));
-		terminal.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+		GameObject terminal = WorldObjects.BuildTerminal("EventTerminal1", "Event Terminal", LevelScenes.NearSpawn(Lab, -45f, 2f));
 		TMP_Text screen = terminal.GetComponent<ComputerInterface>().ScreenText;
 		Watch.Add("[EventTerminal1]", () => screen.enabled ? WorldObjects.Plain(screen.text) : "");
-		GameObject tracking = WorldObjects.Make("InterfaceEventTrackingTransmission", null, LevelScenes.NearSpawn(Lab, 180f, 3f), typeof(InterfaceEventTracking));
+		GameObject tracking = WorldObjects.Make("InterfaceEventTrackingTransmission", null, LevelScenes.NearSpawn(Lab, -45f, 3f), typeof(InterfaceEventTracking));
 		InterfaceEventTracking iet = tracking.GetComponent<InterfaceEventTracking>();
 		iet.EventTrackingName = "en121_transmission";
 		iet.BroadcastMessageAudioName = "IncomingTransmission";
 		Wake(tracking);
-		GameObject logged = WorldObjects.Make("MainEventTriggerLab", null, LevelScenes.NearSpawn(Lab, 180f, 3f), typeof(MainEventTrigger));
+		GameObject logged = WorldObjects.Make("MainEventTriggerLab", null, LevelScenes.NearSpawn(Lab, -45f, 3f), typeof(MainEventTrigger));
 		logged.GetComponent<MainEventTrigger>().EventNamePrefix = "logged_lab_event";
 		logged.GetComponent<MainEventTrigger>().DoActivateByDatagraph = false;
 		Wake(logged);
 		Key("en121_transmission");
 		Key("logged_lab_event");
 
-		GameObject keepsake = WorldObjects.Make("Keepsake1", null, LevelScenes.NearSpawn(Lab, 120f, 1.5f), typeof(InventoryItem), typeof(PlayerReminisceObject),
+		GameObject keepsake = WorldObjects.Make("Keepsake1", null, LevelScenes.NearSpawn(Lab, -65f, 2.5f), typeof(InventoryItem), typeof(PlayerReminisceObject),
 			typeof(MeshRenderer));
 		keepsake.layer = LayerMask.NameToLayer("Clues");
 		WorldObjects.Box(keepsake, new Vector3(0.3f, 4f, 0.3f));
@@ -536,6 +535,7 @@ public static class StoryEvents
 		Watch.Add("Jar1", () => jar.transform.position.y < shelf.transform.position.y ? "on the floor" : "on the shelf");
 		WatchHelmet();
 		WorldObjects.WatchHudText("Transmission", "TextTransmission");
+		Watch.Add("Player", PlayerPrefab.DescribePlayer);
 	}
 
 	// The places the player's camera takes as it focusses on T, one for each field of view setting, AT from it.

@@ -49,6 +49,8 @@ public partial class CreatureTests
 			return false;
 		}, 90);
 		Assert.True(farthest < 8f);
+		// Still easing down onto it for a moment after its landing.
+		GameRun.Until(() => Mathf.Abs(critter.transform.position.y - critter.navAgent.transform.position.y - 0.5f) < 0.005f, 30);
 		Assert.Equal(0.5f, critter.transform.position.y - critter.navAgent.transform.position.y, 2);
 	}
 

@@ -32,7 +32,7 @@ public class DataTests
 	static string BeginAt(Vector3 offset)
 	{
 		string dir = GameRun.Begin("Hibernation");
-		GameRun.Frames(60);
+		GameRun.WakeUp();
 		WalkTo(offset);
 		return dir;
 	}

@@ -32,6 +32,13 @@ public static class GameRun
 		return n;
 	}
 
+	// The main quarters started on its own run the new game's intro a second in (its monitor puts the player back at
+	// the spawn point, looking ahead): runs frames until it is done.
+	public static void WakeUp()
+	{
+		Until(() => GameDataManager.GetInstance().GetPlayerData("did_game_intro", false), 120);
+	}
+
 	// Presses NAME (a key, a Rewired action or an axis) for one frame, `after` frames from now.
 	public static void Press(string name, int after = 1)
 	{

@@ -201,6 +201,7 @@ public class PlayerTests
 	// The helmet in the main quarters (the player at its spawn point), taken and put on.
 	public static PlayerHelmet PutOnHelmet()
 	{
+		GameRun.WakeUp();
 		Face(PlayerPrefab.HelmetDegrees);
 		Assert.Equal("OldLabSuit1", Player.GetDisplayKeyOption().GetTransform().name);
 		GameRun.Press("Interact");

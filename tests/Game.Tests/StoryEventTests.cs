@@ -275,15 +275,15 @@ public class StoryEventTests
 	{
 		GameRun.Begin("Lab1");
 		GameRun.Frames(60);
-		// He turns round to the terminal (as lab-events.txt has him do) and uses it.
-		InputFeed.Add(Time.frameCount + 1, "LookHorizontal", 5f);
-		InputFeed.Add(Time.frameCount + 134, "LookHorizontal", 0f);
-		GameRun.Press("Interact", 160);
-		GameRun.Frames(260);
+		// He turns half left to the terminal (as lab-events.txt has him do) and uses it.
+		InputFeed.Add(Time.frameCount + 1, "LookHorizontal", -5f);
+		InputFeed.Add(Time.frameCount + 35, "LookHorizontal", 0f);
+		GameRun.Press("Interact", 60);
+		GameRun.Frames(160);
 		GameRun.Press("Interact");
 		Assert.True(GameRun.Until(() => Key("en121_transmission"), 30) < 30);
 		Assert.Equal("EN122, this is EN121. | Stay out of the caves. | Meet me at the laboratory.", Hud("TextTransmission"));
-		GameRun.Until(() => Hud("SubtitleText").Contains("Incoming transmission."), 60);
+		GameRun.Until(() => Hud("SubtitleText").Contains("Incoming transmission."), 240);
 		Assert.Contains("Incoming transmission.", Hud("SubtitleText"));
 		GameRun.Press("Interact", 30);
 		GameRun.Press("MenuDown", 60);

@@ -216,7 +216,7 @@ public class WorldTests
 	public void CargoTransportRunsWhileThePlayerRides()
 	{
 		GameRun.Begin(WorldObjects.Level);
-		GameRun.Frames(30);
+		GameRun.WakeUp();
 		CargoTransport transport = Find<CargoTransport>("CargoTransport");
 		CargoTransportPlayerMonitor monitor = Find<CargoTransportPlayerMonitor>("CargoTransport/PlayerMonitor");
 
