@@ -494,6 +494,8 @@ public static class PlayerPrefab
 		Node(r, "PlayerVocals").GetComponent<PlayerVocalAudio>().VisibleBreath =
 			Node(r, "PlayerVocals/VisibleBreath", typeof(ParticleSystem), typeof(ParticleSystemRenderer)).GetComponent<ParticleSystem>();
 		Node(r, "PlayerHistory", typeof(PlayerHistory));
+		// The point the culling sees him by, at his chest, leaning toward where he walks.
+		Node(r, "PlayerCullingVisibility", typeof(PlayerCullingVisibility)).transform.localPosition = new Vector3(0f, 0.5f, 0f);
 
 		PlayerManager pm = root.GetComponent<PlayerManager>();
 		// What the player's sight, feet and datagraph take in: the level's layers, not the player's own.
