@@ -4,14 +4,18 @@ using UnityEngine;
 // What the start registers for the levels' ambience (culling, lights and power, sound). Every facility level
 // has its power sound (FacilityPowerAudio), which its script finds by name as it cuts the power. In the main
 // quarters (Hibernation): the upper floor the elevator rides to, with its own culling areas, and the quarters'
-// power: its narrative music, a light and an air recycler that come on with it, the light switches' tuning.
-// Watch lines in the output tell how they go.
+// power: its narrative music, a light and an air recycler that come on with it. The canyon's lab module, the
+// laboratory's lights and sounds, the small cave's sounds, the storage's alarm and the bioreserve's waste chute:
+// each builder below says what it puts where. Watch lines in the output tell how they go.
 public static class AmbienceObjects
 {
 	static readonly string[] FacilityLevels = { "Hibernation", "Bioreserve1", "CaveSmall", "CaveMain", "Lab1", "Storage1", "Storage2" };
 
 	// The canyon's lab module stands out of doors.
 	public const string Outdoors = "Canyon";
+
+	// The storage's alarm and its damaged light.
+	public const string Storage = "Storage1";
 
 	public static void Register()
 	{
@@ -21,6 +25,9 @@ public static class AmbienceObjects
 		Scenes.AddTo(WorldObjects.Level, BuildMainQuartersPower);
 		Scenes.AddTo(Outdoors, BuildLabModule);
 		Scenes.AddTo(WorldObjects.Lab, BuildLabAmbience);
+		Scenes.AddTo(PlayerPrefab.BodyLevel, BuildCaveSounds);
+		Scenes.AddTo(Storage, BuildStorageAlarm);
+		Scenes.AddTo(PlayerPrefab.Level, BuildWasteChute);
 		Resources.RegisterPrefab("blinkinglightgroup1", () => LightGroup("blinkinglightgroup1", Enum.GetNames(typeof(LightGroupColor)), c => "BlinkingLightGroup1On" + c));
 		Resources.RegisterPrefab("blinkinglightgroup2", () => LightGroup("blinkinglightgroup2", Enum.GetNames(typeof(LightPanelColor)), c => "BlinkingLightGroup2" + c + "On", c => "BlinkingLightGroup2" + c + "Off"));
 		Resources.RegisterPrefab("OldLabLight3Off", () => new GameObject("OldLabLight3Off"));
@@ -103,8 +110,7 @@ public static class AmbienceObjects
 
 	// The main quarters' power: the quarters' narrative music plays from the level's start until the power is back;
 	// a light (EnableOnPlayerDataKey) and the air recycler's hum (AudioLooper) come on with the power, the battery
-	// put in its insert (WorldObjects). The light switches' lights take the range and intensity of the
-	// LightswitchManager.
+	// put in its insert (WorldObjects).
 	static void BuildMainQuartersPower()
 	{
 		Vector3 spawn = LevelScenes.SpawnPosition(WorldObjects.Level, "SpawnPointIntroduction");
@@ -133,13 +139,8 @@ public static class AmbienceObjects
 		recycler.GetComponent<AudioLooper>().PlayOnAwake = false;
 		Scenes.Wake(Scenes.Wire(recycler));
 
-		GameObject switches = WorldObjects.Make("LightswitchManager", null, spawn, typeof(LightswitchManager));
-		switches.GetComponent<LightswitchManager>().Enabled = true;
-		Scenes.Wake(switches);
 
 		Watch.Add("Narrative music", () => Playing((AudioSource)CreatureObjects.Own(UnityEngine.Object.FindObjectOfType<GameMusicManager>(), "narrativeAudioSource")));
-		Light lamp = GameObject.Find("WallLamp").transform.Find("Light").GetComponent<Light>();
-		Watch.Add("Lamp light", () => string.Format("range {0:0.#}, intensity {1:0.##}", lamp.range, lamp.intensity));
 		Light emergency = light.GetComponent<Light>();
 		Watch.Add("Emergency light", () => emergency.enabled ? "on" : "off");
 		Watch.Add("Air recycler", () => Playing(hum));
@@ -203,7 +204,8 @@ public static class AmbienceObjects
 		Watch.Add("Seam light", () => string.Format("range {0:0}, intensity {1:0.#}, {2}", seamGlow.range, seamGlow.intensity,
 			cover.Find("LabMobularSeam1Off(Clone)") && cover.Find("LabMobularSeam1Off(Clone)").gameObject.activeSelf ? "covered" : "uncovered"));
 		Light floodLight = flood.transform.Find("Light").GetComponent<Light>();
-		Watch.Add("Floodlight", () => (floodLight.enabled ? "on" : "off") + ", glow " + glow.GetFloat("_EmissionGain").ToString("0.#"));
+		Watch.Add("Clock", () => GameTime.GetInstance().GetHours() + " h");
+		Watch.Add("Floodlight", () => (floodLight.enabled ? "on" : "off") + ", glow " + Floodlight.FloodlightMaterial.GetFloat("_EmissionGain").ToString("0.#"));
 		Watch.Add("Culling point", () =>
 		{
 			Vector3 lean = GameObject.FindWithTag("Player").transform.Find("PlayerCullingVisibility").localPosition;
@@ -265,5 +267,92 @@ public static class AmbienceObjects
 		Watch.Add("Wall vent", () => Playing(hum));
 		Watch.Add("Alarm unit", () => Playing(alarm.GetComponentInChildren<AudioSource>()) + ", its light " + beeper.StatusLight.GetStatusLightState());
 	}
-}
 
+	// The small cave's sounds: its reverb (an AudioReverbZone), dead in the tunnel 5 to 9 units behind the spawn
+	// point (a MonitorPlayerTrigger tagged ReverbZoneModifier); pebbles trickling with falling rock near him
+	// (PebbleSound, every 30 s); drips now and then (AmbientAudioFXLooper); gas puffing from a leaking pipe with its
+	// hiss (ParticleAudioLooper); a rumble once, 6 s after he first comes (AudioPlayback).
+	static void BuildCaveSounds()
+	{
+		Vector3 spawn = LevelScenes.SpawnPosition(PlayerPrefab.BodyLevel, "SpawnPointIntroduction");
+		GameObject reverb = WorldObjects.Make("CaveReverbZone", null, spawn, typeof(AudioReverbZone), typeof(ReverbZoneModifier));
+		AudioReverbZone zone = reverb.GetComponent<AudioReverbZone>();
+		zone.minDistance = 15f;
+		zone.maxDistance = 40f;
+		Scenes.Wake(reverb);
+		GameObject tunnel = WorldObjects.Make("TunnelReverbDeadZone", null, spawn + new Vector3(0f, 0f, -7f), typeof(MonitorPlayerTrigger));
+		WorldObjects.Box(tunnel, new Vector3(4f, 4f, 4f)).isTrigger = true;
+		tunnel.tag = "ReverbZoneModifier";
+		Scenes.Wake(tunnel);
+
+		GameObject pebbles = WorldObjects.Make("PebbleSound1", null, spawn + new Vector3(-4f, 4f, 6f), typeof(ParticleSystem), typeof(PebbleSound));
+		pebbles.GetComponent<PebbleSound>().PebbleSounds = new AudioClip[] { SequenceScenes.Clip("PebblesFalling1", 2f), SequenceScenes.Clip("PebblesFalling2", 2f) };
+		Scenes.Wake(pebbles);
+		GameObject drips = WorldObjects.Make("CaveDrips", null, spawn + new Vector3(3f, 4f, 5f), typeof(AmbientAudioFXLooper));
+		AmbientAudioFXLooper dripping = drips.GetComponent<AmbientAudioFXLooper>();
+		dripping.AmbientSounds = new AudioClip[] { SequenceScenes.Clip("Drip1", 1f), SequenceScenes.Clip("Drip2", 1f) };
+		dripping.MinDuration = 8f;
+		dripping.MaxDuration = 15f;
+		Scenes.Wake(drips);
+		GameObject gas = WorldObjects.Make("GasLeak1", null, spawn + new Vector3(-3f, 1.5f, -3f), typeof(ParticleSystem), typeof(ParticleAudioLooper));
+		gas.GetComponent<ParticleAudioLooper>().SoundFX = new AudioClip[] { SequenceScenes.Clip("GasHiss1", 1.5f), SequenceScenes.Clip("GasHiss2", 1.5f) };
+		Scenes.Wake(gas);
+		GameObject rumble = WorldObjects.Make("CaveRumble", null, spawn + new Vector3(0f, 6f, 10f), typeof(AudioPlayback));
+		rumble.GetComponent<AudioPlayback>().PlaybackSound = SequenceScenes.Clip("CaveRumble", 4f);
+		rumble.GetComponent<AudioPlayback>().WaitSecsToPlay = 6f;
+		Scenes.Wake(rumble);
+
+		Watch.Add("Cave reverb", () => zone.maxDistance >= 40f ? "full" : zone.maxDistance <= 0f ? "dead" : "fading");
+		ParticleSystem rocks = pebbles.GetComponent<ParticleSystem>(), puffs = gas.GetComponent<ParticleSystem>();
+		Watch.Add("Pebbles", () => Playing(pebbles.GetComponentInChildren<AudioSource>()) + (rocks.isPlaying ? ", rocks falling" : ""));
+		Watch.Add("Cave drips", () => Playing(drips.GetComponentInChildren<AudioSource>()));
+		Watch.Add("Gas leak", () => Playing(gas.GetComponentInChildren<AudioSource>()) + (puffs.isPlaying ? ", puffing" : ""));
+		Watch.Add("Rumble", () => Playing(rumble.GetComponentInChildren<AudioSource>()));
+	}
+
+	// The storage's alarm, sounding through the speakers within about 70 units (the level's, over the spawn point:
+	// StoryObjects) while they are on (AlarmSound); a damaged light fixture 2 units to the player's left, which
+	// Interact sets sparking, its light flickering, for good (ElectricalSpark).
+	static void BuildStorageAlarm()
+	{
+		Vector3 spawn = LevelScenes.SpawnPosition(Storage, "SpawnPointIntroduction");
+		GameObject alarm = WorldObjects.Make("StorageAlarm", null, spawn + new Vector3(0f, 3f, 5f), typeof(AlarmSound));
+		alarm.GetComponent<AlarmSound>().clip = SequenceScenes.Clip("StorageAlarm", 2f);
+		Scenes.Wake(alarm);
+
+		GameObject fixture = WorldObjects.Make("DamagedLight1", null, LevelScenes.NearSpawn(Storage, -90f, 2f), typeof(Activatable), typeof(ElectricalSpark), typeof(GameDataSerializable));
+		WorldObjects.Box(fixture, new Vector3(0.4f, 4f, 0.4f));
+		fixture.GetComponent<GameDataSerializable>().GUID = "storage-damaged-light-1";
+		ElectricalSpark spark = fixture.GetComponent<ElectricalSpark>();
+		spark.BrokenSparks = WorldObjects.Make("Sparks", fixture.transform, fixture.transform.position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		spark.SparkLight = WorldObjects.Make("SparkLight", fixture.transform, fixture.transform.position, typeof(Light)).GetComponent<Light>();
+		spark.BrokenAudio = SequenceScenes.Clip("SparkCrackle", 1.5f);
+		Scenes.Wake(WorldObjects.Wire(fixture));
+		spark.AmbientAudio = null;
+		spark.AlertAudio = null;
+		spark.AmbientAudioPosition = null;
+
+		SpeakerUnit speaker = UnityEngine.Object.FindObjectOfType<SpeakerUnit>();
+		Watch.Add("Speaker", () => Playing(speaker.GetSpeakerAudio()));
+		Watch.Add("Damaged light", () => (spark.BrokenSparks.isPlaying ? "sparking" : "still") + (spark.SparkLight.enabled ? ", its light flickering" : ""));
+	}
+
+	// The bioreserve's waste chute, a step to the player's right (DisableZone): a contaminated sample lying behind
+	// him, dropped into it, is gone for good (its Cullee off, the object inactive, <GUID>_disabled saved).
+	static void BuildWasteChute()
+	{
+		GameObject sample = WorldObjects.Make("ContaminatedSample1", null, LevelScenes.NearSpawn(PlayerPrefab.Level, 180f, 1.5f),
+			typeof(Rigidbody), typeof(InventoryItem), typeof(MeshRenderer));
+		WorldObjects.Box(sample, new Vector3(0.4f, 0.4f, 0.4f));
+		sample.GetComponent<Rigidbody>().mass = 10f;
+		sample.layer = LayerMask.NameToLayer("Clues");
+		sample.GetComponent<GameDataSerializable>().GUID = "bioreserve-contaminated-sample-1";
+		Scenes.Wake(WorldObjects.Wire(sample));
+		LevelScenes.Stand(sample);
+		GameObject chute = WorldObjects.Make("WasteChute", null, LevelScenes.NearSpawn(PlayerPrefab.Level, 90f, 1f), typeof(DisableZone));
+		WorldObjects.Box(chute, new Vector3(1.2f, 2f, 1.2f)).isTrigger = true;
+		chute.GetComponent<DisableZone>().MonitorTransform = sample.transform;
+		Scenes.Wake(chute);
+		Watch.Add("Contaminated sample", () => sample.activeSelf ? "there" : "gone");
+	}
+}

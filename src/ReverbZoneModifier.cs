@@ -24,7 +24,7 @@ public class ReverbZoneModifier : MonoBehaviour
 
     public virtual void HandleInDeadZone()
     {
-        reverbZoneCount = 0;
+        reverbZoneCount = -1;
     }
 
     public virtual void HandleInReverbZone()
@@ -51,8 +51,7 @@ public class ReverbZoneModifier : MonoBehaviour
         {
             reverbCounter = 0;
 
-            // The count only grows or resets to zero, so this branch is never taken from the shown
-            // code and targets stay at the defaults.
+            // Inside a dead zone the count is below zero and the range shrinks to nothing.
             if (reverbZoneCount < 0)
             {
                 targetMinDistance = 0;
