@@ -190,7 +190,8 @@ public static class AmbienceObjects
 		Material glow = new Material();
 		glow.name = "FloodlightGlow";
 		flood.GetComponent<MeshRenderer>().sharedMaterials = new Material[] { glow };
-		WorldObjects.Make("Light", flood.transform, flood.transform.position, typeof(Light));
+		// Its light off until the floodlight switches it on.
+		WorldObjects.Make("Light", flood.transform, flood.transform.position, typeof(Light)).GetComponent<Light>().enabled = false;
 		// Its power consumer, a part of it (IdentifyParent), keeps its power under the floodlight's GUID.
 		WorldObjects.Make("PowerConsumer", flood.transform, flood.transform.position, typeof(PowerConsumer), typeof(IdentifyParent))
 			.GetComponent<IdentifyParent>().Parent = flood.transform;
