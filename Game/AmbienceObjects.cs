@@ -338,11 +338,11 @@ public static class AmbienceObjects
 		Watch.Add("Damaged light", () => (spark.BrokenSparks.isPlaying ? "sparking" : "still") + (spark.SparkLight.enabled ? ", its light flickering" : ""));
 	}
 
-	// The bioreserve's waste chute, a step to the player's right (DisableZone): a contaminated sample lying behind
-	// him, dropped into it, is gone for good (its Cullee off, the object inactive, <GUID>_disabled saved).
+	// The bioreserve's waste chute, a step to the player's right (DisableZone): a contaminated sample behind him on
+	// his left, dropped into it, is gone for good (its Cullee off, the object inactive, <GUID>_disabled saved).
 	static void BuildWasteChute()
 	{
-		GameObject sample = WorldObjects.Make("ContaminatedSample1", null, LevelScenes.NearSpawn(PlayerPrefab.Level, 180f, 1.5f),
+		GameObject sample = WorldObjects.Make("ContaminatedSample1", null, LevelScenes.NearSpawn(PlayerPrefab.Level, -110f, 2.2f),
 			typeof(Rigidbody), typeof(InventoryItem), typeof(MeshRenderer));
 		WorldObjects.Box(sample, new Vector3(0.4f, 0.4f, 0.4f));
 		sample.GetComponent<Rigidbody>().mass = 10f;
