@@ -27,6 +27,7 @@ public static class Scenes
 		CreatureObjects.Register();
 		SequenceScenes.Register();
 		EngineObjects.Register();
+		AmbienceObjects.Register();
 		StoryEvents.Register();
 	}
 

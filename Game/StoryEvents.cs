@@ -37,18 +37,14 @@ public static class StoryEvents
 		Scenes.AddTo(Lab, BuildLab);
 	}
 
-	// The wake-up: the monitor that runs the new game's intro (the player in the main quarters' culling area is
-	// put at the spawn point, his controls handed back) and shows the crew's status; the one that shows his
-	// health check once the orientation is done; the arrival at the spawn point (he blinks, dizzy, and speaks).
+	// The wake-up: the monitor that runs the new game's intro (the player on the main quarters' lower floor, a
+	// culling area, is put at the spawn point, his controls handed back) and shows the crew's status; the one that
+	// shows his health check once the orientation is done; the arrival at the spawn point (he blinks, dizzy, and
+	// speaks).
 	static void BuildWakeUp()
 	{
-		Vector3 spawn = LevelScenes.SpawnPosition(Quarters, "SpawnPointIntroduction");
-		GameObject area = WorldObjects.Make("MainQuartersCullingArea", null, spawn, typeof(CullingArea));
-		area.layer = LayerMask.NameToLayer("Ignore Raycast");
-		WorldObjects.Box(area, new Vector3(60f, 10f, 60f)).isTrigger = true;
-		Wake(area);
 		MonitorPanel intro = Monitor("MonitorPanelGameIntro", LevelScenes.NearSpawn(Quarters, 20f, 5f), MonitorDisplayType.GameIntroState);
-		intro.SpawnCullingArea = area.GetComponent<CullingArea>();
+		intro.SpawnCullingArea = WorldObjects.Find<CullingArea>("MainQuartersLowerFloor");
 		Wake(intro.gameObject);
 		MonitorPanel health = Monitor("MonitorPanelOrientation", LevelScenes.NearSpawn(Quarters, 70f, 12f), MonitorDisplayType.OrientationState);
 		health.OrientationStateEnablePDK = "completed_mq_orientation";
@@ -185,7 +181,6 @@ public static class StoryEvents
 	static void BuildMQEnvironment()
 	{
 		Vector3 spawn = LevelScenes.SpawnPosition(Quarters, "SpawnPointIntroduction");
-		Wake(WorldObjects.Make("FacilityPowerAudio", null, spawn + new Vector3(0f, 3f, 0f), typeof(FacilityPowerAudio)));
 		GameObject env = WorldObjects.Make("MQEnvironmentController", null, spawn, typeof(MQEnvironmentController));
 		MQEnvironmentEvent turn = new MQEnvironmentEvent();
 		turn.onTriggerPDK = "mq_environment_turn_1";
@@ -488,20 +483,20 @@ public static class StoryEvents
 		return LevelScenes.NearSpawn(Freezer, 90f, distance);
 	}
 
-	// The laboratory: half left of the spawn point a terminal whose entries set off its events (a transmission that
-	// the Central AI announces and the helmet types out, a logged event), a keepsake past it that brings back a
-	// memory, and the shelf's jar that the earthquake trigger's tremor throws down.
+	// The laboratory: behind the spawn point, left of the EMP bomb, a terminal whose entries set off its events (a
+	// transmission that the Central AI announces and the helmet types out, a logged event), a keepsake on his left
+	// that brings back a memory, and the shelf's jar that the earthquake trigger's tremor throws down.
 	static void BuildLab()
 	{
-		GameObject terminal = WorldObjects.BuildTerminal("EventTerminal1", "Event Terminal", LevelScenes.NearSpawn(Lab, -45f, 2f));
+		GameObject terminal = WorldObjects.BuildTerminal("EventTerminal1", "Event Terminal", LevelScenes.NearSpawn(Lab, 200f, 2.5f));
 		TMP_Text screen = terminal.GetComponent<ComputerInterface>().ScreenText;
 		Watch.Add("[EventTerminal1]", () => screen.enabled ? WorldObjects.Plain(screen.text) : "");
-		GameObject tracking = WorldObjects.Make("InterfaceEventTrackingTransmission", null, LevelScenes.NearSpawn(Lab, -45f, 3f), typeof(InterfaceEventTracking));
+		GameObject tracking = WorldObjects.Make("InterfaceEventTrackingTransmission", null, LevelScenes.NearSpawn(Lab, 200f, 3.2f), typeof(InterfaceEventTracking));
 		InterfaceEventTracking iet = tracking.GetComponent<InterfaceEventTracking>();
 		iet.EventTrackingName = "en121_transmission";
 		iet.BroadcastMessageAudioName = "IncomingTransmission";
 		Wake(tracking);
-		GameObject logged = WorldObjects.Make("MainEventTriggerLab", null, LevelScenes.NearSpawn(Lab, -45f, 3f), typeof(MainEventTrigger));
+		GameObject logged = WorldObjects.Make("MainEventTriggerLab", null, LevelScenes.NearSpawn(Lab, 200f, 3.2f), typeof(MainEventTrigger));
 		logged.GetComponent<MainEventTrigger>().EventNamePrefix = "logged_lab_event";
 		logged.GetComponent<MainEventTrigger>().DoActivateByDatagraph = false;
 		Wake(logged);
