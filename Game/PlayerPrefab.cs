@@ -44,6 +44,8 @@ public static class PlayerPrefab
 		Item("CZPentacid1", typeof(Medicine)).Type = ItemType.Medicine_CZPentacid;
 		// The lab suit's helmet (its name makes it a powered one), which the player first finds in the main quarters.
 		Item("OldLabSuit1", typeof(PowerConsumer)).Type = ItemType.Helmet;
+		// The VR helmet (its name makes the player's VRHelmet the one worn), which DeviceObjects puts in the main quarters.
+		Item("VRHelmet1").Type = ItemType.Helmet;
 		Scenes.AddTo(WorldObjects.Level, PlaceHelmet);
 		Scenes.AddTo("LandingSite", WatchHelmet);
 		Scenes.AddTo(Level, () => PlaceItems(Level, ItemNames));
@@ -101,12 +103,19 @@ public static class PlayerPrefab
 
 	static void PlaceHelmet()
 	{
-		GameObject go = MakeItem(items.Find(p => p.Name == "OldLabSuit1"));
-		go.transform.position = LevelScenes.NearSpawn(WorldObjects.Level, HelmetDegrees, 2f);
-		go.GetComponent<GameDataSerializable>().GUID = "hibernation-oldlabsuit1";
+		Place("OldLabSuit1", LevelScenes.NearSpawn(WorldObjects.Level, HelmetDegrees, 2f), "hibernation-oldlabsuit1");
+		WatchHelmet();
+	}
+
+	// The item NAME at AT on a stand, with its own GUID.
+	public static GameObject Place(string name, Vector3 at, string guid)
+	{
+		GameObject go = MakeItem(items.Find(p => p.Name == name));
+		go.transform.position = at;
+		go.GetComponent<GameDataSerializable>().GUID = guid;
 		go.SetActive(true);
 		LevelScenes.Stand(go);
-		WatchHelmet();
+		return go;
 	}
 
 	// The helmet worn, as it goes here and out of doors (LandingSite).
@@ -472,10 +481,19 @@ public static class PlayerPrefab
 
 		PlayerHelmet helmet = Node(r, "Neck/PlayerCamera/PlayerHelmet").GetComponent<PlayerHelmet>();
 		// The helmet the player wears (the one whose name the helmet item's holds) and the pose it opens to.
-		helmet.Helmets = new Transform[] { Node(helmetGo.transform, "OldLabSuit").transform };
-		helmet.HelmetsOpened = new Transform[] { Node(helmetGo.transform, "OldLabSuitOpened").transform };
-		helmet.HelmetsOpened[0].localPosition = new Vector3(0f, 0.25f, 0.1f);
-		helmet.HelmetsOpened[0].localRotation = Quaternion.Euler(-60f, 0f, 0f);
+		// The third is the VR helmet, whose menu picks a VR game (PlayerHelmet starts it when helmet 2 is worn); the second
+		// (the blacklight one) is only its place here.
+		string[] helmets = { "OldLabSuit", "BlacklightHelmet", "VRHelmet" };
+		helmet.Helmets = new Transform[helmets.Length];
+		helmet.HelmetsOpened = new Transform[helmets.Length];
+		for (int i = 0; i < helmets.Length; i++)
+		{
+			helmet.Helmets[i] = Node(helmetGo.transform, helmets[i]).transform;
+			helmet.HelmetsOpened[i] = Node(helmetGo.transform, helmets[i] + "Opened").transform;
+			helmet.HelmetsOpened[i].localPosition = new Vector3(0f, 0.25f, 0.1f);
+			helmet.HelmetsOpened[i].localRotation = Quaternion.Euler(-60f, 0f, 0f);
+		}
+		Add(helmet.Helmets[2].gameObject, typeof(MeshRenderer), typeof(VRHelmet));
 		helmet.LeftConsoleText = Node(r, hud + "/LeftConsole/LeftConsoleText").GetComponent<TextMeshProUGUI>();
 		helmet.DatagraphText = Node(r, hud + "/Datagraph/DatagraphPanel/DatagraphText").GetComponent<TextMeshProUGUI>();
 		helmet.LeftHUDTexts = new TextMeshProUGUI[4];
