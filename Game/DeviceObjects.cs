@@ -12,6 +12,156 @@ public static class DeviceObjects
 	public static void Register()
 	{
 		Scenes.AddTo("Hibernation", BuildMainQuarters);
+		Scenes.AddTo("Lab1", BuildLab);
+		// The cave's scanning booths, one behind the other behind the spawn point.
+		Scenes.AddTo("CaveSmall", () => Scanner("HealthScanBooth", typeof(HealthScan), LevelScenes.NearSpawn("CaveSmall", 180f, 3f)));
+		Scenes.AddTo("CaveSmall", () => Scanner("EquipmentScanBooth", typeof(EquipmentScan), LevelScenes.NearSpawn("CaveSmall", 180f, 6f)));
+	}
+
+	// The laboratory: the electron microscope's two dials half left, the drawer holding the magazine tablet
+	// further left, a monitor behind to the right, the datagraph's query pulse flying off ahead.
+	static void BuildLab()
+	{
+		BuildMicroscope(LevelScenes.NearSpawn("Lab1", -25f, 2f), LevelScenes.NearSpawn("Lab1", -40f, 2f));
+		BuildMagazineDrawer(LevelScenes.NearSpawn("Lab1", -60f, 2f));
+		BuildMonitor(LevelScenes.NearSpawn("Lab1", 115f, 2f));
+		GameObject query = WorldObjects.Make("DatagraphQuery", null, LevelScenes.NearSpawn("Lab1", 0f, 1f) + Vector3.up, typeof(DatagraphQuery));
+		Scenes.Wake(query);
+		Vector3 from = query.transform.position, last = from;
+		Watch.Add("Datagraph query", () =>
+		{
+			if (!query)
+				return string.Format("gone {0:0} units out", Vector3.Distance(from, last));
+			last = query.transform.position;
+			return "flying ahead";
+		});
+	}
+
+	// The electron microscope: its image and two dials, the first panning it along x (and keeping the saved
+	// offsets), the second along y; each turn pans it a little, and a find lies at x 2.3 to 2.7, y 0.45 to 0.75.
+	static void BuildMicroscope(Vector3 xAt, Vector3 yAt)
+	{
+		GameObject image = WorldObjects.Make("ElectronImage", null, (xAt + yAt) / 2f + Vector3.up, typeof(MeshRenderer));
+		image.GetComponent<MeshRenderer>().sharedMaterial = new Material();
+		Scenes.Wake(image);
+		ElectronMicroscopeDial[] dials = new ElectronMicroscopeDial[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject dial = WorldObjects.Make(i == 0 ? "ElectronMicroscopeDialX" : "ElectronMicroscopeDialY", null, i == 0 ? xAt : yAt,
+				typeof(Activatable), typeof(GameDataSerializable), typeof(ElectronMicroscopeDial));
+			WorldObjects.Box(dial, new Vector3(0.3f, 4f, 0.3f));
+			dial.GetComponent<GameDataSerializable>().GUID = "lab-electron-microscope-" + (i == 0 ? "x" : "y");
+			dials[i] = dial.GetComponent<ElectronMicroscopeDial>();
+			dials[i].ElectronImage = image.GetComponent<MeshRenderer>();
+			dials[i].IsXAxis = i == 0;
+		}
+		dials[0].PairedDial = dials[1];
+		dials[1].PairedDial = dials[0];
+		foreach (ElectronMicroscopeDial d in dials)
+			Scenes.Wake(WorldObjects.Wire(d.gameObject));
+		GameDataManager data = GameDataManager.GetInstance();
+		Watch.Add("Electron microscope", () => dials[0].IsBusy() || dials[1].IsBusy() ? "turning" : string.Format("image at x {0:0.00}, y {1:0.00}", CreatureObjects.Own(dials[0], "xOffset"),
+			CreatureObjects.Own(dials[1], "yOffset")) + (data.HasData("lab-electron-microscope-x_electron_microscope_mystery")
+			|| data.HasData("lab-electron-microscope-y_electron_microscope_mystery") ? "; the find seen" : ""));
+	}
+
+	// A drawer: Interact slides the magazine tablet in it out into the player's hands (ExamineObjectTrigger),
+	// once. The tablet keeps facing him while held; the action it offers swipes to its next page, taking a
+	// swipe's sound to slide over.
+	static void BuildMagazineDrawer(Vector3 at)
+	{
+		GameObject drawer = WorldObjects.Make("MagazineDrawer", null, at, typeof(Activatable), typeof(GameDataSerializable), typeof(ExamineObjectTrigger));
+		WorldObjects.Box(drawer, new Vector3(0.6f, 4f, 0.6f));
+		drawer.GetComponent<GameDataSerializable>().GUID = "lab-magazine-drawer";
+		Vector3 toward = (LevelScenes.SpawnPosition("Lab1", "SpawnPointIntroduction") - at).normalized;
+		ExamineObjectTrigger trigger = drawer.GetComponent<ExamineObjectTrigger>();
+		trigger.Positions = new Vector3[] { toward * 0.2f, toward * 0.5f + Vector3.up * 0.3f };
+
+		GameObject tablet = WorldObjects.Make("SpacetimeMagazineTablet", null, at, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer),
+			typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), typeof(Activatable), typeof(MagazineTablet), typeof(FacePlayerTablet),
+			typeof(ExamineFocusObject), typeof(ExamineScreenHandler));
+		tablet.layer = LayerMask.NameToLayer("Ignore Raycast");
+		tablet.GetComponent<BoxCollider>().size = new Vector3(0.3f, 0.05f, 0.4f);
+		tablet.GetComponent<Rigidbody>().isKinematic = true;
+		tablet.GetComponent<GameDataSerializable>().GUID = "lab-spacetime-magazine-tablet";
+		ExamineFocusObject focus = tablet.GetComponent<ExamineFocusObject>();
+		focus.FacePlayer = true;
+		focus.FOVModifier = 1.05f;
+		focus.PlayerExamineDistance = 0.07f;
+		MagazineTablet magazine = tablet.GetComponent<MagazineTablet>();
+		magazine.Pages = new Texture[15];
+		for (int i = 0; i < magazine.Pages.Length; i++)
+			magazine.Pages[i] = new Texture2D() { name = "SpacetimePage" + (i + 1) };
+		Transform canvas = CreatureObjects.Child(tablet.transform, "Canvas", typeof(RectTransform), typeof(Canvas));
+		CreatureObjects.Child(canvas, "Mask", typeof(RectTransform), typeof(Image), typeof(Mask));
+		magazine.RawPages = new RawImage[3];
+		for (int i = 0; i < 3; i++)
+		{
+			magazine.RawPages[i] = CreatureObjects.Child(canvas, "Page" + i, typeof(RectTransform), typeof(RawImage)).GetComponent<RawImage>();
+			magazine.RawPages[i].transform.localPosition = new Vector3((i - 1) * 0.3f, 0f, 0f);
+		}
+		tablet.GetComponent<ExamineScreenHandler>().ExamineScreenObjects = new Transform[] { canvas };
+		CreatureObjects.Wire(tablet);
+		tablet.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
+		trigger.ExamineObject = tablet.transform;
+		Scenes.Wake(tablet);
+		Scenes.Wake(WorldObjects.Wire(drawer));
+		Watch.Add("Magazine tablet", () =>
+		{
+			PlayerManager pm = WorldObjects.PlayerPart<PlayerManager>();
+			if (!pm.HasExamineObject() || pm.GetExamineObject().GetTransform() != tablet.transform)
+				return "page " + magazine.RawPages[1].texture.name;
+			float off = Vector3.Angle(tablet.transform.forward, pm.GetPlayerCamera().transform.position - tablet.transform.position);
+			return "page " + magazine.RawPages[1].texture.name + ", held" + (off < 10f ? " facing the player" : "");
+		});
+	}
+
+	// A scanning booth the player walks into (its trigger): its light flashes and the Central AI, through the
+	// level's speaker, names what his state calls for (HealthScan: low health, stamina or oxygen; EquipmentScan:
+	// a missing helmet, boot or suit), once in 30 s.
+	static void Scanner(string name, Type scan, Vector3 at)
+	{
+		GameObject booth = WorldObjects.Make(name, null, at, scan);
+		WorldObjects.Box(booth, new Vector3(1.5f, 4f, 1.5f)).isTrigger = true;
+		booth.layer = LayerMask.NameToLayer("Ignore Raycast");
+		Light light = WorldObjects.Make("ScanLight", booth.transform, at + Vector3.up * 2f, typeof(Light)).GetComponent<Light>();
+		Transform scanner = WorldObjects.Make("Scanner", booth.transform, at + Vector3.up * 2f).transform;
+		if (scan == typeof(HealthScan))
+		{
+			booth.GetComponent<HealthScan>().ScanLight = light;
+			booth.GetComponent<HealthScan>().HealthScanner = scanner;
+		}
+		else
+		{
+			booth.GetComponent<EquipmentScan>().ScanLight = light;
+			booth.GetComponent<EquipmentScan>().EquipmentScanner = scanner;
+		}
+		Scenes.Wake(CreatureObjects.Wire(booth));
+		int flashes = 0;
+		bool was = light.enabled;
+		Watch.Add(name, () =>
+		{
+			if (light.enabled != was)
+				flashes++;
+			was = light.enabled;
+			return flashes == 0 ? "waiting" : flashes < 5 ? "scanning" : "scanned";
+		});
+	}
+
+	// A monitor whose input trigger (Interact) shows its text while its power lasts.
+	static void BuildMonitor(Vector3 at)
+	{
+		GameObject monitor = WorldObjects.Make("LabMonitor1", null, at, typeof(PowerConsumer), typeof(GameDataSerializable));
+		monitor.GetComponent<GameDataSerializable>().GUID = "lab-monitor-1";
+		GameObject input = WorldObjects.Make("MonitorInputTrigger", monitor.transform, at, typeof(Activatable), typeof(MonitorInputTrigger));
+		WorldObjects.Box(input, new Vector3(0.6f, 4f, 0.6f)).isTrigger = true;
+		GameObject canvas = WorldObjects.Make("Canvas", monitor.transform, at + Vector3.up, typeof(Canvas));
+		Text text = WorldObjects.Make("ScreenText", canvas.transform, at + Vector3.up, typeof(Text)).GetComponent<Text>();
+		text.text = "Specimen 14: cell walls intact";
+		text.enabled = false;
+		input.GetComponent<MonitorInputTrigger>().ScreenText = text;
+		Scenes.Wake(WorldObjects.Wire(monitor));
+		Watch.Add("Lab monitor", () => text.enabled ? text.text : "dark");
 	}
 
 	// The main quarters: the briefing terminal half right (its slideshow on the screen behind it), a movie
