@@ -13,6 +13,7 @@ public static class DeviceObjects
 	{
 		Scenes.AddTo("Hibernation", BuildMainQuarters);
 		Scenes.AddTo("Lab1", BuildLab);
+		Scenes.AddTo("Storage2", BuildStorage);
 		// The cave's scanning booths, one behind the other behind the spawn point.
 		Scenes.AddTo("CaveSmall", () => Scanner("HealthScanBooth", typeof(HealthScan), LevelScenes.NearSpawn("CaveSmall", 180f, 3f)));
 		Scenes.AddTo("CaveSmall", () => Scanner("EquipmentScanBooth", typeof(EquipmentScan), LevelScenes.NearSpawn("CaveSmall", 180f, 6f)));
@@ -89,9 +90,7 @@ public static class DeviceObjects
 		focus.FOVModifier = 1.05f;
 		focus.PlayerExamineDistance = 0.07f;
 		MagazineTablet magazine = tablet.GetComponent<MagazineTablet>();
-		magazine.Pages = new Texture[15];
-		for (int i = 0; i < magazine.Pages.Length; i++)
-			magazine.Pages[i] = new Texture2D() { name = "SpacetimePage" + (i + 1) };
+		magazine.Pages = Textures("SpacetimePage", 15);
 		Transform canvas = CreatureObjects.Child(tablet.transform, "Canvas", typeof(RectTransform), typeof(Canvas));
 		CreatureObjects.Child(canvas, "Mask", typeof(RectTransform), typeof(Image), typeof(Mask));
 		magazine.RawPages = new RawImage[3];
@@ -114,6 +113,66 @@ public static class DeviceObjects
 			float off = Vector3.Angle(tablet.transform.forward, pm.GetPlayerCamera().transform.position - tablet.transform.position);
 			return "page " + magazine.RawPages[1].texture.name + ", held" + (off < 10f ? " facing the player" : "");
 		});
+	}
+
+	// The storage: the maintenance radio half right (playing from the start; the apparition turns it on and
+	// warps it, and once she has been seen it warps and stops as soon as it plays), an audio log to the right,
+	// the surveillance monitor half left.
+	static void BuildStorage()
+	{
+		GameObject radioGo = WorldObjects.Make("MaintenanceRadio1", null, LevelScenes.NearSpawn("Storage2", 60f, 2f), typeof(Activatable),
+			typeof(GameDataSerializable), typeof(MaintenanceRadio));
+		WorldObjects.Box(radioGo, new Vector3(0.4f, 4f, 0.4f));
+		radioGo.GetComponent<GameDataSerializable>().GUID = "storage2-maintenance-radio";
+		MaintenanceRadio radio = radioGo.GetComponent<MaintenanceRadio>();
+		radio.RadioClips = new AudioClip[] { SequenceScenes.Clip("RadioSong1", 8f), SequenceScenes.Clip("RadioSong2", 8f) };
+		radio.StopOnPDK = "saw_storage_apparition";
+		Scenes.Wake(WorldObjects.Wire(radioGo));
+		ApparitionEvent apparition = GameObject.Find("Apparition1").GetComponent<ApparitionEvent>();
+		apparition.MaintRadio = radio;
+		Watch.Add("Maintenance radio", () =>
+		{
+			AudioSource radioAudio = (AudioSource)CreatureObjects.Own(radio, "radioAudio");
+			return !(bool)CreatureObjects.Own(radio, "isOn") ? "off" : !radioAudio.isPlaying ? "on"
+				: "playing " + radioAudio.clip.name + (Mathf.Abs((float)CreatureObjects.Own(radio, "currentPitch") - 1f) > 0.01f ? ", its pitch warped" : "");
+		});
+
+		GameObject log = WorldObjects.Make("AudioLog1", null, LevelScenes.NearSpawn("Storage2", 90f, 2f), typeof(Activatable), typeof(PlaybackAudio));
+		WorldObjects.Box(log, new Vector3(0.4f, 4f, 0.4f));
+		PlaybackAudio playback = log.GetComponent<PlaybackAudio>();
+		playback.PlaybackClip = SequenceScenes.Clip("StorageMaintenanceLog", 4f);
+		Scenes.Wake(WorldObjects.Wire(log));
+		Watch.Add("Audio log", () =>
+		{
+			AudioSource logAudio = (AudioSource)CreatureObjects.Own(playback, "playbackAudio");
+			return logAudio.isPlaying ? "playing " + logAudio.clip.name : "silent";
+		});
+
+		GameObject monitor = WorldObjects.Make("SurveillanceMonitor1", null, LevelScenes.NearSpawn("Storage2", -60f, 2f), typeof(Activatable),
+			typeof(SurveillanceMonitor));
+		WorldObjects.Box(monitor, new Vector3(0.6f, 4f, 0.4f));
+		SurveillanceMonitor surveillance = monitor.GetComponent<SurveillanceMonitor>();
+		surveillance.LeftImages = Textures("StorageCam", 3);
+		surveillance.MiddleImages = Textures("CorridorCam", 2);
+		surveillance.RightImages = Textures("LandingPadCam", 2);
+		Transform canvas = WorldObjects.Make("Canvas", monitor.transform, monitor.transform.position + Vector3.up, typeof(Canvas)).transform;
+		RawImage[] screens = new RawImage[3];
+		string[] names = { "Left", "Middle", "Right" };
+		for (int i = 0; i < 3; i++)
+			screens[i] = WorldObjects.Make(names[i] + "RawImage", canvas, canvas.position, typeof(RawImage)).GetComponent<RawImage>();
+		surveillance.LeftRawImage = screens[0];
+		surveillance.MiddleRawImage = screens[1];
+		surveillance.RightRawImage = screens[2];
+		Scenes.Wake(CreatureObjects.Wire(monitor));
+		Watch.Add("Surveillance monitor", () => string.Join(" | ", Array.ConvertAll(screens, r => r.texture ? r.texture.name : "-")));
+	}
+
+	static Texture[] Textures(string name, int n)
+	{
+		Texture[] t = new Texture[n];
+		for (int i = 0; i < n; i++)
+			t[i] = new Texture2D() { name = name + (i + 1) };
+		return t;
 	}
 
 	// A scanning booth the player walks into (its trigger): its light flashes and the Central AI, through the
