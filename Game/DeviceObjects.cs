@@ -14,6 +14,7 @@ public static class DeviceObjects
 		Scenes.AddTo("Hibernation", BuildMainQuarters);
 		Scenes.AddTo("Lab1", BuildLab);
 		Scenes.AddTo("Storage2", BuildStorage);
+		Scenes.AddTo("LandingSite", BuildLandingSite);
 		// The cave's scanning booths, one behind the other behind the spawn point.
 		Scenes.AddTo("CaveSmall", () => Scanner("HealthScanBooth", typeof(HealthScan), LevelScenes.NearSpawn("CaveSmall", 180f, 3f)));
 		Scenes.AddTo("CaveSmall", () => Scanner("EquipmentScanBooth", typeof(EquipmentScan), LevelScenes.NearSpawn("CaveSmall", 180f, 6f)));
@@ -165,6 +166,91 @@ public static class DeviceObjects
 		surveillance.RightRawImage = screens[2];
 		Scenes.Wake(CreatureObjects.Wire(monitor));
 		Watch.Add("Surveillance monitor", () => string.Join(" | ", Array.ConvertAll(screens, r => r.texture ? r.texture.name : "-")));
+	}
+
+	// The landing site: the audio log transmitter half right, whose antenna unfolds while MQ talks to the
+	// player from afar (its zone, LocalTriggerZoneMQLanding, round the spawn point); the landing pad as a point
+	// of interest 10 units ahead, on the helmet's headings; the atmosphere analyzer drone on its own pad behind.
+	static void BuildLandingSite()
+	{
+		BuildTransmitter(LevelScenes.NearSpawn("LandingSite", 60f, 3f));
+		GameObject pad = WorldObjects.Make("PointOfInterestLandingPad", null, LevelScenes.NearSpawn("LandingSite", 0f, 10f), typeof(GameDataSerializable),
+			typeof(PointOfInterest));
+		WorldObjects.Box(pad, new Vector3(4f, 4f, 4f)).isTrigger = true;
+		pad.GetComponent<GameDataSerializable>().GUID = "landingsite-poi-landing-pad";
+		PointOfInterest poi = pad.GetComponent<PointOfInterest>();
+		poi.Desc = "Landing Pad";
+		Scenes.Wake(pad);
+		Watch.Add("Helmet heading", () =>
+		{
+			foreach (PointOfInterestHeading h in WorldObjects.PlayerPart<PlayerHelmet>().GetPointOfInterestHeadingsInView())
+				if (h.inView)
+					return string.Format("{0} {1:0} units{2}", h.name, h.distance, h.visited ? ", visited" : "");
+			return "none in view" + (poi.WasVisited() ? "; Landing Pad visited" : "");
+		});
+		BuildAnalyzer(LevelScenes.NearSpawn("LandingSite", 180f, 15f));
+	}
+
+	// The transmitter: its base and antenna fold out to their End poses as a transmission starts, the antenna
+	// turns while it lasts, and both fold back once the talk is over.
+	static void BuildTransmitter(Vector3 at)
+	{
+		GameObject go = WorldObjects.Make("AudioLogTransmitter1", null, at, typeof(Activatable), typeof(GameDataSerializable), typeof(AudioLogTransmitter));
+		WorldObjects.Box(go, new Vector3(0.6f, 4f, 0.6f));
+		go.GetComponent<GameDataSerializable>().GUID = "landingsite-audio-log-transmitter";
+		Transform antenna = WorldObjects.Make("AudioLogTransmitter1Antenna", go.transform, at + Vector3.up * 0.5f).transform;
+		WorldObjects.Make("AudioLogTransmitter1Base", go.transform, at);
+		WorldObjects.Make("AudioLogTransmitter1AntennaEnd", go.transform, at + Vector3.up * 2f).transform.rotation = Quaternion.Euler(0f, 0f, 30f);
+		WorldObjects.Make("AudioLogTransmitter1BaseEnd", go.transform, at + Vector3.up * 0.5f);
+		AudioLogTransmitter transmitter = go.GetComponent<AudioLogTransmitter>();
+		transmitter.LocalTriggerZones = new LocalTriggerZone[] { WorldObjects.Find<LocalTriggerZone>("LocalTriggerZoneMQLanding") };
+		transmitter.TransmitAntennaRotation = new Vector3(0f, 0f, 20f);
+		transmitter.TransmitterSoundFX = SequenceScenes.Clip("TransmitterUnfold", 1.5f);
+		Scenes.Wake(WorldObjects.Wire(go));
+		float folded = antenna.position.y;
+		Watch.Add("Transmitter antenna", () => antenna.position.y < folded + 0.1f ? "folded" : antenna.position.y < folded + 1.4f ? "moving"
+			: (bool)CreatureObjects.Own(transmitter, "isTransmitterOpen") ? "out, turning" : "out");
+		WorldObjects.WatchHudText("Left HUD", "LeftHUDText1");
+	}
+
+	// The atmosphere analyzer drone on its pad, with the survey area it flies over (30 units across, 20 up):
+	// its landing control launches it 5 s in, calls it down 10 s after and sends it up again once docked.
+	static void BuildAnalyzer(Vector3 at)
+	{
+		GameObject pad = WorldObjects.Make("AnalyzerLandingPad", null, at);
+		GameObject area = WorldObjects.Make("AnalyzerArea", null, at + new Vector3(0f, 20f, -20f));
+		WorldObjects.Box(area, new Vector3(30f, 10f, 30f)).isTrigger = true;
+		area.layer = LayerMask.NameToLayer("Ignore Raycast");
+		GameObject drone = WorldObjects.Make("AtmosphereAnalyzer1", null, at + Vector3.up * 0.5f, typeof(Rigidbody), typeof(PowerConsumer),
+			typeof(GameDataSerializable), typeof(AtmosphereAnalyzer));
+		WorldObjects.Box(drone, new Vector3(1f, 0.4f, 1f));
+		// Its air resistance: the hover force lifts it to about 20 units over the ground without shooting past.
+		drone.GetComponent<Rigidbody>().drag = 1f;
+		drone.GetComponent<Rigidbody>().angularDrag = 2f;
+		drone.GetComponent<GameDataSerializable>().GUID = "landingsite-atmosphere-analyzer";
+		WorldObjects.Make("Point light", drone.transform, drone.transform.position + Vector3.up * 0.3f, typeof(Light));
+		WorldObjects.Make("RightWing", drone.transform, drone.transform.position + Vector3.right * 0.6f);
+		AtmosphereAnalyzer analyzer = drone.GetComponent<AtmosphereAnalyzer>();
+		analyzer.LandingPad = pad.transform;
+		analyzer.AnalyzerArea = area.GetComponent<Collider>();
+		analyzer.RaycastLayer = LayerMask.GetMask("TerrainLayer");
+		GameObject control = WorldObjects.Make("AtmosphereAnalyzerLanding1", null, at, typeof(GameDataSerializable), typeof(AtmosphereAnalyzerLanding));
+		control.GetComponent<GameDataSerializable>().GUID = "landingsite-atmosphere-analyzer-landing";
+		control.GetComponent<AtmosphereAnalyzerLanding>().AtmosDevice = analyzer;
+		Scenes.Wake(pad);
+		Scenes.Wake(area);
+		Scenes.Wake(CreatureObjects.Wire(drone));
+		Scenes.Wake(control);
+		Transform t = drone.transform;
+		Watch.Add("Analyzer drone", () =>
+		{
+			if (!analyzer.IsBusy())
+				return "docked on its pad";
+			float up = Mathf.Round((t.position.y - at.y) / 5f) * 5f + 0f;
+			float off = Mathf.Round(Vector3.Distance(new Vector3(t.position.x, at.y, t.position.z), at) / 5f) * 5f;
+			return ((bool)CreatureObjects.Own(analyzer, "activated") ? analyzer.isLanding ? "called down" : "flying" : "docking")
+				+ string.Format(", {0:0} units up, {1:0} from its pad", up, off);
+		});
 	}
 
 	static Texture[] Textures(string name, int n)

@@ -494,6 +494,11 @@ public static class PlayerPrefab
 			helmet.HelmetsOpened[i].localRotation = Quaternion.Euler(-60f, 0f, 0f);
 		}
 		Add(helmet.Helmets[2].gameObject, typeof(MeshRenderer), typeof(VRHelmet));
+		// The projection map's labels, one for each point of interest of a level.
+		ProjectionMap map = helmetGo.GetComponent<ProjectionMap>();
+		map.ProjectMapTexts = new TextMeshProUGUI[4];
+		for (int i = 0; i < map.ProjectMapTexts.Length; i++)
+			map.ProjectMapTexts[i] = Node(r, hud + "/ProjectionMap/POIText" + (i + 1), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 		helmet.LeftConsoleText = Node(r, hud + "/LeftConsole/LeftConsoleText").GetComponent<TextMeshProUGUI>();
 		helmet.DatagraphText = Node(r, hud + "/Datagraph/DatagraphPanel/DatagraphText").GetComponent<TextMeshProUGUI>();
 		helmet.LeftHUDTexts = new TextMeshProUGUI[4];

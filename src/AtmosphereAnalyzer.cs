@@ -316,7 +316,7 @@ public class AtmosphereAnalyzer : MonoBehaviour
 		while (counter < 2.5f)
 		{
 			if (enabled && activated && powerConsumer.HasPower())
-				_rigidbody.AddRelativeForce(_transform.forward * Speed);
+				_rigidbody.AddRelativeForce(Vector3.forward * Speed);
 			counter += Time.deltaTime;
 			yield return new WaitForFixedUpdate();
 		}
