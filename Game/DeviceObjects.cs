@@ -9,12 +9,15 @@ using UnityEngine.UI;
 // after a turn, at bearings the other parts leave free. Watch lines in the output tell how they go.
 public static class DeviceObjects
 {
+	static GameDataManager Data { get { return GameDataManager.GetInstance(); } }
+
 	public static void Register()
 	{
 		Scenes.AddTo("Hibernation", BuildMainQuarters);
 		Scenes.AddTo("Lab1", BuildLab);
 		Scenes.AddTo("Storage2", BuildStorage);
 		Scenes.AddTo("LandingSite", BuildLandingSite);
+		Scenes.AddTo("Canyon", BuildTriangulation);
 		// The cave's scanning booths, one behind the other behind the spawn point.
 		Scenes.AddTo("CaveSmall", () => Scanner("HealthScanBooth", typeof(HealthScan), LevelScenes.NearSpawn("CaveSmall", 180f, 3f)));
 		Scenes.AddTo("CaveSmall", () => Scanner("EquipmentScanBooth", typeof(EquipmentScan), LevelScenes.NearSpawn("CaveSmall", 180f, 6f)));
@@ -61,10 +64,9 @@ public static class DeviceObjects
 		dials[1].PairedDial = dials[0];
 		foreach (ElectronMicroscopeDial d in dials)
 			Scenes.Wake(WorldObjects.Wire(d.gameObject));
-		GameDataManager data = GameDataManager.GetInstance();
 		Watch.Add("Electron microscope", () => dials[0].IsBusy() || dials[1].IsBusy() ? "turning" : string.Format("image at x {0:0.00}, y {1:0.00}", CreatureObjects.Own(dials[0], "xOffset"),
-			CreatureObjects.Own(dials[1], "yOffset")) + (data.HasData("lab-electron-microscope-x_electron_microscope_mystery")
-			|| data.HasData("lab-electron-microscope-y_electron_microscope_mystery") ? "; the find seen" : ""));
+			CreatureObjects.Own(dials[1], "yOffset")) + (Data.HasData("lab-electron-microscope-x_electron_microscope_mystery")
+			|| Data.HasData("lab-electron-microscope-y_electron_microscope_mystery") ? "; the find seen" : ""));
 	}
 
 	// A drawer: Interact slides the magazine tablet in it out into the player's hands (ExamineObjectTrigger),
@@ -251,6 +253,60 @@ public static class DeviceObjects
 			return ((bool)CreatureObjects.Own(analyzer, "activated") ? analyzer.isLanding ? "called down" : "flying" : "docking")
 				+ string.Format(", {0:0} units up, {1:0} from its pad", up, off);
 		});
+	}
+
+	// The canyon: the triangulation device on its base station half right, and ahead to the left the zone
+	// (TriangulationDeviceZone) where it must be let go. Armed and let go there, it lands, hovers 2.5 s later
+	// and beeps (triangulation_device_worked); landed elsewhere it stays down (triangulation_device_failed).
+	// The base's meter blinks while the device is away from it.
+	static void BuildTriangulation()
+	{
+		GameObject zone = WorldObjects.Make("TriangulationDeviceZone", null, LevelScenes.NearSpawn("Canyon", -100f, 4f));
+		WorldObjects.Box(zone, new Vector3(5f, 6f, 5f)).isTrigger = true;
+		zone.layer = LayerMask.NameToLayer("Ignore Raycast");
+		Scenes.Wake(zone);
+		Vector3 at = LevelScenes.NearSpawn("Canyon", 60f, 2.5f);
+		GameObject device = Orb("TriangulationDevice1", at, typeof(TriangulationDevice));
+		FloatingOrb orb = device.GetComponent<FloatingOrb>();
+		GameObject station = WorldObjects.Make("TriangulationBase1", null, at, typeof(TriangulationBase));
+		GameObject trigger = WorldObjects.Make("DeviceTrigger", station.transform, at);
+		WorldObjects.Box(trigger, new Vector3(1f, 4f, 1f)).isTrigger = true;
+		trigger.layer = LayerMask.NameToLayer("Ignore Raycast");
+		ImageMeter meter = CreatureObjects.Child(CreatureObjects.Child(station.transform, "Canvas", typeof(RectTransform), typeof(Canvas)), "ImageMeter",
+			typeof(RectTransform), typeof(Image), typeof(ImageMeter)).GetComponent<ImageMeter>();
+		meter.OnlyBlink = true;
+		meter.BlinkPause = 0.5f;
+		station.GetComponent<TriangulationBase>().TriangulationDevice = device.transform;
+		Scenes.Wake(WorldObjects.Wire(station));
+		Watch.Add("Triangulation device", () => (orb.IsHovering() ? Hover(orb) : orb.IsPlayerActivated() ? "armed" : "off")
+			+ (Data.HasPlayerDataKey("triangulation_device_worked") ? "; worked" : Data.HasPlayerDataKey("triangulation_device_failed") ? "; failed" : ""));
+		Watch.Add("Triangulation base meter", () => (bool)CreatureObjects.Own(meter, "_doBlink") ? "blinking" : "steady");
+	}
+
+	// A floating orb the player takes up, arms (its status light waits) and lets go: on landing it counts down
+	// and rises to hover, with the given script on it.
+	static GameObject Orb(string name, Vector3 at, params Type[] scripts)
+	{
+		Type[] all = new Type[scripts.Length + 1];
+		all[0] = typeof(FloatingOrb);
+		scripts.CopyTo(all, 1);
+		GameObject go = CreatureObjects.Throwable(name, at, all);
+		WorldObjects.Make("StatusLight", go.transform, at, typeof(DoorStatusLight), typeof(MeshRenderer));
+		// Its lift (a force of LaunchForce times gravity, whatever its mass) five times its 10 kg weight.
+		go.GetComponent<FloatingOrb>().LaunchForce = 5f * go.GetComponent<Rigidbody>().mass;
+		CreatureObjects.Wire(go);
+		go.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
+		go.SetActive(true);
+		foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+			t.gameObject.SetActive(true);
+		LevelScenes.Stand(go);
+		return go;
+	}
+
+	// A hovering orb, as high as it has risen from where it began to hover.
+	static string Hover(FloatingOrb orb)
+	{
+		return orb.transform.position.y - ((Vector3)CreatureObjects.Own(orb, "detonatePosition")).y > 2f ? "hovering in the air" : "hovering, rising";
 	}
 
 	static Texture[] Textures(string name, int n)
