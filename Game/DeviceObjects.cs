@@ -18,6 +18,9 @@ public static class DeviceObjects
 		Scenes.AddTo("Storage2", BuildStorage);
 		Scenes.AddTo("LandingSite", BuildLandingSite);
 		Scenes.AddTo("Canyon", BuildTriangulation);
+		Scenes.AddTo("CaveMain", BuildCave);
+		// The grenade as the player's test items are spawned (by name, under Resources/RuntimeSpawn).
+		Resources.RegisterPrefab("RuntimeSpawn/SonicGrenade1", () => Place(SonicGrenade("SonicGrenade1", Vector3.zero)));
 		// The cave's scanning booths, one behind the other behind the spawn point.
 		Scenes.AddTo("CaveSmall", () => Scanner("HealthScanBooth", typeof(HealthScan), LevelScenes.NearSpawn("CaveSmall", 180f, 3f)));
 		Scenes.AddTo("CaveSmall", () => Scanner("EquipmentScanBooth", typeof(EquipmentScan), LevelScenes.NearSpawn("CaveSmall", 180f, 6f)));
@@ -266,7 +269,7 @@ public static class DeviceObjects
 		zone.layer = LayerMask.NameToLayer("Ignore Raycast");
 		Scenes.Wake(zone);
 		Vector3 at = LevelScenes.NearSpawn("Canyon", 60f, 2.5f);
-		GameObject device = Orb("TriangulationDevice1", at, typeof(TriangulationDevice));
+		GameObject device = Place(Orb("TriangulationDevice1", at, typeof(TriangulationDevice)));
 		FloatingOrb orb = device.GetComponent<FloatingOrb>();
 		GameObject station = WorldObjects.Make("TriangulationBase1", null, at, typeof(TriangulationBase));
 		GameObject trigger = WorldObjects.Make("DeviceTrigger", station.transform, at);
@@ -284,7 +287,7 @@ public static class DeviceObjects
 	}
 
 	// A floating orb the player takes up, arms (its status light waits) and lets go: on landing it counts down
-	// and rises to hover, with the given script on it.
+	// and rises to hover, with the given scripts on it (inactive: Place wakes it).
 	static GameObject Orb(string name, Vector3 at, params Type[] scripts)
 	{
 		Type[] all = new Type[scripts.Length + 1];
@@ -294,12 +297,43 @@ public static class DeviceObjects
 		WorldObjects.Make("StatusLight", go.transform, at, typeof(DoorStatusLight), typeof(MeshRenderer));
 		// Its lift (a force of LaunchForce times gravity, whatever its mass) five times its 10 kg weight.
 		go.GetComponent<FloatingOrb>().LaunchForce = 5f * go.GetComponent<Rigidbody>().mass;
+		return go;
+	}
+
+	// A thing to take up, wired and woken on a stand.
+	static GameObject Place(GameObject go)
+	{
 		CreatureObjects.Wire(go);
 		go.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
-		go.SetActive(true);
-		foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
-			t.gameObject.SetActive(true);
+		Scenes.Wake(go);
 		LevelScenes.Stand(go);
+		return go;
+	}
+
+	// The cave: a sonic grenade on a stand on the player's left, short of the lit flare on his right. Armed and
+	// let go, it lands, rises, and after hovering 2.5 s bursts: a critter within 8 units is stunned for 10 s (the
+	// grenade finds its Health through its Cullee), the player within them loses a little stamina.
+	static void BuildCave()
+	{
+		Vector3 at = LevelScenes.SpawnPosition("CaveMain", "SpawnPointIntroduction") + new Vector3(-1.5f, 0f, 60f);
+		FloatingOrb orb = Place(SonicGrenade("SonicGrenade1", at)).GetComponent<FloatingOrb>();
+		orb.GetComponent<GameDataSerializable>().GUID = "cavemain-sonic-grenade-1";
+		GameObject.Find("Critter1").AddComponent<Cullee>();
+		Health critter = WorldObjects.Find<Health>("Critter1");
+		Watch.Add("SonicGrenade1", () => (Data.GetData("cavemain-sonic-grenade-1_exploded", false) ? "burst" : orb.IsHovering() ? Hover(orb)
+			: orb.IsPlayerActivated() ? "armed" : "safe") + "; Critter1 " + (critter.IsStunned() ? "stunned" : "not stunned"));
+	}
+
+	// A sonic grenade (inactive): an orb with its burst's particles, its sound wave, and the force shield (fog,
+	// light, shield) that swells as it bursts.
+	static GameObject SonicGrenade(string name, Vector3 at)
+	{
+		GameObject go = Orb(name, at, typeof(ParticleSystem), typeof(SonicGrenade));
+		WorldObjects.Make("Sonic Grenade Particle System", go.transform, at, typeof(ParticleSystem));
+		Transform shield = WorldObjects.Make("ForceShield", go.transform, at).transform;
+		WorldObjects.Make("Fog", shield, at, typeof(ParticleSystem));
+		WorldObjects.Make("Light", shield, at, typeof(Light));
+		WorldObjects.Make("Shield", shield, at, typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material();
 		return go;
 	}
 
