@@ -19,6 +19,7 @@ public static class DeviceObjects
 		Scenes.AddTo("LandingSite", BuildLandingSite);
 		Scenes.AddTo("Canyon", BuildTriangulation);
 		Scenes.AddTo("CaveMain", BuildCave);
+		Scenes.AddTo("Storage1", BuildExtinguisherMount);
 		// The grenade as the player's test items are spawned (by name, under Resources/RuntimeSpawn).
 		Resources.RegisterPrefab("RuntimeSpawn/SonicGrenade1", () => Place(SonicGrenade("SonicGrenade1", Vector3.zero)));
 		// The cave's scanning booths, one behind the other behind the spawn point.
@@ -322,6 +323,30 @@ public static class DeviceObjects
 		Health critter = WorldObjects.Find<Health>("Critter1");
 		Watch.Add("SonicGrenade1", () => (Data.GetData("cavemain-sonic-grenade-1_exploded", false) ? "burst" : orb.IsHovering() ? Hover(orb)
 			: orb.IsPlayerActivated() ? "armed" : "safe") + "; Critter1 " + (critter.IsStunned() ? "stunned" : "not stunned"));
+	}
+
+	// The storage, where the fire burns: a fire extinguisher held on the wall to the player's left by a clamp.
+	// Opening the clamp (Interact) swings it open and lets the extinguisher drop; held and equipped, Interact at
+	// the clamp hangs it back: it slides to its place on the wall and the clamp closes on it.
+	static void BuildExtinguisherMount()
+	{
+		Vector3 at = LevelScenes.NearSpawn("Storage1", -90f, 2.2f);
+		GameObject extinguisher = PlayerPrefab.Item("FireExtinguisher1", at, "storage1-wall-fireextinguisher1");
+		GameObject mount = WorldObjects.Make("WallAttachmentFireExtinguisher", null, at + Vector3.left * 0.3f, typeof(Activate_WallAttachment));
+		WorldObjects.Box(mount, new Vector3(0.2f, 1f, 0.6f));
+		Activate_WallAttachment wall = mount.GetComponent<Activate_WallAttachment>();
+		wall.TransformName = "FireExtinguisher";
+		wall.TransformNameStartsWith = true;
+		wall.AttachmentTransform = extinguisher.transform;
+		// The clamp before the extinguisher, closed round it (it swings about its own axes, 10 degrees a frame).
+		GameObject clamp = WorldObjects.Make("Clamp", mount.transform, at + Vector3.right * 0.25f, typeof(WallAttachmentClamp));
+		WorldObjects.Box(clamp, new Vector3(0.1f, 0.3f, 0.5f));
+		clamp.transform.localRotation = Quaternion.Euler(270f, 0f, 0f);
+		wall.Clamp = clamp.transform;
+		clamp.GetComponent<WallAttachmentClamp>().WallAttachment = wall;
+		Scenes.Wake(CreatureObjects.Wire(mount));
+		Watch.Add("Wall clamp", () => string.Format("{0}, the extinguisher {1}", Mathf.RoundToInt(clamp.transform.localEulerAngles.x) == 270 ? "closed" : "open",
+			wall.HasConnectedObject() ? "held on the wall" : WorldObjects.PlayerPart<PlayerManager>().HasExamineObject() ? "in the player's hands" : "loose"));
 	}
 
 	// A sonic grenade (inactive): an orb with its burst's particles, its sound wave, and the force shield (fog,

@@ -110,11 +110,18 @@ public static class PlayerPrefab
 	// The item NAME at AT on a stand, with its own GUID.
 	public static GameObject Place(string name, Vector3 at, string guid)
 	{
+		GameObject go = Item(name, at, guid);
+		LevelScenes.Stand(go);
+		return go;
+	}
+
+	// The item NAME at AT, with its own GUID.
+	public static GameObject Item(string name, Vector3 at, string guid)
+	{
 		GameObject go = MakeItem(items.Find(p => p.Name == name));
 		go.transform.position = at;
 		go.GetComponent<GameDataSerializable>().GUID = guid;
 		go.SetActive(true);
-		LevelScenes.Stand(go);
 		return go;
 	}
 
