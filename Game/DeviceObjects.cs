@@ -20,6 +20,7 @@ public static class DeviceObjects
 		Scenes.AddTo("Canyon", BuildTriangulation);
 		Scenes.AddTo("CaveMain", BuildCave);
 		Scenes.AddTo("Storage1", BuildExtinguisherMount);
+		Scenes.AddTo("Storage1", BuildIonBomb);
 		// The grenade as the player's test items are spawned (by name, under Resources/RuntimeSpawn).
 		Resources.RegisterPrefab("RuntimeSpawn/SonicGrenade1", () => Place(SonicGrenade("SonicGrenade1", Vector3.zero)));
 		// The cave's scanning booths, one behind the other behind the spawn point.
@@ -347,6 +348,28 @@ public static class DeviceObjects
 		Scenes.Wake(CreatureObjects.Wire(mount));
 		Watch.Add("Wall clamp", () => string.Format("{0}, the extinguisher {1}", Mathf.RoundToInt(clamp.transform.localEulerAngles.x) == 270 ? "closed" : "open",
 			wall.HasConnectedObject() ? "held on the wall" : WorldObjects.PlayerPart<PlayerManager>().HasExamineObject() ? "in the player's hands" : "loose"));
+	}
+
+	// An ion emulsifier bomb on a stand half right: armed, it goes off at its next knock against anything but
+	// the player (a drop from his hands): its light flares, its particles burst and its mesh is swapped for
+	// the burst one. It only shows; it hurts nothing.
+	static void BuildIonBomb()
+	{
+		GameObject go = CreatureObjects.Throwable("IonEmulsifierBomb1", LevelScenes.NearSpawn("Storage1", 45f, 2f), typeof(IonEmulsifierBomb));
+		foreach (string n in new[] { "ExplosionParticles", "SmokeParticles", "RingParticles" })
+		{
+			ParticleSystem ps = WorldObjects.Make(n, go.transform, go.transform.position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			ps.loop = false;
+			ps.playOnAwake = false;
+			ps.startLifetime = 1f;
+		}
+		WorldObjects.Make("ExplosionLight", go.transform, go.transform.position, typeof(Light));
+		IonEmulsifierBomb bomb = go.GetComponent<IonEmulsifierBomb>();
+		bomb.ExplodedMesh = new Mesh() { name = "IonEmulsifierBombExploded" };
+		Place(go);
+		MeshFilter mesh = go.GetComponent<MeshFilter>();
+		Watch.Add("IonEmulsifierBomb1", () => ((bool)CreatureObjects.Own(bomb, "isExploding") ? "bursting" : (bool)CreatureObjects.Own(bomb, "exploded") ? "gone off"
+			: (bool)CreatureObjects.Own(bomb, "activated") ? "armed" : "safe") + (mesh.sharedMesh == bomb.ExplodedMesh ? ", its burst mesh" : ""));
 	}
 
 	// A sonic grenade (inactive): an orb with its burst's particles, its sound wave, and the force shield (fog,
