@@ -21,6 +21,7 @@ public static class DeviceObjects
 		Scenes.AddTo("CaveMain", BuildCave);
 		Scenes.AddTo("Storage1", BuildExtinguisherMount);
 		Scenes.AddTo("Storage1", BuildIonBomb);
+		Scenes.AddTo("Bioreserve1", BuildBioreserve);
 		// The grenade as the player's test items are spawned (by name, under Resources/RuntimeSpawn).
 		Resources.RegisterPrefab("RuntimeSpawn/SonicGrenade1", () => Place(SonicGrenade("SonicGrenade1", Vector3.zero)));
 		// The cave's scanning booths, one behind the other behind the spawn point.
@@ -370,6 +371,42 @@ public static class DeviceObjects
 		MeshFilter mesh = go.GetComponent<MeshFilter>();
 		Watch.Add("IonEmulsifierBomb1", () => ((bool)CreatureObjects.Own(bomb, "isExploding") ? "bursting" : (bool)CreatureObjects.Own(bomb, "exploded") ? "gone off"
 			: (bool)CreatureObjects.Own(bomb, "activated") ? "armed" : "safe") + (mesh.sharedMesh == bomb.ExplodedMesh ? ", its burst mesh" : ""));
+	}
+
+	// The bioreserve, beyond the ring of items round the spawn point: a hard drive half right, a video camera half
+	// left (each taken up and used, adds its pictures and a film to the helmet's gallery; the camera then opens
+	// the gallery), and a supply box further right whose use puts a food pack into the inventory, once.
+	static void BuildBioreserve()
+	{
+		Media(Place(CreatureObjects.Throwable("HardDrive1", LevelScenes.NearSpawn("Bioreserve1", 15f, 4.5f), typeof(HardDrive))), "ResearchLog", "SurveyFilm");
+		Media(Place(CreatureObjects.Throwable("VideoCamera1", LevelScenes.NearSpawn("Bioreserve1", -15f, 4.5f), typeof(VideoCamera))), "FieldPhoto", "FieldFilm");
+		Watch.Add("Gallery", () => string.Join(", ", WorldObjects.PlayerPart<PlayerCamera>().GetCurrentPhotographNames())
+			+ (WorldObjects.PlayerPart<PlayerCamera>().IsMenuOpen() ? " (open)" : ""));
+
+		GameObject box = WorldObjects.Make("SupplyBox1", null, LevelScenes.NearSpawn("Bioreserve1", 45f, 4.5f), typeof(Activatable), typeof(GameDataSerializable),
+			typeof(InventoryActivatable));
+		WorldObjects.Box(box, new Vector3(0.6f, 4f, 0.6f));
+		box.GetComponent<GameDataSerializable>().GUID = "bioreserve1-supply-box-1";
+		box.GetComponent<InventoryActivatable>().InventoryItemPrefabName = "FoodPack1";
+		Scenes.Wake(WorldObjects.Wire(box));
+		Watch.Add("Supply box", () => box.activeSelf ? "full" : "emptied");
+	}
+
+	// The pictures (two) and the film a hard drive or camera holds.
+	static void Media(GameObject go, string pictures, string film)
+	{
+		MovieTexture movie = new MovieTexture() { name = film };
+		Texture2D[] images = Array.ConvertAll(Textures(pictures, 2), t => (Texture2D)t);
+		if (go.GetComponent<HardDrive>())
+		{
+			go.GetComponent<HardDrive>().MediaImages = images;
+			go.GetComponent<HardDrive>().MediaMovies = new MovieTexture[] { movie };
+		}
+		else
+		{
+			go.GetComponent<VideoCamera>().MediaImages = images;
+			go.GetComponent<VideoCamera>().MediaMovies = new MovieTexture[] { movie };
+		}
 	}
 
 	// A sonic grenade (inactive): an orb with its burst's particles, its sound wave, and the force shield (fog,
