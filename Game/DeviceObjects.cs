@@ -24,6 +24,7 @@ public static class DeviceObjects
 		Scenes.AddTo("Bioreserve1", BuildBioreserve);
 		// The grenade as the player's test items are spawned (by name, under Resources/RuntimeSpawn).
 		Resources.RegisterPrefab("RuntimeSpawn/SonicGrenade1", () => Place(SonicGrenade("SonicGrenade1", Vector3.zero)));
+		Resources.RegisterPrefab("RuntimeSpawn/SmokeGrenade", () => Place(SmokeGrenade("SmokeGrenade", Vector3.zero)));
 		// The cave's scanning booths, one behind the other behind the spawn point.
 		Scenes.AddTo("CaveSmall", () => Scanner("HealthScanBooth", typeof(HealthScan), LevelScenes.NearSpawn("CaveSmall", 180f, 3f)));
 		Scenes.AddTo("CaveSmall", () => Scanner("EquipmentScanBooth", typeof(EquipmentScan), LevelScenes.NearSpawn("CaveSmall", 180f, 6f)));
@@ -38,6 +39,7 @@ public static class DeviceObjects
 		BuildMonitor(LevelScenes.NearSpawn("Lab1", 115f, 2f));
 		GameObject query = WorldObjects.Make("DatagraphQuery", null, LevelScenes.NearSpawn("Lab1", 0f, 1f) + Vector3.up, typeof(DatagraphQuery));
 		Scenes.Wake(query);
+		BuildSmokeGrenade(LevelScenes.NearSpawn("Lab1", 160f, 2f));
 		Vector3 from = query.transform.position, last = from;
 		Watch.Add("Datagraph query", () =>
 		{
@@ -46,6 +48,37 @@ public static class DeviceObjects
 			last = query.transform.position;
 			return "flying ahead";
 		});
+	}
+
+	// A smoke grenade behind the player: taken up and set off, its fuse burns (its sound's length), its smoke
+	// plays, and while it plays it hides the player (from the security bots) whenever more than two of its
+	// particles are within his body.
+	static void BuildSmokeGrenade(Vector3 at)
+	{
+		GameObject go = Place(SmokeGrenade("SmokeGrenade1", at));
+		SmokeGrenade smoke = go.GetComponent<SmokeGrenade>();
+		ParticleSystem cloud = go.transform.Find("Fuse/Smoke Particle System").GetComponent<ParticleSystem>();
+		Activatable use = go.GetComponent<Activatable>();
+		Watch.Add("SmokeGrenade1", () => (!(bool)CreatureObjects.Own(smoke, "exploded") ? "safe" : cloud.isPlaying ? "smoking" : use.enabled ? "lit" : "spent")
+			+ ((bool)CreatureObjects.Own(WorldObjects.PlayerPart<PlayerManager>(), "isHidden") ? "; the player hidden" : ""));
+	}
+
+	// A smoke grenade (inactive): its fuse (particles, with the smoke under them, played with them) and the
+	// fuse's light.
+	static GameObject SmokeGrenade(string name, Vector3 at)
+	{
+		GameObject go = CreatureObjects.Throwable(name, at, typeof(SmokeGrenade));
+		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		Transform fuse = WorldObjects.Make("Fuse", go.transform, at, typeof(ParticleSystem)).transform;
+		ParticleSystem cloud = WorldObjects.Make("Smoke Particle System", fuse, at, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		foreach (ParticleSystem ps in new[] { fuse.GetComponent<ParticleSystem>(), cloud })
+		{
+			ps.loop = false;
+			ps.playOnAwake = false;
+		}
+		WorldObjects.Make("FuseLight", go.transform, at, typeof(Light));
+		go.GetComponent<SmokeGrenade>().FuseSound = SequenceScenes.Clip("SmokeFuse", 2f);
+		return go;
 	}
 
 	// The electron microscope: its image and two dials, the first panning it along x (and keeping the saved

@@ -141,9 +141,8 @@ public class SmokeGrenade : MonoBehaviour
 
 	public virtual bool IsOutdoors()
 	{
-		// Returns true when the active scene is not one of the listed names; any scene not in the
-		// list counts as outdoors.
-		return CollectionUtility.IndexOf(new string[3] { "Canyon", "LandingSite", "EmptyTest" }, SceneManager.GetActiveScene().name) == -1;
+		// The listed scenes (the open terrain and the test scene) are the outdoor ones.
+		return CollectionUtility.IndexOf(new string[3] { "Canyon", "LandingSite", "EmptyTest" }, SceneManager.GetActiveScene().name) != -1;
 	}
 
 	/// <summary>
