@@ -15,19 +15,84 @@ public static class DeviceObjects
 	{
 		Scenes.AddTo("Hibernation", BuildMainQuarters);
 		Scenes.AddTo("Lab1", BuildLab);
-		Scenes.AddTo("Storage2", BuildStorage);
-		Scenes.AddTo("LandingSite", BuildLandingSite);
-		Scenes.AddTo("Canyon", BuildTriangulation);
-		Scenes.AddTo("CaveMain", BuildCave);
-		Scenes.AddTo("Storage1", BuildExtinguisherMount);
-		Scenes.AddTo("Storage1", BuildIonBomb);
-		Scenes.AddTo("Bioreserve1", BuildBioreserve);
-		// The grenade as the player's test items are spawned (by name, under Resources/RuntimeSpawn).
-		Resources.RegisterPrefab("RuntimeSpawn/SonicGrenade1", () => Place(SonicGrenade("SonicGrenade1", Vector3.zero)));
-		Resources.RegisterPrefab("RuntimeSpawn/SmokeGrenade", () => Place(SmokeGrenade("SmokeGrenade", Vector3.zero)));
 		// The cave's scanning booths, one behind the other behind the spawn point.
 		Scenes.AddTo("CaveSmall", () => Scanner("HealthScanBooth", typeof(HealthScan), LevelScenes.NearSpawn("CaveSmall", 180f, 3f)));
 		Scenes.AddTo("CaveSmall", () => Scanner("EquipmentScanBooth", typeof(EquipmentScan), LevelScenes.NearSpawn("CaveSmall", 180f, 6f)));
+		Scenes.AddTo("Storage2", BuildStorage);
+		Scenes.AddTo("Storage1", BuildExtinguisherMount);
+		Scenes.AddTo("Storage1", BuildIonBomb);
+		Scenes.AddTo("LandingSite", BuildLandingSite);
+		Scenes.AddTo("Canyon", BuildTriangulation);
+		Scenes.AddTo("CaveMain", BuildCave);
+		Scenes.AddTo("Bioreserve1", BuildBioreserve);
+		// The grenades as the player's test items are spawned (by name, under Resources/RuntimeSpawn).
+		Resources.RegisterPrefab("RuntimeSpawn/SonicGrenade1", () => Scenes.Wake(Ready(SonicGrenade("SonicGrenade1", Vector3.zero))));
+		Resources.RegisterPrefab("RuntimeSpawn/SmokeGrenade", () => Scenes.Wake(Ready(SmokeGrenade("SmokeGrenade", Vector3.zero))));
+	}
+
+	// The main quarters: the briefing terminal half right (its slideshow on the screen behind it), a movie
+	// on the wall above, and the VR helmet on a stand behind to the left.
+	static void BuildMainQuarters()
+	{
+		BuildBriefing(LevelScenes.NearSpawn("Hibernation", 67f, 2f));
+		BuildMovie(LevelScenes.NearSpawn("Hibernation", 67f, 3f) + new Vector3(0f, 2f, 0f));
+		PlayerPrefab.Place("VRHelmet1", LevelScenes.NearSpawn("Hibernation", -112f, 2f), "hibernation-vrhelmet1");
+		Watch.Add("VR helmet", () =>
+		{
+			VRHelmet vr = WorldObjects.PlayerPart<VRHelmet>();
+			return vr.isActiveAndEnabled && (bool)CreatureObjects.Own(vr, "isActive") ? WorldObjects.Plain(vr.VRMenuText.text) : "not worn";
+		});
+	}
+
+	// A terminal whose menu plays the mission briefing (VIDEO_INSTANT_PLAY) on its slideshow screen: two
+	// segments, the second with the code of the player's tablet; watching it to the end sets the key
+	// finish_watching_briefing_video.
+	static void BuildBriefing(Vector3 at)
+	{
+		ComputerInterface ci = WorldObjects.BuildTerminal("BriefingTerminal1", "Mission Briefing", at).GetComponent<ComputerInterface>();
+		GameObject screen = WorldObjects.Make("BriefingScreen", null, at + (at - LevelScenes.SpawnPosition("Hibernation", "SpawnPointIntroduction")).normalized,
+			typeof(MeshRenderer), typeof(SlideshowVideo));
+		screen.GetComponent<MeshRenderer>().sharedMaterial = new Material();
+		WorldObjects.Make("ScreenText", screen.transform, screen.transform.position, typeof(TextMeshPro));
+		SlideshowVideo slideshow = screen.GetComponent<SlideshowVideo>();
+		MockVideoPlaybackGroup briefing = new MockVideoPlaybackGroup();
+		briefing.mockVideoSegments = new MockVideoSegment[]
+		{
+			Segment("Welcome back, Sebastian", "Your hibernation is over.\nThe main quarters are short of power.\nRestore it with a battery cell.", 4f, null),
+			Segment("Your tablet: [PIN]", "Keep this code.", 2f, "finish_watching_briefing_video")
+		};
+		slideshow.MockVideoPlaybacks = new MockVideoPlaybackGroup[] { briefing };
+		Scenes.Wire(screen);
+		slideshow.ParentAudioSource = null;
+		Scenes.Wake(screen);
+		ci.MoviePlayback = slideshow;
+		Watch.Add("[BriefingTerminal1]", () => ci.ScreenText.enabled ? WorldObjects.Plain(ci.ScreenText.text) : "");
+		Watch.Shown(screen.GetComponentInChildren<TextMeshPro>(), "Briefing screen");
+	}
+
+	static MockVideoSegment Segment(string title, string text, float seconds, string finishKey)
+	{
+		MockVideoSegment s = new MockVideoSegment();
+		s.titleText = title;
+		s.displayText = text;
+		s.audioFile = SequenceScenes.Clip(title, seconds);
+		s.backgroundImage = new Texture2D();
+		s.triggerPDKOnFinish = finishKey;
+		return s;
+	}
+
+	// A movie on a screen of the main quarters (a UI image): black for a moment, then playing with its sound.
+	static void BuildMovie(Vector3 at)
+	{
+		GameObject canvas = WorldObjects.Make("MovieCanvas", null, at, typeof(Canvas));
+		GameObject screen = WorldObjects.Make("MovieScreen", canvas.transform, at, typeof(RawImage), typeof(AudioSource), typeof(PlayMovie));
+		MovieTexture movie = new MovieTexture();
+		movie.name = "QuadrantEightWelcome";
+		movie.audioClip = SequenceScenes.Clip(movie.name, 30f);
+		screen.GetComponent<PlayMovie>().VideoTexture = movie;
+		Scenes.Wake(Scenes.Wire(canvas));
+		RawImage image = screen.GetComponent<RawImage>();
+		Watch.Add("Movie screen", () => image.color == Color.black ? "black" : image.texture ? "showing " + image.texture.name + (movie.isPlaying ? ", playing" : "") : "blank");
 	}
 
 	// The laboratory: the electron microscope's two dials half left, the drawer holding the magazine tablet
@@ -48,37 +113,6 @@ public static class DeviceObjects
 			last = query.transform.position;
 			return "flying ahead";
 		});
-	}
-
-	// A smoke grenade behind the player: taken up and set off, its fuse burns (its sound's length), its smoke
-	// plays, and while it plays it hides the player (from the security bots) whenever more than two of its
-	// particles are within his body.
-	static void BuildSmokeGrenade(Vector3 at)
-	{
-		GameObject go = Place(SmokeGrenade("SmokeGrenade1", at));
-		SmokeGrenade smoke = go.GetComponent<SmokeGrenade>();
-		ParticleSystem cloud = go.transform.Find("Fuse/Smoke Particle System").GetComponent<ParticleSystem>();
-		Activatable use = go.GetComponent<Activatable>();
-		Watch.Add("SmokeGrenade1", () => (!(bool)CreatureObjects.Own(smoke, "exploded") ? "safe" : cloud.isPlaying ? "smoking" : use.enabled ? "lit" : "spent")
-			+ ((bool)CreatureObjects.Own(WorldObjects.PlayerPart<PlayerManager>(), "isHidden") ? "; the player hidden" : ""));
-	}
-
-	// A smoke grenade (inactive): its fuse (particles, with the smoke under them, played with them) and the
-	// fuse's light.
-	static GameObject SmokeGrenade(string name, Vector3 at)
-	{
-		GameObject go = CreatureObjects.Throwable(name, at, typeof(SmokeGrenade));
-		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
-		Transform fuse = WorldObjects.Make("Fuse", go.transform, at, typeof(ParticleSystem)).transform;
-		ParticleSystem cloud = WorldObjects.Make("Smoke Particle System", fuse, at, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-		foreach (ParticleSystem ps in new[] { fuse.GetComponent<ParticleSystem>(), cloud })
-		{
-			ps.loop = false;
-			ps.playOnAwake = false;
-		}
-		WorldObjects.Make("FuseLight", go.transform, at, typeof(Light));
-		go.GetComponent<SmokeGrenade>().FuseSound = SequenceScenes.Clip("SmokeFuse", 2f);
-		return go;
 	}
 
 	// The electron microscope: its image and two dials, the first panning it along x (and keeping the saved
@@ -133,6 +167,7 @@ public static class DeviceObjects
 		focus.PlayerExamineDistance = 0.07f;
 		MagazineTablet magazine = tablet.GetComponent<MagazineTablet>();
 		magazine.Pages = Textures("SpacetimePage", 15);
+		magazine.SwipeAudio = new AudioClip[] { SequenceScenes.Clip("Swipe", 0.3f) };
 		Transform canvas = CreatureObjects.Child(tablet.transform, "Canvas", typeof(RectTransform), typeof(Canvas));
 		CreatureObjects.Child(canvas, "Mask", typeof(RectTransform), typeof(Image), typeof(Mask));
 		magazine.RawPages = new RawImage[3];
@@ -154,6 +189,85 @@ public static class DeviceObjects
 				return "page " + magazine.RawPages[1].texture.name;
 			float off = Vector3.Angle(tablet.transform.forward, pm.GetPlayerCamera().transform.position - tablet.transform.position);
 			return "page " + magazine.RawPages[1].texture.name + ", held" + (off < 10f ? " facing the player" : "");
+		});
+	}
+
+	// A monitor whose input trigger (Interact) shows its text while its power lasts.
+	static void BuildMonitor(Vector3 at)
+	{
+		GameObject monitor = WorldObjects.Make("LabMonitor1", null, at, typeof(PowerConsumer), typeof(GameDataSerializable));
+		monitor.GetComponent<GameDataSerializable>().GUID = "lab-monitor-1";
+		GameObject input = WorldObjects.Make("MonitorInputTrigger", monitor.transform, at, typeof(Activatable), typeof(MonitorInputTrigger));
+		WorldObjects.Box(input, new Vector3(0.6f, 4f, 0.6f)).isTrigger = true;
+		GameObject canvas = WorldObjects.Make("Canvas", monitor.transform, at + Vector3.up, typeof(Canvas));
+		Text text = WorldObjects.Make("ScreenText", canvas.transform, at + Vector3.up, typeof(Text)).GetComponent<Text>();
+		text.text = "Specimen 14: cell walls intact";
+		text.enabled = false;
+		input.GetComponent<MonitorInputTrigger>().ScreenText = text;
+		Scenes.Wake(WorldObjects.Wire(monitor));
+		Watch.Add("Lab monitor", () => text.enabled ? text.text : "dark");
+	}
+
+	// A smoke grenade behind the player: taken up and set off, its fuse burns (its sound's length), its smoke
+	// plays, and while it plays it hides the player (from the security bots) whenever more than two of its
+	// particles are within his body.
+	static void BuildSmokeGrenade(Vector3 at)
+	{
+		GameObject go = Place(SmokeGrenade("SmokeGrenade1", at));
+		SmokeGrenade smoke = go.GetComponent<SmokeGrenade>();
+		ParticleSystem cloud = go.transform.Find("Fuse/Smoke Particle System").GetComponent<ParticleSystem>();
+		Activatable use = go.GetComponent<Activatable>();
+		Watch.Add("SmokeGrenade1", () => (!(bool)CreatureObjects.Own(smoke, "exploded") ? "safe" : cloud.isPlaying ? "smoking" : use.enabled ? "lit" : "spent")
+			+ ((bool)CreatureObjects.Own(WorldObjects.PlayerPart<PlayerManager>(), "isHidden") ? "; the player hidden" : ""));
+	}
+
+	// A smoke grenade (inactive): its fuse (particles, with the smoke under them, played with them) and the
+	// fuse's light.
+	static GameObject SmokeGrenade(string name, Vector3 at)
+	{
+		GameObject go = CreatureObjects.Throwable(name, at, typeof(SmokeGrenade));
+		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		Transform fuse = WorldObjects.Make("Fuse", go.transform, at, typeof(ParticleSystem)).transform;
+		ParticleSystem cloud = WorldObjects.Make("Smoke Particle System", fuse, at, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		foreach (ParticleSystem ps in new[] { fuse.GetComponent<ParticleSystem>(), cloud })
+		{
+			ps.loop = false;
+			ps.playOnAwake = false;
+		}
+		WorldObjects.Make("FuseLight", go.transform, at, typeof(Light));
+		go.GetComponent<SmokeGrenade>().FuseSound = SequenceScenes.Clip("SmokeFuse", 2f);
+		return go;
+	}
+
+	// A scanning booth the player walks into (its trigger): its light flashes and the Central AI, through the
+	// level's speaker, names what his state calls for (HealthScan: low health, stamina or oxygen; EquipmentScan:
+	// a missing helmet, boot or suit), once in 30 s.
+	static void Scanner(string name, Type scan, Vector3 at)
+	{
+		GameObject booth = WorldObjects.Make(name, null, at, scan);
+		WorldObjects.Box(booth, new Vector3(1.5f, 4f, 1.5f)).isTrigger = true;
+		booth.layer = LayerMask.NameToLayer("Ignore Raycast");
+		Light light = WorldObjects.Make("ScanLight", booth.transform, at + Vector3.up * 2f, typeof(Light)).GetComponent<Light>();
+		Transform scanner = WorldObjects.Make("Scanner", booth.transform, at + Vector3.up * 2f).transform;
+		if (scan == typeof(HealthScan))
+		{
+			booth.GetComponent<HealthScan>().ScanLight = light;
+			booth.GetComponent<HealthScan>().HealthScanner = scanner;
+		}
+		else
+		{
+			booth.GetComponent<EquipmentScan>().ScanLight = light;
+			booth.GetComponent<EquipmentScan>().EquipmentScanner = scanner;
+		}
+		Scenes.Wake(CreatureObjects.Wire(booth));
+		int flashes = 0;
+		bool was = light.enabled;
+		Watch.Add(name, () =>
+		{
+			if (light.enabled != was)
+				flashes++;
+			was = light.enabled;
+			return flashes == 0 ? "waiting" : flashes < 5 ? "scanning" : "scanned";
 		});
 	}
 
@@ -182,7 +296,7 @@ public static class DeviceObjects
 		GameObject log = WorldObjects.Make("AudioLog1", null, LevelScenes.NearSpawn("Storage2", 90f, 2f), typeof(Activatable), typeof(PlaybackAudio));
 		WorldObjects.Box(log, new Vector3(0.4f, 4f, 0.4f));
 		PlaybackAudio playback = log.GetComponent<PlaybackAudio>();
-		playback.PlaybackClip = SequenceScenes.Clip("StorageMaintenanceLog", 4f);
+		playback.PlaybackClip = SequenceScenes.Clip("StorageMaintenanceLog", 2f);
 		Scenes.Wake(WorldObjects.Wire(log));
 		Watch.Add("Audio log", () =>
 		{
@@ -207,6 +321,60 @@ public static class DeviceObjects
 		surveillance.RightRawImage = screens[2];
 		Scenes.Wake(CreatureObjects.Wire(monitor));
 		Watch.Add("Surveillance monitor", () => string.Join(" | ", Array.ConvertAll(screens, r => r.texture ? r.texture.name : "-")));
+	}
+
+	static Texture[] Textures(string name, int n)
+	{
+		Texture[] t = new Texture[n];
+		for (int i = 0; i < n; i++)
+			t[i] = new Texture2D() { name = name + (i + 1) };
+		return t;
+	}
+
+	// The storage, where the fire burns: a fire extinguisher held on the wall to the player's left by a clamp.
+	// Opening the clamp (Interact) swings it open and lets the extinguisher drop; held and equipped, Interact at
+	// the clamp hangs it back: it slides to its place on the wall and the clamp closes on it.
+	static void BuildExtinguisherMount()
+	{
+		Vector3 at = LevelScenes.NearSpawn("Storage1", -90f, 2.2f);
+		GameObject extinguisher = PlayerPrefab.Item("FireExtinguisher1", at, "storage1-wall-fireextinguisher1");
+		GameObject mount = WorldObjects.Make("WallAttachmentFireExtinguisher", null, at + Vector3.left * 0.3f, typeof(Activate_WallAttachment));
+		WorldObjects.Box(mount, new Vector3(0.2f, 1f, 0.6f));
+		Activate_WallAttachment wall = mount.GetComponent<Activate_WallAttachment>();
+		wall.TransformName = "FireExtinguisher";
+		wall.TransformNameStartsWith = true;
+		wall.AttachmentTransform = extinguisher.transform;
+		// The clamp before the extinguisher, closed round it (it swings about its own axes, 10 degrees a frame).
+		GameObject clamp = WorldObjects.Make("Clamp", mount.transform, at + Vector3.right * 0.25f, typeof(WallAttachmentClamp));
+		WorldObjects.Box(clamp, new Vector3(0.1f, 0.3f, 0.5f));
+		clamp.transform.localRotation = Quaternion.Euler(270f, 0f, 0f);
+		wall.Clamp = clamp.transform;
+		clamp.GetComponent<WallAttachmentClamp>().WallAttachment = wall;
+		Scenes.Wake(CreatureObjects.Wire(mount));
+		Watch.Add("Wall clamp", () => string.Format("{0}, the extinguisher {1}", Mathf.RoundToInt(clamp.transform.localEulerAngles.x) == 270 ? "closed" : "open",
+			wall.HasConnectedObject() ? "held on the wall" : WorldObjects.PlayerPart<PlayerManager>().HasExamineObject() ? "in the player's hands" : "loose"));
+	}
+
+	// An ion emulsifier bomb on a stand half right: armed, it goes off at its next knock against anything but
+	// the player (a drop from his hands): its light flares, its particles burst and its mesh is swapped for
+	// the burst one. It only shows; it hurts nothing.
+	static void BuildIonBomb()
+	{
+		GameObject go = CreatureObjects.Throwable("IonEmulsifierBomb1", LevelScenes.NearSpawn("Storage1", 45f, 2f), typeof(IonEmulsifierBomb));
+		foreach (string n in new[] { "ExplosionParticles", "SmokeParticles", "RingParticles" })
+		{
+			ParticleSystem ps = WorldObjects.Make(n, go.transform, go.transform.position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			ps.loop = false;
+			ps.playOnAwake = false;
+			ps.startLifetime = 1f;
+		}
+		WorldObjects.Make("ExplosionLight", go.transform, go.transform.position, typeof(Light));
+		IonEmulsifierBomb bomb = go.GetComponent<IonEmulsifierBomb>();
+		bomb.ExplodedMesh = new Mesh() { name = "IonEmulsifierBombExploded" };
+		Place(go);
+		MeshFilter mesh = go.GetComponent<MeshFilter>();
+		Watch.Add("IonEmulsifierBomb1", () => ((bool)CreatureObjects.Own(bomb, "isExploding") ? "bursting" : (bool)CreatureObjects.Own(bomb, "exploded") ? "gone off"
+			: (bool)CreatureObjects.Own(bomb, "activated") ? "armed" : "safe") + (mesh.sharedMesh == bomb.ExplodedMesh ? ", its burst mesh" : ""));
 	}
 
 	// The landing site: the audio log transmitter half right, whose antenna unfolds while MQ talks to the
@@ -339,11 +507,23 @@ public static class DeviceObjects
 	// A thing to take up, wired and woken on a stand.
 	static GameObject Place(GameObject go)
 	{
-		CreatureObjects.Wire(go);
-		go.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
-		Scenes.Wake(go);
+		Scenes.Wake(Ready(go));
 		LevelScenes.Stand(go);
 		return go;
+	}
+
+	// CreatureObjects.Wire, leaving unset what the player says on a first look at it.
+	static GameObject Ready(GameObject go)
+	{
+		CreatureObjects.Wire(go);
+		go.GetComponent<RigidbodyAudio>().OnExamineSebDialogue = null;
+		return go;
+	}
+
+	// A hovering orb, as high as it has risen from where it began to hover.
+	static string Hover(FloatingOrb orb)
+	{
+		return orb.transform.position.y - ((Vector3)CreatureObjects.Own(orb, "detonatePosition")).y > 2f ? "hovering in the air" : "hovering, rising";
 	}
 
 	// The cave: a sonic grenade on a stand on the player's left, short of the lit flare on his right. Armed and
@@ -360,50 +540,17 @@ public static class DeviceObjects
 			: orb.IsPlayerActivated() ? "armed" : "safe") + "; Critter1 " + (critter.IsStunned() ? "stunned" : "not stunned"));
 	}
 
-	// The storage, where the fire burns: a fire extinguisher held on the wall to the player's left by a clamp.
-	// Opening the clamp (Interact) swings it open and lets the extinguisher drop; held and equipped, Interact at
-	// the clamp hangs it back: it slides to its place on the wall and the clamp closes on it.
-	static void BuildExtinguisherMount()
+	// A sonic grenade (inactive): an orb with its burst's particles, its sound wave, and the force shield (fog,
+	// light, shield) that swells as it bursts.
+	static GameObject SonicGrenade(string name, Vector3 at)
 	{
-		Vector3 at = LevelScenes.NearSpawn("Storage1", -90f, 2.2f);
-		GameObject extinguisher = PlayerPrefab.Item("FireExtinguisher1", at, "storage1-wall-fireextinguisher1");
-		GameObject mount = WorldObjects.Make("WallAttachmentFireExtinguisher", null, at + Vector3.left * 0.3f, typeof(Activate_WallAttachment));
-		WorldObjects.Box(mount, new Vector3(0.2f, 1f, 0.6f));
-		Activate_WallAttachment wall = mount.GetComponent<Activate_WallAttachment>();
-		wall.TransformName = "FireExtinguisher";
-		wall.TransformNameStartsWith = true;
-		wall.AttachmentTransform = extinguisher.transform;
-		// The clamp before the extinguisher, closed round it (it swings about its own axes, 10 degrees a frame).
-		GameObject clamp = WorldObjects.Make("Clamp", mount.transform, at + Vector3.right * 0.25f, typeof(WallAttachmentClamp));
-		WorldObjects.Box(clamp, new Vector3(0.1f, 0.3f, 0.5f));
-		clamp.transform.localRotation = Quaternion.Euler(270f, 0f, 0f);
-		wall.Clamp = clamp.transform;
-		clamp.GetComponent<WallAttachmentClamp>().WallAttachment = wall;
-		Scenes.Wake(CreatureObjects.Wire(mount));
-		Watch.Add("Wall clamp", () => string.Format("{0}, the extinguisher {1}", Mathf.RoundToInt(clamp.transform.localEulerAngles.x) == 270 ? "closed" : "open",
-			wall.HasConnectedObject() ? "held on the wall" : WorldObjects.PlayerPart<PlayerManager>().HasExamineObject() ? "in the player's hands" : "loose"));
-	}
-
-	// An ion emulsifier bomb on a stand half right: armed, it goes off at its next knock against anything but
-	// the player (a drop from his hands): its light flares, its particles burst and its mesh is swapped for
-	// the burst one. It only shows; it hurts nothing.
-	static void BuildIonBomb()
-	{
-		GameObject go = CreatureObjects.Throwable("IonEmulsifierBomb1", LevelScenes.NearSpawn("Storage1", 45f, 2f), typeof(IonEmulsifierBomb));
-		foreach (string n in new[] { "ExplosionParticles", "SmokeParticles", "RingParticles" })
-		{
-			ParticleSystem ps = WorldObjects.Make(n, go.transform, go.transform.position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-			ps.loop = false;
-			ps.playOnAwake = false;
-			ps.startLifetime = 1f;
-		}
-		WorldObjects.Make("ExplosionLight", go.transform, go.transform.position, typeof(Light));
-		IonEmulsifierBomb bomb = go.GetComponent<IonEmulsifierBomb>();
-		bomb.ExplodedMesh = new Mesh() { name = "IonEmulsifierBombExploded" };
-		Place(go);
-		MeshFilter mesh = go.GetComponent<MeshFilter>();
-		Watch.Add("IonEmulsifierBomb1", () => ((bool)CreatureObjects.Own(bomb, "isExploding") ? "bursting" : (bool)CreatureObjects.Own(bomb, "exploded") ? "gone off"
-			: (bool)CreatureObjects.Own(bomb, "activated") ? "armed" : "safe") + (mesh.sharedMesh == bomb.ExplodedMesh ? ", its burst mesh" : ""));
+		GameObject go = Orb(name, at, typeof(ParticleSystem), typeof(SonicGrenade));
+		WorldObjects.Make("Sonic Grenade Particle System", go.transform, at, typeof(ParticleSystem));
+		Transform shield = WorldObjects.Make("ForceShield", go.transform, at).transform;
+		WorldObjects.Make("Fog", shield, at, typeof(ParticleSystem));
+		WorldObjects.Make("Light", shield, at, typeof(Light));
+		WorldObjects.Make("Shield", shield, at, typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material();
+		return go;
 	}
 
 	// The bioreserve, beyond the ring of items round the spawn point: a hard drive half right, a video camera half
@@ -440,145 +587,5 @@ public static class DeviceObjects
 			go.GetComponent<VideoCamera>().MediaImages = images;
 			go.GetComponent<VideoCamera>().MediaMovies = new MovieTexture[] { movie };
 		}
-	}
-
-	// A sonic grenade (inactive): an orb with its burst's particles, its sound wave, and the force shield (fog,
-	// light, shield) that swells as it bursts.
-	static GameObject SonicGrenade(string name, Vector3 at)
-	{
-		GameObject go = Orb(name, at, typeof(ParticleSystem), typeof(SonicGrenade));
-		WorldObjects.Make("Sonic Grenade Particle System", go.transform, at, typeof(ParticleSystem));
-		Transform shield = WorldObjects.Make("ForceShield", go.transform, at).transform;
-		WorldObjects.Make("Fog", shield, at, typeof(ParticleSystem));
-		WorldObjects.Make("Light", shield, at, typeof(Light));
-		WorldObjects.Make("Shield", shield, at, typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material();
-		return go;
-	}
-
-	// A hovering orb, as high as it has risen from where it began to hover.
-	static string Hover(FloatingOrb orb)
-	{
-		return orb.transform.position.y - ((Vector3)CreatureObjects.Own(orb, "detonatePosition")).y > 2f ? "hovering in the air" : "hovering, rising";
-	}
-
-	static Texture[] Textures(string name, int n)
-	{
-		Texture[] t = new Texture[n];
-		for (int i = 0; i < n; i++)
-			t[i] = new Texture2D() { name = name + (i + 1) };
-		return t;
-	}
-
-	// A scanning booth the player walks into (its trigger): its light flashes and the Central AI, through the
-	// level's speaker, names what his state calls for (HealthScan: low health, stamina or oxygen; EquipmentScan:
-	// a missing helmet, boot or suit), once in 30 s.
-	static void Scanner(string name, Type scan, Vector3 at)
-	{
-		GameObject booth = WorldObjects.Make(name, null, at, scan);
-		WorldObjects.Box(booth, new Vector3(1.5f, 4f, 1.5f)).isTrigger = true;
-		booth.layer = LayerMask.NameToLayer("Ignore Raycast");
-		Light light = WorldObjects.Make("ScanLight", booth.transform, at + Vector3.up * 2f, typeof(Light)).GetComponent<Light>();
-		Transform scanner = WorldObjects.Make("Scanner", booth.transform, at + Vector3.up * 2f).transform;
-		if (scan == typeof(HealthScan))
-		{
-			booth.GetComponent<HealthScan>().ScanLight = light;
-			booth.GetComponent<HealthScan>().HealthScanner = scanner;
-		}
-		else
-		{
-			booth.GetComponent<EquipmentScan>().ScanLight = light;
-			booth.GetComponent<EquipmentScan>().EquipmentScanner = scanner;
-		}
-		Scenes.Wake(CreatureObjects.Wire(booth));
-		int flashes = 0;
-		bool was = light.enabled;
-		Watch.Add(name, () =>
-		{
-			if (light.enabled != was)
-				flashes++;
-			was = light.enabled;
-			return flashes == 0 ? "waiting" : flashes < 5 ? "scanning" : "scanned";
-		});
-	}
-
-	// A monitor whose input trigger (Interact) shows its text while its power lasts.
-	static void BuildMonitor(Vector3 at)
-	{
-		GameObject monitor = WorldObjects.Make("LabMonitor1", null, at, typeof(PowerConsumer), typeof(GameDataSerializable));
-		monitor.GetComponent<GameDataSerializable>().GUID = "lab-monitor-1";
-		GameObject input = WorldObjects.Make("MonitorInputTrigger", monitor.transform, at, typeof(Activatable), typeof(MonitorInputTrigger));
-		WorldObjects.Box(input, new Vector3(0.6f, 4f, 0.6f)).isTrigger = true;
-		GameObject canvas = WorldObjects.Make("Canvas", monitor.transform, at + Vector3.up, typeof(Canvas));
-		Text text = WorldObjects.Make("ScreenText", canvas.transform, at + Vector3.up, typeof(Text)).GetComponent<Text>();
-		text.text = "Specimen 14: cell walls intact";
-		text.enabled = false;
-		input.GetComponent<MonitorInputTrigger>().ScreenText = text;
-		Scenes.Wake(WorldObjects.Wire(monitor));
-		Watch.Add("Lab monitor", () => text.enabled ? text.text : "dark");
-	}
-
-	// The main quarters: the briefing terminal half right (its slideshow on the screen behind it), a movie
-	// on the wall above, and the VR helmet on a stand behind to the left.
-	static void BuildMainQuarters()
-	{
-		BuildBriefing(LevelScenes.NearSpawn("Hibernation", 67f, 2f));
-		BuildMovie(LevelScenes.NearSpawn("Hibernation", 67f, 3f) + new Vector3(0f, 2f, 0f));
-		PlayerPrefab.Place("VRHelmet1", LevelScenes.NearSpawn("Hibernation", -112f, 2f), "hibernation-vrhelmet1");
-		Watch.Add("VR helmet", () =>
-		{
-			VRHelmet vr = WorldObjects.PlayerPart<VRHelmet>();
-			return vr.isActiveAndEnabled && (bool)CreatureObjects.Own(vr, "isActive") ? WorldObjects.Plain(vr.VRMenuText.text) : "not worn";
-		});
-	}
-
-	// A terminal whose menu plays the mission briefing (VIDEO_INSTANT_PLAY) on its slideshow screen: two
-	// segments, the second with the code of the player's tablet; watching it to the end sets the key
-	// finish_watching_briefing_video.
-	static void BuildBriefing(Vector3 at)
-	{
-		ComputerInterface ci = WorldObjects.BuildTerminal("BriefingTerminal1", "Mission Briefing", at).GetComponent<ComputerInterface>();
-		GameObject screen = WorldObjects.Make("BriefingScreen", null, at + (at - LevelScenes.SpawnPosition("Hibernation", "SpawnPointIntroduction")).normalized,
-			typeof(MeshRenderer), typeof(SlideshowVideo));
-		screen.GetComponent<MeshRenderer>().sharedMaterial = new Material();
-		WorldObjects.Make("ScreenText", screen.transform, screen.transform.position, typeof(TextMeshPro));
-		SlideshowVideo slideshow = screen.GetComponent<SlideshowVideo>();
-		MockVideoPlaybackGroup briefing = new MockVideoPlaybackGroup();
-		briefing.mockVideoSegments = new MockVideoSegment[]
-		{
-			Segment("Welcome back, Sebastian", "Your hibernation is over.\nThe main quarters are short of power.\nRestore it with a battery cell.", 6f, null),
-			Segment("Your tablet: [PIN]", "Keep this code.", 4f, "finish_watching_briefing_video")
-		};
-		slideshow.MockVideoPlaybacks = new MockVideoPlaybackGroup[] { briefing };
-		Scenes.Wire(screen);
-		slideshow.ParentAudioSource = null;
-		Scenes.Wake(screen);
-		ci.MoviePlayback = slideshow;
-		Watch.Add("[BriefingTerminal1]", () => ci.ScreenText.enabled ? WorldObjects.Plain(ci.ScreenText.text) : "");
-		Watch.Shown(screen.GetComponentInChildren<TextMeshPro>(), "Briefing screen");
-	}
-
-	static MockVideoSegment Segment(string title, string text, float seconds, string finishKey)
-	{
-		MockVideoSegment s = new MockVideoSegment();
-		s.titleText = title;
-		s.displayText = text;
-		s.audioFile = SequenceScenes.Clip(title, seconds);
-		s.backgroundImage = new Texture2D();
-		s.triggerPDKOnFinish = finishKey;
-		return s;
-	}
-
-	// A movie on a screen of the main quarters (a UI image): black for a moment, then playing with its sound.
-	static void BuildMovie(Vector3 at)
-	{
-		GameObject canvas = WorldObjects.Make("MovieCanvas", null, at, typeof(Canvas));
-		GameObject screen = WorldObjects.Make("MovieScreen", canvas.transform, at, typeof(RawImage), typeof(AudioSource), typeof(PlayMovie));
-		MovieTexture movie = new MovieTexture();
-		movie.name = "QuadrantEightWelcome";
-		movie.audioClip = SequenceScenes.Clip(movie.name, 30f);
-		screen.GetComponent<PlayMovie>().VideoTexture = movie;
-		Scenes.Wake(Scenes.Wire(canvas));
-		RawImage image = screen.GetComponent<RawImage>();
-		Watch.Add("Movie screen", () => image.color == Color.black ? "black" : image.texture ? "showing " + image.texture.name + (movie.isPlaying ? ", playing" : "") : "blank");
 	}
 }
