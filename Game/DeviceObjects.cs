@@ -469,7 +469,7 @@ public static class DeviceObjects
 	static void BuildTriangulation()
 	{
 		GameObject zone = WorldObjects.Make("TriangulationDeviceZone", null, LevelScenes.NearSpawn("Canyon", -100f, 4f));
-		WorldObjects.Box(zone, new Vector3(5f, 6f, 5f)).isTrigger = true;
+		WorldObjects.Box(zone, new Vector3(6f, 6f, 6f)).isTrigger = true;
 		zone.layer = LayerMask.NameToLayer("Ignore Raycast");
 		Scenes.Wake(zone);
 		Vector3 at = LevelScenes.NearSpawn("Canyon", 60f, 2.5f);
