@@ -42,6 +42,15 @@ public class DeviceTests
 			InputFeed.Add(Time.frameCount + (int)lines[i], (string)lines[i + 1], (float)lines[i + 2]);
 	}
 
+	// A new game in LEVEL, the thing NAME at DEGREES taken up and its first action used (SlotLeft), FRAMES
+	// frames ago.
+	static void TakeAndUse(string level, float degrees, string name, int frames)
+	{
+		BeginFacing(level, degrees, name);
+		Press("Interact", 40);
+		Press("SlotLeft", frames);
+	}
+
 	static void Face(float degrees, string name)
 	{
 		PlayerTests.Face(degrees);
@@ -50,16 +59,23 @@ public class DeviceTests
 
 	static string Subtitle { get { return WorldObjects.Plain(WorldObjects.HudText("SubtitleText").text); } }
 
+	// Focusses on the briefing terminal and chooses Mission Briefing: its screen shows FRAMES later.
+	static TMP_Text StartBriefing(int frames)
+	{
+		BeginFacing("Hibernation", 67f, "BriefingTerminal1", 120);
+		Press("Interact", 100);
+		Press("Interact", frames);
+		TMP_Text screen = Find<TMP_Text>("BriefingScreen/ScreenText");
+		Assert.True(screen.enabled);
+		return screen;
+	}
+
 	// The briefing terminal's menu plays the slideshow on its screen: the captions come line by line, the
 	// second segment names the player's tablet code, and its end sets finish_watching_briefing_video.
 	[Fact]
 	public void BriefingPlaysTheSlideshowWithTheTabletCodeAndSetsItsKey()
 	{
-		BeginFacing("Hibernation", 67f, "BriefingTerminal1", 120);
-		TMP_Text screen = Find<TMP_Text>("BriefingScreen/ScreenText");
-		Press("Interact", 100);
-		Press("Interact", 130);
-		Assert.True(screen.enabled);
+		TMP_Text screen = StartBriefing(130);
 		Assert.Contains("Welcome back, Sebastian", screen.text);
 		Assert.Contains("The main quarters are short of power.", screen.text);
 		Assert.True(GameRun.Until(() => screen.text.StartsWith("Your tablet"), 150) < 150);
@@ -74,13 +90,9 @@ public class DeviceTests
 	[Fact]
 	public void LoggingOutMidBriefingSkipsTheRestOfIt()
 	{
-		BeginFacing("Hibernation", 67f, "BriefingTerminal1", 120);
-		SlideshowVideo slideshow = Find<SlideshowVideo>("BriefingScreen");
-		Press("Interact", 100);
-		Press("Interact", 60);
-		Assert.True(slideshow.IsPlaying());
+		TMP_Text screen = StartBriefing(60);
 		Press("Esc", 300);
-		Assert.False(Find<TMP_Text>("BriefingScreen/ScreenText").enabled);
+		Assert.False(screen.enabled);
 		Assert.False(Data.HasPlayerDataKey("finish_watching_briefing_video"));
 	}
 
@@ -349,11 +361,9 @@ public class DeviceTests
 	[Fact]
 	public void TriangulationDeviceHoversInItsZone()
 	{
-		BeginFacing("Canyon", 60f, "TriangulationDevice1");
+		TakeAndUse("Canyon", 60f, "TriangulationDevice1", 130);
 		FloatingOrb orb = Find<FloatingOrb>("TriangulationDevice1");
 		ImageMeter meter = GameObject.Find("TriangulationBase1").GetComponentInChildren<ImageMeter>();
-		Press("Interact", 40);
-		Press("SlotLeft", 130);
 		Assert.True(orb.IsPlayerActivated());
 		Assert.True(GameRun.Until(() => (bool)Own(meter, "_doBlink"), 130) < 130);
 		PlayerTests.Face(-100f);
@@ -369,10 +379,8 @@ public class DeviceTests
 	[Fact]
 	public void TriangulationDeviceOutsideItsZoneStaysDown()
 	{
-		BeginFacing("Canyon", 60f, "TriangulationDevice1");
+		TakeAndUse("Canyon", 60f, "TriangulationDevice1", 40);
 		FloatingOrb orb = Find<FloatingOrb>("TriangulationDevice1");
-		Press("Interact", 40);
-		Press("SlotLeft", 40);
 		Press("SlotDown", 300);
 		Assert.True(Data.HasPlayerDataKey("triangulation_device_failed"));
 		Assert.False(Data.HasPlayerDataKey("triangulation_device_worked"));
@@ -424,10 +432,8 @@ public class DeviceTests
 	[Fact]
 	public void IonEmulsifierBombArmedGoesOffAsItLands()
 	{
-		BeginFacing("Storage1", 45f, "IonEmulsifierBomb1");
+		TakeAndUse("Storage1", 45f, "IonEmulsifierBomb1", 40);
 		IonEmulsifierBomb bomb = Find<IonEmulsifierBomb>("IonEmulsifierBomb1");
-		Press("Interact", 40);
-		Press("SlotLeft", 40);
 		Assert.True(Data.GetData("ionemulsifierbomb1_activated", false));
 		Press("SlotDown", 100);
 		Assert.True(Data.GetData("ionemulsifierbomb1_exploded", false));
@@ -439,10 +445,8 @@ public class DeviceTests
 	[Fact]
 	public void HardDriveAndCameraFillTheGallery()
 	{
-		BeginFacing("Bioreserve1", 15f, "HardDrive1");
+		TakeAndUse("Bioreserve1", 15f, "HardDrive1", 80);
 		PlayerCamera gallery = WorldObjects.PlayerPart<PlayerCamera>();
-		Press("Interact", 40);
-		Press("SlotLeft", 80);
 		Assert.Equal(new[] { "ResearchLog2", "ResearchLog1", "SurveyFilm" }, gallery.GetCurrentPhotographNames());
 		Assert.False(Player.HasExamineObject());
 		Face(-15f, "VideoCamera1");
@@ -470,9 +474,7 @@ public class DeviceTests
 	[Fact]
 	public void SmokeOverThePlayerHidesHimWhileItPlays()
 	{
-		BeginFacing("Lab1", 160f, "SmokeGrenade1");
-		Press("Interact", 40);
-		Press("SlotLeft", 20);
+		TakeAndUse("Lab1", 160f, "SmokeGrenade1", 20);
 		ParticleSystem smoke = GameObject.Find("SmokeGrenade1/Fuse/Smoke Particle System").GetComponent<ParticleSystem>();
 		Assert.True(smoke.isPlaying);
 		// Indoors, no wind drives the smoke.
