@@ -36,7 +36,7 @@ public static class DeviceObjects
 	{
 		BuildBriefing(LevelScenes.NearSpawn("Hibernation", 67f, 2f));
 		BuildMovie(LevelScenes.NearSpawn("Hibernation", 67f, 3f) + new Vector3(0f, 2f, 0f));
-		PlayerPrefab.Place("VRHelmet1", LevelScenes.NearSpawn("Hibernation", -112f, 2f), "hibernation-vrhelmet1");
+		PlayerPrefab.PlaceItem("Hibernation", "VRHelmet1", LevelScenes.NearSpawn("Hibernation", -112f, 2f));
 		Watch.Add("VR helmet", () =>
 		{
 			VRHelmet vr = WorldObjects.PlayerPart<VRHelmet>();
@@ -336,8 +336,10 @@ public static class DeviceObjects
 	// the clamp hangs it back: it slides to its place on the wall and the clamp closes on it.
 	static void BuildExtinguisherMount()
 	{
-		Vector3 at = LevelScenes.NearSpawn("Storage1", -90f, 2.2f);
+		Vector3 at = LevelScenes.NearSpawn("Storage1", -90f, 3f);
+		// A second extinguisher in the storage, named as a scene names a copy.
 		GameObject extinguisher = PlayerPrefab.Item("FireExtinguisher1", at, "storage1-wall-fireextinguisher1");
+		extinguisher.name = "FireExtinguisher1 (1)";
 		GameObject mount = WorldObjects.Make("WallAttachmentFireExtinguisher", null, at + Vector3.left * 0.3f, typeof(Activate_WallAttachment));
 		WorldObjects.Box(mount, new Vector3(0.2f, 1f, 0.6f));
 		Activate_WallAttachment wall = mount.GetComponent<Activate_WallAttachment>();
@@ -355,12 +357,12 @@ public static class DeviceObjects
 			wall.HasConnectedObject() ? "held on the wall" : WorldObjects.PlayerPart<PlayerManager>().HasExamineObject() ? "in the player's hands" : "loose"));
 	}
 
-	// An ion emulsifier bomb on a stand half right: armed, it goes off at its next knock against anything but
+	// An ion emulsifier bomb on a stand behind the player: armed, it goes off at its next knock against anything but
 	// the player (a drop from his hands): its light flares, its particles burst and its mesh is swapped for
 	// the burst one. It only shows; it hurts nothing.
 	static void BuildIonBomb()
 	{
-		GameObject go = CreatureObjects.Throwable("IonEmulsifierBomb1", LevelScenes.NearSpawn("Storage1", 45f, 2f), typeof(IonEmulsifierBomb));
+		GameObject go = CreatureObjects.Throwable("IonEmulsifierBomb1", LevelScenes.NearSpawn("Storage1", 160f, 2f), typeof(IonEmulsifierBomb));
 		foreach (string n in new[] { "ExplosionParticles", "SmokeParticles", "RingParticles" })
 		{
 			ParticleSystem ps = WorldObjects.Make(n, go.transform, go.transform.position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
@@ -526,15 +528,14 @@ public static class DeviceObjects
 		return orb.transform.position.y - ((Vector3)CreatureObjects.Own(orb, "detonatePosition")).y > 2f ? "hovering in the air" : "hovering, rising";
 	}
 
-	// The cave: a sonic grenade on a stand on the player's left, short of the lit flare on his right. Armed and
+	// The cave: a sonic grenade on a stand behind to the right where the player stops short of the critter. Armed and
 	// let go, it lands, rises, and after hovering 2.5 s bursts: a critter within 8 units is stunned for 10 s (the
 	// grenade finds its Health through its Cullee), the player within them loses a little stamina.
 	static void BuildCave()
 	{
-		Vector3 at = LevelScenes.SpawnPosition("CaveMain", "SpawnPointIntroduction") + new Vector3(-1.5f, 0f, 60f);
+		Vector3 at = LevelScenes.SpawnPosition("CaveMain", "SpawnPointIntroduction") + new Vector3(1.5f, 0f, 55f);
 		FloatingOrb orb = Place(SonicGrenade("SonicGrenade1", at)).GetComponent<FloatingOrb>();
 		orb.GetComponent<GameDataSerializable>().GUID = "cavemain-sonic-grenade-1";
-		GameObject.Find("Critter1").AddComponent<Cullee>();
 		Health critter = WorldObjects.Find<Health>("Critter1");
 		Watch.Add("SonicGrenade1", () => (Data.GetData("cavemain-sonic-grenade-1_exploded", false) ? "burst" : orb.IsHovering() ? Hover(orb)
 			: orb.IsPlayerActivated() ? "armed" : "safe") + "; Critter1 " + (critter.IsStunned() ? "stunned" : "not stunned"));

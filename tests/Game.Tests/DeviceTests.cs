@@ -387,23 +387,31 @@ public class DeviceTests
 		Assert.False(orb.IsHovering());
 	}
 
-	// The sonic grenade, armed and let go before the critter, rises and bursts: the critter in its reach is
-	// stunned.
+	// The sonic grenade, armed and let go 6 units before the critter, rises and bursts: the critter within its
+	// reach is stunned. (The run's critter, stalking him from 30 units and more, stays out of its reach: the test
+	// brings the player to the critter.)
 	[Fact]
 	public void SonicGrenadeStunsTheCritterInItsReach()
 	{
 		GameRun.Begin("CaveMain");
-		FloatingOrb orb = Find<FloatingOrb>("SonicGrenade1");
+		GameRun.Frames(60);
+		Transform grenade = GameObject.Find("SonicGrenade1").transform;
 		Health critter = Find<Health>("Critter1");
-		// As Game/Inputs/sonic-grenade.txt: he walks up to it, takes it up, arms it, turns back and drops it.
-		Feed(60, "MoveVertical", 1f, 715, "MoveVertical", 0f, 740, "LookHorizontal", -5f, 760, "LookHorizontal", 0f, 780, "Interact", 1f,
-			782, "Interact", 0f, 820, "SlotLeft", 1f, 822, "SlotLeft", 0f, 840, "LookHorizontal", 5f, 860, "LookHorizontal", 0f, 940, "SlotDown", 1f,
-			942, "SlotDown", 0f);
-		GameRun.Frames(1000);
-		Assert.True(orb.IsPlayerActivated());
+		Player.transform.position = new Vector3(grenade.position.x, Player.transform.position.y, grenade.position.z - 2f);
+		Face(0f, "SonicGrenade1");
+		Press("Interact", 40);
+		Press("SlotLeft", 40);
+		Assert.True(grenade.GetComponent<FloatingOrb>().IsPlayerActivated());
+		Player.transform.position = critter.transform.position + new Vector3(0f, 0f, -6f);
+		PlayerTests.Face(0f);
+		// The grenade in his hands goes with him.
+		grenade.position = Player.transform.position + Vector3.forward;
+		GameRun.Frames(10);
+		Press("SlotDown", 1);
 		Assert.False(critter.IsStunned());
-		Assert.True(GameRun.Until(() => critter.IsStunned(), 500) < 500);
-		Assert.True(Data.GetData("cavemain-sonic-grenade-1_exploded", false));
+		Assert.True(GameRun.Until(() => Data.GetData("cavemain-sonic-grenade-1_exploded", false), 400) < 400);
+		GameRun.Frames(2);
+		Assert.True(critter.IsStunned());
 	}
 
 	// The clamp opened lets the extinguisher drop; taken up, equipped and brought back to the clamp, it is hung
@@ -413,10 +421,11 @@ public class DeviceTests
 	{
 		BeginFacing("Storage1", -90f, "Clamp");
 		Activate_WallAttachment wall = Find<Activate_WallAttachment>("WallAttachmentFireExtinguisher");
-		Vector3 hung = GameObject.Find("FireExtinguisher1").transform.position;
+		Transform extinguisher = wall.AttachmentTransform;
+		Vector3 hung = extinguisher.position;
 		Press("Interact", 100);
 		Assert.False(wall.HasConnectedObject());
-		Assert.True(GameObject.Find("FireExtinguisher1").transform.position.y < hung.y - 0.5f);
+		Assert.True(extinguisher.position.y < hung.y - 0.5f);
 		// He looks down to it, takes it up, looks up again, equips it and closes the clamp on it.
 		PlayerTests.Hold("LookVertical", -3f, 20);
 		Press("Interact", 40);
@@ -424,7 +433,7 @@ public class DeviceTests
 		Press("SlotLeft", 200);
 		Press("Interact", 150);
 		Assert.True(wall.HasConnectedObject());
-		Assert.Equal(hung, GameObject.Find("FireExtinguisher1").transform.position);
+		Assert.Equal(hung, extinguisher.position);
 		Assert.Equal(270, Mathf.RoundToInt(wall.Clamp.localEulerAngles.x));
 	}
 
@@ -432,7 +441,7 @@ public class DeviceTests
 	[Fact]
 	public void IonEmulsifierBombArmedGoesOffAsItLands()
 	{
-		TakeAndUse("Storage1", 45f, "IonEmulsifierBomb1", 40);
+		TakeAndUse("Storage1", 160f, "IonEmulsifierBomb1", 40);
 		IonEmulsifierBomb bomb = Find<IonEmulsifierBomb>("IonEmulsifierBomb1");
 		Assert.True(Data.GetData("ionemulsifierbomb1_activated", false));
 		Press("SlotDown", 100);
