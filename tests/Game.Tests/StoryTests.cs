@@ -198,7 +198,9 @@ public class StoryTests
 		GameRun.Begin(StoryObjects.GeotagLevel);
 		GameRun.Frames(30);
 		NarrativeGeoTagTrigger geotag = GameObject.Find("NarrativeGeoTagTriggerCanyon").GetComponent<NarrativeGeoTagTrigger>();
-		PlayerTests.Hold("MoveVertical", 1f, 100);
+		// He slides on a little once he stops: 90 frames' walk leaves him inside the zone, which its trigger checks
+		// every second or so.
+		PlayerTests.Hold("MoveVertical", 1f, 90);
 		InputFeed.Add(Time.frameCount + 1, "Interact", 1f);
 		InputFeed.Add(Time.frameCount + 120, "Interact", 0f);
 		GameRun.Frames(130);
