@@ -28,6 +28,7 @@ public static class Scenes
 		SequenceScenes.Register();
 		DeviceObjects.Register();
 		EngineObjects.Register();
+		AmbienceObjects.Register();
 	}
 
 	public static void Register(string scene, Action build)
