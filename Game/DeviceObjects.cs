@@ -331,24 +331,25 @@ public static class DeviceObjects
 		return t;
 	}
 
-	// The storage, where the fire burns: a fire extinguisher held on the wall to the player's left by a clamp.
+	// The storage, where the fire burns: a fire extinguisher held on the wall half left of the player by a clamp.
 	// Opening the clamp (Interact) swings it open and lets the extinguisher drop; held and equipped, Interact at
 	// the clamp hangs it back: it slides to its place on the wall and the clamp closes on it.
 	static void BuildExtinguisherMount()
 	{
-		Vector3 at = LevelScenes.NearSpawn("Storage1", -90f, 3f);
+		Vector3 at = LevelScenes.NearSpawn("Storage1", -45f, 3f);
+		Vector3 toward = (LevelScenes.SpawnPosition("Storage1", "SpawnPointIntroduction") - at).normalized;
 		// A second extinguisher in the storage, named as a scene names a copy.
 		GameObject extinguisher = PlayerPrefab.Item("FireExtinguisher1", at, "storage1-wall-fireextinguisher1");
 		extinguisher.name = "FireExtinguisher1 (1)";
-		GameObject mount = WorldObjects.Make("WallAttachmentFireExtinguisher", null, at + Vector3.left * 0.3f, typeof(Activate_WallAttachment));
-		WorldObjects.Box(mount, new Vector3(0.2f, 1f, 0.6f));
+		GameObject mount = WorldObjects.Make("WallAttachmentFireExtinguisher", null, at - toward * 0.3f, typeof(Activate_WallAttachment));
+		WorldObjects.Box(mount, new Vector3(0.3f, 1f, 0.3f));
 		Activate_WallAttachment wall = mount.GetComponent<Activate_WallAttachment>();
 		wall.TransformName = "FireExtinguisher";
 		wall.TransformNameStartsWith = true;
 		wall.AttachmentTransform = extinguisher.transform;
 		// The clamp before the extinguisher, closed round it (it swings about its own axes, 10 degrees a frame).
-		GameObject clamp = WorldObjects.Make("Clamp", mount.transform, at + Vector3.right * 0.25f, typeof(WallAttachmentClamp));
-		WorldObjects.Box(clamp, new Vector3(0.1f, 0.3f, 0.5f));
+		GameObject clamp = WorldObjects.Make("Clamp", mount.transform, at + toward * 0.25f, typeof(WallAttachmentClamp));
+		WorldObjects.Box(clamp, new Vector3(0.2f, 0.3f, 0.2f));
 		clamp.transform.localRotation = Quaternion.Euler(270f, 0f, 0f);
 		wall.Clamp = clamp.transform;
 		clamp.GetComponent<WallAttachmentClamp>().WallAttachment = wall;

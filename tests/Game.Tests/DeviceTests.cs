@@ -419,7 +419,7 @@ public class DeviceTests
 	[Fact]
 	public void WallClampLetsTheExtinguisherGoAndTakesItBack()
 	{
-		BeginFacing("Storage1", -90f, "Clamp");
+		BeginFacing("Storage1", -45f, "Clamp");
 		Activate_WallAttachment wall = Find<Activate_WallAttachment>("WallAttachmentFireExtinguisher");
 		Transform extinguisher = wall.AttachmentTransform;
 		Vector3 hung = extinguisher.position;
