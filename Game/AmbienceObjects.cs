@@ -312,7 +312,7 @@ public static class AmbienceObjects
 	}
 
 	// The storage's alarm, sounding through the speakers within about 70 units (the level's, over the spawn point:
-	// StoryObjects) while they are on (AlarmSound); a damaged light fixture 2 units to the player's left, which
+	// StoryObjects) while they are on (AlarmSound); a damaged light fixture 3 units to the player's left, which
 	// Interact sets sparking, its light flickering, for good (ElectricalSpark).
 	static void BuildStorageAlarm()
 	{
@@ -321,7 +321,7 @@ public static class AmbienceObjects
 		alarm.GetComponent<AlarmSound>().clip = SequenceScenes.Clip("StorageAlarm", 2f);
 		Scenes.Wake(alarm);
 
-		GameObject fixture = WorldObjects.Make("DamagedLight1", null, LevelScenes.NearSpawn(Storage, -90f, 2f), typeof(Activatable), typeof(ElectricalSpark), typeof(GameDataSerializable));
+		GameObject fixture = WorldObjects.Make("DamagedLight1", null, LevelScenes.NearSpawn(Storage, -90f, 3f), typeof(Activatable), typeof(ElectricalSpark), typeof(GameDataSerializable));
 		WorldObjects.Box(fixture, new Vector3(0.4f, 4f, 0.4f));
 		fixture.GetComponent<GameDataSerializable>().GUID = "storage-damaged-light-1";
 		ElectricalSpark spark = fixture.GetComponent<ElectricalSpark>();
