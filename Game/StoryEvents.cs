@@ -12,8 +12,6 @@ public static class StoryEvents
 {
 	const string Quarters = "Hibernation";
 
-	// The bearing of MQ's orientation from the spawn point: between the elevator and the light switch.
-	const float Row = 58f;
 
 	const string Freezer = "Storage2";
 
@@ -46,7 +44,7 @@ public static class StoryEvents
 		MonitorPanel intro = Monitor("MonitorPanelGameIntro", LevelScenes.NearSpawn(Quarters, 20f, 5f), MonitorDisplayType.GameIntroState);
 		intro.SpawnCullingArea = WorldObjects.Find<CullingArea>("MainQuartersLowerFloor");
 		Wake(intro.gameObject);
-		MonitorPanel health = Monitor("MonitorPanelOrientation", LevelScenes.NearSpawn(Quarters, 70f, 12f), MonitorDisplayType.OrientationState);
+		MonitorPanel health = Monitor("MonitorPanelOrientation", RowAt(9f) + new Vector3(3f, 1f, 3f), MonitorDisplayType.OrientationState);
 		health.OrientationStateEnablePDK = "completed_mq_orientation";
 		Wake(health.gameObject);
 		Key("did_game_intro");
@@ -104,16 +102,16 @@ public static class StoryEvents
 		return m;
 	}
 
-	// MQ's orientation along a row to the player's right: a zone where MQ asks him to jump, one further on where it asks him
-	// to crouch (its floor lights go out and the speaker chimes as each is done), round both the orientation
-	// zone that praises him once both are done; on the way in MQ speaks of the monitors, a helmet tip on
-	// crouching, a prompt that holds him until he presses Interact, and the mark that he has entered it.
+	// MQ's orientation along a row half left of the player: a tutorial prompt that holds him until he presses
+	// Interact, MQ speaking of the monitors, the mark that he has entered; a zone where MQ asks him to jump, one
+	// further on where it asks him to crouch with a helmet tip on crouching (each zone's floor light goes out and the
+	// speaker chimes as it is done), round both the orientation zone that praises him once both are done.
 	static void BuildOrientation()
 	{
 		InteractiveRobot mq = WorldObjects.Find<InteractiveRobot>("InteractiveRobotMainQuarters");
-		InstructionalTalkZone jump = TalkZone("ITZJump", 9f, RewiredConsts.Action.Jump, "ITZJump", "ITZJumpDone", mq);
-		InstructionalTalkZone crouch = TalkZone("ITZCrouch", 13f, RewiredConsts.Action.Crouch, "ITZCrouch", "ITZCrouchDone", mq);
-		GameObject zone = WorldObjects.Make("InstructionZoneOrientation", null, LevelScenes.NearSpawn(Quarters, Row, 11f), typeof(InstructionZone),
+		InstructionalTalkZone jump = TalkZone("ITZJump", 5f, RewiredConsts.Action.Jump, "ITZJump", "ITZJumpDone", mq);
+		InstructionalTalkZone crouch = TalkZone("ITZCrouch", 9f, RewiredConsts.Action.Crouch, "ITZCrouch", "ITZCrouchDone", mq);
+		GameObject zone = WorldObjects.Make("InstructionZoneOrientation", null, RowAt(7f), typeof(InstructionZone),
 			typeof(GameDataSerializable));
 		zone.AddComponent<SphereCollider>().radius = 5f;
 		zone.GetComponent<SphereCollider>().isTrigger = true;
@@ -130,34 +128,42 @@ public static class StoryEvents
 		Key("ITZCrouch_action");
 		Key("completed_mq_orientation");
 
-		GameObject voice = Zone("AIVoiceTriggerMonitors", LevelScenes.NearSpawn(Quarters, Row, 5f), 2f, typeof(AIVoiceTrigger));
+		GameObject voice = Zone("AIVoiceTriggerMonitors", RowAt(1.5f), 2f, typeof(AIVoiceTrigger));
 		voice.GetComponent<AIVoiceTrigger>().PhraseNames = new[] { "mq_monitors" };
 		voice.GetComponent<AIVoiceTrigger>().InteractiveBot = mq;
 		voice.GetComponent<AIVoiceTrigger>().OnTriggerAddPlayerDataKey = "heard_mq_on_monitors";
 		Wake(voice);
 		Key("heard_mq_on_monitors");
-		GameObject tip = Zone("HelmetInstructionTipZoneCrouch", LevelScenes.NearSpawn(Quarters, Row, 13f), 4f, typeof(HelmetInstructionTipZone));
+		GameObject tip = Zone("HelmetInstructionTipZoneCrouch", RowAt(9f), 4f, typeof(HelmetInstructionTipZone));
 		tip.GetComponent<HelmetInstructionTipZone>().OnlyOncePDKName = "tip_crouch_main_quarters";
 		Wake(tip);
-		GameObject prompt = Zone("InputEventTriggerInteract", LevelScenes.NearSpawn(Quarters, Row, 3.5f), 2f, typeof(AudioSource),
+		GameObject prompt = Zone("InputEventTriggerInteract", RowAt(0.5f), 2f, typeof(AudioSource),
 			typeof(GameDataSerializable), typeof(InputEventTrigger));
 		InputEventTrigger iet = prompt.GetComponent<InputEventTrigger>();
 		iet.HoldInputKey = RewiredConsts.Action.Interact;
 		iet.HoldInstruction = "to use what is before you";
 		iet.PrerequisitePDK = "did_game_intro";
 		Wake(prompt);
-		GameObject entered = Zone("AIPlayerDataKeyTriggerOrientation", LevelScenes.NearSpawn(Quarters, Row, 6f), 2f, typeof(AIPlayerDataKeyTrigger));
+		GameObject entered = Zone("AIPlayerDataKeyTriggerOrientation", RowAt(2.5f), 2f, typeof(AIPlayerDataKeyTrigger));
 		entered.GetComponent<AIPlayerDataKeyTrigger>().PlayerDataKey = "entered_mq_orientation";
 		entered.GetComponent<AIPlayerDataKeyTrigger>().Remove = false;
 		Wake(entered);
 		Key("entered_mq_orientation");
 	}
 
+	// A place DISTANCE along MQ's orientation row: it starts past the cargo transport half left of the spawn point
+	// (the way out of the ring of things round it) and runs on to his left.
+	static Vector3 RowAt(float distance)
+	{
+		return LevelScenes.SpawnPosition(Quarters, "SpawnPointIntroduction") + new Vector3(-4f, 0f, 3f)
+			+ Quaternion.Euler(0f, -49f, 0f) * Vector3.forward * distance;
+	}
+
 	// A zone NAME of MQ's orientation DISTANCE along its row: MQ asks for the move (the input ACTION, which the
 	// helmet names), and praises it once done.
 	static InstructionalTalkZone TalkZone(string name, float distance, int action, string ask, string done, InteractiveRobot mq)
 	{
-		GameObject go = Zone(name, LevelScenes.NearSpawn(Quarters, Row, distance), 4f, typeof(InstructionalTalkZone));
+		GameObject go = Zone(name, RowAt(distance), 4f, typeof(InstructionalTalkZone));
 		InstructionalTalkZone itz = go.GetComponent<InstructionalTalkZone>();
 		itz.InstructionPDKs = new[] { name + "_action" };
 		ControllerHint hint = new ControllerHint();
@@ -223,11 +229,12 @@ public static class StoryEvents
 		Key("inventory_mq_head");
 	}
 
-	// At the end of the orientation's row a note (the reboot code written on it) that Sebastian takes for a clue,
-	// and at the circuit board past it his memory of the code once he has found it.
+	// Past the end of the orientation's row, where his walk on along it ends, a note (the reboot code written on
+	// it) that Sebastian takes for a clue, and at the circuit board past it his memory of the code once found.
 	static void BuildMemory()
 	{
-		GameObject note = WorldObjects.Make("Notepad1", null, LevelScenes.NearSpawn(Quarters, 55.7f, 18.6f), typeof(InventoryItem),
+		Vector3 spawn = LevelScenes.SpawnPosition(Quarters, "SpawnPointIntroduction");
+		GameObject note = WorldObjects.Make("Notepad1", null, spawn + new Vector3(-14.2f, 0f, 9.25f), typeof(InventoryItem),
 			typeof(ExaminePlayerDataKeyTrigger), typeof(LabNotepad), typeof(MeshRenderer));
 		note.layer = LayerMask.NameToLayer("Clues");
 		WorldObjects.Box(note, new Vector3(0.6f, 4f, 0.6f));
@@ -239,7 +246,7 @@ public static class StoryEvents
 		Wake(note);
 		Watch.Add("Notepad1", () => label.text);
 		Key("found_main_quarters_reboot_code");
-		GameObject board = Zone("PlayerMemoryTriggerCircuitBoard", LevelScenes.NearSpawn(Quarters, 57f, 21f), 4f, typeof(PlayerMemoryTrigger));
+		GameObject board = Zone("PlayerMemoryTriggerCircuitBoard", spawn + new Vector3(-16.8f, 0f, 10.8f), 4f, typeof(PlayerMemoryTrigger));
 		board.GetComponent<PlayerMemoryTrigger>().MemoryUnlockPDK = "replaced_main_spooky_circuit_board";
 		Wake(board);
 	}
@@ -322,7 +329,7 @@ public static class StoryEvents
 		Key("destroyed_storage_supply_crates");
 	}
 
-	// The freezer to the player's right, its events one after another as he walks in: reaching it (footprints
+	// The freezer behind the player, its events one after another as he walks in: reaching it (footprints
 	// appear, the hanging lamp snaps and sways, the sign types its message), stepping in (the HUD locks, sparks set
 	// the fire going, the lamp falls, the seal vanishes, the freezer hums), the hum heard (his view turns to the
 	// body), the body seen (the HUD comes back, a countdown runs), the countdown ended (he is held while the door
@@ -352,11 +359,11 @@ public static class StoryEvents
 		steps.GetComponent<ApparitionFootsteps>().OnShowFootstepsPDK = reached;
 		// The prints lie on the floor, their tops pointing back to the player: each step goes the other way, into the freezer.
 		Transform left = Scenes.Make("LeftFoot", steps.transform).transform, right = Scenes.Make("RightFoot", steps.transform).transform;
-		left.position = steps.transform.position + new Vector3(0f, -0.9f, 0.15f);
-		right.position = steps.transform.position + new Vector3(0f, -0.9f, -0.15f);
-		left.rotation = right.rotation = Quaternion.LookRotation(Vector3.down, Vector3.left);
+		left.position = steps.transform.position + new Vector3(0.15f, -0.9f, 0f);
+		right.position = steps.transform.position + new Vector3(-0.15f, -0.9f, 0f);
+		left.rotation = right.rotation = Quaternion.LookRotation(Vector3.down, Vector3.forward);
 		Wake(steps);
-		Watch.Add("Footprints", () => left.gameObject.activeSelf ? string.Format("left at {0:0.0}, right at {1:0.0}", left.position.x, right.position.x) : "none");
+		Watch.Add("Footprints", () => left.gameObject.activeSelf ? string.Format("left at {0:0.0}, right at {1:0.0}", left.position.z, right.position.z) : "none");
 
 		GameObject sign = WorldObjects.Make("FreezerSign", null, At(10f) + Vector3.up, typeof(TextMeshPro), typeof(TextMeshProTrigger), typeof(GameDataSerializable));
 		sign.GetComponent<GameDataSerializable>().GUID = "storage2-freezer-sign";
@@ -368,18 +375,18 @@ public static class StoryEvents
 		TMP_Text signText = sign.GetComponent<TMP_Text>();
 		Watch.Add("Freezer sign", () => signText.text);
 
-		GameObject lamp = WorldObjects.Make("HangingLamp", null, At(10f) + new Vector3(0f, 2f, 2f), typeof(GameDataSerializable), typeof(BreakObjectEvent));
+		GameObject lamp = WorldObjects.Make("HangingLamp", null, At(10f) + new Vector3(2f, 2f, 0f), typeof(GameDataSerializable), typeof(BreakObjectEvent));
 		lamp.GetComponent<GameDataSerializable>().GUID = "storage2-hanging-lamp";
 		BreakObjectEvent boe = lamp.GetComponent<BreakObjectEvent>();
 		boe.OnPendullumPDK = reached;
 		boe.OnFallPDK = inside;
-		boe.OnPendullumStartDest = Place("HangingLampSwingBack", lamp.transform.position + new Vector3(0f, 0f, -0.5f));
-		boe.OnPendullumEndDest = Place("HangingLampSwingFore", lamp.transform.position + new Vector3(0f, 0f, 0.5f));
-		boe.OnFallDest = Place("HangingLampFloor", At(10f) + new Vector3(0f, -1f, 2f));
+		boe.OnPendullumStartDest = Place("HangingLampSwingBack", lamp.transform.position + new Vector3(0f, 0f, 0.5f));
+		boe.OnPendullumEndDest = Place("HangingLampSwingFore", lamp.transform.position + new Vector3(0f, 0f, -0.5f));
+		boe.OnFallDest = Place("HangingLampFloor", At(10f) + new Vector3(2f, -1f, 0f));
 		Wake(lamp);
 		Watch.Add("Hanging lamp", () => boe.DidFall() ? (lamp.transform.position.y < At(10f).y ? "fallen" : "falling") : (bool)CreatureObjects.Own(boe, "isSwaying") ? "swaying" : "hanging");
 
-		InteractiveFire fire = CreatureObjects.Fire("FreezerFire", At(14f) + new Vector3(0f, 0f, 3f), "storage2-freezer-fire");
+		InteractiveFire fire = CreatureObjects.Fire("FreezerFire", At(14f) + new Vector3(3f, 0f, 0f), "storage2-freezer-fire");
 		GameObject sparks = WorldObjects.Make("ElementalEventFreezer", null, At(14f), typeof(GameDataSerializable), typeof(ElementalEvent));
 		sparks.GetComponent<GameDataSerializable>().GUID = "storage2-elemental-event";
 		sparks.GetComponent<ElementalEvent>().TriggerOnPDK = inside;
@@ -395,7 +402,7 @@ public static class StoryEvents
 		Wake(renderers);
 		Watch.Add("Freezer seal", () => seal.activeSelf ? "there" : "gone");
 
-		GameObject focus = WorldObjects.Make("FreezerBody", null, At(14f) + new Vector3(0f, 0f, 2f), typeof(GameDataSerializable), typeof(PlayerFocusEvent));
+		GameObject focus = WorldObjects.Make("FreezerBody", null, At(14f) + new Vector3(2f, 0f, 0f), typeof(GameDataSerializable), typeof(PlayerFocusEvent));
 		focus.GetComponent<GameDataSerializable>().GUID = "storage2-freezer-body";
 		PlayerFocusEvent pfe = focus.GetComponent<PlayerFocusEvent>();
 		pfe.TriggerOnPDK = hum;
@@ -433,7 +440,7 @@ public static class StoryEvents
 		remark.GetComponent<PlayerVocalAudioTrigger>().PostVocalSoundPDK = "remarked_on_storage_cold";
 		Wake(remark);
 		remark.GetComponent<PlayerVocalAudioTrigger>().SebDialogue = null;
-		GameObject vent = WorldObjects.Make("LowVent", null, At(6f) + new Vector3(0f, 0f, 2f), typeof(GameDataSerializable), typeof(Cullee),
+		GameObject vent = WorldObjects.Make("LowVent", null, At(6f) + new Vector3(2f, 0f, 0f), typeof(GameDataSerializable), typeof(Cullee),
 			typeof(SebastianInteractionTrigger));
 		vent.GetComponent<GameDataSerializable>().GUID = "storage2-low-vent";
 		SebastianInteractionTrigger sit = vent.GetComponent<SebastianInteractionTrigger>();
@@ -444,7 +451,7 @@ public static class StoryEvents
 		Rigidbody[] crates = new Rigidbody[2];
 		for (int i = 0; i < crates.Length; i++)
 		{
-			GameObject crate = WorldObjects.Make("FreezerCrate" + (i + 1), null, At(13f + i) + new Vector3(0f, -0.5f, -3f), typeof(Rigidbody),
+			GameObject crate = WorldObjects.Make("FreezerCrate" + (i + 1), null, At(13f + i) + new Vector3(-3f, -0.5f, 0f), typeof(Rigidbody),
 				typeof(AntiGravityRigidbody));
 			WorldObjects.Box(crate, new Vector3(0.8f, 0.8f, 0.8f));
 			crates[i] = crate.GetComponent<Rigidbody>();
@@ -477,10 +484,11 @@ public static class StoryEvents
 		WatchHelmet();
 	}
 
-	// A place in the freezer's row, DISTANCE to the player's right.
+	// A place in the freezer's row, DISTANCE behind the player (the things beside it stand on his left as he
+	// walks it, +x).
 	static Vector3 At(float distance)
 	{
-		return LevelScenes.NearSpawn(Freezer, 90f, distance);
+		return LevelScenes.NearSpawn(Freezer, 180f, distance);
 	}
 
 	// The laboratory: behind the spawn point, left of the EMP bomb, a terminal whose entries set off its events (a

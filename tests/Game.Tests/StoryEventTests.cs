@@ -223,8 +223,8 @@ public class StoryEventTests
 		TMP_Text sign = Find<TMP_Text>("FreezerSign");
 		Assert.True(GameRun.Until(() => sign.text == "HELP", 120) < 120);
 		Assert.True((bool)CreatureObjects.Own(Find<BreakObjectEvent>("HangingLamp"), "isSwaying"));
-		float x = left.position.x;
-		Assert.True(GameRun.Until(() => left.position.x > x, 120) < 120);
+		float z = left.position.z;
+		Assert.True(GameRun.Until(() => left.position.z < z, 120) < 120);
 		Assert.True(Key("remarked_on_storage_cold"));
 	}
 
