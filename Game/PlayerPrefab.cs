@@ -563,11 +563,11 @@ public static class PlayerPrefab
 		Wire(healthMenu, root, healthMenu.HealthPanel);
 		Wire(escape, root, escape.EscapePanel);
 
-		// The helmet's transmission panel, and the parts that show on it: the transmissions, remembered pins and codes.
+		// The helmet's transmission panel and the part that types transmissions on it.
 		Node(r, hud + "/TextTransmissionBackground/ScanLines", typeof(Image));
 		Node(r, hud + "/TextTransmissionBackground", typeof(Image));
 		Node(r, hud + "/TextTransmission", typeof(TextMeshProUGUI));
-		Add(root, typeof(PlayerMemory), typeof(PlayerTransmissionText));
+		Add(root, typeof(PlayerTransmissionText));
 
 		// The rest as the prefab's inspector holds it: the player's own parts where a field names one, blanks
 		// for the engine's objects (clips, sources, texts...).

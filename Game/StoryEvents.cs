@@ -1,6 +1,8 @@
 using System;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 
 // What the start registers for the story's events: in the main quarters the new game's wake-up (the wall
 // monitors, the arrival at the spawn point, the battery shelf), MQ's orientation talks, MQ's environment and head,
@@ -248,7 +250,18 @@ public static class StoryEvents
 		Key("found_main_quarters_reboot_code");
 		GameObject board = Zone("PlayerMemoryTriggerCircuitBoard", spawn + new Vector3(-16.8f, 0f, 10.8f), 4f, typeof(PlayerMemoryTrigger));
 		board.GetComponent<PlayerMemoryTrigger>().MemoryUnlockPDK = "replaced_main_spooky_circuit_board";
-		Wake(board);
+		// The player's memory of pins and codes (PlayerMemory, a part of him) joins him here, where its memories are,
+		// once the level has loaded with him; then the board's trigger, which looks it up on him, wakes.
+		UnityAction<Scene, LoadSceneMode> joined = null;
+		joined = (scene, mode) =>
+		{
+			SceneManager.sceneLoaded -= joined;
+			GameObject player = GameObject.FindWithTag("Player");
+			if (!player.GetComponent<PlayerMemory>())
+				player.AddComponent<PlayerMemory>();
+			Wake(board);
+		};
+		SceneManager.sceneLoaded += joined;
 	}
 
 	// At the landing site, 12 units ahead, the remote MQ speaks once as he walks in, and the robot's line there is

@@ -32,6 +32,7 @@ public class DeviceTests
 	{
 		GameRun.Begin(level);
 		GameRun.Frames(landed);
+		GameRun.WakeUp();
 		Face(degrees, name);
 	}
 

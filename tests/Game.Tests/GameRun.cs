@@ -36,7 +36,8 @@ public static class GameRun
 	// the spawn point, looking ahead): runs frames until it is done.
 	public static void WakeUp()
 	{
-		Until(() => GameDataManager.GetInstance().GetPlayerData("did_game_intro", false), 120);
+		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Hibernation")
+			Until(() => GameDataManager.GetInstance().GetPlayerData("did_game_intro", false), 120);
 	}
 
 	// Presses NAME (a key, a Rewired action or an axis) for one frame, `after` frames from now.
