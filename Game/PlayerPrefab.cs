@@ -148,7 +148,7 @@ public static class PlayerPrefab
 	}
 
 	// What a run shows of the player, its body and its inventory (a Watch writes each whenever it changes).
-	static string DescribePlayer()
+	public static string DescribePlayer()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)
@@ -214,7 +214,7 @@ public static class PlayerPrefab
 
 	static readonly List<ItemPrefab> items = new List<ItemPrefab>();
 
-	sealed class ItemPrefab
+	public sealed class ItemPrefab
 	{
 		public string Name;
 		public Type[] Types;
@@ -223,7 +223,7 @@ public static class PlayerPrefab
 		public ItemType Type;
 	}
 
-	static ItemPrefab Item(string name, params Type[] types)
+	public static ItemPrefab Item(string name, params Type[] types)
 	{
 		ItemPrefab item = new ItemPrefab { Name = name, Types = types };
 		items.Add(item);
@@ -241,7 +241,7 @@ public static class PlayerPrefab
 	}
 
 	// The item, inactive: a level wakes it once it stands in place with its own GUID.
-	static GameObject MakeItem(ItemPrefab item)
+	public static GameObject MakeItem(ItemPrefab item)
 	{
 		GameObject go = new GameObject(item.Name);
 		go.SetActive(false);

@@ -81,10 +81,12 @@ public class MiningFeeder : MonoBehaviour
         
         // this overrides the default open / closed of the door rotation
         if (isOpen) {
-            // Start plays a full door move from the stored state, so the door visibly settles into
+            // Start plays a full door move into the stored state, so the door visibly settles into
             // its saved pose on load.
+            isOpen = false;
             StartCoroutine(OpenDoor());
         } else {
+            isOpen = true;
             StartCoroutine(CloseDoor());
         }
     }
@@ -131,9 +133,8 @@ public class MiningFeeder : MonoBehaviour
         // set open or closed
         Quaternion doorStartRot = default(Quaternion);
         Quaternion endRot = default(Quaternion);
-        // isOpen here is the state before the move, yet an open door animates from closed to open;
-        // Start relies on this to replay the saved pose.
-        if (isOpen) {
+        // isOpen here is the state before the move: a closed door animates from closed to open.
+        if (!isOpen) {
             doorStartRot = closedRotation;
             endRot = openRotation;
         } else {
