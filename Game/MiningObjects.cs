@@ -17,6 +17,61 @@ public static class MiningObjects
 		miningDevice = PlayerPrefab.Item("MiningDevice1", typeof(PowerConsumer), typeof(ItemShooter), typeof(MiningTool));
 		miningDevice.Parts = MiningDeviceParts;
 		Scenes.AddTo(Mine, BuildMine);
+		foreach (string key in new[] { "RequisitionRobot_h1", "RequisitionRobot_g1", "RequisitionRobot_MoreQuestions", "InsufficientFunds",
+			"UpgradeAlreadyEquipped", "buy_cargo_insurance", "buy_tru_token", "buy_confusion_grenade" })
+			StoryObjects.Clip("Audio/Dialogue/RequisitionRobot/" + key, 2f);
+		Scenes.AddTo(Quarters, BuildTrade);
+	}
+
+	// The trade is in the main quarters. At the far end, where the way up from the mine comes out (SpawnPointCaveMain,
+	// looking along +z): the requisition robot half right, the cargo transport's call button straight ahead and its stop
+	// on the transport's way there, half left.
+	public const string Quarters = "Hibernation";
+
+	static Vector3 FarEnd(float x, float z)
+	{
+		return LevelScenes.SpawnPosition(Quarters, "SpawnPoint" + Mine) + new Vector3(x, 0f, z);
+	}
+
+	static void BuildTrade()
+	{
+		BuildRequisitionRobot(FarEnd(2f, 2f));
+		CargoTransport transport = WorldObjects.Find<CargoTransport>("CargoTransport");
+		GameObject stop = WorldObjects.Make("CargoTransportStop", null, new Vector3(transport.transform.position.x, 2f, FarEnd(0f, -3f).z), typeof(CargoTransportTarget));
+		WorldObjects.Box(stop, new Vector3(3f, 4f, 2f)).isTrigger = true;
+		stop.layer = LayerMask.NameToLayer("Ignore Raycast");
+		stop.GetComponent<CargoTransportTarget>().TransportVehicle = transport;
+		Scenes.Wake(stop);
+		GameObject button = WorldObjects.Make("CargoTransportCallButton", null, FarEnd(0f, 1.5f), typeof(Activatable), typeof(MeshRenderer), typeof(CargoTransportActivator));
+		WorldObjects.Box(button, new Vector3(0.4f, 4f, 0.4f));
+		CargoTransportActivator call = button.GetComponent<CargoTransportActivator>();
+		call.TransportVehicle = transport;
+		call.CargoTransportTarget = stop.GetComponent<CargoTransportTarget>();
+		call.BeaconLight = WorldObjects.Make("BeaconLight", button.transform, button.transform.position + Vector3.up, typeof(Light)).GetComponent<Light>();
+		Scenes.Wake(WorldObjects.Wire(button));
+		Light beacon = call.BeaconLight;
+		Transform vehicle = transport.transform;
+		Watch.Add("Cargo transport call", () => string.Format("beacon {0}, the transport {1:0} units off", beacon.enabled ? "on" : "off",
+			Vector3.Distance(vehicle.position, button.transform.position)));
+		WatchCota();
+		Watch.Add("Purchases", () =>
+		{
+			GameDataManager data = GameDataManager.GetInstance();
+			return string.Format("cargo insurance {0}, TRU token {1}, confusion grenade {2}", data.GetPlayerData("purchased_cargo_insurance", false),
+				data.GetPlayerData("purchased_tru_token", false), data.GetPlayerData("buy_confusion_grenade", false));
+		});
+	}
+
+	// The requisition robot: an interactive robot (its talk menu offers what it sells, kept open while the player
+	// buys) whose handler charges the player's Cota; its head with the speech light and lens.
+	static void BuildRequisitionRobot(Vector3 at)
+	{
+		GameObject robot = WorldObjects.Make("RequisitionRobot1", null, at, typeof(InteractiveRobot), typeof(Activatable), typeof(RequisitionRobotHandler));
+		WorldObjects.Box(robot, new Vector3(0.8f, 4f, 0.8f));
+		robot.GetComponent<InteractiveRobot>().JSONKeyName = "RequisitionRobot";
+		GameObject head = WorldObjects.Make("Head", robot.transform, at + Vector3.up, typeof(Light), typeof(RobotSpeechLight));
+		WorldObjects.Make("Lens", head.transform, head.transform.position, typeof(InteractiveRobotAperture));
+		Scenes.Wake(WorldObjects.Wire(robot));
 	}
 
 	// A point of the mine: X units to the right of the spawn point, Z ahead, Y above the ground's top.
@@ -40,9 +95,16 @@ public static class MiningObjects
 		MiningRock second = Rock("SovitenRock2", At(2.5f, 1f, 3.5f));
 		MiningFeederLift lift = Lift(At(0f, 0f, 3.5f), At(-1.5f, 0f, 2f));
 		MiningFeeder feeder = Feeder(At(2.5f, 0f, 3.5f));
+		// The way up to the main quarters, 2 units right of the feeder's rock: activated, then activated again within 4 s.
+		GameObject up = WorldObjects.Make("SceneHandlerHibernation", null, At(4.5f, 0f, 1f), typeof(Activatable), typeof(SceneHandler));
+		WorldObjects.Box(up, new Vector3(0.8f, 4f, 0.8f));
+		up.GetComponent<SceneHandler>().SceneName = Quarters;
+		up.GetComponent<SceneHandler>().RequireAccess = false;
+		Scenes.Wake(Scenes.Wire(up));
 
 		WatchCota();
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
+		Watch.Add("DBG", () => { Transform c = WorldObjects.PlayerPart<PlayerManager>().GetCameraTransform(); RaycastHit h; return Physics.SphereCast(new Ray(c.position, c.forward), 0.1f, out h, 5.5f, LayerMask.GetMask("Default", "Concrete", "Clues", "TerrainLayer", "Water", "InteractIgnorePickUp")) ? h.transform.name + " " + c.position : "none"; });
 		ItemShooter shooter = device.GetComponent<ItemShooter>();
 		MiningTool tool = device.GetComponent<MiningTool>();
 		Watch.Add("Mining device", () => (shooter.IsFiring() ? "firing" : "at rest") + (tool.IsMining() ? ", mining" : ""));
