@@ -3,46 +3,43 @@ using TMPro;
 using UnityEngine;
 
 // What the start registers for mining and trade. In the main cave (CaveMain), the mine: the mining device on
-// a stand half right of the spawn point, a rock face ahead with soviten rocks in it, the rock lift below the
-// first rock (its control panel to the left) and the feeder below the second (half right); the ion drill half
-// left. Watch lines in the output tell how they go.
+// a stand to the right of the spawn point and the ion drill to the left, a rock face ahead with soviten rocks in it,
+// the rock lift below the first rock (its control panel half left) and the feeder below the second (half right), and
+// the requisition robot further right, where the miners spend their Cota. Watch lines in the output tell how they go.
 public static class MiningObjects
 {
 	public const string Mine = "CaveMain";
 
-	static PlayerPrefab.ItemPrefab miningDevice;
+	static PlayerPrefab.ItemPrefab miningDevice, ionDrill;
 
 	public static void Register()
 	{
 		miningDevice = PlayerPrefab.Item("MiningDevice1", typeof(PowerConsumer), typeof(ItemShooter), typeof(MiningTool));
 		miningDevice.Parts = MiningDeviceParts;
+		ionDrill = PlayerPrefab.Item("IonDrill", typeof(ItemTool), typeof(IonDrill));
+		ionDrill.Parts = IonDrillParts;
 		Scenes.AddTo(Mine, BuildMine);
 		foreach (string key in new[] { "RequisitionRobot_h1", "RequisitionRobot_g1", "RequisitionRobot_MoreQuestions", "InsufficientFunds",
-			"UpgradeAlreadyEquipped", "buy_cargo_insurance", "buy_tru_token", "buy_confusion_grenade" })
+			"UpgradeAlreadyEquipped", "requisition_welcome", "buy_cargo_insurance", "buy_tru_token", "buy_confusion_grenade" })
 			StoryObjects.Clip("Audio/Dialogue/RequisitionRobot/" + key, 2f);
 		Scenes.AddTo(Quarters, BuildTrade);
 	}
 
-	// The trade is in the main quarters. At the far end, where the way up from the mine comes out (SpawnPointCaveMain,
-	// looking along +z): the requisition robot half right, the cargo transport's call button straight ahead and its stop
-	// on the transport's way there, half left.
+	// The trade in the main quarters: the cargo transport's call button half right ahead of the spawn point (between the
+	// helmet and the elevator) and its stop ahead of the transport; the vending machine and the food and medicine
+	// dispensers half right, past the elevator and the light switch.
 	public const string Quarters = "Hibernation";
-
-	static Vector3 FarEnd(float x, float z)
-	{
-		return LevelScenes.SpawnPosition(Quarters, "SpawnPoint" + Mine) + new Vector3(x, 0f, z);
-	}
 
 	static void BuildTrade()
 	{
-		BuildRequisitionRobot(FarEnd(2f, 2f));
 		CargoTransport transport = WorldObjects.Find<CargoTransport>("CargoTransport");
-		GameObject stop = WorldObjects.Make("CargoTransportStop", null, new Vector3(transport.transform.position.x, 2f, FarEnd(0f, -3f).z), typeof(CargoTransportTarget));
+		GameObject stop = WorldObjects.Make("CargoTransportStop", null, transport.transform.position + new Vector3(0f, 0f, 4f), typeof(CargoTransportTarget));
 		WorldObjects.Box(stop, new Vector3(3f, 4f, 2f)).isTrigger = true;
 		stop.layer = LayerMask.NameToLayer("Ignore Raycast");
 		stop.GetComponent<CargoTransportTarget>().TransportVehicle = transport;
 		Scenes.Wake(stop);
-		GameObject button = WorldObjects.Make("CargoTransportCallButton", null, FarEnd(0f, 1.5f), typeof(Activatable), typeof(MeshRenderer), typeof(CargoTransportActivator));
+		GameObject button = WorldObjects.Make("CargoTransportCallButton", null, LevelScenes.NearSpawn(Quarters, 33f, 4.5f), typeof(Activatable), typeof(MeshRenderer),
+			typeof(CargoTransportActivator));
 		WorldObjects.Box(button, new Vector3(0.4f, 4f, 0.4f));
 		CargoTransportActivator call = button.GetComponent<CargoTransportActivator>();
 		call.TransportVehicle = transport;
@@ -50,10 +47,16 @@ public static class MiningObjects
 		call.BeaconLight = WorldObjects.Make("BeaconLight", button.transform, button.transform.position + Vector3.up, typeof(Light)).GetComponent<Light>();
 		Scenes.Wake(WorldObjects.Wire(button));
 		Light beacon = call.BeaconLight;
-		Transform vehicle = transport.transform;
-		Watch.Add("Cargo transport call", () => string.Format("beacon {0}, the transport {1:0} units off", beacon.enabled ? "on" : "off",
-			Vector3.Distance(vehicle.position, button.transform.position)));
+		beacon.enabled = false;
+		Watch.Add("DBG", () => { PlayerManager pm = WorldObjects.PlayerPart<PlayerManager>(); Transform c = pm.GetCameraTransform(); RaycastHit h; KeyOption k = pm.GetDisplayKeyOption(); return (Physics.SphereCast(new Ray(c.position, c.forward), 0.1f, out h, 5.5f, LayerMask.GetMask("Default", "Concrete", "Clues", "TerrainLayer", "Water", "InteractIgnorePickUp")) ? h.transform.name : "none") + " ko " + (k != null ? k.GetTransform().name : "-") + " ui " + pm.GetPlayerUI().IsVisible(); });
+		Watch.Add("Player", PlayerPrefab.DescribePlayer);
+		Watch.Add("Cargo transport call", () => "beacon " + (beacon.enabled ? "on" : "off") + ", the transport at z " + transport.transform.position.z.ToString("0"));
 		WatchCota();
+		WatchPurchases();
+	}
+
+	static void WatchPurchases()
+	{
 		Watch.Add("Purchases", () =>
 		{
 			GameDataManager data = GameDataManager.GetInstance();
@@ -62,16 +65,20 @@ public static class MiningObjects
 		});
 	}
 
-	// The requisition robot: an interactive robot (its talk menu offers what it sells, kept open while the player
-	// buys) whose handler charges the player's Cota; its head with the speech light and lens.
+	// The requisition robot: an interactive robot whose handler charges the player's Cota; its head with the speech
+	// light and lens. Walking into the zone round it opens its talk menu, kept open while the player buys: its first
+	// question brings what it sells.
 	static void BuildRequisitionRobot(Vector3 at)
 	{
+		LocalTriggerZone zone = StoryObjects.MQZone("LocalTriggerZoneRequisition", at, 3f, "requisition_welcome", "requisition_closed");
+		zone.PlayerTalkMenuName = "Requisition Bot";
 		GameObject robot = WorldObjects.Make("RequisitionRobot1", null, at, typeof(InteractiveRobot), typeof(Activatable), typeof(RequisitionRobotHandler));
 		WorldObjects.Box(robot, new Vector3(0.8f, 4f, 0.8f));
 		robot.GetComponent<InteractiveRobot>().JSONKeyName = "RequisitionRobot";
 		GameObject head = WorldObjects.Make("Head", robot.transform, at + Vector3.up, typeof(Light), typeof(RobotSpeechLight));
 		WorldObjects.Make("Lens", head.transform, head.transform.position, typeof(InteractiveRobotAperture));
 		Scenes.Wake(WorldObjects.Wire(robot));
+		zone.InteractiveBot = robot.GetComponent<InteractiveRobot>();
 	}
 
 	// A point of the mine: X units to the right of the spawn point, Z ahead, Y above the ground's top.
@@ -82,11 +89,7 @@ public static class MiningObjects
 
 	static void BuildMine()
 	{
-		GameObject device = PlayerPrefab.MakeItem(miningDevice);
-		device.transform.position = LevelScenes.NearSpawn(Mine, 90f, 1.5f);
-		device.GetComponent<GameDataSerializable>().GUID = "cavemain-miningdevice1";
-		device.SetActive(true);
-		LevelScenes.Stand(device);
+		GameObject device = PlaceItem(miningDevice, LevelScenes.NearSpawn(Mine, 90f, 1.5f));
 
 		GameObject face = WorldObjects.Make("RockFace", null, At(0f, 2f, 5f));
 		WorldObjects.Box(face, new Vector3(10f, 4f, 1f));
@@ -95,16 +98,26 @@ public static class MiningObjects
 		MiningRock second = Rock("SovitenRock2", At(2.5f, 1f, 3.5f));
 		MiningFeederLift lift = Lift(At(0f, 0f, 3.5f), At(-1.5f, 0f, 2f));
 		MiningFeeder feeder = Feeder(At(2.5f, 0f, 3.5f));
-		// The way up to the main quarters, 2 units right of the feeder's rock: activated, then activated again within 4 s.
-		GameObject up = WorldObjects.Make("SceneHandlerHibernation", null, At(4.5f, 0f, 1f), typeof(Activatable), typeof(SceneHandler));
-		WorldObjects.Box(up, new Vector3(0.8f, 4f, 0.8f));
-		up.GetComponent<SceneHandler>().SceneName = Quarters;
-		up.GetComponent<SceneHandler>().RequireAccess = false;
-		Scenes.Wake(Scenes.Wire(up));
-
+		PlaceItem(ionDrill, LevelScenes.NearSpawn(Mine, -90f, 1.5f));
+		// The door up to the main quarters, right of the requisition robot: opened, it takes the player to the main
+		// quarters' spawn point.
+		GameObject door = WorldObjects.Make("MineDoorUp", null, At(8f, 0f, 1f), typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
+		WorldObjects.Box(door, new Vector3(0.2f, 4f, 1.2f));
+		door.GetComponent<GameDataSerializable>().GUID = "cavemain-mine-door-up";
+		door.GetComponent<Rigidbody>().isKinematic = true;
+		StandardDoor sd = door.GetComponent<StandardDoor>();
+		sd.LoadSceneOnOpen = Quarters;
+		sd.CustomSceneSpawnPointName = "SpawnPointIntroduction";
+		WorldObjects.Wire(door);
+		sd.PrepareOpenPosition = null;
+		sd.OpenSound.length = 1f;
+		sd.CloseSound.length = 1f;
+		Scenes.Wake(door);
+		BuildRequisitionRobot(At(6f, 0f, 2f));
+		WatchPurchases();
 		WatchCota();
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
-		Watch.Add("DBG", () => { Transform c = WorldObjects.PlayerPart<PlayerManager>().GetCameraTransform(); RaycastHit h; return Physics.SphereCast(new Ray(c.position, c.forward), 0.1f, out h, 5.5f, LayerMask.GetMask("Default", "Concrete", "Clues", "TerrainLayer", "Water", "InteractIgnorePickUp")) ? h.transform.name + " " + c.position : "none"; });
+		Watch.Add("DBG", () => { PlayerManager pm = WorldObjects.PlayerPart<PlayerManager>(); Transform c = pm.GetCameraTransform(); RaycastHit h; KeyOption k = pm.GetDisplayKeyOption(); return (Physics.SphereCast(new Ray(c.position, c.forward), 0.1f, out h, 5.5f, LayerMask.GetMask("Default", "Concrete", "Clues", "TerrainLayer", "Water", "InteractIgnorePickUp")) ? h.transform.name : "none") + " ko " + (k != null ? k.GetTransform().name : "-") + " ui " + pm.GetPlayerUI().IsVisible(); });
 		ItemShooter shooter = device.GetComponent<ItemShooter>();
 		MiningTool tool = device.GetComponent<MiningTool>();
 		Watch.Add("Mining device", () => (shooter.IsFiring() ? "firing" : "at rest") + (tool.IsMining() ? ", mining" : ""));
@@ -145,6 +158,32 @@ public static class MiningObjects
 		foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
 			t.gameObject.SetActive(true);
 		go.SetActive(false);
+	}
+
+	// The ion drill, a tool swung as the hammer is; its screen's camera and light, on while it is held.
+	static void IonDrillParts(GameObject go)
+	{
+		WorldObjects.Make("ImpactDistortion", go.transform, Vector3.zero, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+		WorldObjects.Make("Camera", go.transform, Vector3.zero, typeof(Camera), typeof(AudioSource)).GetComponent<Camera>().enabled = false;
+		WorldObjects.Make("CameraLight", go.transform, Vector3.zero, typeof(Light)).GetComponent<Light>().enabled = false;
+		WorldObjects.Make("IonDrillScreen", go.transform, Vector3.zero);
+		ItemTool tool = go.GetComponent<ItemTool>();
+		tool.StartAnimationSpeed = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1f));
+		tool.EndAnimationSpeed = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1f));
+		foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+			t.gameObject.SetActive(true);
+		go.SetActive(false);
+	}
+
+	// An item of the mine on a stand at AT.
+	static GameObject PlaceItem(PlayerPrefab.ItemPrefab item, Vector3 at)
+	{
+		GameObject go = PlayerPrefab.MakeItem(item);
+		go.transform.position = at;
+		go.GetComponent<GameDataSerializable>().GUID = "cavemain-" + item.Name.ToLowerInvariant();
+		go.SetActive(true);
+		LevelScenes.Stand(go);
+		return go;
 	}
 
 	// A soviten rock set in the rock face (kinematic until it is mined loose), on the layer the tools' sight finds.

@@ -41,7 +41,7 @@ public static class StoryObjects
 
 	// A zone of SIZE round AT where MQ opens a conversation with its question KEY (rank 1 in its speech) as the
 	// player comes into it; its answer may bring follow-up questions, with More and Bye. EXIT is set once done.
-	static void MQZone(string name, Vector3 at, float size, string key, string exit)
+	public static LocalTriggerZone MQZone(string name, Vector3 at, float size, string key, string exit)
 	{
 		GameObject zone = WorldObjects.Make(name, null, at, typeof(LocalTriggerZone), typeof(GameDataSerializable));
 		WorldObjects.Box(zone, new Vector3(size, 6f, size)).isTrigger = true;
@@ -60,6 +60,7 @@ public static class StoryObjects
 		ltz.ExamineCameraFocus = null;
 		ltz.FollowTransform = null;
 		Scenes.Wake(zone);
+		return ltz;
 	}
 
 	// The level's facility speaker, on the ceiling above the spawn point of a new game: ResourceManager plays

@@ -384,8 +384,8 @@ public static class WorldObjects
 		vehicle.GetComponent<GameDataSerializable>().GUID = "hibernation-cargo-transport";
 		CargoTransport ct = vehicle.GetComponent<CargoTransport>();
 		ct.CollisionSounds = new AudioClip[] { new AudioClip() };
-		// What its rays find: the ground it hovers over and what stands in its way.
-		ct.RaycastLayer = LayerMask.GetMask("Default", "TerrainLayer");
+		// What its rays find: the ground it hovers over.
+		ct.RaycastLayer = LayerMask.GetMask("TerrainLayer");
 		ct.InnerCargoTransport = Make("InnerCargoTransport", vehicle.transform, at).transform;
 		ct.Raycaster = Make("Raycaster", vehicle.transform, at + new Vector3(0f, 0f, 1.5f)).transform;
 		ct.RearRaycaster = Make("RearRaycaster", vehicle.transform, at + new Vector3(0f, 0f, -1.5f)).transform;
