@@ -1,6 +1,7 @@
 using System;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 // What the start registers for mining and trade. In the main cave (CaveMain), the mine: the mining device on
 // a stand to the right of the spawn point and the ion drill to the left, a rock face ahead with soviten rocks in it,
@@ -23,6 +24,10 @@ public static class MiningObjects
 			"UpgradeAlreadyEquipped", "requisition_welcome", "buy_cargo_insurance", "buy_tru_token", "buy_confusion_grenade" })
 			StoryObjects.Clip("Audio/Dialogue/RequisitionRobot/" + key, 2f);
 		Scenes.AddTo(Quarters, BuildTrade);
+		// What the dispensers hand out: a food pack and the two shots, loose items the culling manager keeps.
+		PlayerPrefab.Item("Nuutrien1", typeof(FoodPack), typeof(Cullee));
+		PlayerPrefab.Item("ShotNeedle1_Poxilin", typeof(Medicine), typeof(Cullee)).Type = ItemType.Medicine_Poxilin;
+		PlayerPrefab.Item("ShotNeedle1_CZPentacid", typeof(Medicine), typeof(Cullee)).Type = ItemType.Medicine_CZPentacid;
 	}
 
 	// The trade in the main quarters: the cargo transport's call button half right ahead of the spawn point (between the
@@ -38,7 +43,7 @@ public static class MiningObjects
 		stop.layer = LayerMask.NameToLayer("Ignore Raycast");
 		stop.GetComponent<CargoTransportTarget>().TransportVehicle = transport;
 		Scenes.Wake(stop);
-		GameObject button = WorldObjects.Make("CargoTransportCallButton", null, LevelScenes.NearSpawn(Quarters, 33f, 4.5f), typeof(Activatable), typeof(MeshRenderer),
+		GameObject button = WorldObjects.Make("CargoTransportCallButton", null, LevelScenes.NearSpawn(Quarters, -26f, 4.5f), typeof(Activatable), typeof(MeshRenderer),
 			typeof(CargoTransportActivator));
 		WorldObjects.Box(button, new Vector3(0.4f, 4f, 0.4f));
 		CargoTransportActivator call = button.GetComponent<CargoTransportActivator>();
@@ -48,11 +53,59 @@ public static class MiningObjects
 		Scenes.Wake(WorldObjects.Wire(button));
 		Light beacon = call.BeaconLight;
 		beacon.enabled = false;
+		Watch.Add("DBG2", () => { RaycastHit h = transport.GetDownHit(); return h.collider ? h.collider.name + " " + h.point.y.ToString("0.0") + " r " + transport.Raycaster.position.y.ToString("0.0") : "nohit r " + transport.Raycaster.position.y.ToString("0.0"); });
 		Watch.Add("DBG", () => { PlayerManager pm = WorldObjects.PlayerPart<PlayerManager>(); Transform c = pm.GetCameraTransform(); RaycastHit h; KeyOption k = pm.GetDisplayKeyOption(); return (Physics.SphereCast(new Ray(c.position, c.forward), 0.1f, out h, 5.5f, LayerMask.GetMask("Default", "Concrete", "Clues", "TerrainLayer", "Water", "InteractIgnorePickUp")) ? h.transform.name : "none") + " ko " + (k != null ? k.GetTransform().name : "-") + " ui " + pm.GetPlayerUI().IsVisible(); });
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
-		Watch.Add("Cargo transport call", () => "beacon " + (beacon.enabled ? "on" : "off") + ", the transport at z " + transport.transform.position.z.ToString("0"));
+		Watch.Add("Cargo transport call", () => "beacon " + (beacon.enabled ? "on" : "off") + ", the transport at " + transport.transform.position);
 		WatchCota();
 		WatchPurchases();
+		BuildVendingMachine(LevelScenes.NearSpawn(Quarters, 112f, 4f));
+		Dispenser("NutritionDispenser1", LevelScenes.NearSpawn(Quarters, 60f, 4.5f), typeof(NutritionDispenser));
+		Dispenser("MedicineDispenser1", LevelScenes.NearSpawn(Quarters, 75f, 4.5f), typeof(MedicineDispenser));
+	}
+
+	// A food or medicine dispenser: its LED screen tells what it sells, its stock and a purchase's state.
+	static void Dispenser(string name, Vector3 at, Type script)
+	{
+		GameObject go = WorldObjects.Make(name, null, at, typeof(Activatable), typeof(GameDataSerializable), script);
+		WorldObjects.Box(go, new Vector3(0.6f, 4f, 0.6f));
+		go.GetComponent<GameDataSerializable>().GUID = "hibernation-" + name.ToLowerInvariant();
+		TextMeshPro led = WorldObjects.Make("LEDText", go.transform, at + Vector3.up, typeof(TextMeshPro)).GetComponent<TextMeshPro>();
+		script.GetField("LEDText").SetValue(go.GetComponent(script), led);
+		Scenes.Wake(CreatureObjects.Wire(go));
+		Watch.Shown(led, name);
+	}
+
+	// The vending machine: a slot (RequisitionItem) selling a first aid kit on its screen, the door the item comes out
+	// behind and its status light.
+	static void BuildVendingMachine(Vector3 at)
+	{
+		GameObject machine = WorldObjects.Make("RequisitionVendingMachine1", null, at, typeof(RequisitionVendingMachine));
+		RequisitionVendingMachine vm = machine.GetComponent<RequisitionVendingMachine>();
+		vm.SpawnPosition = WorldObjects.Make("SpawnPosition", machine.transform, at + new Vector3(0f, 0.5f, 0f)).transform;
+		GameObject door = WorldObjects.Make("Door", machine.transform, at, typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
+		door.GetComponent<Rigidbody>().isKinematic = true;
+		door.GetComponent<GameDataSerializable>().GUID = "hibernation-vending-door";
+		vm.Door = door.GetComponent<StandardDoor>();
+		vm.statusLight = WorldObjects.Make("StatusLight", machine.transform, at, typeof(DoorStatusLight), typeof(MeshRenderer)).GetComponent<DoorStatusLight>();
+		GameObject screen = WorldObjects.Make("RequisitionItemImage", machine.transform, at + Vector3.up, typeof(RawImage));
+		TextMeshProUGUI itemText = WorldObjects.Make("RequisitionItemText", screen.transform, at + Vector3.up, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		TextMeshProUGUI info = WorldObjects.Make("InstructionText", screen.transform, at + Vector3.up, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		GameObject slot = WorldObjects.Make("RequisitionItem1", screen.transform, at, typeof(Activatable), typeof(GameDataSerializable), typeof(RequisitionItem));
+		WorldObjects.Box(slot, new Vector3(0.8f, 4f, 0.8f));
+		slot.GetComponent<GameDataSerializable>().GUID = "hibernation-requisition-item-1";
+		RequisitionItem item = slot.GetComponent<RequisitionItem>();
+		item.VendingMachine = vm;
+		item.PrefabItem = (GameObject)Resources.Load("RuntimeSpawn/FirstAid1", typeof(GameObject));
+		item.NumItems = 2;
+		WorldObjects.Wire(machine);
+		StandardDoor sd = door.GetComponent<StandardDoor>();
+		sd.PrepareOpenPosition = null;
+		sd.OpenSound.length = 1f;
+		sd.CloseSound.length = 1f;
+		Scenes.Wake(machine);
+		Watch.Shown(itemText, "Vending machine");
+		Watch.Shown(info, "Vending machine says");
 	}
 
 	static void WatchPurchases()
