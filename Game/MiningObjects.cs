@@ -3,10 +3,11 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-// What the start registers for mining and trade. In the main cave (CaveMain), the mine: the mining device on
-// a stand to the right of the spawn point and the ion drill to the left, a rock face ahead with soviten rocks in it,
-// the rock lift below the first rock (its control panel half left) and the feeder below the second (half right), and
-// the requisition robot further right, where the miners spend their Cota. Watch lines in the output tell how they go.
+// What the start registers for mining and trade. In the main cave (CaveMain), the mine: the mining device on a stand
+// behind the spawn point and the ion drill to its left; 14 units to the right, a rock face with soviten rocks in it,
+// the rock lift below the first rock (its control panel half left) and the feeder below the second (half right), the
+// requisition robot further right, where the miners spend their Cota, and the door up to the main quarters. Watch lines
+// in the output tell how they go.
 public static class MiningObjects
 {
 	public const string Mine = "CaveMain";
@@ -39,11 +40,11 @@ public static class MiningObjects
 	{
 		CargoTransport transport = WorldObjects.Find<CargoTransport>("CargoTransport");
 		GameObject stop = WorldObjects.Make("CargoTransportStop", null, transport.transform.position + new Vector3(0f, 0f, 4f), typeof(CargoTransportTarget));
-		WorldObjects.Box(stop, new Vector3(3f, 4f, 2f)).isTrigger = true;
+		WorldObjects.Box(stop, new Vector3(3f, 40f, 2f)).isTrigger = true;
 		stop.layer = LayerMask.NameToLayer("Ignore Raycast");
 		stop.GetComponent<CargoTransportTarget>().TransportVehicle = transport;
 		Scenes.Wake(stop);
-		GameObject button = WorldObjects.Make("CargoTransportCallButton", null, LevelScenes.NearSpawn(Quarters, -26f, 4.5f), typeof(Activatable), typeof(MeshRenderer),
+		GameObject button = WorldObjects.Make("CargoTransportCallButton", null, LevelScenes.NearSpawn(Quarters, -22f, 5.3f), typeof(Activatable), typeof(MeshRenderer),
 			typeof(CargoTransportActivator));
 		WorldObjects.Box(button, new Vector3(0.4f, 4f, 0.4f));
 		CargoTransportActivator call = button.GetComponent<CargoTransportActivator>();
@@ -53,10 +54,8 @@ public static class MiningObjects
 		Scenes.Wake(WorldObjects.Wire(button));
 		Light beacon = call.BeaconLight;
 		beacon.enabled = false;
-		Watch.Add("DBG2", () => { RaycastHit h = transport.GetDownHit(); return h.collider ? h.collider.name + " " + h.point.y.ToString("0.0") + " r " + transport.Raycaster.position.y.ToString("0.0") : "nohit r " + transport.Raycaster.position.y.ToString("0.0"); });
-		Watch.Add("DBG", () => { PlayerManager pm = WorldObjects.PlayerPart<PlayerManager>(); Transform c = pm.GetCameraTransform(); RaycastHit h; KeyOption k = pm.GetDisplayKeyOption(); return (Physics.SphereCast(new Ray(c.position, c.forward), 0.1f, out h, 5.5f, LayerMask.GetMask("Default", "Concrete", "Clues", "TerrainLayer", "Water", "InteractIgnorePickUp")) ? h.transform.name : "none") + " ko " + (k != null ? k.GetTransform().name : "-") + " ui " + pm.GetPlayerUI().IsVisible(); });
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
-		Watch.Add("Cargo transport call", () => "beacon " + (beacon.enabled ? "on" : "off") + ", the transport at " + transport.transform.position);
+		Watch.Add("Cargo transport call", () => "beacon " + (beacon.enabled ? "on" : "off"));
 		WatchCota();
 		WatchPurchases();
 		BuildVendingMachine(LevelScenes.NearSpawn(Quarters, 112f, 4f));
@@ -134,15 +133,16 @@ public static class MiningObjects
 		zone.InteractiveBot = robot.GetComponent<InteractiveRobot>();
 	}
 
-	// A point of the mine: X units to the right of the spawn point, Z ahead, Y above the ground's top.
+	// A point of the mine: X units to the right of the mining spot (14 units right of the spawn point, out of the way
+	// ahead, where the cave's creatures are), Z ahead, Y above the ground's top.
 	static Vector3 At(float x, float y, float z)
 	{
-		return LevelScenes.SpawnPosition(Mine, "SpawnPointIntroduction") + new Vector3(x, y - 1f, z);
+		return LevelScenes.SpawnPosition(Mine, "SpawnPointIntroduction") + new Vector3(x + 14f, y - 1f, z);
 	}
 
 	static void BuildMine()
 	{
-		GameObject device = PlaceItem(miningDevice, LevelScenes.NearSpawn(Mine, 90f, 1.5f));
+		GameObject device = PlaceItem(miningDevice, LevelScenes.NearSpawn(Mine, 180f, 1.5f));
 
 		GameObject face = WorldObjects.Make("RockFace", null, At(0f, 2f, 5f));
 		WorldObjects.Box(face, new Vector3(10f, 4f, 1f));
@@ -170,7 +170,6 @@ public static class MiningObjects
 		WatchPurchases();
 		WatchCota();
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
-		Watch.Add("DBG", () => { PlayerManager pm = WorldObjects.PlayerPart<PlayerManager>(); Transform c = pm.GetCameraTransform(); RaycastHit h; KeyOption k = pm.GetDisplayKeyOption(); return (Physics.SphereCast(new Ray(c.position, c.forward), 0.1f, out h, 5.5f, LayerMask.GetMask("Default", "Concrete", "Clues", "TerrainLayer", "Water", "InteractIgnorePickUp")) ? h.transform.name : "none") + " ko " + (k != null ? k.GetTransform().name : "-") + " ui " + pm.GetPlayerUI().IsVisible(); });
 		ItemShooter shooter = device.GetComponent<ItemShooter>();
 		MiningTool tool = device.GetComponent<MiningTool>();
 		Watch.Add("Mining device", () => (shooter.IsFiring() ? "firing" : "at rest") + (tool.IsMining() ? ", mining" : ""));

@@ -101,7 +101,7 @@ public class CargoTransportActivator : MonoBehaviour
     public virtual IEnumerator StartPlayingCargoInsuranceAudio()
     {
         yield return StartCoroutine(playerInteractiveRobot.WaitUntilNotListening());
-        StartCoroutine(playerInteractiveRobot.PlayAudioClip("BuyCargoInsurance"));
+        StartCoroutine(playerInteractiveRobot.PlayAudioClip("BuyCargoInsurance", playerInteractiveRobot.GetMQInteractiveRobot()));
     }
 
     public virtual IEnumerator RunBeaconLight()
