@@ -8,7 +8,7 @@ using UnityEngine.UI;
 // the rock lift below the first rock (its control panel half left) and the feeder below the second (half right), the
 // requisition robot further right, where the miners spend their Cota, and the door up to the main quarters. Watch lines
 // in the output tell how they go.
-public static class MiningObjects
+public static partial class MiningObjects
 {
 	public const string Mine = "CaveMain";
 
@@ -21,6 +21,7 @@ public static class MiningObjects
 		ionDrill = PlayerPrefab.Item("IonDrill", typeof(ItemTool), typeof(IonDrill));
 		ionDrill.Parts = IonDrillParts;
 		Scenes.AddTo(Mine, BuildMine);
+		RegisterDevices();
 		foreach (string key in new[] { "RequisitionRobot_h1", "RequisitionRobot_g1", "RequisitionRobot_MoreQuestions", "InsufficientFunds",
 			"UpgradeAlreadyEquipped", "requisition_welcome", "buy_cargo_insurance", "buy_tru_token", "buy_confusion_grenade" })
 			StoryObjects.Clip("Audio/Dialogue/RequisitionRobot/" + key, 2f);
