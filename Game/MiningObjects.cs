@@ -137,7 +137,7 @@ public static partial class MiningObjects
 
 	// A point of the mine: X units to the right of the mining spot (14 units right of the spawn point, out of the way
 	// ahead, where the cave's creatures are), Z ahead, Y above the ground's top.
-	static Vector3 At(float x, float y, float z)
+	public static Vector3 At(float x, float y, float z)
 	{
 		return LevelScenes.SpawnPosition(Mine, "SpawnPointIntroduction") + new Vector3(x + 14f, y - 1f, z);
 	}
