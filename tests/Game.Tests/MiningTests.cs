@@ -54,6 +54,21 @@ public class MiningTests
 		Assert.Equal(1, Data.GetPlayerData("mining_rocks_processed", 0));
 	}
 
+	// The ion drill's screen camera and light are on only while it is held.
+	[Fact]
+	public void IonDrillCameraIsOnWhileHeld()
+	{
+		GameRun.Begin(MiningObjects.Mine);
+		GameRun.Frames(60);
+		Camera camera = GameObject.Find("IonDrill/Camera").GetComponent<Camera>();
+		PlayerTests.Face(270f);
+		Press("Interact", 40);
+		GameRun.Frames(30);
+		Assert.False(camera.enabled);
+		GameRun.Press("SlotLeft");
+		Assert.True(GameRun.Until(() => camera.enabled, 300) < 300);
+	}
+
 	// A rider on the lift bed stops it: it goes back down and nothing is processed.
 	[Fact]
 	public void LiftRefusesARider()
