@@ -79,8 +79,11 @@ public static partial class CreatureObjects
 		Watch.Add("nxt3explosive1", () => (bool)Own(charge, "exploded") ? "gone off" : !charge.IsPlayerActivated() ? "safe" :
 			(bool)Own(charge, "isWaitingToExplode") ? "armed, its fuse running" : "armed");
 		Watch.Add("Player's head and torso", HeadAndTorso);
-		GameObject root = Scenes.Make("Fire1", null, typeof(AudioSource), typeof(Cullee));
+		GameObject root = Scenes.Make("Fire1", null, typeof(AudioSource), typeof(Cullee), typeof(BoxCollider));
 		root.transform.position = NearSpawnXZ("Storage1", 0f, 8f);
+		// What burns: a heap on the floor, which a spray reaches (particles pass through the flames' trigger).
+		root.GetComponent<BoxCollider>().size = Vector3.one;
+		root.GetComponent<BoxCollider>().center = new Vector3(0f, -0.5f, 0f);
 		GameObject core = Scenes.Make("Core", root.transform, typeof(ParticleSystem), typeof(BoxCollider), typeof(TriggerDamageZone));
 		core.GetComponent<BoxCollider>().isTrigger = true;
 		core.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
@@ -293,13 +296,16 @@ public static partial class CreatureObjects
 		return go.transform;
 	}
 
-	// An enemy critter on the navigation mesh: body, health, agent and the child points its script looks up.
+	// An enemy critter on the navigation mesh: its agent, which moves on the mesh, and as the agent's child half a unit
+	// above it the body (health, the script and the child points it looks up), which leaps off it and lands back on it.
 	public static EnemyCritterOnNavMesh Critter(string name, Transform parent, Vector3 position)
 	{
-		GameObject go = Scenes.Make(name, parent, typeof(Rigidbody), typeof(BoxCollider), typeof(Animator), typeof(NavMeshAgent),
+		GameObject agent = Scenes.Make(name + "Agent", parent, typeof(NavMeshAgent));
+		agent.transform.position = position + Vector3.down * 0.5f;
+		GameObject go = Scenes.Make(name, agent.transform, typeof(Rigidbody), typeof(BoxCollider), typeof(Animator),
 			typeof(GameDataSerializable), typeof(Health), typeof(EnemyCritterOnNavMesh));
 		go.tag = "EnemyCritter";
-		go.transform.position = position;
+		go.transform.localPosition = Vector3.up * 0.5f;
 		go.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
 		foreach (string child in new[] { "LowestPoint", "HighestPoint", "Armature", "TerrainRaycasterLF", "TerrainRaycasterRF",
 			"TerrainRaycasterRB", "TerrainRaycasterLB" })
@@ -316,18 +322,21 @@ public static partial class CreatureObjects
 		go.transform.Find("TerrainRaycasterRB").localPosition = new Vector3(1.25f, -0.5f, -1.25f);
 		go.transform.Find("TerrainRaycasterLB").localPosition = new Vector3(-1.25f, -0.5f, -1.25f);
 		EnemyCritterOnNavMesh c = go.GetComponent<EnemyCritterOnNavMesh>();
-		c.navAgent = go.GetComponent<NavMeshAgent>();
-		// Its agent holds it a unit above the ground, where it is placed.
-		c.navAgent.baseOffset = 1f;
-		c.navAgentTransform = go.transform;
+		c.navAgent = agent.GetComponent<NavMeshAgent>();
+		// Its agent stands half a unit above the ground, the body at POSITION.
+		c.navAgent.baseOffset = 0.5f;
+		c.navAgentTransform = agent.transform;
 		// It patrols only while the player is within 60 units; farther off it waits.
 		c.IdlePatrolDistance = 60f;
+		// A culled object, as the game's creatures are: a spray reaches its health through it.
+		go.AddComponent<Cullee>();
 		Wire(go);
 		// What a critter may have but this one has not: a corpse, a dead mesh to swap in, test cubes.
 		c.DeadGO = null;
 		c.DeadMeshTransform = null;
 		c.TestPositionCube = c.TestPositionCubeRed = null;
 		go.SetActive(true);
+		agent.SetActive(true);
 		return c;
 	}
 

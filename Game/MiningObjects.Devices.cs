@@ -17,13 +17,12 @@ public static partial class MiningObjects
 			go.GetComponent<ProcessedSoviten>().SovitenBarrierZonePrefab = (GameObject)Resources.Load("SovitenBarrierZone", typeof(GameObject));
 			go.GetComponent<Health>().Amount = 30f;
 		};
-		gauge = PlayerPrefab.Item("SovitenCounter1", typeof(SovitenCounter));
-		gauge.Parts = go => WorldObjects.Make("Needle", go.transform, Vector3.zero).SetActive(true);
+		PlayerPrefab.Item("SovitenCounter1", typeof(SovitenCounter)).Parts = go => WorldObjects.Make("Needle", go.transform, Vector3.zero).SetActive(true);
 		Scenes.AddTo(Mine, BuildMachines);
 		Scenes.AddTo(Lab, BuildLabDevices);
 	}
 
-	static PlayerPrefab.ItemPrefab gauge, soviten;
+	static PlayerPrefab.ItemPrefab soviten;
 
 	// The lever in its box (with the box's status light), its on and off positions; it starts off, and each pull
 	// switches the drill rigs and the pump it is wired to.
@@ -122,12 +121,7 @@ public static partial class MiningObjects
 	{
 		GameObject board = WorldObjects.Make("OldLabMotherboard1", null, LevelScenes.NearSpawn(Lab, 90f, 6f));
 		board.SetActive(true);
-		GameObject go = PlayerPrefab.MakeItem(gauge);
-		go.transform.position = LevelScenes.NearSpawn(Lab, 180f, 1.5f);
-		go.GetComponent<GameDataSerializable>().GUID = "lab1-soviten-counter-1";
-		go.SetActive(true);
-		LevelScenes.Stand(go);
-		Transform needle = go.transform.Find("Needle");
+		Transform needle = PlayerPrefab.PlaceItem(Lab, "SovitenCounter1", LevelScenes.NearSpawn(Lab, 180f, 1.5f)).transform.Find("Needle");
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
 		Watch.Add("Soviten gauge", () => "needle at " + Mathf.Round(needle.eulerAngles.z / 5f) * 5f % 360f + " degrees");
 

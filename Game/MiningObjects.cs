@@ -12,14 +12,10 @@ public static partial class MiningObjects
 {
 	public const string Mine = "CaveMain";
 
-	static PlayerPrefab.ItemPrefab miningDevice, ionDrill;
-
 	public static void Register()
 	{
-		miningDevice = PlayerPrefab.Item("MiningDevice1", typeof(PowerConsumer), typeof(ItemShooter), typeof(MiningTool));
-		miningDevice.Parts = MiningDeviceParts;
-		ionDrill = PlayerPrefab.Item("IonDrill", typeof(ItemTool), typeof(IonDrill));
-		ionDrill.Parts = IonDrillParts;
+		PlayerPrefab.Item("MiningDevice1", typeof(PowerConsumer), typeof(ItemShooter), typeof(MiningTool)).Parts = MiningDeviceParts;
+		PlayerPrefab.Item("IonDrill", typeof(ItemTool), typeof(IonDrill)).Parts = IonDrillParts;
 		Scenes.AddTo(Mine, BuildMine);
 		RegisterDevices();
 		RegisterShips();
@@ -144,7 +140,7 @@ public static partial class MiningObjects
 
 	static void BuildMine()
 	{
-		GameObject device = PlaceItem(miningDevice, LevelScenes.NearSpawn(Mine, 180f, 1.5f));
+		GameObject device = PlayerPrefab.PlaceItem(Mine, "MiningDevice1", LevelScenes.NearSpawn(Mine, 180f, 1.5f));
 
 		GameObject face = WorldObjects.Make("RockFace", null, At(0f, 2f, 5f));
 		WorldObjects.Box(face, new Vector3(10f, 4f, 1f));
@@ -153,7 +149,7 @@ public static partial class MiningObjects
 		MiningRock second = Rock("SovitenRock2", At(2.5f, 1f, 3.5f));
 		MiningFeederLift lift = Lift(At(0f, 0f, 3.5f), At(-1.5f, 0f, 2f));
 		MiningFeeder feeder = Feeder(At(2.5f, 0f, 3.5f));
-		PlaceItem(ionDrill, LevelScenes.NearSpawn(Mine, -90f, 1.5f));
+		PlayerPrefab.PlaceItem(Mine, "IonDrill", LevelScenes.NearSpawn(Mine, -90f, 1.5f));
 		// The door up to the main quarters, right of the requisition robot: opened, it takes the player to the main
 		// quarters' spawn point.
 		GameObject door = WorldObjects.Make("MineDoorUp", null, At(8f, 0f, 1f), typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
@@ -227,17 +223,6 @@ public static partial class MiningObjects
 		foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
 			t.gameObject.SetActive(true);
 		go.SetActive(false);
-	}
-
-	// An item of the mine on a stand at AT.
-	static GameObject PlaceItem(PlayerPrefab.ItemPrefab item, Vector3 at)
-	{
-		GameObject go = PlayerPrefab.MakeItem(item);
-		go.transform.position = at;
-		go.GetComponent<GameDataSerializable>().GUID = "cavemain-" + item.Name.ToLowerInvariant();
-		go.SetActive(true);
-		LevelScenes.Stand(go);
-		return go;
 	}
 
 	// A soviten rock set in the rock face (kinematic until it is mined loose), on the layer the tools' sight finds.
