@@ -3,7 +3,7 @@ using UnityEngine;
 // The mine's machines and the soviten the player handles. In the main cave: two drill rigs and a crater pump to the
 // left of the spawn point, switched by a lever half left (LeverHandler), and a canister of processed soviten behind
 // to the right, which blooms into a floating radiation zone once broken. In the laboratory (Lab1): the soviten gauge
-// behind the spawn point, whose needle points at the old lab motherboard, and the hover cargo platform to the right, a little behind.
+// back to the left of the spawn point, whose needle points at the old lab motherboard, and the hover cargo platform to the right, a little behind.
 public static partial class MiningObjects
 {
 	const string Lab = "Lab1";
@@ -115,13 +115,13 @@ public static partial class MiningObjects
 		return go;
 	}
 
-	// The laboratory: the gauge on a stand behind the spawn point and the motherboard it points at, 6 units to the
+	// The laboratory: the gauge on a stand back to the left of the spawn point and the motherboard it points at, 6 units to the
 	// right; the hover cargo platform to the right, a little behind.
 	static void BuildLabDevices()
 	{
 		GameObject board = WorldObjects.Make("OldLabMotherboard1", null, LevelScenes.NearSpawn(Lab, 90f, 6f));
 		board.SetActive(true);
-		Transform needle = PlayerPrefab.PlaceItem(Lab, "SovitenCounter1", LevelScenes.NearSpawn(Lab, 180f, 1.5f)).transform.Find("Needle");
+		Transform needle = PlayerPrefab.PlaceItem(Lab, "SovitenCounter1", LevelScenes.NearSpawn(Lab, -113f, 2.5f)).transform.Find("Needle");
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
 		Watch.Add("Soviten gauge", () => "needle at " + Mathf.Round(needle.eulerAngles.z / 5f) * 5f % 360f + " degrees");
 

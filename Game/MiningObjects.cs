@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // What the start registers for mining and trade. In the main cave (CaveMain), the mine: the mining device on a stand
-// behind the spawn point and the ion drill to its left; 14 units to the right, a rock face with soviten rocks in it,
+// behind the spawn point and the ion drill half right ahead; 14 units to the right, a rock face with soviten rocks in it,
 // the rock lift below the first rock (its control panel half left) and the feeder below the second (half right), the
 // requisition robot further right, where the miners spend their Cota, and the door up to the main quarters. Watch lines
 // in the output tell how they go.
@@ -149,7 +149,7 @@ public static partial class MiningObjects
 		MiningRock second = Rock("SovitenRock2", At(2.5f, 1f, 3.5f));
 		MiningFeederLift lift = Lift(At(0f, 0f, 3.5f), At(-1.5f, 0f, 2f));
 		MiningFeeder feeder = Feeder(At(2.5f, 0f, 3.5f));
-		PlayerPrefab.PlaceItem(Mine, "IonDrill", LevelScenes.NearSpawn(Mine, -90f, 1.5f));
+		PlayerPrefab.PlaceItem(Mine, "IonDrill", LevelScenes.NearSpawn(Mine, 45f, 1.5f));
 		// The door up to the main quarters, right of the requisition robot: opened, it takes the player to the main
 		// quarters' spawn point.
 		GameObject door = WorldObjects.Make("MineDoorUp", null, At(8f, 0f, 1f), typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));

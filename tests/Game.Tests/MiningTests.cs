@@ -61,7 +61,7 @@ public class MiningTests
 		GameRun.Begin(MiningObjects.Mine);
 		GameRun.Frames(60);
 		Camera camera = GameObject.Find("IonDrill/Camera").GetComponent<Camera>();
-		PlayerTests.Face(270f);
+		PlayerTests.Face(45f);
 		Press("Interact", 40);
 		GameRun.Frames(30);
 		Assert.False(camera.enabled);
