@@ -31,7 +31,7 @@ public static partial class MiningObjects
 
 	// The trade in the main quarters: the cargo transport's call button half right ahead of the spawn point (between the
 	// helmet and the elevator) and its stop ahead of the transport; the vending machine and the food and medicine
-	// dispensers half right, past the elevator and the light switch.
+	// dispensers to the right, between the light switch and the save console.
 	public const string Quarters = "Hibernation";
 
 	static void BuildTrade()
@@ -57,8 +57,8 @@ public static partial class MiningObjects
 		WatchCota();
 		WatchPurchases();
 		BuildVendingMachine(LevelScenes.NearSpawn(Quarters, 112f, 4f));
-		Dispenser("NutritionDispenser1", LevelScenes.NearSpawn(Quarters, 60f, 4.5f), typeof(NutritionDispenser));
-		Dispenser("MedicineDispenser1", LevelScenes.NearSpawn(Quarters, 75f, 4.5f), typeof(MedicineDispenser));
+		Dispenser("NutritionDispenser1", LevelScenes.NearSpawn(Quarters, 100f, 3.2f), typeof(NutritionDispenser));
+		Dispenser("MedicineDispenser1", LevelScenes.NearSpawn(Quarters, 119f, 3.2f), typeof(MedicineDispenser));
 	}
 
 	// A food or medicine dispenser: its LED screen tells what it sells, its stock and a purchase's state.

@@ -27,7 +27,9 @@ public static class Scenes
 		CreatureObjects.Register();
 		SequenceScenes.Register();
 		MiningObjects.Register();
+		DeviceObjects.Register();
 		EngineObjects.Register();
+		AmbienceObjects.Register();
 	}
 
 	public static void Register(string scene, Action build)
