@@ -23,15 +23,15 @@ public static partial class MiningObjects
 			"UpgradeAlreadyEquipped", "requisition_welcome", "buy_cargo_insurance", "buy_tru_token", "buy_confusion_grenade" })
 			StoryObjects.Clip("Audio/Dialogue/RequisitionRobot/" + key, 2f);
 		Scenes.AddTo(Quarters, BuildTrade);
+		Scenes.AddTo(Supplies, BuildSupplies);
 		// What the dispensers hand out: a food pack and the two shots, loose items the culling manager keeps.
 		PlayerPrefab.Item("Nuutrien1", typeof(FoodPack), typeof(Cullee));
 		PlayerPrefab.Item("ShotNeedle1_Poxilin", typeof(Medicine), typeof(Cullee)).Type = ItemType.Medicine_Poxilin;
 		PlayerPrefab.Item("ShotNeedle1_CZPentacid", typeof(Medicine), typeof(Cullee)).Type = ItemType.Medicine_CZPentacid;
 	}
 
-	// The trade in the main quarters: the cargo transport's call button half right ahead of the spawn point (between the
-	// helmet and the elevator) and its stop ahead of the transport; the vending machine and the food and medicine
-	// dispensers to the right, between the light switch and the save console.
+	// The main quarters: the cargo transport's call button ahead of the spawn point, left of the pin pad, and its stop
+	// ahead of the transport.
 	public const string Quarters = "Hibernation";
 
 	static void BuildTrade()
@@ -56,9 +56,18 @@ public static partial class MiningObjects
 		Watch.Add("Cargo transport call", () => "beacon " + (beacon.enabled ? "on" : "off"));
 		WatchCota();
 		WatchPurchases();
-		BuildVendingMachine(LevelScenes.NearSpawn(Quarters, 112f, 4f));
-		Dispenser("NutritionDispenser1", LevelScenes.NearSpawn(Quarters, 100f, 3.2f), typeof(NutritionDispenser));
-		Dispenser("MedicineDispenser1", LevelScenes.NearSpawn(Quarters, 119f, 3.2f), typeof(MedicineDispenser));
+	}
+
+	// The storage annex's supplies (Storage2), behind the spawn point: the food dispenser, the vending machine and the
+	// medicine dispenser, left to right as the player turns round.
+	const string Supplies = "Storage2";
+
+	static void BuildSupplies()
+	{
+		Dispenser("NutritionDispenser1", LevelScenes.NearSpawn(Supplies, 160f, 3f), typeof(NutritionDispenser));
+		BuildVendingMachine(LevelScenes.NearSpawn(Supplies, 180f, 3f));
+		Dispenser("MedicineDispenser1", LevelScenes.NearSpawn(Supplies, 200f, 3f), typeof(MedicineDispenser));
+		WatchCota();
 	}
 
 	// A food or medicine dispenser: its LED screen tells what it sells, its stock and a purchase's state.
@@ -66,7 +75,7 @@ public static partial class MiningObjects
 	{
 		GameObject go = WorldObjects.Make(name, null, at, typeof(Activatable), typeof(GameDataSerializable), script);
 		WorldObjects.Box(go, new Vector3(0.6f, 4f, 0.6f));
-		go.GetComponent<GameDataSerializable>().GUID = "hibernation-" + name.ToLowerInvariant();
+		go.GetComponent<GameDataSerializable>().GUID = "storage2-" + name.ToLowerInvariant();
 		TextMeshPro led = WorldObjects.Make("LEDText", go.transform, at + Vector3.up, typeof(TextMeshPro)).GetComponent<TextMeshPro>();
 		script.GetField("LEDText").SetValue(go.GetComponent(script), led);
 		Scenes.Wake(CreatureObjects.Wire(go));
@@ -82,7 +91,7 @@ public static partial class MiningObjects
 		vm.SpawnPosition = WorldObjects.Make("SpawnPosition", machine.transform, at + new Vector3(0f, 0.5f, 0f)).transform;
 		GameObject door = WorldObjects.Make("Door", machine.transform, at, typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
 		door.GetComponent<Rigidbody>().isKinematic = true;
-		door.GetComponent<GameDataSerializable>().GUID = "hibernation-vending-door";
+		door.GetComponent<GameDataSerializable>().GUID = "storage2-vending-door";
 		vm.Door = door.GetComponent<StandardDoor>();
 		vm.statusLight = WorldObjects.Make("StatusLight", machine.transform, at, typeof(DoorStatusLight), typeof(MeshRenderer)).GetComponent<DoorStatusLight>();
 		GameObject screen = WorldObjects.Make("RequisitionItemImage", machine.transform, at + Vector3.up, typeof(RawImage));
@@ -90,7 +99,7 @@ public static partial class MiningObjects
 		TextMeshProUGUI info = WorldObjects.Make("InstructionText", screen.transform, at + Vector3.up, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 		GameObject slot = WorldObjects.Make("RequisitionItem1", screen.transform, at, typeof(Activatable), typeof(GameDataSerializable), typeof(RequisitionItem));
 		WorldObjects.Box(slot, new Vector3(0.8f, 4f, 0.8f));
-		slot.GetComponent<GameDataSerializable>().GUID = "hibernation-requisition-item-1";
+		slot.GetComponent<GameDataSerializable>().GUID = "storage2-requisition-item-1";
 		RequisitionItem item = slot.GetComponent<RequisitionItem>();
 		item.VendingMachine = vm;
 		item.PrefabItem = (GameObject)Resources.Load("RuntimeSpawn/FirstAid1", typeof(GameObject));

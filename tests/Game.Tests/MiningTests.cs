@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // Job 16, mining and trade, as the start builds them (Game/MiningObjects*.cs): the mine in CaveMain, the trade and
-// the cargo transport's call in Hibernation, the soviten gauge and hover platform in Lab1, the ships at LandingSite.
+// the cargo transport's call in Hibernation, the supplies in Storage2, the soviten gauge and hover platform in Lab1, the ships at LandingSite.
 public class MiningTests
 {
 	static PlayerManager Player { get { return PlayerTests.Player; } }
@@ -158,7 +158,7 @@ public class MiningTests
 	[InlineData("MedicineDispenser1", 210f)]
 	public void DispenserSellsOnTheSecondPress(string name, float price)
 	{
-		GameRun.Begin(MiningObjects.Quarters);
+		GameRun.Begin("Storage2");
 		GameRun.Frames(60);
 		TMPro.TMP_Text led = GameObject.Find(name + "/LEDText").GetComponent<TMPro.TMP_Text>();
 		float before = Cota;
@@ -181,7 +181,7 @@ public class MiningTests
 	[Fact]
 	public void VendingMachineSellsOnConfirmation()
 	{
-		GameRun.Begin(MiningObjects.Quarters);
+		GameRun.Begin("Storage2");
 		GameRun.Frames(60);
 		TMPro.TMP_Text info = GameObject.Find("InstructionText").GetComponent<TMPro.TMP_Text>();
 		float before = Cota;
@@ -192,7 +192,7 @@ public class MiningTests
 		GameRun.Frames(5);
 		Assert.Contains("Purchased", info.text);
 		Assert.Equal(before - 1f, Cota);
-		Assert.Equal(1, Data.GetPlayerData("hibernation-requisition-item-1_purchase_count", 0));
+		Assert.Equal(1, Data.GetPlayerData("storage2-requisition-item-1_purchase_count", 0));
 	}
 
 	// The lever switches the drill rigs and the pump it is wired to: off as the scene starts, on when pulled.

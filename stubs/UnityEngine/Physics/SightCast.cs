@@ -44,7 +44,7 @@ namespace UnityEngine
                 float t;
                 Vector3 normal;
                 if (Enter(ray, b, out t, out normal) && t <= maxDistance)
-                    hits.Add(new RaycastHit { collider = c, distance = t, point = ray.GetPoint(t) - Vector3.Scale(normal, grow), normal = normal });
+                    hits.Add(new RaycastHit { collider = c, distance = t, point = ray.GetPoint(t), normal = normal });
             }
             return hits;
         }
