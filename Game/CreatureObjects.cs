@@ -23,6 +23,7 @@ public static partial class CreatureObjects
 		RegisterCompanion();
 		RegisterEmp();
 		RegisterNavigation();
+		RegisterNests();
 	}
 
 	// A thing the player takes up, holds and throws (a charge, a flare, a bomb): a 0.4 box with the scripts
