@@ -24,6 +24,7 @@ public static partial class CreatureObjects
 		RegisterEmp();
 		RegisterNavigation();
 		RegisterNests();
+		RegisterSmall();
 	}
 
 	// A thing the player takes up, holds and throws (a charge, a flare, a bomb): a 0.4 box with the scripts
