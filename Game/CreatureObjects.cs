@@ -25,6 +25,7 @@ public static partial class CreatureObjects
 		RegisterNavigation();
 		RegisterNests();
 		RegisterSmall();
+		RegisterLab();
 	}
 
 	// A thing the player takes up, holds and throws (a charge, a flare, a bomb): a 0.4 box with the scripts

@@ -60,6 +60,7 @@ public class Activatable : MonoBehaviour
             new UIActionTypeMapping(typeof(CyririxPullBar), UIAction.PullToMove),
             new UIActionTypeMapping(typeof(CyririxFacilityJoystick), UIAction.PushUp),
             new UIActionTypeMapping(typeof(CyririxFacilityController), UIAction.Interact),
+            new UIActionTypeMapping(typeof(HumanController), UIAction.Interact),
             new UIActionTypeMapping(typeof(ItemShooter), UIAction.Equip),
             new UIActionTypeMapping(typeof(ItemTool), UIAction.Hold),
             new UIActionTypeMapping(typeof(InventoryActivatable), UIAction.Use),
