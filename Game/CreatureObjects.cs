@@ -26,6 +26,7 @@ public static partial class CreatureObjects
 		RegisterNests();
 		RegisterSmall();
 		RegisterLab();
+		RegisterSky();
 	}
 
 	// A thing the player takes up, holds and throws (a charge, a flare, a bomb): a 0.4 box with the scripts
