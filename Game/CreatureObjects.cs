@@ -27,6 +27,7 @@ public static partial class CreatureObjects
 		RegisterSmall();
 		RegisterLab();
 		RegisterSky();
+		RegisterAliens();
 	}
 
 	// A thing the player takes up, holds and throws (a charge, a flare, a bomb): a 0.4 box with the scripts
