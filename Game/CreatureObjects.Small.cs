@@ -4,7 +4,7 @@ using UnityEngine;
 // What the start registers for the small creatures of the bioreserve, 30 units off to the left of the spawn point:
 // the bugs that wander, scan for foes, flee the stronger and, hungry, fight the weaker (each its Animate_ script
 // with the NPC kind it adds: a spider that hunts (Normal), a smaller spider, a caterpillar and a snail (Weak));
-// a big bug of the strongest kind (Strong) that the others shy from; a beetle that buzzes along its route and home
+// apart from them a big bug of the strongest kind (Strong); a beetle that buzzes along its route and home
 // (LowPolyBeetle1); and a feeding spot (FoodSource) with its generator of horned beetles (CritterGenerator) that,
 // hurt and so hungry, walk to it and feed (Critter) before they go home (a spot tagged CritterHome).
 public static partial class CreatureObjects
@@ -22,8 +22,9 @@ public static partial class CreatureObjects
 		Vector3 b = NearSpawnXZ(SmallLevel, -20f, 20f);
 		GameObject caterpillar = Bug("Caterpillar1", b + new Vector3(2f, 0f, 0f), typeof(Animate_caterpillar1));
 		caterpillar.GetComponent<Animate_caterpillar1>().RandomizeStartPosition = false;
-		foreach (GameObject go in new[] { Bug("Spider1", b, typeof(Animate_spider1)), caterpillar, Bug("Snail1", b + new Vector3(-2f, 0f, 1f),
-			typeof(Animate_snail1)), Bug("Spider2", b + new Vector3(0f, 0f, 4f), typeof(Animate_spider2)), Bug("Strong1", b + new Vector3(6f, 0f, 6f), typeof(Strong)) })
+		foreach (GameObject go in new[] { Bug("Spider1", b, typeof(Animate_spider1)), caterpillar,
+			Bug("Snail1", b + new Vector3(-2f, 0f, 1f), typeof(Animate_snail1)), Bug("Spider2", b + new Vector3(0f, 0f, 4f), typeof(Animate_spider2)),
+			Bug("Strong1", b + new Vector3(10f, 0f, 10f), typeof(Strong)) })
 		{
 			go.SetActive(true);
 			GameObject bug = go;
