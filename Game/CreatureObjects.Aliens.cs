@@ -50,7 +50,7 @@ public static partial class CreatureObjects
 	{
 		GameObject go = Scenes.Make("AlienSlug1", null, typeof(Rigidbody), typeof(BoxCollider), typeof(Animator), typeof(GameDataSerializable),
 			typeof(Health), typeof(AlienSlug));
-		go.transform.position = NearSpawnXZ(SlugLevel, -12f, 0f);
+		go.transform.position = NearSpawnXZ(SlugLevel, -12f, 0f) + Vector3.down * 0.5f;
 		go.GetComponent<BoxCollider>().size = new Vector3(1.5f, 1f, 2f);
 		go.GetComponent<GameDataSerializable>().GUID = "cavemain-alien-slug-1";
 		AlienSlug slug = go.GetComponent<AlienSlug>();

@@ -1,0 +1,69 @@
+using UnityEngine;
+using Xunit;
+
+// Job 12, the bat and the alien slug of the main cave and the canyon's boss fly, as the start puts them there
+// (Game/CreatureObjects.Aliens.cs).
+public partial class CreatureTests
+{
+	[Fact]
+	public void BatCirclesThenLandsOnEachPerchInTurnAndTakesOffAgain()
+	{
+		GameRun.Begin("CaveMain");
+		FlyingCritter bat = Find<FlyingCritter>("Bat1");
+		Vector3 centre = bat.RotationPoint.position;
+		GameRun.Frames(120);
+		float radius = Vector3.Distance(bat.transform.position, centre);
+		GameRun.Frames(120);
+		// Circling: it keeps its distance from the point it circles, and its place changes.
+		Assert.Equal(radius, Vector3.Distance(bat.transform.position, centre), 1);
+
+		// Then to the first perch, where it settles, and off again (its perch and phase saved as it goes).
+		Transform perch = bat.LandingSpots[0].landing;
+		Assert.True(GameRun.Until(() => Vector3.Distance(bat.transform.position, perch.position) < 0.2f, 1500) < 1500);
+		Assert.Equal(0, GameDataManager.GetInstance().GetData("cavemain-bat-1_landing", -1));
+		Assert.True(GameRun.Until(() => Vector3.Distance(bat.transform.position, bat.LandingSpots[0].takeOff.position) < 0.5f, 900) < 900);
+		Assert.True(GameRun.Until(() => Vector3.Distance(bat.transform.position, bat.LandingSpots[1].landing.position) < 0.2f, 1800) < 1800);
+	}
+
+	[Fact]
+	public void AlienSlugHurtsThePlayerItTouchesAndRearsUpWhenHurtThenSinksBack()
+	{
+		GameRun.Begin("CaveMain");
+		GameRun.Frames(60);
+		AlienSlug slug = Find<AlienSlug>("AlienSlug1");
+		PlayerAttributes body = Player.GetPlayerAttributes();
+		float torso = body.GetTorsoHealth();
+		PlayerTests.Hold("MoveHorizontal", -1f, 160);
+		Assert.True((float)CreatureObjects.Own(slug, "lastCollisionTime") > 0f);
+		Assert.Equal(torso - 5f, body.GetTorsoHealth(), 1);
+
+		// Hurt (a tool's blow), it rears up 2.5 to 3 units, then sinks back.
+		float rest = slug.UpTransform.position.y;
+		slug.GetComponent<Health>().Decrease(HealthDamageType.Collision);
+		Assert.True(GameRun.Until(() => (bool)CreatureObjects.Own(slug, "isUp"), 200) < 200);
+		Assert.InRange(slug.UpTransform.position.y - rest, 2.5f, 3f);
+		Assert.True(GameRun.Until(() => !(bool)CreatureObjects.Own(slug, "isUp"), 600) < 600);
+		Assert.Equal(rest, slug.UpTransform.position.y, 1);
+	}
+
+	[Fact]
+	public void BossFlyAttacksOnceThePlayerComesWithin20UnitsAndItsStompsShakeHisView()
+	{
+		GameRun.Begin("Canyon");
+		GameRun.Frames(120);
+		AlienBossFly fly = Find<AlienBossFly>("AlienBossFlyRig");
+		Animator body = fly.GetComponent<Animator>();
+		Assert.Equal(0, body.GetInteger("TransitionState"));
+		PlayerTests.Hold("MoveHorizontal", 1f, 120);
+		Assert.True(GameRun.Until(() => body.GetInteger("TransitionState") == 1, 120) < 120);
+		Assert.True(fly.transform.Find("AlienBossFly").GetComponent<Animator>().GetBool("DoStomp"));
+		Assert.True(fly.GetComponentInChildren<CombatParticleSystem>().GetParticleSystem().isPlaying);
+		Assert.True(GameDataManager.GetInstance().GetPlayerData("alien_boss_fly_attacked", false));
+
+		// Its animation's stomp event (raised as the engine would) shakes the player's view.
+		Assert.False(Player.GetHeadbob().IsShaking());
+		fly.transform.Find("AlienBossFly").SendMessage("Stomped");
+		GameRun.Frames(2);
+		Assert.True(Player.GetHeadbob().IsShaking());
+	}
+}
