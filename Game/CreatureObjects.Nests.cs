@@ -20,13 +20,21 @@ public static partial class CreatureObjects
 		Scenes.AddTo(NestLevel, BuildNest);
 	}
 
-	// The critter a nest spawns: a critter of the cave, found by its spawner through its Cullee, leaving its remains.
+	// The critter a nest spawns (its agent, named as the prefab): a critter of the cave that leaves its remains, and
+	// sprays its toxin (a spray 10 units long from its head, which tells what it reaches) at the player within 10 units.
 	static GameObject BuildCaveCritter()
 	{
 		EnemyCritterOnNavMesh c = Critter("CaveCritter", null, Vector3.zero);
-		c.gameObject.AddComponent<Cullee>();
 		c.DeadGO = (GameObject)Resources.Load("CritterRemains", typeof(GameObject));
-		return c.transform.root.gameObject;
+		ParticleSystem spray = Child(c.transform, "ToxicSpray", typeof(ParticleSystem), typeof(CombatParticleSystem)).GetComponent<ParticleSystem>();
+		spray.transform.localPosition = new Vector3(0f, 0.5f, 1.5f);
+		spray.startSpeed = 10f;
+		spray.startLifetime = 1f;
+		ParticleSystem.CollisionModule collision = spray.collision;
+		collision.enabled = true;
+		collision.sendCollisionMessages = true;
+		c.transform.parent.name = "CaveCritter";
+		return c.transform.parent.gameObject;
 	}
 
 	// A dead thing's remains: a body that thuds (with a puff of dust) as it tumbles, then settles.
@@ -106,6 +114,7 @@ public static partial class CreatureObjects
 		Watch.Add("Nest tendril", () => "height " + tendril.transform.localScale.y.ToString("f1"));
 		Watch.Add("CaveCritters", CaveCritters);
 		Watch.Add("Remains", DescribeRemains);
+		Watch.Add("Toxic spray", DescribeSpray);
 		Watch.Add("nxt3explosive2", () => (bool)Own(charge, "exploded") ? "gone off" : !charge.IsPlayerActivated() ? "safe" :
 			(bool)Own(charge, "isWaitingToExplode") ? "armed, its fuse running" : "armed");
 		Watch.Add("HighGround1", () => perch.health.Amount <= 0f ? "broken" : "health " + perch.health.Amount.ToString("f0"));
@@ -144,6 +153,16 @@ public static partial class CreatureObjects
 				else
 					alive++;
 		return alive + " about, " + dead + " dead";
+	}
+
+	// When a critter's toxic spray last reached the player, and whether his infection runs.
+	static string DescribeSpray()
+	{
+		float last = -1f;
+		foreach (CombatParticleSystem c in UnityEngine.Object.FindObjectsOfType<CombatParticleSystem>())
+			last = Mathf.Max(last, (float)Own(c, "lastHitTime"));
+		PlayerAttributesFeedback feedback = GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetPlayerAttributesFeedback();
+		return last < 0f ? "" : "reached the player at " + last.ToString("f1") + " s" + (feedback.IsTakingInfection() ? ", his infection running" : "");
 	}
 
 	// Each dead thing's remains: its thuds (DeadGoCollisionAudio counts them), whether it still tumbles, and the

@@ -464,8 +464,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                 OnlyDoCombatParticlesFromAnimation && fromAnim != false)
                 if (playerDistance <= ProjectileAttackDistance && canSeePlayer ||
                     _shouldFindPlayer(GetAggressiveDistance * 2))
-                    if (combatParticleSystem && !RuntimeServices.ToBool(
-                            UnityRuntimeServices.GetProperty(combatParticleSystem, "isEmitting")) &&
+                    if (combatParticleSystem && !combatParticleSystem.GetParticleSystem().isEmitting &&
                         Time.time - lastTimeParticleAttack > MaxLastTimeParticleAttack)
                     {
                         StartCoroutine(DoCombatParticles(player));

@@ -413,10 +413,13 @@ public class GameDataManager : MonoBehaviour
 		GameObject prefab = (GameObject)Resources.Load("RuntimeSpawn/" + prefabName, typeof(GameObject));
 		if (prefab == null) throw new UnityException("GameDataManager: no prefab RuntimeSpawn/" + prefabName + " in Resources");
 		GameObject go = (GameObject)Instantiate(prefab);
-		GameDataSerializable gds = go.GetComponent<GameDataSerializable>();
-		if (gds == null) gds = go.AddComponent<GameDataSerializable>();
-		gds.GUID = guid;
-		gds.LockGUID = true;
+		if (go.GetComponent<GameDataSerializable>() == null) go.AddComponent<GameDataSerializable>();
+		// The spawned thing is one saved object: its parts that keep data (a creature's body under its agent) take its GUID.
+		foreach (GameDataSerializable gds in go.GetComponentsInChildren<GameDataSerializable>(true))
+		{
+			gds.GUID = guid;
+			gds.LockGUID = true;
+		}
 		serializables[guid] = go;
 		return go;
 	}

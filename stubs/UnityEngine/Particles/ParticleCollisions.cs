@@ -10,7 +10,7 @@ namespace UnityEngine
         {
             foreach (ParticleSystem ps in Object.FindObjectsOfType<ParticleSystem>())
             {
-                if (!ps.m_CollisionEnabled || !ps.m_SendCollisionMessages || !ps.isEmitting) continue;
+                if (!ps.m_CollisionEnabled || !ps.m_SendCollisionMessages || (!ps.isEmitting && ps.particleCount == 0)) continue;
                 Transform t = ps.transform;
                 RaycastHit nearest = new RaycastHit();
                 foreach (RaycastHit h in SightCast.All(t.position, t.forward, Vector3.one * (ps.startSize * 0.5f), ps.startSpeed * ps.startLifetime, -1))

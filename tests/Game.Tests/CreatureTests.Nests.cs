@@ -1,0 +1,88 @@
+using UnityEngine;
+using Xunit;
+
+// Job 12, the critter nest of the main cave as the start puts it there (Game/CreatureObjects.Nests.cs).
+public partial class CreatureTests
+{
+	static int CaveCritters(bool dead)
+	{
+		int n = 0;
+		foreach (EnemyCritterOnNavMesh c in Object.FindObjectsOfType<EnemyCritterOnNavMesh>())
+			if (c.name.StartsWith("CaveCritter") && c.GetHealth().IsDead() == dead)
+				n++;
+		return n;
+	}
+
+	[Fact]
+	public void NestSpawnsItsCrittersAsThePlayerComesNearTheySprayHimAndItDiesAfterItsLast()
+	{
+		GameRun.Begin("CaveMain");
+		EnemyCritterSpawnManager nest = Find<EnemyCritterSpawnManager>("CritterNest1");
+		Health home = nest.HomeNest.GetHealth();
+		Transform tendril = nest.HomeNest.transform.Find("Tendril1");
+		GameRun.Frames(300);
+		Assert.Equal(0, CaveCritters(false));
+
+		// He steps right to 38 units from it: its spawn points open and critters come out, two at a time.
+		PlayerTests.Hold("MoveHorizontal", 1f, 84);
+		Assert.InRange(GameRun.Until(() => CaveCritters(false) == 1, 900), 300, 899);
+		Assert.True(nest.SpawnPoints[0].GetComponent<Animator>().GetInteger("TransitionState") > 0 ||
+			nest.SpawnPoints[1].GetComponent<Animator>().GetInteger("TransitionState") > 0);
+		// They come at him and spray their toxin: it reaches him and his infection starts.
+		PlayerAttributesFeedback feedback = Player.GetPlayerAttributesFeedback();
+		Assert.True(GameRun.Until(() => feedback.IsTakingInfection(), 1500) < 1500);
+
+		// The fourth is its last: the home nest dies, its dead mesh and its remains in its place, its tendrils wilting.
+		Assert.True(GameRun.Until(() => home.IsDead(), 1200) < 1200);
+		Assert.Equal(4, GameDataManager.GetInstance().GetData("cavemain-critter-nest-1_enemycount", 0));
+		Assert.True(GameDataManager.GetInstance().GetData("cavemain-critter-home-nest-1_killing", false));
+		Assert.Equal("DeadMesh", nest.HomeNest.GetComponent<MeshFilter>().sharedMesh.name);
+		GameRun.Frames(300);
+		DeadGoCollisionAudio remains = Object.FindObjectOfType<DeadGoCollisionAudio>();
+		Assert.Equal("NestRemains(Clone)", remains.name);
+		Assert.True(remains.GetComponent<Rigidbody>().isKinematic);
+		Assert.True(tendril.localScale.y < 0.9f);
+		Assert.Equal(4, CaveCritters(false) + CaveCritters(true));
+	}
+
+	[Fact]
+	public void HitHomeNestSpawnsAtOnceWhereverThePlayerIs()
+	{
+		GameRun.Begin("CaveMain");
+		GameRun.Frames(60);
+		EnemyCritterSpawnManager nest = Find<EnemyCritterSpawnManager>("CritterNest1");
+		Assert.True(Vector3.Distance(nest.transform.position, Player.transform.position) > nest.DistanceShouldSpawnFromPlayer);
+		Collide(nest.HomeNest.gameObject, Player.gameObject);
+		Assert.InRange(GameRun.Until(() => CaveCritters(false) == 1, 700), 1, 699);
+	}
+
+	[Fact]
+	public void ChargeBreaksThePerchAndItsFallKillsTheCrittersAboutItEachLeavingItsRemains()
+	{
+		// As nest.txt has it: he takes the charge before him, lights its 25 s fuse, throws it and steps right to
+		// stand by the perch, where the nest's critters come at him.
+		GameRun.Begin("CaveMain");
+		int f = Time.frameCount;
+		InputFeed.Add(f + 120, "Interact");
+		InputFeed.Add(f + 160, "SlotLeft");
+		InputFeed.Add(f + 200, "Fire", 1f);
+		InputFeed.Add(f + 215, "Fire", 0f);
+		InputFeed.Add(f + 300, "MoveHorizontal", 1f);
+		InputFeed.Add(f + 383, "MoveHorizontal", 0f);
+		HighGround perch = Find<HighGround>("HighGround1");
+		Assert.True(GameRun.Until(() => perch.health.Amount < 1f, 1800) < 1800);
+		GameRun.Frames(5);
+		// The critters within 12 units of it are dead, each with its remains where it fell, bursting with particles.
+		int dead = 0;
+		foreach (EnemyCritterOnNavMesh c in Object.FindObjectsOfType<EnemyCritterOnNavMesh>())
+			if (c.name.StartsWith("CaveCritter") && Vector3.Distance(c.transform.position, perch.transform.position) < 12f)
+			{
+				Assert.True(c.GetHealth().IsDead());
+				dead++;
+			}
+		Assert.True(dead > 0);
+		DeadGOParticles[] remains = Object.FindObjectsOfType<DeadGOParticles>();
+		Assert.Equal(dead, remains.Length);
+		Assert.True(remains[0].CollisionParticleSystem.isPlaying);
+	}
+}
