@@ -1,15 +1,15 @@
 using System;
 using UnityEngine;
 
-// What the start registers for the other creatures of the caves and the canyon: in the main cave a bat circling
+// What the start registers for the other creatures of the caves and the canyon: in the small cave a bat circling
 // under the roof ahead on the left and landing on its two perches in turn (FlyingCritter), and an
-// alien slug to the player's left, pushed off as it wakes, that hurts him on contact and rears up when hurt
+// alien slug off behind him on his left, pushed off as it wakes, that hurts him on contact and rears up when hurt
 // (AlienSlug); in the canyon, 25 units to the right, the giant boss fly that stomps forward spewing its toxin once
 // the player comes within 20 units of it (AlienBossFly; its stomps and footsteps, AlienBossFlyInner, and the rest
 // of its attack come from its animation's events).
 public static partial class CreatureObjects
 {
-	public const string SlugLevel = "CaveMain";
+	public const string SlugLevel = "CaveSmall";
 
 	public const string BossFlyLevel = "Canyon";
 
@@ -25,7 +25,7 @@ public static partial class CreatureObjects
 		GameObject go = Scenes.Make("Bat1", null, typeof(Rigidbody), typeof(Animator), typeof(GameDataSerializable), typeof(FlyingCritter));
 		go.transform.position = NearSpawnXZ(NestLevel, -30f, 40f) + Vector3.up * 10f;
 		go.GetComponent<Rigidbody>().isKinematic = true;
-		go.GetComponent<GameDataSerializable>().GUID = "cavemain-bat-1";
+		go.GetComponent<GameDataSerializable>().GUID = "cavesmall-bat-1";
 		FlyingCritter bat = go.GetComponent<FlyingCritter>();
 		bat.RotationPoint = SkyPoint("BatRotationPoint", NestLevel, -30f, 10f, 30f);
 		bat.LandingSpots = new LandingSpot[2];
@@ -37,8 +37,8 @@ public static partial class CreatureObjects
 		Watch.Add("Bat1", () =>
 		{
 			data = data ?? GameDataManager.GetInstance();
-			int state = data.GetData("cavemain-bat-1_state", 0), spot = data.GetData("cavemain-bat-1_landing_spot_state", -1);
-			int at = data.GetData("cavemain-bat-1_landing", -1);
+			int state = data.GetData("cavesmall-bat-1_state", 0), spot = data.GetData("cavesmall-bat-1_landing_spot_state", -1);
+			int at = data.GetData("cavesmall-bat-1_landing", -1);
 			return state == 0 ? "circling" : spot == 0 ? (state == 1 ? "flying in to perch " : "landing on perch ") + (at + 1) :
 				spot == 1 ? "taking off from perch " + (at + 1) : "circling";
 		});
@@ -50,9 +50,9 @@ public static partial class CreatureObjects
 	{
 		GameObject go = Scenes.Make("AlienSlug1", null, typeof(Rigidbody), typeof(BoxCollider), typeof(Animator), typeof(GameDataSerializable),
 			typeof(Health), typeof(AlienSlug));
-		go.transform.position = NearSpawnXZ(SlugLevel, -12f, 0f) + Vector3.down * 0.5f;
+		go.transform.position = NearSpawnXZ(SlugLevel, -10f, -10f) + Vector3.down * 0.5f;
 		go.GetComponent<BoxCollider>().size = new Vector3(1.5f, 1f, 2f);
-		go.GetComponent<GameDataSerializable>().GUID = "cavemain-alien-slug-1";
+		go.GetComponent<GameDataSerializable>().GUID = "cavesmall-alien-slug-1";
 		AlienSlug slug = go.GetComponent<AlienSlug>();
 		slug.UpTransform = Child(go.transform, "Bones");
 		Wire(go);

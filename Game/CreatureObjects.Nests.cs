@@ -1,16 +1,17 @@
 using System;
 using UnityEngine;
 
-// What the start registers for the critter nest of the main cave, 58 units off to the right of the spawn point: the spawner (EnemyCritterSpawnManager) that, with the player within 40 units (or the nest just hit), opens
-// its two spawn points (NestSpawnPoint) and spawns critters (RuntimeSpawn/CaveCritter) up to four; its home nest
-// (CritterHomeNest), which shakes as they come and dies once the fourth is out, leaving its dead mesh, its spores
-// and its remains (DeadGOMeshHandler; the remains thud as they tumble and settle, DeadGoCollisionAudio); the
-// tendrils twitching on it (SymbioticJoint); on the way there a rock perch (HighGround), and before the player an
-// explosive charge with a 15 s fuse: its blast breaks the perch, whose fall kills the critters about it, each
-// leaving its remains in a burst of particles (DeadGOParticles).
+// What the start registers for the critter nest of the small cave, 48 units to the right of the spawn point: the
+// spawner (EnemyCritterSpawnManager) that, with the player within 40 units (or the nest just hit), opens its two
+// spawn points (NestSpawnPoint) and spawns critters (RuntimeSpawn/CaveCritter, which spray their toxin) up to four;
+// its home nest (CritterHomeNest), which shakes as they come and dies once the fourth is out, leaving its dead mesh,
+// its spores and its remains (DeadGOMeshHandler; the remains thud as they tumble and settle, DeadGoCollisionAudio);
+// the tendrils twitching on it (SymbioticJoint); on the way there a rock perch (HighGround), and half right before
+// the player an explosive charge with a 30 s fuse: its blast breaks the perch, whose fall kills the critters about
+// it, each leaving its remains in a burst of particles (DeadGOParticles).
 public static partial class CreatureObjects
 {
-	public const string NestLevel = "CaveMain";
+	public const string NestLevel = "CaveSmall";
 
 	static void RegisterNests()
 	{
@@ -53,10 +54,11 @@ public static partial class CreatureObjects
 
 	static void BuildNest()
 	{
+		Navigation();
 		Vector3 at = NearSpawnXZ(NestLevel, 48f, 0f);
 		GameObject root = Scenes.Make("CritterNest1", null, typeof(GameDataSerializable), typeof(EnemyCritterSpawnManager));
 		root.transform.position = at;
-		root.GetComponent<GameDataSerializable>().GUID = "cavemain-critter-nest-1";
+		root.GetComponent<GameDataSerializable>().GUID = "cavesmall-critter-nest-1";
 		EnemyCritterSpawnManager spawner = root.GetComponent<EnemyCritterSpawnManager>();
 		spawner.RaycastLayer = LayerMask.GetMask("TerrainLayer");
 		spawner.MaxNumEnemies = 4;
@@ -68,7 +70,7 @@ public static partial class CreatureObjects
 		{
 			Transform p = Child(root.transform, "NestSpawnPoint" + (i + 1), typeof(Animator), typeof(GameDataSerializable), typeof(NestSpawnPoint));
 			p.localPosition = new Vector3(i == 0 ? -5f : 5f, 1f, 0f);
-			p.GetComponent<GameDataSerializable>().GUID = "cavemain-nest-spawn-point-" + (i + 1);
+			p.GetComponent<GameDataSerializable>().GUID = "cavesmall-nest-spawn-point-" + (i + 1);
 			p.GetComponent<NestSpawnPoint>().OpenParticles = Child(p, "OpenParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 			spawner.SpawnPoints[i] = p;
 		}
@@ -79,7 +81,7 @@ public static partial class CreatureObjects
 		nest.GetComponent<Rigidbody>().isKinematic = true;
 		nest.GetComponent<BoxCollider>().size = new Vector3(3f, 2f, 3f);
 		nest.GetComponent<MeshFilter>().sharedMesh = new Mesh { name = "NestMesh" };
-		nest.GetComponent<GameDataSerializable>().GUID = "cavemain-critter-home-nest-1";
+		nest.GetComponent<GameDataSerializable>().GUID = "cavesmall-critter-home-nest-1";
 		CritterHomeNest home = nest.GetComponent<CritterHomeNest>();
 		home.SpawnEventParticles = Child(nest, "SpawnEventParticles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		DeadGOMeshHandler dead = nest.GetComponent<DeadGOMeshHandler>();
@@ -97,9 +99,9 @@ public static partial class CreatureObjects
 		Wire(root);
 		Scenes.Wake(root);
 
-		HighGround perch = Perch("HighGround1", NearSpawnXZ(NestLevel, 13f, 3f));
-		Explosive charge = ExplosiveCharge("nxt3explosive2", NearSpawnXZ(NestLevel, 0f, 2f));
-		charge.WaitToExplodeTime = 25f;
+		HighGround perch = Perch("HighGround1", NearSpawnXZ(NestLevel, 13f, -14f));
+		Explosive charge = ExplosiveCharge("nxt3explosive2", LevelScenes.NearSpawn(NestLevel, 45f, 4f));
+		charge.WaitToExplodeTime = 30f;
 
 		Health health = nest.GetComponent<Health>();
 		Watch.Add("CritterNest1", () => (int)Own(spawner, "spawnEnemyCount") + " critters spawned; home nest " +

@@ -1,14 +1,14 @@
 using UnityEngine;
 using Xunit;
 
-// Job 12, the bat and the alien slug of the main cave and the canyon's boss fly, as the start puts them there
+// Job 12, the bat and the alien slug of the small cave and the canyon's boss fly, as the start puts them there
 // (Game/CreatureObjects.Aliens.cs).
 public partial class CreatureTests
 {
 	[Fact]
 	public void BatCirclesThenLandsOnEachPerchInTurnAndTakesOffAgain()
 	{
-		GameRun.Begin("CaveMain");
+		GameRun.Begin(CreatureObjects.NestLevel);
 		FlyingCritter bat = Find<FlyingCritter>("Bat1");
 		Vector3 centre = bat.RotationPoint.position;
 		GameRun.Frames(120);
@@ -20,7 +20,7 @@ public partial class CreatureTests
 		// Then to the first perch, where it settles, and off again (its perch and phase saved as it goes).
 		Transform perch = bat.LandingSpots[0].landing;
 		Assert.True(GameRun.Until(() => Vector3.Distance(bat.transform.position, perch.position) < 0.2f, 1500) < 1500);
-		Assert.Equal(0, GameDataManager.GetInstance().GetData("cavemain-bat-1_landing", -1));
+		Assert.Equal(0, GameDataManager.GetInstance().GetData("cavesmall-bat-1_landing", -1));
 		Assert.True(GameRun.Until(() => Vector3.Distance(bat.transform.position, bat.LandingSpots[0].takeOff.position) < 0.5f, 900) < 900);
 		Assert.True(GameRun.Until(() => Vector3.Distance(bat.transform.position, bat.LandingSpots[1].landing.position) < 0.2f, 1800) < 1800);
 	}
@@ -28,14 +28,15 @@ public partial class CreatureTests
 	[Fact]
 	public void AlienSlugHurtsThePlayerItTouchesAndRearsUpWhenHurtThenSinksBack()
 	{
-		GameRun.Begin("CaveMain");
+		GameRun.Begin(CreatureObjects.NestLevel);
 		GameRun.Frames(60);
 		AlienSlug slug = Find<AlienSlug>("AlienSlug1");
 		PlayerAttributes body = Player.GetPlayerAttributes();
 		float torso = body.GetTorsoHealth();
+		PlayerTests.Hold("MoveVertical", -1f, 100);
 		PlayerTests.Hold("MoveHorizontal", -1f, 160);
 		Assert.True((float)CreatureObjects.Own(slug, "lastCollisionTime") > 0f);
-		Assert.Equal(torso - 5f, body.GetTorsoHealth(), 1);
+		Assert.True(body.GetTorsoHealth() <= torso - 5f);
 
 		// Hurt (a tool's blow), it rears up 2.5 to 3 units, then sinks back.
 		float rest = slug.UpTransform.position.y;

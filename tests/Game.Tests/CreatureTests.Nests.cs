@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 12, the critter nest of the main cave as the start puts it there (Game/CreatureObjects.Nests.cs).
+// Job 12, the critter nest of the small cave as the start puts it there (Game/CreatureObjects.Nests.cs).
 public partial class CreatureTests
 {
 	static int CaveCritters(bool dead)
@@ -16,16 +16,17 @@ public partial class CreatureTests
 	[Fact]
 	public void NestSpawnsItsCrittersAsThePlayerComesNearTheySprayHimAndItDiesAfterItsLast()
 	{
-		GameRun.Begin("CaveMain");
+		GameRun.Begin(CreatureObjects.NestLevel);
 		EnemyCritterSpawnManager nest = Find<EnemyCritterSpawnManager>("CritterNest1");
 		Health home = nest.HomeNest.GetHealth();
 		Transform tendril = nest.HomeNest.transform.Find("Tendril1");
 		GameRun.Frames(300);
 		Assert.Equal(0, CaveCritters(false));
 
-		// He steps right to 38 units from it: its spawn points open and critters come out, two at a time.
-		PlayerTests.Hold("MoveHorizontal", 1f, 84);
-		Assert.InRange(GameRun.Until(() => CaveCritters(false) == 1, 900), 300, 899);
+		// He turns half right and steps right, to 38 units from it: its spawn points open and critters come out.
+		PlayerTests.Hold("LookHorizontal", 5f, 34);
+		PlayerTests.Hold("MoveHorizontal", 1f, 125);
+		Assert.InRange(GameRun.Until(() => CaveCritters(false) == 1, 900), 120, 899);
 		Assert.True(nest.SpawnPoints[0].GetComponent<Animator>().GetInteger("TransitionState") > 0 ||
 			nest.SpawnPoints[1].GetComponent<Animator>().GetInteger("TransitionState") > 0);
 		// They come at him and spray their toxin: it reaches him and his infection starts.
@@ -34,8 +35,8 @@ public partial class CreatureTests
 
 		// The fourth is its last: the home nest dies, its dead mesh and its remains in its place, its tendrils wilting.
 		Assert.True(GameRun.Until(() => home.IsDead(), 1200) < 1200);
-		Assert.Equal(4, GameDataManager.GetInstance().GetData("cavemain-critter-nest-1_enemycount", 0));
-		Assert.True(GameDataManager.GetInstance().GetData("cavemain-critter-home-nest-1_killing", false));
+		Assert.Equal(4, GameDataManager.GetInstance().GetData("cavesmall-critter-nest-1_enemycount", 0));
+		Assert.True(GameDataManager.GetInstance().GetData("cavesmall-critter-home-nest-1_killing", false));
 		Assert.Equal("DeadMesh", nest.HomeNest.GetComponent<MeshFilter>().sharedMesh.name);
 		GameRun.Frames(300);
 		DeadGoCollisionAudio remains = Object.FindObjectOfType<DeadGoCollisionAudio>();
@@ -48,7 +49,7 @@ public partial class CreatureTests
 	[Fact]
 	public void HitHomeNestSpawnsAtOnceWhereverThePlayerIs()
 	{
-		GameRun.Begin("CaveMain");
+		GameRun.Begin(CreatureObjects.NestLevel);
 		GameRun.Frames(60);
 		EnemyCritterSpawnManager nest = Find<EnemyCritterSpawnManager>("CritterNest1");
 		Assert.True(Vector3.Distance(nest.transform.position, Player.transform.position) > nest.DistanceShouldSpawnFromPlayer);
@@ -59,18 +60,20 @@ public partial class CreatureTests
 	[Fact]
 	public void ChargeBreaksThePerchAndItsFallKillsTheCrittersAboutItEachLeavingItsRemains()
 	{
-		// As nest.txt has it: he takes the charge before him, lights its 25 s fuse, throws it and steps right to
-		// stand by the perch, where the nest's critters come at him.
-		GameRun.Begin("CaveMain");
+		// As nest.txt has it: he turns to the charge half right of him, lights its 30 s fuse, throws it and steps
+		// right to stand by the perch, where the nest's critters come at him.
+		GameRun.Begin(CreatureObjects.NestLevel);
 		int f = Time.frameCount;
-		InputFeed.Add(f + 120, "Interact");
-		InputFeed.Add(f + 160, "SlotLeft");
-		InputFeed.Add(f + 200, "Fire", 1f);
-		InputFeed.Add(f + 215, "Fire", 0f);
-		InputFeed.Add(f + 300, "MoveHorizontal", 1f);
-		InputFeed.Add(f + 383, "MoveHorizontal", 0f);
+		InputFeed.Add(f + 60, "LookHorizontal", 5f);
+		InputFeed.Add(f + 94, "LookHorizontal", 0f);
+		InputFeed.Add(f + 150, "Interact");
+		InputFeed.Add(f + 190, "SlotLeft");
+		InputFeed.Add(f + 230, "Fire", 1f);
+		InputFeed.Add(f + 245, "Fire", 0f);
+		InputFeed.Add(f + 330, "MoveHorizontal", 1f);
+		InputFeed.Add(f + 455, "MoveHorizontal", 0f);
 		HighGround perch = Find<HighGround>("HighGround1");
-		Assert.True(GameRun.Until(() => perch.health.Amount < 1f, 1800) < 1800);
+		Assert.True(GameRun.Until(() => perch.health.Amount < 1f, 2200) < 2200);
 		GameRun.Frames(5);
 		// The critters within 12 units of it are dead, each with its remains where it fell, bursting with particles.
 		int dead = 0;
