@@ -26,7 +26,9 @@ public static class Scenes
 		StoryObjects.Register();
 		CreatureObjects.Register();
 		SequenceScenes.Register();
+		DeviceObjects.Register();
 		EngineObjects.Register();
+		AmbienceObjects.Register();
 	}
 
 	public static void Register(string scene, Action build)
