@@ -4,8 +4,8 @@ using UnityEngine;
 // What the start registers for the other creatures of the caves and the canyon: in the small cave a bat circling
 // under the roof ahead on the left and landing on its two perches in turn (FlyingCritter), and an
 // alien slug off behind him on his left, pushed off as it wakes, that hurts him on contact and rears up when hurt
-// (AlienSlug); in the canyon, 25 units to the right, the giant boss fly that stomps forward spewing its toxin once
-// the player comes within 20 units of it (AlienBossFly; its stomps and footsteps, AlienBossFlyInner, and the rest
+// (AlienSlug); in the canyon, 25 units to the right, the giant boss fly that stomps forward spewing its toxin
+// (CombatParticleSystem: it infects and hurts him) once the player comes within 20 units of it (AlienBossFly; its stomps and footsteps, AlienBossFlyInner, and the rest
 // of its attack come from its animation's events).
 public static partial class CreatureObjects
 {
@@ -76,12 +76,21 @@ public static partial class CreatureObjects
 		Transform armature = Child(inner.transform, "Armature");
 		Child(armature, "Rock Impact Particle System", typeof(ParticleSystem));
 		Transform head = Child(Child(Child(armature, "FrontSpine"), "Neck"), "Head");
-		Child(head, "ToxinEmitter", typeof(ParticleSystem), typeof(CombatParticleSystem));
+		// Facing the player's way, its toxin reaching 20 units before it, telling what it reaches.
+		go.transform.rotation = Quaternion.LookRotation(Vector3.left);
+		ParticleSystem spew = Child(head, "ToxinEmitter", typeof(ParticleSystem), typeof(CombatParticleSystem)).GetComponent<ParticleSystem>();
+		spew.startSpeed = 10f;
+		spew.startLifetime = 2f;
+		ParticleSystem.CollisionModule collision = spew.collision;
+		collision.enabled = true;
+		collision.sendCollisionMessages = true;
 		Scenes.Wake(Wire(go));
 		Animator body = go.GetComponent<Animator>(), character = inner.GetComponent<Animator>();
 		ParticleSystem toxin = head.GetComponentInChildren<ParticleSystem>();
 		Watch.Add("AlienBossFly", () => "TransitionState " + body.GetInteger("TransitionState") + ", its character's " +
 			character.GetInteger("TransitionState") + (character.GetBool("DoStomp") ? ", stomping" : "") + (toxin.isPlaying ? ", spewing toxin" : "") +
 			(GameDataManager.GetInstance().GetPlayerData("alien_boss_fly_attacked", false) ? "; it has attacked" : ""));
+		Watch.Add("Toxic spray", DescribeSpray);
+		Watch.Add("Player's head and torso", HeadAndTorso);
 	}
 }

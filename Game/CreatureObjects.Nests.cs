@@ -157,14 +157,13 @@ public static partial class CreatureObjects
 		return alive + " about, " + dead + " dead";
 	}
 
-	// When a critter's toxic spray last reached the player, and whether his infection runs.
+	// Whether a toxic spray (CombatParticleSystem) reaches the player now (within the last second), or has.
 	static string DescribeSpray()
 	{
 		float last = -1f;
 		foreach (CombatParticleSystem c in UnityEngine.Object.FindObjectsOfType<CombatParticleSystem>())
 			last = Mathf.Max(last, (float)Own(c, "lastHitTime"));
-		PlayerAttributesFeedback feedback = GameObject.FindWithTag("Player").GetComponent<PlayerManager>().GetPlayerAttributesFeedback();
-		return last < 0f ? "" : "reached the player at " + last.ToString("f1") + " s" + (feedback.IsTakingInfection() ? ", his infection running" : "");
+		return last < 0f ? "" : Time.time - last < 1f ? "reaching the player" : "has reached the player";
 	}
 
 	// Each dead thing's remains: its thuds (DeadGoCollisionAudio counts them), whether it still tumbles, and the

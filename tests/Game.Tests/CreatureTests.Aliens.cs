@@ -48,7 +48,7 @@ public partial class CreatureTests
 	}
 
 	[Fact]
-	public void BossFlyAttacksOnceThePlayerComesWithin20UnitsAndItsStompsShakeHisView()
+	public void BossFlyAttacksOnceThePlayerComesWithin20UnitsItsToxinInfectingHimItsStompsShakingHisView()
 	{
 		GameRun.Begin("Canyon");
 		GameRun.Frames(120);
@@ -60,11 +60,18 @@ public partial class CreatureTests
 		Assert.True(fly.transform.Find("AlienBossFly").GetComponent<Animator>().GetBool("DoStomp"));
 		Assert.True(fly.GetComponentInChildren<CombatParticleSystem>().GetParticleSystem().isPlaying);
 		Assert.True(GameDataManager.GetInstance().GetPlayerData("alien_boss_fly_attacked", false));
+		// Its toxin reaches him: his infection starts and he is hurt.
+		PlayerAttributes attributes = Player.GetPlayerAttributes();
+		float health = attributes.GetHealth();
+		Assert.True(GameRun.Until(() => Player.GetPlayerAttributesFeedback().IsTakingInfection(), 60) < 60);
+		Assert.True(GameRun.Until(() => attributes.GetHealth() < health, 120) < 120);
 
-		// Its animation's stomp event (raised as the engine would) shakes the player's view.
-		Assert.False(Player.GetHeadbob().IsShaking());
-		fly.transform.Find("AlienBossFly").SendMessage("Stomped");
+		// Its animation's stomp event (raised as the engine would) sounds and shakes the player's view.
+		AlienBossFlyInner inner = fly.GetComponentInChildren<AlienBossFlyInner>();
+		AudioSource stomp = (AudioSource)CreatureObjects.Own(inner, "stompAudioSource");
+		Assert.False(stomp.isPlaying);
+		inner.SendMessage("Stomped");
 		GameRun.Frames(2);
-		Assert.True(Player.GetHeadbob().IsShaking());
+		Assert.True(stomp.isPlaying && Player.GetHeadbob().IsShaking());
 	}
 }
