@@ -45,7 +45,6 @@ public static partial class CreatureObjects
 		foreach (Type t in more)
 			go.AddComponent(t);
 		go.GetComponent<BoxCollider>().size = new Vector3(2f, 0.5f, 2f);
-		Child(go.transform, "CollisionParticleSystem", typeof(ParticleSystem));
 		go.GetComponent<DeadGoCollisionAudio>().CollisionParticlePrefab = Scenes.Make("RemainsDust", null, typeof(ParticleSystem));
 		Wire(go);
 		go.SetActive(true);
