@@ -342,7 +342,7 @@ public static class StoryEvents
 		Key("destroyed_storage_supply_crates");
 	}
 
-	// The freezer behind the player, its events one after another as he walks in: reaching it (footprints
+	// The freezer ahead of the player, its events one after another as he walks in: reaching it (footprints
 	// appear, the hanging lamp snaps and sways, the sign types its message), stepping in (the HUD locks, sparks set
 	// the fire going, the lamp falls, the seal vanishes, the freezer hums), the hum heard (his view turns to the
 	// body), the body seen (the HUD comes back, a countdown runs), the countdown ended (he is held while the door
@@ -352,10 +352,10 @@ public static class StoryEvents
 	{
 		const string reached = "reached_storage_freezer", inside = "entered_storage_freezer", hum = "heard_freezer_hum",
 			body = "saw_freezer_body", timer = "freezer_timer_ended";
-		GameObject reachedZone = Zone("PlayerLocationEventFreezer", At(6f), 2f, typeof(PlayerLocationEvent));
+		GameObject reachedZone = Zone("PlayerLocationEventFreezer", At(4f), 2f, typeof(PlayerLocationEvent));
 		reachedZone.GetComponent<PlayerLocationEvent>().PlayerDataKeyName = reached;
 		Wake(reachedZone);
-		GameObject inZone = Zone("PlayerDataKeyTriggerFreezer", At(12f), 2f, typeof(PlayerDataKeyTrigger), typeof(PlayerUIEvent),
+		GameObject inZone = Zone("PlayerDataKeyTriggerFreezer", At(7.5f), 2f, typeof(PlayerDataKeyTrigger), typeof(PlayerUIEvent),
 			typeof(SoundEffectTrigger));
 		inZone.GetComponent<PlayerDataKeyTrigger>().TriggerPDK = inside;
 		PlayerUIEvent ui = inZone.GetComponent<PlayerUIEvent>();
@@ -367,18 +367,18 @@ public static class StoryEvents
 		Wake(inZone);
 		inZone.GetComponentInChildren<AudioSource>().clip = SequenceScenes.Clip("FreezerHum", 2f);
 
-		GameObject steps = WorldObjects.Make("ApparitionFootsteps1", null, At(9f), typeof(AudioSource), typeof(GameDataSerializable), typeof(ApparitionFootsteps));
+		GameObject steps = WorldObjects.Make("ApparitionFootsteps1", null, At(5.5f), typeof(AudioSource), typeof(GameDataSerializable), typeof(ApparitionFootsteps));
 		steps.GetComponent<GameDataSerializable>().GUID = "storage2-footsteps-1";
 		steps.GetComponent<ApparitionFootsteps>().OnShowFootstepsPDK = reached;
 		// The prints lie on the floor, their tops pointing back to the player: each step goes the other way, into the freezer.
 		Transform left = Scenes.Make("LeftFoot", steps.transform).transform, right = Scenes.Make("RightFoot", steps.transform).transform;
-		left.position = steps.transform.position + new Vector3(0.15f, -0.9f, 0f);
-		right.position = steps.transform.position + new Vector3(-0.15f, -0.9f, 0f);
-		left.rotation = right.rotation = Quaternion.LookRotation(Vector3.down, Vector3.forward);
+		left.position = steps.transform.position + new Vector3(-0.15f, -0.9f, 0f);
+		right.position = steps.transform.position + new Vector3(0.15f, -0.9f, 0f);
+		left.rotation = right.rotation = Quaternion.LookRotation(Vector3.down, Vector3.back);
 		Wake(steps);
 		Watch.Add("Footprints", () => left.gameObject.activeSelf ? string.Format("left at {0:0.0}, right at {1:0.0}", left.position.z, right.position.z) : "none");
 
-		GameObject sign = WorldObjects.Make("FreezerSign", null, At(10f) + Vector3.up, typeof(TextMeshPro), typeof(TextMeshProTrigger), typeof(GameDataSerializable));
+		GameObject sign = WorldObjects.Make("FreezerSign", null, At(6f) + Vector3.up, typeof(TextMeshPro), typeof(TextMeshProTrigger), typeof(GameDataSerializable));
 		sign.GetComponent<GameDataSerializable>().GUID = "storage2-freezer-sign";
 		TextMeshProTrigger tmt = sign.GetComponent<TextMeshProTrigger>();
 		tmt.DefaultText = "FREEZER";
@@ -388,36 +388,37 @@ public static class StoryEvents
 		TMP_Text signText = sign.GetComponent<TMP_Text>();
 		Watch.Add("Freezer sign", () => signText.text);
 
-		GameObject lamp = WorldObjects.Make("HangingLamp", null, At(10f) + new Vector3(2f, 2f, 0f), typeof(GameDataSerializable), typeof(BreakObjectEvent));
+		GameObject lamp = WorldObjects.Make("HangingLamp", null, At(6f) + new Vector3(-2f, 2f, 0f), typeof(GameDataSerializable), typeof(BreakObjectEvent));
 		lamp.GetComponent<GameDataSerializable>().GUID = "storage2-hanging-lamp";
 		BreakObjectEvent boe = lamp.GetComponent<BreakObjectEvent>();
 		boe.OnPendullumPDK = reached;
 		boe.OnFallPDK = inside;
 		boe.OnPendullumStartDest = Place("HangingLampSwingBack", lamp.transform.position + new Vector3(0f, 0f, 0.5f));
 		boe.OnPendullumEndDest = Place("HangingLampSwingFore", lamp.transform.position + new Vector3(0f, 0f, -0.5f));
-		boe.OnFallDest = Place("HangingLampFloor", At(10f) + new Vector3(2f, -1f, 0f));
+		boe.OnFallDest = Place("HangingLampFloor", At(6f) + new Vector3(-2f, -1f, 0f));
 		Wake(lamp);
-		Watch.Add("Hanging lamp", () => boe.DidFall() ? (lamp.transform.position.y < At(10f).y ? "fallen" : "falling") : (bool)CreatureObjects.Own(boe, "isSwaying") ? "swaying" : "hanging");
+		Watch.Add("Hanging lamp", () => boe.DidFall() ? (lamp.transform.position.y < At(6f).y ? "fallen" : "falling") : (bool)CreatureObjects.Own(boe, "isSwaying") ? "swaying" : "hanging");
 
-		InteractiveFire fire = CreatureObjects.Fire("FreezerFire", At(14f) + new Vector3(3f, 0f, 0f), "storage2-freezer-fire");
-		GameObject sparks = WorldObjects.Make("ElementalEventFreezer", null, At(14f), typeof(GameDataSerializable), typeof(ElementalEvent));
+		InteractiveFire fire = CreatureObjects.Fire("FreezerFire", At(8.5f) + new Vector3(-3f, 0f, 0f), "storage2-freezer-fire");
+		GameObject sparks = WorldObjects.Make("ElementalEventFreezer", null, At(8.5f), typeof(GameDataSerializable), typeof(ElementalEvent));
 		sparks.GetComponent<GameDataSerializable>().GUID = "storage2-elemental-event";
 		sparks.GetComponent<ElementalEvent>().TriggerOnPDK = inside;
 		sparks.GetComponent<ElementalEvent>().Fires = new[] { fire };
 		Wake(sparks);
 
-		GameObject seal = WorldObjects.Make("FreezerSeal", null, At(13f), typeof(MeshRenderer));
+		GameObject seal = WorldObjects.Make("FreezerSeal", null, At(8.2f), typeof(MeshRenderer));
 		Wake(seal);
-		GameObject renderers = WorldObjects.Make("PlayerRendererEventFreezer", null, At(13f), typeof(GameDataSerializable), typeof(PlayerRendererEvent));
+		GameObject renderers = WorldObjects.Make("PlayerRendererEventFreezer", null, At(8.2f), typeof(GameDataSerializable), typeof(PlayerRendererEvent));
 		renderers.GetComponent<GameDataSerializable>().GUID = "storage2-freezer-renderers";
 		renderers.GetComponent<PlayerRendererEvent>().DisableObjectPlayerDataKey = inside;
 		renderers.GetComponent<PlayerRendererEvent>().DisableObjectsByPlayerDataKey = new[] { seal };
 		Wake(renderers);
 		Watch.Add("Freezer seal", () => seal.activeSelf ? "there" : "gone");
 
-		GameObject focus = WorldObjects.Make("FreezerBody", null, At(14f) + new Vector3(2f, 0f, 0f), typeof(GameDataSerializable), typeof(PlayerFocusEvent));
+		GameObject focus = WorldObjects.Make("FreezerBody", null, At(8.5f) + new Vector3(-2f, 0f, 0f), typeof(GameDataSerializable), typeof(PlayerFocusEvent));
 		focus.GetComponent<GameDataSerializable>().GUID = "storage2-freezer-body";
 		PlayerFocusEvent pfe = focus.GetComponent<PlayerFocusEvent>();
+		pfe.TriggerType = PlayerFocusEventTriggerType.OnExamine;
 		pfe.TriggerOnPDK = hum;
 		pfe.OnTriggerPDK = body;
 		pfe.SubtitleText = "<color=orange>Recording:</color> Whoever finds this, do not open the freezer.";
@@ -426,7 +427,7 @@ public static class StoryEvents
 		pfe.Dialogue.length = 3f;
 		pfe.PostSebDialogue = null;
 
-		GameObject countdown = WorldObjects.Make("PlayerTimerEventFreezer", null, At(14f), typeof(GameDataSerializable), typeof(PlayerTimerEvent));
+		GameObject countdown = WorldObjects.Make("PlayerTimerEventFreezer", null, At(8.5f), typeof(GameDataSerializable), typeof(PlayerTimerEvent));
 		countdown.GetComponent<GameDataSerializable>().GUID = "storage2-freezer-timer";
 		PlayerTimerEvent pte = countdown.GetComponent<PlayerTimerEvent>();
 		pte.StartTimerOnPDK = body;
@@ -437,7 +438,7 @@ public static class StoryEvents
 		pte.EndGameSoundFX = null;
 		Scenes.Wake(countdown);
 
-		GameObject hold = Zone("PlayerHoldTriggerFreezer", At(12f), 6f, typeof(GameDataSerializable), typeof(PlayerHoldTrigger));
+		GameObject hold = Zone("PlayerHoldTriggerFreezer", At(7.5f), 6f, typeof(GameDataSerializable), typeof(PlayerHoldTrigger));
 		PlayerHoldTrigger pht = hold.GetComponent<PlayerHoldTrigger>();
 		pht.EnableOnPDK = timer;
 		pht.HoldDuration = 3f;
@@ -448,23 +449,23 @@ public static class StoryEvents
 		pht.HoldPlayerObject = null;
 		Scenes.Wake(hold);
 
-		GameObject remark = Zone("PlayerVocalAudioTriggerCold", At(3f), 2f, typeof(GameDataSerializable), typeof(PlayerVocalAudioTrigger));
+		GameObject remark = Zone("PlayerVocalAudioTriggerCold", At(2.5f), 2f, typeof(GameDataSerializable), typeof(PlayerVocalAudioTrigger));
 		remark.GetComponent<PlayerVocalAudioTrigger>().VocalSound = PlayerVocalAudioType.Phrase_BigThatsNotGood;
 		remark.GetComponent<PlayerVocalAudioTrigger>().PostVocalSoundPDK = "remarked_on_storage_cold";
 		Wake(remark);
 		remark.GetComponent<PlayerVocalAudioTrigger>().SebDialogue = null;
-		GameObject vent = WorldObjects.Make("LowVent", null, At(6f) + new Vector3(2f, 0f, 0f), typeof(GameDataSerializable), typeof(Cullee),
+		GameObject vent = WorldObjects.Make("LowVent", null, At(7f) + new Vector3(-1.5f, 0f, 0f), typeof(GameDataSerializable), typeof(Cullee),
 			typeof(SebastianInteractionTrigger));
 		vent.GetComponent<GameDataSerializable>().GUID = "storage2-low-vent";
 		SebastianInteractionTrigger sit = vent.GetComponent<SebastianInteractionTrigger>();
 		sit.OnTriggerObservationConsoleText = SebastianObservation.ProneInstruction;
 		Wake(vent);
-		Wake(WorldObjects.Make("WorkTerminal1", null, At(18f), typeof(WorkTerminal)));
+		Wake(WorldObjects.Make("WorkTerminal1", null, At(12.5f), typeof(WorkTerminal)));
 
 		Rigidbody[] crates = new Rigidbody[2];
 		for (int i = 0; i < crates.Length; i++)
 		{
-			GameObject crate = WorldObjects.Make("FreezerCrate" + (i + 1), null, At(13f + i) + new Vector3(-3f, -0.5f, 0f), typeof(Rigidbody),
+			GameObject crate = WorldObjects.Make("FreezerCrate" + (i + 1), null, At(8f + i) + new Vector3(3f, -0.5f, 0f), typeof(Rigidbody),
 				typeof(AntiGravityRigidbody));
 			WorldObjects.Box(crate, new Vector3(0.8f, 0.8f, 0.8f));
 			crates[i] = crate.GetComponent<Rigidbody>();
@@ -472,17 +473,17 @@ public static class StoryEvents
 			crate.GetComponent<AntiGravityRigidbody>().EnableAntiGravityOnPDK = inside;
 			Wake(crate);
 		}
-		GameObject loose = WorldObjects.Make("RigidbodiesPDKTriggerCrate", null, At(13f), typeof(RigidbodiesPDKTrigger), typeof(PlayerMonitorObjectEvent));
+		GameObject loose = WorldObjects.Make("RigidbodiesPDKTriggerCrate", null, At(8.2f), typeof(RigidbodiesPDKTrigger), typeof(PlayerMonitorObjectEvent));
 		loose.GetComponent<RigidbodiesPDKTrigger>().Rigidbodies = new[] { crates[0] };
 		loose.GetComponent<RigidbodiesPDKTrigger>().PlayerDataKeyName = "freezer_crate_loose";
 		loose.GetComponent<PlayerMonitorObjectEvent>().WatchForNonKinematicRigidbodies = crates;
 		loose.GetComponent<PlayerMonitorObjectEvent>().PlayerDataKeyName = "freezer_crates_afloat";
 		Wake(loose);
-		Watch.Add("Freezer crates", () => crates[0].isKinematic ? "at rest" : crates[0].position.y > At(13f).y ? "afloat, rising" : "afloat");
+		Watch.Add("Freezer crates", () => crates[0].isKinematic ? "at rest" : crates[0].position.y > At(8.2f).y ? "afloat, rising" : "afloat");
 
-		GameObject intact = WorldObjects.Make("FreezerDoor", null, At(15f), typeof(MeshRenderer));
+		GameObject intact = WorldObjects.Make("FreezerDoor", null, At(9f), typeof(MeshRenderer));
 		Wake(intact);
-		GameObject broken = WorldObjects.Make("FreezerDoorBroken", null, At(15f), typeof(MeshRenderer), typeof(GameObjectSwapEvent));
+		GameObject broken = WorldObjects.Make("FreezerDoorBroken", null, At(9f), typeof(MeshRenderer), typeof(GameObjectSwapEvent));
 		broken.GetComponent<GameObjectSwapEvent>().OriginalGameObject = intact;
 		broken.GetComponent<GameObjectSwapEvent>().PlayerDataKeyEventName = inside;
 		Wake(broken);
@@ -497,15 +498,15 @@ public static class StoryEvents
 		WatchHelmet();
 	}
 
-	// A place in the freezer's row, DISTANCE behind the player (the things beside it stand on his left as he
-	// walks it, +x).
+	// A place in the freezer's row, DISTANCE ahead of the player, between the bomb's dials and short of the
+	// apparition (the things beside it stand on his left, -x, and right).
 	static Vector3 At(float distance)
 	{
-		return LevelScenes.NearSpawn(Freezer, 180f, distance);
+		return LevelScenes.NearSpawn(Freezer, 0f, distance);
 	}
 
 	// The laboratory: behind the spawn point, left of the EMP bomb, a terminal whose entries set off its events (a
-	// transmission that the Central AI announces and the helmet types out, a logged event), a keepsake on his left
+	// transmission that the Central AI announces and the helmet types out, a logged event), a keepsake on his right
 	// that brings back a memory, and the shelf's jar that the earthquake trigger's tremor throws down.
 	static void BuildLab()
 	{
@@ -524,7 +525,7 @@ public static class StoryEvents
 		Key("en121_transmission");
 		Key("logged_lab_event");
 
-		GameObject keepsake = WorldObjects.Make("Keepsake1", null, LevelScenes.NearSpawn(Lab, -65f, 2.5f), typeof(InventoryItem), typeof(PlayerReminisceObject),
+		GameObject keepsake = WorldObjects.Make("Keepsake1", null, LevelScenes.NearSpawn(Lab, 60f, 2.5f), typeof(InventoryItem), typeof(PlayerReminisceObject),
 			typeof(MeshRenderer));
 		keepsake.layer = LayerMask.NameToLayer("Clues");
 		WorldObjects.Box(keepsake, new Vector3(0.3f, 4f, 0.3f));

@@ -224,7 +224,7 @@ public class StoryEventTests
 		Assert.True(GameRun.Until(() => sign.text == "HELP", 120) < 120);
 		Assert.True((bool)CreatureObjects.Own(Find<BreakObjectEvent>("HangingLamp"), "isSwaying"));
 		float z = left.position.z;
-		Assert.True(GameRun.Until(() => left.position.z < z, 120) < 120);
+		Assert.True(GameRun.Until(() => left.position.z > z, 120) < 120);
 		Assert.True(Key("remarked_on_storage_cold"));
 	}
 
