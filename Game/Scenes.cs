@@ -27,6 +27,7 @@ public static class Scenes
 		CreatureObjects.Register();
 		SequenceScenes.Register();
 		EngineObjects.Register();
+		AmbienceProps.Register();
 	}
 
 	public static void Register(string scene, Action build)

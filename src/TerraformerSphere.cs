@@ -43,9 +43,8 @@ public class TerraformerSphere : MonoBehaviour
 		{
 			if (doRotate)
 			{
-                // MoveRotation sets an absolute rotation, so this holds the sphere at a small
-                // fixed angle of deltaTime times RotateSpeed about x instead of accumulating.
-                _rigidbody.MoveRotation(Quaternion.Euler(Vector3.right * Time.deltaTime * RotateSpeed));
+                // Turns RotateSpeed degrees a second about x from where it stands.
+                _rigidbody.MoveRotation(_rigidbody.rotation * Quaternion.Euler(Vector3.right * Time.deltaTime * RotateSpeed));
 				yield return new WaitForFixedUpdate();
 			}
 			else

@@ -451,7 +451,9 @@ namespace UnityEngine
                 MethodInfo m = FindMessageMethod(mb.GetType(), methodName, value);
                 if (m == null) continue;
                 received = true;
-                Call(mb, m, ArgsFor(m, value));
+                // As in Unity, a message that returns IEnumerator (OnTriggerEnter, OnCollisionEnter ...) runs as a coroutine.
+                IEnumerator routine = Call(mb, m, ArgsFor(m, value)) as IEnumerator;
+                if (routine != null) mb.StartCoroutine(routine);
             }
             return received;
         }

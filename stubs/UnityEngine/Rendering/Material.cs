@@ -56,5 +56,7 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
 
         public void SetTextureOffset(string name, Vector2 value) { m_Offsets[name] = value; }
+
+        public Vector2 GetTextureOffset(string name) { Vector2 v; return m_Offsets.TryGetValue(name, out v) ? v : Vector2.zero; }
     }
 }

@@ -1,0 +1,440 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
+
+// The levels' sky, water and effects and the labs' and caves' working props. The landing site's sky: clouds,
+// their shadows, a fog bank and insects. The canyon's sphere machines on a lever, the coolant flowing with them
+// and their meters, and the terraformer's sphere. The small cave: a lab corner on the player's right (a terminal
+// that switches the scanner and the O2 extractor, display panels, a record player, a table lamp, a clock, a
+// security camera, a server, a hologram and a marking seen only in investigate mode), the measuring device, a dim
+// passage, and a robotic arm on a turning base and one on a monitor's track. The storage's flooded floor; the
+// blast of Nataliya's bomb in Storage2; the main menu's splash viewport; the dream's zone and meters. Watch lines
+// tell how they go.
+public static class AmbienceProps
+{
+	public static void Register()
+	{
+		Scenes.AddTo("LandingSite", BuildSky);
+		Scenes.AddTo("Canyon", BuildMachines);
+		Scenes.AddTo("CaveSmall", BuildCaveLab);
+		Scenes.AddTo("CaveSmall", BuildCave);
+		Scenes.AddTo("Storage1", BuildStorage);
+		Scenes.AddTo("Storage2", BuildBombBlast);
+		Scenes.AddTo("Introduction", BuildSplash);
+		Scenes.AddTo("Dream", BuildDream);
+	}
+
+	// An object of the level: made at AT (Scenes.Make), its sounds a second long (CreatureObjects.Wire) once woken.
+	static GameObject Prop(string name, Transform parent, Vector3 at, params Type[] components)
+	{
+		return WorldObjects.Make(name, parent, at, components);
+	}
+
+	static GameObject Wake(GameObject go)
+	{
+		return Scenes.Wake(CreatureObjects.Wire(go));
+	}
+
+	static GameObject Guid(GameObject go, string guid)
+	{
+		go.GetComponent<GameDataSerializable>().GUID = guid;
+		return go;
+	}
+
+	static Material Named(string name)
+	{
+		Material m = new Material();
+		m.name = name;
+		return m;
+	}
+
+	// A turn in whole steps of STEP degrees about the axis, for lines that change now and then.
+	static string Steps(float degrees, float step)
+	{
+		return (Mathf.Round(Mathf.Repeat(degrees, 360f) / step) * step % 360f).ToString("0");
+	}
+
+	// The landing site: the cloud layer high overhead, the cloud shadows hung under the sun's pivot (turned to the
+	// afternoon), a bank of ground fog 22 units to the player's right, shown only within 20 units of him, and a
+	// swarm of insects ahead.
+	static void BuildSky()
+	{
+		const string level = "LandingSite";
+		Vector3 spawn = LevelScenes.SpawnPosition(level, "SpawnPointIntroduction");
+		GameObject clouds = Guid(Prop("FlatClouds1", null, spawn + new Vector3(0f, 200f, 0f), typeof(MeshRenderer), typeof(GameDataSerializable), typeof(FlatClouds)), "landingsite-flat-clouds");
+		clouds.GetComponent<MeshRenderer>().sharedMaterial = Named("FlatClouds");
+		FlatClouds fc = clouds.GetComponent<FlatClouds>();
+		fc.CloudColor = new Color(0.9f, 0.85f, 0.8f, 0.6f);
+		Wake(clouds);
+		Material sky = clouds.GetComponent<MeshRenderer>().sharedMaterial;
+		Watch.Add("Clouds", () => "scrolled " + (Mathf.FloorToInt(sky.GetTextureOffset("_MainTex").x * 2f) / 2f).ToString("0.0"));
+
+		GameObject pivot = Prop("SunPivot", null, spawn);
+		pivot.transform.localEulerAngles = new Vector3(0f, 0f, 120f);
+		GameObject sun = Prop("Sun", pivot.transform, spawn + new Vector3(0f, 100f, 0f));
+		GameObject shadows = Prop("CloudShadows", sun.transform, sun.transform.position, typeof(EntroPi.CloudShadows), typeof(CloudShadowsHandler));
+		CloudShadowsHandler csh = shadows.GetComponent<CloudShadowsHandler>();
+		csh.CorrectionAngles = new[] { Correction(0f, 90f, -45f), Correction(90f, 180f, 30f), Correction(180f, 270f, 135f) };
+		Wake(pivot);
+		EntroPi.CloudShadows cs = shadows.GetComponent<EntroPi.CloudShadows>();
+		Watch.Add("Cloud shadows", () => "direction " + (Mathf.Round(cs.DirectionModifier / 10f) * 10f).ToString("0"));
+
+		GameObject fog = Prop("GroundFog1", null, spawn + new Vector3(22f, -0.5f, 0f), typeof(ParticleSystem), typeof(ParticleSystemRenderer), typeof(GroundFog));
+		GroundFog gf = fog.GetComponent<GroundFog>();
+		gf.DoDistanceCheck = true;
+		gf.EnableAtDistance = 400f;
+		Wake(fog);
+		Renderer fogRenderer = fog.GetComponent<Renderer>();
+		ParticleSystem fogParticles = fog.GetComponent<ParticleSystem>();
+		Watch.Add("Ground fog", () => (fogRenderer.enabled && fogParticles.enableEmission ? "shown" : "hidden") + (fogParticles.isPlaying ? ", drifting" : ""));
+
+		GameObject insects = Prop("InsectSwarm1", null, spawn + new Vector3(0f, 1f, 15f), typeof(ParticleSystem), typeof(InsectParticleSystem));
+		insects.GetComponent<InsectParticleSystem>().Rotation = Vector3.up;
+		Wake(insects);
+		Watch.Add("Insects", () => "turned " + Steps(insects.transform.eulerAngles.y, 45f) + (Sound(insects, "_insect").isPlaying ? ", buzzing" : ""));
+	}
+
+	// The sound AudioManager gave GO, by its description.
+	static AudioSource Sound(GameObject go, string desc)
+	{
+		return go.transform.Find("AudioManager_Default" + desc).GetComponent<AudioSource>();
+	}
+
+	static CloudShadowCorrectionAngle Correction(float start, float end, float modifier)
+	{
+		CloudShadowCorrectionAngle c = new CloudShadowCorrectionAngle();
+		c.SunPivotZAxisStart = start;
+		c.SunPivotZAxisEnd = end;
+		c.DirectionModifier = modifier;
+		return c;
+	}
+
+	// The canyon's machines behind the player: the lever (off, on its wall with a status light) 1.5 units back,
+	// which starts and stops two powered sphere machines beyond it and sets the coolant in the pipe between them
+	// flowing; the meter panel by the lever follows the lever; far off, high up, the terraformer's sphere turns.
+	static void BuildMachines()
+	{
+		const string level = "Canyon";
+		GameObject wall = Prop("SphereLever1", null, LevelScenes.NearSpawn(level, 180f, 1.5f));
+		GameObject leverGo = Guid(Prop("Lever", wall.transform, wall.transform.position, typeof(Activatable), typeof(GameDataSerializable), typeof(LeverHandler)), "canyon-sphere-lever");
+		WorldObjects.Box(leverGo, new Vector3(0.3f, 4f, 0.3f));
+		Prop("StatusLight", wall.transform, wall.transform.position, typeof(DoorStatusLight), typeof(MeshRenderer));
+		LeverHandler lever = leverGo.GetComponent<LeverHandler>();
+		lever.StartOff = true;
+		lever.OffPosition = Prop("OffPosition", wall.transform, wall.transform.position).transform;
+		lever.OnPosition = Prop("OnPosition", wall.transform, wall.transform.position + Vector3.up * 0.5f).transform;
+		SphereRotator[] spheres = new SphereRotator[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject sphere = Guid(Prop("SphereMachine" + (i + 1), null, LevelScenes.NearSpawn(level, 180f, 8f) + new Vector3(i == 0 ? -3f : 3f, 2f, 0f),
+				typeof(PowerConsumer), typeof(GameDataSerializable), typeof(SphereRotator)), "canyon-sphere-machine-" + (i + 1));
+			spheres[i] = sphere.GetComponent<SphereRotator>();
+			spheres[i].GlobalAngle = new Vector3(0f, 1f, 0f);
+			Wake(sphere);
+		}
+		lever.SphereRotators = spheres;
+		GameObject pipe = Prop("CoolantPipe1", null, LevelScenes.NearSpawn(level, 180f, 8f), typeof(MeshRenderer), typeof(TextureOffset));
+		pipe.GetComponent<MeshRenderer>().sharedMaterial = Named("Coolant");
+		lever.TextureOffsetUV = pipe.GetComponent<TextureOffset>();
+		Wake(pipe);
+
+		GameObject panel = Prop("SphereMeterPanel1", null, LevelScenes.NearSpawn(level, 180f, 1.6f) + Vector3.up, typeof(ImageMeterPanel));
+		ImageMeterPanel imp = panel.GetComponent<ImageMeterPanel>();
+		imp.LeverHandlerMonitor = lever;
+		imp.LeverHandlerImages = Meters(panel.transform, 3);
+		Wake(wall);
+		Wake(panel);
+		Watch.Add("Sphere lever", () => lever.IsOn() ? "on" : "off");
+		// How far the first sphere turned in the last 6 frames: at full speed a degree a frame.
+		Quaternion last = Quaternion.identity;
+		string spin = "";
+		Watch.Add("Sphere machines", () =>
+		{
+			if (Time.frameCount % 6 != 0)
+				return spin;
+			float turn = Quaternion.Angle(last, spheres[0].transform.rotation);
+			last = spheres[0].transform.rotation;
+			return spin = turn < 0.05f ? "still" : turn > 4.5f ? "spinning" : "turning";
+		});
+		Material coolant = pipe.GetComponent<MeshRenderer>().material;
+		Vector2 was = Vector2.zero;
+		Watch.Add("Coolant", () =>
+		{
+			Vector2 now = coolant.GetTextureOffset("_MainTex");
+			bool flowing = now != was;
+			was = now;
+			return flowing ? "flowing" : "still";
+		});
+		WatchMeters("Sphere meters", imp.LeverHandlerImages);
+
+		GameObject passage = Prop("Overhang1", null, LevelScenes.NearSpawn(level, -90f, 5f), typeof(PlayerImageEffectsZone));
+		WorldObjects.Box(passage, new Vector3(3f, 4f, 3f)).isTrigger = true;
+		passage.layer = LayerMask.NameToLayer("Ignore Raycast");
+		PlayerImageEffectsZone zone = passage.GetComponent<PlayerImageEffectsZone>();
+		zone.AdjustEyeAdaptation = true;
+		zone.EyeAdaptationMaxExposure = 2f;
+		Wake(passage);
+		Watch.Add("Eyes", () => "adapting up to " + WorldObjects.PlayerPart<DeluxeEyeAdaptation>().m_Logic.m_MaximumExposure.ToString("0"));
+
+		GameObject terraformer = Prop("TerraformerSphere1", null, LevelScenes.NearSpawn(level, 180f, 40f) + Vector3.up * 20f, typeof(Rigidbody), typeof(TerraformerSphere));
+		terraformer.GetComponent<Rigidbody>().isKinematic = true;
+		Wake(terraformer);
+		float pitch = 0f, turned = 0f;
+		Watch.Add("Terraformer sphere", () =>
+		{
+			Vector3 f = terraformer.transform.forward;
+			float now = Mathf.Atan2(-f.y, f.z) * Mathf.Rad2Deg;
+			turned += Mathf.DeltaAngle(pitch, now);
+			pitch = now;
+			return "turned " + (Mathf.FloorToInt(turned / 30f) * 30).ToString();
+		});
+	}
+
+	// COUNT bar meters on a canvas under PARENT, each 10 wide.
+	static ImageMeter[] Meters(Transform parent, int count)
+	{
+		Transform canvas = Prop("Canvas", parent, parent.position, typeof(RectTransform), typeof(Canvas)).transform;
+		ImageMeter[] meters = new ImageMeter[count];
+		for (int i = 0; i < count; i++)
+		{
+			GameObject bar = new GameObject("ImageMeter" + (i + 1), typeof(RectTransform));
+			bar.SetActive(false);
+			bar.transform.SetParent(canvas, false);
+			bar.GetComponent<RectTransform>().sizeDelta = new Vector2(10f, 0f);
+			bar.AddComponent<Image>();
+			meters[i] = bar.AddComponent<ImageMeter>();
+		}
+		return meters;
+	}
+
+	// The meters' mean height (low under 30, high over 60), and whether they are dark.
+	static void WatchMeters(string label, ImageMeter[] meters)
+	{
+		Watch.Add(label, () =>
+		{
+			float h = 0f;
+			foreach (ImageMeter m in meters)
+				h += m.GetComponent<RectTransform>().sizeDelta.y / meters.Length;
+			return (h < 30f ? "low" : h > 60f ? "high" : "between") + (meters[0].GetComponent<Image>().color.a < 0.5f ? ", dark" : "");
+		});
+	}
+
+	// The small cave's lab corner, on the player's right. Around him 1.6 units off, what he uses: the lamp, the
+	// terminal (its menu switches the scanner and the O2 extractor, which nothing else reaches), the display panels
+	// (Interact shows the next screen) and the record player. Half right 4.5 units off, the scanner over a specimen
+	// lying in its beam; beyond, the extractor, the clock, the security camera, the server, the hologram and a
+	// marking on the wall that the investigate mode shows.
+	static void BuildCaveLab()
+	{
+		const string level = "CaveSmall";
+		Vector3 spawn = LevelScenes.SpawnPosition(level, "SpawnPointIntroduction");
+		GameObject lamp = Guid(Usable("TableLamp1", LevelScenes.NearSpawn(level, 70f, 1.6f), typeof(PowerConsumer), typeof(Activate_tablelamp)), "cavesmall-table-lamp");
+		ShadowRenderCheck lampLight = Prop("Light", lamp.transform, lamp.transform.position + Vector3.up, typeof(Light), typeof(ShadowRenderCheck)).GetComponent<ShadowRenderCheck>();
+		Wake(lamp);
+		Watch.Add("Table lamp", () => (bool)CreatureObjects.Own(lampLight, "isOn") ? "on" : "off");
+
+		ComputerInterface terminal = WorldObjects.BuildTerminal("CaveLabTerminal1", "Cave Lab Terminal", LevelScenes.NearSpawn(level, 90f, 1.6f)).GetComponent<ComputerInterface>();
+		Watch.Add("[CaveLabTerminal1]", () => terminal.ScreenText.enabled ? WorldObjects.Plain(terminal.ScreenText.text) : "");
+
+		GameObject record = Guid(Usable("RecordPlayer1", LevelScenes.NearSpawn(level, 130f, 1.6f), typeof(Activate_oldlabrecorddisplay1)), "cavesmall-record-player");
+		Transform vinyl = Prop("Vinyl", record.transform, record.transform.position).transform;
+		record.GetComponent<Activate_oldlabrecorddisplay1>().Songs = new[] { SequenceScenes.Clip("OldSong1", 30f), SequenceScenes.Clip("OldSong2", 30f) };
+		Wake(record);
+		Func<string> vinylSpin = Spin(vinyl, 8f);
+		Watch.Add("Record player", () =>
+		{
+			AudioSource song = Sound(record, "_player");
+			return (song.isPlaying ? "playing " + song.clip.name : "silent") + ", the vinyl " + vinylSpin();
+		});
+
+		GameObject scanner = Prop("CaveLabScanner1", null, LevelScenes.NearSpawn(level, 45f, 4.5f) + Vector3.up * 1.5f, typeof(Activate_oldlabequipment3));
+		Light spot = Prop("Spotlight", scanner.transform, scanner.transform.position, typeof(Light)).GetComponent<Light>();
+		GameObject beam = Prop("ScanBeam", scanner.transform, scanner.transform.position + Vector3.down, typeof(ParticleSystem), typeof(Activate_oldlabequipment3particles));
+		WorldObjects.Box(beam, new Vector3(1f, 1f, 1f)).isTrigger = true;
+		beam.layer = LayerMask.NameToLayer("Ignore Raycast");
+		GameObject specimen = Prop("Specimen1", null, beam.transform.position, typeof(Rigidbody), typeof(BoxCollider));
+		specimen.GetComponent<Rigidbody>().isKinematic = true;
+		specimen.GetComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		Wake(specimen);
+		Wake(scanner);
+		Activate_oldlabequipment3 scan = scanner.GetComponent<Activate_oldlabequipment3>();
+		ParticleSystem beamParticles = beam.GetComponent<ParticleSystem>();
+		Watch.Add("Scanner", () => !spot.enabled ? "off" : "sweeping to the " + (((Vector3)CreatureObjects.Own(scan, "dir")).x > scanner.transform.position.x ? "east" : "west")
+			+ (beamParticles.enableEmission ? ", its beam glittering over the specimen" : ""));
+
+		GameObject extractor = Prop("O2Extractor1", null, LevelScenes.NearSpawn(level, 60f, 6f) + Vector3.up, typeof(Animate_oldlabequipment1));
+		Prop("Spinner", extractor.transform, extractor.transform.position);
+		Animate_oldlabequipment1 o2 = extractor.GetComponent<Animate_oldlabequipment1>();
+		o2.SpinnerLight = Prop("SpinnerLight", extractor.transform, extractor.transform.position, typeof(Light)).GetComponent<Light>();
+		Wake(extractor);
+		Watch.Add("O2 extractor", () => o2.getCurrentOperation());
+
+		GameObject clock = Prop("MasterClock1", null, spawn + new Vector3(6f, 3f, 4f), typeof(MasterClock));
+		Transform hand = Prop("Hand", clock.transform, clock.transform.position).transform;
+		Wake(clock);
+		Watch.Add("Clock", () => string.Format("{0}:{1:00}, its hand at {2:0}", GameTime.GetInstance().GetHours(), GameTime.GetInstance().GetMinutes(), hand.localEulerAngles.x));
+
+		GameObject camera = Prop("OldLabCamera1", null, spawn + new Vector3(5f, 4f, 5f), typeof(OldLabCamera1));
+		OldLabCamera1 cam = camera.GetComponent<OldLabCamera1>();
+		cam.spotlight = Prop("Spotlight", camera.transform, camera.transform.position, typeof(Light)).GetComponent<Light>();
+		Wake(camera);
+		Watch.Add("Security camera", () => cam.spotlight.enabled ? "sweeping, its spotlight on" : "still at " + Steps(camera.transform.eulerAngles.z, 10f) + " degrees, its spotlight off");
+
+		GameObject server = Guid(Prop("ComputerServer1", null, spawn + new Vector3(7f, 1f, 5f), typeof(GameDataSerializable), typeof(PowerConsumer), typeof(ComputerServer)), "cavesmall-server");
+		Wake(server);
+		Watch.Add("Server", () => Sound(server, "_server").isPlaying ? "humming" : "silent");
+
+		GameObject emitter = Prop("HologramEmitter1", null, spawn + new Vector3(4f, 1f, 6f), typeof(HologramEmitter));
+		Transform hologram = Prop("Hologram", emitter.transform, emitter.transform.position + Vector3.up).transform;
+		emitter.GetComponent<HologramEmitter>().Hologram = hologram;
+		Wake(emitter);
+		float facing = 0f, turned = 0f;
+		Watch.Add("Hologram", () =>
+		{
+			float now = Mathf.Atan2(hologram.forward.x, hologram.forward.z) * Mathf.Rad2Deg;
+			turned += Mathf.DeltaAngle(facing, now);
+			facing = now;
+			return "full turns: " + Mathf.FloorToInt(turned / 360f);
+		});
+
+		GameObject marking = Prop("WallMarking1", null, spawn + new Vector3(3f, 2f, 7f), typeof(MeshRenderer), typeof(InvestigationMaterialSwapper));
+		marking.GetComponent<MeshRenderer>().sharedMaterial = Named("RockWall");
+		marking.GetComponent<InvestigationMaterialSwapper>().InvestigateMaterial = Named("RevealedMarking");
+		Wake(marking);
+		Renderer markingRenderer = marking.GetComponent<Renderer>();
+		Watch.Add("Wall marking", () => markingRenderer.sharedMaterial.name);
+	}
+
+	// Something the player uses (Activatable): its box is what his sight finds.
+	static GameObject Usable(string name, Vector3 at, params Type[] components)
+	{
+		GameObject go = Prop(name, null, at, components);
+		if (!go.GetComponent<Activatable>())
+			go.AddComponent<Activatable>();
+		go.AddComponent<GameDataSerializable>();
+		WorldObjects.Box(go, new Vector3(0.4f, 4f, 0.4f));
+		return go;
+	}
+
+	static string ColourName(Color c)
+	{
+		return c == Color.green ? "green" : c == Color.blue ? "blue" : c == Color.yellow ? "yellow" : c.ToString();
+	}
+
+	// Whether T turns, over the last 6 frames: still, turning, or at full speed (FULL degrees a frame).
+	static Func<string> Spin(Transform t, float full)
+	{
+		Quaternion last = t.rotation;
+		string spin = null;
+		return () =>
+		{
+			if (Time.frameCount % 6 != 0)
+				return spin;
+			float turn = Quaternion.Angle(last, t.rotation) / 6f;
+			last = t.rotation;
+			return spin = turn < 0.01f ? "still" : turn > full * 0.75f ? "spinning" : "turning";
+		};
+	}
+
+	// The small cave's working parts: the measuring device on its pipe ahead and to the left; a dim passage 5
+	// units half left behind the player, where the eyes adapt to less light; a robotic arm on a base that turns
+	// while he stands in its trigger 2.5 units to his left; and a monitor on a track 6 units ahead that follows him
+	// across, with a robotic arm that swings while it slides.
+	static void BuildCave()
+	{
+		const string level = "CaveSmall";
+		Vector3 spawn = LevelScenes.SpawnPosition(level, "SpawnPointIntroduction");
+		GameObject gauge = Prop("Cave1MeasuringDevice1", null, spawn + new Vector3(-5f, 0f, 6f), typeof(Animate_cave1measuringdevice));
+		Mesh pipeMesh = new Mesh();
+		pipeMesh.bounds = new Bounds(Vector3.zero, new Vector3(0.2f, 6f, 0.2f));
+		Prop("Pipe", gauge.transform, gauge.transform.position, typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshFilter>().sharedMesh = pipeMesh;
+		Transform device = Prop("Device", gauge.transform, gauge.transform.position).transform;
+		Wake(gauge);
+		Animate_cave1measuringdevice amd = gauge.GetComponent<Animate_cave1measuringdevice>();
+		Watch.Add("Measuring device", () => ((bool)CreatureObjects.Own(amd, "isDeviceActive") ? "moving " : "resting ") + ((Vector3)CreatureObjects.Own(amd, "lastDir") == (Vector3)CreatureObjects.Own(amd, "deviceTop") ? "up" : "down")
+			+ ", at " + Mathf.RoundToInt(device.position.y - spawn.y));
+
+		GameObject baseGo = Prop("TurningBase1", null, LevelScenes.NearSpawn(level, -90f, 2.5f), typeof(RotateObjectTrigger));
+		WorldObjects.Box(baseGo, new Vector3(2f, 4f, 2f)).isTrigger = true;
+		baseGo.layer = LayerMask.NameToLayer("Ignore Raycast");
+		RotateObjectTrigger rot = baseGo.GetComponent<RotateObjectTrigger>();
+		RoboticArm arm1 = Arm("RoboticArm1", baseGo.transform);
+		arm1.ParentRotationObject = rot;
+		Wake(baseGo);
+		Func<bool> baseBusy = Lately(rot.IsRotating), arm1Busy = Lately(() => (bool)CreatureObjects.Own(arm1, "isRotating"));
+		Watch.Add("Turning base", () => (baseBusy() ? "swinging" : "at rest") + ", its arm " + (arm1Busy() ? "swinging" : "still"));
+
+		GameObject track = Prop("StraightTrackMonitor1", null, spawn + new Vector3(0f, 3f, 6f), typeof(StraightTrackMonitor));
+		StraightTrackMonitor stm = track.GetComponent<StraightTrackMonitor>();
+		stm.MonitorObject = Prop("Monitor", track.transform, track.transform.position).transform;
+		stm.StartTrack = Prop("StartTrack", track.transform, track.transform.position + Vector3.right * 4f).transform;
+		stm.EndTrack = Prop("EndTrack", track.transform, track.transform.position + Vector3.left * 4f).transform;
+		stm.FollowXAxis = true;
+		RoboticArm arm2 = Arm("RoboticArm2", stm.MonitorObject);
+		arm2.ParentStraightTrack = stm;
+		Wake(track);
+		Func<bool> arm2Busy = Lately(() => (bool)CreatureObjects.Own(arm2, "isRotating"));
+		Watch.Add("Track monitor", () => "at " + Mathf.RoundToInt(stm.MonitorObject.position.x - spawn.x) + ", its arm " + (arm2Busy() ? "swinging" : "still"));
+	}
+
+	// Whether BUSY held at some time in the last 2.5 s: a part that swings, pauses and swings again is at work.
+	static Func<bool> Lately(Func<bool> busy)
+	{
+		float last = -10f;
+		return () =>
+		{
+			if (busy())
+				last = Time.time;
+			return Time.time - last < 2.5f;
+		};
+	}
+
+	// A robotic arm under PARENT, swinging up to 90 degrees about its y axis.
+	static RoboticArm Arm(string name, Transform parent)
+	{
+		RoboticArm arm = Prop(name, parent, parent.position + Vector3.up, typeof(RoboticArm)).GetComponent<RoboticArm>();
+		arm.AxisMax = 90f;
+		return arm;
+	}
+
+	// The storage (Quadrant 8): display panels beside the storage terminal, dark until its "Storage Power" brings
+	// the level's energy back; Interact then shows their next screen.
+	static void BuildStorage()
+	{
+		const string level = "Storage1";
+		GameObject display = Guid(Usable("DisplayPanels1", LevelScenes.NearSpawn(level, 110f, 2f), typeof(PowerConsumer), typeof(Cullee), typeof(Activate_oldlabdisplaypanels1)), "storage1-display-panels");
+		Activate_oldlabdisplaypanels1 panels = display.GetComponent<Activate_oldlabdisplaypanels1>();
+		string[] screens = { "StatusScreen", "MapScreen", "LogScreen" };
+		Color[] colours = { Color.green, Color.blue, Color.yellow };
+		panels.Displays = new DisplayPanel[3];
+		for (int i = 0; i < 3; i++)
+		{
+			panels.Displays[i] = new DisplayPanel();
+			panels.Displays[i].panel1 = new Texture2D();
+			panels.Displays[i].panel1.name = screens[i];
+			panels.Displays[i].panel2 = new Texture2D();
+			panels.Displays[i].lightColor = colours[i];
+			panels.Displays[i].sound = SequenceScenes.Clip(screens[i] + "Sound", 3f);
+		}
+		Renderer screen = Prop("DisplayPanel1", display.transform, display.transform.position, typeof(MeshRenderer)).GetComponent<Renderer>();
+		Renderer background = Prop("DisplayPanel2", display.transform, display.transform.position, typeof(MeshRenderer)).GetComponent<Renderer>();
+		panels.DisplayLight = Prop("DisplayLight", display.transform, display.transform.position, typeof(Light)).GetComponent<Light>();
+		Wake(display);
+		Watch.Add("Display panels", () => !panels.DisplayLight.enabled ? "dark" : screen.material.mainTexture.name + ", its light " + ColourName(panels.DisplayLight.color)
+			+ (background.material.GetTextureOffset("_MainTex").y > 0f ? ", its background scrolling" : ""));
+
+	}
+
+	static void BuildBombBlast()
+	{
+	}
+
+	static void BuildSplash()
+	{
+	}
+
+	static void BuildDream()
+	{
+	}
+}
