@@ -175,7 +175,8 @@ public static class AmbienceProps
 		zone.AdjustEyeAdaptation = true;
 		zone.EyeAdaptationMaxExposure = 2f;
 		Wake(passage);
-		Watch.Add("Eyes", () => "adapting up to " + WorldObjects.PlayerPart<DeluxeEyeAdaptation>().m_Logic.m_MaximumExposure.ToString("0"));
+		// The eyes' maximum exposure, once PlayerImageEffects first sets its target (half a second in).
+		Watch.Add("Eyes", () => Time.time < 1f ? null : "adapting up to " + WorldObjects.PlayerPart<DeluxeEyeAdaptation>().m_Logic.m_MaximumExposure.ToString("0"));
 
 		GameObject terraformer = Prop("TerraformerSphere1", null, LevelScenes.NearSpawn(level, 180f, 40f) + Vector3.up * 20f, typeof(Rigidbody), typeof(TerraformerSphere));
 		terraformer.GetComponent<Rigidbody>().isKinematic = true;
@@ -424,6 +425,29 @@ public static class AmbienceProps
 		Watch.Add("Display panels", () => !panels.DisplayLight.enabled ? "dark" : screen.material.mainTexture.name + ", its light " + ColourName(panels.DisplayLight.color)
 			+ (background.material.GetTextureOffset("_MainTex").y > 0f ? ", its background scrolling" : ""));
 
+
+		// The flooded floor: a film of water before the player, where what drops in splashes and what lies in it
+		// ripples the surface while he is near.
+		GameObject water = Prop("FloodWater1", null, LevelScenes.NearSpawn(level, 0f, 1.2f) + new Vector3(0f, -0.75f, 0f), typeof(WaterCollider));
+		water.layer = LayerMask.NameToLayer("Water");
+		WorldObjects.Box(water, new Vector3(1.6f, 0.5f, 0.8f)).isTrigger = true;
+		WaterCollider wc = water.GetComponent<WaterCollider>();
+		wc.WaterSplashParticleSystemPrefab = Prop("WaterSplash", water.transform, water.transform.position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		GameObject surface = Prop("Surface", water.transform, water.transform.position + new Vector3(0f, -0.35f, 0f), typeof(WaterRipple));
+		WorldObjects.Box(surface, new Vector3(1.6f, 0.2f, 0.8f));
+		GameObject ripple = Prop("Ripple", surface.transform, surface.transform.position, typeof(MeshRenderer));
+		surface.GetComponent<WaterRipple>().RipplePrefab = ripple.transform;
+		Wake(water);
+		ripple.SetActive(false);
+		Watch.Add("Flood water", () =>
+		{
+			ParticleSystem splash = (ParticleSystem)CreatureObjects.Own(wc, "waterParticleSystem");
+			bool rippling = false;
+			foreach (Transform t in surface.transform)
+				rippling |= t != ripple.transform && t.gameObject.activeSelf;
+			string now = (splash.particleCount > 0 ? ", splashing" : "") + (Sound(splash.gameObject, "_wateraudio").isPlaying ? ", a splash heard" : "") + (rippling ? ", rippling" : "");
+			return now == "" ? "still" : now.Substring(2);
+		});
 	}
 
 	static void BuildBombBlast()

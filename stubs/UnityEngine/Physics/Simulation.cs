@@ -6,7 +6,7 @@
 // - a body stopped while moving along gravity rests on what stopped it: it loses speed across gravity at its collider's material's dynamicFriction times gravity
 //   (Unity's default 0.6 when it has none), and its spin the same way twice over;
 // - colliders touch when their boxes are within 0.01 of each other: OnCollisionEnter/OnCollisionExit (with the Collision) go to both sides as a non-kinematic body's
-//   non-trigger collider comes to touch another's and as they part; OnTriggerEnter/OnTriggerStay/OnTriggerExit go to both sides while a trigger's box overlaps
+//   non-trigger collider comes to touch another's and as they part, OnCollisionStay each step between while a body of the two is awake; OnTriggerEnter/OnTriggerStay/OnTriggerExit go to both sides while a trigger's box overlaps
 //   another collider's, where at least one of the two has a body (kinematic too, however it is moved). Each message goes to the collider's object and its body's.
 //   A collider that is destroyed, disabled or on an inactive object leaves its pairs with no message, as in Unity; Physics.IgnoreCollision pairs never meet;
 // - a body that rests on something (touches a box under it, as gravity goes), nearly still (speed and spin under 0.1) for half a second, falls asleep; a sleeping
@@ -84,7 +84,7 @@ namespace UnityEngine
             foreach (KeyValuePair<long, Pair> e in now)
                 if (!s_Pairs.ContainsKey(e.Key))
                     Tell(e.Value, "Enter", before);
-                else if (e.Value.trigger)
+                else if (e.Value.trigger || !e.Value.a.body.IsSleeping() || (e.Value.b.body != null && !e.Value.b.body.IsSleeping()))
                     Tell(e.Value, "Stay", before);
             s_Pairs = now;
         }
