@@ -450,12 +450,47 @@ public static class AmbienceProps
 		});
 	}
 
+	// Nataliya's NXT3 bomb in Storage2, on a stand half right behind the player: taken up undefused, it kills him,
+	// and the blast (PlayerExplosionEffect, found by its tag) goes off before him, throwing the crates around him.
 	static void BuildBombBlast()
 	{
+		const string level = "Storage2";
+		GameObject bomb = Guid(Prop("NXT3Bomb1", null, LevelScenes.NearSpawn(level, 150f, 1.5f), typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer),
+			typeof(GameDataSerializable), typeof(InventoryItem), typeof(Activatable)), "storage2-nxt3-bomb");
+		bomb.layer = LayerMask.NameToLayer("Clues");
+		bomb.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+		Wake(bomb);
+		LevelScenes.Stand(bomb);
+		GameObject blast = Prop("PlayerExplosionEffect", null, Vector3.zero, typeof(ParticleSystem), typeof(PlayerExplosionEffect));
+		blast.tag = "PlayerExplosionEffect";
+		Wake(blast);
+		Rigidbody[] crates = new Rigidbody[3];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject crate = Prop("Crate" + (i + 1), null, LevelScenes.NearSpawn(level, 120f + 60f * i, 4f) + Vector3.down * 0.6f, typeof(Rigidbody), typeof(BoxCollider));
+			crate.GetComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+			crates[i] = Wake(crate).GetComponent<Rigidbody>();
+		}
+		ParticleSystem fire = blast.GetComponent<ParticleSystem>();
+		Watch.Add("Bomb blast", () => fire.isPlaying ? "going off " + Vector3.Distance(blast.transform.position, WorldObjects.PlayerPart<PlayerManager>().transform.position).ToString("0") + " unit before the player"
+			+ (Sound(blast, "_explosion").isPlaying ? ", its roar heard" : "") : "none");
+		Watch.Add("Crates", () => Array.FindAll(crates, c => c.velocity.magnitude > 0.5f).Length + " of 3 thrown");
 	}
 
+	// The main menu's camera: the splash screen under it, sized to fill its view wherever it moves (MainMenu keeps
+	// it as SplashViewport), and its colour grading table made from its LUT as it wakes.
 	static void BuildSplash()
 	{
+		GameObject camera = GameObject.Find("MainCamera");
+		GameObject splash = Prop("SplashViewport", camera.transform, camera.transform.position, typeof(MeshRenderer), typeof(FillViewport));
+		UnityEngine.Object.FindObjectOfType<MainMenu>().SplashViewport = splash.GetComponent<FillViewport>();
+		splash.SetActive(true);
+		Transform cam = camera.transform;
+		Watch.Add("Splash viewport", () => string.Format("{0:0.00} x {1:0.00}, {2:0.0} before the camera, {3}facing its way", splash.transform.localScale.x,
+			splash.transform.localScale.y, Vector3.Dot(splash.transform.position - cam.position, cam.forward), Quaternion.Angle(splash.transform.rotation, cam.rotation) < 0.1f ? "" : "not "));
+		camera.AddComponent<ColorCorrectionLookup>();
+		camera.AddComponent<ColorCorrectionLutFix>().LUT = new Texture2D();
+		Watch.Add("Colour grading", () => "table from " + camera.GetComponent<ColorCorrectionLookup>().basedOnTempTex);
 	}
 
 	static void BuildDream()
