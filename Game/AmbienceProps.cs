@@ -493,7 +493,22 @@ public static class AmbienceProps
 		Watch.Add("Colour grading", () => "table from " + camera.GetComponent<ColorCorrectionLookup>().basedOnTempTex);
 	}
 
+	// The dream: a zone 3 units to the player's left that bursts into an explosion the first time he walks in,
+	// and beside the monitor a display whose four meters light yellow one after another, over and over.
 	static void BuildDream()
 	{
+		GameObject zone = Guid(Prop("DreamTriggerZone1", null, new Vector3(-3f, 0f, 0f), typeof(GameDataSerializable), typeof(DreamTriggerZone)), "dream-trigger-zone");
+		WorldObjects.Box(zone, new Vector3(2f, 4f, 2f)).isTrigger = true;
+		DreamTriggerZone dtz = zone.GetComponent<DreamTriggerZone>();
+		dtz.ExplosionParticles = Prop("ExplosionParticles", zone.transform, zone.transform.position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		Wake(zone);
+		Watch.Add("Dream zone", () => (dtz.ExplosionParticles.isPlaying ? "exploding" : "quiet") + (((AudioSource)CreatureObjects.Own(dtz, "fxAudio")).isPlaying ? ", its blast heard" : "")
+			+ (GameDataManager.GetInstance().GetData(zone, false) ? ", triggered" : ""));
+
+		GameObject display = Prop("DreamDisplay1", null, new Vector3(3f, 2f, 4f), typeof(DreamDisplaySequence));
+		ImageMeter[] meters = Meters(display.transform, 4);
+		display.GetComponent<DreamDisplaySequence>().ImageMeterSequence = meters;
+		Wake(display);
+		Watch.Add("Dream display", () => Array.FindAll(meters, m => m.GetComponent<Image>().color.a > 0.5f).Length + " of 4 meters lit");
 	}
 }
