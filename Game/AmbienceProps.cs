@@ -25,12 +25,13 @@ public static class AmbienceProps
 		Scenes.AddTo("Dream", BuildDream);
 	}
 
-	// An object of the level: made at AT (Scenes.Make), its sounds a second long (CreatureObjects.Wire) once woken.
+	// An object of the level at AT (Scenes.Make, placed).
 	static GameObject Prop(string name, Transform parent, Vector3 at, params Type[] components)
 	{
 		return WorldObjects.Make(name, parent, at, components);
 	}
 
+	// Wakes GO once wired, its blank sounds a second long (CreatureObjects.Wire).
 	static GameObject Wake(GameObject go)
 	{
 		return Scenes.Wake(CreatureObjects.Wire(go));
@@ -426,9 +427,9 @@ public static class AmbienceProps
 			+ (background.material.GetTextureOffset("_MainTex").y > 0f ? ", its background scrolling" : ""));
 
 
-		// The flooded floor: a film of water before the player, where what drops in splashes and what lies in it
+		// Water on the floor: a film of it before the player, where what drops in splashes and what lies in it
 		// ripples the surface while he is near.
-		GameObject water = Prop("FloodWater1", null, LevelScenes.NearSpawn(level, 0f, 1.2f) + new Vector3(0f, -0.75f, 0f), typeof(WaterCollider));
+		GameObject water = Prop("FloorWater1", null, LevelScenes.NearSpawn(level, 0f, 1.2f) + new Vector3(0f, -0.75f, 0f), typeof(WaterCollider));
 		water.layer = LayerMask.NameToLayer("Water");
 		WorldObjects.Box(water, new Vector3(1.6f, 0.5f, 0.8f)).isTrigger = true;
 		WaterCollider wc = water.GetComponent<WaterCollider>();
@@ -439,7 +440,7 @@ public static class AmbienceProps
 		surface.GetComponent<WaterRipple>().RipplePrefab = ripple.transform;
 		Wake(water);
 		ripple.SetActive(false);
-		Watch.Add("Flood water", () =>
+		Watch.Add("Floor water", () =>
 		{
 			ParticleSystem splash = (ParticleSystem)CreatureObjects.Own(wc, "waterParticleSystem");
 			bool rippling = false;
