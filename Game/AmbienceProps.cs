@@ -90,6 +90,17 @@ public static class AmbienceProps
 		ParticleSystem fogParticles = fog.GetComponent<ParticleSystem>();
 		Watch.Add("Ground fog", () => (fogRenderer.enabled && fogParticles.enableEmission ? "shown" : "hidden") + (fogParticles.isPlaying ? ", drifting" : ""));
 
+		// The force field across the base's doorway 2.5 units to the player's left: where he (or anything) strikes
+		// it, its particles flash at the point struck, and its impact sounds.
+		GameObject field = Prop("ForceField1", null, LevelScenes.NearSpawn(level, -90f, 2.5f), typeof(CollisionTrigger), typeof(ForceFieldEffect));
+		WorldObjects.Box(field, new Vector3(0.2f, 4f, 3f));
+		ParticleSystem flash = Prop("ForceFieldParticles", field.transform, field.transform.position, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		flash.loop = false;
+		field.GetComponent<ForceFieldEffect>().ForceFieldParticles = flash;
+		Wake(field);
+		Watch.Add("Force field", () => (flash.isPlaying ? "flashing " + Vector3.Distance(flash.transform.position, WorldObjects.PlayerPart<PlayerManager>().transform.position).ToString("0.0") + " from the player" : "still")
+			+ (Sound(field, "_collision").isPlaying ? ", struck" : ""));
+
 		GameObject insects = Prop("InsectSwarm1", null, spawn + new Vector3(0f, 1f, 15f), typeof(ParticleSystem), typeof(InsectParticleSystem));
 		insects.GetComponent<InsectParticleSystem>().Rotation = Vector3.up;
 		Wake(insects);
@@ -231,15 +242,15 @@ public static class AmbienceProps
 	{
 		const string level = "CaveSmall";
 		Vector3 spawn = LevelScenes.SpawnPosition(level, "SpawnPointIntroduction");
-		GameObject lamp = Guid(Usable("TableLamp1", LevelScenes.NearSpawn(level, 70f, 1.6f), typeof(PowerConsumer), typeof(Activate_tablelamp)), "cavesmall-table-lamp");
+		GameObject lamp = Guid(Usable("TableLamp1", spawn + new Vector3(-4f, 0f, -2f), typeof(PowerConsumer), typeof(Activate_tablelamp)), "cavesmall-table-lamp");
 		ShadowRenderCheck lampLight = Prop("Light", lamp.transform, lamp.transform.position + Vector3.up, typeof(Light), typeof(ShadowRenderCheck)).GetComponent<ShadowRenderCheck>();
 		Wake(lamp);
 		Watch.Add("Table lamp", () => (bool)CreatureObjects.Own(lampLight, "isOn") ? "on" : "off");
 
-		ComputerInterface terminal = WorldObjects.BuildTerminal("CaveLabTerminal1", "Cave Lab Terminal", LevelScenes.NearSpawn(level, 90f, 1.6f)).GetComponent<ComputerInterface>();
+		ComputerInterface terminal = WorldObjects.BuildTerminal("CaveLabTerminal1", "Cave Lab Terminal", spawn + new Vector3(-5f, 0f, -2f)).GetComponent<ComputerInterface>();
 		Watch.Add("[CaveLabTerminal1]", () => terminal.ScreenText.enabled ? WorldObjects.Plain(terminal.ScreenText.text) : "");
 
-		GameObject record = Guid(Usable("RecordPlayer1", LevelScenes.NearSpawn(level, 130f, 1.6f), typeof(Activate_oldlabrecorddisplay1)), "cavesmall-record-player");
+		GameObject record = Guid(Usable("RecordPlayer1", spawn + new Vector3(-6f, 0f, -2f), typeof(Activate_oldlabrecorddisplay1)), "cavesmall-record-player");
 		Transform vinyl = Prop("Vinyl", record.transform, record.transform.position).transform;
 		record.GetComponent<Activate_oldlabrecorddisplay1>().Songs = new[] { SequenceScenes.Clip("OldSong1", 30f), SequenceScenes.Clip("OldSong2", 30f) };
 		Wake(record);
@@ -315,7 +326,7 @@ public static class AmbienceProps
 		if (!go.GetComponent<Activatable>())
 			go.AddComponent<Activatable>();
 		go.AddComponent<GameDataSerializable>();
-		WorldObjects.Box(go, new Vector3(0.4f, 4f, 0.4f));
+		WorldObjects.Box(go, new Vector3(0.6f, 4f, 0.6f));
 		return go;
 	}
 

@@ -74,6 +74,24 @@ public class AmbiencePropsTests
 		Assert.True(frames > 30);
 	}
 
+	// The force field flashes its particles where a thrown box strikes it; a second strike while its impact sound
+	// still plays (a second) sets off nothing, as CollisionTrigger drops it, listeners and all.
+	[Fact]
+	public void ForceFieldFlashesWhereStruckButNotWhileItsImpactSounds()
+	{
+		GameRun.Begin("LandingSite");
+		GameRun.Frames(30);
+		Transform field = GameObject.Find("ForceField1").transform;
+		ParticleSystem flash = Find<ParticleSystem>("ForceField1/ForceFieldParticles");
+		Drop(field.position + new Vector3(1f, 0f, 1f)).GetComponent<Rigidbody>().velocity = Vector3.left * 10f;
+		Assert.True(GameRun.Until(() => flash.isPlaying, 30) < 30);
+		Assert.True(Vector3.Distance(flash.transform.position, field.position + new Vector3(0.1f, 0f, 1f)) < 0.3f);
+		flash.Stop();
+		Drop(field.position + new Vector3(1f, 0f, -1f)).GetComponent<Rigidbody>().velocity = Vector3.left * 10f;
+		GameRun.Frames(10);
+		Assert.False(flash.isPlaying);
+	}
+
 	// The canyon's lever, off as the level starts, winds the two sphere machines down; pulled on, it spins them up
 	// again (6.7 s) to a degree a frame, sets the coolant flowing and the panel's bars rise high; the terraformer's
 	// sphere turns 6 degrees a second all along.
