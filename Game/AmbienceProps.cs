@@ -3,14 +3,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 
-// The levels' sky, water and effects and the labs' and caves' working props. The landing site's sky: clouds,
-// their shadows, a fog bank and insects. The canyon's sphere machines on a lever, the coolant flowing with them
-// and their meters, and the terraformer's sphere. The small cave: a lab corner on the player's right (a terminal
-// that switches the scanner and the O2 extractor, display panels, a record player, a table lamp, a clock, a
-// security camera, a server, a hologram and a marking seen only in investigate mode), the measuring device, a dim
-// passage, and a robotic arm on a turning base and one on a monitor's track. The storage's flooded floor; the
-// blast of Nataliya's bomb in Storage2; the main menu's splash viewport; the dream's zone and meters. Watch lines
-// tell how they go.
+// The levels' sky, water and effects and the labs' and caves' working props. The landing site: clouds, their
+// shadows, a fog bank, insects and a force field. The canyon: sphere machines on a lever with their coolant flow and
+// meters, the terraformer's sphere and an overhang where the eyes adapt. The small cave: a lab corner (a terminal
+// that switches the scanner and the O2 extractor, a lamp, a record player, a clock, a security camera, a server, a
+// hologram, a marking seen in investigate mode), the measuring device, and robotic arms on a turning base and on a
+// monitor's track. The storage: display panels and water on the floor. Storage2: the blast of Nataliya's bomb. The
+// main menu's camera: the splash viewport and colour grading. The dream: its zone and meters. Watch lines tell how
+// they go.
 public static class AmbienceProps
 {
 	public static void Register()
@@ -57,8 +57,8 @@ public static class AmbienceProps
 	}
 
 	// The landing site: the cloud layer high overhead, the cloud shadows hung under the sun's pivot (turned to the
-	// afternoon), a bank of ground fog 22 units to the player's right, shown only within 20 units of him, and a
-	// swarm of insects ahead.
+	// afternoon), a bank of ground fog 22 units to the player's right, shown only within 20 units of him, a force
+	// field across the base's doorway on his left, and a swarm of insects ahead.
 	static void BuildSky()
 	{
 		const string level = "LandingSite";
@@ -124,7 +124,8 @@ public static class AmbienceProps
 
 	// The canyon's machines behind the player: the lever (off, on its wall with a status light) 1.5 units back,
 	// which starts and stops two powered sphere machines beyond it and sets the coolant in the pipe between them
-	// flowing; the meter panel by the lever follows the lever; far off, high up, the terraformer's sphere turns.
+	// flowing; the meter panel by the lever follows the lever; far off, high up, the terraformer's sphere turns. An
+	// overhang 5 units to his left, where his eyes adapt to its shade.
 	static void BuildMachines()
 	{
 		const string level = "Canyon";
@@ -158,17 +159,7 @@ public static class AmbienceProps
 		Wake(wall);
 		Wake(panel);
 		Watch.Add("Sphere lever", () => lever.IsOn() ? "on" : "off");
-		// How far the first sphere turned in the last 6 frames: at full speed a degree a frame.
-		Quaternion last = Quaternion.identity;
-		string spin = "";
-		Watch.Add("Sphere machines", () =>
-		{
-			if (Time.frameCount % 6 != 0)
-				return spin;
-			float turn = Quaternion.Angle(last, spheres[0].transform.rotation);
-			last = spheres[0].transform.rotation;
-			return spin = turn < 0.05f ? "still" : turn > 4.5f ? "spinning" : "turning";
-		});
+		Watch.Add("Sphere machines", Spin(spheres[0].transform, 1f));
 		Material coolant = pipe.GetComponent<MeshRenderer>().material;
 		Vector2 was = Vector2.zero;
 		Watch.Add("Coolant", () =>
@@ -233,9 +224,9 @@ public static class AmbienceProps
 		});
 	}
 
-	// The small cave's lab corner, on the player's right. Around him 1.6 units off, what he uses: the lamp, the
-	// terminal (its menu switches the scanner and the O2 extractor, which nothing else reaches), the display panels
-	// (Interact shows the next screen) and the record player. Half right 4.5 units off, the scanner over a specimen
+	// The small cave's lab corner. What the player uses stands in a row 2 units behind a place 5 units to his left
+	// (out of the way of his runs there): the lamp, the terminal (its menu switches the scanner and the O2 extractor,
+	// which nothing else reaches) and the record player. Half right ahead 4.5 units off, the scanner over a specimen
 	// lying in its beam; beyond, the extractor, the clock, the security camera, the server, the hologram and a
 	// marking on the wall that the investigate mode shows.
 	static void BuildCaveLab()
@@ -350,10 +341,9 @@ public static class AmbienceProps
 		};
 	}
 
-	// The small cave's working parts: the measuring device on its pipe ahead and to the left; a dim passage 5
-	// units half left behind the player, where the eyes adapt to less light; a robotic arm on a base that turns
-	// while he stands in its trigger 2.5 units to his left; and a monitor on a track 6 units ahead that follows him
-	// across, with a robotic arm that swings while it slides.
+	// The small cave's working parts: the measuring device on its pipe ahead and to the left; a robotic arm on a
+	// base that turns while he stands in its trigger 2.5 units to his left; and a monitor on a track 6 units ahead
+	// that follows him across, with a robotic arm that swings while it tracks him.
 	static void BuildCave()
 	{
 		const string level = "CaveSmall";
@@ -412,7 +402,7 @@ public static class AmbienceProps
 	}
 
 	// The storage (Quadrant 8): display panels beside the storage terminal, dark until its "Storage Power" brings
-	// the level's energy back; Interact then shows their next screen.
+	// the level's energy back; Interact then shows their next screen. Water on the floor before the player.
 	static void BuildStorage()
 	{
 		const string level = "Storage1";
