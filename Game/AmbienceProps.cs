@@ -125,7 +125,7 @@ public static class AmbienceProps
 	// The canyon's machines behind the player: the lever (off, on its wall with a status light) 1.5 units back,
 	// which starts and stops two powered sphere machines beyond it and sets the coolant in the pipe between them
 	// flowing; the meter panel by the lever follows the lever; far off, high up, the terraformer's sphere turns. An
-	// overhang 5 units to his left, where his eyes adapt to its shade.
+	// overhang 5 units to his right, where his eyes adapt to its shade.
 	static void BuildMachines()
 	{
 		const string level = "Canyon";
@@ -171,7 +171,7 @@ public static class AmbienceProps
 		});
 		WatchMeters("Sphere meters", imp.LeverHandlerImages);
 
-		GameObject passage = Prop("Overhang1", null, LevelScenes.NearSpawn(level, -90f, 5f), typeof(PlayerImageEffectsZone));
+		GameObject passage = Prop("Overhang1", null, LevelScenes.NearSpawn(level, 90f, 5f), typeof(PlayerImageEffectsZone));
 		WorldObjects.Box(passage, new Vector3(3f, 4f, 3f)).isTrigger = true;
 		passage.layer = LayerMask.NameToLayer("Ignore Raycast");
 		PlayerImageEffectsZone zone = passage.GetComponent<PlayerImageEffectsZone>();
@@ -277,7 +277,7 @@ public static class AmbienceProps
 		GameObject clock = Prop("MasterClock1", null, spawn + new Vector3(6f, 3f, 4f), typeof(MasterClock));
 		Transform hand = Prop("Hand", clock.transform, clock.transform.position).transform;
 		Wake(clock);
-		Watch.Add("Clock", () => string.Format("{0}:{1:00}, its hand at {2:0}", GameTime.GetInstance().GetHours(), GameTime.GetInstance().GetMinutes(), hand.localEulerAngles.x));
+		Watch.Add("Wall clock", () => string.Format("{0}:{1:00}, its hand at {2:0}", GameTime.GetInstance().GetHours(), GameTime.GetInstance().GetMinutes(), hand.localEulerAngles.x));
 
 		GameObject camera = Prop("OldLabCamera1", null, spawn + new Vector3(5f, 4f, 5f), typeof(OldLabCamera1));
 		OldLabCamera1 cam = camera.GetComponent<OldLabCamera1>();

@@ -133,7 +133,7 @@ public class AmbiencePropsTests
 		GameRun.Frames(120);
 		DeluxeEyeAdaptation eyes = WorldObjects.PlayerPart<DeluxeEyeAdaptation>();
 		Assert.Equal(8f, eyes.m_Logic.m_MaximumExposure, 2);
-		StandAt("Canyon", new Vector3(-5f, 0f, 0f));
+		StandAt("Canyon", new Vector3(5f, 0f, 0f));
 		GameRun.Frames(80);
 		Assert.Equal(2f, eyes.m_Logic.m_MaximumExposure, 2);
 		StandAt("Canyon", Vector3.zero);
