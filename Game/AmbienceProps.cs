@@ -16,9 +16,10 @@ public static class AmbienceProps
 	public static void Register()
 	{
 		Scenes.AddTo("LandingSite", BuildSky);
-		Scenes.AddTo("Canyon", BuildMachines);
+		Scenes.AddTo("Canyon", BuildCanyon);
 		Scenes.AddTo("CaveSmall", BuildCaveLab);
 		Scenes.AddTo("CaveSmall", BuildCave);
+		Scenes.AddTo("CaveSmall", BuildSphereMachines);
 		Scenes.AddTo("Storage1", BuildStorage);
 		Scenes.AddTo("Storage2", BuildBombBlast);
 		Scenes.AddTo("Introduction", BuildSplash);
@@ -122,55 +123,11 @@ public static class AmbienceProps
 		return c;
 	}
 
-	// The canyon's machines behind the player: the lever (off, on its wall with a status light) 1.5 units back,
-	// which starts and stops two powered sphere machines beyond it and sets the coolant in the pipe between them
-	// flowing; the meter panel by the lever follows the lever; far off, high up, the terraformer's sphere turns. An
-	// overhang 5 units to his right, where his eyes adapt to its shade.
-	static void BuildMachines()
+	// The canyon: an overhang 5 units to the player's right, where his eyes adapt to its shade; far off, high up,
+	// the terraformer's sphere turns.
+	static void BuildCanyon()
 	{
 		const string level = "Canyon";
-		GameObject wall = Prop("SphereLever1", null, LevelScenes.NearSpawn(level, 180f, 1.5f));
-		GameObject leverGo = Guid(Prop("Lever", wall.transform, wall.transform.position, typeof(Activatable), typeof(GameDataSerializable), typeof(LeverHandler)), "canyon-sphere-lever");
-		WorldObjects.Box(leverGo, new Vector3(0.3f, 4f, 0.3f));
-		Prop("StatusLight", wall.transform, wall.transform.position, typeof(DoorStatusLight), typeof(MeshRenderer));
-		LeverHandler lever = leverGo.GetComponent<LeverHandler>();
-		lever.StartOff = true;
-		lever.OffPosition = Prop("OffPosition", wall.transform, wall.transform.position).transform;
-		lever.OnPosition = Prop("OnPosition", wall.transform, wall.transform.position + Vector3.up * 0.5f).transform;
-		SphereRotator[] spheres = new SphereRotator[2];
-		for (int i = 0; i < 2; i++)
-		{
-			GameObject sphere = Guid(Prop("SphereMachine" + (i + 1), null, LevelScenes.NearSpawn(level, 180f, 8f) + new Vector3(i == 0 ? -3f : 3f, 2f, 0f),
-				typeof(PowerConsumer), typeof(GameDataSerializable), typeof(SphereRotator)), "canyon-sphere-machine-" + (i + 1));
-			spheres[i] = sphere.GetComponent<SphereRotator>();
-			spheres[i].GlobalAngle = new Vector3(0f, 1f, 0f);
-			Wake(sphere);
-		}
-		lever.SphereRotators = spheres;
-		GameObject pipe = Prop("CoolantPipe1", null, LevelScenes.NearSpawn(level, 180f, 8f), typeof(MeshRenderer), typeof(TextureOffset));
-		pipe.GetComponent<MeshRenderer>().sharedMaterial = Named("Coolant");
-		lever.TextureOffsetUV = pipe.GetComponent<TextureOffset>();
-		Wake(pipe);
-
-		GameObject panel = Prop("SphereMeterPanel1", null, LevelScenes.NearSpawn(level, 180f, 1.6f) + Vector3.up, typeof(ImageMeterPanel));
-		ImageMeterPanel imp = panel.GetComponent<ImageMeterPanel>();
-		imp.LeverHandlerMonitor = lever;
-		imp.LeverHandlerImages = Meters(panel.transform, 3);
-		Wake(wall);
-		Wake(panel);
-		Watch.Add("Sphere lever", () => lever.IsOn() ? "on" : "off");
-		Watch.Add("Sphere machines", Spin(spheres[0].transform, 1f));
-		Material coolant = pipe.GetComponent<MeshRenderer>().material;
-		Vector2 was = Vector2.zero;
-		Watch.Add("Coolant", () =>
-		{
-			Vector2 now = coolant.GetTextureOffset("_MainTex");
-			bool flowing = now != was;
-			was = now;
-			return flowing ? "flowing" : "still";
-		});
-		WatchMeters("Sphere meters", imp.LeverHandlerImages);
-
 		GameObject passage = Prop("Overhang1", null, LevelScenes.NearSpawn(level, 90f, 5f), typeof(PlayerImageEffectsZone));
 		WorldObjects.Box(passage, new Vector3(3f, 4f, 3f)).isTrigger = true;
 		passage.layer = LayerMask.NameToLayer("Ignore Raycast");
@@ -193,6 +150,55 @@ public static class AmbienceProps
 			pitch = now;
 			return "turned " + (Mathf.FloorToInt(turned / 30f) * 30).ToString();
 		});
+	}
+
+	// The small cave's sphere machines, by its lab corner: the lever (off, on its wall with a status light) at the
+	// row's right end, which starts and stops two powered sphere machines beyond the row and sets the coolant in the
+	// pipe between them flowing; the meter panel by the lever follows the lever.
+	static void BuildSphereMachines()
+	{
+		Vector3 spawn = LevelScenes.SpawnPosition("CaveSmall", "SpawnPointIntroduction");
+		GameObject wall = Prop("SphereLever1", null, spawn + new Vector3(-7f, 0f, -2f));
+		GameObject leverGo = Guid(Prop("Lever", wall.transform, wall.transform.position, typeof(Activatable), typeof(GameDataSerializable), typeof(LeverHandler)), "cavesmall-sphere-lever");
+		WorldObjects.Box(leverGo, new Vector3(0.3f, 4f, 0.3f));
+		Prop("StatusLight", wall.transform, wall.transform.position, typeof(DoorStatusLight), typeof(MeshRenderer));
+		LeverHandler lever = leverGo.GetComponent<LeverHandler>();
+		lever.StartOff = true;
+		lever.OffPosition = Prop("OffPosition", wall.transform, wall.transform.position).transform;
+		lever.OnPosition = Prop("OnPosition", wall.transform, wall.transform.position + Vector3.up * 0.5f).transform;
+		SphereRotator[] spheres = new SphereRotator[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject sphere = Guid(Prop("SphereMachine" + (i + 1), null, spawn + new Vector3(i == 0 ? -8f : -4f, 2f, -6f),
+				typeof(PowerConsumer), typeof(GameDataSerializable), typeof(SphereRotator)), "cavesmall-sphere-machine-" + (i + 1));
+			spheres[i] = sphere.GetComponent<SphereRotator>();
+			spheres[i].GlobalAngle = new Vector3(0f, 1f, 0f);
+			Wake(sphere);
+		}
+		lever.SphereRotators = spheres;
+		GameObject pipe = Prop("CoolantPipe1", null, spawn + new Vector3(-6f, 0f, -6f), typeof(MeshRenderer), typeof(TextureOffset));
+		pipe.GetComponent<MeshRenderer>().sharedMaterial = Named("Coolant");
+		lever.TextureOffsetUV = pipe.GetComponent<TextureOffset>();
+		Wake(pipe);
+
+		GameObject panel = Prop("SphereMeterPanel1", null, spawn + new Vector3(-7f, 1f, -2.2f), typeof(ImageMeterPanel));
+		ImageMeterPanel imp = panel.GetComponent<ImageMeterPanel>();
+		imp.LeverHandlerMonitor = lever;
+		imp.LeverHandlerImages = Meters(panel.transform, 3);
+		Wake(wall);
+		Wake(panel);
+		Watch.Add("Sphere lever", () => lever.IsOn() ? "on" : "off");
+		Watch.Add("Sphere machines", Spin(spheres[0].transform, 1f));
+		Material coolant = pipe.GetComponent<MeshRenderer>().material;
+		Vector2 was = Vector2.zero;
+		Watch.Add("Coolant", () =>
+		{
+			Vector2 now = coolant.GetTextureOffset("_MainTex");
+			bool flowing = now != was;
+			was = now;
+			return flowing ? "flowing" : "still";
+		});
+		WatchMeters("Sphere meters", imp.LeverHandlerImages);
 	}
 
 	// COUNT bar meters on a canvas under PARENT, each 10 wide.

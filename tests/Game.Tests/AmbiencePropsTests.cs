@@ -92,13 +92,12 @@ public class AmbiencePropsTests
 		Assert.False(flash.isPlaying);
 	}
 
-	// The canyon's lever, off as the level starts, winds the two sphere machines down; pulled on, it spins them up
-	// again (6.7 s) to a degree a frame, sets the coolant flowing and the panel's bars rise high; the terraformer's
-	// sphere turns 6 degrees a second all along.
+	// The cave's sphere lever, off as the level starts, winds the two sphere machines down; pulled on, it spins them
+	// up again (6.7 s) to a degree a frame, sets the coolant flowing and the panel's bars rise high.
 	[Fact]
 	public void SphereLeverSpinsTheMachinesUpAndSetsTheCoolantFlowing()
 	{
-		GameRun.Begin("Canyon");
+		GameRun.Begin("CaveSmall");
 		SphereRotator sphere = Find<SphereRotator>("SphereMachine1");
 		TextureOffset coolant = Find<TextureOffset>("CoolantPipe1");
 		GameRun.Frames(480);
@@ -120,14 +119,12 @@ public class AmbiencePropsTests
 		Assert.NotEqual(Vector2.zero, coolant.GetComponent<Renderer>().material.GetTextureOffset("_MainTex"));
 		foreach (ImageMeter bar in bars)
 			Assert.True(bar.GetComponent<RectTransform>().sizeDelta.y > 60f);
-
-		Transform terraformer = GameObject.Find("TerraformerSphere1").transform;
-		Assert.InRange(Vector3.Angle(Vector3.forward, terraformer.forward), 6f * Time.time - 2f, 6f * Time.time);
 	}
 
 	// Under the canyon's overhang the player's eyes adapt to its maximum exposure (2); out in the light, back to 8.
+	// The terraformer's sphere turns 6 degrees a second all along.
 	[Fact]
-	public void EyesAdaptUnderTheOverhangAndBackOutside()
+	public void EyesAdaptUnderTheOverhangAndTheTerraformerTurns()
 	{
 		GameRun.Begin("Canyon");
 		GameRun.Frames(120);
@@ -139,6 +136,9 @@ public class AmbiencePropsTests
 		StandAt("Canyon", Vector3.zero);
 		GameRun.Frames(80);
 		Assert.Equal(8f, eyes.m_Logic.m_MaximumExposure, 2);
+
+		Transform terraformer = GameObject.Find("TerraformerSphere1").transform;
+		Assert.InRange(Vector3.Angle(Vector3.forward, terraformer.forward), 6f * Time.time - 2f, 6f * Time.time);
 	}
 
 	// The cave lab's terminal: "Scanner" switches the scanner on (its spotlight, and its beam's particles over the
