@@ -336,7 +336,7 @@ public static class AmbienceProps
 	static Func<string> Spin(Transform t, float full)
 	{
 		Quaternion last = t.rotation;
-		string spin = null;
+		string spin = "still";
 		return () =>
 		{
 			if (Time.frameCount % 6 != 0)
