@@ -31,6 +31,7 @@ public static class Scenes
 		EngineObjects.Register();
 		AmbienceObjects.Register();
 		StoryEvents.Register();
+		AmbienceProps.Register();
 	}
 
 	public static void Register(string scene, Action build)
