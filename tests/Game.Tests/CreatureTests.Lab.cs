@@ -39,10 +39,12 @@ public partial class CreatureTests
 		GameRun.Begin("Lab1");
 		SimpleBotOnNavMesh bot = Find<SimpleBotOnNavMesh>("SmallBot1");
 		NavMeshAgent agent = bot.GetComponent<NavMeshAgent>();
-		// Its destinations: its own places or home; it reaches each and goes on to another.
-		Assert.InRange(GameRun.Until(() => Vector3.Distance(agent.destination, bot.NavDestinations[0].position) < 1.5f, 1200), 1, 1199);
-		Assert.True(GameRun.Until(() => Vector3.Distance(agent.destination, bot.NavDestinations[0].position) > 1.5f, 1800) < 1800);
-		Assert.True(Vector3.Distance(bot.transform.position, bot.NavDestinations[0].position) < 3f);
+		// Its destinations: its own places or home, drawn at random (home may come twice, 10 s at rest each); it reaches
+		// the first place it heads for and goes on to another.
+		Transform place = null;
+		Assert.InRange(GameRun.Until(() => (place = System.Array.Find(bot.NavDestinations, d => Vector3.Distance(agent.destination, d.position) < 1.5f)) != null, 2400), 1, 2399);
+		Assert.True(GameRun.Until(() => Vector3.Distance(agent.destination, place.position) > 1.5f, 1800) < 1800);
+		Assert.True(Vector3.Distance(bot.transform.position, place.position) < 3f);
 	}
 
 	[Fact]
