@@ -217,28 +217,10 @@ public static partial class CreatureObjects
 		return s;
 	}
 
-	// The lab: the ground shakes now and then (Earthquake, tagged so triggers find it), and the first time
-	// the player comes through the trigger ahead of him.
+	// The lab: the ground shakes now and then, and the first time the player comes through the trigger ahead of him.
 	static void BuildLab()
 	{
-		GameObject quakeGo = Scenes.Make("Earthquake", null, typeof(Earthquake));
-		quakeGo.tag = "Earthquake";
-		Earthquake quake = quakeGo.GetComponent<Earthquake>();
-		quake.EarthquakeSoundEnd = SequenceScenes.Clip("EarthquakeRumble", 8f);
-		Wire(quakeGo);
-		quakeGo.SetActive(true);
-
-		GameObject trigger = Scenes.Make("EarthquakeTrigger1", null, typeof(BoxCollider), typeof(GameDataSerializable), typeof(EarthquakeTrigger));
-		trigger.transform.position = NearSpawnXZ("Lab1", 0f, 10f);
-		trigger.GetComponent<BoxCollider>().isTrigger = true;
-		trigger.GetComponent<BoxCollider>().size = new Vector3(6f, 4f, 2f);
-		trigger.GetComponent<GameDataSerializable>().GUID = "lab1-earthquake-trigger-1";
-		EarthquakeTrigger et = trigger.GetComponent<EarthquakeTrigger>();
-		et.OnlyOnce = true;
-		et.OnTriggerPDK = "felt_first_lab_tremor";
-		et.ReduceEnergyPlayerVocal = PlayerVocalAudioType.None;
-		Wire(trigger);
-		trigger.SetActive(true);
+		Earthquake quake = Quake(NearSpawnXZ("Lab1", 0f, 10f), "lab1-earthquake-trigger-1", "felt_first_lab_tremor");
 		Watch.Add("Earthquake", () => quake.IsShaking() ? "the ground shakes" : "still");
 
 		Navigation();
@@ -278,6 +260,31 @@ public static partial class CreatureObjects
 		bot.ScanLight = torso.Find("Lens").gameObject.AddComponent<Light>();
 		go.SetActive(true);
 		return bot;
+	}
+
+	// The level's Earthquake (tagged, so triggers find it; its rumble 8 s) and a 6 by 2 trigger at AT that shakes the
+	// ground the first time the player comes through it.
+	public static Earthquake Quake(Vector3 at, string guid, string pdk)
+	{
+		GameObject quakeGo = Scenes.Make("Earthquake", null, typeof(Earthquake));
+		quakeGo.tag = "Earthquake";
+		Earthquake quake = quakeGo.GetComponent<Earthquake>();
+		quake.EarthquakeSoundEnd = SequenceScenes.Clip("EarthquakeRumble", 8f);
+		Wire(quakeGo);
+		quakeGo.SetActive(true);
+
+		GameObject trigger = Scenes.Make("EarthquakeTrigger1", null, typeof(BoxCollider), typeof(GameDataSerializable), typeof(EarthquakeTrigger));
+		trigger.transform.position = at;
+		trigger.GetComponent<BoxCollider>().isTrigger = true;
+		trigger.GetComponent<BoxCollider>().size = new Vector3(6f, 4f, 2f);
+		trigger.GetComponent<GameDataSerializable>().GUID = guid;
+		EarthquakeTrigger et = trigger.GetComponent<EarthquakeTrigger>();
+		et.OnlyOnce = true;
+		et.OnTriggerPDK = pdk;
+		et.ReduceEnergyPlayerVocal = PlayerVocalAudioType.None;
+		Wire(trigger);
+		trigger.SetActive(true);
+		return quake;
 	}
 
 	// A field the game's object keeps to itself (its state, a flag), as its own code set it.

@@ -200,19 +200,8 @@ public static class LevelScenes
 		console.GetComponent<GameDataSerializable>().GUID = level + "-save-game-console";
 		GameObject screen = Scenes.Make("Screen", console.transform, typeof(TextMeshProUGUI));
 		screen.SetActive(true);
-		// Where the player's camera goes as he uses it, for each field of view setting: before its screen, which faces
-		// the spawn point.
-		Vector3 at = console.transform.position;
-		Vector3 front = (SpawnPosition(level, "SpawnPointIntroduction") - at).normalized;
-		Transform fov = new GameObject("FOVCameraPositions").transform;
-		fov.SetParent(console.transform, false);
-		foreach (string f in new[] { "75", "85", "95", "105" })
-		{
-			Transform t = new GameObject(f + "FOV").transform;
-			t.SetParent(fov, false);
-			t.position = at + front * 0.8f;
-			t.rotation = Quaternion.LookRotation(-front);
-		}
+		// Its screen faces the spawn point.
+		CameraPositions(console.transform, SpawnPosition(level, "SpawnPointIntroduction"));
 		Scenes.Wake(Scenes.Wire(console));
 		Watch.Shown(screen.GetComponent<TextMeshProUGUI>(), "SaveConsole");
 	}
@@ -225,6 +214,21 @@ public static class LevelScenes
 		handler.SceneName = next;
 		handler.RequireAccess = false;
 		Scenes.Wake(Scenes.Wire(exit));
+	}
+
+	// Where the player's camera goes as he uses a screen on T, for each field of view setting: 0.8 before it, toward VIEWER.
+	public static void CameraPositions(Transform t, Vector3 viewer)
+	{
+		Vector3 front = (viewer - t.position).normalized;
+		Transform fov = new GameObject("FOVCameraPositions").transform;
+		fov.SetParent(t, false);
+		foreach (string f in new[] { "75", "85", "95", "105" })
+		{
+			Transform p = new GameObject(f + "FOV").transform;
+			p.SetParent(fov, false);
+			p.position = t.position + front * 0.8f;
+			p.rotation = Quaternion.LookRotation(-front);
+		}
 	}
 
 	static void SpawnPoint(string level, string name)

@@ -148,7 +148,7 @@ public static class PlayerPrefab
 	}
 
 	// What a run shows of the player, its body and its inventory (a Watch writes each whenever it changes).
-	static string DescribePlayer()
+	public static string DescribePlayer()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)
@@ -156,7 +156,8 @@ public static class PlayerPrefab
 		Transform t = pm.GetTransform();
 		PhysicsFPSWalker w = pm.GetPhysicsFPSWalker();
 		Vector3 p = t.position;
-		string s = string.Format("at ({0:0}, {1:0.0}, {2:0}) facing {3:0} looking {4:0}", p.x, p.y, p.z,
+		// Rounded first, so that a coordinate about 0 reads 0 and not now and then -0.
+		string s = string.Format("at ({0:0}, {1:0.0}, {2:0}) facing {3:0} looking {4:0}", Mathf.Round(p.x) + 0f, p.y, Mathf.Round(p.z) + 0f,
 			Mathf.Round(t.eulerAngles.y / 15f) * 15f % 360f, Mathf.Round(Mathf.DeltaAngle(0f, pm.GetCameraTransform().localEulerAngles.x) / 5f) * 5f);
 		if (w.IsCrouching()) s += ", crouching";
 		if (w.IsProne()) s += ", prone";
@@ -166,7 +167,7 @@ public static class PlayerPrefab
 		return s;
 	}
 
-	static string DescribeBody()
+	public static string DescribeBody()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)
