@@ -60,9 +60,7 @@ public class MedUnitScanner : MonoBehaviour
                 // run diagnostic test
                 StartCoroutine(RunDiagnosticTest());
             }
-            // Only presence of "is_dead" is checked, not its value, so recovery restarts on each
-            // poll after it finishes unless the player data entry is removed.
-            if(!isRecovering && gameDataManager.HasPlayerDataValue("is_dead")) {
+            if(!isRecovering && gameDataManager.GetPlayerData("is_dead", false)) {
                 // run backup recovery
                 StartCoroutine(HandleRecoveryUsage());
             }
