@@ -10,8 +10,8 @@ using UnityEngine;
 // (its shelter): the weather terminal, the bathroom (sink, shower, soap, toilet), the stove, a helmet recharging
 // station and a place that the storm's gusts reach. In the canyon (its ground a terrain) round the spawn point:
 // geysers that the earthquake sets off, a healing stone, a wind vent with its lever, a meditation place, a cold
-// zone, toxic fog, and plants. In Storage2 round its spawn point: the decontamination area and chamber and a machine
-// that hurts on contact. Watch lines tell how they go.
+// zone, toxic fog, and plants. In Storage2 round its spawn point: the decontamination area and chamber, a machine
+// that hurts on contact and a leak of infecting particles. Watch lines tell how they go.
 public static class SurvivalObjects
 {
 	public const string Quarters = "Hibernation";
@@ -332,7 +332,7 @@ public static class SurvivalObjects
 	}
 
 	// Storage2: on the right the decontamination area, the chamber's entrance door and the chamber beyond it; half
-	// left a machine that hurts whoever bumps into it.
+	// left a machine that hurts whoever bumps into it; ahead a leak of infecting particles.
 	static void BuildStorage()
 	{
 		Vector3 c = Spawn(Storage);
@@ -355,7 +355,21 @@ public static class SurvivalObjects
 		GameObject machine = Thing("ColliderDamage1", Around(c, -60f, 2.5f), new Vector3(0.6f, 4f, 0.6f), false, typeof(ColliderDamage));
 		machine.GetComponent<ColliderDamage>().PlayerDamageBodyParts = new[] { HealthBodyPart.LeftArm, HealthBodyPart.RightArm };
 		Wake(machine);
+
+		// Ahead on the right a leak of infecting particles, blowing left across the way 5 units ahead.
+		GameObject leak = WorldObjects.Make("HazardParticles1", null, c + new Vector3(3f, 0f, 5f), typeof(ParticleSystem), typeof(EnvironmentalParticleHitSystem));
+		leak.transform.rotation = Quaternion.LookRotation(Vector3.left);
+		ParticleSystem spray = leak.GetComponent<ParticleSystem>();
+		spray.startSpeed = 2f;
+		spray.startLifetime = 3f;
+		spray.startSize = 1f;
+		ParticleSystem.CollisionModule collision = spray.collision;
+		collision.enabled = true;
+		collision.sendCollisionMessages = true;
+		Wake(leak);
+		spray.Play();
 		WatchBody();
+		Watch.Add("Infection", () => WorldObjects.PlayerPart<PlayerAttributesFeedback>().IsTakingInfection() ? "taking hold" : "none");
 	}
 
 	// The decontamination chamber: Interact opens its entrance door (on a pivot at its left edge), and the player who
