@@ -87,7 +87,7 @@ public static class SurvivalObjects
 			typeof(HibernationPodController));
 		controller.GetComponent<HibernationPodController>().CryoPlatform = pod;
 		Wake(controller);
-		BuildMedUnit(Around(c, -26f, 3.5f));
+		BuildMedUnit(Around(c, -21f, 4f));
 		BuildBed(Around(c, -66f, 4f));
 		WatchBody();
 	}
@@ -257,8 +257,8 @@ public static class SurvivalObjects
 
 	// The canyon: behind the player (between the save console and the way out) the earthquake's trigger; the geysers
 	// erupt round him while the ground shakes. On his right the healing stone. On his left, one after another, a wind
-	// vent blowing into an area (its lever half left), a meditation place, a cold zone and toxic fog. Ahead a
-	// stinging plant, and half left a plant to pick.
+	// vent blowing into an area (its lever half left), a meditation place, a cold zone and toxic fog. Half right a
+	// stinging plant, and half left a plant to pick (the way ahead to the geotag stays clear).
 	static void BuildOutdoors()
 	{
 		Vector3 c = Spawn(Outdoors);
@@ -281,7 +281,7 @@ public static class SurvivalObjects
 		Wake(Thing("ColorLUTZone1", c + new Vector3(-15f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(ColorLUTZone))).GetComponent<ColorLUTZone>().DoPlayerHealthDamage = true;
 		Wake(Thing("FogDamage1", c + new Vector3(-20f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(FogDamage)));
 
-		GameObject plant = Wake(Thing("Plant1", Around(c, 0f, 2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(Animator), typeof(Plant)));
+		GameObject plant = Wake(Thing("Plant1", Around(c, 45f, 2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(Animator), typeof(Plant)));
 		GameObject pick = Thing("PickablePlant1", Around(c, -30f, 2.5f), new Vector3(0.4f, 0.4f, 0.4f), false, typeof(Rigidbody), typeof(Health),
 			typeof(GameDataSerializable), typeof(Activatable), typeof(PickablePlant));
 		pick.GetComponent<Rigidbody>().isKinematic = true;

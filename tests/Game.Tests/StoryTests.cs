@@ -198,7 +198,8 @@ public class StoryTests
 		GameRun.Begin(StoryObjects.GeotagLevel);
 		GameRun.Frames(30);
 		NarrativeGeoTagTrigger geotag = GameObject.Find("NarrativeGeoTagTriggerCanyon").GetComponent<NarrativeGeoTagTrigger>();
-		PlayerTests.Hold("MoveVertical", 1f, 100);
+		// He comes to a stop inside the zone (at about z 10 of its 5 to 11).
+		PlayerTests.Hold("MoveVertical", 1f, 90);
 		InputFeed.Add(Time.frameCount + 1, "Interact", 1f);
 		InputFeed.Add(Time.frameCount + 120, "Interact", 0f);
 		GameRun.Frames(130);

@@ -133,7 +133,7 @@ public class SurvivalTests
 		GameRun.Frames(60);
 		Transform unit = GameObject.Find("MedUnitScanner1").transform;
 		Vector3 home = unit.position;
-		PlayerTests.Face(-26f);
+		PlayerTests.Face(-21f);
 		ChooseFirstItem("MedUnitTerminal1");
 		Assert.True(MenuTests.Until(() => Data.GetPlayerData("medunit_diagnostic_test", false), 30));
 		Assert.True(MenuTests.Until(() => Vector3.Distance(unit.position, home) > 1.9f, 400));
@@ -370,21 +370,20 @@ public class SurvivalTests
 		Assert.True(MenuTests.Until(() => Mathf.Abs(Player.transform.position.x - target.x) < 0.3f, 60));
 	}
 
-	// The plant ahead recoils and stings his legs; the one half left is picked: it lifts, and stays picked.
+	// The plant half right recoils and stings his legs; the one half left is picked: it lifts, and stays picked.
 	[Fact]
 	public void PlantsStingAndArePicked()
 	{
 		GameRun.Begin(SurvivalObjects.Outdoors);
 		GameRun.Frames(60);
 		float legs = Body.GetLeftLegHealth();
+		PlayerTests.Face(45f);
 		PlayerTests.Hold("MoveVertical", 1f, 20);
 		Assert.True(MenuTests.Until(() => Body.GetLeftLegHealth() < legs, 60));
 		Assert.Equal(1, Find<Animator>("Plant1").GetInteger("State"));
-		PlayerTests.Hold("MoveVertical", -1f, 10);
-		GameRun.Frames(60);
 		PickablePlant plant = Find<PickablePlant>("PickablePlant1");
 		float y = plant.transform.position.y;
-		PlayerTests.Face(-30f);
+		Stand(SurvivalObjects.Spawn(SurvivalObjects.Outdoors), -30f);
 		Assert.Equal("PickablePlant1", Player.GetDisplayKeyOption().GetTransform().name);
 		GameRun.Press("Interact");
 		GameRun.Frames(40);
