@@ -26,6 +26,12 @@ public class SurvivalTests
 		PlayerTests.Face(degrees);
 	}
 
+	// The player set down in the middle of the volume NAME.
+	static void StandIn(string name)
+	{
+		Stand(GameObject.Find(name).transform.position, 0f);
+	}
+
 	// The landing site's shelter, where the player comes from the main quarters.
 	static void ToShelter()
 	{
@@ -282,7 +288,7 @@ public class SurvivalTests
 		GameRun.Begin(SurvivalObjects.Outdoors);
 		GameRun.Frames(60);
 		Assert.Empty(System.Array.FindAll(Object.FindObjectsOfType<TerrainGeyser>(), g => g.IsErupting()));
-		Stand(GameObject.Find("EarthquakeTrigger1").transform.position, 0f);
+		StandIn("EarthquakeTrigger1");
 		Assert.True(MenuTests.Until(Find<Earthquake>("Earthquake").IsShaking, 10));
 		TerrainGeyser geyser = null;
 		Assert.True(MenuTests.Until(() => (geyser = System.Array.Find(Object.FindObjectsOfType<TerrainGeyser>(), g => g.IsErupting() && g.transform.position.y < 100f)) != null, 200));
@@ -319,7 +325,7 @@ public class SurvivalTests
 		GameRun.Frames(30);
 		PlayerVocalAudio vocals = Player.GetPlayerVocalAudio();
 		float head = Body.GetHeadHealth();
-		Stand(GameObject.Find("ColorLUTZone1").transform.position, 0f);
+		StandIn("ColorLUTZone1");
 		Assert.True(vocals.IsShowingVisibleBreath());
 		Assert.True(MenuTests.Until(() => Body.GetHeadHealth() < head, 450));
 		Stand(SurvivalObjects.Spawn(SurvivalObjects.Outdoors), 0f);
@@ -334,7 +340,7 @@ public class SurvivalTests
 		GameRun.Frames(30);
 		float torso = Body.GetTorsoHealth();
 		float oxygen = Body.GetOxygen();
-		Stand(GameObject.Find("FogDamage1").transform.position, 0f);
+		StandIn("FogDamage1");
 		Assert.True(Body.GetTorsoHealth() < torso);
 		Assert.True(MenuTests.Until(() => Body.GetOxygen() <= oxygen - 5f, 150));
 	}
@@ -346,7 +352,7 @@ public class SurvivalTests
 		GameRun.Begin(SurvivalObjects.Outdoors);
 		GameRun.Frames(30);
 		InputFeed.Add(Time.frameCount + 1, "Investigate", 1f);
-		Stand(GameObject.Find("MeditationArea1").transform.position, 0f);
+		StandIn("MeditationArea1");
 		Tire(50f);
 		Assert.False(Gains(1f, 520));
 		GameRun.Press("Crouch");
@@ -398,11 +404,11 @@ public class SurvivalTests
 		GameRun.Begin(SurvivalObjects.Storage);
 		GameRun.Frames(30);
 		DoorStatusLight light = GameObject.Find("DecontaminationArea1").GetComponentInChildren<DoorStatusLight>();
-		Stand(GameObject.Find("DecontaminationArea1").transform.position, 0f);
+		StandIn("DecontaminationArea1");
 		Assert.True(MenuTests.Until(() => light.GetStatusLightState() == StatusLightState.Invalid, 30));
 		Assert.True(MenuTests.Until(() => light.GetStatusLightState() == StatusLightState.Active, 500));
 		Stand(SurvivalObjects.Spawn(SurvivalObjects.Storage), 0f);
-		Stand(GameObject.Find("DecontaminationArea1").transform.position, 0f);
+		StandIn("DecontaminationArea1");
 		GameRun.Frames(60);
 		Assert.Equal(StatusLightState.Active, light.GetStatusLightState());
 	}
