@@ -26,6 +26,8 @@ public static class Scenes
 		StoryObjects.Register();
 		CreatureObjects.Register();
 		SequenceScenes.Register();
+		EngineObjects.Register();
+		AmbienceObjects.Register();
 		SurvivalObjects.Register();
 	}
 

@@ -9,9 +9,9 @@ using UnityEngine;
 // Terminal Recovery Unit). At the landing site, round the spawn point the player comes to from the main quarters
 // (its shelter): the weather terminal, the bathroom (sink, shower, soap, toilet), the stove, a helmet recharging
 // station and a place that the storm's gusts reach. In the canyon (its ground a terrain) round the spawn point:
-// geysers that the earthquake sets off, a healing stone, a wind vent with its lever, a meditation place, a cold
-// zone, toxic fog, and plants. In Storage2 round its spawn point: the decontamination area and chamber, a machine
-// that hurts on contact and a leak of infecting particles. Watch lines tell how they go.
+// geysers that the earthquake sets off, a wind vent with its lever, a meditation place, a cold zone, toxic fog, and
+// plants. In Storage2 round its spawn point: the decontamination area and chamber, a machine that hurts on contact,
+// a leak of infecting particles and a healing stone. Watch lines tell how they go.
 public static class SurvivalObjects
 {
 	public const string Quarters = "Hibernation";
@@ -256,9 +256,9 @@ public static class SurvivalObjects
 	}
 
 	// The canyon: behind the player (between the save console and the way out) the earthquake's trigger; the geysers
-	// erupt round him while the ground shakes. On his right the healing stone. On his left, one after another, a wind
-	// vent blowing into an area (its lever half left), a meditation place, a cold zone and toxic fog. Half right a
-	// stinging plant, and half left a plant to pick (the way ahead to the geotag stays clear).
+	// erupt round him while the ground shakes. On his right, one after another (the lab module is on his left), a
+	// wind vent blowing into an area (its lever half right), a meditation place, a cold zone and toxic fog. Half right
+	// a stinging plant, and half left a plant to pick (the way ahead to the geotag stays clear).
 	static void BuildOutdoors()
 	{
 		Vector3 c = Spawn(Outdoors);
@@ -274,14 +274,13 @@ public static class SurvivalObjects
 		sg.Earthquake = quake;
 		sg.TerrainCheckLayerMask = LayerMask.GetMask("TerrainLayer");
 		Wake(geysers);
-		Wake(Thing("HealingStone1", c + new Vector3(3f, 0f, 0f), new Vector3(1f, 4f, 1f), false, typeof(HealingStone)));
 
-		BuildWind(c + new Vector3(-5f, 0f, 0f), Around(c, -60f, 2.5f));
-		Wake(Thing("MeditationArea1", c + new Vector3(-10f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(MeditationArea)));
-		Wake(Thing("ColorLUTZone1", c + new Vector3(-15f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(ColorLUTZone))).GetComponent<ColorLUTZone>().DoPlayerHealthDamage = true;
-		Wake(Thing("FogDamage1", c + new Vector3(-20f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(FogDamage)));
+		BuildWind(c + new Vector3(5f, 0f, 0f), Around(c, 60f, 2.5f));
+		Wake(Thing("MeditationArea1", c + new Vector3(10f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(MeditationArea)));
+		Wake(Thing("ColorLUTZone1", c + new Vector3(15f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(ColorLUTZone))).GetComponent<ColorLUTZone>().DoPlayerHealthDamage = true;
+		Wake(Thing("FogDamage1", c + new Vector3(20f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(FogDamage)));
 
-		GameObject plant = Wake(Thing("Plant1", Around(c, 45f, 2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(Animator), typeof(Plant)));
+		GameObject plant = Wake(Thing("Plant1", Around(c, 30f, 2.2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(Animator), typeof(Plant)));
 		GameObject pick = Thing("PickablePlant1", Around(c, -30f, 2.5f), new Vector3(0.4f, 0.4f, 0.4f), false, typeof(Rigidbody), typeof(Health),
 			typeof(GameDataSerializable), typeof(Activatable), typeof(PickablePlant));
 		pick.GetComponent<Rigidbody>().isKinematic = true;
@@ -328,14 +327,16 @@ public static class SurvivalObjects
 		Wake(lever);
 		ParticleSystem wind = vent.GetComponent<ParticleSystem>();
 		WindForceArea pull = area.GetComponent<WindForceArea>();
-		Watch.Add("Wind", () => (wind.isPlaying ? "blowing" : "still") + (pull.IsEnabled ? ", pulling" : ""));
+		Watch.Add("Wind vent", () => (wind.isPlaying ? "blowing" : "still") + (pull.IsEnabled ? ", pulling" : ""));
 	}
 
 	// Storage2: on the right the decontamination area, the chamber's entrance door and the chamber beyond it; half
-	// left a machine that hurts whoever bumps into it; ahead a leak of infecting particles.
+	// left a machine that hurts whoever bumps into it; ahead a leak of infecting particles; behind, between the save
+	// console and the way out, the healing stone.
 	static void BuildStorage()
 	{
 		Vector3 c = Spawn(Storage);
+		Wake(Thing("HealingStone1", c + new Vector3(0f, 0f, -3.5f), new Vector3(1f, 4f, 1f), false, typeof(HealingStone)));
 		GameObject area = Thing("DecontaminationArea1", c + new Vector3(4.5f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(DecontaminationArea));
 		DecontaminationArea da = area.GetComponent<DecontaminationArea>();
 		da.DecontaminationParticles = new[] { Child(area, "Spray", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };

@@ -302,19 +302,18 @@ public class SurvivalTests
 	[Fact]
 	public void TheHealingStoneGivesStaminaAtMostEveryThreeAndAHalfSeconds()
 	{
-		GameRun.Begin(SurvivalObjects.Outdoors);
+		GameRun.Begin(SurvivalObjects.Storage);
 		GameRun.Frames(240);
 		InputFeed.Add(Time.frameCount + 1, "Investigate", 1f);
 		Tire(50f);
-		PlayerTests.Face(90f);
-		InputFeed.Add(Time.frameCount + 1, "MoveVertical", 1f);
-		Assert.True(Gains(4f, 60));
-		float against = Player.transform.position.x;
 		InputFeed.Add(Time.frameCount + 1, "MoveVertical", -1f);
-		GameRun.Frames(10);
+		Assert.True(Gains(4f, 60));
+		float against = Player.transform.position.z;
 		InputFeed.Add(Time.frameCount + 1, "MoveVertical", 1f);
+		GameRun.Frames(10);
+		InputFeed.Add(Time.frameCount + 1, "MoveVertical", -1f);
 		Assert.False(Gains(1f, 60));
-		Assert.True(Player.transform.position.x > against - 0.05f);
+		Assert.True(Player.transform.position.z < against + 0.05f);
 	}
 
 	// In the cold zone his breath shows and the cold hurts his head every 7 s; out of it, no breath.
@@ -367,12 +366,12 @@ public class SurvivalTests
 		GameRun.Frames(120);
 		WindForceArea area = Find<WindForceArea>("WindForceArea1");
 		Assert.False(area.IsEnabled);
-		PlayerTests.Face(-60f);
+		PlayerTests.Face(60f);
 		GameRun.Press("Interact");
 		Assert.True(MenuTests.Until(() => area.IsEnabled, 90));
 		Assert.True(Find<ParticleSystem>("WindVent1").isPlaying);
 		Vector3 target = area.transform.Find("WindTarget").position;
-		Stand(target + new Vector3(1.2f, 0f, 0f), 0f);
+		Stand(target - new Vector3(1.2f, 0f, 0f), 0f);
 		Assert.True(MenuTests.Until(() => Mathf.Abs(Player.transform.position.x - target.x) < 0.3f, 60));
 	}
 
@@ -383,7 +382,7 @@ public class SurvivalTests
 		GameRun.Begin(SurvivalObjects.Outdoors);
 		GameRun.Frames(60);
 		float legs = Body.GetLeftLegHealth();
-		PlayerTests.Face(45f);
+		PlayerTests.Face(30f);
 		PlayerTests.Hold("MoveVertical", 1f, 20);
 		Assert.True(MenuTests.Until(() => Body.GetLeftLegHealth() < legs, 60));
 		Assert.Equal(1, Find<Animator>("Plant1").GetInteger("State"));
