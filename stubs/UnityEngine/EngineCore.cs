@@ -451,7 +451,7 @@ namespace UnityEngine
                 MethodInfo m = FindMessageMethod(mb.GetType(), methodName, value);
                 if (m == null) continue;
                 received = true;
-                // A message that is a coroutine (an OnCollisionEnter that yields, say) runs as one, as in Unity.
+                // As in Unity, a message that returns IEnumerator (OnTriggerEnter, OnCollisionEnter ...) runs as a coroutine.
                 IEnumerator routine = Call(mb, m, ArgsFor(m, value)) as IEnumerator;
                 if (routine != null) mb.StartCoroutine(routine);
             }
