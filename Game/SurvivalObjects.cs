@@ -8,10 +8,10 @@ using UnityEngine;
 // hibernation pod, its monitor and controls, the bed, the med unit's terminal (the med unit itself stands in the
 // Terminal Recovery Unit). At the landing site, round the spawn point the player comes to from the main quarters
 // (its shelter): the weather terminal, the bathroom (sink, shower, soap, toilet), the stove, a helmet recharging
-// station and a place that the storm's gusts reach. In the canyon (its ground a terrain) round the spawn point:
-// geysers that the earthquake sets off, a wind vent with its lever, a meditation place, a cold zone, toxic fog, and
-// plants. In Storage2 round its spawn point: the decontamination area and chamber, a machine that hurts on contact,
-// a leak of infecting particles and a healing stone. Watch lines tell how they go.
+// station, a healing stone and a place that the storm's gusts reach. In the canyon (its ground a terrain) round the spawn point:
+// geysers that the earthquake sets off, a wind vent with its lever, a meditation place, a cold zone, toxic fog,
+// plants and crystals that hurt on contact. In Storage2: the decontamination area and chamber behind the spawn
+// point, a leak of infecting particles ahead. Watch lines tell how they go.
 public static class SurvivalObjects
 {
 	public const string Quarters = "Hibernation";
@@ -75,14 +75,15 @@ public static class SurvivalObjects
 
 	static GameDataManager Data { get { return GameDataManager.GetInstance(); } }
 
-	// The main quarters, in the gaps between the world's objects: the pod's monitor half right, the pod beyond it (it
-	// rises by itself 5 s after the level loads, as at a new game's wake-up, and its air bursts once it is up), its
-	// controls right behind; the med unit's terminal and the bed half left.
+	// The main quarters, in the gaps between the other parts' objects: the pod's monitor on the right, close by, the
+	// pod half right beyond the briefing terminal (it rises by itself 5 s after the level loads, as at a new game's
+	// wake-up, and its air bursts once it is up), its controls right behind; the med unit's terminal and the bed half
+	// left.
 	static void BuildQuarters()
 	{
 		Vector3 c = Spawn(Quarters);
 		CryoPlatformTrigger pod = BuildPod(Around(c, 69f, 6f));
-		BuildPodMonitor(Around(c, 69f, 3.5f), c);
+		BuildPodMonitor(Around(c, 77f, 1.8f), c);
 		GameObject controller = Thing("HibernationPodController1", Around(c, 107f, 3.5f), new Vector3(0.4f, 4f, 0.4f), false, typeof(Activatable),
 			typeof(HibernationPodController));
 		controller.GetComponent<HibernationPodController>().CryoPlatform = pod;
@@ -116,7 +117,7 @@ public static class SurvivalObjects
 	// brings the player's view to it.
 	static void BuildPodMonitor(Vector3 at, Vector3 viewer)
 	{
-		GameObject go = Thing("HibernationPodMonitor1", at, new Vector3(0.6f, 4f, 0.2f), false, typeof(Activatable), typeof(HibernationPodMonitor));
+		GameObject go = Thing("HibernationPodMonitor1", at, new Vector3(0.3f, 4f, 0.15f), false, typeof(Activatable), typeof(HibernationPodMonitor));
 		HibernationPodMonitor monitor = go.GetComponent<HibernationPodMonitor>();
 		monitor.PanelText = Child(go, "PanelText", typeof(TextMeshPro)).GetComponent<TextMeshPro>();
 		monitor.Description = "Pod 1";
@@ -164,7 +165,7 @@ public static class SurvivalObjects
 
 	// The shelter at the landing site: the weather terminal straight ahead, the bathroom on the right (a sink he
 	// drinks at, the shower, the soap, the toilet), the stove on the left, a place that the storm's gusts reach half
-	// left and the helmet's recharging station behind.
+	// left, the helmet's recharging station behind and a healing stone behind on the left.
 	static void BuildShelter()
 	{
 		Vector3 c = Shelter;
@@ -176,6 +177,7 @@ public static class SurvivalObjects
 		GameObject soap = Wake(Thing("SoapDispenser1", Around(c, 120f, 2.5f), new Vector3(0.4f, 4f, 0.4f), false, typeof(Activatable), typeof(SoapDispenser)));
 		Wake(Thing("Toilet1", Around(c, 160f, 2.5f), new Vector3(0.6f, 1f, 0.6f), false, typeof(Toilet)));
 		StoveControl stove = BuildStove(Around(c, -90f, 2.5f));
+		Wake(Thing("HealingStone1", Around(c, -135f, 2.5f), new Vector3(1f, 4f, 1f), false, typeof(HealingStone)));
 		Wake(Thing("PlayerPhysicsForceZone1", Around(c, -50f, 4f), new Vector3(3f, 4f, 3f), true, typeof(PlayerPhysicsForceZone)));
 		GameObject station = WorldObjects.Make("BatteryRechargeArea1", null, Around(c, 180f, 2.5f), typeof(SphereCollider), typeof(BatteryRechargeArea));
 		station.GetComponent<SphereCollider>().isTrigger = true;
@@ -257,8 +259,9 @@ public static class SurvivalObjects
 
 	// The canyon: behind the player (between the save console and the way out) the earthquake's trigger; the geysers
 	// erupt round him while the ground shakes. On his right, one after another (the lab module is on his left), a
-	// wind vent blowing into an area (its lever half right), a meditation place, a cold zone and toxic fog. Half right
-	// a stinging plant, and half left a plant to pick (the way ahead to the geotag stays clear).
+	// wind vent blowing into an area (its lever half right, beyond the triangulation device), a meditation place, a
+	// cold zone and toxic fog. Half right a stinging plant; half left a plant to pick and, further, crystals that cut
+	// whoever bumps into them (the way ahead to the geotag stays clear).
 	static void BuildOutdoors()
 	{
 		Vector3 c = Spawn(Outdoors);
@@ -275,13 +278,16 @@ public static class SurvivalObjects
 		sg.TerrainCheckLayerMask = LayerMask.GetMask("TerrainLayer");
 		Wake(geysers);
 
-		BuildWind(c + new Vector3(5f, 0f, 0f), Around(c, 60f, 2.5f));
+		BuildWind(c + new Vector3(5f, 0f, 0f), Around(c, 72f, 3.3f));
 		Wake(Thing("MeditationArea1", c + new Vector3(10f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(MeditationArea)));
 		Wake(Thing("ColorLUTZone1", c + new Vector3(15f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(ColorLUTZone))).GetComponent<ColorLUTZone>().DoPlayerHealthDamage = true;
 		Wake(Thing("FogDamage1", c + new Vector3(20f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(FogDamage)));
 
+		GameObject spikes = Thing("ColliderDamage1", Around(c, -15f, 4.2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(ColliderDamage));
+		spikes.GetComponent<ColliderDamage>().PlayerDamageBodyParts = new[] { HealthBodyPart.LeftArm, HealthBodyPart.RightArm };
+		Wake(spikes);
 		GameObject plant = Wake(Thing("Plant1", Around(c, 30f, 2.2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(Animator), typeof(Plant)));
-		GameObject pick = Thing("PickablePlant1", Around(c, -30f, 2.5f), new Vector3(0.4f, 0.4f, 0.4f), false, typeof(Rigidbody), typeof(Health),
+		GameObject pick = Thing("PickablePlant1", Around(c, -45f, 2.5f), new Vector3(0.4f, 0.4f, 0.4f), false, typeof(Rigidbody), typeof(Health),
 			typeof(GameDataSerializable), typeof(Activatable), typeof(PickablePlant));
 		pick.GetComponent<Rigidbody>().isKinematic = true;
 		pick.GetComponent<GameDataSerializable>().GUID = "canyon-pickable-plant-1";
@@ -330,14 +336,12 @@ public static class SurvivalObjects
 		Watch.Add("Wind vent", () => (wind.isPlaying ? "blowing" : "still") + (pull.IsEnabled ? ", pulling" : ""));
 	}
 
-	// Storage2: on the right the decontamination area, the chamber's entrance door and the chamber beyond it; half
-	// left a machine that hurts whoever bumps into it; ahead a leak of infecting particles; behind, between the save
-	// console and the way out, the healing stone.
+	// Storage2: behind the player, past the save console and the way out, the decontamination area, then the
+	// chamber's entrance door, the chamber and its exit door; ahead a leak of infecting particles.
 	static void BuildStorage()
 	{
 		Vector3 c = Spawn(Storage);
-		Wake(Thing("HealingStone1", c + new Vector3(0f, 0f, -3.5f), new Vector3(1f, 4f, 1f), false, typeof(HealingStone)));
-		GameObject area = Thing("DecontaminationArea1", c + new Vector3(4.5f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(DecontaminationArea));
+		GameObject area = Thing("DecontaminationArea1", c + new Vector3(0f, 0f, -4.5f), new Vector3(3f, 4f, 3f), true, typeof(DecontaminationArea));
 		DecontaminationArea da = area.GetComponent<DecontaminationArea>();
 		da.DecontaminationParticles = new[] { Child(area, "Spray", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
 		da.DecontaminationAudio = new AudioSource[3];
@@ -352,10 +356,7 @@ public static class SurvivalObjects
 		DoorStatusLight light = da.StatusLights[0];
 		Watch.Add("Decontamination area", () => light.GetStatusLightState() + ((bool)CreatureObjects.Own(da, "isDecontaminating") ? ", spraying" : ""));
 
-		BuildChamber(c + new Vector3(9f, 0f, 0f));
-		GameObject machine = Thing("ColliderDamage1", Around(c, -60f, 2.5f), new Vector3(0.6f, 4f, 0.6f), false, typeof(ColliderDamage));
-		machine.GetComponent<ColliderDamage>().PlayerDamageBodyParts = new[] { HealthBodyPart.LeftArm, HealthBodyPart.RightArm };
-		Wake(machine);
+		BuildChamber(c + new Vector3(0f, 0f, -11f));
 
 		// Ahead on the right a leak of infecting particles, blowing left across the way 5 units ahead.
 		GameObject leak = WorldObjects.Make("HazardParticles1", null, c + new Vector3(3f, 0f, 5f), typeof(ParticleSystem), typeof(EnvironmentalParticleHitSystem));
@@ -373,23 +374,24 @@ public static class SurvivalObjects
 		Watch.Add("Infection", () => WorldObjects.PlayerPart<PlayerAttributesFeedback>().IsTakingInfection() ? "taking hold" : "none");
 	}
 
-	// The decontamination chamber: Interact opens its entrance door (on a pivot at its left edge), and the player who
-	// walks into it is shut in and sprayed for 10 s; the door opens again.
+	// The decontamination chamber at AT, walked into along -z: Interact opens its entrance door (at the way's left
+	// side, on a pivot at its edge), and the player who walks in is shut in and sprayed for 10 s; the door opens
+	// again. Its exit door is beyond.
 	static void BuildChamber(Vector3 at)
 	{
-		GameObject chamber = Thing("DecontaminationChamber1", at + new Vector3(3f, 0f, 0f), new Vector3(2f, 4f, 3f), true, typeof(DecontaminationChamber));
+		GameObject chamber = Thing("DecontaminationChamber1", at, new Vector3(2f, 4f, 3f), true, typeof(DecontaminationChamber));
 		DecontaminationChamber dc = chamber.GetComponent<DecontaminationChamber>();
 		dc.Sprays = new[] { Child(chamber, "SprayFront", typeof(ParticleSystem)).GetComponent<ParticleSystem>(),
 			Child(chamber, "SprayBack", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
 		RotateDoor[] doors = new RotateDoor[2];
 		for (int i = 0; i < 2; i++)
 		{
-			GameObject pivot = WorldObjects.Make(i == 0 ? "EntranceDoorPivot" : "ExitDoorPivot", chamber.transform, at + new Vector3(-0.6f + 5f * i, 0f, 1.5f));
-			GameObject door = Thing(i == 0 ? "EntranceDoor" : "ExitDoor", pivot.transform.position + new Vector3(0.6f, 0f, 0f), new Vector3(1.2f, 4f, 0.1f), false,
+			GameObject pivot = WorldObjects.Make(i == 0 ? "EntranceDoorPivot" : "ExitDoorPivot", chamber.transform, at + new Vector3(1.3f, 0f, i == 0 ? 2f : -2f));
+			GameObject door = Thing(i == 0 ? "EntranceDoor" : "ExitDoor", pivot.transform.position + new Vector3(0.7f, 0f, 0f), new Vector3(1.4f, 4f, 0.1f), false,
 				typeof(Activatable), typeof(RotateDoor));
 			door.transform.SetParent(pivot.transform, true);
 			doors[i] = door.GetComponent<RotateDoor>();
-			doors[i].Rotation = new Vector3(0f, -90f, 0f);
+			doors[i].Rotation = new Vector3(0f, 90f, 0f);
 			doors[i].Chamber = dc;
 		}
 		doors[0].OtherRotateDoor = doors[1];

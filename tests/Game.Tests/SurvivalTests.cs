@@ -122,7 +122,7 @@ public class SurvivalTests
 		GameRun.Begin(SurvivalObjects.Quarters);
 		GameRun.Frames(60);
 		HibernationPodMonitor monitor = Find<HibernationPodMonitor>("HibernationPodMonitor1");
-		PlayerTests.Face(69f);
+		PlayerTests.Face(76f);
 		Assert.Equal("HibernationPodMonitor1", Player.GetDisplayKeyOption().GetTransform().name);
 		GameRun.Press("Interact");
 		Assert.True(MenuTests.Until(Player.IsFocussedOnTerminal, 120));
@@ -302,18 +302,21 @@ public class SurvivalTests
 	[Fact]
 	public void TheHealingStoneGivesStaminaAtMostEveryThreeAndAHalfSeconds()
 	{
-		GameRun.Begin(SurvivalObjects.Storage);
-		GameRun.Frames(240);
+		ToShelter();
+		GameRun.Frames(90);
 		InputFeed.Add(Time.frameCount + 1, "Investigate", 1f);
 		Tire(50f);
-		InputFeed.Add(Time.frameCount + 1, "MoveVertical", -1f);
-		Assert.True(Gains(4f, 60));
-		float against = Player.transform.position.z;
+		PlayerTests.Face(-135f);
 		InputFeed.Add(Time.frameCount + 1, "MoveVertical", 1f);
-		GameRun.Frames(10);
+		Assert.True(Gains(4f, 120));
 		InputFeed.Add(Time.frameCount + 1, "MoveVertical", -1f);
+		GameRun.Frames(10);
+		InputFeed.Add(Time.frameCount + 1, "MoveVertical", 1f);
 		Assert.False(Gains(1f, 60));
-		Assert.True(Player.transform.position.z < against + 0.05f);
+		// He is against it again (within a hair of his body's half width).
+		Bounds stone = GameObject.Find("HealingStone1").GetComponent<Collider>().bounds;
+		Bounds near = new Bounds(stone.center, stone.size + new Vector3(1.1f, 0f, 1.1f));
+		Assert.True(near.Contains(new Vector3(Player.transform.position.x, stone.center.y, Player.transform.position.z)));
 	}
 
 	// In the cold zone his breath shows and the cold hurts his head every 7 s; out of it, no breath.
@@ -366,7 +369,8 @@ public class SurvivalTests
 		GameRun.Frames(120);
 		WindForceArea area = Find<WindForceArea>("WindForceArea1");
 		Assert.False(area.IsEnabled);
-		PlayerTests.Face(60f);
+		PlayerTests.Face(73f);
+		Assert.Equal("WindLever1", Player.GetDisplayKeyOption().GetTransform().name);
 		GameRun.Press("Interact");
 		Assert.True(MenuTests.Until(() => area.IsEnabled, 90));
 		Assert.True(Find<ParticleSystem>("WindVent1").isPlaying);
@@ -388,7 +392,7 @@ public class SurvivalTests
 		Assert.Equal(1, Find<Animator>("Plant1").GetInteger("State"));
 		PickablePlant plant = Find<PickablePlant>("PickablePlant1");
 		float y = plant.transform.position.y;
-		Stand(SurvivalObjects.Spawn(SurvivalObjects.Outdoors), -30f);
+		Stand(SurvivalObjects.Spawn(SurvivalObjects.Outdoors), -45f);
 		Assert.Equal("PickablePlant1", Player.GetDisplayKeyOption().GetTransform().name);
 		GameRun.Press("Interact");
 		GameRun.Frames(40);
@@ -431,16 +435,16 @@ public class SurvivalTests
 		Assert.True(MenuTests.Until(() => (bool)CreatureObjects.Own(chamber.EntranceDoor, "isOpen"), 60));
 	}
 
-	// The machine hurts both his arms as he bumps into it, and not again within a second.
+	// The canyon's crystals hurt both his arms as he bumps into them, and not again within a second.
 	[Fact]
-	public void TheMachineHurtsThePlayerWhoBumpsIntoIt()
+	public void CrystalsHurtThePlayerWhoBumpsIntoThem()
 	{
-		GameRun.Begin(SurvivalObjects.Storage);
+		GameRun.Begin(SurvivalObjects.Outdoors);
 		GameRun.Frames(30);
 		float arms = Body.GetLeftArmHealth();
-		PlayerTests.Face(-60f);
+		PlayerTests.Hold("LookHorizontal", -5f, 11);
 		InputFeed.Add(Time.frameCount + 1, "MoveVertical", 1f);
-		Assert.True(MenuTests.Until(() => Body.GetLeftArmHealth() < arms, 90));
+		Assert.True(MenuTests.Until(() => Body.GetLeftArmHealth() < arms, 150));
 		arms = Body.GetLeftArmHealth();
 		PlayerTests.Hold("MoveVertical", -1f, 5);
 		PlayerTests.Hold("MoveVertical", 1f, 20);
