@@ -258,10 +258,10 @@ public static class SurvivalObjects
 	}
 
 	// The canyon: behind the player (between the save console and the way out) the earthquake's trigger; the geysers
-	// erupt round him while the ground shakes. On his right, one after another (the lab module is on his left), a
-	// wind vent blowing into an area (its lever half right, beyond the triangulation device), a meditation place, a
-	// cold zone and toxic fog. Half right a stinging plant; half left a plant to pick and, further, crystals that cut
-	// whoever bumps into them (the way ahead to the geotag stays clear).
+	// erupt round him while the ground shakes. Ahead, past the geotag's zone (and out of the boss fly's reach on his
+	// right), one after another: a wind vent blowing into an area (its lever half right, beyond the triangulation
+	// device), a meditation place, a cold zone and toxic fog. Half right a stinging plant; half left a plant to pick
+	// and, further, crystals that cut whoever bumps into them (the way ahead stays clear).
 	static void BuildOutdoors()
 	{
 		Vector3 c = Spawn(Outdoors);
@@ -278,10 +278,10 @@ public static class SurvivalObjects
 		sg.TerrainCheckLayerMask = LayerMask.GetMask("TerrainLayer");
 		Wake(geysers);
 
-		BuildWind(c + new Vector3(5f, 0f, 0f), Around(c, 72f, 3.3f));
-		Wake(Thing("MeditationArea1", c + new Vector3(10f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(MeditationArea)));
-		Wake(Thing("ColorLUTZone1", c + new Vector3(15f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(ColorLUTZone))).GetComponent<ColorLUTZone>().DoPlayerHealthDamage = true;
-		Wake(Thing("FogDamage1", c + new Vector3(20f, 0f, 0f), new Vector3(3f, 4f, 3f), true, typeof(FogDamage)));
+		BuildWind(c + new Vector3(0f, 0f, 15f), Around(c, 72f, 3.3f));
+		Wake(Thing("MeditationArea1", c + new Vector3(0f, 0f, 20f), new Vector3(3f, 4f, 3f), true, typeof(MeditationArea)));
+		Wake(Thing("ColorLUTZone1", c + new Vector3(0f, 0f, 25f), new Vector3(3f, 4f, 3f), true, typeof(ColorLUTZone))).GetComponent<ColorLUTZone>().DoPlayerHealthDamage = true;
+		Wake(Thing("FogDamage1", c + new Vector3(0f, 0f, 30f), new Vector3(3f, 4f, 3f), true, typeof(FogDamage)));
 
 		GameObject spikes = Thing("ColliderDamage1", Around(c, -15f, 4.2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(ColliderDamage));
 		spikes.GetComponent<ColliderDamage>().PlayerDamageBodyParts = new[] { HealthBodyPart.LeftArm, HealthBodyPart.RightArm };
