@@ -9,9 +9,9 @@ using UnityEngine;
 // Terminal Recovery Unit). At the landing site, round the spawn point the player comes to from the main quarters
 // (its shelter): the weather terminal, the bathroom (sink, shower, soap, toilet), the stove, a helmet recharging
 // station, a healing stone and a place that the storm's gusts reach. In the canyon (its ground a terrain) round the spawn point:
-// geysers that the earthquake sets off, a wind vent with its lever, a meditation place, a cold zone, toxic fog,
-// plants and crystals that hurt on contact. In Storage2: the decontamination area and chamber behind the spawn
-// point, a leak of infecting particles ahead. Watch lines tell how they go.
+// geysers that the earthquake sets off, the decontamination area and chamber, a wind vent with its lever, a
+// meditation place, a cold zone, toxic fog, plants and crystals that hurt on contact. In Storage2: a leak of
+// infecting particles ahead of the spawn point. Watch lines tell how they go.
 public static class SurvivalObjects
 {
 	public const string Quarters = "Hibernation";
@@ -77,8 +77,8 @@ public static class SurvivalObjects
 
 	// The main quarters, in the gaps between the other parts' objects: the pod's monitor on the right, close by, the
 	// pod half right beyond the briefing terminal (it rises by itself 5 s after the level loads, as at a new game's
-	// wake-up, and its air bursts once it is up), its controls right behind; the med unit's terminal and the bed half
-	// left.
+	// wake-up, and its air bursts once it is up), its controls right behind; the med unit's terminal (beyond the
+	// cargo transport's way) and the bed half left.
 	static void BuildQuarters()
 	{
 		Vector3 c = Spawn(Quarters);
@@ -88,9 +88,10 @@ public static class SurvivalObjects
 			typeof(HibernationPodController));
 		controller.GetComponent<HibernationPodController>().CryoPlatform = pod;
 		Wake(controller);
-		BuildMedUnit(Around(c, -21f, 4f));
+		BuildMedUnit(Around(c, -29f, 5f));
 		BuildBed(Around(c, -66f, 4f));
-		WatchBody();
+		// The player's place is watched here by the mining part's watch.
+		Watch.Add("Body", PlayerPrefab.DescribeBody);
 	}
 
 	// The hibernation pod: its platform (which the pod raises upright), its panel of vitals and its air burst.
@@ -259,8 +260,8 @@ public static class SurvivalObjects
 
 	// The canyon: behind the player (between the save console and the way out) the earthquake's trigger; the geysers
 	// erupt round him while the ground shakes. Ahead, past the geotag's zone (and out of the boss fly's reach on his
-	// right), one after another: a wind vent blowing into an area (its lever half right, beyond the triangulation
-	// device), a meditation place, a cold zone and toxic fog. Half right a stinging plant; half left a plant to pick
+	// right), one after another: the decontamination area, the decontamination chamber, a wind vent blowing into an
+	// area (its lever half right, beyond the triangulation device), a meditation place, a cold zone and toxic fog. Half right a stinging plant; half left a plant to pick
 	// and, further, crystals that cut whoever bumps into them (the way ahead stays clear).
 	static void BuildOutdoors()
 	{
@@ -278,10 +279,12 @@ public static class SurvivalObjects
 		sg.TerrainCheckLayerMask = LayerMask.GetMask("TerrainLayer");
 		Wake(geysers);
 
-		BuildWind(c + new Vector3(0f, 0f, 15f), Around(c, 72f, 3.3f));
-		Wake(Thing("MeditationArea1", c + new Vector3(0f, 0f, 20f), new Vector3(3f, 4f, 3f), true, typeof(MeditationArea)));
-		Wake(Thing("ColorLUTZone1", c + new Vector3(0f, 0f, 25f), new Vector3(3f, 4f, 3f), true, typeof(ColorLUTZone))).GetComponent<ColorLUTZone>().DoPlayerHealthDamage = true;
-		Wake(Thing("FogDamage1", c + new Vector3(0f, 0f, 30f), new Vector3(3f, 4f, 3f), true, typeof(FogDamage)));
+		BuildDecontamination(c + new Vector3(0f, 0f, 15f));
+		BuildChamber(c + new Vector3(0f, 0f, 21f));
+		BuildWind(c + new Vector3(0f, 0f, 27f), Around(c, 72f, 3.3f));
+		Wake(Thing("MeditationArea1", c + new Vector3(0f, 0f, 32f), new Vector3(3f, 4f, 3f), true, typeof(MeditationArea)));
+		Wake(Thing("ColorLUTZone1", c + new Vector3(0f, 0f, 37f), new Vector3(3f, 4f, 3f), true, typeof(ColorLUTZone))).GetComponent<ColorLUTZone>().DoPlayerHealthDamage = true;
+		Wake(Thing("FogDamage1", c + new Vector3(0f, 0f, 42f), new Vector3(3f, 4f, 3f), true, typeof(FogDamage)));
 
 		GameObject spikes = Thing("ColliderDamage1", Around(c, -15f, 4.2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(ColliderDamage));
 		spikes.GetComponent<ColliderDamage>().PlayerDamageBodyParts = new[] { HealthBodyPart.LeftArm, HealthBodyPart.RightArm };
@@ -336,28 +339,10 @@ public static class SurvivalObjects
 		Watch.Add("Wind vent", () => (wind.isPlaying ? "blowing" : "still") + (pull.IsEnabled ? ", pulling" : ""));
 	}
 
-	// Storage2: behind the player, past the save console and the way out, the decontamination area, then the
-	// chamber's entrance door, the chamber and its exit door; ahead a leak of infecting particles.
+	// Storage2: ahead of the player a leak of infecting particles.
 	static void BuildStorage()
 	{
 		Vector3 c = Spawn(Storage);
-		GameObject area = Thing("DecontaminationArea1", c + new Vector3(0f, 0f, -4.5f), new Vector3(3f, 4f, 3f), true, typeof(DecontaminationArea));
-		DecontaminationArea da = area.GetComponent<DecontaminationArea>();
-		da.DecontaminationParticles = new[] { Child(area, "Spray", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
-		da.DecontaminationAudio = new AudioSource[3];
-		for (int i = 0; i < 3; i++)
-			da.DecontaminationAudio[i] = Child(area, "DecontaminationAudio" + i, typeof(AudioSource)).GetComponent<AudioSource>();
-		da.StatusLights = new[] { Child(area, "StatusLight", typeof(DoorStatusLight), typeof(MeshRenderer)).GetComponent<DoorStatusLight>() };
-		da.SebVocalAudio = PlayerVocalAudioType.None;
-		Wake(area);
-		foreach (AudioSource a in area.GetComponentsInChildren<AudioSource>(true))
-			if (a.clip == null)
-				a.clip = SequenceScenes.Clip(a.name, 1f);
-		DoorStatusLight light = da.StatusLights[0];
-		Watch.Add("Decontamination area", () => light.GetStatusLightState() + ((bool)CreatureObjects.Own(da, "isDecontaminating") ? ", spraying" : ""));
-
-		BuildChamber(c + new Vector3(0f, 0f, -11f));
-
 		// Ahead on the right a leak of infecting particles, blowing left across the way 5 units ahead.
 		GameObject leak = WorldObjects.Make("HazardParticles1", null, c + new Vector3(3f, 0f, 5f), typeof(ParticleSystem), typeof(EnvironmentalParticleHitSystem));
 		leak.transform.rotation = Quaternion.LookRotation(Vector3.left);
@@ -374,7 +359,26 @@ public static class SurvivalObjects
 		Watch.Add("Infection", () => WorldObjects.PlayerPart<PlayerAttributesFeedback>().IsTakingInfection() ? "taking hold" : "none");
 	}
 
-	// The decontamination chamber at AT, walked into along -z: Interact opens its entrance door (at the way's left
+	// The decontamination area at AT: the player who stands in it is sprayed, once; its status light tells how it goes.
+	static void BuildDecontamination(Vector3 at)
+	{
+		GameObject area = Thing("DecontaminationArea1", at, new Vector3(3f, 4f, 3f), true, typeof(DecontaminationArea));
+		DecontaminationArea da = area.GetComponent<DecontaminationArea>();
+		da.DecontaminationParticles = new[] { Child(area, "Spray", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+		da.DecontaminationAudio = new AudioSource[3];
+		for (int i = 0; i < 3; i++)
+			da.DecontaminationAudio[i] = Child(area, "DecontaminationAudio" + i, typeof(AudioSource)).GetComponent<AudioSource>();
+		da.StatusLights = new[] { Child(area, "StatusLight", typeof(DoorStatusLight), typeof(MeshRenderer)).GetComponent<DoorStatusLight>() };
+		da.SebVocalAudio = PlayerVocalAudioType.None;
+		Wake(area);
+		foreach (AudioSource a in area.GetComponentsInChildren<AudioSource>(true))
+			if (a.clip == null)
+				a.clip = SequenceScenes.Clip(a.name, 1f);
+		DoorStatusLight light = da.StatusLights[0];
+		Watch.Add("Decontamination area", () => light.GetStatusLightState() + ((bool)CreatureObjects.Own(da, "isDecontaminating") ? ", spraying" : ""));
+	}
+
+	// The decontamination chamber at AT, walked into along +z: Interact opens its entrance door (at the way's left
 	// side, on a pivot at its edge), and the player who walks in is shut in and sprayed for 10 s; the door opens
 	// again. Its exit door is beyond.
 	static void BuildChamber(Vector3 at)
@@ -386,8 +390,8 @@ public static class SurvivalObjects
 		RotateDoor[] doors = new RotateDoor[2];
 		for (int i = 0; i < 2; i++)
 		{
-			GameObject pivot = WorldObjects.Make(i == 0 ? "EntranceDoorPivot" : "ExitDoorPivot", chamber.transform, at + new Vector3(1.3f, 0f, i == 0 ? 2f : -2f));
-			GameObject door = Thing(i == 0 ? "EntranceDoor" : "ExitDoor", pivot.transform.position + new Vector3(0.7f, 0f, 0f), new Vector3(1.4f, 4f, 0.1f), false,
+			GameObject pivot = WorldObjects.Make(i == 0 ? "EntranceDoorPivot" : "ExitDoorPivot", chamber.transform, at + new Vector3(-1.3f, 0f, i == 0 ? -2f : 2f));
+			GameObject door = Thing(i == 0 ? "EntranceDoor" : "ExitDoor", pivot.transform.position + new Vector3(-0.7f, 0f, 0f), new Vector3(1.4f, 4f, 0.1f), false,
 				typeof(Activatable), typeof(RotateDoor));
 			door.transform.SetParent(pivot.transform, true);
 			doors[i] = door.GetComponent<RotateDoor>();

@@ -4,7 +4,7 @@ using Xunit;
 
 // Job 6, survival: the facilities the player lives by and the hazards of the levels, as the start builds them
 // (Game/SurvivalObjects.cs): the main quarters' pod, bed and med unit, the landing site's shelter, the canyon's
-// hazards and Storage2's decontamination.
+// hazards and decontamination, and Storage2's leak.
 public class SurvivalTests
 {
 	static PlayerManager Player { get { return PlayerTests.Player; } }
@@ -139,7 +139,7 @@ public class SurvivalTests
 		GameRun.Frames(60);
 		Transform unit = GameObject.Find("MedUnitScanner1").transform;
 		Vector3 home = unit.position;
-		PlayerTests.Face(-21f);
+		PlayerTests.Face(-29f);
 		ChooseFirstItem("MedUnitTerminal1");
 		Assert.True(MenuTests.Until(() => Data.GetPlayerData("medunit_diagnostic_test", false), 30));
 		Assert.True(MenuTests.Until(() => Vector3.Distance(unit.position, home) > 1.9f, 400));
@@ -404,13 +404,13 @@ public class SurvivalTests
 	[Fact]
 	public void TheDecontaminationAreaSpraysThePlayerOnce()
 	{
-		GameRun.Begin(SurvivalObjects.Storage);
+		GameRun.Begin(SurvivalObjects.Outdoors);
 		GameRun.Frames(30);
 		DoorStatusLight light = GameObject.Find("DecontaminationArea1").GetComponentInChildren<DoorStatusLight>();
 		StandIn("DecontaminationArea1");
 		Assert.True(MenuTests.Until(() => light.GetStatusLightState() == StatusLightState.Invalid, 30));
 		Assert.True(MenuTests.Until(() => light.GetStatusLightState() == StatusLightState.Active, 500));
-		Stand(SurvivalObjects.Spawn(SurvivalObjects.Storage), 0f);
+		Stand(SurvivalObjects.Spawn(SurvivalObjects.Outdoors), 0f);
 		StandIn("DecontaminationArea1");
 		GameRun.Frames(60);
 		Assert.Equal(StatusLightState.Active, light.GetStatusLightState());
@@ -421,7 +421,7 @@ public class SurvivalTests
 	[Fact]
 	public void TheDecontaminationChamberSpraysThePlayerShutIn()
 	{
-		GameRun.Begin(SurvivalObjects.Storage);
+		GameRun.Begin(SurvivalObjects.Outdoors);
 		GameRun.Frames(30);
 		InputFeed.Add(Time.frameCount + 1, "Investigate", 1f);
 		DecontaminationChamber chamber = Find<DecontaminationChamber>("DecontaminationChamber1");
