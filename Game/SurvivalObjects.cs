@@ -88,7 +88,7 @@ public static class SurvivalObjects
 			typeof(HibernationPodController));
 		controller.GetComponent<HibernationPodController>().CryoPlatform = pod;
 		Wake(controller);
-		BuildMedUnit(Around(c, -29f, 5f));
+		BuildMedUnit(Around(c, -28.5f, 5.2f));
 		BuildBed(Around(c, -66f, 4f));
 		// The player's place is watched here by the mining part's watch.
 		Watch.Add("Body", PlayerPrefab.DescribeBody);
@@ -145,7 +145,8 @@ public static class SurvivalObjects
 	// Unit: it slides from its place to its end position, over the player lying there, and back.
 	static void BuildMedUnit(Vector3 at)
 	{
-		WorldObjects.BuildTerminal("MedUnitTerminal1", "Med Unit Terminal", at);
+		// A narrow one, clear of the cargo transport's controls and its call button on either side.
+		WorldObjects.BuildTerminal("MedUnitTerminal1", "Med Unit Terminal", at).GetComponent<BoxCollider>().size = new Vector3(0.4f, 4f, 0.2f);
 		Vector3 tru = LevelScenes.SpawnPosition(Quarters, "SpawnPointTerminalRecoveryUnit");
 		GameObject go = WorldObjects.Make("MedUnitScanner1", null, tru + new Vector3(0f, 1.5f, 2f), typeof(MedUnitScanner));
 		MedUnitScanner unit = go.GetComponent<MedUnitScanner>();

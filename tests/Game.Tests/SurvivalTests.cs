@@ -139,7 +139,7 @@ public class SurvivalTests
 		GameRun.Frames(60);
 		Transform unit = GameObject.Find("MedUnitScanner1").transform;
 		Vector3 home = unit.position;
-		PlayerTests.Face(-29f);
+		PlayerTests.Face(-28.5f);
 		ChooseFirstItem("MedUnitTerminal1");
 		Assert.True(MenuTests.Until(() => Data.GetPlayerData("medunit_diagnostic_test", false), 30));
 		Assert.True(MenuTests.Until(() => Vector3.Distance(unit.position, home) > 1.9f, 400));
