@@ -30,6 +30,7 @@ public static class Scenes
 		DeviceObjects.Register();
 		EngineObjects.Register();
 		AmbienceObjects.Register();
+		AmbienceProps.Register();
 		SurvivalObjects.Register();
 	}
 
