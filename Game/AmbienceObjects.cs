@@ -35,7 +35,7 @@ public static class AmbienceObjects
 	}
 
 	// The facility's power sound, over the spawn point; the level's script plays its power-down as it cuts the power.
-	static void BuildFacilityPowerAudio()
+	public static void BuildFacilityPowerAudio()
 	{
 		GameObject go = Scenes.Make("FacilityPowerAudio", null, typeof(FacilityPowerAudio), typeof(GameDataSerializable));
 		go.transform.position = LevelScenes.SpawnPosition(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, "SpawnPointIntroduction") + new Vector3(0f, 4f, 0f);

@@ -160,7 +160,7 @@ public static class PlayerPrefab
 	}
 
 	// What a run shows of the player, its body and its inventory (a Watch writes each whenever it changes).
-	static string DescribePlayer()
+	public static string DescribePlayer()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)
@@ -178,7 +178,7 @@ public static class PlayerPrefab
 		return s;
 	}
 
-	static string DescribeBody()
+	public static string DescribeBody()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)
@@ -241,6 +241,13 @@ public static class PlayerPrefab
 		items.Add(item);
 		Resources.RegisterPrefab("RuntimeSpawn/" + name, () => BuildItem(item));
 		return item;
+	}
+
+	// An item that only the debug key of test mode spawns (DeveloperObjects), of TYPE: none of the levels places it.
+	public static void TestItem(string name, ItemType type)
+	{
+		ItemPrefab item = new ItemPrefab { Name = name, Types = new Type[0], Type = type };
+		Resources.RegisterPrefab("RuntimeSpawn/" + name, () => BuildItem(item));
 	}
 
 	// An item as the levels hold it: a body the player's sight finds, a mesh, and its script. Ammo is a pickup

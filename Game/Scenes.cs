@@ -19,6 +19,7 @@ public static class Scenes
 		if (registered)
 			return;
 		registered = true;
+		DeveloperObjects.RegisterTestItems();
 		MenuScenes.Register();
 		LevelScenes.Register();
 		PlayerPrefab.Register();
@@ -28,6 +29,8 @@ public static class Scenes
 		SequenceScenes.Register();
 		EngineObjects.Register();
 		AmbienceObjects.Register();
+		DeveloperObjects.Register();
+		PhysicsHelpers.Register();
 	}
 
 	public static void Register(string scene, Action build)

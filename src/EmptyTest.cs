@@ -80,7 +80,7 @@ public class EmptyTest : MonoBehaviour
                 // level is None.
                 if (player.position.x < 115)
                     yield return StartCoroutine(playerAttributesFeedback.HandleEnvironmentRadiation(EnvironmentRadiationLevel.Medium));
-            	else yield return StartCoroutine(playerAttributesFeedback.HandleEnvironmentOxygen(EnvironmentOxygenLevel.None));
+            	else yield return StartCoroutine(playerAttributesFeedback.HandleEnvironmentRadiation(EnvironmentRadiationLevel.None));
             }
             yield return null;
         }
