@@ -27,7 +27,7 @@ public static partial class CreatureObjects
 
 	// A thing the player takes up, holds and throws (a charge, a flare, a bomb): a 0.4 box with the scripts
 	// given, among the clues his sight finds; 10 kg, as the items: a drop (an impulse of 50) tosses it a step or a few.
-	static GameObject Throwable(string name, Vector3 position, params Type[] scripts)
+	public static GameObject Throwable(string name, Vector3 position, params Type[] scripts)
 	{
 		GameObject go = Scenes.Make(name, null, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer),
 			typeof(GameDataSerializable), typeof(RigidbodyAudio), typeof(Cullee), typeof(Activatable));

@@ -24,6 +24,12 @@ public static class DeveloperObjects
 		Scenes.Register(TestLevel, BuildEmptyTest);
 		Resources.RegisterPrefab("PlayerCameraTrailer", () => new GameObject("PlayerCameraTrailer", typeof(FreeCamera), typeof(TrailerCameraHandler)));
 		Scenes.AddTo("Introduction", () => Scenes.Make("CaptureScreenshot", null, typeof(CaptureScreenshot)).SetActive(true));
+		// What the debug key gives in the first level of test mode's list: the items, and 300000 credits.
+		Scenes.AddTo(MenuScenes.LevelNames[0], () =>
+		{
+			Watch.Add("Inventory", PlayerPrefab.DescribeInventory);
+			Watch.Add("Credits", () => WorldObjects.PlayerPart<Person>().GetLocalCurrency().ToString("0"));
+		});
 	}
 
 	// Called first of all parts, so that a part registering one of these items itself replaces the blank.

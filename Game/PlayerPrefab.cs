@@ -188,7 +188,7 @@ public static class PlayerPrefab
 			a.GetRadiation(), a.IsDying() ? ", dying" : "", pm.GetHealthMenu().IsMenuOpen() ? ", health menu open" : "");
 	}
 
-	static string DescribeInventory()
+	public static string DescribeInventory()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)

@@ -91,6 +91,7 @@ public class FloatingObject : MonoBehaviour {
 				}
 				// Position is saved on every check, before or after the trigger.
 				gameDataManager.SetData(gameDataSerializable.GUID + "_last_pos", _transform.position);
+				lastPosition = _transform.position;
 			}
 			counter += Time.deltaTime;			
 			
