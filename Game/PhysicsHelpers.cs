@@ -78,6 +78,7 @@ public static class PhysicsHelpers
 	{
 		GameObject roots = WorldObjects.Make("CaveRoots1", null, At(Tunnel, 0f, 0.5f, -10f), typeof(MeshRenderer));
 		WorldObjects.Box(roots, new Vector3(12f, 3f, 0.2f));
+		roots.layer = LayerMask.NameToLayer("Ignore Raycast");
 		GameObject manager = WorldObjects.Make("PlayerCollisionManager", null, At(Tunnel, 0f, 2f, -10f), typeof(PlayerCollisionManager));
 		manager.GetComponent<PlayerCollisionManager>().IgnorePlayerCollision = new[] { roots.transform };
 		Scenes.Wake(roots);
