@@ -66,7 +66,11 @@ public static class DeveloperObjects
 		level.SetActive(true);
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
 		Watch.Add("Body", PlayerPrefab.DescribeBody);
-		Watch.Add("Conditions", () => WorldObjects.Plain(WorldObjects.PlayerPart<PlayerAttributesFeedback>().GetEnvironmentalConditionDescription()));
+		Watch.Add("Conditions", () =>
+		{
+			string text = WorldObjects.PlayerPart<PlayerAttributesFeedback>().GetEnvironmentalConditionDescription();
+			return WorldObjects.Plain(text.Substring(text.IndexOf("Oxygen")));
+		});
 		Watch.Add("Trailer camera", () =>
 		{
 			PlayerManager pm = WorldObjects.PlayerPart<PlayerManager>();
