@@ -23,6 +23,11 @@ public static partial class CreatureObjects
 		RegisterCompanion();
 		RegisterEmp();
 		RegisterNavigation();
+		RegisterNests();
+		RegisterSmall();
+		RegisterLab();
+		RegisterSky();
+		RegisterAliens();
 	}
 
 	// A thing the player takes up, holds and throws (a charge, a flare, a bomb): a 0.4 box with the scripts
@@ -289,7 +294,7 @@ public static partial class CreatureObjects
 		return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 	}
 
-	static Transform Child(Transform parent, string name, params Type[] components)
+	public static Transform Child(Transform parent, string name, params Type[] components)
 	{
 		GameObject go = new GameObject(name, components);
 		go.transform.SetParent(parent, false);

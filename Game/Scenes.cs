@@ -27,6 +27,7 @@ public static class Scenes
 		StoryObjects.Register();
 		CreatureObjects.Register();
 		SequenceScenes.Register();
+		DeviceObjects.Register();
 		EngineObjects.Register();
 		AmbienceObjects.Register();
 		DeveloperObjects.Register();
