@@ -16,7 +16,7 @@ public static class DeveloperObjects
 	// The items SpawnTestObjects asks for that no other part registers: blank items, suits and shoes of their kinds.
 	static readonly string[] TestItems = { "OldLabSuit2", "FoldedSuit1", "Shoe1Left", "Shoe1Right", "HackingDevice", "SebastianBionicArmKey1",
 		"IonEmulsifier4", "IonEmulsifier5", "InteractiveRobotMainQuartersHead", "PowerSledge3", "IonDrill", "Defibrillator", "FireExtinguisher",
-		"NXT3ExplosiveStick", "SonicGrenade1", "EMPDevice", "ShotNeedle1_CZPentacid", "PlayerOxygenTank", "SmokeGrenade", "StickyBombExplosive",
+		"NXT3ExplosiveStick", "EMPDevice", "ShotNeedle1_CZPentacid", "PlayerOxygenTank", "StickyBombExplosive",
 		"ScrapShield", "ProcessedSoviten" };
 
 	public static void Register()

@@ -57,18 +57,18 @@ public class DeveloperTests
 		Assert.NotNull(free.GetComponent<TrailerCameraHandler>());
 		Camera game = Player.GetPlayerGameCamera();
 		GameObject statusBar = Player.GetPlayerAttributes().GetHealthBarPanel().gameObject;
+		Action<bool> trailer = on =>
+		{
+			Assert.Equal(on, (bool)CreatureObjects.Own(free, "isEnabled"));
+			Assert.Equal(on ? 1000f : 0f, game.depth);
+			Assert.Equal(!on, game.enabled);
+			Assert.Equal(on, Player.GetComponent<Rigidbody>().isKinematic);
+			Assert.Equal(!on, statusBar.activeSelf);
+		};
 		ShiftAnd("Alpha0");
-		Assert.True((bool)CreatureObjects.Own(free, "isEnabled"));
-		Assert.Equal(1000f, game.depth);
-		Assert.False(game.enabled);
-		Assert.True(Player.GetComponent<Rigidbody>().isKinematic);
-		Assert.False(statusBar.activeSelf);
+		trailer(true);
 		ShiftAnd("Alpha0");
-		Assert.False((bool)CreatureObjects.Own(free, "isEnabled"));
-		Assert.Equal(0f, game.depth);
-		Assert.True(game.enabled);
-		Assert.False(Player.GetComponent<Rigidbody>().isKinematic);
-		Assert.True(statusBar.activeSelf);
+		trailer(false);
 	}
 
 	// The cube takes the colour of what it means to do by the player's distance: stalking from 40 units, coming to
@@ -110,8 +110,10 @@ public class DeveloperTests
 		Assert.Equal(credits + 300000f, Player.GetComponent<Person>().GetLocalCurrency());
 		PlayerInventory inventory = Player.GetPlayerInventory();
 		Assert.True(GameRun.Until(() => inventory.GetInventoryItems().Exists(i => i && i.name.StartsWith("ProcessedSoviten")), 900) < 900);
-		foreach (string name in new[] { "FoldedSuit1", "Shoe1Left", "HackingDevice", "IonDrill", "FirstAid1", "SmokeGrenade", "ScrapShield" })
+		foreach (string name in new[] { "FoldedSuit1", "Shoe1Left", "HackingDevice", "IonDrill", "FirstAid1", "ScrapShield" })
 			Assert.Contains(inventory.GetInventoryItems(), i => i && i.name.StartsWith(name));
+		// The grenades are no inventory items: they lie by him.
+		Assert.True(Vector3.Distance(GameObject.Find("SmokeGrenade(Clone)").transform.position, Player.transform.position) < 4f);
 	}
 
 	// F10 in the main menu takes a screenshot.
