@@ -22,6 +22,8 @@ public static class DeveloperObjects
 	public static void Register()
 	{
 		Scenes.Register(TestLevel, BuildEmptyTest);
+		// The trailer camera that TrailerCameraUtility loads: a free camera whose own Shift+0 (its Enabled box) is left
+		// off, so that the utility alone switches it.
 		Resources.RegisterPrefab("PlayerCameraTrailer", () => new GameObject("PlayerCameraTrailer", typeof(FreeCamera), typeof(TrailerCameraHandler)));
 		Scenes.AddTo("Introduction", () => Scenes.Make("CaptureScreenshot", null, typeof(CaptureScreenshot)).SetActive(true));
 		// What the debug key gives in the first level of test mode's list: the items, and 300000 credits.

@@ -249,10 +249,11 @@ public static class PlayerPrefab
 		return item;
 	}
 
-	// An item that only the debug key of test mode spawns (DeveloperObjects), of TYPE: none of the levels places it.
+	// An item that only the debug key of test mode spawns (DeveloperObjects), of TYPE (a helmet powered, as the lab
+	// suit's): none of the levels places it.
 	public static void TestItem(string name, ItemType type)
 	{
-		ItemPrefab item = new ItemPrefab { Name = name, Types = new Type[0], Type = type };
+		ItemPrefab item = new ItemPrefab { Name = name, Types = type == ItemType.Helmet ? new[] { typeof(PowerConsumer) } : new Type[0], Type = type };
 		Resources.RegisterPrefab("RuntimeSpawn/" + name, () => BuildItem(item));
 	}
 

@@ -9,6 +9,7 @@ public partial class CreatureTests
 	public void ProtectorBotTargetsThePlayerInItsAreaComesCloseAndShocksHimOnceHeTripsTheCautionLaserAndLeavesHimBeOutsideIt()
 	{
 		GameRun.Begin(CreatureObjects.ProtectorLevel);
+		PhysicsHelperTests.WithoutStartPush();
 		GameRun.Frames(1);
 		ProtectorBot bot = Find<ProtectorBot>("ProtectorBot1");
 		PlayerAttributes body = Player.GetPlayerAttributes();

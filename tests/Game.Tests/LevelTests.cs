@@ -27,7 +27,8 @@ public class LevelTests
 
 	static bool PlayerAt(string level, string spawnPoint)
 	{
-		return MenuTests.Player != null && MenuTests.Player.transform.position == LevelScenes.SpawnPosition(level, spawnPoint);
+		// Within a hair of it: the facility's start pushes him off it at once.
+		return MenuTests.Player != null && Vector3.Distance(MenuTests.Player.transform.position, LevelScenes.SpawnPosition(level, spawnPoint)) < 0.05f;
 	}
 
 	static void Activate(string name)

@@ -14,6 +14,13 @@ public class PhysicsHelperTests
 		GameRun.Frames(frames);
 	}
 
+	// The facility's start push (CyririxFacilityConfiguration) left out, for a test that wants the player to stay where
+	// the level puts him.
+	public static void WithoutStartPush()
+	{
+		UnityEngine.Object.FindObjectOfType<CyririxFacilityConfiguration>().PlayerStartForce = Vector3.zero;
+	}
+
 	static Vector3 At(string level, float x, float z)
 	{
 		return PhysicsHelpers.At(level, x, 0f, z);

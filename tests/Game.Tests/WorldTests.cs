@@ -339,6 +339,7 @@ public class WorldTests
 	public void FacilityJoystickTurnsItsRings()
 	{
 		GameRun.Begin(WorldObjects.Facility);
+		PhysicsHelperTests.WithoutStartPush();
 		GameRun.Frames(120);
 		Assert.Equal("CyririxFacilityJoystick1", Player.GetActivateRaycastHit().transform.name);
 		CyririxFacilityJoystick joystick = Find<CyririxFacilityJoystick>("CyririxFacilityJoystick1");
