@@ -15,9 +15,8 @@ public static class DeveloperObjects
 
 	// The items SpawnTestObjects asks for that no other part registers: blank items, suits and shoes of their kinds.
 	static readonly string[] TestItems = { "OldLabSuit2", "FoldedSuit1", "Shoe1Left", "Shoe1Right", "HackingDevice", "SebastianBionicArmKey1",
-		"IonEmulsifier4", "IonEmulsifier5", "InteractiveRobotMainQuartersHead", "PowerSledge3", "IonDrill", "Defibrillator", "FireExtinguisher",
-		"NXT3ExplosiveStick", "EMPDevice", "ShotNeedle1_CZPentacid", "PlayerOxygenTank", "StickyBombExplosive",
-		"ScrapShield", "ProcessedSoviten" };
+		"IonEmulsifier4", "IonEmulsifier5", "InteractiveRobotMainQuartersHead", "PowerSledge3", "Defibrillator", "FireExtinguisher",
+		"NXT3ExplosiveStick", "EMPDevice", "PlayerOxygenTank", "StickyBombExplosive", "ScrapShield" };
 
 	public static void Register()
 	{
