@@ -139,7 +139,7 @@ public static class PhysicsHelpers
 	{
 		GameObject rock = CreatureObjects.Throwable("LooseRock1", At("Canyon", 151f, 0f, 0f), typeof(PickUpCollision));
 		Scenes.Wake(CreatureObjects.Wire(rock));
-		Watch.Add("Loose rock", () => rock == null ? "gone" : rock.transform.position.y > 1.9f ? "on the edge" : "falling, at height " + Mathf.RoundToInt(rock.transform.position.y / 25f) * 25);
+		Watch.Add("Loose rock", () => rock == null ? "gone, looserock1_removed " + GameDataManager.GetInstance().GetPlayerData("looserock1_removed", false) : rock.transform.position.y > 1.9f ? "on the edge" : "falling, at height " + Mathf.RoundToInt(rock.transform.position.y / 25f) * 25);
 	}
 
 	// The zero-gravity facility's start (CyririxFacilityConfiguration: the player's drag and a push up and to the
