@@ -60,6 +60,8 @@ public static class DeveloperObjects
 		GameObject tools = Scenes.Make("DeveloperTools", null, typeof(DebugUtility), typeof(CullingInfoGUI), typeof(TrailerCameraUtility));
 		tools.GetComponent<CullingInfoGUI>().CurrentCullingManager = culling.GetComponent<CullingManager>();
 		tools.SetActive(true);
+		Watch.Add("Debug logging", () => (DebugLogging.EnableLogging ? "on" : "off") + ", level " + DebugLogging.DebuggingLevel);
+		Watch.Add("Culling overlay", () => "over " + ((Camera)CreatureObjects.Own(tools.GetComponent<CullingInfoGUI>(), "playerCamera"))?.name);
 		BuildEnempCube(TestSpawn + new Vector3(-45f, -0.5f, 0f));
 
 		GameObject level = Scenes.Make(TestLevel, null, typeof(EmptyTest));
