@@ -33,6 +33,7 @@ public static class Scenes
 		AmbienceObjects.Register();
 		DeveloperObjects.Register();
 		PhysicsHelpers.Register();
+		AmbienceProps.Register();
 	}
 
 	public static void Register(string scene, Action build)
