@@ -195,7 +195,7 @@ public static class PlayerPrefab
 			a.GetRadiation(), a.IsDying() ? ", dying" : "", pm.GetHealthMenu().IsMenuOpen() ? ", health menu open" : "");
 	}
 
-	static string DescribeInventory()
+	public static string DescribeInventory()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)
@@ -248,6 +248,14 @@ public static class PlayerPrefab
 		items.Add(item);
 		Resources.RegisterPrefab("RuntimeSpawn/" + name, () => BuildItem(item));
 		return item;
+	}
+
+	// An item that only the debug key of test mode spawns (DeveloperObjects), of TYPE (a helmet powered, as the lab
+	// suit's): none of the levels places it.
+	public static void TestItem(string name, ItemType type)
+	{
+		ItemPrefab item = new ItemPrefab { Name = name, Types = type == ItemType.Helmet ? new[] { typeof(PowerConsumer) } : new Type[0], Type = type };
+		Resources.RegisterPrefab("RuntimeSpawn/" + name, () => BuildItem(item));
 	}
 
 	// An item as the levels hold it: a body the player's sight finds, a mesh, and its script. Ammo is a pickup
