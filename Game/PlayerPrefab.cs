@@ -174,7 +174,8 @@ public static class PlayerPrefab
 		Transform t = pm.GetTransform();
 		PhysicsFPSWalker w = pm.GetPhysicsFPSWalker();
 		Vector3 p = t.position;
-		string s = string.Format("at ({0:0}, {1:0.0}, {2:0}) facing {3:0} looking {4:0}", p.x, p.y, p.z,
+		// Rounded first, so that a coordinate about 0 reads 0 and not now and then -0.
+		string s = string.Format("at ({0:0}, {1:0.0}, {2:0}) facing {3:0} looking {4:0}", Mathf.Round(p.x) + 0f, p.y, Mathf.Round(p.z) + 0f,
 			Mathf.Round(t.eulerAngles.y / 15f) * 15f % 360f, Mathf.Round(Mathf.DeltaAngle(0f, pm.GetCameraTransform().localEulerAngles.x) / 5f) * 5f);
 		if (w.IsCrouching()) s += ", crouching";
 		if (w.IsProne()) s += ", prone";
@@ -184,7 +185,7 @@ public static class PlayerPrefab
 		return s;
 	}
 
-	static string DescribeBody()
+	public static string DescribeBody()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)
@@ -194,7 +195,7 @@ public static class PlayerPrefab
 			a.GetRadiation(), a.IsDying() ? ", dying" : "", pm.GetHealthMenu().IsMenuOpen() ? ", health menu open" : "");
 	}
 
-	static string DescribeInventory()
+	public static string DescribeInventory()
 	{
 		PlayerManager pm = FindPlayer();
 		if (!pm)
@@ -247,6 +248,14 @@ public static class PlayerPrefab
 		items.Add(item);
 		Resources.RegisterPrefab("RuntimeSpawn/" + name, () => BuildItem(item));
 		return item;
+	}
+
+	// An item that only the debug key of test mode spawns (DeveloperObjects), of TYPE (a helmet powered, as the lab
+	// suit's): none of the levels places it.
+	public static void TestItem(string name, ItemType type)
+	{
+		ItemPrefab item = new ItemPrefab { Name = name, Types = type == ItemType.Helmet ? new[] { typeof(PowerConsumer) } : new Type[0], Type = type };
+		Resources.RegisterPrefab("RuntimeSpawn/" + name, () => BuildItem(item));
 	}
 
 	// An item as the levels hold it: a body the player's sight finds, a mesh, and its script. Ammo is a pickup

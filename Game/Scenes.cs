@@ -19,6 +19,7 @@ public static class Scenes
 		if (registered)
 			return;
 		registered = true;
+		DeveloperObjects.RegisterTestItems();
 		MenuScenes.Register();
 		LevelScenes.Register();
 		PlayerPrefab.Register();
@@ -31,7 +32,10 @@ public static class Scenes
 		EngineObjects.Register();
 		AmbienceObjects.Register();
 		StoryEvents.Register();
+		DeveloperObjects.Register();
+		PhysicsHelpers.Register();
 		AmbienceProps.Register();
+		SurvivalObjects.Register();
 	}
 
 	public static void Register(string scene, Action build)
