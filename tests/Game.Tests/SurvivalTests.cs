@@ -121,6 +121,7 @@ public class SurvivalTests
 	{
 		GameRun.Begin(SurvivalObjects.Quarters);
 		GameRun.Frames(60);
+		GameRun.WakeUp();
 		HibernationPodMonitor monitor = Find<HibernationPodMonitor>("HibernationPodMonitor1");
 		PlayerTests.Face(76f);
 		Assert.Equal("HibernationPodMonitor1", Player.GetDisplayKeyOption().GetTransform().name);
@@ -137,6 +138,7 @@ public class SurvivalTests
 	{
 		GameRun.Begin(SurvivalObjects.Quarters);
 		GameRun.Frames(60);
+		GameRun.WakeUp();
 		Transform unit = GameObject.Find("MedUnitScanner1").transform;
 		Vector3 home = unit.position;
 		PlayerTests.Face(-28.5f);
@@ -171,6 +173,7 @@ public class SurvivalTests
 	{
 		GameRun.Begin(SurvivalObjects.Quarters);
 		GameRun.Frames(60);
+		GameRun.WakeUp();
 		GameTime time = Data.GetComponent<GameTime>();
 		int hours = time.GetDays() * 24 + time.GetHours();
 		PlayerTests.Face(-66f);
@@ -256,6 +259,7 @@ public class SurvivalTests
 	{
 		GameRun.Begin(SurvivalObjects.Quarters);
 		GameRun.Frames(60);
+		GameRun.WakeUp();
 		PlayerTests.PutOnHelmet();
 		Player.GetComponent<SceneManagerHelper>().LoadLevel("LandingSite");
 		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "LandingSite", 60));
