@@ -26,6 +26,7 @@ public static class Scenes
 		StoryObjects.Register();
 		CreatureObjects.Register();
 		SequenceScenes.Register();
+		DoorObjects.Register();
 	}
 
 	public static void Register(string scene, Action build)

@@ -1,0 +1,108 @@
+using System;
+using UnityEngine;
+
+// What the start registers for the doors, power and puzzles. In the laboratory (Lab1): the powered lab door
+// (CullingDoorHandler with its two sliding leaves, clamps and power-up sound) half left ahead of the spawn
+// point, the lock trigger beside the player that locks it once opened, and the level door further left that
+// leads on to the main cave once the lab door is released. Other parts are in DoorObjects.*.cs.
+public static partial class DoorObjects
+{
+	public const string Lab = "Lab1";
+
+	public static void Register()
+	{
+		Scenes.AddTo(Lab, BuildLabDoors);
+		foreach (string l in MenuScenes.LevelNames) Scenes.AddTo(l, Debug);
+	}
+
+	static void Debug()
+	{
+		Watch.Add("DBG sight", () => { PlayerManager pm = WorldObjects.PlayerPart<PlayerManager>(); var k = pm.GetDisplayKeyOption(); PlayerUI ui = pm.GetPlayerUI(); return (ui.IsShowing() ? "S" : "s") + (ui.IsPerformingUIAction() ? "P" : "p") + (k == null ? "" : "v" + k.IsValid() + "b" + k.IsBusy() + "h" + ui.IsHiding() + "m" + k.GetItemSlotActions().Count) + " " + (k == null ? "-" : (k.GetTransform().parent ? k.GetTransform().parent.name + "/" : "") + k.GetTransform().name) + " at " + pm.transform.position + " facing " + Mathf.RoundToInt(pm.transform.eulerAngles.y); });
+	}
+
+	// CreatureObjects.Wire (each blank sound a second long), then WorldObjects.Wire (no refusal lines).
+	static GameObject Wire(GameObject go)
+	{
+		CreatureObjects.Wire(go);
+		return WorldObjects.Wire(go);
+	}
+
+	static void BuildLabDoors()
+	{
+		CullingDoorHandler power = PoweredDoor("LabPowerDoor", LevelScenes.NearSpawn(Lab, -25f, 3f), -25f);
+		power.OnOpenPDK = "opened_lab_power_door";
+		WakeDoor(power);
+
+		// A step towards it: once it has been opened, the lab door is locked before him, with a tremor.
+		GameObject lockGo = WorldObjects.Make("DoorLockTrigger1", null, LevelScenes.NearSpawn(Lab, -25f, 1.6f), typeof(GameDataSerializable), typeof(DoorLockTrigger));
+		lockGo.transform.rotation = Quaternion.Euler(0f, -25f, 0f);
+		WorldObjects.Box(lockGo, new Vector3(1.2f, 4f, 0.6f)).isTrigger = true;
+		lockGo.GetComponent<GameDataSerializable>().GUID = "lab1-door-lock-trigger-1";
+		DoorLockTrigger dlt = lockGo.GetComponent<DoorLockTrigger>();
+		dlt.LockDoors = new CullingDoorHandler[] { power };
+		dlt.LockPDK = "opened_lab_power_door";
+		dlt.Tremor = GameObject.Find("Earthquake").GetComponent<Earthquake>();
+		Scenes.Wake(Wire(lockGo));
+
+		// The level door: released with the lab door (its side clamps open then), it asks to be used again and
+		// takes him on to the main cave.
+		CullingDoorHandler exit = PoweredDoor("LabLevelDoor", LevelScenes.NearSpawn(Lab, -65f, 3.5f), -65f);
+		exit.LoadScene = "CaveMain";
+		exit.CustomSceneSpawnPointName = "SpawnPointLab1";
+		exit.PDKChecks = new CullingDoorHandlerPDKCheck[] { new CullingDoorHandlerPDKCheck { PDKName = "opened_lab_door_1", UseAccessDeniedMessageOnError = true } };
+		exit.LevelDoorSideClampUnlockPDK = "opened_lab_door_1";
+		Transform clamps = Scenes.Make("DoorSideClamps1", exit.transform.parent).transform;
+		Vector3 side = exit.transform.parent.right * 1.2f;
+		foreach (string n in new[] { "DoorSideClamp1", "DoorSideClamp1Locks" })
+		{
+			Scenes.Make(n, clamps, typeof(AudioSource)).transform.position = exit.transform.position + side;
+			Scenes.Make(n.Replace("1", "1Open").Replace("OpenLocks", "LocksOpen"), clamps).transform.position = exit.transform.position + side * 1.5f;
+		}
+		WakeDoor(exit);
+
+		Watch.Add("Lab power door", () => power.GetDoorState() + (power.LockDoor ? ", locked" : ""));
+		Transform clamp = clamps.Find("DoorSideClamp1");
+		Vector3 closed = clamp.position;
+		Watch.Add("Lab level door", () => exit.GetDoorState() + ", side clamps " + (clamp.position == closed ? "locked" : "released"));
+	}
+
+	// A powered door facing the spawn point (turned by DEGREES): its handler between two sliding leaves (each with
+	// a handle that turns first), the clamps above and below, a status light and the power-up sound.
+	static CullingDoorHandler PoweredDoor(string name, Vector3 at, float degrees)
+	{
+		GameObject root = WorldObjects.Make(name, null, at);
+		root.transform.rotation = Quaternion.Euler(0f, degrees, 0f);
+		GameObject handlerGo = Scenes.Make("DoorHandler", root.transform, typeof(Activatable), typeof(PowerConsumer), typeof(GameDataSerializable), typeof(CullingDoorHandler));
+		WorldObjects.Box(handlerGo, new Vector3(2.4f, 4f, 1.5f)).isTrigger = true;
+		handlerGo.layer = LayerMask.NameToLayer("Ignore Raycast");
+		handlerGo.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant() + "-handler";
+		foreach (string leaf in new[] { "Left", "Right" })
+		{
+			GameObject door = Scenes.Make("Door" + leaf, root.transform, typeof(Activatable), typeof(CullingDoor));
+			door.transform.localPosition = new Vector3(leaf == "Left" ? -0.6f : 0.6f, 0f, 0f);
+			WorldObjects.Box(door, new Vector3(1.2f, 4f, 0.2f));
+			CullingDoor cd = door.GetComponent<CullingDoor>();
+			cd.Direction = root.transform.right * (leaf == "Left" ? -1f : 1f);
+			cd.DistanceModifier = 1.1f;
+			cd.Handle = Scenes.Make("Handle", door.transform).transform;
+			cd.HandleRotation = new Vector3(0f, 0f, 45f);
+		}
+		Scenes.Make("IntDoorClampTop", root.transform).transform.localPosition = new Vector3(0f, 2f, 0f);
+		Scenes.Make("IntDoorClampBottom", root.transform).transform.localPosition = new Vector3(0f, -1f, 0f);
+		Scenes.Make("StatusLight", root.transform, typeof(DoorStatusLight), typeof(MeshRenderer)).transform.localPosition = new Vector3(1.4f, 0.5f, 0f);
+		CullingDoorHandler handler = handlerGo.GetComponent<CullingDoorHandler>();
+		handler.PowerStartupAudio = Scenes.Make("PowerStartup", root.transform, typeof(PowerStartup)).GetComponent<PowerStartup>();
+		return handler;
+	}
+
+	// Wires and wakes the door; it has no area where the player always has access (Wire's blank collider goes),
+	// and it refuses in the Central AI's voice (its Start takes that clip when none is set).
+	static void WakeDoor(CullingDoorHandler handler)
+	{
+		Wire(handler.transform.parent.gameObject);
+		handler.AccessDeniedSound = null;
+		UnityEngine.Object.Destroy(handler.DoorTriggerAutoAccess.gameObject);
+		handler.DoorTriggerAutoAccess = null;
+		Scenes.Wake(handler.transform.parent.gameObject);
+	}
+}
