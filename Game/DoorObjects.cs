@@ -4,7 +4,9 @@ using UnityEngine;
 // What the start registers for the doors, power and puzzles. In the laboratory (Lab1): the powered lab door
 // (CullingDoorHandler with its two sliding leaves, clamps and power-up sound) half left ahead of the spawn
 // point, the lock trigger beside the player that locks it once opened, and the level door further left that
-// leads on to the main cave once the lab door is released. Other parts are in DoorObjects.*.cs.
+// leads on to the main cave once the lab door is released; the detonator to the right, which sets off the
+// laboratory's explosion (under the lab's roof, where its dust falls); and the hand scanner behind to the left,
+// with a glove before it to be scanned. Other parts are in DoorObjects.*.cs.
 public static partial class DoorObjects
 {
 	public const string Lab = "Lab1";
@@ -12,6 +14,9 @@ public static partial class DoorObjects
 	public static void Register()
 	{
 		Scenes.AddTo(Lab, BuildLabDoors);
+		Scenes.AddTo(Lab, BuildLabExplosion);
+		Scenes.AddTo(Lab, BuildHandScanner);
+		Scenes.AddTo(Quarters, BuildCommReboot);
 		foreach (string l in MenuScenes.LevelNames) Scenes.AddTo(l, Debug);
 	}
 
@@ -64,6 +69,71 @@ public static partial class DoorObjects
 		Transform clamp = clamps.Find("DoorSideClamp1");
 		Vector3 closed = clamp.position;
 		Watch.Add("Lab level door", () => exit.GetDoorState() + ", side clamps " + (clamp.position == closed ? "locked" : "released"));
+	}
+
+	// The laboratory explosion far ahead, waiting for the key the detonator sets; the roof over the spawn point
+	// where its dust (tagged RoofDustParticles) falls; the detonator half right behind.
+	static void BuildLabExplosion()
+	{
+		GameObject roof = WorldObjects.Make("LabRoof", null, LevelScenes.NearSpawn(Lab, 0f, 0f) + new Vector3(0f, 8f, 0f));
+		WorldObjects.Box(roof, new Vector3(20f, 1f, 20f));
+		Scenes.Wake(roof);
+		GameObject dust = WorldObjects.Make("RoofDust", null, roof.transform.position, typeof(ParticleSystem));
+		dust.tag = "RoofDustParticles";
+		Scenes.Wake(dust);
+
+		GameObject blast = WorldObjects.Make("LaboratoryExplosion", null, LevelScenes.NearSpawn(Lab, 0f, 40f), typeof(GameDataSerializable), typeof(LaboratoryExplosion));
+		blast.GetComponent<GameDataSerializable>().GUID = "lab1-laboratory-explosion";
+		LaboratoryExplosion le = blast.GetComponent<LaboratoryExplosion>();
+		le.WaitForPlayerDataKey = "triggered_explosion";
+		le.OnTriggerGlobalPDK = "has_lab_exploded";
+		le.NearbyAmbientDustLayer = 1 << roof.layer;
+		le.ExplosionSmoke = Scenes.Make("ExplosionSmoke", blast.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		Scenes.Wake(Wire(blast));
+
+		GameObject detonator = WorldObjects.Make("Detonator1", null, LevelScenes.NearSpawn(Lab, 112f, 2f), typeof(Activatable), typeof(GameDataSerializable), typeof(Detonator));
+		WorldObjects.Box(detonator, new Vector3(0.4f, 4f, 0.4f));
+		detonator.GetComponent<GameDataSerializable>().GUID = "lab1-detonator-1";
+		Scenes.Wake(Wire(detonator));
+
+		Watch.Add("Laboratory explosion", () => (le.ExplosionSmoke.isPlaying ? "smoking" : "not smoking") + (GameDataManager.GetInstance().HasPlayerDataValue(le.GetPlayerDataKeyNameCheck()) ? ", exploded" : ""));
+		Watch.Add("Roof dust", () => dust.GetComponent<ParticleSystem>().isPlaying ? "falling" : "still");
+	}
+
+	// The hand scanner: its slot (an object interaction trigger taking the glove), the status light that scans
+	// down to its end position and back; the glove before it on a stand.
+	static void BuildHandScanner()
+	{
+		Vector3 at = LevelScenes.NearSpawn(Lab, -112f, 2.5f);
+		GameObject scanner = WorldObjects.Make("LabHandScanner", null, at, typeof(HandScanner));
+		WorldObjects.Box(scanner, new Vector3(0.6f, 1f, 0.6f)).isTrigger = true;
+		scanner.layer = LayerMask.NameToLayer("Ignore Raycast");
+		GameObject slot = Scenes.Make("ObjectInteractionTriggerLabHandScanner", scanner.transform, typeof(ObjectInteractionTrigger), typeof(Activatable), typeof(GameDataSerializable));
+		WorldObjects.Box(slot, new Vector3(0.6f, 4f, 0.6f)).isTrigger = true;
+		slot.GetComponent<GameDataSerializable>().GUID = "lab1-hand-scanner-trigger";
+		slot.GetComponent<ObjectInteractionTrigger>().ObjectPrefabNames = new string[] { "LabGlove" };
+		Scenes.Make("PreparationPosition", slot.transform).transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		Scenes.Make("FinalPosition", slot.transform);
+		Scenes.Make("StatusLight", scanner.transform, typeof(DoorStatusLight), typeof(MeshRenderer)).transform.localPosition = new Vector3(0f, 0.4f, 0f);
+		Scenes.Make("EndPos", scanner.transform).transform.localPosition = new Vector3(0f, -0.3f, 0f);
+		Scenes.Wake(Wire(scanner));
+
+		GameObject glove = Item("LabGlove1", LevelScenes.NearSpawn(Lab, -112f, 1.5f));
+		Scenes.Wake(Wire(glove));
+		LevelScenes.Stand(glove);
+
+		DoorStatusLight light = scanner.GetComponentInChildren<DoorStatusLight>();
+		Watch.Add("Hand scanner", () => light.GetStatusLightState() + ", light at " + light.transform.localPosition.y.ToString("0.0"));
+	}
+
+	// An item the player can take, on the Clues layer as the things he examines.
+	static GameObject Item(string name, Vector3 at)
+	{
+		GameObject item = WorldObjects.Make(name, null, at, typeof(InventoryItem), typeof(MeshRenderer));
+		WorldObjects.Box(item, new Vector3(0.3f, 0.3f, 0.3f));
+		item.layer = LayerMask.NameToLayer("Clues");
+		item.GetComponent<GameDataSerializable>().GUID = name.ToLowerInvariant();
+		return item;
 	}
 
 	// A powered door facing the spawn point (turned by DEGREES): its handler between two sliding leaves (each with

@@ -314,7 +314,7 @@ public static class PlayerPrefab
 			typeof(DeluxeTonemapper), typeof(AmplifyBloom.AmplifyBloomBase), typeof(AmplifyColorBase), typeof(AmplifyMotionEffect),
 			typeof(TiltShift), typeof(BlurBehind), typeof(DeluxeEyeAdaptation), typeof(NoiseAndGrain), typeof(Fisheye),
 			typeof(DepthOfFieldDeprecated), typeof(GlitchEffect), typeof(UnityEngine.AzureSky.AzureSkyFogScattering),
-			typeof(DynamicFogAndMist.DynamicFog), typeof(VolumetricFogAndMist.VolumetricFog), typeof(Smaa.SMAA), typeof(HBAO));
+			typeof(DynamicFogAndMist.DynamicFog), typeof(VolumetricFogAndMist.VolumetricFog), typeof(Smaa.SMAA), typeof(HBAO), typeof(AudioListener));
 		camera.tag = "MainCamera";
 		// The menus on the menu camera.
 		string menu = "Neck/PlayerCamera/MenuUICamera";

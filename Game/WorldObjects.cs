@@ -261,19 +261,11 @@ public static class WorldObjects
 	// The hatch door, locked by the pin entry in front of it.
 	static void BuildHatch(Vector3 pinAt, Vector3 doorAt)
 	{
-		GameObject pin = Make("PinEntryHatch", null, pinAt, typeof(PinEntry), typeof(Activatable), typeof(Health), typeof(GameDataSerializable));
-		Box(pin, new Vector3(0.6f, 4f, 0.2f));
-		pin.GetComponent<GameDataSerializable>().GUID = "hibernation-pin-entry-hatch";
-		PinEntry pe = pin.GetComponent<PinEntry>();
-		pe.PassCodeKeyName = "hibernation_hatch";
+		PinEntry pe = PinPad("PinEntryHatch", null, pinAt, "hibernation_hatch");
+		pe.GetComponent<GameDataSerializable>().GUID = "hibernation-pin-entry-hatch";
 		pe.UnlockPDK = "unlocked_hibernation_hatch";
 		pe.FailedPinEntryPDK = "failed_hibernation_hatch_pin";
-		string[] keys = { "Cursor", "Keypad1", "Keypad2", "Keypad3", "Keypad4", "Keypad5", "Keypad6",
-			"KeypadA", "KeypadB", "KeypadC", "KeypadD", "KeypadE", "KeypadF", "KeypadExit" };
-		for (int i = 0; i < keys.Length; i++)
-			Make(keys[i], pin.transform, Vector3.zero).transform.localPosition = new Vector3((i % 3) * 0.1f, -(i / 3) * 0.1f, 0f);
-		Make("KeyScreen", pin.transform, Vector3.zero, typeof(TextMeshPro));
-		Scenes.Wake(Wire(pin));
+		Scenes.Wake(Wire(pe.gameObject));
 
 		GameObject door = Make("HatchDoor", null, doorAt, typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
 		Box(door, new Vector3(1.2f, 4f, 0.2f));
@@ -287,6 +279,21 @@ public static class WorldObjects
 		sd.OpenSound.length = 1f;
 		sd.CloseSound.length = 1f;
 		Scenes.Wake(door);
+	}
+
+	// A pin pad (inactive, to be wired) whose code KeyCodeManager keeps under KEYNAME: its key grid and screen.
+	public static PinEntry PinPad(string name, Transform parent, Vector3 at, string keyName)
+	{
+		GameObject pin = Make(name, parent, at, typeof(PinEntry), typeof(Activatable), typeof(Health), typeof(GameDataSerializable));
+		Box(pin, new Vector3(0.6f, 4f, 0.2f));
+		PinEntry pe = pin.GetComponent<PinEntry>();
+		pe.PassCodeKeyName = keyName;
+		string[] keys = { "Cursor", "Keypad1", "Keypad2", "Keypad3", "Keypad4", "Keypad5", "Keypad6",
+			"KeypadA", "KeypadB", "KeypadC", "KeypadD", "KeypadE", "KeypadF", "KeypadExit" };
+		for (int i = 0; i < keys.Length; i++)
+			Make(keys[i], pin.transform, Vector3.zero).transform.localPosition = new Vector3((i % 3) * 0.1f, -(i / 3) * 0.1f, 0f);
+		Make("KeyScreen", pin.transform, Vector3.zero, typeof(TextMeshPro));
+		return pe;
 	}
 
 	// A wall lamp and the switch that turns it on and off.

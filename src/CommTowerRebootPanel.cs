@@ -599,7 +599,9 @@ public class CommTowerRebootPanel : MonoBehaviour
 		}
 		else
 		{
-			gameDataManager.SetPlayerData(RebootedPDK, false);
+			// Only a key set before is cleared: its presence alone reads as rebooted (HasPlayerDataValue).
+			if (gameDataManager.HasPlayerDataValue(RebootedPDK))
+				gameDataManager.SetPlayerData(RebootedPDK, false);
 			((TMP_Text)textLabelL1).text = ((TMP_Text)textLabelL1).text.Replace("green", "white");
 			((TMP_Text)textLabelL2).text = ((TMP_Text)textLabelL2).text.Replace("green", "white");
 			((TMP_Text)textLabelR1).text = ((TMP_Text)textLabelR1).text.Replace("green", "white");

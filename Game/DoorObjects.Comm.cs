@@ -1,0 +1,100 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The main quarters' communications (Hibernation): the Quantum Radio's reboot panel with its two board sockets
+// half right (the old lab board already in the first, the main board on a stand to be put in the second) and its
+// four dials half left, each to be turned to the position of its letter pair; the puzzle camera that shows the
+// reboot; the comm room's door behind the dials, shut with an alarm while the facility warns; and the maintenance
+// locker behind to the left, its door held by a pin pad, with the security token dongle that shows the pin.
+public static partial class DoorObjects
+{
+	public const string Quarters = "Hibernation";
+
+	static readonly string[] DialNames = { "Left1", "Left2", "Right1", "Right2" };
+
+	static void BuildCommReboot()
+	{
+		GameObject panelGo = WorldObjects.Make("CommTowerRebootPanel", null, LevelScenes.NearSpawn(Quarters, -65f, 4f), typeof(GameDataSerializable), typeof(CommTowerRebootPanel));
+		panelGo.GetComponent<GameDataSerializable>().GUID = "hibernation-comm-reboot-panel";
+		CommTowerRebootPanel panel = panelGo.GetComponent<CommTowerRebootPanel>();
+		panel.RebootedPDK = "CommTowerRebooted";
+		panel.DisplayPanel = Scenes.Make("DisplayPanel", panelGo.transform, typeof(TextMeshPro)).GetComponent<TextMeshPro>();
+		GameObject canvas = Scenes.Make("Canvas", panelGo.transform, typeof(Canvas));
+		foreach (string label in new[] { "DialOutputLabelLeft1", "DialOutputLabelLeft2", "DialOutputLabelRight1", "DialOutputLabelRight2", "InstructionLabel" })
+			Scenes.Make(label, canvas.transform, typeof(TextMeshProUGUI));
+		GameObject meter = Scenes.Make("BoardPowerMeter", panelGo.transform, typeof(PowerMeter));
+		new GameObject("Image", typeof(RectTransform), typeof(Image)).transform.SetParent(meter.transform, false);
+		panel.BoardPowerMeter = meter.GetComponent<PowerMeter>();
+		panel.HackedImage = Scenes.Make("HackedImage", panelGo.transform, typeof(MeshRenderer));
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject dialGo = WorldObjects.Make(DialNames[i] + "Dial", panelGo.transform, LevelScenes.NearSpawn(Quarters, -54f - 7f * i, 3f),
+				typeof(Activatable), typeof(CommTowerRebootDial));
+			WorldObjects.Box(dialGo, new Vector3(0.3f, 4f, 0.3f));
+			CommTowerRebootDial dial = dialGo.GetComponent<CommTowerRebootDial>();
+			dial.ControlPanel = panel;
+			dial.DialCodeName = "MainQuartersDial" + DialNames[i];
+			dial.RotateDegrees = 90f;
+			dial.Duration = 0.5f;
+			dial.TextLabel = canvas.transform.Find("DialOutputLabel" + DialNames[i]).GetComponent<TextMeshProUGUI>();
+		}
+		panel.CommRadioSockets = new CommRadioSocket[] { Socket("CommRadioSocket1", 56f), Socket("CommRadioSocket2", 68f) };
+		panel.objectInteractionTriggerObjs = new ObjectInteractionTrigger[] { panel.CommRadioSockets[0].ObjectInteractionTriggerObj,
+			panel.CommRadioSockets[1].ObjectInteractionTriggerObj };
+		// The puzzle camera stays inactive (its camera and listener off) until the panel shows it.
+		GameObject cameraGo = WorldObjects.Make("CommPuzzleCamera", null, panelGo.transform.position + new Vector3(0f, 3f, -2f), typeof(Camera), typeof(PuzzleCamera));
+		cameraGo.GetComponent<Camera>().enabled = false;
+		Scenes.Make("AudioListener", cameraGo.transform, typeof(AudioListener)).SetActive(true);
+		cameraGo.GetComponentInChildren<AudioListener>(true).enabled = false;
+		panel.PuzzleCameraFX = cameraGo.GetComponent<PuzzleCamera>();
+		Wire(cameraGo);
+		Wire(panelGo);
+		panel.LabExplosion = null;
+		panel.MacroBeamParticleSystem = null;
+		Scenes.Wake(panelGo);
+
+		// The old lab board lies in the first socket; the main board on a stand half right.
+		Board("OldLabQuantumRadioBoard1", panel.CommRadioSockets[0].ObjectInteractionTriggerObj.transform.Find("FinalPosition").position);
+		Board("MainQuantumRadioBoard1", LevelScenes.NearSpawn(Quarters, 78f, 2f));
+
+		Watch.Shown(panel.DisplayPanel, "Comm radio panel");
+		foreach (string d in DialNames)
+		{
+			TMP_Text label = canvas.transform.Find("DialOutputLabel" + d).GetComponent<TMP_Text>();
+			Watch.Add("Comm dial " + d, () => (label.text.Contains("green") ? "green " : "") + WorldObjects.Plain(label.text));
+		}
+		foreach (CommRadioSocket s in panel.CommRadioSockets)
+			Watch.Shown(s.DisplayText, s.name);
+		Watch.Add("Puzzle camera", () => cameraGo.GetComponent<Camera>().enabled ? "showing" : "off");
+	}
+
+	// A socket for a Quantum Radio board HALF-RIGHT degrees from straight ahead: its slot, status light, display and
+	// the object interaction trigger a board is put in through.
+	static CommRadioSocket Socket(string name, float degrees)
+	{
+		Vector3 at = LevelScenes.NearSpawn(Quarters, degrees, 3f);
+		GameObject go = WorldObjects.Make(name, null, at, typeof(CommRadioSocket));
+		WorldObjects.Box(go, new Vector3(0.4f, 1f, 0.4f)).isTrigger = true;
+		go.layer = LayerMask.NameToLayer("Ignore Raycast");
+		Scenes.Make("SingleDoorStatusLight", go.transform, typeof(DoorStatusLight), typeof(MeshRenderer));
+		CommRadioSocket socket = go.GetComponent<CommRadioSocket>();
+		socket.DisplayText = Scenes.Make("DisplayText", go.transform, typeof(TextMeshPro)).GetComponent<TextMeshPro>();
+		GameObject slot = Scenes.Make("ObjectInteractionTrigger" + name, go.transform, typeof(ObjectInteractionTrigger), typeof(Activatable), typeof(GameDataSerializable));
+		WorldObjects.Box(slot, new Vector3(0.4f, 4f, 0.4f)).isTrigger = true;
+		slot.GetComponent<GameDataSerializable>().GUID = "hibernation-" + name.ToLowerInvariant() + "-trigger";
+		slot.GetComponent<ObjectInteractionTrigger>().ObjectPrefabNames = new string[] { "MainQuantumRadioBoard", "OldLabQuantumRadioBoard" };
+		Scenes.Make("PreparationPosition", slot.transform).transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		Scenes.Make("FinalPosition", slot.transform);
+		socket.ObjectInteractionTriggerObj = slot.GetComponent<ObjectInteractionTrigger>();
+		Scenes.Wake(Wire(go));
+		return socket;
+	}
+
+	static void Board(string name, Vector3 at)
+	{
+		GameObject board = Item(name, at);
+		Scenes.Wake(Wire(board));
+		LevelScenes.Stand(board);
+	}
+}
