@@ -69,6 +69,47 @@ public static partial class DoorObjects
 		Watch.Add("Puzzle camera", () => cameraGo.GetComponent<Camera>().enabled ? "showing" : "off");
 	}
 
+	// The comm room's door behind the dials, open until the facility warns: then it swings shut with its alarm;
+	// it opens for good once the radio is rebooted.
+	static void BuildCommTowerDoor()
+	{
+		GameObject door = WorldObjects.Make("CommTowerDoor1", null, LevelScenes.NearSpawn(Quarters, -65f, 6f), typeof(GameDataSerializable), typeof(CommTowerDoor));
+		WorldObjects.Box(door, new Vector3(1.2f, 4f, 0.2f));
+		door.GetComponent<GameDataSerializable>().GUID = "hibernation-comm-tower-door";
+		CommTowerDoor ctd = door.GetComponent<CommTowerDoor>();
+		ctd.AutoClosePDK = "facility_warning_state";
+		ctd.AutoOpenPDK = "CommTowerRebooted";
+		ctd.AlarmTransform = Scenes.Make("Alarm", door.transform).transform;
+		ctd.AlarmLight = Scenes.Make("AlarmLight", ctd.AlarmTransform, typeof(Light)).GetComponent<Light>();
+		ctd.AlarmLight.enabled = false;
+		Scenes.Wake(Wire(door));
+		Watch.Add("Comm room door", () => (ctd.IsBusy() ? "moving" : ctd.IsOpen() ? "open" : "shut") + ((bool)CreatureObjects.Own(ctd, "doPlayAlarm") ? ", alarm" : ""));
+	}
+
+	// The maintenance locker behind to the left: its door springs loose once the pin pad before it takes the
+	// locker's pin, which the security token dongle on a stand to the right of it shows.
+	static void BuildLocker()
+	{
+		GameObject locker = WorldObjects.Make("MaintenanceLockerDoor", null, LevelScenes.NearSpawn(Quarters, -110f, 3f), typeof(Rigidbody),
+			typeof(GameDataSerializable), typeof(PinEntryRigidbody));
+		locker.transform.rotation = Quaternion.Euler(0f, -110f, 0f);
+		WorldObjects.Box(locker, new Vector3(1f, 2f, 0.1f));
+		locker.GetComponent<GameDataSerializable>().GUID = "hibernation-maintenance-locker-door";
+		PinEntry pin = WorldObjects.PinPad("PinEntryMaintenanceLocker", locker.transform, LevelScenes.NearSpawn(Quarters, -110f, 2.4f), "hibernation_maintenance_locker");
+		pin.GetComponent<GameDataSerializable>().GUID = "hibernation-pin-entry-maintenance-locker";
+		pin.UnlockPDK = "unlocked_hibernation_maintenance_locker";
+		Scenes.Wake(Wire(locker));
+
+		GameObject dongle = WorldObjects.Make("SecurityTokenDongle1", null, LevelScenes.NearSpawn(Quarters, -100f, 2f), typeof(SecurityTokenDongle));
+		Scenes.Make("ImageLabel", Scenes.Make("Canvas", dongle.transform, typeof(Canvas)).transform, typeof(TextMeshProUGUI));
+		Scenes.Wake(Wire(dongle));
+
+		WorldObjects.WatchPinPad("Locker pin pad", pin);
+		Rigidbody body = locker.GetComponent<Rigidbody>();
+		Watch.Add("Maintenance locker door", () => body.isKinematic ? "held shut" : "sprung loose");
+		Watch.Shown(dongle.GetComponentInChildren<TextMeshProUGUI>(true), "Security token dongle");
+	}
+
 	// A socket for a Quantum Radio board HALF-RIGHT degrees from straight ahead: its slot, status light, display and
 	// the object interaction trigger a board is put in through.
 	static CommRadioSocket Socket(string name, float degrees)

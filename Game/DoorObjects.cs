@@ -17,6 +17,9 @@ public static partial class DoorObjects
 		Scenes.AddTo(Lab, BuildLabExplosion);
 		Scenes.AddTo(Lab, BuildHandScanner);
 		Scenes.AddTo(Quarters, BuildCommReboot);
+		Scenes.AddTo(Quarters, BuildCommTowerDoor);
+		Scenes.AddTo(Quarters, BuildLocker);
+		Scenes.AddTo(Quarters, BuildQuartersPower);
 		foreach (string l in MenuScenes.LevelNames) Scenes.AddTo(l, Debug);
 	}
 

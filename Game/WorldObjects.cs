@@ -82,9 +82,7 @@ public static class WorldObjects
 	// A run's output shows how these objects go (Watch writes a line whenever what it reads changes).
 	static void WatchHibernation()
 	{
-		PinEntry pin = Find<PinEntry>("PinEntryHatch");
-		TMP_Text keyScreen = pin.transform.Find("KeyScreen").GetComponent<TMP_Text>();
-		Watch.Add("Hatch pin pad", () => Plain(keyScreen.text) + (pin.IsUnlocked() ? " (unlocked)" : keyScreen.text.Contains("color=red") ? " (wrong pin)" : pin.IsActive() ? " (entering)" : ""));
+		WatchPinPad("Hatch pin pad", Find<PinEntry>("PinEntryHatch"));
 		StandardDoor door = Find<StandardDoor>("HatchDoor");
 		Watch.Add("Hatch door", () => door.GetDoorState().ToString());
 		ElevatorControl elevator = GameObject.Find("Elevator1Elevator").transform.Find("Controls").GetComponent<ElevatorControl>();
@@ -102,6 +100,13 @@ public static class WorldObjects
 		Watch.Add("Hacking device", () => Plain(hacking.text));
 		ItemTool hackingTool = Find<ItemTool>("HackingDevice");
 		Watch.Add("Hacking device swing", () => (hackingTool.InUse() ? "swinging" : "at rest") + ", stamina " + PlayerPart<PlayerAttributes>().GetStamina().ToString("0"));
+	}
+
+	// A pin pad's screen, and whether it is being entered, refused or unlocked.
+	public static void WatchPinPad(string label, PinEntry pin)
+	{
+		TMP_Text keyScreen = pin.transform.Find("KeyScreen").GetComponent<TMP_Text>();
+		Watch.Add(label, () => Plain(keyScreen.text) + (pin.IsUnlocked() ? " (unlocked)" : keyScreen.text.Contains("color=red") ? " (wrong pin)" : pin.IsActive() ? " (entering)" : ""));
 	}
 
 	// The HUD line that tells of a task done or a place found.
