@@ -53,3 +53,87 @@ public static partial class DoorObjects
 		Watch.Add("Backup area light", () => dba.StatusLight.GetStatusLightState() == StatusLightState.Invalid ? "invalid" : "blinking");
 	}
 }
+
+// In the storage (Storage1), Quadrant 8's flooded store: the broken pipe valve to the left (broken loose, so it
+// turns), which stops its water and drains the flooded floor; the energy and water transfer panels half left
+// behind, whose datagraph pages list every level's reserves; and, half right, a battery cell in a wall socket and
+// another on a charger mount, which the master battery cell totals.
+public static partial class DoorObjects
+{
+	public const string Storage = "Storage1";
+
+	static void BuildStoragePower()
+	{
+		GameObject valveGo = WorldObjects.Make("PipeValve1", null, LevelScenes.NearSpawn(Storage, -60f, 2f), typeof(Activatable), typeof(Health),
+			typeof(GameDataSerializable), typeof(PipeValve));
+		WorldObjects.Box(valveGo, new Vector3(0.4f, 4f, 0.4f));
+		valveGo.GetComponent<GameDataSerializable>().GUID = "storage1-pipe-valve-1";
+		valveGo.GetComponent<Health>().Amount = 0f;
+		PipeValve valve = valveGo.GetComponent<PipeValve>();
+		valve.PlayerDataKeyName = "turned_storage_pipe_valve";
+		valve.WaterPlaneScenePDK = "drained_storage_water";
+		valve.WaterPlane = WorldObjects.Make("WaterPlane", null, LevelScenes.NearSpawn(Storage, 0f, 0f) + new Vector3(0f, -0.5f, 0f)).transform;
+		valve.WaterPlaneMurkyParticles = WorldObjects.Make("WaterPlaneMurkyParticles", valve.WaterPlane, valve.WaterPlane.position, typeof(ParticleSystem)).transform;
+		GameObject meter = Scenes.Make("WaterPowerMeter", valveGo.transform, typeof(PowerMeter));
+		new GameObject("Image", typeof(RectTransform), typeof(UnityEngine.UI.Image)).transform.SetParent(meter.transform, false);
+		valve.WaterPowerMeter = meter.GetComponent<PowerMeter>();
+		valve.WaterPlaneDrainSoundTransform = Scenes.Make("DrainSound", valve.WaterPlane, typeof(AudioSource)).transform;
+		valve.AmbientWaterSoundTransform = Scenes.Make("AmbientWaterSound", valve.WaterPlane, typeof(AudioSource)).transform;
+		Scenes.Wake(valve.WaterPlane.gameObject);
+		Wire(valveGo);
+		valve.ExternalWaterTransferHandle = null;
+		Scenes.Wake(valveGo);
+		Transform plane = valve.WaterPlane;
+		Watch.Add("Pipe valve", () => valve.IsOn() ? "on" : "off");
+		Watch.Add("Flood water", () => "at " + plane.position.y.ToString("0.0"));
+
+		foreach (string kind in new[] { "Energy", "Water" })
+		{
+			GameObject panelGo = WorldObjects.Make(kind + "TransferPanel1", null, LevelScenes.NearSpawn(Storage, kind == "Energy" ? -135f : -150f, 2f),
+				kind == "Energy" ? typeof(EnergyTransferPanel) : typeof(WaterTransferPanel), typeof(DatagraphPage));
+			WorldObjects.Box(panelGo, new Vector3(0.6f, 4f, 0.2f));
+			Scenes.Wake(Wire(panelGo));
+			DatagraphPage page = panelGo.GetComponent<DatagraphPage>();
+			// Its page's line for this storage, to the whole unit.
+			Watch.Add(kind + " transfer panel", () =>
+			{
+				string[] lines = page.GetDatagraphPageDescriptions();
+				string mine = WorldObjects.Plain(System.Array.Find(lines, l => l.Contains("Quadrant 8 Storage")));
+				return lines.Length - 1 + " levels listed; " + mine.Substring(0, mine.IndexOf('.'));
+			});
+		}
+
+		Scenes.Wake(Wire(WorldObjects.Make("MasterBatteryCell", null, LevelScenes.NearSpawn(Storage, 45f, 6f), typeof(MasterBatteryCell))));
+		GameDataManager data = GameDataManager.GetInstance();
+		Watch.Add("Battery power", () => data.GetData("battery_power_level", 0f).ToString("0.0") + ", " + data.GetData("battery_active_count", 0) + " of "
+			+ data.GetData("battery_attachment_count", 0) + " mounts holding a cell");
+		BatteryMount("BatterySocket1", "BatteryCellA", 40f, null);
+		BatteryMount("BatteryCharger1", "BatteryCellB", 55f, "charging");
+	}
+
+	// A wall mount (tagged BatteryAttachment) holding a battery cell that shows its charge; a cell hung on a mount
+	// whose message is "charging" charges, on any other it is in use and drains.
+	static void BatteryMount(string name, string cellName, float degrees, string message)
+	{
+		Vector3 at = LevelScenes.NearSpawn(Storage, degrees, 2f);
+		GameObject cell = WorldObjects.Make(cellName, null, at, typeof(Activatable), typeof(Rigidbody), typeof(GameDataSerializable), typeof(Activate_BatteryCell));
+		WorldObjects.Box(cell, new Vector3(0.3f, 0.5f, 0.3f));
+		cell.GetComponent<GameDataSerializable>().GUID = "storage1-" + cellName.ToLowerInvariant();
+		Scenes.Make("BatteryText", cell.transform, typeof(TextMesh));
+		GameObject mount = WorldObjects.Make(name, null, at, typeof(Activatable), typeof(GameDataSerializable), typeof(Activate_WallAttachment));
+		mount.tag = "BatteryAttachment";
+		WorldObjects.Box(mount, new Vector3(0.6f, 4f, 0.6f));
+		mount.GetComponent<GameDataSerializable>().GUID = "storage1-" + name.ToLowerInvariant();
+		Activate_WallAttachment wa = mount.GetComponent<Activate_WallAttachment>();
+		wa.TransformName = "BatteryCell";
+		wa.TransformNameStartsWith = true;
+		wa.AttachmentTransform = cell.transform;
+		wa.AttachedMessageValue = message;
+		Scenes.Wake(Wire(cell));
+		Wire(mount);
+		wa.Clamp = null;
+		Scenes.Wake(mount);
+		TextMesh text = cell.GetComponentInChildren<TextMesh>();
+		Watch.Add(cellName, () => WorldObjects.Plain(text.text));
+	}
+}

@@ -20,6 +20,8 @@ public static partial class DoorObjects
 		Scenes.AddTo(Quarters, BuildCommTowerDoor);
 		Scenes.AddTo(Quarters, BuildLocker);
 		Scenes.AddTo(Quarters, BuildQuartersPower);
+		Scenes.AddTo(Storage, BuildStoragePower);
+		Scenes.AddTo(Surface, BuildSurface);
 		foreach (string l in MenuScenes.LevelNames) Scenes.AddTo(l, Debug);
 	}
 

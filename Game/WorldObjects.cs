@@ -188,16 +188,7 @@ public static class WorldObjects
 	static void BuildLab()
 	{
 		BuildTerminal("LabTerminal1", "Laboratory Terminal", LevelScenes.NearSpawn(Lab, 0f, 1.5f));
-		GameObject door = Make("LabDoor1", null, LevelScenes.NearSpawn(Lab, 30f, 4f), typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
-		Box(door, new Vector3(1.2f, 4f, 0.2f));
-		door.GetComponent<GameDataSerializable>().GUID = "lab-door-1";
-		door.GetComponent<Rigidbody>().isKinematic = true;
-		door.GetComponent<StandardDoor>().PostOpenPDK = "opened_lab_door_1";
-		Wire(door);
-		door.GetComponent<StandardDoor>().PrepareOpenPosition = null;
-		door.GetComponent<StandardDoor>().OpenSound.length = 1f;
-		door.GetComponent<StandardDoor>().CloseSound.length = 1f;
-		Scenes.Wake(door);
+		StandardDoor labDoor = Door("LabDoor1", LevelScenes.NearSpawn(Lab, 30f, 4f), "lab-door-1", sd => sd.PostOpenPDK = "opened_lab_door_1");
 
 		GameObject bottle = Make("WaterBottle", null, LevelScenes.NearSpawn(Lab, 90f, 1.5f), typeof(InventoryItem), typeof(MeshRenderer));
 		Box(bottle, new Vector3(0.3f, 4f, 0.3f));
@@ -217,7 +208,6 @@ public static class WorldObjects
 
 		TMP_Text screen = Find<ComputerInterface>("LabTerminal1").ScreenText;
 		Watch.Add("[LabTerminal1]", () => screen.enabled ? Plain(screen.text) : "");
-		StandardDoor labDoor = door.GetComponent<StandardDoor>();
 		Watch.Add("Lab door", () => labDoor.GetDoorState().ToString());
 		Watch.Add("Datagraph", () =>
 		{
@@ -272,18 +262,28 @@ public static class WorldObjects
 		pe.FailedPinEntryPDK = "failed_hibernation_hatch_pin";
 		Scenes.Wake(Wire(pe.gameObject));
 
-		GameObject door = Make("HatchDoor", null, doorAt, typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
+		Door("HatchDoor", doorAt, "hibernation-hatch-door", sd =>
+		{
+			sd.PinEntryPanel = pe;
+			sd.PostOpenPDK = "opened_hibernation_hatch";
+		});
+	}
+
+	// A door (StandardDoor) at AT, which SET readies before it is wired and woken; it opens and closes in a second.
+	public static StandardDoor Door(string name, Vector3 at, string guid, Action<StandardDoor> set)
+	{
+		GameObject door = Make(name, null, at, typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
 		Box(door, new Vector3(1.2f, 4f, 0.2f));
-		door.GetComponent<GameDataSerializable>().GUID = "hibernation-hatch-door";
+		door.GetComponent<GameDataSerializable>().GUID = guid;
 		door.GetComponent<Rigidbody>().isKinematic = true;
 		StandardDoor sd = door.GetComponent<StandardDoor>();
-		sd.PinEntryPanel = pe;
-		sd.PostOpenPDK = "opened_hibernation_hatch";
+		set(sd);
 		Wire(door);
 		sd.PrepareOpenPosition = null;
 		sd.OpenSound.length = 1f;
 		sd.CloseSound.length = 1f;
 		Scenes.Wake(door);
+		return sd;
 	}
 
 	// A pin pad (inactive, to be wired) whose code KeyCodeManager keeps under KEYNAME: its key grid and screen.
