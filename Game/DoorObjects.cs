@@ -22,6 +22,8 @@ public static partial class DoorObjects
 		Scenes.AddTo(Quarters, BuildQuartersPower);
 		Scenes.AddTo(Storage, BuildStoragePower);
 		Scenes.AddTo(Surface, BuildSurface);
+		Scenes.AddTo(Store, BuildStoreDoors);
+		Scenes.AddTo(Store, BuildChamber);
 		foreach (string l in MenuScenes.LevelNames) Scenes.AddTo(l, Debug);
 	}
 
