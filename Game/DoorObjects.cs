@@ -24,6 +24,7 @@ public static partial class DoorObjects
 		Scenes.AddTo(Surface, BuildSurface);
 		Scenes.AddTo(Store, BuildStoreDoors);
 		Scenes.AddTo(Store, BuildChamber);
+		Scenes.AddTo(Canyon, BuildCanyon);
 		foreach (string l in MenuScenes.LevelNames) Scenes.AddTo(l, Debug);
 	}
 

@@ -451,7 +451,9 @@ namespace UnityEngine
                 MethodInfo m = FindMessageMethod(mb.GetType(), methodName, value);
                 if (m == null) continue;
                 received = true;
-                Call(mb, m, ArgsFor(m, value));
+                // A message method that is a coroutine runs as one, as in Unity.
+                IEnumerator routine = Call(mb, m, ArgsFor(m, value)) as IEnumerator;
+                if (routine != null) mb.StartCoroutine(routine);
             }
             return received;
         }
