@@ -25,6 +25,7 @@ public static partial class DoorObjects
 		Scenes.AddTo(Store, BuildStoreDoors);
 		Scenes.AddTo(Store, BuildChamber);
 		Scenes.AddTo(Canyon, BuildCanyon);
+		Scenes.AddTo(WorldObjects.Facility, BuildFacility);
 		foreach (string l in MenuScenes.LevelNames) Scenes.AddTo(l, Debug);
 	}
 
