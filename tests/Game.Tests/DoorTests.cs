@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // Doors, power and puzzles, as the start builds them (Game/DoorObjects*.cs).
@@ -66,5 +67,98 @@ public class DoorTests
 		Assert.True(puzzleCamera.GetComponent<Camera>().enabled);
 		GameRun.Until(() => Data.HasPlayerDataValue("hibernation-comm-reboot-panel_comm_radio_puzzle_cam"), 600);
 		Assert.False(puzzleCamera.activeSelf);
+	}
+
+	// The lab's powered door: a use opens it (the power-up sound plays, both leaves slide apart) and it closes by
+	// itself; once opened, walking into the lock trigger locks it, with a tremor, and a use no longer opens it.
+	[Fact]
+	public void PoweredDoorOpensClosesAndIsLockedByItsTrigger()
+	{
+		GameRun.Begin(DoorObjects.Lab);
+		GameRun.Frames(30);
+		CullingDoorHandler door = Find<CullingDoorHandler>("LabPowerDoor/DoorHandler");
+		Transform left = GameObject.Find("LabPowerDoor/DoorLeft").transform;
+		Vector3 shut = left.position;
+		WorldTests.Activate("LabPowerDoor/DoorLeft");
+		GameRun.Until(() => door.GetDoorState() == DoorState.Open, 300);
+		Assert.True(door.PowerStartupAudio.IsPlaying() || Vector3.Distance(left.position, shut) > 1f);
+		Assert.Equal(1.1f, Vector3.Distance(left.position, shut), 2);
+		Assert.True(Data.HasPlayerDataValue("opened_lab_power_door"));
+		GameRun.Until(() => door.GetDoorState() == DoorState.Closed, 400);
+		Assert.Equal(shut, left.position);
+
+		Player.transform.position = Find<DoorLockTrigger>("DoorLockTrigger1").transform.position;
+		GameRun.Frames(60);
+		Assert.True(door.LockDoor);
+		Assert.True(Find<Earthquake>("Earthquake").IsShaking());
+		WorldTests.Activate("LabPowerDoor/DoorLeft");
+		GameRun.Frames(200);
+		Assert.Equal(DoorState.Closed, door.GetDoorState());
+	}
+
+	// The level door refuses until the lab door's release is set; then its side clamps draw back, a first use
+	// asks for a second, and the second takes the player to the main cave.
+	[Fact]
+	public void LevelDoorNeedsTheReleaseAndASecondUse()
+	{
+		GameRun.Begin(DoorObjects.Lab);
+		GameRun.Frames(30);
+		CullingDoorHandler door = Find<CullingDoorHandler>("LabLevelDoor/DoorHandler");
+		Transform clamp = GameObject.Find("LabLevelDoor/DoorSideClamps1/DoorSideClamp1").transform;
+		Vector3 locked = clamp.position;
+		WorldTests.Activate("LabLevelDoor/DoorLeft");
+		GameRun.Frames(200);
+		Assert.Equal(StatusLightState.Inactive, GameObject.Find("LabLevelDoor/StatusLight").GetComponent<DoorStatusLight>().GetStatusLightState());
+		Assert.Equal("Lab1", SceneManager.GetActiveScene().name);
+
+		Data.SetPlayerData("opened_lab_door_1", true);
+		GameRun.Frames(200);
+		Assert.NotEqual(locked, clamp.position);
+		WorldTests.Activate("LabLevelDoor/DoorLeft");
+		GameRun.Frames(30);
+		Assert.Equal(StatusLightState.Waiting, GameObject.Find("LabLevelDoor/StatusLight").GetComponent<DoorStatusLight>().GetStatusLightState());
+		WorldTests.Activate("LabLevelDoor/DoorLeft");
+		Assert.True(GameRun.Until(() => SceneManager.GetActiveScene().name == "CaveMain", 600) < 600);
+	}
+
+	// The detonator sets off the lab's explosion two seconds later, once per save: the laboratory explodes (its key,
+	// the global key, the facility's warning), and the roof's dust falls over the player.
+	[Fact]
+	public void DetonatorSetsOffTheLaboratoryExplosionOnce()
+	{
+		GameRun.Begin(DoorObjects.Lab);
+		GameRun.Frames(30);
+		WorldTests.Activate("Detonator1");
+		GameRun.Frames(100);
+		Assert.False(Data.HasPlayerDataValue("triggered_explosion"));
+		GameRun.Frames(60);
+		Assert.True(Data.GetPlayerData("triggered_explosion", false));
+		Assert.True(GameRun.Until(() => GameObject.FindWithTag("RoofDustParticles").GetComponent<ParticleSystem>().isPlaying, 30) < 30);
+		LaboratoryExplosion blast = Find<LaboratoryExplosion>("LaboratoryExplosion");
+		Assert.True(GameRun.Until(() => Data.HasPlayerDataValue("lab1-laboratory-explosionhas_lab_exploded"), 120) < 120);
+		Assert.True(Data.GetPlayerData("has_lab_exploded", false));
+		Assert.True(GameRun.Until(() => blast.ExplosionSmoke.isPlaying, 400) < 400);
+		Assert.True(Data.GetPlayerData("facility_warning_state", false));
+
+		// Used again, it only clicks.
+		Data.SetPlayerData("triggered_explosion", false);
+		WorldTests.Activate("Detonator1");
+		GameRun.Frames(200);
+		Assert.False(Data.GetPlayerData("triggered_explosion", false));
+	}
+
+	// The glove put in the hand scanner's slot: the scan light runs down and back, and the glove is let go.
+	[Fact]
+	public void HandScannerScansTheGlovePutInIt()
+	{
+		GameRun.Begin(DoorObjects.Lab);
+		GameRun.Frames(30);
+		PutIn("LabGlove1", "ObjectInteractionTriggerLabHandScanner");
+		DoorStatusLight light = GameObject.Find("LabHandScanner/StatusLight").GetComponent<DoorStatusLight>();
+		Assert.Equal(StatusLightState.Active, light.GetStatusLightState());
+		GameRun.Frames(120);
+		Rigidbody glove = Find<Rigidbody>("LabGlove1");
+		Assert.False(glove.isKinematic);
+		Assert.True(glove.useGravity);
 	}
 }
