@@ -161,4 +161,102 @@ public class DoorTests
 		Assert.False(glove.isKinematic);
 		Assert.True(glove.useGravity);
 	}
+
+	// The comm room's door swings shut with its alarm once the facility warns, and opens again once the radio is
+	// rebooted.
+	[Fact]
+	public void CommRoomDoorShutsOnTheWarningAndOpensOnTheReboot()
+	{
+		GameRun.Begin(DoorObjects.Quarters);
+		CommTowerDoor door = Find<CommTowerDoor>("CommTowerDoor1");
+		GameRun.Frames(30);
+		Assert.True(door.IsOpen());
+		GameRun.Until(() => Data.HasPlayerDataValue("facility_warning_state"), 300);
+		GameRun.Until(() => !door.IsOpen() && !door.IsBusy(), 300);
+		Assert.True((bool)CreatureObjects.Own(door, "doPlayAlarm"));
+		Data.SetPlayerData("CommTowerRebooted", true);
+		Assert.True(GameRun.Until(() => door.IsOpen(), 300) < 300);
+		Assert.False((bool)CreatureObjects.Own(door, "doPlayAlarm"));
+	}
+
+	// The security token dongle shows the maintenance locker's pin: typed on the locker's pin pad, the locker door
+	// springs loose.
+	[Fact]
+	public void DonglesPinSetsTheLockerDoorLoose()
+	{
+		GameRun.Begin(DoorObjects.Quarters);
+		GameRun.Frames(30);
+		string pin = GameObject.Find("SecurityTokenDongle1/Canvas/ImageLabel").GetComponent<TMPro.TMP_Text>().text;
+		Assert.Equal(KeyCodeManager.GetPinCode("hibernation_maintenance_locker", Data), pin);
+		Rigidbody locker = Find<Rigidbody>("MaintenanceLockerDoor");
+		Assert.True(locker.isKinematic);
+		PlayerTests.Face(-110f);
+		Assert.Equal("PinEntryMaintenanceLocker", Player.GetDisplayKeyOption().GetTransform().name);
+		WorldTests.Activate("PinEntryMaintenanceLocker");
+		GameRun.Frames(60);
+		WorldTests.EnterPin(pin);
+		Assert.True(Find<PinEntry>("PinEntryMaintenanceLocker").IsUnlocked());
+		GameRun.Frames(90);
+		Assert.False(locker.isKinematic);
+		Assert.True(Data.HasPlayerDataValue("hibernation-maintenance-locker-door_did_unlock"));
+	}
+
+	// Without power the lever does nothing; once a battery powers the insert the emergency beacon signals (and
+	// calls the ship) and the lever turns on, switching the energy handle's flow and setting its key.
+	[Fact]
+	public void BatteryPowersTheBeaconAndTheLever()
+	{
+		GameRun.Begin(DoorObjects.Quarters);
+		GameRun.Frames(120);
+		LeverHandler lever = Find<LeverHandler>("EnergyLever1/Lever");
+		EnergyFlowState flow = lever.EnergyHandle.FlowState;
+		WorldTests.Activate("EnergyLever1/Lever");
+		GameRun.Frames(90);
+		Assert.False(lever.IsOn());
+		Assert.False(Data.GetPlayerData("enabled_beacon", false));
+
+		PutIn("BatteryCell", "ObjectInteractionTriggerBattery");
+		GameRun.Frames(150);
+		Assert.True(Find<EmergencyBeaconBatteryTrigger>("EmergencyBeacon1").IsSignaling());
+		Assert.True(Data.GetPlayerData("enabled_beacon", false));
+		WorldTests.Activate("EnergyLever1/Lever");
+		GameRun.Frames(90);
+		Assert.True(lever.IsOn());
+		Assert.NotEqual(flow, lever.EnergyHandle.FlowState);
+		Assert.True(Data.GetPlayerData("hibernation_energy_lever_on", false));
+		Assert.Equal(lever.OnPosition.position, lever.transform.position);
+	}
+
+	// The call station brings the elevator down from the top; while it moves, a call is refused.
+	[Fact]
+	public void CallStationBringsTheElevatorDown()
+	{
+		GameRun.Begin(DoorObjects.Quarters);
+		GameRun.Frames(30);
+		ElevatorControl elevator = GameObject.Find("Elevator1Elevator/Controls").GetComponent<ElevatorControl>();
+		WorldTests.Activate("Elevator1Elevator/Controls");
+		GameRun.Frames(20);
+		WorldTests.Activate("ElevatorStation1");
+		GameRun.Until(() => elevator.AtTop(), 300);
+		GameRun.Frames(60);
+		Assert.True(elevator.AtTop());
+		WorldTests.Activate("ElevatorStation1");
+		Assert.True(GameRun.Until(() => elevator.AtBottom(), 300) < 300);
+	}
+
+	// The backup area's light blinks while the drive lies in it and turns invalid once it is taken.
+	[Fact]
+	public void BackupAreaBlinksWhileTheDriveLiesInIt()
+	{
+		GameRun.Begin(DoorObjects.Quarters);
+		GameRun.Frames(30);
+		DoorStatusLight light = Find<DataBackupArea>("DataBackupArea1").StatusLight;
+		StatusLightState first = light.GetStatusLightState();
+		GameRun.Frames(60);
+		Assert.NotEqual(first, light.GetStatusLightState());
+		Assert.NotEqual(StatusLightState.Invalid, light.GetStatusLightState());
+		Player.StartCoroutine(Player.AddInventoryItem(Find<InventoryItem>("PortableBackupDrive1")));
+		GameRun.Frames(120);
+		Assert.Equal(StatusLightState.Invalid, light.GetStatusLightState());
+	}
 }
