@@ -259,4 +259,89 @@ public class DoorTests
 		GameRun.Frames(120);
 		Assert.Equal(StatusLightState.Invalid, light.GetStatusLightState());
 	}
+
+	// The broken pipe valve turns off (the valve's key) and the flooded floor drains once (its key); a valve whose
+	// Health still stands only gives the stopped-water sound.
+	[Fact]
+	public void BrokenValveTurnsOffAndDrainsTheFlood()
+	{
+		GameRun.Begin(DoorObjects.Storage);
+		GameRun.Frames(30);
+		PipeValve valve = Find<PipeValve>("PipeValve1");
+		Health health = valve.GetComponent<Health>();
+		health.Amount = 10f;
+		WorldTests.Activate("PipeValve1");
+		GameRun.Frames(120);
+		Assert.True(valve.IsOn());
+
+		health.Amount = 0f;
+		float flood = valve.WaterPlane.position.y;
+		WorldTests.Activate("PipeValve1");
+		GameRun.Frames(90);
+		Assert.False(valve.IsOn());
+		Assert.True(Data.GetPlayerData("turned_storage_pipe_valve", false));
+		Assert.True(GameRun.Until(() => Data.HasPlayerDataValue("drained_storage_water"), 600) < 600);
+		Assert.Equal(flood - 0.5f, valve.WaterPlane.position.y, 2);
+	}
+
+	// Cells in use drain by the rate times the mounts over the cells in use, every ten seconds; the master cell
+	// totals them; a cell taken down stops, and one hung as charging gains 17.3 times the rate.
+	[Fact]
+	public void BatteryCellsDrainInUseAndChargeOnTheCharger()
+	{
+		GameRun.Begin(DoorObjects.Storage);
+		GameRun.Frames(70);
+		Activate_BatteryCell a = Find<Activate_BatteryCell>("BatteryCellA"), b = Find<Activate_BatteryCell>("BatteryCellB");
+		Assert.Equal(2, Data.GetData("battery_active_count", 0));
+		Assert.Equal(a.GetPowerLevel() + b.GetPowerLevel(), Data.GetData("battery_power_level", 0f), 2);
+		float start = a.GetPowerLevel();
+		GameRun.Frames(610);
+		Assert.Equal(start - 0.1f, a.GetPowerLevel(), 2);
+
+		WorldTests.Activate("BatteryCharger1");
+		GameRun.Frames(70);
+		Assert.Equal(1, Data.GetData("battery_active_count", 0));
+		float aNow = a.GetPowerLevel(), bNow = b.GetPowerLevel();
+		GameRun.Frames(610);
+		Assert.Equal(aNow - 0.2f, a.GetPowerLevel(), 2);
+		Assert.Equal(bNow, b.GetPowerLevel());
+		b.Attached("charging");
+		GameRun.Frames(610);
+		Assert.Equal(Mathf.Min(bNow + 1.73f, 99.9f), b.GetPowerLevel(), 2);
+	}
+
+	// The mag-lock key put in its socket unlocks and opens the surface hatch and fixes the solar array, whose
+	// panel then turns to the sun.
+	[Fact]
+	public void MagLockKeyOpensTheHatchAndFixesTheArray()
+	{
+		GameRun.Begin(DoorObjects.Surface);
+		GameRun.Frames(30);
+		StandardDoor hatch = Find<StandardDoor>("SolarPanelSurfaceHatch");
+		PutIn("MagLockKey1", "ObjectInteractionTriggerMagLock");
+		Assert.True(GameRun.Until(() => hatch.IsOpen(), 300) < 300);
+		Assert.True(Data.GetPlayerData("q7_solar_panels_fixed", false));
+		Assert.Equal(StatusLightState.Active, GameObject.Find("MagLockSocket1/StatusLight").GetComponent<DoorStatusLight>().GetStatusLightState());
+		Transform panel = GameObject.Find("SolarPanelArray1/SolarPanel1").transform;
+		Vector3 toSun = GameObject.Find("Sun Transform").transform.position - panel.position;
+		toSun.y = 0f;
+		GameRun.Frames(600);
+		Assert.Equal(Quaternion.LookRotation(toSun).eulerAngles.y, panel.eulerAngles.y, 0);
+	}
+
+	// A broken panel sparks and flickers, and its breaking is kept; it breaks only once.
+	[Fact]
+	public void BrokenSolarPanelSparks()
+	{
+		GameRun.Begin(DoorObjects.Surface);
+		GameRun.Frames(30);
+		ElectricDamage damage = GameObject.Find("SolarPanelArray1/SolarPanel1").GetComponent<ElectricDamage>();
+		Assert.True(damage.CanBreak());
+		damage.DoBreak();
+		GameRun.Frames(2);
+		Assert.True(damage.SparkLight.enabled);
+		Assert.True(damage.BrokenSparks.isPlaying);
+		Assert.False(damage.CanBreak());
+		Assert.Equal(1, Data.GetData("landingsite-solar-panel-array-1_edmg_brokencount", 0));
+	}
 }
