@@ -26,12 +26,6 @@ public static partial class DoorObjects
 		Scenes.AddTo(Store, BuildChamber);
 		Scenes.AddTo(Canyon, BuildCanyon);
 		Scenes.AddTo(WorldObjects.Facility, BuildFacility);
-		foreach (string l in MenuScenes.LevelNames) Scenes.AddTo(l, Debug);
-	}
-
-	static void Debug()
-	{
-		Watch.Add("DBG sight", () => { PlayerManager pm = WorldObjects.PlayerPart<PlayerManager>(); var k = pm.GetDisplayKeyOption(); PlayerUI ui = pm.GetPlayerUI(); return (ui.IsShowing() ? "S" : "s") + (ui.IsPerformingUIAction() ? "P" : "p") + (k == null ? "" : "v" + k.IsValid() + "b" + k.IsBusy() + "h" + ui.IsHiding() + "m" + k.GetItemSlotActions().Count) + " " + (k == null ? "-" : (k.GetTransform().parent ? k.GetTransform().parent.name + "/" : "") + k.GetTransform().name) + " at " + pm.transform.position + " facing " + Mathf.RoundToInt(pm.transform.eulerAngles.y); });
 	}
 
 	// CreatureObjects.Wire (each blank sound a second long), then WorldObjects.Wire (no refusal lines).

@@ -344,4 +344,141 @@ public class DoorTests
 		Assert.False(damage.CanBreak());
 		Assert.Equal(1, Data.GetData("landingsite-solar-panel-array-1_edmg_brokencount", 0));
 	}
+
+	// The sliding door moves by its Direction and keeps its open state; the hatch's handle twists out and back
+	// before the hatch opens; the chamber's entrance door swings open and shut on its pivot.
+	[Fact]
+	public void StorageDoorsSlideTwistAndSwing()
+	{
+		GameRun.Begin(DoorObjects.Store);
+		GameRun.Frames(30);
+		Animate_door sliding = Find<Animate_door>("StorageSlidingDoor1");
+		float shut = sliding.transform.position.y;
+		WorldTests.Activate("StorageSlidingDoor1");
+		GameRun.Frames(60);
+		Assert.True(sliding.IsOpen());
+		Assert.Equal(shut + 3.5f, sliding.transform.position.y, 2);
+		Assert.True(Data.GetData(sliding.gameObject, false));
+
+		StandardDoor hatch = Find<StandardDoor>("StorageHatch1");
+		Transform handle = hatch.transform.Find("Handle");
+		WorldTests.Activate("StorageHatch1");
+		Assert.True(GameRun.Until(() => handle.localEulerAngles.z > 14f, 60) < 60);
+		Assert.False(hatch.IsOpen());
+		GameRun.Until(() => hatch.IsOpen(), 300);
+		Assert.Equal(0f, handle.localEulerAngles.z, 1);
+
+		Transform pivot = GameObject.Find("DecontaminationChamber1/EntrancePivot").transform;
+		WorldTests.Activate("DecontaminationChamber1/EntrancePivot/EntranceDoor");
+		GameRun.Frames(60);
+		Assert.Equal(90f, pivot.localEulerAngles.y, 1);
+		WorldTests.Activate("DecontaminationChamber1/EntrancePivot/EntranceDoor");
+		GameRun.Frames(60);
+		Assert.Equal(0f, pivot.localEulerAngles.y, 1);
+	}
+
+	// The damaged door rattles until the player steps into its trigger, which stops it for good (kept) and then
+	// marks it noticed; the crate is put on its shelf once, with its key.
+	[Fact]
+	public void DamagedDoorStopsAndTheCrateIsShelved()
+	{
+		GameRun.Begin(DoorObjects.Store);
+		GameRun.Frames(30);
+		DamagedDoor door = Find<DamagedDoor>("DamagedDoor1");
+		Assert.True(door.IsHandlingRandomClose());
+		Player.transform.position = GameObject.Find("DamageDoorTrigger1").transform.position;
+		GameRun.Frames(10);
+		Assert.False(door.IsHandlingRandomClose());
+		Assert.True(Data.HasPlayerDataValue(Data.GetGUID(door.gameObject) + "_handle_random"));
+		Assert.True(GameRun.Until(() => Data.HasPlayerDataValue("noticed_storage2_damaged_door"), 900) < 900);
+
+		PlaceObject crate = Find<PlaceObject>("StorageCrate1");
+		WorldTests.Activate("StorageCrate1");
+		GameRun.Frames(120);
+		Assert.Equal(crate.Target.position, crate.transform.position);
+		Assert.True(Data.GetPlayerData("shelved_storage2_crate", false));
+		Assert.True(Data.GetPlayerData("storage2-crate-1_moved", false));
+	}
+
+	// The cable between the two connectors is a mesh built on the first connector from its Bezier curve.
+	[Fact]
+	public void CableHangsBetweenItsConnectors()
+	{
+		GameRun.Begin(DoorObjects.Store);
+		GameRun.Frames(2);
+		Assert.NotEmpty(Find<MeshFilter>("WireConnector1").mesh.vertices);
+		Assert.NotNull(Find<MeshRenderer>("WireConnector1"));
+		Assert.Null(Find<MeshFilter>("WireConnector2"));
+	}
+
+	// Lucie's door opens and shuts, but not while Lucie lifts off.
+	[Fact]
+	public void LuciesDoorOpensExceptAtLiftOff()
+	{
+		GameRun.Begin(DoorObjects.Canyon);
+		GameRun.Frames(30);
+		LucieDoor door = Find<LucieDoor>("LucieShuttle1/LucieDoor");
+		Vector3 shut = door.transform.localPosition;
+		WorldTests.Activate("LucieShuttle1/LucieDoor");
+		GameRun.Until(() => door.GetDoorState() == DoorState.Open, 300);
+		Assert.Equal(door.UnlockPosition.localPosition, door.transform.localPosition);
+		WorldTests.Activate("LucieShuttle1/LucieDoor");
+		GameRun.Until(() => door.GetDoorState() == DoorState.Closed, 300);
+		Assert.Equal(shut, door.transform.localPosition);
+		Data.SetPlayerData("lucie_lifting_off", true);
+		WorldTests.Activate("LucieShuttle1/LucieDoor");
+		GameRun.Frames(60);
+		Assert.Equal(DoorState.Closed, door.GetDoorState());
+	}
+
+	// The tunnel terminal's items send Activate: the entrance door slides 5.9 down (kept), and the lift door takes
+	// the player on to the storage.
+	[Fact]
+	public void TunnelTerminalOpensTheTunnelAndTakesTheLift()
+	{
+		GameRun.Begin(DoorObjects.Canyon);
+		GameRun.Frames(30);
+		Transform entrance = GameObject.Find("Tunnel1/EntranceDoor").transform;
+		float shut = entrance.position.y;
+		GameObject.Find("Tunnel1/EntranceDoor").SendMessage("Activate");
+		GameRun.Until(() => entrance.GetComponent<TunnelEntranceDoor>().IsOpen(), 600);
+		Assert.Equal(shut - 5.9f, entrance.position.y, 2);
+		Assert.True(Data.GetData(entrance.gameObject, false));
+		GameObject.Find("Tunnel1/MidDoor").SendMessage("Activate");
+		Assert.True(GameRun.Until(() => SceneManager.GetActiveScene().name == "Storage1", 300) < 300);
+	}
+
+	// The pull bar draws the floating player to its alignment point and then pushes him along its axis.
+	[Fact]
+	public void PullBarDrawsThePlayerAndPushesHimUp()
+	{
+		GameRun.Begin(WorldObjects.Facility);
+		GameRun.Frames(60);
+		Transform bar = GameObject.Find("CyririxPullBar1").transform;
+		WorldTests.Activate("CyririxPullBar1");
+		GameRun.Frames(95);
+		Assert.True(Vector3.Distance(Player.transform.position, bar.position + new Vector3(1f, 0f, 0f)) < 0.5f);
+		float y = Player.transform.position.y;
+		GameRun.Frames(150);
+		Assert.True(Player.transform.position.y > y + 1f);
+	}
+
+	// The bridge's button swings it to its end position and back, refusing while it swings; its angles are kept.
+	[Fact]
+	public void BridgeButtonSwingsTheBridge()
+	{
+		GameRun.Begin(WorldObjects.Facility);
+		GameRun.Frames(30);
+		BridgeStationControl station = Find<BridgeStationControl>("BridgeStation1");
+		WorldTests.Activate("BridgeStation1");
+		GameRun.Frames(20);
+		WorldTests.Activate("BridgeStation1");
+		GameRun.Frames(180);
+		Assert.Equal(station.EndTransform.position, station.Bridge.position);
+		Assert.Equal(90f, station.Bridge.eulerAngles.y, 1);
+		Assert.Equal(station.EndTransform.eulerAngles, Data.GetData(station.gameObject, Vector3.zero));
+		WorldTests.Activate("BridgeStation1");
+		GameRun.Frames(180);
+		Assert.Equal(station.StartTransform.position, station.Bridge.position);
+	}
 }
