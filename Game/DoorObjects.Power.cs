@@ -104,9 +104,12 @@ public static partial class DoorObjects
 		}
 
 		Scenes.Wake(Wire(WorldObjects.Make("MasterBatteryCell", null, LevelScenes.NearSpawn(Storage, 45f, 6f), typeof(MasterBatteryCell))));
-		GameDataManager data = GameDataManager.GetInstance();
-		Watch.Add("Battery power", () => data.GetData("battery_power_level", 0f).ToString("0.0") + ", " + data.GetData("battery_active_count", 0) + " of "
-			+ data.GetData("battery_attachment_count", 0) + " mounts holding a cell");
+		Watch.Add("Battery power", () =>
+		{
+			GameDataManager data = GameDataManager.GetInstance();
+			return data.GetData("battery_power_level", 0f).ToString("0.0") + ", " + data.GetData("battery_active_count", 0) + " of "
+				+ data.GetData("battery_attachment_count", 0) + " mounts holding a cell";
+		});
 		BatteryMount("BatterySocket1", "BatteryCellA", 40f, null);
 		BatteryMount("BatteryCharger1", "BatteryCellB", 55f, "charging");
 	}

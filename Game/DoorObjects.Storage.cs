@@ -40,7 +40,8 @@ public static partial class DoorObjects
 		WorldObjects.Box(stop, new Vector3(1.2f, 4f, 0.6f)).isTrigger = true;
 		stop.GetComponent<DamageDoorTrigger>().DamagedDoors = new DamagedDoor[] { damaged };
 		Scenes.Wake(Wire(stop));
-		Watch.Add("Damaged door", () => (damaged.IsHandlingRandomClose() ? "rattling" : "still") + (damagedGo.transform.position.y > 2.1f ? ", ajar" : ", shut"));
+		Watch.Add("Damaged door", () => (damaged.IsHandlingRandomClose() ? "rattling" : "still") + (damagedGo.transform.position.y > 2.1f ? ", ajar" : ", shut")
+			+ (GameDataManager.GetInstance().HasPlayerDataValue(damaged.PlayerDataKeyName) ? ", noticed" : ""));
 
 		GameObject crate = WorldObjects.Make("StorageCrate1", null, LevelScenes.NearSpawn(Store, -110f, 2f), typeof(Activatable), typeof(GameDataSerializable), typeof(PlaceObject));
 		WorldObjects.Box(crate, new Vector3(0.5f, 4f, 0.5f));

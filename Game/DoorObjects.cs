@@ -126,7 +126,7 @@ public static partial class DoorObjects
 		LevelScenes.Stand(glove);
 
 		DoorStatusLight light = scanner.GetComponentInChildren<DoorStatusLight>();
-		Watch.Add("Hand scanner", () => light.GetStatusLightState() + ", light at " + light.transform.localPosition.y.ToString("0.0"));
+		Watch.Add("Hand scanner", () => light.GetStatusLightState() + (light.transform.localPosition.y < 0.39f ? ", scanning" : ""));
 	}
 
 	// An item the player can take, on the Clues layer as the things he examines.
