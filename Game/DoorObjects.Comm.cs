@@ -121,13 +121,8 @@ public static partial class DoorObjects
 		Scenes.Make("SingleDoorStatusLight", go.transform, typeof(DoorStatusLight), typeof(MeshRenderer));
 		CommRadioSocket socket = go.GetComponent<CommRadioSocket>();
 		socket.DisplayText = Scenes.Make("DisplayText", go.transform, typeof(TextMeshPro)).GetComponent<TextMeshPro>();
-		GameObject slot = Scenes.Make("ObjectInteractionTrigger" + name, go.transform, typeof(ObjectInteractionTrigger), typeof(Activatable), typeof(GameDataSerializable));
-		WorldObjects.Box(slot, new Vector3(0.4f, 4f, 0.4f)).isTrigger = true;
-		slot.GetComponent<GameDataSerializable>().GUID = "hibernation-" + name.ToLowerInvariant() + "-trigger";
-		slot.GetComponent<ObjectInteractionTrigger>().ObjectPrefabNames = new string[] { "MainQuantumRadioBoard", "OldLabQuantumRadioBoard" };
-		Scenes.Make("PreparationPosition", slot.transform).transform.localPosition = new Vector3(0f, 0.3f, 0f);
-		Scenes.Make("FinalPosition", slot.transform);
-		socket.ObjectInteractionTriggerObj = slot.GetComponent<ObjectInteractionTrigger>();
+		socket.ObjectInteractionTriggerObj = Slot("ObjectInteractionTrigger" + name, go.transform, "hibernation-" + name.ToLowerInvariant() + "-trigger",
+			"MainQuantumRadioBoard", "OldLabQuantumRadioBoard");
 		Scenes.Wake(Wire(go));
 		return socket;
 	}

@@ -40,12 +40,7 @@ public static partial class DoorObjects
 		GameObject socketGo = WorldObjects.Make("MagLockSocket1", null, LevelScenes.NearSpawn(Surface, 30f, 2f), typeof(MagLockSocket));
 		WorldObjects.Box(socketGo, new Vector3(0.4f, 1f, 0.4f)).isTrigger = true;
 		socketGo.layer = LayerMask.NameToLayer("Ignore Raycast");
-		GameObject slot = Scenes.Make("ObjectInteractionTriggerMagLock", socketGo.transform, typeof(ObjectInteractionTrigger), typeof(Activatable), typeof(GameDataSerializable));
-		WorldObjects.Box(slot, new Vector3(0.4f, 4f, 0.4f)).isTrigger = true;
-		slot.GetComponent<GameDataSerializable>().GUID = "landingsite-maglock-socket-trigger";
-		slot.GetComponent<ObjectInteractionTrigger>().ObjectPrefabNames = new string[] { "MagLockKey" };
-		Scenes.Make("PreparationPosition", slot.transform).transform.localPosition = new Vector3(0f, 0.3f, 0f);
-		Scenes.Make("FinalPosition", slot.transform);
+		Slot("ObjectInteractionTriggerMagLock", socketGo.transform, "landingsite-maglock-socket-trigger", "MagLockKey");
 		Scenes.Make("StatusLight", socketGo.transform, typeof(DoorStatusLight), typeof(MeshRenderer));
 		MagLockSocket socket = socketGo.GetComponent<MagLockSocket>();
 		socket.Door = hatch;

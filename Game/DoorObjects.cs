@@ -111,12 +111,7 @@ public static partial class DoorObjects
 		GameObject scanner = WorldObjects.Make("LabHandScanner", null, at, typeof(HandScanner));
 		WorldObjects.Box(scanner, new Vector3(0.6f, 1f, 0.6f)).isTrigger = true;
 		scanner.layer = LayerMask.NameToLayer("Ignore Raycast");
-		GameObject slot = Scenes.Make("ObjectInteractionTriggerLabHandScanner", scanner.transform, typeof(ObjectInteractionTrigger), typeof(Activatable), typeof(GameDataSerializable));
-		WorldObjects.Box(slot, new Vector3(0.6f, 4f, 0.6f)).isTrigger = true;
-		slot.GetComponent<GameDataSerializable>().GUID = "lab1-hand-scanner-trigger";
-		slot.GetComponent<ObjectInteractionTrigger>().ObjectPrefabNames = new string[] { "LabGlove" };
-		Scenes.Make("PreparationPosition", slot.transform).transform.localPosition = new Vector3(0f, 0.3f, 0f);
-		Scenes.Make("FinalPosition", slot.transform);
+		Slot("ObjectInteractionTriggerLabHandScanner", scanner.transform, "lab1-hand-scanner-trigger", "LabGlove");
 		Scenes.Make("StatusLight", scanner.transform, typeof(DoorStatusLight), typeof(MeshRenderer)).transform.localPosition = new Vector3(0f, 0.4f, 0f);
 		Scenes.Make("EndPos", scanner.transform).transform.localPosition = new Vector3(0f, -0.3f, 0f);
 		Scenes.Wake(Wire(scanner));
@@ -127,6 +122,19 @@ public static partial class DoorObjects
 
 		DoorStatusLight light = scanner.GetComponentInChildren<DoorStatusLight>();
 		Watch.Add("Hand scanner", () => light.GetStatusLightState() + (light.transform.localPosition.y < 0.39f ? ", scanning" : ""));
+	}
+
+	// An object interaction trigger under PARENT, through which the items named PREFABS are put in: they come to
+	// its preparation position above it, then to its final position at it.
+	static ObjectInteractionTrigger Slot(string name, Transform parent, string guid, params string[] prefabs)
+	{
+		GameObject slot = Scenes.Make(name, parent, typeof(ObjectInteractionTrigger), typeof(Activatable), typeof(GameDataSerializable));
+		WorldObjects.Box(slot, new Vector3(0.4f, 4f, 0.4f)).isTrigger = true;
+		slot.GetComponent<GameDataSerializable>().GUID = guid;
+		slot.GetComponent<ObjectInteractionTrigger>().ObjectPrefabNames = prefabs;
+		Scenes.Make("PreparationPosition", slot.transform).transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		Scenes.Make("FinalPosition", slot.transform);
+		return slot.GetComponent<ObjectInteractionTrigger>();
 	}
 
 	// An item the player can take, on the Clues layer as the things he examines.
