@@ -54,9 +54,9 @@ public static partial class DoorObjects
 	}
 }
 
-// In the storage (Storage1), Quadrant 8's flooded store: the broken pipe valve to the left (broken loose, so it
-// turns), which stops its water and drains the flooded floor; the energy and water transfer panels half left
-// behind, whose datagraph pages list every level's reserves; and, half right, a battery cell in a wall socket and
+// In the storage (Storage1), Quadrant 8's flooded store: the broken pipe valve behind to the left (broken loose, so
+// it turns), which stops its water and drains the flooded floor; the energy and water transfer panels behind,
+// whose datagraph pages list every level's reserves; and, behind to the right, a battery cell in a wall socket and
 // another on a charger mount, which the master battery cell totals.
 public static partial class DoorObjects
 {
@@ -64,7 +64,7 @@ public static partial class DoorObjects
 
 	static void BuildStoragePower()
 	{
-		GameObject valveGo = WorldObjects.Make("PipeValve1", null, LevelScenes.NearSpawn(Storage, -60f, 2f), typeof(Activatable), typeof(Health),
+		GameObject valveGo = WorldObjects.Make("PipeValve1", null, LevelScenes.NearSpawn(Storage, -115f, 3f), typeof(Activatable), typeof(Health),
 			typeof(GameDataSerializable), typeof(PipeValve));
 		WorldObjects.Box(valveGo, new Vector3(0.4f, 4f, 0.4f));
 		valveGo.GetComponent<GameDataSerializable>().GUID = "storage1-pipe-valve-1";
@@ -89,7 +89,7 @@ public static partial class DoorObjects
 
 		foreach (string kind in new[] { "Energy", "Water" })
 		{
-			GameObject panelGo = WorldObjects.Make(kind + "TransferPanel1", null, LevelScenes.NearSpawn(Storage, kind == "Energy" ? -135f : -150f, 2f),
+			GameObject panelGo = WorldObjects.Make(kind + "TransferPanel1", null, LevelScenes.NearSpawn(Storage, kind == "Energy" ? -160f : -170f, 3f),
 				kind == "Energy" ? typeof(EnergyTransferPanel) : typeof(WaterTransferPanel), typeof(DatagraphPage));
 			WorldObjects.Box(panelGo, new Vector3(0.6f, 4f, 0.2f));
 			Scenes.Wake(Wire(panelGo));
@@ -103,15 +103,15 @@ public static partial class DoorObjects
 			});
 		}
 
-		Scenes.Wake(Wire(WorldObjects.Make("MasterBatteryCell", null, LevelScenes.NearSpawn(Storage, 45f, 6f), typeof(MasterBatteryCell))));
+		Scenes.Wake(Wire(WorldObjects.Make("MasterBatteryCell", null, LevelScenes.NearSpawn(Storage, 135f, 6f), typeof(MasterBatteryCell))));
 		Watch.Add("Battery power", () =>
 		{
 			GameDataManager data = GameDataManager.GetInstance();
 			return data.GetData("battery_power_level", 0f).ToString("0.0") + ", " + data.GetData("battery_active_count", 0) + " of "
 				+ data.GetData("battery_attachment_count", 0) + " mounts holding a cell";
 		});
-		BatteryMount("BatterySocket1", "BatteryCellA", 40f, null);
-		BatteryMount("BatteryCharger1", "BatteryCellB", 55f, "charging");
+		BatteryMount("BatterySocket1", "BatteryCellA", 110f, null);
+		BatteryMount("BatteryCharger1", "BatteryCellB", 160f, "charging");
 	}
 
 	// A wall mount (tagged BatteryAttachment) holding a battery cell that shows its charge; a cell hung on a mount
