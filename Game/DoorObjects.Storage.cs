@@ -4,7 +4,8 @@ using UnityEngine;
 // handle twists before it opens (DoorHandle on a StandardDoor's Handle), the decontamination chamber behind with
 // its two swinging doors (RotateDoor), a damaged door half left rattling open and shut until the player steps
 // towards it (DamagedDoor, DamageDoorTrigger), a crate behind to the left that a use puts on its shelf
-// (PlaceObject), and a cable sagging between two connectors behind (WireConnector).
+// (PlaceObject), a cable sagging between two connectors behind (WireConnector), and a bridge far ahead that the
+// button to the right swings (BridgeStationControl).
 public static partial class DoorObjects
 {
 	public const string Store = "Storage2";
@@ -59,6 +60,26 @@ public static partial class DoorObjects
 		foreach (WireConnector end in ends)
 			Scenes.Wake(Wire(end.gameObject));
 		Watch.Add("Cable", () => ends[0].GetComponent<MeshFilter>() ? ends[0].GetComponent<MeshFilter>().mesh.vertices.Length + " vertices" : "no mesh");
+	}
+
+	// A bridge ahead, swung between its two positions by the button to the right (BridgeStationControl).
+	static void BuildBridge()
+	{
+		GameObject bridge = WorldObjects.Make("Bridge1", null, LevelScenes.NearSpawn(Store, 20f, 20f), typeof(AudioSource));
+		WorldObjects.Box(bridge, new Vector3(2f, 0.3f, 8f));
+		bridge.GetComponent<AudioSource>().clip = SequenceScenes.Clip("BridgeMotor", 3f);
+		Scenes.Wake(Wire(bridge));
+		GameObject button = WorldObjects.Make("BridgeStation1", null, LevelScenes.NearSpawn(Store, 85f, 2.5f), typeof(Activatable), typeof(GameDataSerializable), typeof(BridgeStationControl));
+		WorldObjects.Box(button, new Vector3(0.3f, 4f, 0.3f));
+		button.GetComponent<GameDataSerializable>().GUID = "storage2-bridge-station-1";
+		BridgeStationControl bsc = button.GetComponent<BridgeStationControl>();
+		bsc.Bridge = bridge.transform;
+		bsc.BridgeAudio = bridge.GetComponent<AudioSource>();
+		bsc.StartTransform = WorldObjects.Make("BridgeStart", null, bridge.transform.position).transform;
+		bsc.EndTransform = WorldObjects.Make("BridgeEnd", null, bridge.transform.position + new Vector3(0f, 0f, 2f)).transform;
+		bsc.EndTransform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		Scenes.Wake(Wire(button));
+		Watch.Add("Bridge", () => (bool)CreatureObjects.Own(bsc, "rotating") ? "swinging" : "facing " + Mathf.RoundToInt(bridge.transform.eulerAngles.y));
 	}
 
 	// The decontamination chamber behind the spawn point: its sprays and the two doors, each swinging on a pivot.

@@ -24,6 +24,7 @@ public static partial class DoorObjects
 		Scenes.AddTo(Surface, BuildSurface);
 		Scenes.AddTo(Store, BuildStoreDoors);
 		Scenes.AddTo(Store, BuildChamber);
+		Scenes.AddTo(Store, BuildBridge);
 		Scenes.AddTo(Canyon, BuildCanyon);
 		Scenes.AddTo(WorldObjects.Facility, BuildFacility);
 	}

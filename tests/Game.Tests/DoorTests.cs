@@ -467,7 +467,7 @@ public class DoorTests
 	[Fact]
 	public void BridgeButtonSwingsTheBridge()
 	{
-		GameRun.Begin(WorldObjects.Facility);
+		GameRun.Begin(DoorObjects.Store);
 		GameRun.Frames(30);
 		BridgeStationControl station = Find<BridgeStationControl>("BridgeStation1");
 		WorldTests.Activate("BridgeStation1");

@@ -198,7 +198,7 @@ public class StoryTests
 		GameRun.Begin(StoryObjects.GeotagLevel);
 		GameRun.Frames(30);
 		NarrativeGeoTagTrigger geotag = GameObject.Find("NarrativeGeoTagTriggerCanyon").GetComponent<NarrativeGeoTagTrigger>();
-		PlayerTests.Hold("MoveVertical", 1f, 100);
+		PlayerTests.Hold("MoveVertical", 1f, 80);
 		InputFeed.Add(Time.frameCount + 1, "Interact", 1f);
 		InputFeed.Add(Time.frameCount + 120, "Interact", 0f);
 		GameRun.Frames(130);
