@@ -3,7 +3,7 @@ using UnityEngine;
 
 // What the start registers for the doors, power and puzzles. In the laboratory (Lab1): the powered lab door
 // (CullingDoorHandler with its two sliding leaves, clamps and power-up sound) half left ahead of the spawn
-// point, the lock trigger beside the player that locks it once opened, and the level door further left that
+// point, the lock trigger a step towards it that locks it once opened, and the level door further left that
 // leads on to the main cave once the lab door is released; the detonator to the right, which sets off the
 // laboratory's explosion (under the lab's roof, where its dust falls); and the hand scanner behind to the left,
 // with a glove before it to be scanned. Other parts are in DoorObjects.*.cs.
@@ -38,13 +38,13 @@ public static partial class DoorObjects
 
 	static void BuildLabDoors()
 	{
-		CullingDoorHandler power = PoweredDoor("LabPowerDoor", LevelScenes.NearSpawn(Lab, -25f, 3f), -25f);
+		CullingDoorHandler power = PoweredDoor("LabPowerDoor", LevelScenes.NearSpawn(Lab, -50f, 4f), -50f);
 		power.OnOpenPDK = "opened_lab_power_door";
 		WakeDoor(power);
 
 		// A step towards it: once it has been opened, the lab door is locked before him, with a tremor.
-		GameObject lockGo = WorldObjects.Make("DoorLockTrigger1", null, LevelScenes.NearSpawn(Lab, -25f, 1.6f), typeof(GameDataSerializable), typeof(DoorLockTrigger));
-		lockGo.transform.rotation = Quaternion.Euler(0f, -25f, 0f);
+		GameObject lockGo = WorldObjects.Make("DoorLockTrigger1", null, LevelScenes.NearSpawn(Lab, -38f, 1.8f), typeof(GameDataSerializable), typeof(DoorLockTrigger));
+		lockGo.transform.rotation = Quaternion.Euler(0f, -50f, 0f);
 		WorldObjects.Box(lockGo, new Vector3(1.2f, 4f, 0.6f)).isTrigger = true;
 		lockGo.GetComponent<GameDataSerializable>().GUID = "lab1-door-lock-trigger-1";
 		DoorLockTrigger dlt = lockGo.GetComponent<DoorLockTrigger>();
@@ -55,7 +55,7 @@ public static partial class DoorObjects
 
 		// The level door: released with the lab door (its side clamps open then), it asks to be used again and
 		// takes him on to the main cave.
-		CullingDoorHandler exit = PoweredDoor("LabLevelDoor", LevelScenes.NearSpawn(Lab, -65f, 3.5f), -65f);
+		CullingDoorHandler exit = PoweredDoor("LabLevelDoor", LevelScenes.NearSpawn(Lab, -80f, 3.5f), -80f);
 		exit.LoadScene = "CaveMain";
 		exit.CustomSceneSpawnPointName = "SpawnPointLab1";
 		exit.PDKChecks = new CullingDoorHandlerPDKCheck[] { new CullingDoorHandlerPDKCheck { PDKName = "opened_lab_door_1", UseAccessDeniedMessageOnError = true } };
