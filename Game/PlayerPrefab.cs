@@ -52,6 +52,8 @@ public static class PlayerPrefab
 		Item("CZPentacid1", typeof(Medicine)).Type = ItemType.Medicine_CZPentacid;
 		// The lab suit's helmet (its name makes it a powered one), which the player first finds in the main quarters.
 		Item("OldLabSuit1", typeof(PowerConsumer)).Type = ItemType.Helmet;
+		// The VR helmet (its name makes the player's VRHelmet the one worn), which DeviceObjects puts in the main quarters.
+		Item("VRHelmet1").Type = ItemType.Helmet;
 		Scenes.AddTo(WorldObjects.Level, PlaceHelmet);
 		Scenes.AddTo("LandingSite", WatchHelmet);
 		Scenes.AddTo(Level, () => PlaceItems(Level, ItemNames));
@@ -99,11 +101,18 @@ public static class PlayerPrefab
 	// The item NAME of LEVEL at AT on a stand, with its own GUID.
 	public static GameObject PlaceItem(string level, string name, Vector3 at)
 	{
+		GameObject go = Item(name, at, level.ToLower() + "-" + name.ToLower());
+		LevelScenes.Stand(go);
+		return go;
+	}
+
+	// The item NAME at AT, with the GUID given.
+	public static GameObject Item(string name, Vector3 at, string guid)
+	{
 		GameObject go = MakeItem(items.Find(p => p.Name == name));
 		go.transform.position = at;
-		go.GetComponent<GameDataSerializable>().GUID = level.ToLower() + "-" + name.ToLower();
+		go.GetComponent<GameDataSerializable>().GUID = guid;
 		go.SetActive(true);
-		LevelScenes.Stand(go);
 		return go;
 	}
 
@@ -113,13 +122,10 @@ public static class PlayerPrefab
 
 	static void PlaceHelmet()
 	{
-		GameObject go = MakeItem(items.Find(p => p.Name == "OldLabSuit1"));
-		go.transform.position = LevelScenes.NearSpawn(WorldObjects.Level, HelmetDegrees, 2f);
-		go.GetComponent<GameDataSerializable>().GUID = "hibernation-oldlabsuit1";
-		go.SetActive(true);
-		LevelScenes.Stand(go);
+		PlaceItem(WorldObjects.Level, "OldLabSuit1", LevelScenes.NearSpawn(WorldObjects.Level, HelmetDegrees, 2f));
 		WatchHelmet();
 	}
+
 
 	// The helmet worn, as it goes here and out of doors (LandingSite).
 	static void WatchHelmet()
@@ -486,10 +492,24 @@ public static class PlayerPrefab
 
 		PlayerHelmet helmet = Node(r, "Neck/PlayerCamera/PlayerHelmet").GetComponent<PlayerHelmet>();
 		// The helmet the player wears (the one whose name the helmet item's holds) and the pose it opens to.
-		helmet.Helmets = new Transform[] { Node(helmetGo.transform, "OldLabSuit").transform };
-		helmet.HelmetsOpened = new Transform[] { Node(helmetGo.transform, "OldLabSuitOpened").transform };
-		helmet.HelmetsOpened[0].localPosition = new Vector3(0f, 0.25f, 0.1f);
-		helmet.HelmetsOpened[0].localRotation = Quaternion.Euler(-60f, 0f, 0f);
+		// The third is the VR helmet, whose menu picks a VR game (PlayerHelmet starts it when helmet 2 is worn); the second
+		// (the blacklight one) is only its place here.
+		string[] helmets = { "OldLabSuit", "BlacklightHelmet", "VRHelmet" };
+		helmet.Helmets = new Transform[helmets.Length];
+		helmet.HelmetsOpened = new Transform[helmets.Length];
+		for (int i = 0; i < helmets.Length; i++)
+		{
+			helmet.Helmets[i] = Node(helmetGo.transform, helmets[i]).transform;
+			helmet.HelmetsOpened[i] = Node(helmetGo.transform, helmets[i] + "Opened").transform;
+			helmet.HelmetsOpened[i].localPosition = new Vector3(0f, 0.25f, 0.1f);
+			helmet.HelmetsOpened[i].localRotation = Quaternion.Euler(-60f, 0f, 0f);
+		}
+		Add(helmet.Helmets[2].gameObject, typeof(MeshRenderer), typeof(VRHelmet));
+		// The projection map's labels, one for each point of interest of a level.
+		ProjectionMap map = helmetGo.GetComponent<ProjectionMap>();
+		map.ProjectMapTexts = new TextMeshProUGUI[4];
+		for (int i = 0; i < map.ProjectMapTexts.Length; i++)
+			map.ProjectMapTexts[i] = Node(r, hud + "/ProjectionMap/POIText" + (i + 1), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 		helmet.LeftConsoleText = Node(r, hud + "/LeftConsole/LeftConsoleText").GetComponent<TextMeshProUGUI>();
 		helmet.DatagraphText = Node(r, hud + "/Datagraph/DatagraphPanel/DatagraphText").GetComponent<TextMeshProUGUI>();
 		helmet.LeftHUDTexts = new TextMeshProUGUI[4];
@@ -506,6 +526,8 @@ public static class PlayerPrefab
 		Node(r, "PlayerVocals").GetComponent<PlayerVocalAudio>().VisibleBreath =
 			Node(r, "PlayerVocals/VisibleBreath", typeof(ParticleSystem), typeof(ParticleSystemRenderer)).GetComponent<ParticleSystem>();
 		Node(r, "PlayerHistory", typeof(PlayerHistory));
+		// The point the culling sees him by, at his chest, leaning toward where he walks.
+		Node(r, "PlayerCullingVisibility", typeof(PlayerCullingVisibility)).transform.localPosition = new Vector3(0f, 0.5f, 0f);
 
 		PlayerManager pm = root.GetComponent<PlayerManager>();
 		// What the player's sight, feet and datagraph take in: the level's layers, not the player's own.

@@ -26,7 +26,9 @@ public static class Scenes
 		StoryObjects.Register();
 		CreatureObjects.Register();
 		SequenceScenes.Register();
+		DeviceObjects.Register();
 		EngineObjects.Register();
+		AmbienceObjects.Register();
 		DoorObjects.Register();
 	}
 
