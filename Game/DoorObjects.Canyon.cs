@@ -1,8 +1,8 @@
 using UnityEngine;
 
 // The canyon: the ship Lucie's door half right (it slides out, then turns open; shut while Lucie lifts off);
-// the tunnel half left, whose entrance door slides down into the ground and whose lift door takes him on to the
-// storage, and a hinged hatch beside it; the terminal before them works the three (its ACTIVATE items send them
+// the tunnel behind to the left, whose entrance door slides down into the ground and whose lift door takes him on to
+// the storage, and a hinged hatch behind to the right; the terminal half left works the three (its ACTIVATE items send them
 // Activate, which no Activatable handles).
 public static partial class DoorObjects
 {
@@ -23,7 +23,7 @@ public static partial class DoorObjects
 
 		WorldObjects.BuildTerminal("TunnelTerminal1", "Tunnel Terminal", LevelScenes.NearSpawn(Canyon, -45f, 2f));
 		Watch.Shown(WorldObjects.Find<ComputerInterface>("TunnelTerminal1").ScreenText, "TunnelTerminal1");
-		GameObject tunnel = WorldObjects.Make("Tunnel1", null, LevelScenes.NearSpawn(Canyon, -80f, 8f));
+		GameObject tunnel = WorldObjects.Make("Tunnel1", null, LevelScenes.NearSpawn(Canyon, -150f, 10f));
 		GameObject entrance = Scenes.Make("EntranceDoor", tunnel.transform, typeof(Rigidbody), typeof(EntranceDoor), typeof(GameDataSerializable), typeof(TunnelEntranceDoor));
 		WorldObjects.Box(entrance, new Vector3(3f, 6f, 0.3f));
 		entrance.GetComponent<Rigidbody>().isKinematic = true;
@@ -42,7 +42,7 @@ public static partial class DoorObjects
 		Watch.Add("Tunnel entrance door", () => (bool)CreatureObjects.Own(ted, "isBusy") ? "moving" : (ted.IsOpen() ? "open" : "shut") + ", at "
 			+ entrance.transform.position.y.ToString("0.0"));
 
-		GameObject hatch = WorldObjects.Make("HingedHatch1", null, LevelScenes.NearSpawn(Canyon, -100f, 6f), typeof(Activatable), typeof(GameDataSerializable), typeof(Animate_hinged_door));
+		GameObject hatch = WorldObjects.Make("HingedHatch1", null, LevelScenes.NearSpawn(Canyon, 140f, 7f), typeof(Activatable), typeof(GameDataSerializable), typeof(Animate_hinged_door));
 		WorldObjects.Box(hatch, new Vector3(1.2f, 0.2f, 1.2f));
 		hatch.GetComponent<GameDataSerializable>().GUID = "canyon-hinged-hatch-1";
 		Scenes.Wake(Wire(hatch));

@@ -2,11 +2,11 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The main quarters' communications (Hibernation): the Quantum Radio's reboot panel with its two board sockets
-// half right (the old lab board already in the first, the main board on a stand to be put in the second) and its
-// four dials half left, each to be turned to the position of its letter pair; the puzzle camera that shows the
+// The main quarters' communications (Hibernation): the Quantum Radio's reboot panel with its two board sockets high
+// on the wall to the right (the old lab board already in the first, the main board on a stand below to be put in the
+// second) and its four dials high half left, each to be turned to the position of its letter pair; the puzzle camera that shows the
 // reboot; the comm room's door behind the dials, shut with an alarm while the facility warns; and the maintenance
-// locker behind to the left, its door held by a pin pad, with the security token dongle that shows the pin.
+// locker behind to the left, its door held by a pin pad high on the wall, with the security token dongle that shows the pin.
 public static partial class DoorObjects
 {
 	public const string Quarters = "Hibernation";
@@ -29,9 +29,9 @@ public static partial class DoorObjects
 		panel.HackedImage = Scenes.Make("HackedImage", panelGo.transform, typeof(MeshRenderer));
 		for (int i = 0; i < 4; i++)
 		{
-			GameObject dialGo = WorldObjects.Make(DialNames[i] + "Dial", panelGo.transform, LevelScenes.NearSpawn(Quarters, -54f - 7f * i, 3f),
+			GameObject dialGo = WorldObjects.Make(DialNames[i] + "Dial", panelGo.transform, LevelScenes.NearSpawn(Quarters, -54f - 10f * i, 2.6f) + High,
 				typeof(Activatable), typeof(CommTowerRebootDial));
-			WorldObjects.Box(dialGo, new Vector3(0.3f, 4f, 0.3f));
+			WorldObjects.Box(dialGo, new Vector3(0.4f, 0.4f, 0.4f));
 			CommTowerRebootDial dial = dialGo.GetComponent<CommTowerRebootDial>();
 			dial.ControlPanel = panel;
 			dial.DialCodeName = "MainQuartersDial" + DialNames[i];
@@ -39,7 +39,7 @@ public static partial class DoorObjects
 			dial.Duration = 0.5f;
 			dial.TextLabel = canvas.transform.Find("DialOutputLabel" + DialNames[i]).GetComponent<TextMeshProUGUI>();
 		}
-		panel.CommRadioSockets = new CommRadioSocket[] { Socket("CommRadioSocket1", 56f), Socket("CommRadioSocket2", 68f) };
+		panel.CommRadioSockets = new CommRadioSocket[] { Socket("CommRadioSocket1", 105f), Socket("CommRadioSocket2", 80f) };
 		panel.objectInteractionTriggerObjs = new ObjectInteractionTrigger[] { panel.CommRadioSockets[0].ObjectInteractionTriggerObj,
 			panel.CommRadioSockets[1].ObjectInteractionTriggerObj };
 		// The puzzle camera stays inactive (its camera and listener off) until the panel shows it.
@@ -95,7 +95,8 @@ public static partial class DoorObjects
 		locker.transform.rotation = Quaternion.Euler(0f, -110f, 0f);
 		WorldObjects.Box(locker, new Vector3(1f, 2f, 0.1f));
 		locker.GetComponent<GameDataSerializable>().GUID = "hibernation-maintenance-locker-door";
-		PinEntry pin = WorldObjects.PinPad("PinEntryMaintenanceLocker", locker.transform, LevelScenes.NearSpawn(Quarters, -110f, 2.4f), "hibernation_maintenance_locker");
+		PinEntry pin = WorldObjects.PinPad("PinEntryMaintenanceLocker", locker.transform, LevelScenes.NearSpawn(Quarters, -110f, 2.6f) + High, "hibernation_maintenance_locker");
+		pin.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.2f);
 		pin.GetComponent<GameDataSerializable>().GUID = "hibernation-pin-entry-maintenance-locker";
 		pin.UnlockPDK = "unlocked_hibernation_maintenance_locker";
 		Scenes.Wake(Wire(locker));
@@ -110,11 +111,11 @@ public static partial class DoorObjects
 		Watch.Shown(dongle.GetComponentInChildren<TextMeshProUGUI>(true), "Security token dongle");
 	}
 
-	// A socket for a Quantum Radio board HALF-RIGHT degrees from straight ahead: its slot, status light, display and
-	// the object interaction trigger a board is put in through.
+	// A socket for a Quantum Radio board high on the wall DEGREES from straight ahead: its slot, status light, display
+	// and the object interaction trigger a board is put in through.
 	static CommRadioSocket Socket(string name, float degrees)
 	{
-		Vector3 at = LevelScenes.NearSpawn(Quarters, degrees, 3f);
+		Vector3 at = LevelScenes.NearSpawn(Quarters, degrees, 2.6f) + High;
 		GameObject go = WorldObjects.Make(name, null, at, typeof(CommRadioSocket));
 		WorldObjects.Box(go, new Vector3(0.4f, 1f, 0.4f)).isTrigger = true;
 		go.layer = LayerMask.NameToLayer("Ignore Raycast");
@@ -123,6 +124,7 @@ public static partial class DoorObjects
 		socket.DisplayText = Scenes.Make("DisplayText", go.transform, typeof(TextMeshPro)).GetComponent<TextMeshPro>();
 		socket.ObjectInteractionTriggerObj = Slot("ObjectInteractionTrigger" + name, go.transform, "hibernation-" + name.ToLowerInvariant() + "-trigger",
 			"MainQuantumRadioBoard", "OldLabQuantumRadioBoard");
+		socket.ObjectInteractionTriggerObj.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
 		Scenes.Wake(Wire(go));
 		return socket;
 	}

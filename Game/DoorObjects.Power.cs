@@ -111,7 +111,7 @@ public static partial class DoorObjects
 				+ data.GetData("battery_attachment_count", 0) + " mounts holding a cell";
 		});
 		BatteryMount("BatterySocket1", "BatteryCellA", 110f, null);
-		BatteryMount("BatteryCharger1", "BatteryCellB", 160f, "charging");
+		BatteryMount("BatteryCharger1", "BatteryCellB", 190f, "charging");
 	}
 
 	// A wall mount (tagged BatteryAttachment) holding a battery cell that shows its charge; a cell hung on a mount

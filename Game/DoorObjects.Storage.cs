@@ -1,9 +1,9 @@
 using UnityEngine;
 
-// Quadrant 7's storage (Storage2): a sliding door half right (Animate_door), a hatch behind to the right whose
+// Quadrant 7's storage (Storage2): a sliding door ahead (Animate_door), a hatch behind to the right whose
 // handle twists before it opens (DoorHandle on a StandardDoor's Handle), the decontamination chamber behind with
-// its two swinging doors (RotateDoor), a damaged door half left rattling open and shut until the player steps
-// towards it (DamagedDoor, DamageDoorTrigger), a crate behind to the left that a use puts on its shelf
+// its two swinging doors (RotateDoor), a damaged door beyond the bomb's panel rattling open and shut until the player
+// steps towards it (DamagedDoor, DamageDoorTrigger), a crate behind to the left that a use puts on its shelf
 // (PlaceObject), a cable sagging between two connectors behind (WireConnector), and a bridge far ahead that the
 // button to the right swings (BridgeStationControl).
 public static partial class DoorObjects
@@ -12,7 +12,7 @@ public static partial class DoorObjects
 
 	static void BuildStoreDoors()
 	{
-		GameObject sliding = WorldObjects.Make("StorageSlidingDoor1", null, LevelScenes.NearSpawn(Store, 60f, 3f), typeof(Activatable), typeof(GameDataSerializable), typeof(Animate_door));
+		GameObject sliding = WorldObjects.Make("StorageSlidingDoor1", null, LevelScenes.NearSpawn(Store, 12f, 3.5f), typeof(Activatable), typeof(GameDataSerializable), typeof(Animate_door));
 		WorldObjects.Box(sliding, new Vector3(1.2f, 4f, 0.2f));
 		sliding.GetComponent<GameDataSerializable>().GUID = "storage2-sliding-door-1";
 		Animate_door ad = sliding.GetComponent<Animate_door>();
@@ -28,7 +28,7 @@ public static partial class DoorObjects
 		});
 		Watch.Add("Storage hatch", () => hatch.GetDoorState() + ", handle at " + Mathf.RoundToInt(handle.localEulerAngles.z / 5f) * 5);
 
-		GameObject damagedGo = WorldObjects.Make("DamagedDoor1", null, LevelScenes.NearSpawn(Store, -60f, 4f), typeof(Health), typeof(GameDataSerializable), typeof(DamagedDoor));
+		GameObject damagedGo = WorldObjects.Make("DamagedDoor1", null, LevelScenes.NearSpawn(Store, -5f, 5.5f), typeof(Health), typeof(GameDataSerializable), typeof(DamagedDoor));
 		WorldObjects.Box(damagedGo, new Vector3(1.2f, 4f, 0.2f));
 		damagedGo.GetComponent<GameDataSerializable>().GUID = "storage2-damaged-door-1";
 		DamagedDoor damaged = damagedGo.GetComponent<DamagedDoor>();
@@ -36,8 +36,8 @@ public static partial class DoorObjects
 		damaged.PlayerDataKeyName = "noticed_storage2_damaged_door";
 		damaged.DamagePositionTransform = WorldObjects.Make("DamagePosition", null, damagedGo.transform.position + new Vector3(0f, 1.5f, 0f)).transform;
 		Scenes.Wake(Wire(damagedGo));
-		GameObject stop = WorldObjects.Make("DamageDoorTrigger1", null, LevelScenes.NearSpawn(Store, -60f, 1.8f), typeof(DamageDoorTrigger));
-		stop.transform.rotation = Quaternion.Euler(0f, -60f, 0f);
+		GameObject stop = WorldObjects.Make("DamageDoorTrigger1", null, LevelScenes.NearSpawn(Store, -5f, 1.4f), typeof(DamageDoorTrigger));
+		stop.transform.rotation = Quaternion.Euler(0f, -5f, 0f);
 		WorldObjects.Box(stop, new Vector3(1.2f, 4f, 0.6f)).isTrigger = true;
 		stop.GetComponent<DamageDoorTrigger>().DamagedDoors = new DamagedDoor[] { damaged };
 		Scenes.Wake(Wire(stop));
@@ -69,7 +69,7 @@ public static partial class DoorObjects
 		WorldObjects.Box(bridge, new Vector3(2f, 0.3f, 8f));
 		bridge.GetComponent<AudioSource>().clip = SequenceScenes.Clip("BridgeMotor", 3f);
 		Scenes.Wake(Wire(bridge));
-		GameObject button = WorldObjects.Make("BridgeStation1", null, LevelScenes.NearSpawn(Store, 85f, 2.5f), typeof(Activatable), typeof(GameDataSerializable), typeof(BridgeStationControl));
+		GameObject button = WorldObjects.Make("BridgeStation1", null, LevelScenes.NearSpawn(Store, 76f, 2.2f), typeof(Activatable), typeof(GameDataSerializable), typeof(BridgeStationControl));
 		WorldObjects.Box(button, new Vector3(0.3f, 4f, 0.3f));
 		button.GetComponent<GameDataSerializable>().GUID = "storage2-bridge-station-1";
 		BridgeStationControl bsc = button.GetComponent<BridgeStationControl>();

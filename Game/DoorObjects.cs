@@ -1,19 +1,18 @@
 using System;
 using UnityEngine;
 
-// What the start registers for the doors, power and puzzles. In the laboratory (Lab1): the powered lab door
-// (CullingDoorHandler with its two sliding leaves, clamps and power-up sound) half left ahead of the spawn
-// point, the lock trigger a step towards it that locks it once opened, and the level door further left that
-// leads on to the main cave once the lab door is released; the detonator to the right, which sets off the
-// laboratory's explosion (under the lab's roof, where its dust falls); and the hand scanner behind to the left,
-// with a glove before it to be scanned. Other parts are in DoorObjects.*.cs.
+// What the start registers for the doors, power and puzzles. In the canyon: a module's powered door (CullingDoorHandler
+// with its two sliding leaves, clamps and power-up sound) to the right of the spawn point, the lock trigger a step
+// towards it, and the level door behind. In the laboratory (Lab1): the detonator high on the wall to the right,
+// which sets off the laboratory's explosion (under the lab's roof, where its dust falls), and the hand scanner behind
+// to the left, with a glove before it to be scanned. Other parts are in DoorObjects.*.cs.
 public static partial class DoorObjects
 {
 	public const string Lab = "Lab1";
 
 	public static void Register()
 	{
-		Scenes.AddTo(Lab, BuildLabDoors);
+		Scenes.AddTo(Canyon, BuildPoweredDoors);
 		Scenes.AddTo(Lab, BuildLabExplosion);
 		Scenes.AddTo(Lab, BuildHandScanner);
 		Scenes.AddTo(Quarters, BuildCommReboot);
@@ -36,30 +35,30 @@ public static partial class DoorObjects
 		return WorldObjects.Wire(go);
 	}
 
-	static void BuildLabDoors()
+	// The canyon's module doors: the powered door to the right, the lock trigger a step towards it that locks it
+	// once it has been opened, and the level door behind, which leads on to the small cave once the powered door has
+	// been opened (its side clamps draw back then).
+	static void BuildPoweredDoors()
 	{
-		CullingDoorHandler power = PoweredDoor("LabPowerDoor", LevelScenes.NearSpawn(Lab, -50f, 4f), -50f);
-		power.OnOpenPDK = "opened_lab_power_door";
+		CullingDoorHandler power = PoweredDoor("CanyonPowerDoor", LevelScenes.NearSpawn(Canyon, 95f, 4f), 95f);
+		power.OnOpenPDK = "opened_canyon_power_door";
 		WakeDoor(power);
 
-		// A step towards it: once it has been opened, the lab door is locked before him, with a tremor.
-		GameObject lockGo = WorldObjects.Make("DoorLockTrigger1", null, LevelScenes.NearSpawn(Lab, -38f, 1.8f), typeof(GameDataSerializable), typeof(DoorLockTrigger));
-		lockGo.transform.rotation = Quaternion.Euler(0f, -50f, 0f);
+		GameObject lockGo = WorldObjects.Make("DoorLockTrigger1", null, LevelScenes.NearSpawn(Canyon, 95f, 1.6f), typeof(GameDataSerializable), typeof(DoorLockTrigger));
+		lockGo.transform.rotation = Quaternion.Euler(0f, 95f, 0f);
 		WorldObjects.Box(lockGo, new Vector3(1.2f, 4f, 0.6f)).isTrigger = true;
-		lockGo.GetComponent<GameDataSerializable>().GUID = "lab1-door-lock-trigger-1";
+		lockGo.GetComponent<GameDataSerializable>().GUID = "canyon-door-lock-trigger-1";
 		DoorLockTrigger dlt = lockGo.GetComponent<DoorLockTrigger>();
 		dlt.LockDoors = new CullingDoorHandler[] { power };
-		dlt.LockPDK = "opened_lab_power_door";
-		dlt.Tremor = GameObject.Find("Earthquake").GetComponent<Earthquake>();
+		dlt.LockPDK = power.OnOpenPDK;
 		Scenes.Wake(Wire(lockGo));
+		dlt.Tremor = null;
 
-		// The level door: released with the lab door (its side clamps open then), it asks to be used again and
-		// takes him on to the main cave.
-		CullingDoorHandler exit = PoweredDoor("LabLevelDoor", LevelScenes.NearSpawn(Lab, -80f, 3.5f), -80f);
-		exit.LoadScene = "CaveMain";
-		exit.CustomSceneSpawnPointName = "SpawnPointLab1";
-		exit.PDKChecks = new CullingDoorHandlerPDKCheck[] { new CullingDoorHandlerPDKCheck { PDKName = "opened_lab_door_1", UseAccessDeniedMessageOnError = true } };
-		exit.LevelDoorSideClampUnlockPDK = "opened_lab_door_1";
+		CullingDoorHandler exit = PoweredDoor("CanyonLevelDoor", LevelScenes.NearSpawn(Canyon, 180f, 4f), 180f);
+		exit.LoadScene = "CaveSmall";
+		exit.CustomSceneSpawnPointName = "SpawnPointCanyon";
+		exit.PDKChecks = new CullingDoorHandlerPDKCheck[] { new CullingDoorHandlerPDKCheck { PDKName = power.OnOpenPDK, UseAccessDeniedMessageOnError = true } };
+		exit.LevelDoorSideClampUnlockPDK = power.OnOpenPDK;
 		Transform clamps = Scenes.Make("DoorSideClamps1", exit.transform.parent).transform;
 		Vector3 side = exit.transform.parent.right * 1.2f;
 		foreach (string n in new[] { "DoorSideClamp1", "DoorSideClamp1Locks" })
@@ -69,14 +68,17 @@ public static partial class DoorObjects
 		}
 		WakeDoor(exit);
 
-		Watch.Add("Lab power door", () => power.GetDoorState() + (power.LockDoor ? ", locked" : ""));
+		Watch.Add("Powered door", () => power.GetDoorState() + (power.LockDoor ? ", locked" : ""));
 		Transform clamp = clamps.Find("DoorSideClamp1");
 		Vector3 closed = clamp.position;
-		Watch.Add("Lab level door", () => exit.GetDoorState() + ", side clamps " + (clamp.position == closed ? "locked" : "released"));
+		Watch.Add("Level door", () => exit.GetDoorState() + ", side clamps " + (clamp.position == closed ? "locked" : "released"));
 	}
 
+	// High on the wall, above the things standing round the spawn point: what the player looks up to use.
+	static readonly Vector3 High = new Vector3(0f, 3.6f, 0f);
+
 	// The laboratory explosion far ahead, waiting for the key the detonator sets; the roof over the spawn point
-	// where its dust (tagged RoofDustParticles) falls; the detonator half right behind.
+	// where its dust (tagged RoofDustParticles) falls; the detonator high on the wall half right behind.
 	static void BuildLabExplosion()
 	{
 		GameObject roof = WorldObjects.Make("LabRoof", null, LevelScenes.NearSpawn(Lab, 0f, 0f) + new Vector3(0f, 8f, 0f));
@@ -95,8 +97,8 @@ public static partial class DoorObjects
 		le.ExplosionSmoke = Scenes.Make("ExplosionSmoke", blast.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		Scenes.Wake(Wire(blast));
 
-		GameObject detonator = WorldObjects.Make("Detonator1", null, LevelScenes.NearSpawn(Lab, 112f, 2f), typeof(Activatable), typeof(GameDataSerializable), typeof(Detonator));
-		WorldObjects.Box(detonator, new Vector3(0.4f, 4f, 0.4f));
+		GameObject detonator = WorldObjects.Make("Detonator1", null, LevelScenes.NearSpawn(Lab, 112f, 2.6f) + High, typeof(Activatable), typeof(GameDataSerializable), typeof(Detonator));
+		WorldObjects.Box(detonator, new Vector3(0.4f, 0.4f, 0.4f));
 		detonator.GetComponent<GameDataSerializable>().GUID = "lab1-detonator-1";
 		Scenes.Wake(Wire(detonator));
 

@@ -15,6 +15,16 @@ public class DoorTests
 		return GameObject.Find(name).GetComponent<T>();
 	}
 
+	// Turns the player to YAW and his view to PITCH (up is negative), as the mouse controller takes a turn made
+	// from outside.
+	static void Look(float yaw, float pitch)
+	{
+		Player.GetTransform().eulerAngles = new Vector3(0f, yaw, 0f);
+		Player.GetCameraTransform().localEulerAngles = new Vector3(pitch, 0f, 0f);
+		Player.GetMouseController().ResetTargets();
+		GameRun.Frames(3);
+	}
+
 	// Takes the item NAME into the inventory and puts it in through the object interaction trigger SLOT.
 	static void PutIn(string name, string slot)
 	{
@@ -69,56 +79,55 @@ public class DoorTests
 		Assert.False(puzzleCamera.activeSelf);
 	}
 
-	// The lab's powered door: a use opens it (the power-up sound plays, both leaves slide apart) and it closes by
-	// itself; once opened, walking into the lock trigger locks it, with a tremor, and a use no longer opens it.
+	// The canyon's powered door: a use opens it (both leaves slide apart) and it closes by itself; once opened, walking into the lock trigger locks it, and a use no longer opens it.
 	[Fact]
 	public void PoweredDoorOpensClosesAndIsLockedByItsTrigger()
 	{
-		GameRun.Begin(DoorObjects.Lab);
+		GameRun.Begin(DoorObjects.Canyon);
 		GameRun.Frames(30);
-		CullingDoorHandler door = Find<CullingDoorHandler>("LabPowerDoor/DoorHandler");
-		Transform left = GameObject.Find("LabPowerDoor/DoorLeft").transform;
+		CullingDoorHandler door = Find<CullingDoorHandler>("CanyonPowerDoor/DoorHandler");
+		Transform left = GameObject.Find("CanyonPowerDoor/DoorLeft").transform;
 		Vector3 shut = left.position;
-		WorldTests.Activate("LabPowerDoor/DoorLeft");
+		WorldTests.Activate("CanyonPowerDoor/DoorLeft");
 		GameRun.Until(() => door.GetDoorState() == DoorState.Open, 300);
-		Assert.True(door.PowerStartupAudio.IsPlaying() || Vector3.Distance(left.position, shut) > 1f);
-		Assert.Equal(1.1f, Vector3.Distance(left.position, shut), 2);
-		Assert.True(Data.HasPlayerDataValue("opened_lab_power_door"));
+		// Now and then a leaf sticks half open (its broken opening sound, drawn at random).
+		Assert.Contains((float)Math.Round(Vector3.Distance(left.position, shut), 2), new[] { 0.55f, 1.1f });
+		Assert.True(Data.HasPlayerDataValue("opened_canyon_power_door"));
 		GameRun.Until(() => door.GetDoorState() == DoorState.Closed, 400);
 		Assert.Equal(shut, left.position);
 
 		Player.transform.position = Find<DoorLockTrigger>("DoorLockTrigger1").transform.position;
 		GameRun.Frames(60);
 		Assert.True(door.LockDoor);
-		Assert.True(Find<Earthquake>("Earthquake").IsShaking());
-		WorldTests.Activate("LabPowerDoor/DoorLeft");
+		Assert.True(Data.HasPlayerDataValue("canyon-door-lock-trigger-1_entered_collider"));
+		WorldTests.Activate("CanyonPowerDoor/DoorLeft");
 		GameRun.Frames(200);
 		Assert.Equal(DoorState.Closed, door.GetDoorState());
 	}
 
-	// The level door refuses until the lab door's release is set; then its side clamps draw back, a first use
-	// asks for a second, and the second takes the player to the main cave.
+	// The level door refuses until the powered door has been opened; then its side clamps draw back, a first use
+	// asks for a second, and the second takes the player to the small cave.
 	[Fact]
-	public void LevelDoorNeedsTheReleaseAndASecondUse()
+	public void LevelDoorNeedsTheOpeningAndASecondUse()
 	{
-		GameRun.Begin(DoorObjects.Lab);
+		GameRun.Begin(DoorObjects.Canyon);
 		GameRun.Frames(30);
-		CullingDoorHandler door = Find<CullingDoorHandler>("LabLevelDoor/DoorHandler");
-		Transform clamp = GameObject.Find("LabLevelDoor/DoorSideClamps1/DoorSideClamp1").transform;
+		Transform clamp = GameObject.Find("CanyonLevelDoor/DoorSideClamps1/DoorSideClamp1").transform;
 		Vector3 locked = clamp.position;
-		WorldTests.Activate("LabLevelDoor/DoorLeft");
+		DoorStatusLight light = GameObject.Find("CanyonLevelDoor/StatusLight").GetComponent<DoorStatusLight>();
+		WorldTests.Activate("CanyonLevelDoor/DoorLeft");
 		GameRun.Frames(200);
-		Assert.Equal(StatusLightState.Inactive, GameObject.Find("LabLevelDoor/StatusLight").GetComponent<DoorStatusLight>().GetStatusLightState());
-		Assert.Equal("Lab1", SceneManager.GetActiveScene().name);
+		Assert.Equal(StatusLightState.Inactive, light.GetStatusLightState());
+		Assert.Equal("Canyon", SceneManager.GetActiveScene().name);
 
-		Data.SetPlayerData("opened_lab_door_1", true);
+		Data.SetPlayerData("opened_canyon_power_door", true);
 		GameRun.Frames(200);
 		Assert.NotEqual(locked, clamp.position);
-		WorldTests.Activate("LabLevelDoor/DoorLeft");
+		WorldTests.Activate("CanyonLevelDoor/DoorLeft");
 		GameRun.Frames(30);
-		Assert.Equal(StatusLightState.Waiting, GameObject.Find("LabLevelDoor/StatusLight").GetComponent<DoorStatusLight>().GetStatusLightState());
-		WorldTests.Activate("LabLevelDoor/DoorLeft");
-		Assert.True(GameRun.Until(() => SceneManager.GetActiveScene().name == "CaveMain", 600) < 600);
+		Assert.Equal(StatusLightState.Waiting, light.GetStatusLightState());
+		WorldTests.Activate("CanyonLevelDoor/DoorLeft");
+		Assert.True(GameRun.Until(() => SceneManager.GetActiveScene().name == "CaveSmall", 600) < 600);
 	}
 
 	// The detonator sets off the lab's explosion two seconds later, once per save: the laboratory explodes (its key,
@@ -190,7 +199,7 @@ public class DoorTests
 		Assert.Equal(KeyCodeManager.GetPinCode("hibernation_maintenance_locker", Data), pin);
 		Rigidbody locker = Find<Rigidbody>("MaintenanceLockerDoor");
 		Assert.True(locker.isKinematic);
-		PlayerTests.Face(-110f);
+		Look(-110f, -54f);
 		Assert.Equal("PinEntryMaintenanceLocker", Player.GetDisplayKeyOption().GetTransform().name);
 		WorldTests.Activate("PinEntryMaintenanceLocker");
 		GameRun.Frames(60);
