@@ -4,8 +4,8 @@ using UnityEngine;
 // What the start registers for the doors, power and puzzles. In the canyon: a module's powered door (CullingDoorHandler
 // with its two sliding leaves, clamps and power-up sound) to the right of the spawn point, the lock trigger a step
 // towards it, and the level door behind. In the laboratory (Lab1): the detonator high on the wall to the right,
-// which sets off the laboratory's explosion (under the lab's roof, where its dust falls), and the hand scanner behind
-// to the left, with a glove before it to be scanned. Other parts are in DoorObjects.*.cs.
+// which sets off the laboratory's explosion (under the lab's roof, where its dust falls), and the hand scanner high
+// ahead to the right, with a glove on the way up to it to be scanned. Other parts are in DoorObjects.*.cs.
 public static partial class DoorObjects
 {
 	public const string Lab = "Lab1";
@@ -107,10 +107,10 @@ public static partial class DoorObjects
 	}
 
 	// The hand scanner: its slot (an object interaction trigger taking the glove), the status light that scans
-	// down to its end position and back; the glove before it on a stand.
+	// down to its end position and back; the glove on a stand on the way up to it.
 	static void BuildHandScanner()
 	{
-		Vector3 at = LevelScenes.NearSpawn(Lab, -112f, 2.5f);
+		Vector3 at = LevelScenes.NearSpawn(Lab, 75f, 2.6f) + High;
 		GameObject scanner = WorldObjects.Make("LabHandScanner", null, at, typeof(HandScanner));
 		WorldObjects.Box(scanner, new Vector3(0.6f, 1f, 0.6f)).isTrigger = true;
 		scanner.layer = LayerMask.NameToLayer("Ignore Raycast");
@@ -119,7 +119,7 @@ public static partial class DoorObjects
 		Scenes.Make("EndPos", scanner.transform).transform.localPosition = new Vector3(0f, -0.3f, 0f);
 		Scenes.Wake(Wire(scanner));
 
-		GameObject glove = Item("LabGlove1", LevelScenes.NearSpawn(Lab, -112f, 1.5f));
+		GameObject glove = Item("LabGlove1", LevelScenes.NearSpawn(Lab, 75f, 1.2f) + High * (1.2f / 2.6f));
 		Scenes.Wake(Wire(glove));
 		LevelScenes.Stand(glove);
 
