@@ -1,8 +1,8 @@
 using UnityEngine;
 
 // Quadrant 7's storage (Storage2): a sliding door ahead (Animate_door), a hatch behind to the right whose
-// handle twists before it opens (DoorHandle on a StandardDoor's Handle), the decontamination chamber behind with
-// its two swinging doors (RotateDoor), a damaged door beyond the bomb's panel rattling open and shut until the player
+// handle twists before it opens (DoorHandle on a StandardDoor's Handle), the decontamination chamber ahead to the left
+// with its two swinging doors (RotateDoor), a damaged door beyond the bomb's panel rattling open and shut until the player
 // steps towards it (DamagedDoor, DamageDoorTrigger), a crate behind to the left that a use puts on its shelf
 // (PlaceObject), a cable sagging between two connectors behind (WireConnector), and a bridge far ahead that the
 // button to the right swings (BridgeStationControl).
@@ -82,10 +82,12 @@ public static partial class DoorObjects
 		Watch.Add("Bridge", () => (bool)CreatureObjects.Own(bsc, "rotating") ? "swinging" : "facing " + Mathf.RoundToInt(bridge.transform.eulerAngles.y));
 	}
 
-	// The decontamination chamber behind the spawn point: its sprays and the two doors, each swinging on a pivot.
+	// The decontamination chamber ahead to the left, its entrance towards the spawn point (between the bomb's left
+	// dial and the monitor): its sprays and the two doors, each swinging on a pivot.
 	static void BuildChamber()
 	{
-		GameObject chamberGo = WorldObjects.Make("DecontaminationChamber1", null, LevelScenes.NearSpawn(Store, 150f, 4f), typeof(DecontaminationChamber));
+		GameObject chamberGo = WorldObjects.Make("DecontaminationChamber1", null, LevelScenes.NearSpawn(Store, -44f, 4f), typeof(DecontaminationChamber));
+		chamberGo.transform.rotation = Quaternion.Euler(0f, -44f, 0f);
 		WorldObjects.Box(chamberGo, new Vector3(2f, 4f, 2f)).isTrigger = true;
 		chamberGo.layer = LayerMask.NameToLayer("Ignore Raycast");
 		DecontaminationChamber chamber = chamberGo.GetComponent<DecontaminationChamber>();
