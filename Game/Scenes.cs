@@ -19,6 +19,7 @@ public static class Scenes
 		if (registered)
 			return;
 		registered = true;
+		DeveloperObjects.RegisterTestItems();
 		MenuScenes.Register();
 		LevelScenes.Register();
 		PlayerPrefab.Register();
@@ -30,6 +31,9 @@ public static class Scenes
 		DeviceObjects.Register();
 		EngineObjects.Register();
 		AmbienceObjects.Register();
+		DeveloperObjects.Register();
+		PhysicsHelpers.Register();
+		AmbienceProps.Register();
 		DoorObjects.Register();
 	}
 
