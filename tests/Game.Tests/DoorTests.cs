@@ -457,7 +457,8 @@ public class DoorTests
 		Assert.True(GameRun.Until(() => SceneManager.GetActiveScene().name == "Storage1", 300) < 300);
 	}
 
-	// The pull bar draws the floating player to its alignment point and then pushes him along its axis.
+	// The pull bar draws the player, drifting on the facility's push, near its alignment point, then pushes him along
+	// its axis far faster than he drifts.
 	[Fact]
 	public void PullBarDrawsThePlayerAndPushesHimUp()
 	{
@@ -466,10 +467,10 @@ public class DoorTests
 		Transform bar = GameObject.Find("CyririxPullBar1").transform;
 		WorldTests.Activate("CyririxPullBar1");
 		GameRun.Frames(95);
-		Assert.True(Vector3.Distance(Player.transform.position, bar.position + new Vector3(1f, 0f, 0f)) < 0.5f);
+		Assert.True(Vector3.Distance(Player.transform.position, bar.position + new Vector3(1f, 0f, 0f)) < 1f);
 		float y = Player.transform.position.y;
 		GameRun.Frames(150);
-		Assert.True(Player.transform.position.y > y + 1f);
+		Assert.True(Player.transform.position.y > y + 5f);
 	}
 
 	// The bridge's button swings it to its end position and back, refusing while it swings; its angles are kept.
