@@ -34,6 +34,7 @@ public static class Scenes
 		DeveloperObjects.Register();
 		PhysicsHelpers.Register();
 		AmbienceProps.Register();
+		SurvivalObjects.Register();
 		DoorObjects.Register();
 	}
 
