@@ -2,7 +2,7 @@ using UnityEngine;
 
 // The canyon: the ship Lucie's door half right (it slides out, then turns open; shut while Lucie lifts off);
 // the tunnel behind to the left, whose entrance door slides down into the ground and whose lift door takes him on to
-// the storage, and a hinged hatch behind to the right; the terminal half left works the three (its ACTIVATE items send them
+// the storage, and a hinged hatch behind to the right; the terminal to the left works the three (its ACTIVATE items send them
 // Activate, which no Activatable handles).
 public static partial class DoorObjects
 {
@@ -21,7 +21,7 @@ public static partial class DoorObjects
 		Scenes.Wake(Wire(ship));
 		Watch.Add("Lucie's door", () => lucie.GetDoorState().ToString());
 
-		WorldObjects.BuildTerminal("TunnelTerminal1", "Tunnel Terminal", LevelScenes.NearSpawn(Canyon, -45f, 2f));
+		WorldObjects.BuildTerminal("TunnelTerminal1", "Tunnel Terminal", LevelScenes.NearSpawn(Canyon, -75f, 2f));
 		Watch.Shown(WorldObjects.Find<ComputerInterface>("TunnelTerminal1").ScreenText, "TunnelTerminal1");
 		GameObject tunnel = WorldObjects.Make("Tunnel1", null, LevelScenes.NearSpawn(Canyon, -150f, 10f));
 		GameObject entrance = Scenes.Make("EntranceDoor", tunnel.transform, typeof(Rigidbody), typeof(EntranceDoor), typeof(GameDataSerializable), typeof(TunnelEntranceDoor));
