@@ -12,7 +12,7 @@ public static partial class DoorObjects
 
 	static void BuildStoreDoors()
 	{
-		GameObject sliding = WorldObjects.Make("StorageSlidingDoor1", null, LevelScenes.NearSpawn(Store, 12f, 3.5f), typeof(Activatable), typeof(GameDataSerializable), typeof(Animate_door));
+		GameObject sliding = WorldObjects.Make("StorageSlidingDoor1", null, LevelScenes.NearSpawn(Store, 18f, 4.5f), typeof(Activatable), typeof(GameDataSerializable), typeof(Animate_door));
 		WorldObjects.Box(sliding, new Vector3(1.2f, 4f, 0.2f));
 		sliding.GetComponent<GameDataSerializable>().GUID = "storage2-sliding-door-1";
 		Animate_door ad = sliding.GetComponent<Animate_door>();
