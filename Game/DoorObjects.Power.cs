@@ -56,7 +56,7 @@ public static partial class DoorObjects
 
 // In the storage (Storage1), Quadrant 8's flooded store: the broken pipe valve behind to the left (broken loose, so
 // it turns), which stops its water and drains the flooded floor; the energy and water transfer panels behind,
-// whose datagraph pages list every level's reserves; and, behind to the right, a battery cell in a wall socket and
+// whose datagraph pages list every level's reserves; and, behind to the right, a battery cell in a wall socket high up and
 // another on a charger mount, which the master battery cell totals.
 public static partial class DoorObjects
 {
@@ -110,15 +110,14 @@ public static partial class DoorObjects
 			return data.GetData("battery_power_level", 0f).ToString("0.0") + ", " + data.GetData("battery_active_count", 0) + " of "
 				+ data.GetData("battery_attachment_count", 0) + " mounts holding a cell";
 		});
-		BatteryMount("BatterySocket1", "BatteryCellA", 110f, null);
-		BatteryMount("BatteryCharger1", "BatteryCellB", 190f, "charging");
+		BatteryMount("BatterySocket1", "BatteryCellA", LevelScenes.NearSpawn(Storage, 110f, 2f) + High, null);
+		BatteryMount("BatteryCharger1", "BatteryCellB", LevelScenes.NearSpawn(Storage, 190f, 2f), "charging");
 	}
 
 	// A wall mount (tagged BatteryAttachment) holding a battery cell that shows its charge; a cell hung on a mount
 	// whose message is "charging" charges, on any other it is in use and drains.
-	static void BatteryMount(string name, string cellName, float degrees, string message)
+	static void BatteryMount(string name, string cellName, Vector3 at, string message)
 	{
-		Vector3 at = LevelScenes.NearSpawn(Storage, degrees, 2f);
 		GameObject cell = WorldObjects.Make(cellName, null, at, typeof(Activatable), typeof(Rigidbody), typeof(GameDataSerializable), typeof(Activate_BatteryCell));
 		WorldObjects.Box(cell, new Vector3(0.3f, 0.5f, 0.3f));
 		cell.GetComponent<GameDataSerializable>().GUID = "storage1-" + cellName.ToLowerInvariant();
