@@ -341,7 +341,7 @@ public static class PlayerPrefab
 			typeof(DeluxeTonemapper), typeof(AmplifyBloom.AmplifyBloomBase), typeof(AmplifyColorBase), typeof(AmplifyMotionEffect),
 			typeof(TiltShift), typeof(BlurBehind), typeof(DeluxeEyeAdaptation), typeof(NoiseAndGrain), typeof(Fisheye),
 			typeof(DepthOfFieldDeprecated), typeof(GlitchEffect), typeof(UnityEngine.AzureSky.AzureSkyFogScattering),
-			typeof(DynamicFogAndMist.DynamicFog), typeof(VolumetricFogAndMist.VolumetricFog), typeof(Smaa.SMAA), typeof(HBAO));
+			typeof(DynamicFogAndMist.DynamicFog), typeof(VolumetricFogAndMist.VolumetricFog), typeof(Smaa.SMAA), typeof(HBAO), typeof(AudioListener));
 		camera.tag = "MainCamera";
 		// The head's collider (PlayerManager turns it off at a terminal) is a trigger: the body alone stands him on the ground.
 		camera.GetComponent<SphereCollider>().isTrigger = true;

@@ -36,6 +36,7 @@ public static class Scenes
 		PhysicsHelpers.Register();
 		AmbienceProps.Register();
 		SurvivalObjects.Register();
+		DoorObjects.Register();
 	}
 
 	public static void Register(string scene, Action build)

@@ -82,9 +82,7 @@ public static class WorldObjects
 	// A run's output shows how these objects go (Watch writes a line whenever what it reads changes).
 	static void WatchHibernation()
 	{
-		PinEntry pin = Find<PinEntry>("PinEntryHatch");
-		TMP_Text keyScreen = pin.transform.Find("KeyScreen").GetComponent<TMP_Text>();
-		Watch.Add("Hatch pin pad", () => Plain(keyScreen.text) + (pin.IsUnlocked() ? " (unlocked)" : keyScreen.text.Contains("color=red") ? " (wrong pin)" : pin.IsActive() ? " (entering)" : ""));
+		WatchPinPad("Hatch pin pad", Find<PinEntry>("PinEntryHatch"));
 		StandardDoor door = Find<StandardDoor>("HatchDoor");
 		Watch.Add("Hatch door", () => door.GetDoorState().ToString());
 		ElevatorControl elevator = GameObject.Find("Elevator1Elevator").transform.Find("Controls").GetComponent<ElevatorControl>();
@@ -102,6 +100,13 @@ public static class WorldObjects
 		Watch.Add("Hacking device", () => Plain(hacking.text));
 		ItemTool hackingTool = Find<ItemTool>("HackingDevice");
 		Watch.Add("Hacking device swing", () => (hackingTool.InUse() ? "swinging" : "at rest") + ", stamina " + PlayerPart<PlayerAttributes>().GetStamina().ToString("0"));
+	}
+
+	// A pin pad's screen, and whether it is being entered, refused or unlocked.
+	public static void WatchPinPad(string label, PinEntry pin)
+	{
+		TMP_Text keyScreen = pin.transform.Find("KeyScreen").GetComponent<TMP_Text>();
+		Watch.Add(label, () => Plain(keyScreen.text) + (pin.IsUnlocked() ? " (unlocked)" : keyScreen.text.Contains("color=red") ? " (wrong pin)" : pin.IsActive() ? " (entering)" : ""));
 	}
 
 	// The HUD line that tells of a task done or a place found.
@@ -183,16 +188,7 @@ public static class WorldObjects
 	static void BuildLab()
 	{
 		BuildTerminal("LabTerminal1", "Laboratory Terminal", LevelScenes.NearSpawn(Lab, 0f, 1.5f));
-		GameObject door = Make("LabDoor1", null, LevelScenes.NearSpawn(Lab, 30f, 4f), typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
-		Box(door, new Vector3(1.2f, 4f, 0.2f));
-		door.GetComponent<GameDataSerializable>().GUID = "lab-door-1";
-		door.GetComponent<Rigidbody>().isKinematic = true;
-		door.GetComponent<StandardDoor>().PostOpenPDK = "opened_lab_door_1";
-		Wire(door);
-		door.GetComponent<StandardDoor>().PrepareOpenPosition = null;
-		door.GetComponent<StandardDoor>().OpenSound.length = 1f;
-		door.GetComponent<StandardDoor>().CloseSound.length = 1f;
-		Scenes.Wake(door);
+		StandardDoor labDoor = Door("LabDoor1", LevelScenes.NearSpawn(Lab, 30f, 4f), "lab-door-1", sd => sd.PostOpenPDK = "opened_lab_door_1");
 
 		GameObject bottle = Make("WaterBottle", null, LevelScenes.NearSpawn(Lab, 90f, 1.5f), typeof(InventoryItem), typeof(MeshRenderer));
 		Box(bottle, new Vector3(0.3f, 4f, 0.3f));
@@ -212,7 +208,6 @@ public static class WorldObjects
 
 		TMP_Text screen = Find<ComputerInterface>("LabTerminal1").ScreenText;
 		Watch.Add("[LabTerminal1]", () => screen.enabled ? Plain(screen.text) : "");
-		StandardDoor labDoor = door.GetComponent<StandardDoor>();
 		Watch.Add("Lab door", () => labDoor.GetDoorState().ToString());
 		Watch.Add("Datagraph", () =>
 		{
@@ -261,32 +256,49 @@ public static class WorldObjects
 	// The hatch door, locked by the pin entry in front of it.
 	static void BuildHatch(Vector3 pinAt, Vector3 doorAt)
 	{
-		GameObject pin = Make("PinEntryHatch", null, pinAt, typeof(PinEntry), typeof(Activatable), typeof(Health), typeof(GameDataSerializable));
-		Box(pin, new Vector3(0.6f, 4f, 0.2f));
-		pin.GetComponent<GameDataSerializable>().GUID = "hibernation-pin-entry-hatch";
-		PinEntry pe = pin.GetComponent<PinEntry>();
-		pe.PassCodeKeyName = "hibernation_hatch";
+		PinEntry pe = PinPad("PinEntryHatch", null, pinAt, "hibernation_hatch");
+		pe.GetComponent<GameDataSerializable>().GUID = "hibernation-pin-entry-hatch";
 		pe.UnlockPDK = "unlocked_hibernation_hatch";
 		pe.FailedPinEntryPDK = "failed_hibernation_hatch_pin";
-		string[] keys = { "Cursor", "Keypad1", "Keypad2", "Keypad3", "Keypad4", "Keypad5", "Keypad6",
-			"KeypadA", "KeypadB", "KeypadC", "KeypadD", "KeypadE", "KeypadF", "KeypadExit" };
-		for (int i = 0; i < keys.Length; i++)
-			Make(keys[i], pin.transform, Vector3.zero).transform.localPosition = new Vector3((i % 3) * 0.1f, -(i / 3) * 0.1f, 0f);
-		Make("KeyScreen", pin.transform, Vector3.zero, typeof(TextMeshPro));
-		Scenes.Wake(Wire(pin));
+		Scenes.Wake(Wire(pe.gameObject));
 
-		GameObject door = Make("HatchDoor", null, doorAt, typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
+		Door("HatchDoor", doorAt, "hibernation-hatch-door", sd =>
+		{
+			sd.PinEntryPanel = pe;
+			sd.PostOpenPDK = "opened_hibernation_hatch";
+		});
+	}
+
+	// A door (StandardDoor) at AT, which SET readies before it is wired and woken; it opens and closes in a second.
+	public static StandardDoor Door(string name, Vector3 at, string guid, Action<StandardDoor> set)
+	{
+		GameObject door = Make(name, null, at, typeof(Activatable), typeof(StandardDoor), typeof(Rigidbody), typeof(GameDataSerializable));
 		Box(door, new Vector3(1.2f, 4f, 0.2f));
-		door.GetComponent<GameDataSerializable>().GUID = "hibernation-hatch-door";
+		door.GetComponent<GameDataSerializable>().GUID = guid;
 		door.GetComponent<Rigidbody>().isKinematic = true;
 		StandardDoor sd = door.GetComponent<StandardDoor>();
-		sd.PinEntryPanel = pe;
-		sd.PostOpenPDK = "opened_hibernation_hatch";
+		set(sd);
 		Wire(door);
 		sd.PrepareOpenPosition = null;
 		sd.OpenSound.length = 1f;
 		sd.CloseSound.length = 1f;
 		Scenes.Wake(door);
+		return sd;
+	}
+
+	// A pin pad (inactive, to be wired) whose code KeyCodeManager keeps under KEYNAME: its key grid and screen.
+	public static PinEntry PinPad(string name, Transform parent, Vector3 at, string keyName)
+	{
+		GameObject pin = Make(name, parent, at, typeof(PinEntry), typeof(Activatable), typeof(Health), typeof(GameDataSerializable));
+		Box(pin, new Vector3(0.6f, 4f, 0.2f));
+		PinEntry pe = pin.GetComponent<PinEntry>();
+		pe.PassCodeKeyName = keyName;
+		string[] keys = { "Cursor", "Keypad1", "Keypad2", "Keypad3", "Keypad4", "Keypad5", "Keypad6",
+			"KeypadA", "KeypadB", "KeypadC", "KeypadD", "KeypadE", "KeypadF", "KeypadExit" };
+		for (int i = 0; i < keys.Length; i++)
+			Make(keys[i], pin.transform, Vector3.zero).transform.localPosition = new Vector3((i % 3) * 0.1f, -(i / 3) * 0.1f, 0f);
+		Make("KeyScreen", pin.transform, Vector3.zero, typeof(TextMeshPro));
+		return pe;
 	}
 
 	// A wall lamp and the switch that turns it on and off.
