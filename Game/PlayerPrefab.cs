@@ -514,6 +514,9 @@ public static class PlayerPrefab
 			helmet.HelmetsOpened[i].localRotation = Quaternion.Euler(-60f, 0f, 0f);
 		}
 		Add(helmet.Helmets[2].gameObject, typeof(MeshRenderer), typeof(VRHelmet));
+		// No helmet is worn yet: each is hidden until put on (as PlayerHelmet hides them when one is taken off).
+		foreach (Transform h in helmet.Helmets)
+			h.gameObject.SetActive(false);
 		// The projection map's labels, one for each point of interest of a level.
 		ProjectionMap map = helmetGo.GetComponent<ProjectionMap>();
 		map.ProjectMapTexts = new TextMeshProUGUI[4];
