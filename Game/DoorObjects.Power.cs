@@ -80,11 +80,15 @@ public static partial class DoorObjects
 		valve.WaterPlaneDrainSoundTransform = Scenes.Make("DrainSound", valve.WaterPlane, typeof(AudioSource)).transform;
 		valve.AmbientWaterSoundTransform = Scenes.Make("AmbientWaterSound", valve.WaterPlane, typeof(AudioSource)).transform;
 		Scenes.Wake(valve.WaterPlane.gameObject);
+		// The leak at the broken valve sprays while the valve is on.
+		GameObject leak = Scenes.Make("WaterLeak", valveGo.transform, typeof(ParticleSystem), typeof(AudioSource), typeof(WaterLeak));
+		leak.GetComponent<WaterLeak>().Valve = valve;
 		Wire(valveGo);
 		valve.ExternalWaterTransferHandle = null;
 		Scenes.Wake(valveGo);
 		Transform plane = valve.WaterPlane;
 		Watch.Add("Pipe valve", () => valve.IsOn() ? "on" : "off");
+		Watch.Add("Pipe leak", () => leak.GetComponent<ParticleSystem>().isPlaying ? "spraying" : "dry");
 		Watch.Add("Flood water", () => "at " + plane.position.y.ToString("0.0"));
 
 		foreach (string kind in new[] { "Energy", "Water" })

@@ -198,6 +198,13 @@ public static class StoryEvents
 		ShadowRenderCheck light = Scenes.Make("Light", fixture.transform, typeof(Light), typeof(ShadowRenderCheck)).GetComponent<ShadowRenderCheck>();
 		Wake(fixture);
 		turn.flickerLight = new[] { light };
+		// The wall vent beside it, which smokes once the story turns.
+		WallVent vent = WorldObjects.Make("WallVentMainQuarters", null, spawn + new Vector3(2f, 3f, 2f), typeof(WallVent)).GetComponent<WallVent>();
+		vent.AirParticles = Scenes.Make("AirParticles", vent.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		vent.SmokeParticles = Scenes.Make("SmokeParticles", vent.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		Wake(vent.gameObject);
+		turn.turnOnVentSmoke = new[] { vent };
+		Watch.Add("MQ's wall vent", () => vent.SmokeParticles.isPlaying ? "smoking" : vent.AirParticles.isPlaying ? "blowing air" : "still");
 		env.GetComponent<MQEnvironmentController>().MQEnvironmentEvents = new[] { turn };
 		Wake(env);
 		Watch.Add("Wall light", () => light.IsBusy() ? "flickering" : "steady");
