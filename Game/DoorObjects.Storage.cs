@@ -104,15 +104,24 @@ public static partial class DoorObjects
 			WorldObjects.Box(door, new Vector3(1.2f, 4f, 0.2f));
 			WorldObjects.Box(door, new Vector3(1.2f, 4f, 1.2f)).isTrigger = true;
 			doors[i] = door.GetComponent<RotateDoor>();
-			doors[i].Rotation = new Vector3(0f, 90f, 0f);
-			doors[i].Chamber = chamber;
+		}
+		PairChamberDoors(chamber, doors);
+		Scenes.Wake(Wire(chamberGo));
+		Transform entrance = doors[0].transform.parent;
+		Watch.Add("Chamber entrance door", () => doors[0].IsBusy() ? "swinging" : Mathf.RoundToInt(entrance.localEulerAngles.y) + " degrees");
+	}
+
+	// A chamber's entrance and exit doors, each swinging a quarter turn, paired with each other and with it.
+	public static void PairChamberDoors(DecontaminationChamber chamber, RotateDoor[] doors)
+	{
+		foreach (RotateDoor door in doors)
+		{
+			door.Rotation = new Vector3(0f, 90f, 0f);
+			door.Chamber = chamber;
 		}
 		doors[0].OtherRotateDoor = doors[1];
 		doors[1].OtherRotateDoor = doors[0];
 		chamber.EntranceDoor = doors[0];
 		chamber.ExitDoor = doors[1];
-		Scenes.Wake(Wire(chamberGo));
-		Transform entrance = doors[0].transform.parent;
-		Watch.Add("Chamber entrance door", () => doors[0].IsBusy() ? "swinging" : Mathf.RoundToInt(entrance.localEulerAngles.y) + " degrees");
 	}
 }

@@ -396,13 +396,8 @@ public static class SurvivalObjects
 				typeof(Activatable), typeof(RotateDoor));
 			door.transform.SetParent(pivot.transform, true);
 			doors[i] = door.GetComponent<RotateDoor>();
-			doors[i].Rotation = new Vector3(0f, 90f, 0f);
-			doors[i].Chamber = dc;
 		}
-		doors[0].OtherRotateDoor = doors[1];
-		doors[1].OtherRotateDoor = doors[0];
-		dc.EntranceDoor = doors[0];
-		dc.ExitDoor = doors[1];
+		DoorObjects.PairChamberDoors(dc, doors);
 		Wake(chamber);
 		RotateDoor entrance = doors[0];
 		Watch.Add("Decontamination chamber", () => (dc.IsBusy() ? "busy" : "idle") + (dc.Sprays[0].isPlaying ? ", spraying" : "") + ", entrance door " +
