@@ -88,7 +88,7 @@ public static class SurvivalObjects
 			typeof(HibernationPodController));
 		controller.GetComponent<HibernationPodController>().CryoPlatform = pod;
 		Wake(controller);
-		BuildMedUnit(Around(c, -28.5f, 5.2f));
+		BuildMedUnit(Around(c, -55.5f, 4.5f));
 		BuildBed(Around(c, -66f, 4f));
 		// The player's place is watched here by the mining part's watch.
 		Watch.Add("Body", PlayerPrefab.DescribeBody);
@@ -145,7 +145,7 @@ public static class SurvivalObjects
 	// Unit: it slides from its place to its end position, over the player lying there, and back.
 	static void BuildMedUnit(Vector3 at)
 	{
-		// A narrow one, clear of the cargo transport's controls and its call button on either side.
+		// A narrow one, between the bed and the cargo transport's controls, clear of its way.
 		WorldObjects.BuildTerminal("MedUnitTerminal1", "Med Unit Terminal", at).GetComponent<BoxCollider>().size = new Vector3(0.4f, 4f, 0.2f);
 		Vector3 tru = LevelScenes.SpawnPosition(Quarters, "SpawnPointTerminalRecoveryUnit");
 		GameObject go = WorldObjects.Make("MedUnitScanner1", null, tru + new Vector3(0f, 1.5f, 2f), typeof(MedUnitScanner));
@@ -165,13 +165,13 @@ public static class SurvivalObjects
 		Watch.Add("[" + name + "]", () => screen.enabled ? WorldObjects.Plain(screen.text) : "");
 	}
 
-	// The shelter at the landing site: the weather terminal straight ahead, the bathroom on the right (a sink he
+	// The shelter at the landing site: the weather terminal straight ahead (before the solar panel), the bathroom on the right (a sink he
 	// drinks at, the shower, the soap, the toilet), the stove on the left, a place that the storm's gusts reach half
 	// left, the helmet's recharging station behind and a healing stone behind on the left.
 	static void BuildShelter()
 	{
 		Vector3 c = Shelter;
-		WorldObjects.BuildTerminal("WeatherTerminal1", "Weather Terminal", Around(c, 0f, 2f));
+		WorldObjects.BuildTerminal("WeatherTerminal1", "Weather Terminal", Around(c, 0f, 1.2f));
 		WatchTerminal("WeatherTerminal1");
 		WaterSource sink = BuildWater("BathroomSink1", Around(c, 40f, 2.5f), false);
 		sink.gameObject.AddComponent<BathroomSink>();

@@ -141,7 +141,7 @@ public class SurvivalTests
 		GameRun.WakeUp();
 		Transform unit = GameObject.Find("MedUnitScanner1").transform;
 		Vector3 home = unit.position;
-		PlayerTests.Face(-28.5f);
+		PlayerTests.Face(-55.5f);
 		ChooseFirstItem("MedUnitTerminal1");
 		Assert.True(MenuTests.Until(() => Data.GetPlayerData("medunit_diagnostic_test", false), 30));
 		Assert.True(MenuTests.Until(() => Vector3.Distance(unit.position, home) > 1.9f, 400));
