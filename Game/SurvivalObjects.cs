@@ -166,8 +166,8 @@ public static class SurvivalObjects
 	}
 
 	// The shelter at the landing site: the weather terminal straight ahead (before the solar panel), the bathroom on the right (a sink he
-	// drinks at, the shower, the soap, the toilet), the stove on the left, a place that the storm's gusts reach half
-	// left, the helmet's recharging station behind and a healing stone behind on the left.
+	// drinks at, the shower, the soap, the toilet), the stove on the left, a place that the storm's gusts reach beyond
+	// it (clear of the remote MQ's voice zone ahead), the helmet's recharging station behind and a healing stone behind on the left.
 	static void BuildShelter()
 	{
 		Vector3 c = Shelter;
@@ -180,7 +180,7 @@ public static class SurvivalObjects
 		Wake(Thing("Toilet1", Around(c, 160f, 2.5f), new Vector3(0.6f, 1f, 0.6f), false, typeof(Toilet)));
 		StoveControl stove = BuildStove(Around(c, -90f, 2.5f));
 		Wake(Thing("HealingStone1", Around(c, -135f, 2.5f), new Vector3(1f, 4f, 1f), false, typeof(HealingStone)));
-		Wake(Thing("PlayerPhysicsForceZone1", Around(c, -50f, 4f), new Vector3(3f, 4f, 3f), true, typeof(PlayerPhysicsForceZone)));
+		Wake(Thing("PlayerPhysicsForceZone1", Around(c, -90f, 6f), new Vector3(3f, 4f, 3f), true, typeof(PlayerPhysicsForceZone)));
 		GameObject station = WorldObjects.Make("BatteryRechargeArea1", null, Around(c, 180f, 2.5f), typeof(SphereCollider), typeof(BatteryRechargeArea));
 		station.GetComponent<SphereCollider>().isTrigger = true;
 		station.layer = LayerMask.NameToLayer("Ignore Raycast");
