@@ -165,9 +165,10 @@ public static class SurvivalObjects
 		Watch.Add("[" + name + "]", () => screen.enabled ? WorldObjects.Plain(screen.text) : "");
 	}
 
-	// The shelter at the landing site: the weather terminal straight ahead (before the solar panel), the bathroom on the right (a sink he
-	// drinks at, the shower, the soap, the toilet), the stove on the left, a place that the storm's gusts reach beyond
-	// it (clear of the remote MQ's voice zone ahead), the helmet's recharging station behind and a healing stone behind on the left.
+	// The shelter at the landing site: the weather terminal straight ahead (before the solar panel), the bathroom on
+	// the right (a sink he drinks at, the shower, the soap, the toilet), the stove on the left, a place that the storm's
+	// gusts reach beyond it (clear of the remote MQ's voice zone ahead), the helmet's recharging station behind and a
+	// healing stone behind on the left.
 	static void BuildShelter()
 	{
 		Vector3 c = Shelter;
