@@ -130,7 +130,7 @@ public static partial class CreatureObjects
 		EnemyCritterOnNavMesh critter = Critter("Critter1", critters, NearSpawnXZ("CaveMain", 0f, 90f));
 		Watch.Add("Critter1", () => Describe(critter));
 		EnemyCritterOnNavMesh second = Critter("Critter2", critters, NearSpawnXZ("CaveMain", -30f, 95f));
-		Flare("EmergencyFlare1", NearSpawnXZ("CaveMain", 1.5f, 60f));
+		Flare("EmergencyFlare1", NearSpawnXZ("CaveMain", -12.5f, 70f));
 		Watch.Add("Critter2", () => Describe(second));
 
 		MiningDroidTurret turret = Turret("MiningDroidTurret1", NearSpawnXZ("CaveMain", 10f, 40f));
