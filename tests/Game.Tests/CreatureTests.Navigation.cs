@@ -61,22 +61,23 @@ public partial class CreatureTests
 		EnemyCritterOnNavMesh critter = Find<EnemyCritterOnNavMesh>("Critter1");
 		Health health = critter.GetHealth();
 
-		// He walks up toward the critter, stops short of the lit flare on his right, turns to it, takes it up and
-		// turns back.
-		GameRun.Frames(60);
-		PlayerTests.Hold("MoveVertical", 1f, 655);
-		GameRun.Frames(44);
-		PlayerTests.Hold("LookHorizontal", 5f, 20);
-		GameRun.Frames(19);
+		// He walks up toward the critter, a little left of it, stops short of the lit flare before him, takes it up
+		// and turns right to the critter coming for him.
+		GameRun.Frames(30);
+		PlayerTests.Hold("LookHorizontal", -5f, 3);
+		GameRun.Frames(27);
+		PlayerTests.Hold("MoveVertical", 1f, 765);
+		GameRun.Frames(24);
 		GameRun.Press("Interact");
-		GameRun.Frames(39);
-		PlayerTests.Hold("LookHorizontal", -5f, 20);
+		GameRun.Frames(19);
+		PlayerTests.Hold("LookHorizontal", 5f, 20);
 		Assert.Equal("EmergencyFlare1", Player.GetExamineObject().GetTransform().name);
 
-		// The critter comes for him; a few units off he tosses the flare at it: it burns.
+		// The critter comes for him; a few units off, before him, he tosses the flare at it: it burns.
 		Func<Vector3> off = () => critter.transform.position - Player.transform.position;
 		Assert.Equal(100f, health.Amount);
-		GameRun.Until(() => new Vector2(off().x, off().z).magnitude < 4f && off().y < 0.5f, 1800);
+		GameRun.Until(() => new Vector2(off().x, off().z).magnitude < 5f && off().y < 0.5f
+			&& Vector3.Angle(Player.transform.forward, new Vector3(off().x, 0f, off().z)) < 20f, 1800);
 		GameRun.Press("SlotDown");
 		GameRun.Until(() => health.Amount < 100f, 60);
 		Assert.True(health.Amount < 100f);
