@@ -194,7 +194,7 @@ public class DoorTests
 	public void DonglesPinSetsTheLockerDoorLoose()
 	{
 		GameRun.Begin(DoorObjects.Quarters);
-		GameRun.Frames(30);
+		GameRun.WakeUp();
 		string pin = GameObject.Find("SecurityTokenDongle1/Canvas/ImageLabel").GetComponent<TMPro.TMP_Text>().text;
 		Assert.Equal(KeyCodeManager.GetPinCode("hibernation_maintenance_locker", Data), pin);
 		Rigidbody locker = Find<Rigidbody>("MaintenanceLockerDoor");
