@@ -56,7 +56,7 @@ public static partial class DoorObjects
 
 		// The old lab board lies in the first socket; the main board on a stand half right.
 		Board("OldLabQuantumRadioBoard1", panel.CommRadioSockets[0].ObjectInteractionTriggerObj.transform.Find("FinalPosition").position);
-		Board("MainQuantumRadioBoard1", LevelScenes.NearSpawn(Quarters, 78f, 2f));
+		Board("MainQuantumRadioBoard1", LevelScenes.NearSpawn(Quarters, 90f, 2.6f) + High);
 
 		Watch.Shown(panel.DisplayPanel, "Comm radio panel");
 		foreach (string d in DialNames)
