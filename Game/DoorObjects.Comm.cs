@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // The main quarters' communications (Hibernation): the Quantum Radio's reboot panel with its two board sockets high
-// on the wall to the right (the old lab board already in the first, the main board on a stand below to be put in the
+// on the wall to the right (the old lab board already in the first, the main board on a stand beside them to be put in the
 // second) and its four dials high half left, each to be turned to the position of its letter pair; the puzzle camera that shows the
 // reboot; the comm room's door behind the dials, shut with an alarm while the facility warns; and the maintenance
 // locker behind to the left, its door held by a pin pad high on the wall, with the security token dongle that shows the pin.
@@ -54,7 +54,7 @@ public static partial class DoorObjects
 		panel.MacroBeamParticleSystem = null;
 		Scenes.Wake(panelGo);
 
-		// The old lab board lies in the first socket; the main board on a stand half right.
+		// The old lab board lies in the first socket; the main board on a stand right of them, as high (above the pod monitor).
 		Board("OldLabQuantumRadioBoard1", panel.CommRadioSockets[0].ObjectInteractionTriggerObj.transform.Find("FinalPosition").position);
 		Board("MainQuantumRadioBoard1", LevelScenes.NearSpawn(Quarters, 90f, 2.6f) + High);
 
