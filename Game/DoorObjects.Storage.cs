@@ -28,7 +28,7 @@ public static partial class DoorObjects
 		});
 		Watch.Add("Storage hatch", () => hatch.GetDoorState() + ", handle at " + Mathf.RoundToInt(handle.localEulerAngles.z / 5f) * 5);
 
-		GameObject damagedGo = WorldObjects.Make("DamagedDoor1", null, LevelScenes.NearSpawn(Store, -5f, 5.5f), typeof(Health), typeof(GameDataSerializable), typeof(DamagedDoor));
+		GameObject damagedGo = WorldObjects.Make("DamagedDoor1", null, LevelScenes.NearSpawn(Store, -15f, 5.5f), typeof(Health), typeof(GameDataSerializable), typeof(DamagedDoor));
 		WorldObjects.Box(damagedGo, new Vector3(1.2f, 4f, 0.2f));
 		damagedGo.GetComponent<GameDataSerializable>().GUID = "storage2-damaged-door-1";
 		DamagedDoor damaged = damagedGo.GetComponent<DamagedDoor>();
@@ -36,8 +36,8 @@ public static partial class DoorObjects
 		damaged.PlayerDataKeyName = "noticed_storage2_damaged_door";
 		damaged.DamagePositionTransform = WorldObjects.Make("DamagePosition", null, damagedGo.transform.position + new Vector3(0f, 1.5f, 0f)).transform;
 		Scenes.Wake(Wire(damagedGo));
-		GameObject stop = WorldObjects.Make("DamageDoorTrigger1", null, LevelScenes.NearSpawn(Store, -5f, 1.4f), typeof(DamageDoorTrigger));
-		stop.transform.rotation = Quaternion.Euler(0f, -5f, 0f);
+		GameObject stop = WorldObjects.Make("DamageDoorTrigger1", null, LevelScenes.NearSpawn(Store, -15f, 1.4f), typeof(DamageDoorTrigger));
+		stop.transform.rotation = Quaternion.Euler(0f, -15f, 0f);
 		WorldObjects.Box(stop, new Vector3(1.2f, 4f, 0.6f)).isTrigger = true;
 		stop.GetComponent<DamageDoorTrigger>().DamagedDoors = new DamagedDoor[] { damaged };
 		Scenes.Wake(Wire(stop));
