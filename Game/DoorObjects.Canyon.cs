@@ -21,7 +21,7 @@ public static partial class DoorObjects
 		Scenes.Wake(Wire(ship));
 		Watch.Add("Lucie's door", () => lucie.GetDoorState().ToString());
 
-		WorldObjects.BuildTerminal("TunnelTerminal1", "Tunnel Terminal", LevelScenes.NearSpawn(Canyon, -75f, 2f));
+		WorldObjects.BuildTerminal("TunnelTerminal1", "Tunnel Terminal", LevelScenes.NearSpawn(Canyon, -75f, 3f));
 		Watch.Shown(WorldObjects.Find<ComputerInterface>("TunnelTerminal1").ScreenText, "TunnelTerminal1");
 		GameObject tunnel = WorldObjects.Make("Tunnel1", null, LevelScenes.NearSpawn(Canyon, -150f, 10f));
 		GameObject entrance = Scenes.Make("EntranceDoor", tunnel.transform, typeof(Rigidbody), typeof(EntranceDoor), typeof(GameDataSerializable), typeof(TunnelEntranceDoor));
