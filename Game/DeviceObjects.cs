@@ -95,11 +95,11 @@ public static class DeviceObjects
 		Watch.Add("Movie screen", () => image.color == Color.black ? "black" : image.texture ? "showing " + image.texture.name + (movie.isPlaying ? ", playing" : "") : "blank");
 	}
 
-	// The laboratory: the drawer holding the magazine tablet half left, the electron microscope's two dials to the
-	// right beyond the water bottle (the way half left stays clear), a monitor behind to the right, the datagraph's query pulse flying off ahead.
+	// The laboratory: the drawer holding the magazine tablet half left, the electron microscope's two dials half right
+	// (out of the way half left), a monitor behind to the right, the datagraph's query pulse flying off ahead.
 	static void BuildLab()
 	{
-		BuildMicroscope(LevelScenes.NearSpawn("Lab1", 104f, 2.8f), LevelScenes.NearSpawn("Lab1", 111f, 2.8f));
+		BuildMicroscope(LevelScenes.NearSpawn("Lab1", 30f, 2.4f), LevelScenes.NearSpawn("Lab1", 42f, 2.4f));
 		BuildMagazineDrawer(LevelScenes.NearSpawn("Lab1", -60f, 2f));
 		BuildMonitor(LevelScenes.NearSpawn("Lab1", 115f, 2f));
 		GameObject query = WorldObjects.Make("DatagraphQuery", null, LevelScenes.NearSpawn("Lab1", 0f, 1f) + Vector3.up, typeof(DatagraphQuery));
