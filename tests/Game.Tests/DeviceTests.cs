@@ -135,12 +135,12 @@ public class DeviceTests
 	[Fact]
 	public void MicroscopeDialsPanTheImageOneAxisEach()
 	{
-		BeginFacing("Lab1", -25f, "ElectronMicroscopeDialX");
+		BeginFacing("Lab1", 30f, "ElectronMicroscopeDialX");
 		ElectronMicroscopeDial x = Find<ElectronMicroscopeDial>("ElectronMicroscopeDialX");
 		Press("Interact", 100);
 		Assert.InRange((float)Own(x, "xOffset"), 0.07f, 0.08f);
 		Assert.InRange(Data.GetData("lab-electron-microscope-y_x", 0f), 0.07f, 0.08f);
-		Face(-40f, "ElectronMicroscopeDialY");
+		Face(42f, "ElectronMicroscopeDialY");
 		Press("Interact", 100);
 		Assert.InRange(Data.GetData("lab-electron-microscope-x_y", 0f), 0.07f, 0.08f);
 		Assert.InRange((float)Own(x, "xOffset"), 0.07f, 0.08f);
