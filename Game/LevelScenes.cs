@@ -142,8 +142,14 @@ public static class LevelScenes
 	// Where an object stands: DISTANCE away from SpawnPointIntroduction, DEGREES clockwise from +z.
 	public static Vector3 NearSpawn(string level, float degrees, float distance)
 	{
+		return Around(SpawnPosition(level, "SpawnPointIntroduction"), degrees, distance);
+	}
+
+	// DISTANCE from CENTRE, DEGREES clockwise from +z.
+	public static Vector3 Around(Vector3 centre, float degrees, float distance)
+	{
 		float r = degrees * Mathf.Deg2Rad;
-		return SpawnPosition(level, "SpawnPointIntroduction") + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * distance;
+		return centre + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * distance;
 	}
 
 	static GameObject Usable(string name, Vector3 at, params Type[] components)

@@ -44,13 +44,6 @@ public static class SurvivalObjects
 		return LevelScenes.SpawnPosition(level, "SpawnPointIntroduction");
 	}
 
-	// DISTANCE from CENTRE, DEGREES clockwise from +z.
-	public static Vector3 Around(Vector3 centre, float degrees, float distance)
-	{
-		float r = degrees * Mathf.Deg2Rad;
-		return centre + new Vector3(Mathf.Sin(r), 0f, Mathf.Cos(r)) * distance;
-	}
-
 	// An inactive object at AT with a box of SIZE (the player's sight finds it, his body stops at it), or with
 	// TRIGGER a volume he walks into (on Ignore Raycast, where his sight passes it by).
 	static GameObject Thing(string name, Vector3 at, Vector3 size, bool trigger, params Type[] components)
@@ -82,14 +75,14 @@ public static class SurvivalObjects
 	static void BuildQuarters()
 	{
 		Vector3 c = Spawn(Quarters);
-		CryoPlatformTrigger pod = BuildPod(Around(c, 69f, 6f));
-		BuildPodMonitor(Around(c, 77f, 1.8f), c);
-		GameObject controller = Thing("HibernationPodController1", Around(c, 107f, 3.5f), new Vector3(0.4f, 4f, 0.4f), false, typeof(Activatable),
+		CryoPlatformTrigger pod = BuildPod(LevelScenes.Around(c, 69f, 6f));
+		BuildPodMonitor(LevelScenes.Around(c, 77f, 1.8f), c);
+		GameObject controller = Thing("HibernationPodController1", LevelScenes.Around(c, 107f, 3.5f), new Vector3(0.4f, 4f, 0.4f), false, typeof(Activatable),
 			typeof(HibernationPodController));
 		controller.GetComponent<HibernationPodController>().CryoPlatform = pod;
 		Wake(controller);
-		BuildMedUnit(Around(c, -55.5f, 4.5f));
-		BuildBed(Around(c, -66f, 4f));
+		BuildMedUnit(LevelScenes.Around(c, -55.5f, 4.5f));
+		BuildBed(LevelScenes.Around(c, -66f, 4f));
 		// The player's place is watched here by the mining part's watch.
 		Watch.Add("Body", PlayerPrefab.DescribeBody);
 	}
@@ -172,17 +165,17 @@ public static class SurvivalObjects
 	static void BuildShelter()
 	{
 		Vector3 c = Shelter;
-		WorldObjects.BuildTerminal("WeatherTerminal1", "Weather Terminal", Around(c, 0f, 1.2f));
+		WorldObjects.BuildTerminal("WeatherTerminal1", "Weather Terminal", LevelScenes.Around(c, 0f, 1.2f));
 		WatchTerminal("WeatherTerminal1");
-		WaterSource sink = BuildWater("BathroomSink1", Around(c, 40f, 2.5f), false);
+		WaterSource sink = BuildWater("BathroomSink1", LevelScenes.Around(c, 40f, 2.5f), false);
 		sink.gameObject.AddComponent<BathroomSink>();
-		WaterSource shower = BuildWater("Shower1", Around(c, 80f, 2.5f), true);
-		GameObject soap = Wake(Thing("SoapDispenser1", Around(c, 120f, 2.5f), new Vector3(0.4f, 4f, 0.4f), false, typeof(Activatable), typeof(SoapDispenser)));
-		Wake(Thing("Toilet1", Around(c, 160f, 2.5f), new Vector3(0.6f, 1f, 0.6f), false, typeof(Toilet)));
-		StoveControl stove = BuildStove(Around(c, -90f, 2.5f));
-		Wake(Thing("HealingStone1", Around(c, -135f, 2.5f), new Vector3(1f, 4f, 1f), false, typeof(HealingStone)));
-		Wake(Thing("PlayerPhysicsForceZone1", Around(c, -90f, 6f), new Vector3(3f, 4f, 3f), true, typeof(PlayerPhysicsForceZone)));
-		GameObject station = WorldObjects.Make("BatteryRechargeArea1", null, Around(c, 180f, 2.5f), typeof(SphereCollider), typeof(BatteryRechargeArea));
+		WaterSource shower = BuildWater("Shower1", LevelScenes.Around(c, 80f, 2.5f), true);
+		GameObject soap = Wake(Thing("SoapDispenser1", LevelScenes.Around(c, 120f, 2.5f), new Vector3(0.4f, 4f, 0.4f), false, typeof(Activatable), typeof(SoapDispenser)));
+		Wake(Thing("Toilet1", LevelScenes.Around(c, 160f, 2.5f), new Vector3(0.6f, 1f, 0.6f), false, typeof(Toilet)));
+		StoveControl stove = BuildStove(LevelScenes.Around(c, -90f, 2.5f));
+		Wake(Thing("HealingStone1", LevelScenes.Around(c, -135f, 2.5f), new Vector3(1f, 4f, 1f), false, typeof(HealingStone)));
+		Wake(Thing("PlayerPhysicsForceZone1", LevelScenes.Around(c, -90f, 6f), new Vector3(3f, 4f, 3f), true, typeof(PlayerPhysicsForceZone)));
+		GameObject station = WorldObjects.Make("BatteryRechargeArea1", null, LevelScenes.Around(c, 180f, 2.5f), typeof(SphereCollider), typeof(BatteryRechargeArea));
 		station.GetComponent<SphereCollider>().isTrigger = true;
 		station.layer = LayerMask.NameToLayer("Ignore Raycast");
 		station.GetComponent<SphereCollider>().radius = 0.8f;
@@ -283,16 +276,16 @@ public static class SurvivalObjects
 
 		BuildDecontamination(c + new Vector3(0f, 0f, 15f));
 		BuildChamber(c + new Vector3(0f, 0f, 21f));
-		BuildWind(c + new Vector3(0f, 0f, 27f), Around(c, 72f, 3.3f));
+		BuildWind(c + new Vector3(0f, 0f, 27f), LevelScenes.Around(c, 72f, 3.3f));
 		Wake(Thing("MeditationArea1", c + new Vector3(0f, 0f, 32f), new Vector3(3f, 4f, 3f), true, typeof(MeditationArea)));
 		Wake(Thing("ColorLUTZone1", c + new Vector3(0f, 0f, 37f), new Vector3(3f, 4f, 3f), true, typeof(ColorLUTZone))).GetComponent<ColorLUTZone>().DoPlayerHealthDamage = true;
 		Wake(Thing("FogDamage1", c + new Vector3(0f, 0f, 42f), new Vector3(3f, 4f, 3f), true, typeof(FogDamage)));
 
-		GameObject spikes = Thing("ColliderDamage1", Around(c, -15f, 4.2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(ColliderDamage));
+		GameObject spikes = Thing("ColliderDamage1", LevelScenes.Around(c, -15f, 4.2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(ColliderDamage));
 		spikes.GetComponent<ColliderDamage>().PlayerDamageBodyParts = new[] { HealthBodyPart.LeftArm, HealthBodyPart.RightArm };
 		Wake(spikes);
-		GameObject plant = Wake(Thing("Plant1", Around(c, 30f, 2.2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(Animator), typeof(Plant)));
-		GameObject pick = Thing("PickablePlant1", Around(c, -45f, 2.5f), new Vector3(0.4f, 0.4f, 0.4f), false, typeof(Rigidbody), typeof(Health),
+		GameObject plant = Wake(Thing("Plant1", LevelScenes.Around(c, 30f, 2.2f), new Vector3(0.6f, 4f, 0.6f), false, typeof(Animator), typeof(Plant)));
+		GameObject pick = Thing("PickablePlant1", LevelScenes.Around(c, -45f, 2.5f), new Vector3(0.4f, 0.4f, 0.4f), false, typeof(Rigidbody), typeof(Health),
 			typeof(GameDataSerializable), typeof(Activatable), typeof(PickablePlant));
 		pick.GetComponent<Rigidbody>().isKinematic = true;
 		pick.GetComponent<GameDataSerializable>().GUID = "canyon-pickable-plant-1";

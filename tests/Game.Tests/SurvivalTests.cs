@@ -267,7 +267,7 @@ public class SurvivalTests
 		PlayerHelmet helmet = Player.GetPlayerHelmet();
 		PowerConsumer power = helmet.GetHelmetPowerConsumer();
 		power.SetPowerUsed(30f);
-		Stand(SurvivalObjects.Around(SurvivalObjects.Shelter, 180f, 2.5f), 0f);
+		Stand(LevelScenes.Around(SurvivalObjects.Shelter, 180f, 2.5f), 0f);
 		Assert.True(MenuTests.Until(() => helmet.LeftConsoleText.text == "Recharging helmet...", 90));
 		Assert.True(MenuTests.Until(() => power.GetRemainingPower() > 99f, 90));
 		Assert.True(MenuTests.Until(() => helmet.LeftConsoleText.text == "Your helmet is fully charged", 240));
