@@ -3,7 +3,7 @@ using UnityEngine;
 // The mine's machines and the soviten the player handles. In the main cave: two drill rigs and a crater pump to the
 // left of the spawn point, switched by a lever half left (LeverHandler), and a canister of processed soviten behind
 // to the right, which blooms into a floating radiation zone once broken. In the laboratory (Lab1): the soviten gauge
-// back to the left of the spawn point, whose needle points at the old lab motherboard, and the hover cargo platform behind to the left.
+// back to the left of the spawn point, whose needle points at the old lab motherboard, and the hover cargo platform beyond it.
 public static partial class MiningObjects
 {
 	const string Lab = "Lab1";
@@ -116,7 +116,7 @@ public static partial class MiningObjects
 	}
 
 	// The laboratory: the gauge on a stand back to the left of the spawn point and the motherboard it points at, 6 units to the
-	// right; the hover cargo platform behind to the left.
+	// right; the hover cargo platform beyond the gauge.
 	static void BuildLabDevices()
 	{
 		GameObject board = WorldObjects.Make("OldLabMotherboard1", null, LevelScenes.NearSpawn(Lab, 90f, 6f));
@@ -125,7 +125,7 @@ public static partial class MiningObjects
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
 		Watch.Add("Soviten gauge", () => "needle at " + Mathf.Round(needle.eulerAngles.z / 5f) * 5f % 360f + " degrees");
 
-		Vector3 at = LevelScenes.NearSpawn(Lab, -160f, 3f);
+		Vector3 at = LevelScenes.NearSpawn(Lab, -110f, 4f);
 		GameObject platform = WorldObjects.Make("LabCargoTransport1", null, at, typeof(Rigidbody), typeof(Activatable), typeof(GameDataSerializable),
 			typeof(PowerConsumer), typeof(Activate_LabCargoTransport));
 		platform.GetComponent<GameDataSerializable>().GUID = "lab1-cargo-transport-1";

@@ -532,7 +532,7 @@ public static class StoryEvents
 		Key("en121_transmission");
 		Key("logged_lab_event");
 
-		GameObject keepsake = WorldObjects.Make("Keepsake1", null, LevelScenes.NearSpawn(Lab, 60f, 2.5f), typeof(InventoryItem), typeof(PlayerReminisceObject),
+		GameObject keepsake = WorldObjects.Make("Keepsake1", null, LevelScenes.NearSpawn(Lab, 77f, 3.2f), typeof(InventoryItem), typeof(PlayerReminisceObject),
 			typeof(MeshRenderer));
 		keepsake.layer = LayerMask.NameToLayer("Clues");
 		WorldObjects.Box(keepsake, new Vector3(0.3f, 4f, 0.3f));
