@@ -271,8 +271,8 @@ public static class StoryEvents
 		SceneManager.sceneLoaded += joined;
 	}
 
-	// At the landing site, 12 units ahead, the remote MQ speaks once as he walks in, and the robot's line there is
-	// marked heard.
+	// At the landing site, 12 units ahead, the remote MQ speaks once as he walks in (in his ear, with or without a
+	// talk open), and the robot's line there is marked heard.
 	static void BuildLandingSite()
 	{
 		GameObject remote = Zone("AIVoiceTriggerRemoteLandingPad", LevelScenes.NearSpawn("LandingSite", 0f, 12f), 3f, typeof(AIVoiceTriggerRemote));
@@ -286,6 +286,12 @@ public static class StoryEvents
 		Key("heard_mq_at_landing_pad");
 		Key("interactive_robot_mq_remote_landing_pad");
 		WatchHelmet();
+		// What the helmet plays in his ear (its right speaker), as the remote MQ speaks there.
+		Watch.Add("In his ear", () =>
+		{
+			AudioSource ear = WorldObjects.PlayerPart<PlayerHelmet>().GetInEarRightAudioSpeaker();
+			return ear && ear.isPlaying ? ear.clip.name : "silent";
+		});
 	}
 
 	// The bioreserve's ventilation: the facility speakers warn of its malfunction until the player pulls the vent

@@ -1187,7 +1187,7 @@ public class PlayerInteractiveRobot : MonoBehaviour {
         else 
         {
 			// in ear (far away) playback
-			yield return StartCoroutine(PlayAudioClipInEar(audioFilename, currentInteractiveRobot));
+			yield return StartCoroutine(PlayAudioClipInEar(audioFilename, currentInteractiveRobot ? currentInteractiveRobot : mqInteractiveRobot));
 		}
 	}
 	

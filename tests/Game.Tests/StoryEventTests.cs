@@ -157,6 +157,24 @@ public class StoryEventTests
 		Assert.True(GameRun.Until(() => Data.GetPlayerData("heard_mq_at_landing_pad", 0) == 1, 300) < 300);
 	}
 
+	// Come out by the way out with no talk open, the player walks into the landing pad's zone: the remote MQ speaks its
+	// line in his ear (the helmet's right speaker) and sets its key.
+	[Fact]
+	public void RemoteMQSpeaksInHisEarWithNoTalkOpen()
+	{
+		GameRun.Begin("Hibernation");
+		GameRun.Frames(30);
+		Player.GetComponent<SceneManagerHelper>().LoadLevel("LandingSite");
+		GameRun.Until(() => SceneManager.GetActiveScene().name == "LandingSite", 60);
+		GameRun.Frames(120);
+		Assert.Equal("", Hud("TalkText"));
+		Enter("AIVoiceTriggerRemoteLandingPad");
+		AudioSource ear = Player.GetPlayerHelmet().GetInEarRightAudioSpeaker();
+		Assert.True(GameRun.Until(() => ear.isPlaying && ear.clip.name == "mq_remote_landing_pad", 200) < 200);
+		Assert.Contains("I see you reached the landing pad.", Hud("Answer Text"));
+		Assert.True(GameRun.Until(() => Data.GetPlayerData("heard_mq_at_landing_pad", 0) == 1, 300) < 300);
+	}
+
 	// The speakers warn of the venting malfunction until the lever is on; pulling it marks it pulled.
 	[Fact]
 	public void VentingWarningsStopOnceTheLeverIsOn()
