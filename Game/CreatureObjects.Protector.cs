@@ -12,7 +12,7 @@ public static partial class CreatureObjects
 
 	static void RegisterProtector()
 	{
-		foreach (string key in new[] { "UnauthorizedAccess", "PleaseEvacuateTheArea", "YouAreTrespassing" })
+		foreach (string key in new[] { "UnauthorizedAccess", "PleaseEvacuateTheArea", "YouAreTrespassing", "CollisionMessage1" })
 			StoryObjects.Clip("Audio/Dialogue/ProtectorBot/" + key, 2f);
 		Scenes.AddTo(ProtectorLevel, BuildProtectorArea);
 	}

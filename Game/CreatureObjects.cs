@@ -17,7 +17,7 @@ public static partial class CreatureObjects
 		Scenes.AddTo("Canyon", () => BuildStorm("Canyon"));
 		Scenes.AddTo("Storage1", BuildStorage);
 		// The security bot's speech: clips of its own lines.
-		foreach (string key in new[] { "SecurityBot_h1", "SecurityBot_g1", "WarningYouAreNotProperlyEquipped", "HelloNataliya", "HelloLeif" })
+		foreach (string key in new[] { "SecurityBot_h1", "SecurityBot_g1", "WarningYouAreNotProperlyEquipped", "HelloNataliya", "HelloLeif", "CollisionMessage1" })
 			StoryObjects.Clip("Audio/Dialogue/SecurityBot/" + key, 2f);
 		RegisterProtector();
 		RegisterCompanion();

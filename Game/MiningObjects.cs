@@ -20,7 +20,8 @@ public static partial class MiningObjects
 		RegisterDevices();
 		RegisterShips();
 		foreach (string key in new[] { "RequisitionRobot_h1", "RequisitionRobot_g1", "RequisitionRobot_MoreQuestions", "InsufficientFunds",
-			"UpgradeAlreadyEquipped", "requisition_welcome", "buy_cargo_insurance", "buy_tru_token", "buy_confusion_grenade" })
+			"UpgradeAlreadyEquipped", "CollisionMessage1", "NoMoreQuestions", "requisition_welcome", "buy_cargo_insurance", "buy_tru_token",
+			"buy_confusion_grenade" })
 			StoryObjects.Clip("Audio/Dialogue/RequisitionRobot/" + key, 2f);
 		Scenes.AddTo(Quarters, BuildTrade);
 		Scenes.AddTo(Supplies, BuildSupplies);

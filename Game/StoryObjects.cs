@@ -94,7 +94,7 @@ public static class StoryObjects
 	// so that the subtitles shown with them stay up while they play.
 	static void RegisterSpeech()
 	{
-		string[] mq = { "MainQuartersRobot_h1", "MainQuartersRobot_g1", "MainQuartersRobot_MoreQuestions", "CollisionMessage1",
+		string[] mq = { "MainQuartersRobot_h1", "MainQuartersRobot_g1", "MainQuartersRobot_MoreQuestions", "CollisionMessage1", "NoMoreQuestions",
 			"BuyCargoInsurance", "HatchRequiresMagLockKey", "mq_landing_welcome", "mq_landing_shelter", "IonStormApproaching",
 			"mq_main_quarters_purpose", "informed_of_data_packets", "mq_main_quarters_power" };
 		foreach (string key in mq)

@@ -129,6 +129,36 @@ public class MiningTests
 		Assert.Equal(bought ? before - 350000f : before, Cota);
 	}
 
+	// A body thrown hard at the requisition robot (faster than 25 units a second) has it remark on the hit.
+	[Fact]
+	public void RequisitionRobotStruckHardRemarksOnIt()
+	{
+		InMine(MiningObjects.At(3f, 1f, 0f), 0f);
+		// It remarks on hits at least 4 s apart, counted from the level's start too.
+		GameRun.Frames(200);
+		Transform robot = GameObject.Find("RequisitionRobot1").transform;
+		GameObject thrown = new GameObject("Rock", typeof(Rigidbody), typeof(BoxCollider));
+		thrown.transform.position = robot.position + new Vector3(-3f, 1f, 0f);
+		thrown.GetComponent<Rigidbody>().velocity = Vector3.right * 30f;
+		TMPro.TMP_Text answer = WorldObjects.HudText("Answer Text");
+		Assert.True(GameRun.Until(() => answer.text.Contains("Do not damage requisition equipment."), 120) < 120);
+	}
+
+	// Its three items asked, the one entry left asks for anything else, and the robot says it has nothing more.
+	[Fact]
+	public void RequisitionRobotAskedOutSaysItHasNothingMore()
+	{
+		InMine(MiningObjects.At(6f, 1f, 1f), 0f);
+		TMPro.TMP_Text menu = WorldObjects.HudText("TalkText");
+		Assert.True(GameRun.Until(() => menu.text.Contains("requisition"), 300) < 300);
+		for (int i = 0; i < 4; i++)
+			Press("Cancel", 300);
+		Assert.Contains("Can I ask you anything else?", menu.text);
+		Press("Cancel", 1);
+		TMPro.TMP_Text answer = WorldObjects.HudText("Answer Text");
+		Assert.True(GameRun.Until(() => answer.text.Contains("Requisitions only. I have nothing more for you."), 300) < 300);
+	}
+
 	// The call button runs the transport only with cargo insurance (else MQ says to buy it); called, it halts at its
 	// stop as it reaches it, and the beacon blinks.
 	[Fact]
