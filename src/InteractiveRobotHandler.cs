@@ -317,7 +317,7 @@ public class InteractiveRobotHandler {
 			}
 		}
 			
-		// With nothing unlocked, a fallback "ask anything else" entry is offered, but only if no
+		// With nothing unlocked, a fallback "ask anything else" entry is offered once, but only if no
 		// question above blocked the standard entries. The result can be empty.
 		if (activeQuestions.Count == 0) {
 			if (hasStandardQuestions) {
@@ -330,7 +330,7 @@ public class InteractiveRobotHandler {
 					string.Empty);
 				question.horizontalRuleAbove = true;
 				question.isAskForMoreQuestions = true;
-				if (!activeQuestions.Contains (question)) {
+				if (!activeQuestions.Contains (question) && !keyHandler.GetAskedKeys ().Contains (question.playerDataKey)) {
 					Debug.Log ("InteractiveRobot: adding question " + question.playerDataKey);
 					activeQuestions.Add (question);
 				}

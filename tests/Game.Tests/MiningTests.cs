@@ -144,7 +144,8 @@ public class MiningTests
 		Assert.True(GameRun.Until(() => answer.text.Contains("Do not damage requisition equipment."), 120) < 120);
 	}
 
-	// Its three items asked, the one entry left asks for anything else, and the robot says it has nothing more.
+	// Its three items asked, the one entry left asks for anything else, the robot says it has nothing more, and with
+	// nothing left to ask the talk ends and gives the player his keys back.
 	[Fact]
 	public void RequisitionRobotAskedOutSaysItHasNothingMore()
 	{
@@ -157,6 +158,9 @@ public class MiningTests
 		Press("Cancel", 1);
 		TMPro.TMP_Text answer = WorldObjects.HudText("Answer Text");
 		Assert.True(GameRun.Until(() => answer.text.Contains("Requisitions only. I have nothing more for you."), 300) < 300);
+		PlayerManager player = Object.FindObjectOfType<PlayerManager>();
+		Assert.True(player.DisabledPlayerUIKeyInput());
+		Assert.True(GameRun.Until(() => !player.DisabledPlayerUIKeyInput(), 600) < 600);
 	}
 
 	// The call button runs the transport only with cargo insurance (else MQ says to buy it); called, it halts at its
