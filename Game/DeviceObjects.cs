@@ -192,7 +192,8 @@ public static class DeviceObjects
 		});
 	}
 
-	// A monitor whose input trigger (Interact) shows its text while its power lasts.
+	// A monitor whose input trigger shows its text while its power lasts; the trigger puts itself on Ignore Raycast,
+	// which the player's sight passes, so the lab terminal's menu activates it by name (TRIGGER_ACTIVATE).
 	static void BuildMonitor(Vector3 at)
 	{
 		GameObject monitor = WorldObjects.Make("LabMonitor1", null, at, typeof(PowerConsumer), typeof(GameDataSerializable));

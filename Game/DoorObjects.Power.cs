@@ -119,16 +119,18 @@ public static partial class DoorObjects
 	}
 
 	// A wall mount (tagged BatteryAttachment) holding a battery cell that shows its charge; a cell hung on a mount
-	// whose message is "charging" charges, on any other it is in use and drains.
+	// whose message is "charging" charges, on any other it is in use and drains. The cell is a thing the player takes
+	// up, as the other loose things; the mount is a box round the cell it holds, no more, so a cell taken down lies
+	// on the floor in his sight.
 	static void BatteryMount(string name, string cellName, Vector3 at, string message)
 	{
-		GameObject cell = WorldObjects.Make(cellName, null, at, typeof(Activatable), typeof(Rigidbody), typeof(GameDataSerializable), typeof(Activate_BatteryCell));
-		WorldObjects.Box(cell, new Vector3(0.3f, 0.5f, 0.3f));
+		GameObject cell = CreatureObjects.Throwable(cellName, at, typeof(Activate_BatteryCell));
+		cell.GetComponent<BoxCollider>().size = new Vector3(0.3f, 0.5f, 0.3f);
 		cell.GetComponent<GameDataSerializable>().GUID = "storage1-" + cellName.ToLowerInvariant();
 		Scenes.Make("BatteryText", cell.transform, typeof(TextMesh));
 		GameObject mount = WorldObjects.Make(name, null, at, typeof(Activatable), typeof(GameDataSerializable), typeof(Activate_WallAttachment));
 		mount.tag = "BatteryAttachment";
-		WorldObjects.Box(mount, new Vector3(0.6f, 4f, 0.6f));
+		WorldObjects.Box(mount, new Vector3(0.5f, 0.7f, 0.5f));
 		mount.GetComponent<GameDataSerializable>().GUID = "storage1-" + name.ToLowerInvariant();
 		Activate_WallAttachment wa = mount.GetComponent<Activate_WallAttachment>();
 		wa.TransformName = "BatteryCell";

@@ -250,7 +250,7 @@ public static class StoryEvents
 		note.GetComponent<GameDataSerializable>().GUID = "main-quarters-notepad-1";
 		note.GetComponent<ExaminePlayerDataKeyTrigger>().PlayerDataKeyName = "found_main_quarters_reboot_code";
 		note.GetComponent<ExaminePlayerDataKeyTrigger>().VocalSnippet = PlayerVocalAudioType.Phrase_HolyWhatWasThat_Ex;
-		note.GetComponent<LabNotepad>().NoteTextPDK = "Reboot code: BAHAMADA";
+		note.GetComponent<LabNotepad>().NoteTextPDK = "Reboot code: {main_quarters_reboot_code}";
 		TMP_Text label = Scenes.Make("NoteTextLabel", Scenes.Make("Canvas", note.transform).transform, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
 		Wake(note);
 		Watch.Add("Notepad1", () => label.text);

@@ -183,8 +183,8 @@ public static class WorldObjects
 	}
 
 	// The laboratory: a terminal straight ahead (its menu in Resources/JSON/Story: news, the lab door's
-	// release, the datagraph sync, exit), the lab door it releases, a water bottle to the right whose
-	// datagraph the helmet shows, and a media transfer zone to the left.
+	// release, the lab monitor switched on, the datagraph sync, exit), the lab door it releases, a water bottle to
+	// the right whose datagraph the helmet shows, and a media transfer zone to the left.
 	static void BuildLab()
 	{
 		BuildTerminal("LabTerminal1", "Laboratory Terminal", LevelScenes.NearSpawn(Lab, 0f, 1.5f));

@@ -196,16 +196,20 @@ public class DeviceTests
 		Assert.Equal("SpacetimePage1", magazine.RawPages[1].texture.name);
 	}
 
-	// The monitor's input shows its text, as its monitor has power.
+	// The monitor's input, on Ignore Raycast where the player's sight passes it, is reached from the lab terminal: its
+	// Lab Monitor item activates it by name, and the screen shows its text, as its monitor has power.
 	[Fact]
 	public void MonitorInputShowsItsTextWhilePowered()
 	{
 		GameRun.Begin("Lab1");
-		GameRun.Frames(60);
+		GameRun.Frames(120);
 		UnityEngine.UI.Text text = Find<MonitorInputTrigger>("MonitorInputTrigger").ScreenText;
 		Assert.False(text.enabled);
-		WorldTests.Activate("MonitorInputTrigger");
-		GameRun.Frames(2);
+		Press("Interact", 100);
+		Press("MenuDown", 40);
+		Press("MenuDown", 40);
+		Assert.Contains(StringUtility.FormatSelected("Lab Monitor"), GameObject.Find("LabTerminal1/ScreenText").GetComponent<TextMeshPro>().text);
+		Press("Interact", 40);
 		Assert.True(text.enabled);
 	}
 

@@ -35,37 +35,42 @@ public class DoorTests
 		GameRun.Frames(60);
 	}
 
-	// Turns the reboot dial NAME (a quarter turn each use) until it stands at its code's position: a dial only
-	// counts once it has been turned.
-	static void DialIn(string name)
+	// Turns the reboot dial NAME (a quarter turn each use) past the decoy pairs it shows until it shows PAIR: a dial
+	// only counts once it has been turned.
+	static void DialIn(string name, string pair)
 	{
-		CommTowerRebootDial dial = Find<CommTowerRebootDial>(name + "Dial");
-		int code = KeyCodeManager.GetRebootDialCode("MainQuartersDial" + name).position;
-		do
+		TMPro.TMP_Text label = GameObject.Find("CommTowerRebootPanel/Canvas/DialOutputLabel" + name).GetComponent<TMPro.TMP_Text>();
+		for (int turns = 0; turns < 4 && WorldObjects.Plain(label.text) != pair; turns++)
 		{
 			WorldTests.Activate(name + "Dial");
 			GameRun.Frames(40);
 		}
-		while (Mathf.RoundToInt(dial.transform.localEulerAngles.y) % 360 != code);
+		Assert.Equal(pair, WorldObjects.Plain(label.text));
 	}
 
-	// The main board put in beside the old lab board, the four dials turned to their codes: each shows its letter
-	// pair in green, the Quantum Radio reboots and the puzzle camera shows it once.
+	// The main board put in beside the old lab board, the four dials turned to the letter pairs that the note by the
+	// battery shelf gives (the reboot code): each shows its pair in green, the Quantum Radio reboots, the puzzle
+	// camera shows it once, and the comm room's door, shut on the facility's warning, opens.
 	[Fact]
 	public void FourDialsAtTheirCodesRebootTheQuantumRadio()
 	{
 		GameRun.Begin(DoorObjects.Quarters);
 		GameRun.Frames(60);
+		string note = GameObject.Find("Notepad1/Canvas/NoteTextLabel").GetComponent<TMPro.TMP_Text>().text;
+		Assert.Equal("Reboot code: " + Data.GetPlayerData("main_quarters_reboot_code", ""), note);
+		string code = note.Substring("Reboot code: ".Length);
 		PutIn("MainQuantumRadioBoard1", "ObjectInteractionTriggerCommRadioSocket2");
 		GameRun.Frames(120);
 		Assert.Equal("Naic Main Quantum Radio connected", Find<CommRadioSocket>("CommRadioSocket2").DisplayText.text);
 		CommTowerRebootPanel panel = Find<CommTowerRebootPanel>("CommTowerRebootPanel");
 		Assert.True(panel.MainMotherboardInserted());
 
-		foreach (string d in new[] { "Left1", "Left2", "Right1" })
-			DialIn(d);
+		for (int i = 0; i < 3; i++)
+			DialIn(new[] { "Left1", "Left2", "Right1" }[i], code.Substring(2 * i, 2));
 		Assert.False(Data.HasPlayerDataValue("CommTowerRebooted"));
-		DialIn("Right2");
+		CommTowerDoor door = Find<CommTowerDoor>("CommTowerDoor1");
+		Assert.False(door.IsOpen());
+		DialIn("Right2", code.Substring(6, 2));
 		Assert.True(Data.GetPlayerData("CommTowerRebooted", false));
 		string pair = Data.GetPlayerData("MainQuartersDialRight2", "");
 		Assert.Equal("<color=green>" + pair + "</color>", GameObject.Find("CommTowerRebootPanel/Canvas/DialOutputLabelRight2").GetComponent<TMPro.TMP_Text>().text);
@@ -77,6 +82,7 @@ public class DoorTests
 		Assert.True(puzzleCamera.GetComponent<Camera>().enabled);
 		GameRun.Until(() => Data.HasPlayerDataValue("hibernation-comm-reboot-panel_comm_radio_puzzle_cam"), 600);
 		Assert.False(puzzleCamera.activeSelf);
+		Assert.True(door.IsOpen());
 	}
 
 	// The canyon's powered door: a use opens it (both leaves slide apart) and it closes by itself; once opened, walking into the lock trigger locks it, and a use no longer opens it.
@@ -201,7 +207,7 @@ public class DoorTests
 		Assert.True(locker.isKinematic);
 		Look(-110f, -54f);
 		Assert.Equal("PinEntryMaintenanceLocker", Player.GetDisplayKeyOption().GetTransform().name);
-		WorldTests.Activate("PinEntryMaintenanceLocker");
+		GameRun.Press("Interact");
 		GameRun.Frames(60);
 		WorldTests.EnterPin(pin);
 		Assert.True(Find<PinEntry>("PinEntryMaintenanceLocker").IsUnlocked());
@@ -294,7 +300,9 @@ public class DoorTests
 	}
 
 	// Cells in use drain by the rate times the mounts over the cells in use, every ten seconds; the master cell
-	// totals them; a cell taken down stops, and one hung as charging gains 17.3 times the rate.
+	// totals them; a cell taken down (Interact at the charger) stops; it lies on the floor, where he takes it up, and
+	// hung back on the charger (the mount activated while he holds it: his own Activate goes to the held cell) it
+	// gains 17.3 times the rate.
 	[Fact]
 	public void BatteryCellsDrainInUseAndChargeOnTheCharger()
 	{
@@ -307,15 +315,27 @@ public class DoorTests
 		GameRun.Frames(610);
 		Assert.Equal(start - 0.1f, a.GetPowerLevel(), 2);
 
-		WorldTests.Activate("BatteryCharger1");
+		PlayerTests.Face(190f);
+		Assert.Equal("BatteryCharger1", Player.GetDisplayKeyOption().GetTransform().name);
+		GameRun.Press("Interact");
 		GameRun.Frames(70);
 		Assert.Equal(1, Data.GetData("battery_active_count", 0));
 		float aNow = a.GetPowerLevel(), bNow = b.GetPowerLevel();
 		GameRun.Frames(610);
 		Assert.Equal(aNow - 0.2f, a.GetPowerLevel(), 2);
 		Assert.Equal(bNow, b.GetPowerLevel());
-		b.Attached("charging");
-		GameRun.Frames(610);
+
+		PlayerTests.Hold("LookVertical", -3f, 30);
+		Assert.Equal("BatteryCellB", Player.GetDisplayKeyOption().GetTransform().name);
+		GameRun.Press("Interact");
+		GameRun.Frames(40);
+		Assert.Same(b.transform, Player.GetExamineObject().GetTransform());
+		WorldTests.Activate("BatteryCharger1");
+		GameRun.Frames(70);
+		Assert.False(Player.HasExamineObject());
+		Assert.True(Find<Activate_WallAttachment>("BatteryCharger1").HasConnectedObject());
+		Assert.Equal(bNow, b.GetPowerLevel());
+		Assert.True(GameRun.Until(() => b.GetPowerLevel() != bNow, 700) < 700);
 		Assert.Equal(Mathf.Min(bNow + 1.73f, 99.9f), b.GetPowerLevel(), 2);
 	}
 

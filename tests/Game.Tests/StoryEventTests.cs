@@ -103,7 +103,8 @@ public class StoryEventTests
 	{
 		GameRun.Begin("Hibernation");
 		GameRun.Until(() => Key("did_game_intro"), 120);
-		Assert.Equal("Reboot code: BAHAMADA", GameObject.Find("Notepad1").transform.Find("Canvas/NoteTextLabel").GetComponent<TMP_Text>().text);
+		Assert.Equal("Reboot code: " + Data.GetPlayerData("main_quarters_reboot_code", ""),
+			GameObject.Find("Notepad1").transform.Find("Canvas/NoteTextLabel").GetComponent<TMP_Text>().text);
 		Enter("PlayerMemoryTriggerCircuitBoard");
 		GameRun.Frames(90);
 		Assert.Equal("", Hud("LeftConsoleText"));
@@ -115,18 +116,18 @@ public class StoryEventTests
 		Assert.Contains("what was that?", Hud("SebastianSubtitleText"));
 	}
 
-	// A note's text fills in the first {key} it names from the saved value.
+	// The note fills in the {key} it names from the saved value: the reboot code, which the level puts together from
+	// the four dials' letter pairs.
 	[Fact]
 	public void NoteFillsInASavedValue()
 	{
 		GameRun.Begin("Hibernation");
-		Data.SetPlayerData("main_quarters_locker", "7D1F");
-		GameObject note = GameObject.Find("Notepad1");
-		note.SetActive(false);
-		note.GetComponent<LabNotepad>().NoteTextPDK = "Locker: {main_quarters_locker}";
-		note.SetActive(true);
 		GameRun.Frames(40);
-		Assert.Equal("Locker: 7D1F", note.transform.Find("Canvas/NoteTextLabel").GetComponent<TMP_Text>().text);
+		string code = "";
+		foreach (string d in new[] { "Left1", "Left2", "Right1", "Right2" })
+			code += Data.GetPlayerData("MainQuartersDial" + d, "");
+		Assert.Equal(8, code.Length);
+		Assert.Equal("Reboot code: " + code, GameObject.Find("Notepad1/Canvas/NoteTextLabel").GetComponent<TMP_Text>().text);
 	}
 
 	// The shelf empties as the battery is taken: its key set, the battery's hint icon no longer shown.
