@@ -234,6 +234,13 @@ public static class DeviceObjects
 			ps.loop = false;
 			ps.playOnAwake = false;
 		}
+		// Its smoke billows out all round, slowly, each puff for 8 s: a cloud some 7 units across where it lies.
+		cloud.emissionRate = 100f;
+		cloud.startLifetime = 8f;
+		cloud.startSpeed = 0.4f;
+		ParticleSystem.ShapeModule shape = cloud.shape;
+		shape.shapeType = ParticleSystemShapeType.Sphere;
+		shape.radius = 0.5f;
 		WorldObjects.Make("FuseLight", go.transform, at, typeof(Light));
 		go.GetComponent<SmokeGrenade>().FuseSound = SequenceScenes.Clip("SmokeFuse", 2f);
 		return go;

@@ -478,23 +478,22 @@ public class DeviceTests
 		Assert.True(Data.GetPlayerData("bioreserve1-supply-box-1", false));
 	}
 
-	// Set off, the smoke grenade's fuse burns and its smoke plays: while more than two of its particles are within
-	// the player (the test emits them there: the stand-in's particles neither spread nor move), he is hidden;
-	// once it has stopped, he is seen again.
+	// Set off and dropped at his feet, the smoke grenade's fuse burns and its smoke billows about him: while more
+	// than two of its particles are within him, he is hidden; once the cloud has spread past him, while it still
+	// plays, he is seen again, and so once it has stopped.
 	[Fact]
-	public void SmokeOverThePlayerHidesHimWhileItPlays()
+	public void SmokeDroppedAtHisFeetHidesHimWhileItIsAboutHim()
 	{
-		TakeAndUse("Lab1", 160f, "SmokeGrenade1", 20);
+		TakeAndUse("Lab1", 160f, "SmokeGrenade1", 50);
 		ParticleSystem smoke = GameObject.Find("SmokeGrenade1/Fuse/Smoke Particle System").GetComponent<ParticleSystem>();
 		Assert.True(smoke.isPlaying);
 		// Indoors, no wind drives the smoke.
 		Assert.False(smoke.forceOverLifetime.enabled);
-		GameRun.Frames(20);
-		Assert.False((bool)Own(Player, "isHidden"));
-		smoke.transform.position = Player.transform.position;
-		smoke.Emit(3);
-		GameRun.Frames(5);
+		Press("SlotDown", 120);
+		Assert.True(Vector3.Distance(smoke.transform.position, Player.transform.position) < 2f);
 		Assert.True((bool)Own(Player, "isHidden"));
+		Assert.True(GameRun.Until(() => !(bool)Own(Player, "isHidden"), 700) < 700);
+		Assert.True(smoke.isPlaying);
 		Assert.True(GameRun.Until(() => !smoke.isPlaying, 700) < 700);
 		GameRun.Frames(5);
 		Assert.False((bool)Own(Player, "isHidden"));
