@@ -1,4 +1,5 @@
-// Stand-in for Unity's player loop (stand-in-only host API): Step runs one frame (its physics step is Simulation.Step: gravity, collisions and triggers; after LateUpdate,
+// Stand-in for Unity's player loop (stand-in-only host API): Step runs one frame (its physics step is Simulation.Step: gravity, collisions and triggers; before LateUpdate
+// the animators play (Animator.StepAll: their states' events); after LateUpdate,
 // ParticleCollisions.Step and Visibility.Step send the particle collision and visibility messages), Run runs frames until Application.Quit, Reset clears the engine.
 using System;
 using UnityEngine.SceneManagement;
@@ -12,7 +13,7 @@ namespace UnityEngine
         /// True while Step is running a frame.
         internal static bool InFrame { get; private set; }
 
-        /// Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, particle collisions and visibility, end-of-frame coroutines, then destroys and scene loads.
+        /// Runs one frame: Start, FixedUpdate, Update, coroutines, the animators, LateUpdate, particle collisions and visibility, end-of-frame coroutines, then destroys and scene loads.
         public static void Step()
         {
             if (InFrame) return;
@@ -50,6 +51,7 @@ namespace UnityEngine
                 EngineCore.RunPendingStarts();
                 EngineCore.RunPhase(EngineCore.Phase.Update);
                 Coroutines.RunUpdatePass();
+                Animator.StepAll();
                 EngineCore.RunPhase(EngineCore.Phase.LateUpdate);
                 ParticleCollisions.Step();
                 Visibility.Step();

@@ -1,4 +1,5 @@
-// Stand-in for Unity's legacy UnityEngine.Animation, AnimationState and AnimationClip: states are held by name (a state is made for each clip name asked for); Play/CrossFade/Blend/Stop mark which play; nothing moves.
+// Stand-in for Unity's legacy UnityEngine.Animation, AnimationState, AnimationClip and AnimationEvent: states are held by name (a state is made for each clip name asked for); Play/CrossFade/Blend/Stop mark which play; nothing moves.
+// A clip holds its length, its wrap mode and its events, which an Animator playing it raises (Animator.cs); the legacy Animation raises none.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,9 +10,33 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
+        List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
         public AnimationClip() { }
 
         public float length { get; set; }
+        public WrapMode wrapMode { get; set; }
+
+        public AnimationEvent[] events
+        {
+            get { return m_Events.ToArray(); }
+            set { m_Events.Clear(); foreach (AnimationEvent e in value) AddEvent(e); }
+        }
+
+        // Kept in the order of their times.
+        public void AddEvent(AnimationEvent evt)
+        {
+            int i = 0;
+            while (i < m_Events.Count && m_Events[i].time <= evt.time) i++;
+            m_Events.Insert(i, evt);
+        }
+    }
+
+    // A clip's event: at TIME (seconds into the clip) the message FUNCTIONNAME.
+    public class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
     }
 
     public class AnimationState
