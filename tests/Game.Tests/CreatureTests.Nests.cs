@@ -72,7 +72,8 @@ public partial class CreatureTests
 		HighGround perch = Find<HighGround>("HighGround1");
 		Assert.True(GameRun.Until(() => perch.health.Amount < 1f, 2200) < 2200);
 		GameRun.Frames(5);
-		// The critters within 12 units of it are dead, each with its remains where it fell, bursting with particles.
+		// The critters within 12 units of it are dead (the fall reaches their bodies within 12 units, so one a little
+		// farther off may die too), each dead one with its remains where it fell, bursting with particles.
 		int dead = 0;
 		foreach (EnemyCritterOnNavMesh c in Object.FindObjectsOfType<EnemyCritterOnNavMesh>())
 			if (c.name.StartsWith("CaveCritter") && Vector3.Distance(c.transform.position, perch.transform.position) < 12f)
@@ -82,7 +83,7 @@ public partial class CreatureTests
 			}
 		Assert.True(dead > 0);
 		DeadGOParticles[] remains = Object.FindObjectsOfType<DeadGOParticles>();
-		Assert.Equal(dead, remains.Length);
+		Assert.Equal(CaveCritters(true), remains.Length);
 		Assert.True(remains[0].CollisionParticleSystem.isPlaying);
 	}
 }
