@@ -79,7 +79,7 @@ public static partial class DoorObjects
 		valve.WaterPowerMeter = meter.GetComponent<PowerMeter>();
 		valve.WaterPlaneDrainSoundTransform = Scenes.Make("DrainSound", valve.WaterPlane, typeof(AudioSource)).transform;
 		valve.AmbientWaterSoundTransform = Scenes.Make("AmbientWaterSound", valve.WaterPlane, typeof(AudioSource)).transform;
-		Scenes.Wake(valve.WaterPlane.gameObject);
+		Scenes.Wake(Scenes.Wire(valve.WaterPlane.gameObject));
 		// The leak at the broken valve sprays while the valve is on.
 		GameObject leak = Scenes.Make("WaterLeak", valveGo.transform, typeof(ParticleSystem), typeof(AudioSource), typeof(WaterLeak));
 		leak.GetComponent<WaterLeak>().Valve = valve;

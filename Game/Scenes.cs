@@ -92,7 +92,8 @@ public static class Scenes
 
 	// Unity's serializer sets each reference that the scene holds. The engine's own objects that a script
 	// references but never looks up (transforms, audio sources, clips, materials, texts...) get a blank one
-	// here; the game's own scripts are wired by the part that builds the scene.
+	// here (a blank audio source does not play on awake, as the scene's others); the game's own scripts are wired
+	// by the part that builds the scene.
 	public static void Wire(Component c)
 	{
 		for (Type t = c.GetType(); t != null && t.Assembly == typeof(Scenes).Assembly; t = t.BaseType)
@@ -158,7 +159,12 @@ public static class Scenes
 			go.transform.SetParent(parent, false);
 			if (type == typeof(GameObject))
 				return go;
-			return typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
+			if (typeof(Transform).IsAssignableFrom(type))
+				return go.transform;
+			Component added = go.AddComponent(type);
+			if (added is AudioSource)
+				((AudioSource)added).playOnAwake = false;
+			return added;
 		}
 		UnityEngine.Object o = (UnityEngine.Object)Activator.CreateInstance(type, true);
 		o.name = name;
