@@ -122,19 +122,26 @@ public class AmbiencePropsTests
 	}
 
 	// Under the canyon's overhang the player's eyes adapt to its maximum exposure (2); out in the light, back to 8.
-	// The terraformer's sphere turns 6 degrees a second all along.
+	// He walks there as Game/Inputs/overhang.txt has him, round the powered door. The terraformer's sphere turns 6
+	// degrees a second all along.
 	[Fact]
 	public void EyesAdaptUnderTheOverhangAndTheTerraformerTurns()
 	{
 		GameRun.Begin("Canyon");
-		GameRun.Frames(120);
+		GameRun.Frames(119);
 		DeluxeEyeAdaptation eyes = WorldObjects.PlayerPart<DeluxeEyeAdaptation>();
 		Assert.Equal(8f, eyes.m_Logic.m_MaximumExposure, 2);
-		StandAt("Canyon", new Vector3(5f, 0f, 0f));
-		GameRun.Frames(80);
+		PlayerTests.Hold("MoveHorizontal", 1f, 13);
+		GameRun.Frames(46);
+		PlayerTests.Hold("MoveVertical", -1f, 12);
+		GameRun.Frames(47);
+		PlayerTests.Hold("MoveHorizontal", 1f, 15);
+		GameRun.Frames(44);
+		PlayerTests.Hold("MoveVertical", 1f, 12);
+		GameRun.Frames(187);
 		Assert.Equal(2f, eyes.m_Logic.m_MaximumExposure, 2);
-		StandAt("Canyon", Vector3.zero);
-		GameRun.Frames(80);
+		PlayerTests.Hold("MoveVertical", -1f, 12);
+		GameRun.Frames(100);
 		Assert.Equal(8f, eyes.m_Logic.m_MaximumExposure, 2);
 
 		Transform terraformer = GameObject.Find("TerraformerSphere1").transform;
