@@ -388,26 +388,27 @@ public class DeviceTests
 		Assert.False(orb.IsHovering());
 	}
 
-	// The sonic grenade, armed and let go 6 units before the critter, rises and bursts: the critter within its
-	// reach is stunned. (The run's critter, stalking him from 30 units and more, stays out of its reach: the test
-	// brings the player to the critter.)
+	// The sonic grenade, armed and let go with the critter at the player, rises and bursts: the critter within its
+	// reach is stunned. He goes as Game/Inputs/sonic-grenade.txt has him: past the grenade toward the critter until
+	// it runs at him, back to the grenade, round to it to take and arm it, and back round to drop it.
 	[Fact]
 	public void SonicGrenadeStunsTheCritterInItsReach()
 	{
 		GameRun.Begin("CaveMain");
-		GameRun.Frames(60);
-		Transform grenade = GameObject.Find("SonicGrenade1").transform;
 		Health critter = Find<Health>("Critter1");
-		Player.transform.position = new Vector3(grenade.position.x, Player.transform.position.y, grenade.position.z - 2f);
-		Face(0f, "SonicGrenade1");
-		Press("Interact", 40);
-		Press("SlotLeft", 40);
-		Assert.True(grenade.GetComponent<FloatingOrb>().IsPlayerActivated());
-		Player.transform.position = critter.transform.position + new Vector3(0f, 0f, -6f);
-		PlayerTests.Face(0f);
-		// The grenade in his hands goes with him.
-		grenade.position = Player.transform.position + Vector3.forward;
-		GameRun.Frames(10);
+		FloatingOrb grenade = Find<FloatingOrb>("SonicGrenade1");
+		GameRun.Frames(59);
+		PlayerTests.Hold("MoveVertical", 1f, 730);
+		GameRun.Frames(59);
+		PlayerTests.Hold("MoveVertical", -1f, 50);
+		GameRun.Frames(39);
+		PlayerTests.Hold("LookHorizontal", 5f, 106);
+		GameRun.Frames(23);
+		Press("Interact", 30);
+		Press("SlotLeft", 20);
+		Assert.True(grenade.IsPlayerActivated());
+		PlayerTests.Hold("LookHorizontal", -5f, 106);
+		GameRun.Frames(33);
 		Press("SlotDown", 1);
 		Assert.False(critter.IsStunned());
 		Assert.True(GameRun.Until(() => Data.GetData("cavemain-sonic-grenade-1_exploded", false), 400) < 400);
