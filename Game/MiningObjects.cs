@@ -54,6 +54,10 @@ public static partial class MiningObjects
 		beacon.enabled = false;
 		Watch.Add("Player", PlayerPrefab.DescribePlayer);
 		Watch.Add("Cargo transport call", () => "beacon " + (beacon.enabled ? "on" : "off"));
+		// Whether the stop waits for the called transport, or has it halted there.
+		CargoTransportTarget target = call.CargoTransportTarget;
+		Collider zone = stop.GetComponent<Collider>(), body = transport.GetComponent<Collider>();
+		Watch.Add("Cargo transport stop", () => target.NextStop ? "waiting for the transport" : zone.bounds.Intersects(body.bounds) ? "the transport halted at it" : "free");
 		WatchCota();
 		WatchPurchases();
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 // Starts the game as Game/Program.cs does, on a fresh world with a save folder of its own.
@@ -12,6 +13,12 @@ public static class GameRun
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
 		Program.Start(scene, input);
 		return dir;
+	}
+
+	// The input file NAME of Game/Inputs, which a README row's run reads.
+	public static string Input(string name, [CallerFilePath] string here = "")
+	{
+		return Path.Combine(Path.GetDirectoryName(here), "..", "..", "Game", "Inputs", name);
 	}
 
 	public static void Frames(int n)

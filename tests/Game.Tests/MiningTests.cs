@@ -129,24 +129,25 @@ public class MiningTests
 		Assert.Equal(bought ? before - 350000f : before, Cota);
 	}
 
-	// The call button runs the transport only with cargo insurance (else MQ says to buy it); called, it halts at its
-	// stop as it reaches it, and the beacon blinks.
+	// The call button runs the transport only with cargo insurance (else MQ says to buy it); with the insurance bought
+	// in the run, called, it halts at its stop as it reaches it. Each as its README row's run has it: cargo-call.txt,
+	// and cargo-call-insured.txt (the mining, the requisition robot, the mine's door up, the call button).
 	[Fact]
 	public void CalledTransportHaltsAtItsStop()
 	{
-		GameRun.Begin(MiningObjects.Quarters);
-		GameRun.Frames(60);
+		GameRun.Begin(MiningObjects.Quarters, GameRun.Input("cargo-call.txt"));
+		Assert.True(GameRun.Until(() => WorldObjects.HudText("Answer Text").text.Contains("cargo insurance"), 400) < 400);
+		Assert.False(Find<CargoTransport>("CargoTransport").IsActivated());
+		GameRun.Begin(MiningObjects.Mine, GameRun.Input("cargo-call-insured.txt"));
+		GameRun.Frames(3975);
+		Assert.Equal(MiningObjects.Quarters, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.True(Data.GetPlayerData("purchased_cargo_insurance", false));
 		CargoTransport transport = Find<CargoTransport>("CargoTransport");
 		CargoTransportTarget stop = Find<CargoTransportTarget>("CargoTransportStop");
-		WorldTests.Activate("CargoTransportCallButton");
-		GameRun.Frames(5);
 		Assert.False(transport.IsActivated());
-		Data.SetPlayerData("purchased_cargo_insurance", true);
-		WorldTests.Activate("CargoTransportCallButton");
-		GameRun.Frames(5);
+		GameRun.Frames(10);
 		Assert.True(transport.IsActivated());
 		Assert.True(stop.NextStop);
-		PlayerTests.Hold("MoveVertical", 1f, 20);
 		Assert.True(GameRun.Until(() => !transport.IsActivated(), 200) < 200);
 		Assert.False(stop.NextStop);
 		Assert.True(stop.GetComponent<Collider>().bounds.Intersects(transport.GetComponent<Collider>().bounds));
