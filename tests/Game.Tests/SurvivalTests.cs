@@ -253,23 +253,21 @@ public class SurvivalTests
 		Assert.True(stove.StoveParticles.emissionRate > 0f);
 	}
 
-	// The station recharges the worn helmet while he stands in it, then says it is full.
+	// The station recharges the worn helmet while he stands in it, then says it is full. As the README row's run has
+	// it (helmet-recharge.txt): the helmet put on in the main quarters and worn out of doors at the landing site till
+	// its power is below 99, then he steps back into the station.
 	[Fact]
 	public void TheStationRechargesTheWornHelmet()
 	{
-		GameRun.Begin(SurvivalObjects.Quarters);
-		GameRun.Frames(60);
-		GameRun.WakeUp();
-		PlayerTests.PutOnHelmet();
-		Player.GetComponent<SceneManagerHelper>().LoadLevel("LandingSite");
-		Assert.True(MenuTests.Until(() => SceneManager.GetActiveScene().name == "LandingSite", 60));
-		GameRun.Frames(30);
+		GameRun.Begin(SurvivalObjects.Quarters, GameRun.Input("helmet-recharge.txt"));
+		GameRun.Frames(9799);
+		Assert.Equal("LandingSite", SceneManager.GetActiveScene().name);
 		PlayerHelmet helmet = Player.GetPlayerHelmet();
 		PowerConsumer power = helmet.GetHelmetPowerConsumer();
-		power.SetPowerUsed(30f);
-		Stand(LevelScenes.Around(SurvivalObjects.Shelter, 180f, 2.5f), 0f);
-		Assert.True(MenuTests.Until(() => helmet.LeftConsoleText.text == "Recharging helmet...", 90));
-		Assert.True(MenuTests.Until(() => power.GetRemainingPower() > 99f, 90));
+		Assert.True(helmet.IsClosed());
+		Assert.True(power.GetRemainingPower() < 99f);
+		Assert.True(MenuTests.Until(() => helmet.LeftConsoleText.text == "Recharging helmet...", 150));
+		Assert.True(MenuTests.Until(() => power.GetRemainingPower() > 99.9f, 90));
 		Assert.True(MenuTests.Until(() => helmet.LeftConsoleText.text == "Your helmet is fully charged", 240));
 	}
 
