@@ -78,15 +78,8 @@ public partial class CreatureTests
 	[Fact]
 	public void AlienSlugIsHurtByABlastAndRearsUpThenSinksBack()
 	{
-		// As slug-blast.txt has it: he turns to the charge half right of him, lights its 30 s fuse, throws it ahead and waits.
-		GameRun.Begin(CreatureObjects.NestLevel);
-		int f = Time.frameCount;
-		InputFeed.Add(f + 60, "LookHorizontal", 5f);
-		InputFeed.Add(f + 94, "LookHorizontal", 0f);
-		InputFeed.Add(f + 150, "Interact");
-		InputFeed.Add(f + 190, "SlotLeft");
-		InputFeed.Add(f + 230, "Fire", 1f);
-		InputFeed.Add(f + 245, "Fire", 0f);
+		// He turns to the charge half right of him, lights its 30 s fuse, throws it ahead and waits.
+		GameRun.Begin(CreatureObjects.NestLevel, GameRun.Input("slug-blast.txt"));
 		AlienSlug slug = Find<AlienSlug>("AlienSlug1");
 		Health health = slug.GetComponent<Health>();
 		float rest = slug.UpTransform.position.y;
