@@ -127,21 +127,14 @@ public class AmbiencePropsTests
 	[Fact]
 	public void EyesAdaptUnderTheOverhangAndTheTerraformerTurns()
 	{
-		GameRun.Begin("Canyon");
+		GameRun.Begin("Canyon", GameRun.Input("overhang.txt"));
 		GameRun.Frames(119);
 		DeluxeEyeAdaptation eyes = WorldObjects.PlayerPart<DeluxeEyeAdaptation>();
 		Assert.Equal(8f, eyes.m_Logic.m_MaximumExposure, 2);
-		PlayerTests.Hold("MoveHorizontal", 1f, 13);
-		GameRun.Frames(46);
-		PlayerTests.Hold("MoveVertical", -1f, 12);
-		GameRun.Frames(47);
-		PlayerTests.Hold("MoveHorizontal", 1f, 15);
-		GameRun.Frames(44);
-		PlayerTests.Hold("MoveVertical", 1f, 12);
-		GameRun.Frames(187);
+		// Round the door and under the overhang by frame 312; back out at 500.
+		GameRun.Frames(380);
 		Assert.Equal(2f, eyes.m_Logic.m_MaximumExposure, 2);
-		PlayerTests.Hold("MoveVertical", -1f, 12);
-		GameRun.Frames(100);
+		GameRun.Frames(113);
 		Assert.Equal(8f, eyes.m_Logic.m_MaximumExposure, 2);
 
 		Transform terraformer = GameObject.Find("TerraformerSphere1").transform;

@@ -398,22 +398,13 @@ public class DeviceTests
 	[Fact]
 	public void SonicGrenadeStunsTheCritterInItsReach()
 	{
-		GameRun.Begin("CaveMain");
+		GameRun.Begin("CaveMain", GameRun.Input("sonic-grenade.txt"));
 		Health critter = Find<Health>("Critter1");
 		FloatingOrb grenade = Find<FloatingOrb>("SonicGrenade1");
-		GameRun.Frames(59);
-		PlayerTests.Hold("MoveVertical", 1f, 730);
-		GameRun.Frames(59);
-		PlayerTests.Hold("MoveVertical", -1f, 50);
-		GameRun.Frames(39);
-		PlayerTests.Hold("LookHorizontal", 5f, 106);
-		GameRun.Frames(23);
-		Press("Interact", 30);
-		Press("SlotLeft", 20);
+		// Taken and armed by frame 1100, dropped at 1260.
+		GameRun.Frames(1119);
 		Assert.True(grenade.IsPlayerActivated());
-		PlayerTests.Hold("LookHorizontal", -5f, 106);
-		GameRun.Frames(33);
-		Press("SlotDown", 1);
+		GameRun.Frames(141);
 		Assert.False(critter.IsStunned());
 		Assert.True(GameRun.Until(() => Data.GetData("cavemain-sonic-grenade-1_exploded", false), 400) < 400);
 		GameRun.Frames(2);
