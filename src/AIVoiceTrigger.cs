@@ -52,13 +52,18 @@ public class AIVoiceTrigger: MonoBehaviour {
         this.playerInteractiveRobot = playerManager.GetPlayerInteractiveRobot();
         this.playerCollider = playerManager.GetPlayerCollider();
         this.playerVocalAudio = playerManager.GetPlayerVocalAudio();
+
+        // The first OnEnable runs before Start, so play here once references and played state are loaded
+        if (this.PlayOnEnable && !this.played && !this.busy) {
+            StartCoroutine(this._doIt());
+        }
     }
 
     public virtual void OnEnable() {
         // Play automatically when enabled, if not played yet
-        if (this.PlayOnEnable && !this.played) {
-            // Unlike OnTriggerEnter, this skips the busy check, so it can overlap a run that is
-            // already going.
+        if (this.PlayOnEnable && !this.played && !this.busy && this.player != null) {
+            // Like OnTriggerEnter, this honours the busy check; before Start has run, Start plays
+            // it instead.
             StartCoroutine(this._doIt());
         }
     }
