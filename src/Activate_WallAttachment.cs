@@ -67,6 +67,13 @@ public class Activate_WallAttachment: MonoBehaviour {
         // When the equipment starts removed, no attachment is tracked, so HasConnectedObject is
         // false until the player hangs something here.
         if (this.RemoveTransformOnInit) {
+            if (this.wallPosition == Vector3.zero) {
+                this.wallPosition = this.AttachmentTransform.position;
+                this.wallRotation = this.AttachmentTransform.rotation;
+
+                this.gameDataManager.SetData(gameObject, this.wallPosition);
+                this.gameDataManager.SetData(gameObject, this.wallRotation);
+            }
             AttachmentTransform.gameObject.SetActive(false);
         } else if (this.wallPosition == Vector3.zero) {
             this.attachmentTransform = this.AttachmentTransform;
