@@ -157,6 +157,10 @@ public class Activate_oldlabdisplaypanels1 : MonoBehaviour
 		displayPanel2 = _transform.Find("DisplayPanel2");
 		displayPanel1Renderer = (Renderer)displayPanel1.GetComponent(typeof(Renderer));
 		displayPanel2Renderer = (Renderer)displayPanel2.GetComponent(typeof(Renderer));
+		if (index > Displays.Length - 1)
+		{
+			index = 0;
+		}
 		// Shows the pre-restore index first so the renderers have textures before the power check
 		// may hide them.
 		displayPanel1Renderer.material.mainTexture = Displays[index].panel1;
