@@ -94,6 +94,7 @@ public class AlienSlug : MonoBehaviour {
 		// saved position flags on reload.
 		isUp = gameDataManager.GetData(gameDataSerializable.GUID + "_is_up", false);
 		movedDown = gameDataManager.GetData(gameDataSerializable.GUID + "_moved_down", false);
+		if (isUp) UpTransform.position = upPosition;
 		
 		if (StartUp) {
 			
