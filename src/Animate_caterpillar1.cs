@@ -122,7 +122,7 @@ public partial class Animate_caterpillar1 :
 	public virtual new void Released ()
 	{
 		isPickedUp = false;
-		npc.SetActive(false);
+		npc.SetActive(true);
 	}
 
 	public virtual new void FixedUpdate ()
@@ -222,9 +222,9 @@ public partial class Animate_caterpillar1 :
 						walkCounter = 0.05f;
 					}
 					float   stepAmount = 1f;
-					// No forward step in the first 20% of the clip length; this threshold is not
-					// scaled by AnimationSpeed, unlike the wrap point.
-					if (!(walkCounter >= _animation["Walk"].length * 0.2f))
+					// No forward step in the first 20% of the clip length; this threshold is
+					// scaled by 1/AnimationSpeed, like the wrap point.
+					if (!(walkCounter >= _animation["Walk"].length * 0.2f * (1f / AnimationSpeed)))
 					{
 						stepAmount = 0;
 					}
