@@ -57,6 +57,7 @@ public partial class Animate_door :
 		if (isOpen)
 		{
 			_transform.position = _transform.position + Direction;
+			_transform.rotation = _transform.rotation * UnityEngine.Quaternion.Euler(Rotation);
 			activatable.SetActivated(true);
 		}
 		if (InitialGap != UnityEngine.Vector3.zero)
@@ -106,7 +107,7 @@ public partial class Animate_door :
 
 	public virtual new UnityEngine.Quaternion GetEndRotation ()
 	{
-		return (!isOpen) ? (_transform.rotation * UnityEngine.Quaternion.Euler(Rotation)) : (_transform.rotation * UnityEngine.Quaternion.Inverse(UnityEngine.Quaternion.Euler(closedRot)));
+		return (!isOpen) ? (_transform.rotation * UnityEngine.Quaternion.Euler(Rotation)) : (_transform.rotation * UnityEngine.Quaternion.Inverse(UnityEngine.Quaternion.Euler(Rotation)));
 	}
 
 	public virtual new System.Collections.IEnumerator MoveDoor ()
