@@ -141,7 +141,7 @@ public class Animate_oldlabfloorcleaner1 : MonoBehaviour
 	
 	public void Released()
 	{
-		activated = true;
+		activated = gameDataManager.GetActivated(_transform.gameObject,true);
 	}
 	
 	public IEnumerator Activate()
@@ -164,9 +164,10 @@ public class Animate_oldlabfloorcleaner1 : MonoBehaviour
 		}
 		else
 		{
-			// Stops Turn and Accelerate too, so isTurning or accelerating can stay true until the
-			// next run resets them.
+			// Stops Turn and Accelerate too, so isTurning and accelerating are cleared here.
 			StopAllCoroutines();
+			isTurning = false;
+			accelerating = false;
 			hoverAudio.Stop();
 		}
 		yield return null;
