@@ -121,7 +121,7 @@ public class Animate_snail1 : MonoBehaviour
 	public void Released()
 	{
 		isPickedUp = false;
-		npc.SetActive(false);
+		npc.SetActive(true);
 	}
 	
 	public void FixedUpdate()
