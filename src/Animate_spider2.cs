@@ -151,7 +151,7 @@ public class Animate_spider2 : MonoBehaviour
                     _animation.CrossFade("Squirm", 0.3f, PlayMode.StopAll);
                 else if (!isPickedUp && npc.IsResting() && !npc.IsTurning())
                     _animation.CrossFade("Idle", 0.5f, PlayMode.StopAll);
-                if (_animation.IsPlaying("Walk") && !_animation.IsPlaying("Idle") && !_animation.IsPlaying("Dead"))
+                if (_animation.IsPlaying("Walk") && !_animation.IsPlaying("Idle") && !_animation.IsPlaying("Dead") && !_animation.IsPlaying("Squirm"))
                 {
                     walkCounter += Time.deltaTime;
                     // Resets to 0.05 rather than zero, so forward movement ramps up each half
