@@ -488,6 +488,7 @@ public class ApparitionEvent : MonoBehaviour
 
 	public virtual IEnumerator ShowApparition(float duration)
 	{
+		isShowing = true;
 		if (OnTriggerDelay > 0f)
 		{
 			yield return new WaitForSeconds(OnTriggerDelay);
