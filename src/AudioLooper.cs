@@ -224,7 +224,7 @@ public class AudioLooper : MonoBehaviour {
 						HandleStopVolume(audioSources, Time.deltaTime);
 				}
 				doMonitorCounter += Time.deltaTime;
-			} else if(OverrideLoopWaitDuration >= 0 && !SyncToParticleSystem) {
+			} else if(OverrideLoopWaitDuration > 0 && !SyncToParticleSystem) {
 				if(overrideCounter > OverrideLoopWaitDuration) {
 					overrideCounter = 0;
 					if(audioSourceProps != null && audioSourceProps.Count > 0) {
