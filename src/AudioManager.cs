@@ -303,9 +303,10 @@ public class AudioManager : MonoBehaviour {
                 cyririxAudioMixer.SetFloat("FilteredVolume", v);
                 cyririxAudioMixer.SetFloat("HelmetFilteredVolume", v);
 
-                // The fade is abandoned when a duck starts. The duck's own fade back to 0 dB then
-                // sets the final level.
+                // The fade is abandoned when a duck starts. GameMaster is set to its final level
+                // here, and the duck's own fade back to 0 dB sets the other groups.
                 if (isDucking) {
+                    cyririxAudioMixer.SetFloat("GameMasterVolume", end);
                     break;
                 }
 
