@@ -77,7 +77,7 @@ public class BombControlPanelDial:MonoBehaviour {
   {
     // Rounding the Euler angle absorbs float drift, so code.position must be a whole-degree angle
     // as Unity reports it, in the 0 to 360 range.
-    int z = ((int)(Mathf.Round(_transform.localEulerAngles.z)));
+    int z = (((int)(Mathf.Round(_transform.localEulerAngles.z))) % 360);
     return (z == code.position);
   }
 
