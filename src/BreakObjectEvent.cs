@@ -83,6 +83,7 @@ public class BreakObjectEvent:MonoBehaviour {
     {
       _transform.position = OnFallDest.position;
       _transform.rotation = OnFallDest.rotation;
+      startedPendullum = true;
     }
     else
     {
