@@ -23,6 +23,7 @@ public class CargoShip1 : MonoBehaviour
     bool started;
     bool isCulled;
     float engineStartingPitch;
+    Coroutine engineSpoolDown;
     public CargoShip1()
     {
     }
@@ -284,8 +285,7 @@ public class CargoShip1 : MonoBehaviour
                 if (_transform.position == lastPosition)
                 {
                     speed = 0;
-                    doMove = false;
-                    if (tp.OpenDoor)
+                    if (tp.OpenDoor && doMove)
                     {
                         yield return new WaitForSeconds(1);
                         AttachedHull.UnlockItems();
@@ -306,6 +306,7 @@ public class CargoShip1 : MonoBehaviour
                         }
                         yield return new WaitForSeconds(1);
                     }
+                    doMove = false;
                     // The ship stays in this loop, holding position, until counter reaches
                     // LandDuration; counter also covers the travel time, so a long flight can use
                     // up the whole landing wait.
@@ -372,6 +373,11 @@ public class CargoShip1 : MonoBehaviour
     }
     public virtual void StartEngines()
     {
+        if (engineSpoolDown != null)
+        {
+            StopCoroutine(engineSpoolDown);
+            engineSpoolDown = null;
+        }
         StartCoroutine(HandleEnginePitch(true));
         foreach (ParticleSystem et in EngineThrust)
         {
@@ -402,7 +408,7 @@ public class CargoShip1 : MonoBehaviour
     }
     public virtual void StopEngines()
     {
-        StartCoroutine(HandleEnginePitch(false));
+        engineSpoolDown = StartCoroutine(HandleEnginePitch(false));
         foreach (ParticleSystem et in EngineThrust)
         {
             et.enableEmission = false;

@@ -171,6 +171,11 @@ namespace UnityEngine
                 if (c.m_Owner == (object)owner && c.m_MethodName == name) Finish(c);
         }
 
+        internal static void Stop(MonoBehaviour owner, Coroutine routine)
+        {
+            if (routine != null && ReferenceEquals(routine.m_Owner, owner)) Finish(routine);
+        }
+
         internal static void StopAll(MonoBehaviour owner)
         {
             if (s_All.Count == 0) return;

@@ -28,6 +28,7 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { Coroutines.StopByName(this, methodName); }
+        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
     }
 }
