@@ -99,6 +99,7 @@ public class CargoShip2 : MonoBehaviour {
 
     		// Check if the player is ourside or inside the structure - outside modifies sfx.
     		if(isDoorOpen){
+	    		OutdoorTerrain.enabled = true;
 	    		// With a door open and the player outside, vols keeps its previous value rather
 	    		// than being reset.
 	    		if(isPlayerInside){
@@ -107,10 +108,11 @@ public class CargoShip2 : MonoBehaviour {
     		} else {
 	    		if(isPlayerInside){
 	    			// The terrain is disabled once the player is inside behind shut doors, and
-	    			// nothing in this loop turns it back on.
+	    			// is turned back on when a door opens or the player is outside.
 	    			OutdoorTerrain.enabled = false;
 	    			vols = 0.35f; 
 	    		} else {
+	    			OutdoorTerrain.enabled = true;
 	    			vols = 1.0f;
 	    		}
     		}
