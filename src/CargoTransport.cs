@@ -49,6 +49,7 @@ public class CargoTransport : MonoBehaviour
 	private Rigidbody playerRigidbody;
 	private Transform player;
 	private float startTransportTime;
+	private Coroutine stopAudioRoutine;
 	private int lastIndex = -1;
 	private float horizontal;
 	private float vertical;
@@ -121,7 +122,7 @@ public class CargoTransport : MonoBehaviour
 		// Saves the activation flag before it is cleared, so the value written is the state before
 		// the stop.
 		gameDataManager.SetData(gameObject, activated);
-		StartCoroutine(StopTransportAudio());
+		stopAudioRoutine = StartCoroutine(StopTransportAudio());
 
 		activated = false;
 		_rigidbody.isKinematic = false;
@@ -187,6 +188,10 @@ public class CargoTransport : MonoBehaviour
 
 	public virtual void StartTransport(){
 		startTransportTime = Time.time;
+		// Ends a pending shutdown ramp and the loops it would have stopped, so it cannot stop the
+		// coroutines started below.
+		if(stopAudioRoutine != null) StopAllCoroutines();
+		stopAudioRoutine = null;
     	// While active the body is kinematic and FixedUpdate moves it directly; drag is set here
     	// for the moment it becomes non-kinematic again.
     	_rigidbody.isKinematic = true;
