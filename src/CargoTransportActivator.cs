@@ -95,6 +95,10 @@ public class CargoTransportActivator : MonoBehaviour
                 StartCoroutine(StartPlayingCargoInsuranceAudio());
             }
         }
+        else
+        {
+            waitingForTransport = false;
+        }
         yield return null;
     }
 
@@ -106,8 +110,8 @@ public class CargoTransportActivator : MonoBehaviour
 
     public virtual IEnumerator RunBeaconLight()
     {
-        // Activate ignores presses while busy; busy clears only after waitingForTransport goes
-        // false, which the busy guard blocks from this class.
+        // While busy, Activate only clears waitingForTransport; busy clears once this loop sees
+        // it go false.
         busy = true;
         while (waitingForTransport)
         {
