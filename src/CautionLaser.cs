@@ -143,7 +143,7 @@ public class CautionLaser : MonoBehaviour
 		{
 			if (((Behaviour)this).enabled && isActive)
 			{
-				if (!hoverAudio.isPlaying && hoverAudio.isPlaying)
+				if (!hoverAudio.isPlaying)
 				{
 					hoverAudio.Play();
 				}
