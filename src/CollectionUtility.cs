@@ -198,9 +198,9 @@ public class CollectionUtility : MonoBehaviour
 			foreach (CullingArea a in ca1) { if (IndexOf(ca2, a) != -1) ca1count++; }
 			int ca2count = 0;
 			foreach (CullingArea a in ca2) { if (IndexOf(ca1, a) != -1) ca2count++; }
-			// Only the match counts are compared, not lengths or order: {A,B} vs {A,B,C} gives 2
-			// and 2, so true; {A,A} vs {A,B} gives 2 and 1, so false.
-			if (ca1count == ca2count) return true;
+			// Every element of each array must appear in the other, order ignored: {A,B} vs
+			// {A,B,C} gives 2 of 3 for ca2, so false; {A,A} vs {A,B} gives 1 of 2, so false.
+			if (ca1count == ca1.Length && ca2count == ca2.Length) return true;
 		}
 		return false;
 	}
