@@ -24,6 +24,7 @@ public class ColliderHandler : MonoBehaviour
 			// each frame.
 			waterColliderTransform = (Transform)Instantiate(WaterColliderPrefab, _transform.position, Quaternion.identity);
 			waterCollider = (WaterCollider)waterColliderTransform.GetComponent(typeof(WaterCollider));
+		}
 			
 			// Walk down ignores passed in for master collider 
 			foreach (Collider col in IgnoreColliders)
@@ -42,6 +43,8 @@ public class ColliderHandler : MonoBehaviour
 				}
 			}
 
+		if (WaterColliderPrefab != null)
+		{
 			// Ignore all AI colliders (but not depth collider) so that we don't break the demo scene or other scenes with multiple AIs as we move here
 			Physics.IgnoreCollision((Collider)waterColliderTransform.GetComponent(typeof(Collider)), (Collider)_transform.GetComponent(typeof(Collider)), true);		
 			
