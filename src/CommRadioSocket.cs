@@ -71,9 +71,9 @@ public class CommRadioSocket : MonoBehaviour
     public virtual void OnTriggerEnter(UnityEngine.Collider col)
     {
         UnityEngine.Transform rootTransform = GetRootTransform(((UnityEngine.Component)col).gameObject.transform);
-        if (!((UnityEngine.Component)rootTransform).CompareTag("Player"))
+        if (!((UnityEngine.Component)rootTransform).CompareTag("Player") && !(bool)slotObject)
         {
-            // The last non-player collider to enter becomes the slotted board; making it kinematic
+            // The first non-player collider to enter an empty slot becomes the slotted board; making it kinematic
             // stops physics pulling it out of the socket.
             slotObject = ((UnityEngine.Component)col).transform;
             UnityEngine.Rigidbody rigidbody = (UnityEngine.Rigidbody)((UnityEngine.Component)slotObject).GetComponent(typeof(UnityEngine.Rigidbody));
@@ -88,7 +88,7 @@ public class CommRadioSocket : MonoBehaviour
     {
         CommRadioSocket commRadioSocket = this;
         UnityEngine.Transform rootTransform = GetRootTransform(((UnityEngine.Component)col).gameObject.transform);
-        if (!((UnityEngine.Component)rootTransform).CompareTag("Player"))
+        if (!((UnityEngine.Component)rootTransform).CompareTag("Player") && ((UnityEngine.Component)col).transform == commRadioSocket.slotObject)
         {
             commRadioSocket._handleRemovedBoard();
         }
