@@ -89,6 +89,8 @@ public class CommTowerDoor : MonoBehaviour
         // logic after loading.
         if (reopen)
         {
+            isOpen = true;
+            _transform.eulerAngles = OpenRotationAngle;
             AlarmLight.enabled = false;
             alarmAudio.Stop();
             doPlayAlarm = false;
