@@ -91,11 +91,11 @@ public class CommTowerRebootDial : MonoBehaviour
 	{
 		// Euler angles come back in 0-360, so code.position must use that range; a turn to -45
 		// reads as 315.
-		int curPosition = Mathf.RoundToInt(_transform.localEulerAngles.z);
+		int curPosition = Mathf.RoundToInt(_transform.localEulerAngles.z) % 360;
 		
 		// A rotation about the Y axis is read from the Y angle; any other axis falls back to Z.
 		if(RotateAxis.y == -1 || RotateAxis.y == 1) {
-			curPosition =  Mathf.RoundToInt(_transform.localEulerAngles.y);
+			curPosition =  Mathf.RoundToInt(_transform.localEulerAngles.y) % 360;
 		}
 		
 		return curPosition == code.position ? true : false;
