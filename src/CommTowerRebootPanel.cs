@@ -116,6 +116,8 @@ public class CommTowerRebootPanel : MonoBehaviour
 
 	private bool isHandlingReboot;
 
+	private bool stateLoaded;
+
 	private float audioFXCounter;
 
 	private CommTowerRebootPanelObjectInteractionTriggerListener commTowerRebootPanelListener;
@@ -198,6 +200,7 @@ public class CommTowerRebootPanel : MonoBehaviour
 		simulatedExplosion = gameDataManager.GetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_exploded"), false);
 		broadcastedMessage = gameDataManager.GetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_broadcasted"), false);
 		rebooted = gameDataManager.GetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_rebooted"), false);
+		stateLoaded = true;
 		if ((bool)MacroBeamParticleSystem)
 		{
 			if (gameDataManager.HasPlayerDataValue("inserted_removable_backup_drive"))
@@ -358,7 +361,7 @@ public class CommTowerRebootPanel : MonoBehaviour
 				// HandleReboot is guarded by both isHandlingReboot and rebooted. Without these,
 				// this per-interval check would start the coroutine again on every pass while the
 				// audio is still playing.
-				if (flag && !isHandlingReboot && !rebooted)
+				if (flag && stateLoaded && !isHandlingReboot && !rebooted)
 				{
 					StartCoroutine(HandleReboot());
 					// The explosion runs at most once per save. simulatedExplosion is restored
@@ -382,7 +385,7 @@ public class CommTowerRebootPanel : MonoBehaviour
 			else if (MainMotherboardInserted())
 			{
 				((TMP_Text)DisplayPanel).text = "Quantum Radio Operating:\nConnection successful";
-				if (!isHandlingReboot && !rebooted)
+				if (stateLoaded && !isHandlingReboot && !rebooted)
 				{
 					StartCoroutine(HandleReboot());
 				}
