@@ -607,7 +607,10 @@ public class CompanionBotOnNavMesh : MonoBehaviour
                   if (!interactiveRobot.IsPlaying() && !IsBusyBotInProximity(player.position, 10f, "Clues"))
                   {
                     if (WarningStatements != null && WarningStatements.Length > 0)
-                      StartCoroutine(HandlePlayAudioClip(WarningStatements[greetedPlayerCnt], interactiveRobot));
+                    {
+                      StartCoroutine(HandlePlayAudioClip(WarningStatements[Math.Min(greetedPlayerCnt, WarningStatements.Length - 1)], interactiveRobot));
+                      greetedPlayerCnt++;
+                    }
                     else
                     {
                       // A greeting is replayed only if the bot has spoken before, more than 60
