@@ -53,8 +53,8 @@ private GameDataManager gameDataManager;
 public virtual void  Awake (){
 _transform = this.transform;
 _rigidbody = this._transform.GetComponent<Rigidbody>();
-// The home position is taken once, here. OnSceneLoaded moves the robot to a spawn point later but
-// never changes where it returns to.
+// The home position is taken here. OnSceneLoaded moves the robot to a spawn point later and makes
+// that spawn point the new home position.
 homePosition = this._transform.position;
 player = GameObject.FindWithTag("Player").GetComponent<Transform>();
 var pm = player.GetComponent<PlayerManager>();
@@ -103,6 +103,7 @@ public void OnSceneLoaded(Scene loadedScene, LoadSceneMode mode){
             currentTraversableAreaName = TraversableAreaNames[UnityEngine.Random.Range(0, TraversableAreaNames.Length)];
             ConfigurableTraversableArea cfArea = GetConfigurableTraversableArea(currentTraversableAreaName);
             this._transform.position = cfArea.spawnPoints[UnityEngine.Random.Range(0, cfArea.spawnPoints.Length)].position;
+            homePosition = this._transform.position;
         }
 }
 public virtual bool IsPositionInArea(Vector3 pos){
