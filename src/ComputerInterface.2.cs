@@ -904,7 +904,7 @@ public class ComputerInterface : MonoBehaviour
         {
             minutes++;
 
-            if (minutes > 60)
+            if (minutes >= 60)
             {
                 hours++;
                 minutes = 0;
@@ -2615,8 +2615,8 @@ public class ComputerInterface : MonoBehaviour
 
         StringBuilder sb = new StringBuilder();
 
-        // A terminal with NetworkPDK shows only the network error or an empty screen. Its menu is
-        // never rendered here.
+        // A terminal with NetworkPDK shows only the network error while its key is missing. Once
+        // the key is set, its menu is rendered as usual.
         if (!string.IsNullOrEmpty(NetworkPDK))
         {
             // While the key is missing, the error sound plays and PIN input is switched off on
@@ -2641,8 +2641,7 @@ public class ComputerInterface : MonoBehaviour
                 return sb.ToString();
             }
 
-            hasNetworkPDK = true;
-            return sb.ToString();
+            hasNetworkPDK = false;
         }
 
         if (screenState == ScreenState.Menu)
