@@ -117,10 +117,10 @@ public class CraterDevicePump : MonoBehaviour
                     {
                         motorAudio.Play();
                     }
-                    // counter runs from 0 up to about wait*6.01 before being reset. That is
-                    // roughly 2π when wait is about 1.04, so s goes through one positive and one
+                    // counter runs from 0 up to about wait*6.01 before being reset. It is scaled
+                    // so that span maps to 2π, so s goes through one positive and one
                     // negative half of the sine each cycle.
-                    s = ((float)(Math.Sin(((double)(counter)))));
+                    s = ((float)(Math.Sin(((double)(counter * 2f * Mathf.PI / (wait*6.01f))))));
                     if (s > 0)
                     {
                         if ((((((!rotateAudio.isPlaying)) && 
