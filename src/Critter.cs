@@ -403,12 +403,12 @@ public class Critter : MonoBehaviour
     }
 
     /// <summary>
-    /// True when the target is lower than 5 units above this critter; callers treat true as a
+    /// True when the target is more than 5 units above this critter; callers treat true as a
     /// reason not to engage.
     /// </summary>
     public virtual bool IsTooHigh(Transform t)
     {
-        return t.position.y < (transform.position.y + 5);
+        return t.position.y > (transform.position.y + 5);
     }
 
     /// <summary>
@@ -941,7 +941,7 @@ public class Critter : MonoBehaviour
                             }
                             else
                             {
-                                rigidbody.MoveRotation(Quaternion.Euler(new Vector3(-1, 0, 0) * Time.deltaTime * 65f));
+                                rigidbody.MoveRotation(rigidbody.rotation * Quaternion.Euler(new Vector3(-1, 0, 0) * Time.deltaTime * 65f));
                             }
                             handleCombatCounter += Time.deltaTime;
                         }
@@ -1026,6 +1026,8 @@ public class Critter : MonoBehaviour
             // Stops the movement loop and any running transition so only HandlePickUp drives state
             // while held; Released restarts Move.
             StopAllCoroutines();
+            isTurningOver = false;
+            curiousTarget = null;
             StartCoroutine(HandlePickUp());
         }
     }
