@@ -85,6 +85,8 @@ public class CryoPlatformTrigger : MonoBehaviour
                 gameDataManager.SetData(_transform.gameObject, true);
                 gameDataManager.SetData(startedUpKey, true);
             }
+            else
+                Platform.localEulerAngles = Normalize(startRotation + new Vector3(RotateDegrees, 0f, 0f));
         }
         else if (StartUp)
         {
