@@ -289,7 +289,7 @@ public class Cullee : MonoBehaviour
         // calls Enable.
         this.StartCoroutine(cullee.UpdateRuntimeObjects());
         if (this.PreferredCullingArea)
-            this.cullingArea = this.PreferredCullingArea;
+            this.SetCullingArea(this.PreferredCullingArea);
     }
 
     public virtual Rigidbody[] GetRigidbodies()
