@@ -153,8 +153,8 @@ public class CullingArea : MonoBehaviour
 
     public virtual Vector3 GetDefaultVisibilityOrigin()
     {
-        // We want bounds.max.y times 0.25
-        return new Vector3(_transform.position.x, _transform.position.y + (_collider.bounds.max.y * 0.25f), _transform.position.z);
+        // We want bounds.max.y, measured from the transform, times 0.25
+        return new Vector3(_transform.position.x, _transform.position.y + ((_collider.bounds.max.y - _transform.position.y) * 0.25f), _transform.position.z);
     }
 
     public virtual Vector3 Position()
