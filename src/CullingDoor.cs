@@ -174,7 +174,7 @@ public class CullingDoor : MonoBehaviour
 		// Waits out the rest of the clip before cutting it, so the handle sound never outlasts the
 		// turn by more than a second.
 		yield return new WaitForSeconds(1f);
-		if (doorAudio.isPlaying)
+		if (doorAudio.isPlaying && doorAudio.clip == HandleSound)
 			doorAudio.Stop();
 	}
 
