@@ -879,8 +879,8 @@ public class CullingManager : MonoBehaviour
 					
 				// Spawn points at the origin, such as a saved position defaulted to zero, are
 				// replaced by a random one. If no spawn type above matched, spawnPoint is still
-				// null here.
-				if (spawnPoint.position == Vector3.zero)
+				// null here and is replaced by a random one as well.
+				if (!spawnPoint || spawnPoint.position == Vector3.zero)
 				{
 					// spawn at random
 					spawnPoint = (Transform) spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length - 1)].GetComponent(typeof(Transform));
@@ -911,13 +911,14 @@ public class CullingManager : MonoBehaviour
 			CullingArea spawn = HandleCullingAreaSpawn(player);
 		}
 		
-		// This part also runs when Enabled is false, and then sceneManagerHelper is still null
-		// when SetSpawnType is reached.
+		// This part also runs when Enabled is false, and then sceneManagerHelper is fetched
+		// before SetSpawnType is reached.
 		CullingTrigger[] cullingTriggers = (CullingTrigger[]) FindObjectsOfType(typeof(CullingTrigger));
 		for (Int32 i = 0; i < cullingTriggers.Length; i++) cullingTriggers[i].Initialize();
 		
 		// The spawn type is reset to GameLevel, so later scene loads use the level-change spawn
 		// logic unless another caller sets it.
+		if (sceneManagerHelper == null) sceneManagerHelper = playerManager.GetSceneManagerHelper();
 		sceneManagerHelper.SetSpawnType(SpawnType.GameLevel);
 		
 		// prep
