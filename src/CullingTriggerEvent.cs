@@ -30,8 +30,7 @@ public class CullingTriggerEvent : MonoBehaviour {
     /// CullingTriggerEvent...Start: overridden monobehaviour Start event.
 	public virtual void Start() {
 
-		// AIVoiceTriggerEvent takes precedence; NarrativeTalkZoneEvent is never read here, so
-		// setting only that one makes Start throw.
+		// AIVoiceTriggerEvent takes precedence, then LocalTriggerZoneEvent, then NarrativeTalkZoneEvent.
 		if(AIVoiceTriggerEvent) {
 			eventGUID = ((GameDataSerializable)AIVoiceTriggerEvent.GetTransform().GetComponent(typeof(GameDataSerializable))).GUID;
 			eventGameObject = AIVoiceTriggerEvent.GetTransform().gameObject;
@@ -39,6 +38,10 @@ public class CullingTriggerEvent : MonoBehaviour {
 		else if(LocalTriggerZoneEvent) {
 			eventGUID = ((GameDataSerializable)LocalTriggerZoneEvent.GetTransform().GetComponent(typeof(GameDataSerializable))).GUID;
 			eventGameObject = LocalTriggerZoneEvent.GetTransform().gameObject;
+		}
+		else if(NarrativeTalkZoneEvent) {
+			eventGUID = ((GameDataSerializable)NarrativeTalkZoneEvent.transform.GetComponent(typeof(GameDataSerializable))).GUID;
+			eventGameObject = NarrativeTalkZoneEvent.transform.gameObject;
 		}
 
 		if(!eventGameObject) {
