@@ -68,15 +68,6 @@ public class DeadGOMeshHandler : MonoBehaviour
         this.playerCameraTransform = (Transform)this.player.Find("Neck/PlayerCamera").GetComponent(typeof(Transform));
         this.playerVisibilityLayer = (LayerMask)(1 << (LayerMask.NameToLayer("Default") & 31) | 1 << (LayerMask.NameToLayer("Concrete") & 31) | 1 << (LayerMask.NameToLayer("PlayerLayer") & 31));
         
-        // Objects already dead on load skip sound and particles, because hasBeenKilled is set
-        // before HandleDeath runs.
-        hasBeenKilled = health.IsDead();
-        if (hasBeenKilled || killing)
-        {
-            HandleDeath();
-            deadGOMeshHandler.UpdateDeadMesh();
-        }
-
         AudioManager audioManager = AudioManager.GetInstance();
         this.bodyAudio = audioManager.AddAudioSource(_transform.gameObject, LowPassFilterLayer.Default, "_body");
         this.bodyAudio.priority = (int)50;
@@ -99,15 +90,30 @@ public class DeadGOMeshHandler : MonoBehaviour
                 this._childenRigidBodies.Add(uia);
             }
         }
+
+        // Objects already dead on load skip sound and particles, because hasBeenKilled is set
+        // before HandleDeath runs.
+        hasBeenKilled = health.IsDead();
+        if (hasBeenKilled || killing)
+        {
+            HandleDeath();
+            deadGOMeshHandler.UpdateDeadMesh();
+        }
         
         deadGOMeshHandler.InitializeParticleSystems();
     }
 
     public virtual void Start()
     {
-        // Loaded in Start, after Awake has already checked killing, so the saved flag matters only
-        // through Update.
+        // Loaded in Start, after Awake has already checked killing, so the saved flag is restored
+        // here.
         killing = gameDataManager.GetData(gameDataSerializable.GUID+"_killing", false);
+        if (killing && !hasBeenKilled)
+        {
+            hasBeenKilled = true;
+            HandleDeath();
+            UpdateDeadMesh();
+        }
     }
 
     public virtual void Update()
