@@ -136,7 +136,7 @@ public class DecontaminationArea : MonoBehaviour
 		for (int _i = 0, _len = DecontaminationParticles.Length; _i < _len; _i++)
 			DecontaminationParticles[_i].Stop();
 		for (int _i = 0, _len_1 = DecontaminationAudio.Length; _i < _len_1; _i++)
-			DecontaminationAudio[_i].Play();
+			DecontaminationAudio[_i].Stop();
 		if (StatusLights != null && StatusLights.Length > 0)
 		{
 			int _i_2 = 0;
