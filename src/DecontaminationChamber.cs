@@ -173,6 +173,8 @@ public class DecontaminationChamber : MonoBehaviour
 	public virtual IEnumerator StartParticles()
 	{
 		yield return new WaitForSeconds(2);
+		if (triggerCount == 0)
+			yield break;
 		for (int _i = 0, _len = Sprays.Length; _i < _len; _i++)
 			Sprays[_i].Play();
 	}
