@@ -69,6 +69,11 @@ public class DynamicFogPresets : MonoBehaviour
 		SceneManager.sceneLoaded += OnSceneLoaded;
 	}
 
+	void OnDestroy()
+	{
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+	}
+
 	public virtual void SetDisableFogInDirectionTransform(Transform[] ts)
 	{
 		disableFogInDirection = ts;
