@@ -68,13 +68,15 @@ public class ElectricalSpark : MonoBehaviour
 			// Even if this isn't displayed, we need our loop to kick off for lighting effects
 			if(this.AmbientAudio)
 			{
-				// The sparking loop starts only through WaitForAlertSound, so with AmbientAudio
-				// set but no AlertAudio this path never starts HandleSparking.
+				// With AlertAudio set the sparking loop starts through WaitForAlertSound;
+				// otherwise it starts here.
 				this.ambientSound.clip = this.AmbientAudio;
 				this.ambientSound.Play();
 
 				if(this.AlertAudio)
 					StartCoroutine(WaitForAlertSound());
+				else
+					StartCoroutine(HandleSparking());
 			}
 			else
 				StartCoroutine(HandleSparking());
