@@ -36,11 +36,15 @@ public class ElectronMicroscopeDial : MonoBehaviour
 		this.electronImage = this.ElectronImage.material;
 		this.gameDataManager = GameDataManager.GetInstance();
 
-		// If this is the x axis equipment, then load in saved offsets
+		// Both dials load the saved offsets: an X turn is saved under the Y-axis dial's keys and a
+		// Y turn under the X-axis dial's, so x comes from the one and y from the other.
+		ElectronMicroscopeDial xDial = IsXAxis ? this : PairedDial;
+		ElectronMicroscopeDial yDial = IsXAxis ? PairedDial : this;
+		this.xOffset = this.gameDataManager.GetData(this.gameDataManager.GetGUID(yDial.gameObject) + "_x", 0.0f);
+		this.yOffset = this.gameDataManager.GetData(this.gameDataManager.GetGUID(xDial.gameObject) + "_y", 0.0f);
+		// If this is the x axis equipment, then show the saved offsets
 		if(IsXAxis)
 		{
-			this.xOffset = this.gameDataManager.GetData(this.gameDataManager.GetGUID(this._transform.gameObject) + "_x", 0.0f);
-			this.yOffset = this.gameDataManager.GetData(this.gameDataManager.GetGUID(this._transform.gameObject) + "_y", 0.0f);
 			this.electronImage.SetTextureOffset("_MainTex", new Vector2(xOffset, yOffset));
 		}
 	}
