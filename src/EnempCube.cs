@@ -213,6 +213,10 @@ public class EnempCube : MonoBehaviour
 				// A random wait of 0.025 to 0.5 seconds before acting keeps a group of critters
 				// from reacting on the same frame.
 				yield return new WaitForSeconds(UnityEngine.Random.Range(0.025f,0.5f));
+				if (actionBusy)
+				{
+					yield break;
+				}
 				continueAction= true;
 				if (playerInProximity)
 				{
@@ -469,12 +473,13 @@ public class EnempCube : MonoBehaviour
 		Vector3 startPos= _transform.localPosition;
 		// The Bezier control point sits halfway to the target and is raised by HopAttackHeight
 		// plus or minus 0.5, which sets the height of the arc.
-		Vector3 cp = Vector3.Lerp(startPos,_transform.InverseTransformPoint(targetPos),0.5f);
+		Vector3 localTarget = _transform.parent != null ? _transform.parent.InverseTransformPoint(targetPos) : targetPos;
+		Vector3 cp = Vector3.Lerp(startPos,localTarget,0.5f);
 		cp.y += UnityEngine.Random.Range(HopAttackHeight - 0.5f,HopAttackHeight + 0.5f);
-		yield return StartCoroutine(DoCurvedTranslate(_transform,_transform.InverseTransformPoint(targetPos),cp,duration));
-		cp = Vector3.Lerp(_transform.localPosition,startLocalPosition,0.5f);
+		yield return StartCoroutine(DoCurvedTranslate(_transform,localTarget,cp,duration));
+		cp = Vector3.Lerp(_transform.localPosition,startPos,0.5f);
 		// The return leg arcs back to the starting local position in half the outbound time.
-		yield return StartCoroutine(DoCurvedTranslate(_transform,startLocalPosition,cp,duration / 2));
+		yield return StartCoroutine(DoCurvedTranslate(_transform,startPos,cp,duration / 2));
 		// attackActionBusy is cleared only after both legs, and MoveTowardsPlayer does nothing
 		// while it is set.
 		navAgent.baseOffset=defaultNavAgentOffset;
@@ -801,8 +806,8 @@ PlayMouthSound(false);
 		}
 		else
 		{
-			Debug.Log("HasReachedDestinationSimple YES");
-			result=true;
+			Debug.Log("HasReachedDestinationSimple NO PATH CHECK");
+			result= !navAgent.pathPending && !navAgent.hasPath;
 		}
 		return result;
 	}
@@ -868,7 +873,8 @@ PlayMouthSound(false);
 			Physics.Raycast(terrainRaycasterLB.position + Vector3.up,Vector3.down,out hitLB);
 			Physics.Raycast(terrainRaycasterRB.position + Vector3.up,Vector3.down,out hitRB);
 		}
-		// The up vector is the normalized sum of cross products of the edges between raycast hits.
+		// With four raycasts the up vector is the normalized sum of cross products of the edges
+		// between raycast hits; with two it is the average of the two hit normals.
 		// Hits that miss stay at zero and add nothing.
 		Vector3 fromLBtoRB = hitRB.point - hitLB.point;
 		Vector3 fromRFtoRB = hitRF.point - hitRB.point;
@@ -895,7 +901,7 @@ PlayMouthSound(false);
 		}
 		else
 		{
-			average = (normal1 + normal2).normalized;
+			average = (hitLF.normal + hitRF.normal).normalized;
 		}
 		Debug.DrawLine(terrainRaycasterLF.position,hitLF.point,Color.green);
 		Debug.DrawLine(terrainRaycasterRF.position,hitRF.point,Color.green);
