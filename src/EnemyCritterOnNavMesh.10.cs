@@ -174,11 +174,10 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                         {
                             return Finish();
                         }
-                        // A second entry while a traversal is flagged only clears the flag and
-                        // exits, so two coroutines never drive the same link.
+                        // A second entry while a traversal is flagged exits at once, so two
+                        // coroutines never drive the same link.
                         if (self.traversingLink)
                         {
-                            self.traversingLink = false;
                             return Finish();
                         }
                         self.traversingLink = true;
@@ -195,7 +194,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                             // advances by deltaTime/step, so a 2 unit climb with a divisor of 4
                             // takes 0.5 s. A zero height difference makes step zero and the
                             // division yields infinity, which ends the jump on the first frame.
-                            step = heightDiff / self.HighGroundParabolicJumpStepT;
+                            step = Mathf.Abs(heightDiff) / self.HighGroundParabolicJumpStepT;
                             self.SetTransitionStateAnimationSpeed(EnemyTransitionState.SpringJump, 1f);
                             return Yield(2, new WaitForSeconds(0.2f));
                         }
@@ -233,9 +232,9 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
 
             private bool MoveTowardsLinkEnd()
             {
-                // This compares the creature's own transform with the target while moving the
-                // agent's transform; the loop only ends once both report exactly posTo.
-                if (self._transform.position != posTo)
+                // This compares the agent's transform with the target while moving the agent's
+                // transform; the loop ends once it reports posTo.
+                if (self.navAgent.transform.position != posTo)
                 {
                     self.navAgent.transform.position = Vector3.MoveTowards(self.navAgent.transform.position, posTo, self.navAgent.speed * Time.deltaTime);
                     return YieldDefault(4);
