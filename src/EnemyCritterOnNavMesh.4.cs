@@ -277,7 +277,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour {
                     retreatDest = Vector3.zero;
                     // Multiplies by 2, for example an aggressive distance of 5 gives a point 10
                     // units back.
-                    retreatDest = LoadClosebyRandomVector3Destinations (_transform, _transform.TransformPoint (-transform.forward * (GetAggressiveDistance * 2)), (int)GetAggressiveDistance);
+                    retreatDest = LoadClosebyRandomVector3Destinations (_transform, _transform.TransformPoint (-Vector3.forward * (GetAggressiveDistance * 2)), (int)GetAggressiveDistance);
                     if (retreatDest != Vector3.zero) {
                         if (lastRetreatPos == Vector3.zero || retreatDest != lastRetreatPos) {
                             lastRetreatPos = retreatDest;
@@ -297,7 +297,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour {
                     for (int i = 0; i < 2; i++) {
                         yield return null;
                         retreatDest = Vector3.zero;
-                        retreatDest = LoadClosebyReachableVector3Destinations (_transform, _transform.TransformPoint (-_transform.forward * GetAggressiveDistance), (int)GetAggressiveDistance);
+                        retreatDest = LoadClosebyReachableVector3Destinations (_transform, _transform.TransformPoint (-Vector3.forward * GetAggressiveDistance), (int)GetAggressiveDistance);
                         if (retreatDest != Vector3.zero) {
                             lastRetreatPos = retreatDest;
                             break;
@@ -306,7 +306,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour {
                 }
                 if (retreatDest == Vector3.zero) {
                     // Last targeted try: a point 10 units back within runSpacing (10).
-                    retreatDest = LoadClosebyReachableVector3Destinations (_transform, _transform.TransformPoint (-_transform.forward * 10f), (int)runSpacing);
+                    retreatDest = LoadClosebyReachableVector3Destinations (_transform, _transform.TransformPoint (-Vector3.forward * 10f), (int)runSpacing);
                     if (retreatDest != Vector3.zero)			
                         lastRetreatPos = retreatDest;
                 }
