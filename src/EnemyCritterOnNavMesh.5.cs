@@ -203,9 +203,9 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                 Vector3 offMeshLinkEndPos = traversalData.endPos + Vector3.up * defaultNavAgentOffset;
                 if ( ! useParabola )
                 {
-                    // MoveTowards reaches the target exactly, so this equality test does end the
-                    // loop once the speed is above zero.
-                    while ( _transform.position != offMeshLinkEndPos )
+                    // MoveTowards reaches the target exactly, so this equality test on the moved
+                    // agent's transform does end the loop once the speed is above zero.
+                    while ( navAgent.transform.position != offMeshLinkEndPos )
                     {
                         navAgent.transform.position = Vector3.MoveTowards(navAgent.transform.position, offMeshLinkEndPos, navAgent.speed * Time.deltaTime);
                         yield return null;
@@ -219,7 +219,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                     // The duration grows with the height climbed, so a taller jump takes longer.
                     // If the link is level or goes downward, height is zero or negative and the
                     // arc below does not behave as a normal jump.
-                    float traversalDuration = height / HighGroundParabolicJumpStepT;
+                    float traversalDuration = Mathf.Abs(height) / HighGroundParabolicJumpStepT;
                     
                     SetTransitionStateAnimationSpeed(EnemyTransitionState.SpringJump, 1f);
                     yield return new WaitForSeconds(0.2f);
@@ -240,8 +240,8 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                 }
                 SetTransitionStateAnimationSpeed(EnemyTransitionState.Idle, 1f);
                 navAgent.CompleteOffMeshLink();
+                traversingLink = false ;
             }
-            traversingLink = false ;
         }
         currentActionName = string.Empty;
     }
@@ -315,11 +315,10 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
         {
             if (acceptibleFPS)
             {
-                // These back casts have no distance or layer mask, unlike the front pair, so they
-                // can hit any collider below.
-                lb_b = Physics.Raycast((terrainRaycasterLB.position + Vector3.up), Vector3.down, out lb);
+                // These back casts use the same distance and layer mask as the front pair.
+                lb_b = Physics.Raycast((terrainRaycasterLB.position + Vector3.up), Vector3.down, out lb, 5f, terrainLayerMask);
                 yield return null;
-                rb_b = Physics.Raycast((terrainRaycasterRB.position + Vector3.up), Vector3.down, out rb);
+                rb_b = Physics.Raycast((terrainRaycasterRB.position + Vector3.up), Vector3.down, out rb, 5f, terrainLayerMask);
                 yield return null;
             }
         }
@@ -670,8 +669,8 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
     }
     
     /// <summary>
-    /// This stores the raw ring point, not the sampled mesh position. Unfilled slots stay zero, and
-    /// GetClosestDest still weighs them.
+    /// This stores the raw ring point, not the sampled mesh position. Unfilled slots are dropped
+    /// before GetClosestDest weighs them.
     /// </summary>
     public virtual Vector3 TargetForwardDestination(Transform origin, Transform target, int rad)
     {
@@ -690,11 +689,12 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                 }
             }
         }
+        System.Array.Resize(ref sortableItems, validCount);
         return GetClosestDest(sortableItems);
     }
     /// <summary>
-    /// Ring points keep the target's height before sampling. Returns the nearest hit, which can be
-    /// a zero-filled slot when few points landed on the mesh.
+    /// Ring points keep the target's height before sampling. Returns the nearest hit, or zero when
+    /// no point landed on the mesh.
     /// </summary>
     public virtual Vector3 EncircleTargetForNav(Vector3 target, int rad)
     {
@@ -718,6 +718,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                 }
             }
         }
+        System.Array.Resize(ref sortableItems, validCount);
         return GetClosestDest(sortableItems);
     }
     /// <summary>
