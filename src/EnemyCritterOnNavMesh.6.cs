@@ -227,6 +227,9 @@ public partial class EnemyCritterOnNavMesh:MonoBehaviour
                 Collider[] cols = _transform.GetComponentsInChildren<Collider>();
                 foreach (Collider col in cols)
                     col.enabled = false;
+                _rigidbody.velocity = Vector3.zero;
+                _rigidbody.angularVelocity = Vector3.zero;
+                _rigidbody.isKinematic = true;
 
                 UpdateDeadMesh();
 
