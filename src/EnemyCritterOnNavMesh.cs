@@ -509,6 +509,7 @@ public partial class EnemyCritterOnNavMesh : UnityEngine.MonoBehaviour
             // as if alive.
             HandleDeath();
             UpdateDeadMesh();
+            yield break;
         }
 
         // The agent is switched off for a random 1.1 to 1.9 seconds so critters loaded together do
