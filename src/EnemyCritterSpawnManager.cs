@@ -186,7 +186,7 @@ public class EnemyCritterSpawnManager : MonoBehaviour
         // The nest is checked again after the wait because it may have died in the meantime.
         if (!HomeNest || (HomeNest && !HomeNest.GetHealth().IsDead()))
         {
-            for (int i = 0; i < maxNumEmeiesPerSpawnEvent; i++)
+            for (int i = 0; i < maxNumEmeiesPerSpawnEvent && spawnEnemyCount < MaxNumEnemies; i++)
             {
                 if (spawnEnemyIndex >= SpawnEnemies.Length)
                     spawnEnemyIndex = 0;
