@@ -40,7 +40,7 @@ public class EnergyTransferPanel : MonoBehaviour
 	
 	/// <summary>
 	/// Returns {m, s, leftover seconds}. Each 60 seconds taken off counts in s, and m goes up once
-	/// s passes 60. An exact 60 stays as leftover because the test is strictly greater.
+	/// s reaches 60. An exact 60 stays as leftover because the test is strictly greater.
 	/// </summary>
 	public virtual int[] FormatTime (float seconds)
 	{
@@ -53,7 +53,7 @@ public class EnergyTransferPanel : MonoBehaviour
 			
 			++s;
 				
-			if (s > 60)
+			if (s >= 60)
 			{
 				++m;
 				
