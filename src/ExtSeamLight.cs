@@ -122,8 +122,8 @@ public class ExtSeamLight : MonoBehaviour
         if (!(lightCounter <= 0.5f))
         {
             lightCounter = 0f;
-            // Needs the CullingManager found in Awake; without it shadowRenderManager stays null.
-            LightState lightState = shadowRenderManager.GetLightState();
+            // Uses the CullingManager found in Awake; without it the seam is treated as illuminated.
+            LightState lightState = shadowRenderManager != null ? shadowRenderManager.GetLightState() : LightState.Illuminated;
             if (lightState == LightState.Illuminated)
             {
                 targetLightIntensity = 1f;
