@@ -65,6 +65,7 @@ public class FacilityPowerAudio : MonoBehaviour
             gameDataManager.SetData(dayKey, true);
             gameDataManager.SetData(nightKey, false);
         }
+        StartCoroutine(MonitorTime());
     }
 
     public virtual void PlayPowerUpSound()
