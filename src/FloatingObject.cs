@@ -95,8 +95,10 @@ public class FloatingObject : MonoBehaviour {
 			}
 			counter += Time.deltaTime;			
 			
-			// Movement runs every frame while enabled, whether the trigger is set or not.
-			_transform.Translate(Direction * Time.deltaTime);
+			// Movement runs every frame while enabled, once the trigger is set.
+			if (meThis.DoTrigger()) {
+				_transform.Translate(Direction * Time.deltaTime);
+			}
 		}
 	}
 }
