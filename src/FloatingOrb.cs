@@ -135,6 +135,8 @@ public class FloatingOrb : MonoBehaviour
 
             UpdateLayerIgnoreRaycast();
         }
+
+        if ( doHover ) detonatePosition = _transform.position;
     }
 
     public virtual void Update()
