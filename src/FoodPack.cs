@@ -108,6 +108,7 @@ public class FoodPack : MonoBehaviour {
 			StartingBites = (int)gameDataManager.GetData (startingBitsKey, StartingBites);
 		}
 		
+		bool hasSavedBites = gameDataManager.HasData (GetGUID (), bites);
 		if (IsEmpty) {
 			bites = maxBites;
 		} else {
@@ -115,9 +116,9 @@ public class FoodPack : MonoBehaviour {
 			// yet.
 			bites = (int)gameDataManager.GetData (GetGUID (), bites);
 		}
-		// Example: 1 stored bite plus 2 starting bites with maxBites 3 gives 3, which makes the
-		// pack empty.
-		bites = Mathf.Clamp (bites+StartingBites, 0, maxBites);
+		// A saved count already includes the starting bites, so they are added only when nothing
+		// is stored yet.
+		bites = Mathf.Clamp (hasSavedBites ? bites : bites+StartingBites, 0, maxBites);
 
 		HandleEmpty ();
 
