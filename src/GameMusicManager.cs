@@ -43,6 +43,7 @@ public class GameMusicManager : MonoBehaviour
 	private bool doDuck;
 	private float duckTime;
 	private float duckDuration;
+	private Coroutine cinematicThemeCoroutine;
 	public GameMusicManager()
 	{
 		MaxVolume = 0.2f;
@@ -117,7 +118,7 @@ public class GameMusicManager : MonoBehaviour
 			Initialize();
 			if (!isUpdatingCurrentCinematicTheme)
 			{
-				StartCoroutine(UpdateCurrentCinematicTheme(false, false));
+				cinematicThemeCoroutine = StartCoroutine(UpdateCurrentCinematicTheme(false, false));
 			}
 		}
 	}
@@ -271,12 +272,17 @@ public class GameMusicManager : MonoBehaviour
 				{
 					if (!isUpdatingCurrentCinematicThemeForCombat)
 					{
+						if (isUpdatingCurrentCinematicTheme && cinematicThemeCoroutine != null)
+						{
+							StopCoroutine(cinematicThemeCoroutine);
+							cinematicThemeCoroutine = null;
+						}
 						StartCoroutine(UpdateCurrentCinematicTheme(true, true));
 					}
 				}
 				else if (!musicAudioSource.isPlaying && !isUpdatingCurrentCinematicTheme)
 				{
-					StartCoroutine(UpdateCurrentCinematicTheme(false, false));
+					cinematicThemeCoroutine = StartCoroutine(UpdateCurrentCinematicTheme(false, false));
 				}
 			}
 			musicCounter += Time.deltaTime;
@@ -287,6 +293,7 @@ public class GameMusicManager : MonoBehaviour
 				{
 					if (!narrativeAudioSource.isPlaying)
 					{
+						narrativeMusicZone = null;
 						if (!narrativeMusicZone)
 						{
 							narrativeMusicZone = GetNextNarrativeMusicZone();
