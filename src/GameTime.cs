@@ -139,17 +139,17 @@ public class GameTime : MonoBehaviour
 					seconds += 1;
 					progressionTime -= 1;
 				}
-				while(seconds > 60)
+				while(seconds >= 60)
 				{
 					minutes += 1;
 					seconds -= 60;
 				}
-				while(minutes > 60)
+				while(minutes >= 60)
 				{
 					hours += 1;
 					minutes -= 60;
 				}
-				while(hours > 24)
+				while(hours >= 24)
 				{
 					days += 1;
 					hours -= 24;
@@ -194,7 +194,7 @@ public class GameTime : MonoBehaviour
 
 	public virtual float GetTotalTime()
 	{
-		return time + seconds + minutes * 60f + hours * 60f * 60f + days * 24f * 60f * 60f; // in sec from game start
+		return seconds + minutes * 60f + hours * 60f * 60f + days * 24f * 60f * 60f; // in sec from game start
 	}
 
 	public virtual string GetGameTime()
