@@ -86,6 +86,7 @@ public class Headbob : MonoBehaviour
         StartPosition2 = new GameObject().transform;
         StartPosition2.parent = StartPosition.parent;
         StartPosition2.localPosition = StartPosition.localPosition;
+        StartPosition2.localRotation = StartPosition.localRotation;
         // StartPosition must be assigned before Awake runs. Its local pose becomes the default
         // pose that Still, ClampHeadPosition and scene reloads return to.
         currentPosition = StartPosition;
@@ -923,7 +924,7 @@ public class Headbob : MonoBehaviour
             amount = timeDiff / duration;
             amount = amount * amount * amount * (amount * (6f * amount - 15f) + 10f);
             _transform.localPosition = Vector3.Lerp(start, end, amount);
-            _transform.localRotation = Quaternion.RotateTowards(startRot, endRot, amount);
+            _transform.localRotation = Quaternion.Slerp(startRot, endRot, amount);
 
             yield return null;
         }
