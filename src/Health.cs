@@ -358,6 +358,8 @@ public class Health : MonoBehaviour {
 		// The saved value for this object's GUID overrides the inspector Amount, so a thing killed
 		// earlier loads already dead. healthKey must be built first or the lookup uses a null key.
 		Amount = gameDataManager.GetData(healthKey, Amount);
+		startedDead = IsDead();
+		handledDeath = startedDead;
 		// A thing that loads dead gets only the visual state (dead mesh, unfollow, permanent
 		// particles); no death event, sound or reward fires again.
 		if (IsDead()) { 
@@ -549,6 +551,9 @@ public class Health : MonoBehaviour {
 	}
 
 	public virtual void Decrease(HealthDamageType healthDamageType, Vector3 worldPos) {
+		if (isInvincible)
+			return;
+		
 		if (!string.IsNullOrEmpty(OnDamagePDK) && !gameDataManager.HasData(OnDamagePDK, false))
 			gameDataManager.SetData(OnDamagePDK, true);
 			
