@@ -158,8 +158,7 @@ public class HealthDamageParticleManager : MonoBehaviour
 	/// <summary>
 	/// Coroutine meant to run through StartCoroutine. It follows t every frame until every
 	/// particle, children included, has died, then deactivates the copy to return it to the pool.
-	/// If t is destroyed first, t.position throws and the copy stays active, so it never returns to
-	/// the pool.
+	/// If t is destroyed first, the copy stays where t was last seen until its particles have died.
 	/// </summary>
 	public virtual IEnumerator PlayOrganicDamageParticles(HealthDamageType hdt, HealthDamageSize hds, Transform t)
 	{
@@ -179,7 +178,8 @@ public class HealthDamageParticleManager : MonoBehaviour
 			// sub-effect is still showing.
 			while(ps.IsAlive(true))
 			{
-				ps.transform.position = t.position;
+				if(t)
+					ps.transform.position = t.position;
 				yield return null;
 			}
 			
@@ -238,7 +238,8 @@ public class HealthDamageParticleManager : MonoBehaviour
 
 			while(ps.IsAlive(true))
 			{
-				ps.transform.position = t.position;
+				if(t)
+					ps.transform.position = t.position;
 				yield return null;
 			}
 			
