@@ -160,6 +160,10 @@ public class HealthMenu : MonoBehaviour
 
     private bool isBusy;
 
+    private Transform busyFirstAidTransform;
+
+    private Rigidbody busyFirstAidRigidbody;
+
     /// <summary>
     /// Starts at -1 so that the first Update refreshes the environmental text at once instead of
     /// waiting 1.5 seconds.
@@ -288,8 +292,14 @@ public class HealthMenu : MonoBehaviour
         isActive = false;
         HealthPanel.gameObject.SetActive(false);
         // Stops the refresh loop, the highlight pulse and any ApplyFirstAid still running. A first
-        // aid stopped during its one-second wait keeps isBusy set to true.
+        // aid stopped during its one-second wait is finished here and isBusy is cleared.
         StopAllCoroutines();
+        if (isBusy)
+        {
+            busyFirstAidRigidbody.isKinematic = false;
+            busyFirstAidTransform.gameObject.SetActive(false);
+            isBusy = false;
+        }
     }
 
     public virtual void Awake()
@@ -541,6 +551,8 @@ public class HealthMenu : MonoBehaviour
                 faTransform.gameObject.SetActive(true);
                 firstAid.Activate(hbp);
                 RefreshHealthValues();
+                busyFirstAidTransform = faTransform;
+                busyFirstAidRigidbody = faRigidbody;
                 yield return new WaitForSeconds(1f);
                 // Turns physics back on and hides the item again after use.
                 faRigidbody.isKinematic = false;
