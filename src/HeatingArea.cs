@@ -36,14 +36,14 @@ public class HeatingArea : UnityEngine.MonoBehaviour
 	}
 
 	public virtual IEnumerator OnCollisionExit (UnityEngine.Collision col) {
-		if (col.contacts != null && col.contacts.Length > 0)
+		if (col != null && col.collider != null)
 		{
-			UnityEngine.ContactPoint hit = col.contacts[0];
-			if (hit.otherCollider.CompareTag("Player")) 
+			UnityEngine.Collider other = col.collider;
+			if (other.CompareTag("Player")) 
 				burnPlayer = false;
 			// Health is looked up on the root object, so a hit on any child collider counts for
 			// the whole body.
-			Health health = (Health) hit.otherCollider.transform.root.GetComponent(typeof(Health));
+			Health health = (Health) other.transform.root.GetComponent(typeof(Health));
 			if (health)
 			{
 				while (isBusy) yield return null;
