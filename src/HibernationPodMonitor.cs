@@ -75,6 +75,7 @@ public class HibernationPodMonitor : MonoBehaviour
 			}
 			yield return null;
 		}
+		if(!forcedExit) Exit();
 		activated = false;
 		isBusy = false;
 	}
