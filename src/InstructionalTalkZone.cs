@@ -261,7 +261,7 @@ public class InstructionalTalkZone
                                                 break;
                                             }
 
-                                            goto case "ITZStepBox_action";
+                                            break;
                                         case "ITZStepBox_action":
                                             if (_stepBoxed && !actionsRewarded[i])
                                             {
@@ -272,7 +272,7 @@ public class InstructionalTalkZone
                                                 break;
                                             }
 
-                                            goto case "ITZCrouch_action";
+                                            break;
                                         case "ITZCrouch_action":
                                             if (_crouched && !actionsRewarded[i])
                                             {
@@ -283,7 +283,7 @@ public class InstructionalTalkZone
                                                 break;
                                             }
 
-                                            goto case "ITZUseTablet_action";
+                                            break;
                                         case "ITZUseTablet_action":
                                             if (_usedTabled && !actionsRewarded[i])
                                             {
@@ -294,7 +294,7 @@ public class InstructionalTalkZone
                                                 break;
                                             }
 
-                                            goto case "ITZPickupImplantGuide_action";
+                                            break;
                                         case "ITZPickupImplantGuide_action":
                                             if (_pickedUpImplantGuide && !actionsRewarded[i])
                                             {
@@ -316,7 +316,7 @@ public class InstructionalTalkZone
                                         // Keys without the _action suffix are stored elsewhere.
                                         // Reward's aRw map keeps each one from being voiced more
                                         // than once.
-                                        if (gameDataManager.HasPlayerDataValue(key))
+                                        if (gameDataManager.HasPlayerDataValue(key) && !currentlyRewarding)
                                             StartCoroutine(Reward());
                                     }
                                 }
