@@ -532,6 +532,7 @@ public class InteractiveRobot : MonoBehaviour {
         resourceManager.UnduckSpeakerUnits();
         SetTimeLastDialogue(Time.time);
 
+        yield return new WaitForSeconds(rsd.speech.length);
         isPlayingAudioClip = false;
     }
 
