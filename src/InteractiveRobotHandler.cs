@@ -343,7 +343,9 @@ public class InteractiveRobotHandler {
 				if (activeQuestions.Count != 1 || onlyPDKs == null || onlyPDKs.Length == 0) {
 					DebugLogging.Log ("InteractiveRobot: adding more and goodbye questions", DebugLevel.ImportantMessage);
 					activeQuestions.Add (this.GetMoreQuestion ());
-					activeQuestions.Add (this.GetRandomGoodbye ());
+					if (greetingsGoodbye.Count > 0) {
+						activeQuestions.Add (this.GetRandomGoodbye ());
+					}
 				}
 			}
 		}
