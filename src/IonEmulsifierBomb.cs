@@ -55,16 +55,23 @@ public class IonEmulsifierBomb: MonoBehaviour
 	
 	public virtual IEnumerator Activate()
 	{
-		// Once exploded, the bomb can't be armed again. Each call toggles the armed state and
-		// restarts the looping arm sound.
+		// Once exploded, the bomb can't be armed again. Each call toggles the armed state;
+		// arming starts the looping arm sound and disarming stops it.
 		if (!exploded)
 		{
 			explosionLight.enabled = false;
 			activated = !activated;
 			gameDataManager.SetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_activated"), activated);
-			iebAudio.clip = ArmSound;
-			iebAudio.loop = true;
-			iebAudio.Play();
+			if (activated)
+			{
+				iebAudio.clip = ArmSound;
+				iebAudio.loop = true;
+				iebAudio.Play();
+			}
+			else
+			{
+				iebAudio.Stop();
+			}
 		}
 		yield return null;
 	}
