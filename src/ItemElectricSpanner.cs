@@ -148,8 +148,8 @@ public class ElectricSpanner : MonoBehaviour
 				StopFiring();
 		}
 
-        // counter is never increased in this class, so this block only runs if counter is set
-        // above 1 somewhere else.
+        // counter accumulates frame time, so this block runs roughly once per second.
+        this.counter += Time.deltaTime;
         if(this.counter > 1)
         {
             if(isFiring)
