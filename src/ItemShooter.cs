@@ -93,7 +93,9 @@ public class ItemShooter : MonoBehaviour
 	private bool monitoringCollision;
 	private bool stopWaitToFire;
 	private bool stopHandleAmmo;
+	private int ammoLoopCount;
 	private bool stopHandleForce;
+	private int forceLoopCount;
 	private bool stopParticleRenderer;
 	public Transform[] VisualFeedbackIndicators; //index 0 = 1 seconds, index 1 = 2 seconds, index 2 = 3 seconds
 	public Material[] VisualFeedbackMaterials;
@@ -391,9 +393,13 @@ public class ItemShooter : MonoBehaviour
 	public virtual IEnumerator HandleAmmo()
 	{
 		DebugLogging.Log("ItemShooter: handling ammo...", DebugLevel.VERBOSE);
+		int ammoLoop = ++this.ammoLoopCount;
 
 		while (true)
 		{
+			// A newer HandleAmmo replaces this one.
+			if (ammoLoop != this.ammoLoopCount)
+				yield break;
 			// The stop flag is consumed and cleared here so the next burst's HandleAmmo starts
 			// cleanly.
 			if (this.stopHandleAmmo)
@@ -763,10 +769,14 @@ public class ItemShooter : MonoBehaviour
 			// loops start once per burst rather than on every call.
 			if (this.fireCount == 0)
 			{
+				this.stopHandleAmmo = false;
 				this.StartCoroutine(this.HandleAmmo());
 
 				if (ForcePushObjects && loopParticleEmitter)
+				{
+					this.stopHandleForce = false;
 					this.StartCoroutine(this.HandleForce());
+				}
 			}
 
 			this.fireCount++;
@@ -870,8 +880,13 @@ public class ItemShooter : MonoBehaviour
 
 	public virtual IEnumerator HandleForce()
 	{
+		int forceLoop = ++this.forceLoopCount;
+
 		while (true)
 		{
+			// A newer HandleForce replaces this one.
+			if (forceLoop != this.forceLoopCount)
+				yield break;
 			// Like HandleAmmo, the flag is cleared on exit so a later StartFiring can run a new
 			// loop.
 			if (stopHandleForce)
