@@ -18,8 +18,9 @@ public class ItemSlotObject
 
     public virtual void Reset()
     {
-        // This assumes textMeshPro is assigned. Slots that leave it unset throw on Reset.
-        textMeshPro.text = string.Empty;
+        // textMeshPro is optional; it is only cleared when assigned.
+        if (textMeshPro != null)
+            textMeshPro.text = string.Empty;
         inputInstruction = null;
         uiAction = UIAction.None;
     }
