@@ -159,10 +159,11 @@ public class JSONManager : MonoBehaviour {
 			if (jw.GetJSONFilenames() != null) {
 				for(int i = 0, ilen = jw.GetJSONFilenames().Length; i < ilen; i++) {
 					if (jw.GetJSONFilenames()[i] == filename) {
-						// Reset runs right before each matching file, so a listener listing the
-						// same filename twice is reset and fed twice.
+						// Reset clears everything the listener holds, so every loaded file is
+						// sent again from jsonMap after it, as LoadJSON sends them.
 						jw.Reset();
-						jw.HandleLoadJSON(filename, jsonNode);
+						foreach (KeyValuePair<JSONFilename, JSONNode> pair in jsonMap) jw.HandleLoadJSON(pair.Key, pair.Value);
+						break;
 					}
 				}
 			}
