@@ -125,7 +125,7 @@ public class KeyCodeManager : MonoBehaviour {
 	private static DialCode GenerateDialCode() 
 	{
 		// Rebuilding the shared table here is also what fills the list GetDialCodeSetForPolarity
-		// reads; before the first generation that method returns an empty list.
+		// reads; that method runs a generation first when the list is still empty.
 		dialCodes.Clear();
 		dialCodes.Add(new DialCode(-1,1,   0));
 		dialCodes.Add(new DialCode(-1,2, 180));
@@ -140,7 +140,7 @@ public class KeyCodeManager : MonoBehaviour {
 		dialCodes.Add(new DialCode( 1,1,  90));
 		dialCodes.Add(new DialCode( 1,2,   0));
 		dialCodes.Add(new DialCode( 1,3, 270));
-		dialCodes.Add(new DialCode( 1,4, 270));
+		dialCodes.Add(new DialCode( 1,4, 180));
 		// Each of the 12 entries is equally likely, so each polarity comes up with probability
 		// 4/12.
 		return dialCodes[UnityEngine.Random.Range(0, dialCodes.Count)];
@@ -149,6 +149,7 @@ public class KeyCodeManager : MonoBehaviour {
 	public static List<DialCode> GetDialCodeSetForPolarity(int polarity)
 	{
 		List<DialCode> filteredDialCodes = new List<DialCode>();
+		if (dialCodes.Count == 0) GenerateDialCode();
 
 		foreach (DialCode dialCode in dialCodes) {
 			if (dialCode.polarity == polarity) {
