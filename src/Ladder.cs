@@ -99,8 +99,15 @@ public class Ladder : MonoBehaviour
 
 	public virtual void ActivateLadder()
 	{
-		// This is a toggle, so activating the ladder again while climbing sets isClimbing back to
-		// false. Update then stops driving the climb without running ExitLadder's cleanup.
+		// This is a toggle, so activating the ladder again while climbing releases the player
+		// through ExitLadder's cleanup and restores physics.
+		if (isClimbing)
+		{
+			ExitLadder();
+			physicsFPSWalker.GetRigidbody().isKinematic = false;
+			isPlayerInPosition = false;
+			return;
+		}
 		isClimbing = !isClimbing;
 		isPlayerInPosition = false;
 	}
@@ -195,9 +202,12 @@ public class Ladder : MonoBehaviour
 		physicsFPSWalker.GetRigidbody().isKinematic = false;
 		yield return null;
 		// The upward part is scaled by AutoExitOnTopModifier before TopReleaseForce is applied.
-		// With the defaults the impulse is forward*10 + up*1000, and it is applied at either end
-		// of the ladder.
-		physicsFPSWalker.GetRigidbody().AddForce((player.forward + Vector3.up * AutoExitOnTopModifier) * TopReleaseForce, ForceMode.Impulse);
+		// With the defaults the impulse is forward*10 + up*1000, and it is applied only when the
+		// player is at the top of the ladder.
+		if (IsCloseEnough(player.position, topPosition.position))
+		{
+			physicsFPSWalker.GetRigidbody().AddForce((player.forward + Vector3.up * AutoExitOnTopModifier) * TopReleaseForce, ForceMode.Impulse);
+		}
 		isAddingPlayerForce = false;
 	}
 
