@@ -98,7 +98,7 @@ public class LeverHandler : MonoBehaviour
                 UpdateConnectedDevices(false);
             }
         }
-        else if (StartOff) {
+        else if (!gameDataManager.GetData(_transform.gameObject, false)) {
             _transform.position = OffPosition.position;
             UpdateConnectedDevices(false);
         }
