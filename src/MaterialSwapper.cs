@@ -183,10 +183,10 @@ public class MaterialSwapper : MonoBehaviour
 			foreach (Renderer rend in SwapRenderers) {
 				Material[] arr = rend.materials;
 
-				int indx = 0;
+				int indx = -1;
 				int i = 0;
-				// Only the first slot equal to SourceMaterial is replaced; if none matches, indx
-				// stays 0 and slot 0 is overwritten.
+				// Only the first slot equal to SourceMaterial is replaced; if none matches, no slot
+				// is changed.
 				foreach (Material m in arr) {
 					// Found a match
 					if (m == SourceMaterial) {
@@ -196,7 +196,8 @@ public class MaterialSwapper : MonoBehaviour
 					i++;
 				}
 
-				arr[indx] = SwapMaterial; 
+				if (indx >= 0)
+					arr[indx] = SwapMaterial; 
 				// Renderer.materials returns a copy, so the edited array must be assigned back for
 				// the change to show.
 				rend.materials = arr;
