@@ -158,6 +158,7 @@ public class MediaTransfer : MonoBehaviour
 			{
 				// Counts letter images already in the gallery so each terminal hands out the next
 				// letter rather than repeating one.
+				gameEndingIndex = 0;
 				foreach(string pname in playerCamera.GetCurrentPhotographNames())
 				{
 					if(pname.StartsWith("Letter_"))
@@ -199,9 +200,9 @@ public class MediaTransfer : MonoBehaviour
 			
 			// The gallery only opens when images were supplied; a movie-only zone still counts as
 			// imported without showing it.
-			if(numAdded > 0 && MediaImages != null && MediaImages.Length > 0)
+			if(numAdded > 0)
 			{
-				StartCoroutine(showMediaGallery());
+				if(MediaImages != null && MediaImages.Length > 0) StartCoroutine(showMediaGallery());
 				imported = true;
 				gameDataManager.SetData(gameDataSerializable.GUID + "_successfully_imported", imported);
 			}
