@@ -23,13 +23,14 @@ public class MenuMusic : MonoBehaviour
         AudioManager audioMan = AudioManager.GetInstance();
         menuAudio = audioMan.AddAudioSource(gameObject, LowPassFilterLayer.Default, '_' + "menu");
         menuAudio.bypassReverbZones = true; // ignore zone mixing in menu to maintain uniform Audio
-        // Subscribes on Awake; the handler is removed only when one of the listed ending scenes
-        // loads.
+        // Subscribes on Awake; the handler is removed when one of the listed ending scenes
+        // loads or when this object is destroyed.
         SceneManager.sceneLoaded += this.OnSceneLoaded;
     }
 
     public virtual void OnDestroy()
     {
+        SceneManager.sceneLoaded -= this.OnSceneLoaded;
     }
 
     public virtual void Start()
