@@ -143,6 +143,7 @@ public class MiningFeederLift : MonoBehaviour
 		// Return takes two seconds less than the rising clip; with a clip of two seconds or less
 		// the loop never runs and the lift is snapped straight to the bottom.
 		float duration = RisingAudio.length - 2f;
+		Vector3 from = _rigidbody.position;
 		float startTime = Time.time;
 		float timeDiff = Time.time - startTime;
 		float amount = 0f;
@@ -154,9 +155,9 @@ public class MiningFeederLift : MonoBehaviour
 			amount = num2;
 			float num3 = num2 * num2 * num2 * (num2 * (6f * num2 - 15f) + 10f);
 			amount = num3;
-			// Lerps from Top even when a cancelled rise stopped partway, so the lift jumps to Top
-			// before it starts down.
-			_rigidbody.position = Vector3.Lerp(Top.position, bottom, Mathf.SmoothStep(0f, 1f, amount));
+			// Lerps from wherever the lift was when Return started, so a cancelled rise goes
+			// straight down from where it stopped.
+			_rigidbody.position = Vector3.Lerp(from, bottom, Mathf.SmoothStep(0f, 1f, amount));
 			yield return new WaitForFixedUpdate();
 		}
 		liftAudio.clip = ReturnAudio;
