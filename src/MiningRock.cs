@@ -63,6 +63,8 @@ public class MiningRock : MonoBehaviour
 
 	private MiningTool currentMiningTool;
 
+	private bool aimMining;
+
 	public MiningRock()
 	{
 		// Constructor defaults; Awake replaces the threshold and notice interval with random
@@ -197,6 +199,7 @@ public class MiningRock : MonoBehaviour
 		if (!(miningStateCounter <= miningStateFreqCheck))
 		{
 			miningStateCounter = 0f;
+			bool aimedAtRock = false;
 			if (playerManager.HasExamineObject() && playerManager.GetExamineObject().IsItemShooter())
 			{
 				currentMiningTool = playerManager.GetExamineObject().GetItemShooter().GetMiningTool();
@@ -213,9 +216,10 @@ public class MiningRock : MonoBehaviour
 							Collider collider = colliders[num];
 							if (!(collider != miningHit.collider))
 							{
-								// Once MiningConstant is set, this check never sets it back to
-								// None; only collision exit, an impact step or release do.
+								// MiningConstant set here is set back to None below once the
+								// tool no longer points at this rock.
 								miningState = MiningState.MiningConstant;
+								aimedAtRock = true;
 								break;
 							}
 							num++;
@@ -227,6 +231,11 @@ public class MiningRock : MonoBehaviour
 			{
 				currentMiningTool = null;
 			}
+			if (aimMining && !aimedAtRock && miningState == MiningState.MiningConstant)
+			{
+				miningState = MiningState.None;
+			}
+			aimMining = aimedAtRock;
 			switch (miningState)
 			{
 			case MiningState.None:
@@ -304,17 +313,19 @@ public class MiningRock : MonoBehaviour
 		gameDataManager.SetData(GetCustomGUID("_released"), released);
 		miningState = MiningState.None;
 		MiningRock[] linkedMiningRocks = LinkedMiningRocks;
-		// Linked rocks are released as well. Two rocks that link to each other would keep calling
-		// each other, since released is never checked here.
+		// Linked rocks are released as well; rocks already released are skipped.
 		foreach (MiningRock miningRock in linkedMiningRocks)
 		{
-			miningRock.ReleaseMiningRock();
+			if (!miningRock.IsReleased())
+			{
+				miningRock.ReleaseMiningRock();
+			}
 		}
 	}
 
 	public virtual void OnCollisionExit(Collision col)
 	{
-		if (_rigidbody.isKinematic)
+		if (!_rigidbody.isKinematic)
 		{
 			return;
 		}
