@@ -50,9 +50,9 @@ public class MiningTool : MonoBehaviour {
 
 		miningBitStartPosition = miningBit.localPosition;
 
-		// The extension offset is taken from the bit's world forward at Awake, not local, so it is
-		// one unit back along that axis as the object faced at load time.
-		miningBitExtendedPosition = miningBit.forward * -1;
+		// The extension offset is taken from the bit's local forward, so it is one unit back along
+		// that axis in the parent's space.
+		miningBitExtendedPosition = miningBit.localRotation * Vector3.forward * -1;
 
 		Transform playerTransform = GameObject.FindWithTag("Player").transform;
 		playerCollider = (Collider)playerTransform.GetComponent(typeof(Collider));
@@ -380,6 +380,8 @@ public class MiningTool : MonoBehaviour {
 			else if (ammoSystem.startColor != AmmoParticleDefaultColor)
 				ammoSystem.startColor = AmmoParticleDefaultColor;
 		}
+		else
+			DisableMiningCollisionEffects();
 	}
 
 	float fireCounter = 0;	
