@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 [System.Serializable]
 public class MonitorObjectsZone : MonoBehaviour {
@@ -55,15 +56,22 @@ public class MonitorObjectsZone : MonoBehaviour {
 			DebugLogging.Log("MonitorObjectsZone: current in bounds object count " + _inBoundsObjects.Count);
 			
 			
+			_inBoundsObjects.RemoveAll(t => t == null);
+			
 			// Check if the number of items in the bounds match what we are looking for
 			int objectsFound = 0;
-			foreach (Transform ibObject in _inBoundsObjects) {
-				foreach (string oName in ObjectNames) {
-					// Prefix matching lets "(Clone)" names match, but one object can match several
-					// names and names can match several objects, so the count can reach
-					// ObjectNames.Length with some names absent.
-					if (ibObject.name.StartsWith(oName))
+			List<Transform> matchedObjects = new List<Transform>();
+			foreach (string oName in ObjectNames.OrderByDescending(n => n.Length)) {
+				foreach (Transform ibObject in _inBoundsObjects) {
+					// Prefix matching lets "(Clone)" names match; each name and each object is
+					// counted at most once, so the count reaches ObjectNames.Length only when every
+					// name has an object of its own. Longer names choose first, since an object
+					// that matches a name also matches that name's prefixes.
+					if (!matchedObjects.Contains(ibObject) && ibObject.name.StartsWith(oName)) {
+						matchedObjects.Add(ibObject);
 						objectsFound ++;
+						break;
+					}
 				}
 			}
 			
@@ -89,8 +97,8 @@ public class MonitorObjectsZone : MonoBehaviour {
 	}
 
 	public virtual void OnTriggerEnter(Collider col) {
-		// Objects are tracked by Transform and never pruned, so a destroyed object with no
-		// OnTriggerExit stays in the list.
+		// Objects are tracked by Transform; a destroyed object with no OnTriggerExit is
+		// pruned from the list in Update.
 		if (!col.CompareTag("Player") && !_inBoundsObjects.Contains(col.transform))
 			_inBoundsObjects.Add(col.transform);
 	}
