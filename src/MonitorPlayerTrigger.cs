@@ -15,8 +15,7 @@ public class MonitorPlayerTrigger : MonoBehaviour
 	private Transform player;
 
 	/// <summary>
-	/// Captured once in Awake, so the checked bounds stay where the collider was then, even if
-	/// FollowTranfsorm moves this object later.
+	/// Captured once in Awake and shifted along with this object when FollowTranfsorm moves it.
 	/// </summary>
 	private Bounds _colliderBounds;
 	private Collider playerCollider;
@@ -99,8 +98,11 @@ public class MonitorPlayerTrigger : MonoBehaviour
 		
 		counter += Time.deltaTime;
 		
-		// Moves the object but not _colliderBounds, which keeps its Awake position.
-		if (doFollowTransform) _transform.position = FollowTranfsorm.position;
+		// Moves the object and shifts _colliderBounds by the same offset.
+		if (doFollowTransform) {
+			_colliderBounds.center += FollowTranfsorm.position - _transform.position;
+			_transform.position = FollowTranfsorm.position;
+		}
 		
 	}
 	
