@@ -161,8 +161,8 @@ public class NarrativePlayerDataKeyManager : MonoBehaviour
 					
 					// Audio and dialogue are skipped while one is already playing. The MQ audio
 					// event is only marked executed once its clip finishes, so it is retried on
-					// later scans. Dialogue alone does not mark the event, so it may replay until
-					// some other action marks it.
+					// later scans. The dialogue event is likewise marked executed once the
+					// dialogue has been played.
 					if( !String.IsNullOrEmpty( NarrativePDKEvents[ i ].OnTriggerMQAudioFileName ) && !isPlayingMQAudio ) {
 						StartCoroutine( PlayMQAudioFIlename( NarrativePDKEvents[ i ] ) );
 					}
@@ -181,6 +181,7 @@ public class NarrativePlayerDataKeyManager : MonoBehaviour
 		isPlayingSebastianDialogue = true;
 		yield return new WaitForSeconds( npdk.OnTriggerSebastianDialogueDelay );
 		playerVocalAudio.PlaySebastianDialogue( npdk.OnTriggerSebastianDialogue );
+		SetEventExecuted( npdk );
 		isPlayingSebastianDialogue = false;
 	}
 	
