@@ -102,14 +102,14 @@ public class NavMeshClient
 	}
 	
 	/// <summary>
-	/// Returns the current index, then advances it. The index resets once it reaches Length - 1, so
-	/// with 4 destinations the sequence is 0, 1, 2, 0, ...; an empty array always gives 0.
+	/// Returns the current index, then advances it. The index resets once it reaches Length, so
+	/// with 4 destinations the sequence is 0, 1, 2, 3, 0, ...; an empty array always gives 0.
 	/// </summary>
 	public virtual int GetFixedDestinationIndex()
 	{
 		int index = fixedDestinationIndex;
 		fixedDestinationIndex++;
-		if( fixedDestinationIndex >= GetFixedDestinations().Length - 1 ) {
+		if( fixedDestinationIndex >= GetFixedDestinations().Length ) {
 			fixedDestinationIndex = 0;
 		}
 		return index;
