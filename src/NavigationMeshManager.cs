@@ -434,9 +434,9 @@ public class NavigationMeshManager : MonoBehaviour
 		activator = this;
 		if (GameDataManager.IsLevelPlayable())
 		{
-			// The cache is rebuilt from scratch each playable level, so clients must register
-			// again before the next Refresh fills their slots.
-			navMeshClients.Clear();
+			// The cache is rebuilt from scratch each playable level: every registered client's
+			// slots are emptied, then filled again below.
+			foreach (Vector3[] slots in navMeshClients.Values) Array.Clear(slots, 0, slots.Length);
 			DebugLogging.Log("NavigationMeshManager: <color=yellow>refreshing nav mesh AI objects...</color>", DebugLevel.Def);
 			LoadFoodSources();
 			LoadHomeTransforms();
