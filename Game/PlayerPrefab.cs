@@ -548,8 +548,6 @@ public static class PlayerPrefab
 		pm.PickUpLayerMasks = world;
 		pm.KeyOptionLayerMask = world;
 		root.GetComponent<PhysicsFPSWalker>().GroundedLayerMask = LayerMask.GetMask("Default", "Concrete", "TerrainLayer");
-		// The fastest fall: a downward velocity, so negative (the sign decides which way ConstrainVelocities sends him).
-		root.GetComponent<PhysicsFPSWalker>().MaxDownwardsVelocity = -10f;
 		// The jump is a force over one physics step (1/60 s) that gives the velocity PlayerDirection works out.
 		root.GetComponent<PhysicsFPSWalker>().JumpForceModifier = 60f;
 		root.GetComponent<PlayerAudio>().FootstepLayerMask = LayerMask.GetMask("Default", "Concrete", "TerrainLayer");

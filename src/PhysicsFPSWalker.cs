@@ -803,10 +803,9 @@ public partial class PhysicsFPSWalker : MonoBehaviour
 			timeDiff = Time.time - startTime;
 			amount = timeDiff / duration;
 			amount = amount * amount * amount * (amount * (6f * amount - 15f) + 10f);
-			// MoveTowards steps at most 'amount' units from the start velocity, not a fraction of
-			// the distance. With amount reaching only 1, a start speed of 8 ends the loop near 7
-			// and never reaches zero.
-			_rigidbody.velocity = Vector3.MoveTowards( start, end, amount );
+			// Lerp moves the fraction 'amount' of the way from the start velocity, so the loop
+			// ends at zero whatever the start speed.
+			_rigidbody.velocity = Vector3.Lerp( start, end, amount );
 			yield return null;
 		}
 
@@ -1602,16 +1601,15 @@ public partial class PhysicsFPSWalker : MonoBehaviour
 				_rigidbody.velocity = new Vector3(_rigidbody.velocity.x, _rigidbody.velocity.y, maxMovementVelocity);
 			}
 			
-			// A negative y is always less than a positive MaxDownwardsVelocity, so with the
-			// default of 10 this branch fires on every frame the player moves downward.
-			if (_rigidbody.velocity.y < 0f && _rigidbody.velocity.y < MaxDownwardsVelocity)
+			// MaxDownwardsVelocity is a positive speed, so it is negated to compare against a
+			// downward y.
+			if (_rigidbody.velocity.y < 0f && _rigidbody.velocity.y < MaxDownwardsVelocity * -1f)
 			{
 				if (ShowDebug)
 					Debug.Log(Time.time + " PhysicsFPSWalker: reached MaxDownwardsVelocity y < 0.0 = " + _rigidbody.velocity.y);
-				// Any downward velocity below MaxDownwardsVelocity (positive 10 by default) is
-				// replaced with that value, so a falling body ends up moving upward at that speed;
-				// the sign of this field decides the direction of the result.
-				_rigidbody.velocity = new Vector3(_rigidbody.velocity.x, MaxDownwardsVelocity, _rigidbody.velocity.z);
+				// Any downward velocity faster than MaxDownwardsVelocity is capped to that speed,
+				// still pointing downward.
+				_rigidbody.velocity = new Vector3(_rigidbody.velocity.x, MaxDownwardsVelocity * -1f, _rigidbody.velocity.z);
 			}
 			
 			if (_rigidbody.velocity.y > 0f && _rigidbody.velocity.y > MaxUpwardsVelocity)
