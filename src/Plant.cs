@@ -44,7 +44,7 @@ public class Plant : MonoBehaviour {
 				// not the player.
 				Collider con = col.contacts[0].otherCollider;
 				
-			    if (con) {
+			    if (con && cullingManager) {
 		    		// Damage reaches other objects only when the culling manager knows their
 		    		// collider and their transform has a Health component.
 		    		Cullee cullee = cullingManager.GetCullee(con);
