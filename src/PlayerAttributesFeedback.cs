@@ -551,14 +551,14 @@ public class PlayerAttributesFeedback : MonoBehaviour
         //glitch effect while investigating
         if(playerManager.IsInvestigating())
         {
-            if(!playerImageEffects.IsShowingGlitches())
+            if(showImageEffects && !playerImageEffects.IsShowingGlitches())
             {
                 playerImageEffects.ShowGlitches();
             }
         }
         else
         {
-            if (playerImageEffects.IsShowingGlitches())
+            if (showImageEffects && playerImageEffects.IsShowingGlitches())
             {
                 playerImageEffects.HideGlitches();
             }
