@@ -701,9 +701,9 @@ public class PlayerAudio : MonoBehaviour
 	 */
     public virtual void HandleFootstepIndex()
     {
-        // A one-clip set has length minus one equal to 0. The index then steps 0, -1, 0, -1.
-        // PlayFootstep only indexes before calling this, and the next call moves it back up to 0.
-        if (footstepIndex == FootstepClips.Length - 1)
+        // A one-clip set has length minus one equal to 0. The index then steps 0, 1, and
+        // PlayFootstep clamps it back to 0 before the next lookup.
+        if (footstepIndex == FootstepClips.Length - 1 && footstepIndex > 0)
         {
             doIncrement = false;
         } else if (footstepIndex > FootstepClips.Length - 1) {
