@@ -70,6 +70,7 @@ public class PlayerCamera : MonoBehaviour
     int dataPacketImportedCount = 0;
 
     bool isLoading = false;
+    Coroutine loadRoutine;
 
     public virtual bool IsMenuOpen()
     {
@@ -385,6 +386,8 @@ public class PlayerCamera : MonoBehaviour
         // names.
         playerMedia.Clear();
 
+        if (loadRoutine != null)
+            StopCoroutine(loadRoutine);
         isLoading = false;
 
         if (cameraAudio.isPlaying)
@@ -471,7 +474,7 @@ public class PlayerCamera : MonoBehaviour
         // This avoids starting a second loader while one is still filling playerMedia. Both
         // loaders would otherwise clear and refill the same list.
         if (!isLoading)
-            StartCoroutine(LoadplayerMedia());
+            loadRoutine = StartCoroutine(LoadplayerMedia());
     }
 
     public virtual bool IsValidUIAction(UIAction action)
@@ -742,7 +745,7 @@ public class PlayerCamera : MonoBehaviour
                 StartCoroutine(WaitToInitialize());
 
             if (!isLoading)
-                StartCoroutine(LoadplayerMedia());
+                loadRoutine = StartCoroutine(LoadplayerMedia());
         }
     }
 
