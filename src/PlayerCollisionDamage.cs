@@ -46,6 +46,7 @@ public class PlayerCollisionDamage : MonoBehaviour {
 		// Only a hit on the player's own collider counts, and hits within 0.75 seconds of
 		// lastCollisionTime are skipped.
 		if (col.collider == playerCollider && (Time.time - lastCollisionTime) > 0.75f) {
+			lastCollisionTime = Time.time;
 			if (playerManager.HasExamineObject()) {
 				ExamineObject et = playerManager.GetExamineObject();
 				if (et != null) {
@@ -82,6 +83,7 @@ public class PlayerCollisionDamage : MonoBehaviour {
 							if (Random.value > 0.5f) playerAttributesFeedback.TakeDamageMax(HealthBodyPart.LeftArm, sourceDamagePosition);
 							else playerAttributesFeedback.TakeDamageMax(HealthBodyPart.RightArm, sourceDamagePosition);
 						}
+						break;
 					}
 				}
 			} else {
