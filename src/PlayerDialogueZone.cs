@@ -122,12 +122,12 @@ public class PlayerDialogueZone : MonoBehaviour {
 
 	/// <summary>
 	/// Counts positions that match, so the answer is correct only when selectedAnswers and Answer
-	/// agree at every index; selectedAnswers must be at least as long as Answer.
+	/// agree at every index of Answer; selectedAnswers must be at least as long as Answer.
 	/// </summary>
 	public bool IsAnswerCorrect() {
 		int correct = 0;
 
-		for (int i = 0; i < selectedAnswers.Length; i++) {
+		for (int i = 0; i < selectedAnswers.Length && i < Answer.Length; i++) {
 			if (selectedAnswers[i] == Answer[i])
 				correct++;
 		}
