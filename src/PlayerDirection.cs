@@ -310,8 +310,8 @@ public partial class PlayerDirection
             }
 		}
 
-		// Doubles the stored speed itself, so it keeps growing each frame super mode stays on.
-		if(physicsFPSWalker.IsSuperMode()) movementSpeed *= 2.0f;
+		// Doubles this frame's horizontal target velocity while super mode is on.
+		if(physicsFPSWalker.IsSuperMode()) { deltaTargetVelocity.x *= 2.0f; deltaTargetVelocity.z *= 2.0f; }
 
         currentVelocity = Vector3.SmoothDamp(currentVelocity, deltaTargetVelocity,
                                     ref currentVelocityDamp, physicsFPSWalker.MovementModifierDuration); 
