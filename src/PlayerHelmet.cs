@@ -251,6 +251,8 @@ public class PlayerHelmet : MonoBehaviour
     private PlayerUI playerUI = null;
     /// Terrains.
     private Terrain[] terrains = null;
+    /// Terrain pixel errors held while indoors.
+    private Dictionary<Terrain, float> terrainPixelErrors = new Dictionary<Terrain, float>();
     /// Left console text parent.
     private GameObject leftConsoleParent = null;
     /// Left console edge.
@@ -1447,13 +1449,23 @@ public class PlayerHelmet : MonoBehaviour
                             if(this.isIndoors)
                             {
                                 // Indoors the terrain is coarsened to pixel error 200 and stops
-                                // casting shadows. Going back outdoors restores shadows only, so
-                                // the pixel error stays at 200.
+                                // casting shadows. Going back outdoors restores shadows and the
+                                // previous pixel error.
+                                if(!this.terrainPixelErrors.ContainsKey(ter))
+                                    this.terrainPixelErrors[ter] = ter.heightmapPixelError;
                                 ter.heightmapPixelError = 200;
                                 ter.castShadows = false;
                             }
                             else
+                            {
+                                float pixelError;
+                                if(this.terrainPixelErrors.TryGetValue(ter, out pixelError))
+                                {
+                                    ter.heightmapPixelError = pixelError;
+                                    this.terrainPixelErrors.Remove(ter);
+                                }
                                 ter.castShadows = true;
+                            }
                         }
                     }
                 }
