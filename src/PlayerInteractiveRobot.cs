@@ -275,6 +275,11 @@ public class PlayerInteractiveRobot : MonoBehaviour {
 			// Stops every coroutine of this component, including audio playback and waits, so none
 			// runs on robots of the old scene.
 			StopAllCoroutines();
+			isAnsweringQuestion = false;
+			isPlayingAudioClip = false;
+			isInitializingLocalTriggerZone = false;
+			isWaitingToShowPlayerTalk = false;
+			isWaitingToQuit = false;
             
             levelInteractiveRobots = (InteractiveRobot[])FindObjectsOfType(typeof(InteractiveRobot));
             // Throws when neither main quarters robot exists in the loaded scene.
@@ -866,12 +871,13 @@ public class PlayerInteractiveRobot : MonoBehaviour {
 			triggerZoneCounter = 0;
 			if (!localTriggerZone)
 			{
-				localTriggerZone = GetActiveLocalTriggerZone();
+				LocalTriggerZone activeZone = GetActiveLocalTriggerZone();
 
 				// A new conversation starts only when no zone is being set up and the examine
 				// camera is not showing.
-				if (localTriggerZone && localTriggerZone.IsRank1Question() && !isInitializingLocalTriggerZone && !playerManager.IsShowingExamineCamera())
+				if (activeZone && activeZone.IsRank1Question() && !isInitializingLocalTriggerZone && !playerManager.IsShowingExamineCamera())
 				{ 
+					localTriggerZone = activeZone;
 					if (!string.IsNullOrEmpty(localTriggerZone.InteractiveBotStatement))
 					{
 						StartCoroutine(localTriggerZone.HandleInteractiveBotStatement());
