@@ -407,8 +407,8 @@ public partial class PlayerManager : UnityEngine.MonoBehaviour
 		}
 		// The detection listener gets this instance before any scene-load callback can reach it.
 		playerManagerDetectionListener.playerManager = this;
-		// The scene-load handler is added on every Awake and nothing shown here removes it, so
-		// each instance adds its own subscription.
+		// The scene-load handler is added on every Awake and removed in OnDestroy, so each
+		// instance holds its own subscription.
 		UnityEngine.SceneManagement.SceneManager.sceneLoaded += new UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode>(((PlayerManager)this).OnSceneLoaded);
 	}
 
@@ -611,6 +611,7 @@ public partial class PlayerManager : UnityEngine.MonoBehaviour
 		// them.
 		PreviousCullingArea = null;
 		NextCullingArea = null;
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded -= new UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode>(((PlayerManager)this).OnSceneLoaded);
 	}
 
 	/// <summary>
