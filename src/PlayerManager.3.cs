@@ -199,7 +199,10 @@ public partial class PlayerManager : MonoBehaviour
 		// any resolution setting is saved.
 		int width = PlayerPrefs.GetInt("game_settings_resolution_width");
 		int height = PlayerPrefs.GetInt("game_settings_resolution_height");
-		Screen.SetResolution(width, height, true);
+		if (width > 0 && height > 0)
+		{
+			Screen.SetResolution(width, height, true);
+		}
 		yield return new WaitForSeconds(0.1f);
 		DebugLogging.Log("PlayerManager: adjusted screen resolution " + Screen.currentResolution.width + "x" + Screen.currentResolution.height + " in scene " + SceneManager.GetActiveScene().name, DebugLevel.INFO);
 	}
