@@ -368,7 +368,7 @@ public partial class PlayerManager : MonoBehaviour
 				// drag, constraints, gravity and kinematic state, so throw forces act on the free
 				// body.
 				ReleaseExamineObject(true);
-				if (exrigidbody.isKinematic)
+				if ((bool)exrigidbody && exrigidbody.isKinematic)
 				{
 					exrigidbody.isKinematic = false;
 				}
