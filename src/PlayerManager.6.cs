@@ -308,7 +308,7 @@ public partial class PlayerManager
 						// AI are switched off so they do not fight the physics.
 						hitRigidbody.isKinematic = false;
 						//Don't bother with physical interaction while in item inventory.
-						((NavMeshAgent)pickUpRaycastHit.transform.GetComponent(typeof(NavMeshAgent))).enabled = false;
+						((NavMeshAgent)hTransform.GetComponent(typeof(NavMeshAgent))).enabled = false;
 						hitEnemyCritter.enabled = false;
 
 						examineObjectTransform = hTransform;
