@@ -27,7 +27,7 @@ public partial class PlayerManager : MonoBehaviour
     }
     public virtual bool IsLookingStraightUpOrDown()
     {
-        return this.cameraMouseController.GetLocalEulerAngles().x > -85f || this.cameraMouseController.GetLocalEulerAngles().x <= 85f != true;
+        return (Mathf.DeltaAngle(0f, this.cameraMouseController.GetLocalEulerAngles().x) > -85f && Mathf.DeltaAngle(0f, this.cameraMouseController.GetLocalEulerAngles().x) <= 85f) != true;
     }
     public virtual bool HasSoftLockTarget()
     {
