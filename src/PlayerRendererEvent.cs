@@ -38,9 +38,9 @@ public class PlayerRendererEvent : MonoBehaviour
             disabledRenderers = gameDataManager.GetPlayerData(gameDataSerializable.GUID + "_renderers", false);
             replacedMeshes = gameDataManager.GetPlayerData(gameDataSerializable.GUID + "_meshes", false);
 
-        // The object list takes precedence: when it is non-null the mesh branch is never reached,
+        // The object list takes precedence: when it is non-empty the mesh branch is never reached,
         // even if a mesh key is set.
-        if (DisableObjectsByPlayerDataKey != null)
+        if (DisableObjectsByPlayerDataKey != null && DisableObjectsByPlayerDataKey.Length > 0)
         {
             if (!disabledRenderers)
             {
