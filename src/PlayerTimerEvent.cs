@@ -171,12 +171,14 @@ public class PlayerTimerEvent : MonoBehaviour
                 StartCoroutine(playerHelmet.SetLeftConsoleText(consoleText, 1f));
             }
 
-            // check for canceling the timer (counter is set to the duration to quickly end this timer)
+            // check for canceling the timer (the timer is marked ended without running its end events)
             if (!string.IsNullOrEmpty(CancelTimerOnPDK) && gameDataManager.HasPlayerDataValue(CancelTimerOnPDK))
             {
-                // Cancelling does not stop the timer outright. It pushes the counter to Duration,
-                // so the end events below still fire on the next frame.
-                _timerCounter = Duration;
+                // Cancelling stops the timer outright and persists the ended flag, so the end
+                // events below never fire.
+                _timerEnded = true;
+                gameDataManager.SetPlayerData(gameDataSerializable.GUID + "_timer_ended", _timerEnded);
+                return;
             }
         }
 
@@ -213,10 +215,9 @@ public class PlayerTimerEvent : MonoBehaviour
             // every frame.
             for (int n = arr.Length; i < n; i++)
             {
-                // An event is skipped once the counter has passed its duration. Every event still
-                // ahead is set as soon as the timer runs, and the key check keeps each one to a
-                // single write.
-                if (arr[i].triggerPDKAtDuration < _timerCounter) continue;
+                // An event is skipped until the counter reaches its duration, and the key check
+                // keeps each one to a single write.
+                if (_timerCounter < arr[i].triggerPDKAtDuration) continue;
                 if (gameDataManager.HasPlayerDataKey(arr[i].triggerPDK)) continue;
                 gameDataManager.SetPlayerData(arr[i].triggerPDK, true);
             }
