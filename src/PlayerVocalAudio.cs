@@ -628,8 +628,8 @@ public class PlayerVocalAudio : MonoBehaviour
 		
 		if (hudCanvasTransform)
 		{
-			subTextObj = hudCanvasTransform.Find("SebastianSubtitleText").gameObject;
-			bgImgObj = hudCanvasTransform.Find("SebastianSubtitleTextBackground").gameObject;
+			subTextObj = hudCanvasTransform.Find("SebastianSubtitleText")?.gameObject;
+			bgImgObj = hudCanvasTransform.Find("SebastianSubtitleTextBackground")?.gameObject;
 		}
 		
 		// Falls back to a scene-wide search when the HUD canvas under HelmetHUD lacks the subtitle
