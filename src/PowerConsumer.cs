@@ -224,7 +224,7 @@ public class PowerConsumer : MonoBehaviour
 		float num = 255f;
 		float num2 = 165f;
 		int num3 = 0;
-		float num4 = 1f;
+		float num4 = 255f;
 		if (hasPowerMeter)
 		{
 			float remainingPower = GetRemainingPower();
@@ -233,7 +233,7 @@ public class PowerConsumer : MonoBehaviour
 			// back toward the default.
 			if (remainingPower < 25f)
 			{
-				// The alpha byte becomes 1 out of 255, so the flash colour is almost transparent.
+				// The alpha byte is 255 out of 255, so the flash colour is fully opaque.
 				powerMeter.FlashColor(new Color32((byte)num, (byte)num2, (byte)num3, (byte)num4));
 			}
 			else
