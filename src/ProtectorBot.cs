@@ -422,9 +422,9 @@ public class ProtectorBot : MonoBehaviour
             thrust.enableEmission  =  false;
             isPickedUp  =  true;
             // Stopping all coroutines also ends any Reactivate that is still waiting. reactivating
-            // stays true in that case, so Released will not start a new one until a Reactivate
-            // runs to completion.
+            // is cleared in that case, so the next Released starts a new one.
             StopAllCoroutines();
+            reactivating  =  false;
     }
     public virtual void Released() {
             isPickedUp  =  false;
@@ -437,7 +437,7 @@ public class ProtectorBot : MonoBehaviour
                     reactivating  =  true;
                     yield return ( (YieldInstruction)new WaitForSeconds(5f) );
                     // If the bot was picked up again during the 5 s wait, it stays inactive.
-                    // reactivating then stays true, so later releases do not restart it.
+                    // PickedUp clears reactivating, so a later release restarts it.
                     if( ! isPickedUp ) {
                             activated  =  true;
                             // State flags are reset because StopAllCoroutines may have interrupted
@@ -468,7 +468,7 @@ public class ProtectorBot : MonoBehaviour
                     Cullee cullee  =  ( (Cullee)newElectroCoupler.GetComponent(typeof(Cullee)) );
                     // cullingManager is only set when an object named CullingManager exists in the
                     // scene.
-                    cullingManager.RegisterCullee(cullee);
+                    if( (bool)cullingManager )cullingManager.RegisterCullee(cullee);
                     audioFilterManager.UpdateAudioFiltering(cullee);
                     }
             if( ! sparks.isPlaying )sparks.Play();
