@@ -213,6 +213,12 @@ public class RestArea : MonoBehaviour {
                     if (FocusTransform && playerManager.IsFocussedOnTerminal ())
                         yield return StartCoroutine (playerManager.UnfocusOnTerminal ());
 
+                    if (!FocusTransform) {
+                        yield return StartCoroutine (physicsFPSWalker.StandUp ());
+                        playerManager.UnfreezeKeyboard ();
+                        playerManager.UnfreezeMouse ();
+                    }
+
                     playerAttributesFeedback.StopSovitenState ();
                     playerManager.EnableUIActions (true);
                     playerManager.SetAllowInput (true);
