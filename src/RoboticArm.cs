@@ -104,9 +104,9 @@ public class RoboticArm : MonoBehaviour
             // Smootherstep 6t^5-15t^4+10t^3 eases both ends; t 0.5 gives 0.5, t 0.25 gives about
             // 0.10.
             amount = amount * amount * amount * (amount * (6F * amount - 15F) + 10F);
-            // Lerps Euler vectors directly, so the arm can take the long way round across the
-            // 0/360 wrap.
-            _transform.localEulerAngles = Vector3.Lerp(start, end, amount);
+            // Lerps each Euler component along the shortest arc, so the arm does not take the
+            // long way round across the 0/360 wrap.
+            _transform.localEulerAngles = new Vector3(Mathf.LerpAngle(start.x, end.x, amount), Mathf.LerpAngle(start.y, end.y, amount), Mathf.LerpAngle(start.z, end.z, amount));
             yield return null;
         }
         isRotating = false;
