@@ -103,7 +103,7 @@ public class RotateDoor : MonoBehaviour
         var timeDiff = Time.time - startTime;
         float amount = 0;
         var played = false;
-        var startRot = _parentTransform.localEulerAngles;
+        var startRot = doorStartRot + Rotation;
         while (timeDiff < duration)
         {
             timeDiff = Time.time - startTime;
