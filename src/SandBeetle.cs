@@ -171,8 +171,8 @@ public class SandBeetle : MonoBehaviour
         sandBeetleAudio.loop = false;
         sandBeetleAudio.Play();
         yield return new WaitForSeconds(0.25f);
-        // Burrowing waits until ground is no longer found below.
-        while (IsOnSurface())
+        // Burrowing waits until ground is found below.
+        while (!IsOnSurface())
             yield return new WaitForSeconds(0.25f);
         _rigidbody.isKinematic = true;
         yield return StartCoroutine(HandleRotation(-30));
@@ -183,7 +183,7 @@ public class SandBeetle : MonoBehaviour
         // Sinks until 2 units below where burrowing began.
         while (!IsUnderSurface(startPosition))
         {
-            _rigidbody.MovePosition(_rigidbody.position + Vector3.back*Time.deltaTime);
+            _rigidbody.MovePosition(_rigidbody.position + Vector3.down*Time.deltaTime);
             _rigidbody.MoveRotation(Quaternion.Euler(new Vector3(0, 0, (float) (Math.Sin(counter*30)*4))));
             counter += Time.deltaTime;
             yield return null;
