@@ -199,10 +199,14 @@ public class SceneHandler : MonoBehaviour
 			// Check PDK
 			if (!string.IsNullOrEmpty(RequirePlayerDataKeyName))
 			{
-				// When the key is missing, loadLevel stays true and the scene loads.
+				// When the key is missing, loadLevel is false and the scene does not load.
 				if (gameDataManager.HasData(RequirePlayerDataKeyName))
 				{
 					loadLevel = gameDataManager.GetData(RequirePlayerDataKeyName, false);
+				}
+				else
+				{
+					loadLevel = false;
 				}
 
 				if (!loadLevel)
@@ -231,8 +235,8 @@ public class SceneHandler : MonoBehaviour
 
 		} else
 		{
-			// Only cancel or timeout resets isActivating here; a denied load never resets it,
-			// which blocks later activations.
+			// Only cancel or timeout resets isActivating here; a confirmed load resets it in
+			// DoLoadLevel.
 			isActivating = false;
 		}
 	}
@@ -254,10 +258,9 @@ public class SceneHandler : MonoBehaviour
 
 				yield return StartCoroutine(visualTransition.FadeOut(0.1f, true, VisualTransitionColor.Black));
 				sceneManagerHelper.LoadLevel(SceneName);
-
-				isActivating = false;
 			}
 
+			isActivating = false;
 			isLoadingLevel = false;
 		}
 	}
