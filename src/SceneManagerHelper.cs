@@ -493,10 +493,13 @@ public class SceneManagerHelper : MonoBehaviour
 				if (spawnPoint) playerManager.ToSpawnPoint(spawnPoint.transform);
 			}
 
-		} else SceneManager.LoadSceneAsync(sceneName);
+		} else {
+			SceneManager.LoadSceneAsync(sceneName).completed += op => { loadingLevel = false; };
+			return;
+		}
 
-		// loadingLevel is cleared as soon as the async load starts, not when it finishes. A second
-		// LoadLevel call during the async load is therefore not blocked by this flag.
+		// For a reload loadingLevel is cleared here. For an async load it is cleared when the load
+		// completes, so a second LoadLevel call during the async load is blocked by this flag.
 		loadingLevel = false;
 		
 	}

@@ -35,11 +35,13 @@ namespace UnityEngine
         public bool isDone { get { return m_IsDone; } }
         public float progress { get { return m_Progress; } }
         public bool allowSceneActivation { get; set; } = true;
+        public event System.Action<AsyncOperation> completed;
 
         internal void Finish()
         {
             m_IsDone = true;
             m_Progress = 1f;
+            if (completed != null) completed(this);
         }
     }
 }
