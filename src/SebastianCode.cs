@@ -264,9 +264,9 @@ public class SebastianInteractionTrigger : MonoBehaviour
 		bool result = dot > DirectionAccuracy;
 		if(result)
 		{
-			// The distance test compares squared distance with TriggerDistance unsquared. The
-			// default 30 therefore allows about 5.48 units (sqrt 30), not 30.
-			result = !(targetDir.sqrMagnitude > TriggerDistance);
+			// The distance test compares squared distance with TriggerDistance squared, so the
+			// default 30 allows 30 units.
+			result = !(targetDir.sqrMagnitude > TriggerDistance * TriggerDistance);
 		}
 		return result;
 	}
