@@ -642,6 +642,19 @@ public class SecurityBot : MonoBehaviour
 		// This stops all movement, scan and warning coroutines. They are only restarted through
 		// StartUp after Reactivate.
 		StopAllCoroutines();
+		if(isScanning)
+		{
+			scanPlaneRenderer.enabled = false;
+			analyzeAudio.Stop();
+			isScanning = false;
+		}
+		if(isFiring)
+		{
+			lightningBolt.Disable();
+			lightningAudio.Stop();
+			isFiring = false;
+		}
+		ScanLight.enabled = false;
 		// Cleared because StopAllCoroutines may have cut off a pending Reactivate that left the
 		// flag set.
 		reactivating = false;
@@ -703,7 +716,8 @@ public class SecurityBot : MonoBehaviour
 			audioManager.RegisterTransform(go.transform);
 			// The spawned part is registered with audio, culling and filtering so it behaves like
 			// other scene objects.
-			cullingManager.RegisterCullee(cullee);
+			if((bool)cullingManager)
+				cullingManager.RegisterCullee(cullee);
 			audioFilterManager.UpdateAudioFiltering(cullee);
 		
 			
