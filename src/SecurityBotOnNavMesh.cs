@@ -146,6 +146,7 @@ public class SecurityBotOnNavMesh : MonoBehaviour
     public AnimationCurve FlyingHoverAltitudeCurve;
     bool isHandlingConfusion;
     bool isHandlingCritterSecurity;
+    bool deathHandled;
     public virtual void Awake()
     {
         _transform = transform;
@@ -1051,6 +1052,10 @@ public class SecurityBotOnNavMesh : MonoBehaviour
     /// </summary>
     public virtual void HandleDeath()
     {
+        if (deathHandled)
+        {
+            return;
+        }
         if (electroCoupler.gameObject.activeSelf)
         {
             GameObject go = gameDataManager.CreateObjectFromResources("ElectroCoupler1");
@@ -1066,6 +1071,7 @@ public class SecurityBotOnNavMesh : MonoBehaviour
             // Throws the coupler up and to the bot's left with an impulse.
             r.AddForce((Vector3.up + -_transform.right) * CouplerDeathExplosionForce, ForceMode.Impulse);
         }
+        SetDead();
         if (!sparks.isPlaying)
         {
             sparks.Play();
@@ -1074,7 +1080,6 @@ public class SecurityBotOnNavMesh : MonoBehaviour
         {
             smokeTrail.Play();
         }
-        SetDead();
         // Recorded in saved data so Start restores the bot dead.
         gameDataManager.SetDead(_transform.gameObject);
     }
@@ -1085,6 +1090,7 @@ public class SecurityBotOnNavMesh : MonoBehaviour
     /// </summary>
     void SetDead()
     {
+        deathHandled = true;
         if ((bool)electroCoupler)
         {
             electroCoupler.gameObject.SetActive(false);
@@ -1148,6 +1154,7 @@ public class SecurityBotOnNavMesh : MonoBehaviour
         activated = false;
         isPickedUp = true;
         StopAllCoroutines();
+        isHandlingCritterSecurity = false;
         hoverAudio.Stop();
         thrust.enableEmission = false;
     }
