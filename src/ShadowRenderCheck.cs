@@ -113,7 +113,7 @@ public class ShadowRenderCheck : MonoBehaviour
 			if (!LockLightRange) _light.range = ShadowRenderManager.DoorLightFixtureRange;
 			lightFixtureType = LightFixtureType.Door;
 		}
-		else if (parentName.StartsWith("clamp"))
+		else if (parentName.Contains("clamp"))
 		{
 			isStaticLight = true;
 			if (!LockLightRange) _light.range = ShadowRenderManager.ClampLightRange;
