@@ -340,7 +340,7 @@ public class ShadowRenderManager : MonoBehaviour
 		{
 			RenderSettings.ambientLight = InteriorAmbientLightColor;
 		}
-		else if (playerHelmet.IsIndoors())
+		else if ((bool)(UnityEngine.Object)playerHelmet && playerHelmet.IsIndoors())
 		{
 			// Moves a share of deltaTime * 3 toward the target each frame, e.g. about 5% per frame
 			// at 60 fps. State changes therefore fade in over roughly a second instead of
@@ -1010,7 +1010,7 @@ public class ShadowRenderManager : MonoBehaviour
 				}
 				else if ((bool)(UnityEngine.Object)gameTime && gameTime.IsNight())
 				{
-					if (playerHelmet.IsIndoors() && lightState != LightState.Dim)
+					if ((bool)(UnityEngine.Object)playerHelmet && playerHelmet.IsIndoors() && lightState != LightState.Dim)
 					{
 						DoDim();
 					}
