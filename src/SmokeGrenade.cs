@@ -129,7 +129,7 @@ public class SmokeGrenade : MonoBehaviour
 		particles = new ParticleSystem.Particle[smokeParticles.main.maxParticles];
 		// The exploded flag is stored under the object's GUID plus "_exploded", so a grenade used
 		// earlier stays spent after a reload.
-		exploded = gameDataManager.GetData((string)Boo.Lang.Runtime.RuntimeServices.op_Addition(gameDataSerializable.GUID, "_exploded"), false);
+		exploded = gameDataManager.GetData((string)Boo.Lang.Runtime.RuntimeServices.op_Addition(GetGUID(), "_exploded"), false);
 		// A spent grenade shows the dead mesh and disables its Activatable, so Activate can no
 		// longer be triggered.
 		if (exploded)
@@ -191,7 +191,7 @@ public class SmokeGrenade : MonoBehaviour
 		// Sets and saves exploded before any yield, so a second activation during the fuse cannot
 		// start another run.
 		exploded = true;
-		gameDataManager.SetData((string)Boo.Lang.Runtime.RuntimeServices.op_Addition(gameDataSerializable.GUID, "_exploded"), exploded);
+		gameDataManager.SetData((string)Boo.Lang.Runtime.RuntimeServices.op_Addition(GetGUID(), "_exploded"), exploded);
 		Debug.Log((string)Boo.Lang.Runtime.RuntimeServices.op_Addition("SmokeGrenade: handling smoke particles - already exploded? ", exploded));
 		UpdateDeadMesh();
 		yield return (object)new WaitForSeconds(0.1f);
