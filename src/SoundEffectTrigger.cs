@@ -19,6 +19,7 @@ public class SoundEffectTrigger : MonoBehaviour
     private GameDataManager gameDataManager;
     private bool hasAudioClip;
     private bool playerExited;
+    private bool waiting;
 
     public virtual void Awake()
     {
@@ -44,8 +45,9 @@ public class SoundEffectTrigger : MonoBehaviour
 
     public virtual void OnTriggerEnter(Collider col)
     {
-        if (hasAudioClip && !triggered && !audioSource.isPlaying && col == playerCollider)
+        if (hasAudioClip && !triggered && !waiting && !audioSource.isPlaying && col == playerCollider)
         {
+            waiting = true;
             StartCoroutine(PlaySoundEffect());
         }
     }
@@ -74,6 +76,7 @@ public class SoundEffectTrigger : MonoBehaviour
             if (playerExited && gameDataManager.HasPlayerDataValue(WaitForPDK))
             {
                 playerExited = false;
+                waiting = false;
                 yield break;
             }
         }
@@ -93,6 +96,18 @@ public class SoundEffectTrigger : MonoBehaviour
             gameDataManager.SetPlayerData(SetPDKAfterSoundFX, true);
         }
         yield break;
+    }
+
+    public virtual void OnEnable()
+    {
+        // A wait cut off by OnDisable starts again.
+        if (waiting && !triggered)
+            StartCoroutine(PlaySoundEffect());
+    }
+
+    public virtual void OnDisable()
+    {
+        StopAllCoroutines();
     }
 
     public virtual void OnDrawGizmos()
