@@ -205,7 +205,8 @@ public class SovitenZone : MonoBehaviour
             yield return new WaitForSeconds (Random.Range (4.5f, 5.5f));
 
             // keep taking radiation damage while in the soviten zone
-            playerAttributesFeedback.ApplyRadiationDamage (2.5f);
+            if (isHandling && isPlayerInZone)
+                playerAttributesFeedback.ApplyRadiationDamage (2.5f);
         }
 
         isHandlingRadiation = false;
@@ -222,7 +223,7 @@ public class SovitenZone : MonoBehaviour
             {
                 for (int i = 0, count = antiGravity.GetRigidbodies().Length; i < count; ++i)
                 {
-                    antiGravity.GetRigidbodies()[i].AddForce(Physics.gravity * targetGravity);
+                    antiGravity.GetRigidbodies()[i].AddForce(Physics.gravity * targetGravity, ForceMode.Acceleration);
                     antiGravity.GetRigidbodies()[i].AddTorque(randomImpulse);
                 }
             }
