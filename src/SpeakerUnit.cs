@@ -15,6 +15,7 @@ public class SpeakerUnit : MonoBehaviour
     PlayerTalk playerTalk;
     float interactiveRobotCount;
     float interactiveRobotCountMax = 0.87f;
+    bool interactiveRobotTalking;
 
     public virtual void Awake()
     {
@@ -128,15 +129,18 @@ public class SpeakerUnit : MonoBehaviour
         else if (interactiveRobotCount > interactiveRobotCountMax)
         {
             // After a scan the timer restarts, so a robot that is still talking is found again
-            // only at the next scan. Between scans this returns false and the volume drifts back
-            // up.
+            // only at the next scan. Between scans the last scan's result is kept.
             interactiveRobotCount = 0;
             interactiveRobotCountMax = UnityEngine.Random.Range(0.8f, 0.9f);
+            interactiveRobotTalking = false;
             if (InteractiveRobots != null)
             {
                 foreach (InteractiveRobot ui in InteractiveRobots)
                     if (ui.GetDialogueAudioSource().isPlaying)
-                        return true;
+                    {
+                        interactiveRobotTalking = true;
+                        break;
+                    }
             }
         }
 
@@ -144,7 +148,7 @@ public class SpeakerUnit : MonoBehaviour
         // or talk audio is playing.
         interactiveRobotCount += deltaTime;
 
-        return false;
+        return interactiveRobotTalking;
     }
 
     public virtual void Update()
