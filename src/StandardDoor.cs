@@ -445,7 +445,7 @@ public class StandardDoor : MonoBehaviour
 
                 activatable.SetActivated(false);
             }
-            else if (!string.IsNullOrEmpty(RequiredInventoryItem) && StatusLight)
+            else if (!string.IsNullOrEmpty(RequiredInventoryItem) || !string.IsNullOrEmpty(RequiredTabletItem))
             {
                 bool hasAccess = false;
 
@@ -479,12 +479,12 @@ public class StandardDoor : MonoBehaviour
                 
                 if (hasAccess)
                 {
-                    StatusLight.SetOpening();
+                    if (StatusLight) StatusLight.SetOpening();
                     yield return StartCoroutine(OpenDoor());
                 }
                 else
                 {
-                    StartCoroutine(SetStatusInvalid());
+                    if (StatusLight) StartCoroutine(SetStatusInvalid());
                     activatable.SetActivated(false);
                 }
             }
