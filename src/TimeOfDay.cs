@@ -77,6 +77,7 @@ public class TimeOfDay : MonoBehaviour {
         }
         stormCounter = gameDataManager.GetPlayerData("sky_controller_storm_counter", stormCounter);
         inStorm = gameDataManager.GetPlayerData("sky_controller_in_storm", inStorm);
+        timeBetweenStorms = inStorm ? StormDuration : TimeBetweenStorms;
         int startProfile = gameDataManager.GetPlayerData("sky_controller_last_profile", ClearProfile);
         // Make sure to skip any weather delay to see the last known actual weather profile
         if (startProfile == ClearProfile) SkyController.SetNewWeatherProfile(ClearSceneStartProfile);
