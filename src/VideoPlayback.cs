@@ -84,6 +84,13 @@ public class VideoPlayback : MonoBehaviour
 
 		_renderer.enabled = false;
 		_transform.gameObject.SetActive (false);
+
+		// Deactivation ends WaitToDisable, so the end of playback is reported here instead.
+		if (busy) {
+			busy = false;
+			if (videoPlaybackHandler != null)
+				videoPlaybackHandler.HandleVideoEnd ();
+		}
 	}
 
 	/// <summary>
