@@ -95,11 +95,12 @@ public class WaterBottle : MonoBehaviour
 			StartingDrinks = (int) gameDataManager.GetData(startingDrinksKey, StartingDrinks);
 		}
 		
+		bool hasSavedDrinks = gameDataManager.HasData(gameObject, drinks);
 		drinks = gameDataManager.GetData(gameObject, drinks);
 		
-		// The saved count is reduced by StartingDrinks and then limited to 0 to 6. For example, a
-		// saved 3 with StartingDrinks 1 gives 2.
-		drinks = Mathf.Clamp(drinks - StartingDrinks, 0, GetMaxDrinks());
+		// Until a count is saved it is reduced by StartingDrinks; a saved count is already reduced.
+		// It is always limited to 0 to 6. For example, a count of 3 with StartingDrinks 1 gives 2.
+		drinks = Mathf.Clamp(drinks - (hasSavedDrinks ? 0 : StartingDrinks), 0, GetMaxDrinks());
 		
 		HandleEmpty();
 		
