@@ -37,6 +37,8 @@ public class WindForceArea : MonoBehaviour
             foreach(KeyValuePair<Transform,Rigidbody> c in _rigidbodies){
                 Rigidbody r = c.Value;
                 Transform t = c.Key;
+                if(r == null || t == null)
+                    continue;
                 // Force is applied only while the body's position is inside the collider's
                 // world-space bounding box. For a rotated collider that box is larger than the
                 // collider itself.
@@ -102,6 +104,7 @@ public class WindVent : MonoBehaviour
         windAudio.volume = 2;
         windAudio.Play();
         windParticles.Play();
+        isOn = true;
         gameDataManager.SetData(_transform.gameObject, true);
     }
 
@@ -110,6 +113,7 @@ public class WindVent : MonoBehaviour
         windParticles.Stop();
         // Clear removes live particles so the vent stops at once instead of letting them fade out.
         windParticles.Clear();
+        isOn = false;
         gameDataManager.SetData(_transform.gameObject, false);
     }
 }
