@@ -287,6 +287,24 @@ public class StoryEventTests
 		Assert.True(GameObject.Find("FreezerDoorBroken"));
 	}
 
+	// The lamp that fell in the freezer lies where it fell on the next load, and swings and falls no more.
+	[Fact]
+	public void FallenLampStaysDownOnTheNextLoad()
+	{
+		GameRun.Begin("Storage2");
+		GameRun.Frames(10);
+		Data.SetPlayerData("reached_storage_freezer", true);
+		Data.SetPlayerData("entered_storage_freezer", true);
+		Assert.True(GameRun.Until(() => Find<BreakObjectEvent>("HangingLamp").DidFall(), 600) < 600);
+		SceneManager.LoadScene("Storage2");
+		GameRun.Frames(5);
+		BreakObjectEvent lamp = Find<BreakObjectEvent>("HangingLamp");
+		Vector3 floor = GameObject.Find("HangingLampFloor").transform.position;
+		Assert.Equal(floor, lamp.transform.position);
+		Assert.Equal(180, GameRun.Until(() => (bool)CreatureObjects.Own(lamp, "isSwaying"), 180));
+		Assert.Equal(floor, lamp.transform.position);
+	}
+
 	// The event terminal's entries: the transmission (its key, the Central AI's announcement, the helmet typing the
 	// datagraph entry of that name) and the logged event (its key set to 1).
 	[Fact]
