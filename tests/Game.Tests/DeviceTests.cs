@@ -146,6 +146,32 @@ public class DeviceTests
 		Assert.InRange((float)Own(x, "xOffset"), 0.07f, 0.08f);
 	}
 
+	// The x dial's turn is kept when the lab loads again, and the y dial turned then pans on from it.
+	[Fact]
+	public void MicroscopeKeepsTheXDialsTurnWhenTheLabLoadsAgain()
+	{
+		BeginFacing("Lab1", 30f, "ElectronMicroscopeDialX");
+		ElectronMicroscopeDial before = Find<ElectronMicroscopeDial>("ElectronMicroscopeDialX");
+		Vector3 at = Player.transform.position;
+		Press("Interact", 100);
+		foreach (string level in new[] { "Storage1", "Lab1" })
+		{
+			Player.GetComponent<SceneManagerHelper>().LoadLevel(level);
+			Assert.True(GameRun.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == level, 300) < 300);
+			GameRun.Frames(60);
+		}
+		GameRun.WakeUp();
+		ElectronMicroscopeDial x = Find<ElectronMicroscopeDial>("ElectronMicroscopeDialX");
+		Assert.NotSame(before, x);
+		Assert.InRange((float)Own(x, "xOffset"), 0.07f, 0.08f);
+		Player.GetComponent<Rigidbody>().velocity = Vector3.zero;
+		Player.transform.position = at;
+		Face(42f, "ElectronMicroscopeDialY");
+		Press("Interact", 100);
+		Assert.InRange((float)Own(x, "xOffset"), 0.07f, 0.08f);
+		Assert.InRange((float)Own(x, "yOffset"), 0.07f, 0.08f);
+	}
+
 	// The find shows only with the image at x 2.3 to 2.7 and y 0.45 up to 0.75.
 	[Fact]
 	public void MicroscopeFindIsSeenOnlyInItsWindow()
