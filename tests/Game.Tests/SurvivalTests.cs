@@ -437,6 +437,24 @@ public class SurvivalTests
 		Assert.True(MenuTests.Until(() => (bool)CreatureObjects.Own(chamber.EntranceDoor, "isOpen"), 60));
 	}
 
+	// The player who steps out of the chamber as it starts (before its sprays, 2 s on) leaves it off: no sprays
+	// start after him.
+	[Fact]
+	public void TheDecontaminationChamberLeftAsItStartsSpraysNoMore()
+	{
+		GameRun.Begin(SurvivalObjects.Outdoors);
+		GameRun.Frames(30);
+		InputFeed.Add(Time.frameCount + 1, "Investigate", 1f);
+		DecontaminationChamber chamber = Find<DecontaminationChamber>("DecontaminationChamber1");
+		WorldTests.Activate("EntranceDoor");
+		Assert.True(MenuTests.Until(() => (bool)CreatureObjects.Own(chamber.EntranceDoor, "isOpen"), 90));
+		Stand(chamber.transform.position, 0f);
+		GameRun.Frames(90);
+		Stand(SurvivalObjects.Spawn(SurvivalObjects.Outdoors), 0f);
+		GameRun.Frames(240);
+		Assert.False(chamber.Sprays[0].isPlaying);
+	}
+
 	// The canyon's crystals hurt both his arms as he bumps into them, and not again within a second.
 	[Fact]
 	public void CrystalsHurtThePlayerWhoBumpsIntoThem()
