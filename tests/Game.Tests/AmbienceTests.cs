@@ -113,6 +113,17 @@ public class AmbienceTests
 		Assert.Equal("canyon-floodlight-1_power", CreatureObjects.Own(power, "powerKey"));
 	}
 
+	// At 7:00 the game's clock brings the facility's power back: its power-up sound plays.
+	[Fact]
+	public void FacilityPowerUpSoundsWhenTheClockReachesSeven()
+	{
+		GameRun.Begin(PlayerPrefab.Level);
+		Data.SetPlayerData("master_clock_hours", 6);
+		Data.SetPlayerData("master_clock_minutes", 59);
+		Data.SetPlayerData("master_clock_seconds", 50f);
+		Assert.True(GameRun.Until(() => Playing("FacilityPowerAudio") == "FacilityPowerUp", 300) < 300);
+	}
+
 	[Fact]
 	public void MainQuartersPowerBringsTheLightAndTheRecyclerOnAndEndsTheNarrativeMusic()
 	{
