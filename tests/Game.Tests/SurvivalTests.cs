@@ -186,6 +186,23 @@ public class SurvivalTests
 		Assert.True(time.GetDays() * 24 + time.GetHours() >= hours + 2);
 	}
 
+	// The game's clock goes from 23:59 on to 00:00 of the next day, not to a minute 60 or an hour 24.
+	[Fact]
+	public void TheGamesClockTurnsOverToTheNextDayAtMidnight()
+	{
+		GameRun.Begin(SurvivalObjects.Quarters);
+		Data.SetPlayerData("master_clock_hours", 23);
+		Data.SetPlayerData("master_clock_minutes", 59);
+		Data.SetPlayerData("master_clock_seconds", 50f);
+		GameRun.Frames(30);
+		GameTime time = Data.GetComponent<GameTime>();
+		int day = time.GetDays();
+		Assert.Equal("23:59", time.GetGameTime());
+		Assert.True(GameRun.Until(() => time.GetGameTime() != "23:59", 300) < 300);
+		Assert.Equal("00:00", time.GetGameTime());
+		Assert.Equal(day + 1, time.GetDays());
+	}
+
 	// The weather terminal reads the surface temperature on the object named TimeOfDay.
 	[Fact]
 	public void TheWeatherTerminalReportsTheSurfaceTemperature()
