@@ -164,6 +164,35 @@ public class HealthTests
 		Assert.False(menu.HealthPanel.gameObject.activeSelf);
 	}
 
+	// The menu closed while a first aid is being applied (its one-second wait): opened again, the next first aid
+	// is applied too, and the kit is put away.
+	[Fact]
+	public void HealthMenuClosedDuringAFirstAidAppliesTheNextOne()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		StepIntoTheFire(false);
+		FirstAid kit = GameObject.Find("FirstAid1").GetComponent<FirstAid>();
+		PlayerTests.Player.StartCoroutine(PlayerTests.Player.AddInventoryItem(kit.GetComponent<InventoryItem>()));
+		GameRun.Frames(60);
+		int units = kit.GetUnitsLeft();
+
+		GameRun.Press("HealthMenu");
+		GameRun.Frames(30);
+		GameRun.Press("Interact");
+		GameRun.Frames(10);
+		Assert.Equal(units - 1, kit.GetUnitsLeft());
+		GameRun.Press("HealthMenu");
+		GameRun.Frames(200);
+		Assert.False(kit.gameObject.activeSelf);
+
+		GameRun.Press("HealthMenu");
+		GameRun.Frames(30);
+		GameRun.Press("Interact");
+		GameRun.Frames(10);
+		Assert.Equal(units - 2, kit.GetUnitsLeft());
+	}
+
 	[Fact]
 	public void DyingInTheFireLoadsTheDeathScene()
 	{
