@@ -54,6 +54,24 @@ public class MiningTests
 		Assert.Equal(1, Data.GetPlayerData("mining_rocks_processed", 0));
 	}
 
+	// Aimed at the rock only briefly, the mining device mines no more once he looks away: the rock stays fixed.
+	[Fact]
+	public void RockAimedAtBrieflyIsNotMinedLoose()
+	{
+		GameRun.Begin(MiningObjects.Mine);
+		GameRun.Frames(60);
+		PlayerTests.Face(180f);
+		Press("Interact", 40);
+		Press("SlotLeft", 120);
+		MiningRock rock = Find<MiningRock>("SovitenRock1");
+		Player.GetTransform().position = MiningObjects.At(0f, 1f, 1f);
+		PlayerTests.Face(0f);
+		GameRun.Until(() => rock.GetHealthTotal() < 100f, 120);
+		PlayerTests.Face(90f);
+		GameRun.Frames(400);
+		Assert.False(rock.IsReleased());
+	}
+
 	// The ion drill's screen camera and light are on only while it is held.
 	[Fact]
 	public void IonDrillCameraIsOnWhileHeld()
