@@ -198,6 +198,25 @@ public class PlayerTests
 		Assert.False(walker.IsClimbingLadder());
 	}
 
+	// Interact again on the ladder lets go of it: his body is no longer held and he can walk again.
+	[Fact]
+	public void InteractAgainOnTheLadderLetsGoOfIt()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		Face(180f);
+		PhysicsFPSWalker walker = Player.GetPhysicsFPSWalker();
+		GameRun.Press("Interact");
+		GameRun.Frames(80);
+		Assert.True(walker.GetRigidbody().isKinematic);
+		Assert.False(Player.IsKeyboardControllable());
+
+		GameRun.Press("Interact");
+		GameRun.Frames(10);
+		Assert.False(walker.GetRigidbody().isKinematic);
+		Assert.True(Player.IsKeyboardControllable());
+	}
+
 	// The helmet in the main quarters (the player at its spawn point), taken and put on.
 	public static PlayerHelmet PutOnHelmet()
 	{
