@@ -7,10 +7,10 @@ using Random = UnityEngine.Random;
 
 public partial class EnemyCritterOnNavMesh : MonoBehaviour
 {
-    internal sealed partial class yz
+    internal sealed partial class StalkPlayerCoroutine
     {
         [Serializable]
-        internal sealed class za : Boo.Lang.GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
+        internal sealed class StalkPlayerEnumerator : Boo.Lang.GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
         {
             internal Vector3 startPosition;
             internal bool stalkStarted;
@@ -22,7 +22,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
             internal EnemyCritterOnNavMesh self;
             private IEnumerator<WaitForSeconds> steps;
 
-            public za(EnemyCritterOnNavMesh self_)
+            public StalkPlayerEnumerator(EnemyCritterOnNavMesh self_)
             {
                 this.self = self_;
             }
@@ -153,11 +153,11 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed class zb : Boo.Lang.GenericGenerator<YieldInstruction>
+    internal sealed class MoveTowardsPlayerGenerator : Boo.Lang.GenericGenerator<YieldInstruction>
     {
         internal EnemyCritterOnNavMesh self;
 
-        public zb(EnemyCritterOnNavMesh self_)
+        public MoveTowardsPlayerGenerator(EnemyCritterOnNavMesh self_)
         {
             this.self = self_;
         }
@@ -658,13 +658,13 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed class zd : Boo.Lang.GenericGenerator<Coroutine>
+    internal sealed class CurveAttackGenerator : Boo.Lang.GenericGenerator<Coroutine>
     {
         internal Vector3 targetPos;
         internal float duration;
         internal EnemyCritterOnNavMesh self;
 
-        public zd(Vector3 targetPos, float duration, EnemyCritterOnNavMesh self_)
+        public CurveAttackGenerator(Vector3 targetPos, float duration, EnemyCritterOnNavMesh self_)
         {
             this.targetPos = targetPos;
             this.duration = duration;
@@ -734,12 +734,12 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed class zf : Boo.Lang.GenericGenerator<Coroutine>
+    internal sealed class FlyingCurveAttackGenerator : Boo.Lang.GenericGenerator<Coroutine>
     {
         internal Vector3 targetPos;
         internal EnemyCritterOnNavMesh self;
 
-        public zf(Vector3 targetPos, EnemyCritterOnNavMesh self_)
+        public FlyingCurveAttackGenerator(Vector3 targetPos, EnemyCritterOnNavMesh self_)
         {
             this.targetPos = targetPos;
             this.self = self_;
@@ -839,12 +839,12 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
     }
 
     [Serializable]
-    internal sealed partial class zh : Boo.Lang.GenericGenerator<Coroutine>
+    internal sealed partial class ResetOnNavAgentGenerator : Boo.Lang.GenericGenerator<Coroutine>
     {
         internal float curveBend;
         internal EnemyCritterOnNavMesh self;
 
-        public zh(float curveBend, EnemyCritterOnNavMesh self_)
+        public ResetOnNavAgentGenerator(float curveBend, EnemyCritterOnNavMesh self_)
         {
             this.curveBend = curveBend;
             this.self = self_;
@@ -852,17 +852,17 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
 
         public override IEnumerator<Coroutine> GetEnumerator()
         {
-            return new zi(this.curveBend, this.self);
+            return new ResetOnNavAgentEnumerator(this.curveBend, this.self);
         }
 
         [Serializable]
-        internal sealed class zi : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, IEnumerator
+        internal sealed class ResetOnNavAgentEnumerator : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, IEnumerator
         {
             internal float curveBend;
             internal EnemyCritterOnNavMesh self;
             private IEnumerator steps;
 
-            public zi(float curveBend, EnemyCritterOnNavMesh self_)
+            public ResetOnNavAgentEnumerator(float curveBend, EnemyCritterOnNavMesh self_)
             {
                 this.curveBend = curveBend;
                 this.self = self_;

@@ -8,30 +8,30 @@ using Boo.Lang;
 
 public partial class EnemyCritterOnNavMesh : MonoBehaviour
 {
-    internal sealed partial class aap : GenericGenerator<YieldInstruction>
+    internal sealed partial class DoAttackChargeGenerator : GenericGenerator<YieldInstruction>
     {
         internal EnemyCritterOnNavMesh self;
 
-        public aap(EnemyCritterOnNavMesh self_)
+        public DoAttackChargeGenerator(EnemyCritterOnNavMesh self_)
         {
             this.self = self_;
         }
 
         public override IEnumerator<YieldInstruction> GetEnumerator()
         {
-            return new aaq(this.self);
+            return new Enumerator(this.self);
         }
 
-        internal sealed partial class aaq : GenericGeneratorEnumerator<YieldInstruction>, IEnumerator
+        internal sealed partial class Enumerator : GenericGeneratorEnumerator<YieldInstruction>, IEnumerator
         {
-            internal int fcd;
-            internal Vector3 fce;
-            internal NavMeshPath fcf;
-            internal EnemyCritterOnNavMesh fcg;
+            internal int count;
+            internal Vector3 chargeDest;
+            internal NavMeshPath path;
+            internal EnemyCritterOnNavMesh self;
 
-            public aaq(EnemyCritterOnNavMesh self_)
+            public Enumerator(EnemyCritterOnNavMesh self_)
             {
-                this.fcg = self_;
+                this.self = self_;
             }
 
             /// <summary>
@@ -44,32 +44,32 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                 switch (_state)
                 {
                     case 0:
-                        fcg.interruptBusy = true;
-                        if (fcg.navAgent.enabled && fcg.navAgent.isOnNavMesh)
+                        self.interruptBusy = true;
+                        if (self.navAgent.enabled && self.navAgent.isOnNavMesh)
                         {
-                            fcd = 0;
+                            count = 0;
                             // Waits for the agent reset coroutine to finish before building a
                             // path, so the chase starts from a freshly reset agent.
-                            return Yield(2, fcg.StartCoroutine(fcg._resetOnNavAgent(0f)));
+                            return Yield(2, self.StartCoroutine(self._resetOnNavAgent(0f)));
                         }
                         break;
                     case 2:
-                        if (fcg.navAgent.enabled)
+                        if (self.navAgent.enabled)
                         {
-                            fce = fcg.player.position;
-                            fcf = new NavMeshPath();
+                            chargeDest = self.player.position;
+                            path = new NavMeshPath();
                             // Only a PathComplete result starts the chase; partial or invalid
                             // paths fall straight through to the shared cleanup, which still hands
                             // control back to aggressive behaviour.
-                            fcg.navAgent.CalculatePath(fce, fcf);
-                            if (fcf.status == NavMeshPathStatus.PathComplete)
+                            self.navAgent.CalculatePath(chargeDest, path);
+                            if (path.status == NavMeshPathStatus.PathComplete)
                             {
                                 // Chase boost is 1.25x acceleration and 1.5x speed, e.g. a default
                                 // speed of 4 becomes 6.
-                                fcg.navAgent.acceleration = fcg.defaultNavAgentAcceleration * 1.25f;
-                                fcg.navAgent.speed = fcg.defaultNavAgentSpeed * 1.5f;
-                                NavigationMeshManager.SetDestination(fcg.navAgent, fce);
-                                fcg.SetTransitionStateAnimationSpeed(EnemyTransitionState.Fight, 1f);
+                                self.navAgent.acceleration = self.defaultNavAgentAcceleration * 1.25f;
+                                self.navAgent.speed = self.defaultNavAgentSpeed * 1.5f;
+                                NavigationMeshManager.SetDestination(self.navAgent, chargeDest);
+                                self.SetTransitionStateAnimationSpeed(EnemyTransitionState.Fight, 1f);
                                 // The first distance check waits 0.5 s, giving the agent time to
                                 // compute remainingDistance after the new destination.
                                 return Yield(3, new WaitForSeconds(0.5f));
@@ -79,7 +79,7 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                     case 3:
                         // Stops chasing once within 75% of the aggressive distance, e.g. 8 units
                         // becomes 6.
-                        if (fcg.navAgent.remainingDistance > fcg.GetAggressiveDistance * 0.75f)
+                        if (self.navAgent.remainingDistance > self.GetAggressiveDistance * 0.75f)
                         {
                             return Yield(4, new WaitForSeconds(0.2f));
                         }
@@ -87,8 +87,8 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
                     case 4:
                         // Caps polling at 600 checks of 0.2 s, about 120 s, so an unreachable
                         // player cannot keep the interrupt busy forever.
-                        fcd++;
-                        if (fcd <= 600 && fcg.navAgent.remainingDistance > fcg.GetAggressiveDistance * 0.75f)
+                        count++;
+                        if (count <= 600 && self.navAgent.remainingDistance > self.GetAggressiveDistance * 0.75f)
                         {
                             return Yield(4, new WaitForSeconds(0.2f));
                         }
@@ -99,16 +99,16 @@ public partial class EnemyCritterOnNavMesh : MonoBehaviour
 
                 // The cleanup below runs for every exit from the switch except the default case,
                 // so interruptBusy is reset on all chase outcomes.
-                if (fcg.navAgent.enabled && fcg.navAgent.isOnNavMesh)
+                if (self.navAgent.enabled && self.navAgent.isOnNavMesh)
                 {
                     // StopReset runs before SetDestination so the agent leaves the boosted chase
                     // and heads for the player's current position.
-                    NavigationMeshManager.StopReset(fcg.navAgent);
-                    NavigationMeshManager.SetDestination(fcg.navAgent, fcg.player.position);
+                    NavigationMeshManager.StopReset(self.navAgent);
+                    NavigationMeshManager.SetDestination(self.navAgent, self.player.position);
                 }
-                fcg.currentAttackBehaviour = EnemyCritterAttackBehaviour.AggressivePlayer;
-                fcg.interruptState = InterruptState.NoInterrupt;
-                fcg.interruptBusy = false;
+                self.currentAttackBehaviour = EnemyCritterAttackBehaviour.AggressivePlayer;
+                self.interruptState = InterruptState.NoInterrupt;
+                self.interruptBusy = false;
                 YieldDefault(1);
                 return false;
             }
