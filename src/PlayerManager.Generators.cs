@@ -2,34 +2,34 @@ using System.Collections.Generic;
 
 public partial class PlayerManager : UnityEngine.MonoBehaviour
 {
-    internal sealed partial class bpg : Boo.Lang.GenericGenerator<object>
+    internal sealed partial class RotateUprightGenerator : Boo.Lang.GenericGenerator<object>
     {
-        internal ExamineFocusObject jkj;
+        internal ExamineFocusObject examineFocusObject;
 
-        internal PlayerManager jkk;
+        internal PlayerManager self;
 
-        public bpg(ExamineFocusObject examineFocusObject, PlayerManager self_)
+        public RotateUprightGenerator(ExamineFocusObject examineFocusObject, PlayerManager self_)
         {
-            jkj = examineFocusObject;
-            jkk = self_;
+            this.examineFocusObject = examineFocusObject;
+            self = self_;
         }
 
         public override IEnumerator<object> GetEnumerator()
         {
             // Set before the first yield so other code sees the rotation as busy from the same
             // frame it starts.
-            jkk.isRotatingObject = true;
+            self.isRotatingObject = true;
             float duration = 1f;
             float startTime = UnityEngine.Time.time;
             float elapsed = UnityEngine.Time.time - startTime;
             float t = 0;
-            UnityEngine.Quaternion startRotation = jkj.GetTransform().localRotation;
-            UnityEngine.Quaternion targetRotation = UnityEngine.Quaternion.Euler(jkj.UprightRotation);
+            UnityEngine.Quaternion startRotation = examineFocusObject.GetTransform().localRotation;
+            UnityEngine.Quaternion targetRotation = UnityEngine.Quaternion.Euler(examineFocusObject.UprightRotation);
             // FacePlayer overrides UprightRotation; the look rotation is taken once here, so later
             // camera movement is not followed.
-            if (jkj.FacePlayer)
+            if (examineFocusObject.FacePlayer)
             {
-                UnityEngine.Vector3 toCamera = jkk._cameraTransform.position - jkj.GetTransform().position;
+                UnityEngine.Vector3 toCamera = self._cameraTransform.position - examineFocusObject.GetTransform().position;
                 targetRotation = UnityEngine.Quaternion.LookRotation(toCamera);
             }
 
@@ -44,14 +44,14 @@ public partial class PlayerManager : UnityEngine.MonoBehaviour
                 t = t * t * t * (t * (6f * t - 15f) + 10f);
                 // Equipping takes priority; the rotation stops where it is and the flag below is
                 // still cleared, so the object may be left partly turned.
-                if (jkk.isEquippingItem) break;
-                jkj.GetTransform().localRotation = UnityEngine.Quaternion.Slerp(startRotation, targetRotation, t);
+                if (self.isEquippingItem) break;
+                examineFocusObject.GetTransform().localRotation = UnityEngine.Quaternion.Slerp(startRotation, targetRotation, t);
                 yield return null;
             }
 
             // Reached on both normal finish and the equip break, so isRotatingObject never stays
             // stuck true after a run that gets this far.
-            jkk.isRotatingObject = false;
+            self.isRotatingObject = false;
         }
     }
 

@@ -7,22 +7,22 @@ using Boo.Lang.Runtime;
 public partial class PlayerManager :  MonoBehaviour
 {
 	[System.Serializable]
-	internal sealed class bqk : Boo.Lang.GenericGenerator<YieldInstruction>
+	internal sealed class FavThrowableGenerator : Boo.Lang.GenericGenerator<YieldInstruction>
 	{
 		internal PlayerManager self;
 		
-		public bqk( PlayerManager self_ )
+		public FavThrowableGenerator( PlayerManager self_ )
 		{
 			self = self_;
 		}
 		
 		public override System.Collections.Generic.IEnumerator<YieldInstruction> GetEnumerator()
 		{
-			return new PlayerManager.bqk.bql( self );
+			return new PlayerManager.FavThrowableGenerator.FavThrowableEnumerator( self );
 		}
 		
 		[System.Serializable]
-		internal sealed class bql : Boo.Lang.GenericGeneratorEnumerator<YieldInstruction>, System.Collections.IEnumerator
+		internal sealed class FavThrowableEnumerator : Boo.Lang.GenericGeneratorEnumerator<YieldInstruction>, System.Collections.IEnumerator
 		{
 			internal string favName;
 			
@@ -56,7 +56,7 @@ public partial class PlayerManager :  MonoBehaviour
 			
 			internal PlayerManager self;
 			
-			public bql( PlayerManager self_ )
+			public FavThrowableEnumerator( PlayerManager self_ )
 			{
 				self = self_;
 			}
@@ -274,13 +274,13 @@ public partial class PlayerManager :  MonoBehaviour
 	}
 	
 	[System.Serializable]
-	internal sealed class bqm : Boo.Lang.GenericGenerator<Coroutine>
+	internal sealed class EquipItemShooterGenerator : Boo.Lang.GenericGenerator<Coroutine>
 	{
 		internal InventoryItem inventoryItem;
 		
 		internal PlayerManager self;
 		
-		public bqm( InventoryItem inventoryItem, PlayerManager self_ )
+		public EquipItemShooterGenerator( InventoryItem inventoryItem, PlayerManager self_ )
 		{
 			this.inventoryItem = inventoryItem;
 			self = self_;
@@ -288,11 +288,11 @@ public partial class PlayerManager :  MonoBehaviour
 		
 		public override System.Collections.Generic.IEnumerator<Coroutine> GetEnumerator()
 		{
-			return new PlayerManager.bqm.bqn( inventoryItem, self );
+			return new PlayerManager.EquipItemShooterGenerator.EquipItemShooterEnumerator( inventoryItem, self );
 		}
 		
 		[System.Serializable]
-		internal sealed class bqn : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
+		internal sealed class EquipItemShooterEnumerator : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
 		{
 			internal StringBuilder instructions;
 			
@@ -300,7 +300,7 @@ public partial class PlayerManager :  MonoBehaviour
 			
 			internal PlayerManager self;
 			
-			public bqn( InventoryItem inventoryItem, PlayerManager self_ )
+			public EquipItemShooterEnumerator( InventoryItem inventoryItem, PlayerManager self_ )
 			{
 				item = inventoryItem;
 				self = self_;
@@ -403,7 +403,7 @@ public partial class PlayerManager :  MonoBehaviour
 	}
 	
 	[System.Serializable]
-	internal sealed class bqo : Boo.Lang.GenericGenerator<WaitForSeconds>
+	internal sealed class ShowHelmetInstructionsGenerator : Boo.Lang.GenericGenerator<WaitForSeconds>
 	{
 		internal string instruction;
 		
@@ -413,7 +413,7 @@ public partial class PlayerManager :  MonoBehaviour
 		
 		internal PlayerManager self;
 		
-		public bqo( string instruction, float duration, int id, PlayerManager self_ )
+		public ShowHelmetInstructionsGenerator( string instruction, float duration, int id, PlayerManager self_ )
 		{
 			this.instruction = instruction;
 			this.duration = duration;
@@ -423,11 +423,11 @@ public partial class PlayerManager :  MonoBehaviour
 		
 		public override System.Collections.Generic.IEnumerator<WaitForSeconds> GetEnumerator()
 		{
-			return new PlayerManager.bqo.bqp( instruction, duration, id, self );
+			return new PlayerManager.ShowHelmetInstructionsGenerator.ShowHelmetInstructionsEnumerator( instruction, duration, id, self );
 		}
 		
 		[System.Serializable]
-		internal sealed class bqp : Boo.Lang.GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
+		internal sealed class ShowHelmetInstructionsEnumerator : Boo.Lang.GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
 		{
 			internal string instruction;
 			
@@ -437,7 +437,7 @@ public partial class PlayerManager :  MonoBehaviour
 			
 			internal PlayerManager self;
 			
-			public bqp( string instruction, float duration, int id, PlayerManager self_ )
+			public ShowHelmetInstructionsEnumerator( string instruction, float duration, int id, PlayerManager self_ )
 			{
 				this.instruction = instruction;
 				this.duration = duration;
@@ -495,28 +495,28 @@ public partial class PlayerManager :  MonoBehaviour
 	}
 	
 	[System.Serializable]
-	internal sealed class bqq : Boo.Lang.GenericGenerator<Coroutine>
+	internal sealed class ShowSoftLockInstructionsGenerator : Boo.Lang.GenericGenerator<Coroutine>
 	{
 		internal PlayerManager self;
 		
-		public bqq( PlayerManager self_ )
+		public ShowSoftLockInstructionsGenerator( PlayerManager self_ )
 		{
 			self = self_;
 		}
 		
 		public override System.Collections.Generic.IEnumerator<Coroutine> GetEnumerator()
 		{
-			return new PlayerManager.bqq.bqr( self );
+			return new PlayerManager.ShowSoftLockInstructionsGenerator.ShowSoftLockInstructionsEnumerator( self );
 		}
 		
 		[System.Serializable]
-		internal sealed class bqr : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
+		internal sealed class ShowSoftLockInstructionsEnumerator : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
 		{
 			internal ConsoleText instructionText;
 			
 			internal PlayerManager self;
 			
-			public bqr( PlayerManager self_ )
+			public ShowSoftLockInstructionsEnumerator( PlayerManager self_ )
 			{
 				self = self_;
 			}
@@ -554,13 +554,13 @@ public partial class PlayerManager :  MonoBehaviour
 	}
 	
 	[System.Serializable]
-	internal sealed class bqs : Boo.Lang.GenericGenerator<Coroutine>
+	internal sealed class EquipItemToolGenerator : Boo.Lang.GenericGenerator<Coroutine>
 	{
 		internal InventoryItem inventoryItem;
 		
 		internal PlayerManager self;
 		
-		public bqs( InventoryItem inventoryItem, PlayerManager self_ )
+		public EquipItemToolGenerator( InventoryItem inventoryItem, PlayerManager self_ )
 		{
 			this.inventoryItem = inventoryItem;
 			self = self_;
@@ -568,11 +568,11 @@ public partial class PlayerManager :  MonoBehaviour
 		
 		public override System.Collections.Generic.IEnumerator<Coroutine> GetEnumerator()
 		{
-			return new PlayerManager.bqs.bqt( inventoryItem, self );
+			return new PlayerManager.EquipItemToolGenerator.EquipItemToolEnumerator( inventoryItem, self );
 		}
 		
 		[System.Serializable]
-		internal sealed class bqt : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
+		internal sealed class EquipItemToolEnumerator : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
 		{
 			internal StringBuilder instructions;
 			
@@ -580,7 +580,7 @@ public partial class PlayerManager :  MonoBehaviour
 			
 			internal PlayerManager self;
 			
-			public bqt( InventoryItem inventoryItem, PlayerManager self_ )
+			public EquipItemToolEnumerator( InventoryItem inventoryItem, PlayerManager self_ )
 			{
 				item = inventoryItem;
 				self = self_;
@@ -674,13 +674,13 @@ public partial class PlayerManager :  MonoBehaviour
 	}
 	
 	[System.Serializable]
-	internal sealed class bqu : Boo.Lang.GenericGenerator<object>
+	internal sealed class OrientItemShooterGenerator : Boo.Lang.GenericGenerator<object>
 	{
 		internal ExamineObject examineObject;
 		
 		internal PlayerManager self;
 		
-		public bqu( ExamineObject eo, PlayerManager self_ )
+		public OrientItemShooterGenerator( ExamineObject eo, PlayerManager self_ )
 		{
 			examineObject = eo;
 			self = self_;
@@ -688,11 +688,11 @@ public partial class PlayerManager :  MonoBehaviour
 		
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new PlayerManager.bqu.bqv( examineObject, self );
+			return new PlayerManager.OrientItemShooterGenerator.OrientItemShooterEnumerator( examineObject, self );
 		}
 		
 		[System.Serializable]
-		internal sealed class bqv : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed class OrientItemShooterEnumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 			internal Transform itemTransform;
 			
@@ -728,7 +728,7 @@ public partial class PlayerManager :  MonoBehaviour
 			
 			internal PlayerManager self;
 			
-			public bqv( ExamineObject eo, PlayerManager self_ )
+			public OrientItemShooterEnumerator( ExamineObject eo, PlayerManager self_ )
 			{
 				examineObject = eo;
 				self = self_;
@@ -836,13 +836,13 @@ public partial class PlayerManager :  MonoBehaviour
 	}
 	
 	[System.Serializable]
-	internal sealed class bqw : Boo.Lang.GenericGenerator<object>
+	internal sealed class OrientItemToolGenerator : Boo.Lang.GenericGenerator<object>
 	{
 		internal ExamineObject examineObject;
 		
 		internal PlayerManager self;
 		
-		public bqw( ExamineObject eo, PlayerManager self_ )
+		public OrientItemToolGenerator( ExamineObject eo, PlayerManager self_ )
 		{
 			examineObject = eo;
 			self = self_;
@@ -850,11 +850,11 @@ public partial class PlayerManager :  MonoBehaviour
 		
 		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
 		{
-			return new PlayerManager.bqw.bqx( examineObject, self );
+			return new PlayerManager.OrientItemToolGenerator.OrientItemToolEnumerator( examineObject, self );
 		}
 		
 		[System.Serializable]
-		internal sealed class bqx : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed class OrientItemToolEnumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
 			internal Transform itemTransform;
 			
@@ -890,7 +890,7 @@ public partial class PlayerManager :  MonoBehaviour
 			
 			internal PlayerManager self;
 			
-			public bqx( ExamineObject eo, PlayerManager self_ )
+			public OrientItemToolEnumerator( ExamineObject eo, PlayerManager self_ )
 			{
 				examineObject = eo;
 				self = self_;
@@ -1057,55 +1057,55 @@ public partial class PlayerManager :  MonoBehaviour
 	}
 	
 	[System.Serializable]
-	internal sealed partial class bqy : Boo.Lang.GenericGenerator<Coroutine>
+	internal sealed partial class HandleUIActionGenerator : Boo.Lang.GenericGenerator<Coroutine>
 	{
-		internal UIAction jqz;
+		internal UIAction action;
 		
-		internal PlayerManager jra;
+		internal PlayerManager self;
 		
-		public bqy( UIAction action, PlayerManager self_ )
+		public HandleUIActionGenerator( UIAction action, PlayerManager self_ )
 		{
-			jqz = action;
-			jra = self_;
+			this.action = action;
+			self = self_;
 		}
 		
 		public override System.Collections.Generic.IEnumerator<Coroutine> GetEnumerator()
 		{
-			return new PlayerManager.bqy.bqz( jqz, jra );
+			return new PlayerManager.HandleUIActionGenerator.HandleUIActionEnumerator( action, self );
 		}
 		
 		[System.Serializable]
-		internal sealed partial class bqz : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
+		internal sealed partial class HandleUIActionEnumerator : Boo.Lang.GenericGeneratorEnumerator<Coroutine>, System.Collections.IEnumerator
 		{
-			internal Ray jrb;
+			internal Ray ray;
 			
-			internal KeyOption jrc;
+			internal KeyOption keyOption;
 			
-			internal Activatable jrd;
+			internal Activatable activatable;
 			
 			internal bool jre;
 			
 			internal bool jrf;
 			
-			internal CyririxFacilityJoystick jrg;
+			internal CyririxFacilityJoystick cyririxFacilityJoystick;
 			
-			internal Transform jrh;
+			internal Transform newExamine;
 			
-			internal UIAction jri;
+			internal UIAction action;
 			
-			internal PlayerManager jrj;
+			internal PlayerManager self;
 			
-			public bqz( UIAction action, PlayerManager self_ )
+			public HandleUIActionEnumerator( UIAction action, PlayerManager self_ )
 			{
-				jri = action;
-				jrj = self_;
+				this.action = action;
+				self = self_;
 			}
 			
 			private System.Collections.IEnumerator steps;
 			
 			public override bool MoveNext()
 			{
-				if ( steps == null ) steps = jrj.HandleUIAction( jri );
+				if ( steps == null ) steps = self.HandleUIAction( action );
 				if ( steps.MoveNext() ) return Yield( 2, steps.Current as Coroutine );
 				YieldDefault( 1 );
 				return false;
