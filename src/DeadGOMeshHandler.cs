@@ -181,31 +181,31 @@ public class DeadGOMeshHandler : MonoBehaviour
             {
                 // The Update calls after each assignment do no harm, since Rigidbody is a
                 // reference type.
-                IEnumerator jjc = ((IEnumerable)this._childenRigidBodies).GetEnumerator();
-                while (jjc.MoveNext())
+                IEnumerator rigidbodyEnumerator = ((IEnumerable)this._childenRigidBodies).GetEnumerator();
+                while (rigidbodyEnumerator.MoveNext())
                 {
-                    object jja = jjc.Current;
-                    if (!(jja is Rigidbody))
-                        jja = Boo.Lang.Runtime.RuntimeServices.Coerce(jja, typeof(Rigidbody));
+                    object current = rigidbodyEnumerator.Current;
+                    if (!(current is Rigidbody))
+                        current = Boo.Lang.Runtime.RuntimeServices.Coerce(current, typeof(Rigidbody));
                     
-                    Rigidbody rigidbody = (Rigidbody)jja;
+                    Rigidbody rigidbody = (Rigidbody)current;
                     rigidbody.drag = (float)0;
-                    UnityScript.Lang.UnityRuntimeServices.Update(jjc, (object)rigidbody);
+                    UnityScript.Lang.UnityRuntimeServices.Update(rigidbodyEnumerator, (object)rigidbody);
                     
                     rigidbody.angularDrag = (float)0;
-                    UnityScript.Lang.UnityRuntimeServices.Update(jjc, (object)rigidbody);
+                    UnityScript.Lang.UnityRuntimeServices.Update(rigidbodyEnumerator, (object)rigidbody);
                     
                     rigidbody.isKinematic = false;
-                    UnityScript.Lang.UnityRuntimeServices.Update(jjc, (object)rigidbody);
+                    UnityScript.Lang.UnityRuntimeServices.Update(rigidbodyEnumerator, (object)rigidbody);
                     
                     rigidbody.angularVelocity = Vector3.zero;
-                    UnityScript.Lang.UnityRuntimeServices.Update(jjc, (object)rigidbody);
+                    UnityScript.Lang.UnityRuntimeServices.Update(rigidbodyEnumerator, (object)rigidbody);
                     
                     rigidbody.velocity = Vector3.zero;
-                    UnityScript.Lang.UnityRuntimeServices.Update(jjc, (object)rigidbody);
+                    UnityScript.Lang.UnityRuntimeServices.Update(rigidbodyEnumerator, (object)rigidbody);
 
                     rigidbody.useGravity = true;
-                    UnityScript.Lang.UnityRuntimeServices.Update(jjc, (object)rigidbody);
+                    UnityScript.Lang.UnityRuntimeServices.Update(rigidbodyEnumerator, (object)rigidbody);
                 }
             }
         }

@@ -407,16 +407,16 @@ public partial class PlayerManager : MonoBehaviour
     /// Entries are added here and never removed.
     /// </summary>
     public virtual KeyOption GetKeyOption(
-        Transform koo)
+        Transform keyOptionObj)
     {
-        if (this.keyOptionObjMapping.ContainsKey(koo))
+        if (this.keyOptionObjMapping.ContainsKey(keyOptionObj))
         {
-            return this.keyOptionObjMapping[koo];
+            return this.keyOptionObjMapping[keyOptionObj];
         }
         else
             {
-                KeyOption result = new KeyOption(koo);
-                this.keyOptionObjMapping.Add(koo, result);
+                KeyOption result = new KeyOption(keyOptionObj);
+                this.keyOptionObjMapping.Add(keyOptionObj, result);
                 return result;
             }
     }
