@@ -31,10 +31,8 @@ public class MiningTests
 		PlayerTests.Face(degrees);
 	}
 
-	// Held and aimed at a soviten rock, the mining device mines it loose (firing or not: its sight alone counts);
-	// it falls on the lift bed, and the lift sent up by its panel takes it away and pays 192,000 to 199,000 Cota.
-	[Fact]
-	public void MinedRockIsPaidForByTheLift()
+	// He takes the mining device up, equips it and stands facing the first soviten rock.
+	static MiningRock AimMiningDeviceAtFirstRock()
 	{
 		GameRun.Begin(MiningObjects.Mine);
 		GameRun.Frames(60);
@@ -44,6 +42,15 @@ public class MiningTests
 		MiningRock rock = Find<MiningRock>("SovitenRock1");
 		Player.GetTransform().position = MiningObjects.At(0f, 1f, 1f);
 		PlayerTests.Face(0f);
+		return rock;
+	}
+
+	// Held and aimed at a soviten rock, the mining device mines it loose (firing or not: its sight alone counts);
+	// it falls on the lift bed, and the lift sent up by its panel takes it away and pays 192,000 to 199,000 Cota.
+	[Fact]
+	public void MinedRockIsPaidForByTheLift()
+	{
+		MiningRock rock = AimMiningDeviceAtFirstRock();
 		Assert.True(GameRun.Until(rock.IsReleased, 400) < 400);
 		float before = Cota;
 		GameRun.Frames(90);
@@ -58,14 +65,7 @@ public class MiningTests
 	[Fact]
 	public void RockAimedAtBrieflyIsNotMinedLoose()
 	{
-		GameRun.Begin(MiningObjects.Mine);
-		GameRun.Frames(60);
-		PlayerTests.Face(180f);
-		Press("Interact", 40);
-		Press("SlotLeft", 120);
-		MiningRock rock = Find<MiningRock>("SovitenRock1");
-		Player.GetTransform().position = MiningObjects.At(0f, 1f, 1f);
-		PlayerTests.Face(0f);
+		MiningRock rock = AimMiningDeviceAtFirstRock();
 		GameRun.Until(() => rock.GetHealthTotal() < 100f, 120);
 		PlayerTests.Face(90f);
 		GameRun.Frames(400);

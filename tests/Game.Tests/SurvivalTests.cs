@@ -435,10 +435,8 @@ public class SurvivalTests
 		Assert.Equal(StatusLightState.Active, light.GetStatusLightState());
 	}
 
-	// The chamber shuts the opened entrance door on the player who walks in, sprays him, gives him 5 stamina and
-	// opens the door again.
-	[Fact]
-	public void TheDecontaminationChamberSpraysThePlayerShutIn()
+	// Out of doors, he opens the decontamination chamber's entrance door.
+	static DecontaminationChamber OpenTheDecontaminationChamber()
 	{
 		GameRun.Begin(SurvivalObjects.Outdoors);
 		GameRun.Frames(30);
@@ -446,6 +444,15 @@ public class SurvivalTests
 		DecontaminationChamber chamber = Find<DecontaminationChamber>("DecontaminationChamber1");
 		WorldTests.Activate("EntranceDoor");
 		Assert.True(MenuTests.Until(() => (bool)CreatureObjects.Own(chamber.EntranceDoor, "isOpen"), 90));
+		return chamber;
+	}
+
+	// The chamber shuts the opened entrance door on the player who walks in, sprays him, gives him 5 stamina and
+	// opens the door again.
+	[Fact]
+	public void TheDecontaminationChamberSpraysThePlayerShutIn()
+	{
+		DecontaminationChamber chamber = OpenTheDecontaminationChamber();
 		Tire(50f);
 		Stand(chamber.transform.position, 0f);
 		Assert.True(MenuTests.Until(() => chamber.Sprays[0].isPlaying, 200));
@@ -459,12 +466,7 @@ public class SurvivalTests
 	[Fact]
 	public void TheDecontaminationChamberLeftAsItStartsSpraysNoMore()
 	{
-		GameRun.Begin(SurvivalObjects.Outdoors);
-		GameRun.Frames(30);
-		InputFeed.Add(Time.frameCount + 1, "Investigate", 1f);
-		DecontaminationChamber chamber = Find<DecontaminationChamber>("DecontaminationChamber1");
-		WorldTests.Activate("EntranceDoor");
-		Assert.True(MenuTests.Until(() => (bool)CreatureObjects.Own(chamber.EntranceDoor, "isOpen"), 90));
+		DecontaminationChamber chamber = OpenTheDecontaminationChamber();
 		Stand(chamber.transform.position, 0f);
 		GameRun.Frames(90);
 		Stand(SurvivalObjects.Spawn(SurvivalObjects.Outdoors), 0f);
