@@ -27,7 +27,8 @@ public partial class PlayerManager : MonoBehaviour
     }
     public virtual bool IsLookingStraightUpOrDown()
     {
-        return (Mathf.DeltaAngle(0f, this.cameraMouseController.GetLocalEulerAngles().x) > -85f && Mathf.DeltaAngle(0f, this.cameraMouseController.GetLocalEulerAngles().x) <= 85f) != true;
+        float pitch = Mathf.DeltaAngle(0f, this.cameraMouseController.GetLocalEulerAngles().x);
+        return (pitch > -85f && pitch <= 85f) != true;
     }
     public virtual bool HasSoftLockTarget()
     {
