@@ -149,14 +149,15 @@ public class AtmosphereAnalyzer : MonoBehaviour
 	{
 		if (_transform.gameObject.activeInHierarchy)
 		{
-			// Stopping all coroutines also ends HandleHoverDistances, and it is not started again
-			// here, so travelDir stays at its last value.
+			// Stopping all coroutines also ends HandleHoverDistances, so it is started again here
+			// with the others.
 			StopAllCoroutines();
 			isBusy = true;
 			doStrobe = true;
 			StartCoroutine(GenerateTargets());
 			StartCoroutine(RotateWings());
 			StartCoroutine(DoStrobe());
+			StartCoroutine(HandleHoverDistances());
 			_rigidbody.useGravity = true;
 			_rigidbody.isKinematic = false;
 			activated = true;

@@ -387,6 +387,26 @@ public class DeviceTests
 		Assert.True(GameRun.Until(() => drone.isLanding, 300) < 300);
 	}
 
+	// Left and entered again while it flies, the level puts the drone back in the air, where it keeps to
+	// its hover height (about 20 units over the ground) as it flies on.
+	[Fact]
+	public void AnalyzerDroneBackInTheLevelKeepsToItsHoverHeight()
+	{
+		GameRun.Begin("LandingSite");
+		AtmosphereAnalyzer drone = Find<AtmosphereAnalyzer>("AtmosphereAnalyzer1");
+		float pad = drone.transform.position.y;
+		GameRun.Until(() => drone.isLanding, 1500);
+		foreach (string level in new[] { "Storage1", "LandingSite" })
+		{
+			Player.GetComponent<SceneManagerHelper>().LoadLevel(level);
+			Assert.True(GameRun.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == level, 300) < 300);
+		}
+		drone = Find<AtmosphereAnalyzer>("AtmosphereAnalyzer1");
+		GameRun.Frames(1200);
+		Assert.True(drone.IsBusy());
+		Assert.InRange(drone.transform.position.y, pad + 10f, pad + 20f);
+	}
+
 	// Armed and let go in its zone, the triangulation device lands, records that it worked and hovers; the
 	// base's meter blinks while it is away.
 	[Fact]
