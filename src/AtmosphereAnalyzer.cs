@@ -379,11 +379,11 @@ public class AtmosphereAnalyzer : MonoBehaviour
 		}
 		else
 		{
-			// While inactive or without power, gravity and non-kinematic physics are switched back
-			// on so the drone drops rather than hanging in the air. This does not apply after
-			// Dock, which sets activated false but keeps useGravity off, so this branch leaves it
-			// docked.
-			if (!_rigidbody.useGravity)
+			// Without power while active, gravity and non-kinematic physics are switched back on so
+			// the drone drops rather than hanging in the air. This does not apply while inactive:
+			// Start and Dock set activated false and keep useGravity off, so this branch leaves it
+			// parked or docking.
+			if (activated && !_rigidbody.useGravity)
 			{
 				_rigidbody.useGravity = true;
 				_rigidbody.isKinematic = false;

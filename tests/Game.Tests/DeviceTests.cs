@@ -387,6 +387,18 @@ public class DeviceTests
 		Assert.True(GameRun.Until(() => drone.isLanding, 300) < 300);
 	}
 
+	// Till its landing control launches it, the drone is held on its pad as placed.
+	[Fact]
+	public void AnalyzerDroneIsHeldOnItsPadTillItLaunches()
+	{
+		GameRun.Begin("LandingSite");
+		AtmosphereAnalyzer drone = Find<AtmosphereAnalyzer>("AtmosphereAnalyzer1");
+		Vector3 pad = drone.transform.position;
+		GameRun.Frames(240);
+		Assert.False(drone.IsBusy());
+		Assert.Equal(pad, drone.transform.position);
+	}
+
 	// Left and entered again while it flies, the level puts the drone back in the air, where it keeps to
 	// its hover height (about 20 units over the ground) as it flies on.
 	[Fact]
