@@ -141,7 +141,6 @@ public class IonEmulsifier : MonoBehaviour
         powerConsumer = (PowerConsumer)_transform.GetComponentInChildren (typeof(PowerConsumer));
 
         Cullee cullee = (Cullee)_transform.GetComponent (typeof(Cullee));
-        cullee.RemoveLightFromCullee (particleLights);
 
         AudioManager audioManager = AudioManager.GetInstance ();
 
@@ -184,6 +183,7 @@ public class IonEmulsifier : MonoBehaviour
         // Get the lights under the particles gameObject.
 
         particleLights = (Light)_transform.Find ("ParticleLights").GetComponent (typeof(Light));
+        cullee.RemoveLightFromCullee (particleLights);
 
         part.enableEmission = false;
         isActivated = false;
