@@ -113,8 +113,8 @@ public class MonitorPanel : MonoBehaviour
 				sb.Append ("Quadrant 8 Storage..........<color=yellow>Abnormal Water Levels</color>\n");
 				sb.Append ("Quadrant 8 Cave.............OK\n");
 				sb.Append ("Quadrant 8 Bioreserve.......<color=yellow>Under Construction</color>\n");
-				yield return new WaitForSeconds (1f);
 				screenText.text = sb.ToString ();
+				yield return new WaitForSeconds (1f);
 			}
 			else yield return new WaitForSeconds (1f);
 		}
