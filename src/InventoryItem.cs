@@ -275,10 +275,10 @@ public class InventoryItem : MonoBehaviour
 	}
 
 	public virtual float GetWeight () {
-		// Each consumable shrinks toward 0.15 as its count rises. With Weight 2 and a first aid
-		// kit holding 3 of 4 units, the weight is 2 - 2*3/4 = 0.5. The clamp keeps the result
+		// Each consumable shrinks toward 0.15 as it is used up. With Weight 2 and a first aid
+		// kit holding 1 of 3 units, the weight is 2*1/3 = 0.67. The clamp keeps the result
 		// between 0.15 and Weight. Only the first matching component is used.
-		if (firstAid) return Mathf.Clamp (Weight - Weight * firstAid.GetUnitsLeft () / firstAid.GetMaxUnits (), 0.15f, Weight);
+		if (firstAid) return Mathf.Clamp (Weight * firstAid.GetUnitsLeft () / firstAid.GetMaxUnits (), 0.15f, Weight);
 		if (medicine) return Mathf.Clamp (Weight - Weight * medicine.GetUses() / medicine.GetMaxUses(), 0.15f, Weight);
 		if (foodPack) return Mathf.Clamp (Weight - Weight * foodPack.GetBites() / foodPack.GetMaxBites(), 0.15f, Weight);
 		if (waterBottle) return Mathf.Clamp (Weight - Weight * waterBottle.GetDrinksLeft() / waterBottle.GetMaxDrinks(), 0.15f, Weight);

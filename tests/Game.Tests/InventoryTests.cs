@@ -71,6 +71,20 @@ public class InventoryTests
 		Assert.Contains("First Aid Kit", Inventory.InventorySlotTexts[5].text);
 	}
 
+	// In the menu a full first aid kit weighs its whole weight (1 here), as a full food pack does.
+	[Fact]
+	public void AConsumableWeighsAsMuchAsIsLeftInIt()
+	{
+		GameRun.Begin(Level);
+		GameRun.Frames(60);
+		Take("FirstAid1");
+
+		Press("InventoryMenu", 30);
+		for (int i = 0; i < 5; i++)
+			Press("MenuDown", 3);
+		Assert.Contains("Weight: 1.0", Inventory.InventoryDescriptionText.text);
+	}
+
 	[Fact]
 	public void DroppingFromTheInventoryMenuPutsTheItemBackBeforeThePlayer()
 	{
