@@ -281,7 +281,7 @@ public class InventoryItem : MonoBehaviour
 		if (firstAid) return Mathf.Clamp (Weight * firstAid.GetUnitsLeft () / firstAid.GetMaxUnits (), 0.15f, Weight);
 		if (medicine) return Mathf.Clamp (Weight - Weight * medicine.GetUses() / medicine.GetMaxUses(), 0.15f, Weight);
 		if (foodPack) return Mathf.Clamp (Weight - Weight * foodPack.GetBites() / foodPack.GetMaxBites(), 0.15f, Weight);
-		if (waterBottle) return Mathf.Clamp (Weight - Weight * waterBottle.GetDrinksLeft() / waterBottle.GetMaxDrinks(), 0.15f, Weight);
+		if (waterBottle) return Mathf.Clamp (Weight * waterBottle.GetDrinksLeft() / waterBottle.GetMaxDrinks(), 0.15f, Weight);
 		return Weight;
 	}
 

@@ -71,18 +71,26 @@ public class InventoryTests
 		Assert.Contains("First Aid Kit", Inventory.InventorySlotTexts[5].text);
 	}
 
-	// In the menu a full first aid kit weighs its whole weight (1 here), as a full food pack does.
+	// In the menu a full first aid kit weighs its whole weight (1 here), as a full food pack does; a water bottle
+	// drunk from once while held, 2 of its 6 drinks left, a third of it.
 	[Fact]
 	public void AConsumableWeighsAsMuchAsIsLeftInIt()
 	{
 		GameRun.Begin(Level);
 		GameRun.Frames(60);
 		Take("FirstAid1");
+		LookAt("WaterBottle1");
+		Press("Interact", 40);
+		Press("SlotUp", 40);
+		Press("SlotRight", 90);
 
 		Press("InventoryMenu", 30);
 		for (int i = 0; i < 5; i++)
 			Press("MenuDown", 3);
 		Assert.Contains("Weight: 1.0", Inventory.InventoryDescriptionText.text);
+		Press("MenuDown", 3);
+		Assert.Contains("Water", Inventory.InventorySlotTexts[6].text);
+		Assert.Contains("Weight: 0.3", Inventory.InventoryDescriptionText.text);
 	}
 
 	[Fact]
