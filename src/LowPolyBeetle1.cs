@@ -94,13 +94,12 @@ public class LowPolyBeetle1 : MonoBehaviour
 					}
 					else if (array[i].direction == LowPolyBeetleDirection.Left)
 					{
-						yield return StartCoroutine(FlyTo(lastPos + _transform.right * array[i].distance, array[i].grounded));
+						// Left negates the transform's right axis.
+						yield return StartCoroutine(FlyTo(lastPos + _transform.right * array[i].distance * -1f, array[i].grounded));
 					}
 					else if (array[i].direction == LowPolyBeetleDirection.Right)
 					{
-						// Right negates the transform's right axis while Left uses it positively,
-						// so a configured Left moves along +right.
-						yield return StartCoroutine(FlyTo(lastPos + _transform.right * array[i].distance * -1f, array[i].grounded));
+						yield return StartCoroutine(FlyTo(lastPos + _transform.right * array[i].distance, array[i].grounded));
 					}
 					else if (array[i].direction == LowPolyBeetleDirection.Up)
 					{

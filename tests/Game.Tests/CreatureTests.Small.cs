@@ -75,4 +75,17 @@ public partial class CreatureTests
 		Assert.True(Vector3.Distance(beetle.transform.position, home) > 6f);
 		Assert.True(GameRun.Until(() => Vector3.Distance(beetle.transform.position, home) < 1f, 900) < 900);
 	}
+
+	// A step to the right takes the beetle along its own right.
+	[Fact]
+	public void BeetleToldRightFliesToItsRight()
+	{
+		GameRun.Begin("Bioreserve1");
+		LowPolyBeetle1 beetle = Find<LowPolyBeetle1>("LowPolyBeetle1");
+		Vector3 home = beetle.transform.position, right = beetle.transform.right;
+		beetle.LowPolyBeetlePositions = new[] { new LowPolyBeetlePosition { direction = LowPolyBeetleDirection.Right, distance = 4f, grounded = true } };
+		Animator wings = beetle.GetComponentInChildren<Animator>();
+		Assert.True(GameRun.Until(() => wings.GetInteger("TransitionState") == 1, 900) < 900);
+		Assert.InRange(Vector3.Dot(beetle.transform.position - home, right), 3f, 5f);
+	}
 }
