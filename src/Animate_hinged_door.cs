@@ -52,7 +52,8 @@ public partial class Animate_hinged_door :
 		isOpen = gameDataManager.GetData(((UnityEngine.Component)_transform).gameObject, false);
 		if (isOpen)
 		{
-			door.position = door.position + Direction * DoorPositionModifier;
+			// Turned as HandleDoor turns it open, a degree for each second of the open sound.
+			door.Rotate(UnityEngine.Vector3.right * OpenSound.length);
 			// The sign flips with each toggle, so the stored offset always points toward the other
 			// state.
 			DoorPositionModifier *= -1.00f;

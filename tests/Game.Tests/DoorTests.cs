@@ -477,6 +477,25 @@ public class DoorTests
 		Assert.True(GameRun.Until(() => SceneManager.GetActiveScene().name == "Storage1", 300) < 300);
 	}
 
+	// The hinged hatch, left open, is as open on the next load: turned as it turned, where it was.
+	[Fact]
+	public void HingedHatchLeftOpenIsTurnedOpenOnTheNextLoad()
+	{
+		GameRun.Begin(DoorObjects.Canyon);
+		GameRun.Frames(30);
+		GameObject.Find("HingedHatch1").SendMessage("Activate");
+		Animate_hinged_door hatch = Find<Animate_hinged_door>("HingedHatch1");
+		Assert.True(GameRun.Until(() => hatch.IsOpen(), 300) < 300);
+		Vector3 at = hatch.transform.position;
+		float tilt = hatch.transform.eulerAngles.x;
+		SceneManager.LoadScene(DoorObjects.Canyon);
+		GameRun.Frames(5);
+		hatch = Find<Animate_hinged_door>("HingedHatch1");
+		Assert.True(hatch.IsOpen());
+		Assert.Equal(at, hatch.transform.position);
+		Assert.Equal(tilt, hatch.transform.eulerAngles.x, 0.1f);
+	}
+
 	// The pull bar draws the player, drifting on the facility's push, near its alignment point, then pushes him along
 	// its axis far faster than he drifts.
 	[Fact]
