@@ -108,6 +108,8 @@ public class Animate_snail1 : MonoBehaviour
 		_animation["Idle"].wrapMode = WrapMode.Loop;
 		_animation["Dead"].wrapMode = WrapMode.Loop;
 		_animation["Rear"].wrapMode = WrapMode.Loop;
+		// Half a Walk cycle in seconds at the base speed: the length of each surge.
+		animationModifier = _animation["Walk"].length * 0.5f * (1f / AnimationSpeed);
 		// Same lookahead as the cleaner: 57.29578 * 0.3 / 2, about 8.59 degrees per rad/s.
 		predictedUpModifier = (57.29578f * uprightStability / uprightSpeed);
 	}
@@ -181,8 +183,7 @@ public class Animate_snail1 : MonoBehaviour
 				if( _animation.IsPlaying("Walk") && !_animation.IsPlaying("Idle") && !_animation.IsPlaying("Dead") )
 				{
 					walkCounter += Time.deltaTime;
-					// animationModifier is never set here, so it stays 0 and walkCounter is reset
-					// to 0.02 every frame.
+					// Restarts the surge every half cycle so steps line up with the walk animation.
 					if( walkCounter >= animationModifier )
 					{
 						walkCounter = 0.02f;
