@@ -216,7 +216,7 @@ public class GameDataManager : MonoBehaviour
 	/// never held gives the default (e.g. an int read of a key set only to true, see Conversations).
 	/// </summary>
 	[Serializable]
-	private class PlayerDataValue : GameDataValue
+	internal class PlayerDataValue : GameDataValue
 	{
 		public int kinds;
 	}

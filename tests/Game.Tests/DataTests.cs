@@ -85,6 +85,24 @@ public class DataTests
 		Assert.True(MenuTests.Until(() => MenuTests.Player.GetComponent<PlayerManager>().GetPlayerHelmet().IsOpen(), 120));
 	}
 
+	// A save that holds a type the game never writes to it (here its keys compared another way) is refused as one
+	// that cannot be read: Continue goes on with nothing of it loaded.
+	[Fact]
+	public void ContinueLoadsNothingFromASaveHoldingATypeTheGameDoesNotWrite()
+	{
+		string dir = GameRun.Begin("Introduction");
+		Dictionary<string, GameDataValue> shared = new Dictionary<string, GameDataValue>(System.StringComparer.OrdinalIgnoreCase);
+		shared["shared_flag"] = new GameDataValue();
+		new CoreGameDataSerializer().SaveGame(Path.Combine(dir, "save_1.hvn"), shared);
+
+		MenuTests.Again(dir, "Introduction");
+		GameRun.Frames(MenuTests.FadeIn);
+		Assert.Contains("> Load Save", MenuTests.MenuText);
+		MenuTests.Press("Interact");
+		Assert.True(MenuTests.Until(() => Scene == "Hibernation", 900));
+		Assert.False(Data.HasPlayerDataValue("shared_flag"));
+	}
+
 	// After a load from the console, one Interact at it only opens it (the camera goes to its screen) and saves nothing.
 	[Fact]
 	public void AfterALoadOneInteractOpensTheConsoleWithoutSaving()
