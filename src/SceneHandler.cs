@@ -221,8 +221,8 @@ public class SceneHandler : MonoBehaviour
 				loadLevel = true;
 			} else
 			{
-				// With access required, loadLevel stays true, so the denied sound plays and the
-				// load still goes ahead.
+				// With access required, the denied sound plays and the scene does not load.
+				loadLevel = false;
 				if (!sceneHandlerAudio.isPlaying)
 				{
 					sceneHandlerAudio.clip = AccessDeniedSound;

@@ -89,6 +89,20 @@ public class LevelTests
 		Assert.True(MenuTests.Until(() => PlayerAt("LandingSite", "SpawnPointHibernation"), 30));
 	}
 
+	// A way out that requires access (and no player data key) turns the confirmed activation down: no level loads.
+	[Fact]
+	public void AWayOutThatRequiresAccessLoadsNoLevel()
+	{
+		GameRun.Begin("Hibernation");
+		GameRun.Frames(30);
+		GameObject.Find("SceneHandlerLandingSite").GetComponent<SceneHandler>().RequireAccess = true;
+		Activate("SceneHandlerLandingSite");
+		GameRun.Frames(20);
+		MenuTests.Press("Interact");
+		GameRun.Frames(300);
+		Assert.Equal("Hibernation", Scene);
+	}
+
 	// Death (after the player's reset, as PlayerAttributesFeedback starts it) and ExitGame (the end of
 	// the game, PlayerTimerEvent) both end in the main menu, with the saves kept and the rest let go.
 	[Theory]
