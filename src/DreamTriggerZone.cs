@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityScript.Lang;
 
 /// <summary>
-/// Plays its explosion once, on the first player entry, and stores that in game data.
+/// Plays its explosion once, on the first player entry, and stores that in game data, which Start
+/// reads back.
 /// </summary>
 [System.Serializable]
 public class DreamTriggerZone : MonoBehaviour
@@ -31,6 +32,8 @@ public class DreamTriggerZone : MonoBehaviour
 	{
 		// The zone's layer is set so raycasts skip its trigger collider.
 		_transform.gameObject.layer = LayerMask.NameToLayer ("Ignore Raycast");
+		// A zone set off before (the scene loaded again, or a save loaded) stays quiet.
+		triggered = gameDataManager.GetData (_transform.gameObject, false);
 	}
 
 	public virtual void OnTriggerEnter (Collider col)

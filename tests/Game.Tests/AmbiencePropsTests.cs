@@ -408,4 +408,20 @@ public class AmbiencePropsTests
 		Assert.Equal(Color.yellow, meters[1].TargetColor);
 		Assert.Equal(black, meters[2].TargetColor);
 	}
+
+	// Set off once, the zone stays quiet when the dream is loaded again and he walks in.
+	[Fact]
+	public void DreamZoneSetOffBeforeStaysQuietWhenTheDreamLoadsAgain()
+	{
+		GameRun.Begin("Dream");
+		GameRun.Frames(60);
+		StandAt("Dream", new Vector3(-3f, 0f, 0f));
+		Assert.True(Find<DreamTriggerZone>("DreamTriggerZone1").TriggeredByPlayer());
+		StandAt("Dream", Vector3.zero);
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Dream");
+		GameRun.Frames(60);
+		DreamTriggerZone zone = Find<DreamTriggerZone>("DreamTriggerZone1");
+		StandAt("Dream", new Vector3(-3f, 0f, 0f));
+		Assert.False(zone.ExplosionParticles.isPlaying);
+	}
 }
