@@ -193,9 +193,8 @@ public class NarrativeGeoTagTrigger : UnityEngine.MonoBehaviour {
 
     public virtual void Start() {
         this.geoTags = GetGeoTags();
-        // Index is restored before any entry can happen; a trigger never played reads back 0 here,
-        // not -1.
-        this.geoTagIndex = (int)gameDataManager.GetData(gameDataSerializable.GUID + "_index", 0);
+        // Index is restored before any entry can happen; a trigger never played keeps -1.
+        this.geoTagIndex = (int)gameDataManager.GetData(gameDataSerializable.GUID + "_index", -1);
     }
 
     public virtual void OnTriggerEnter(UnityEngine.Collider col) {
@@ -204,9 +203,9 @@ public class NarrativeGeoTagTrigger : UnityEngine.MonoBehaviour {
             if (!this.busy) {
                 if (hasPrerequisites) {
                     this.inZone = true;
-                    // Picks the tag at the saved index; with no GeoTags and no GeoTagTexts the
-                    // list is empty and this indexing throws.
-                    this.currentGeoTag = this.GetGeoTag(this.geoTagIndex);
+                    // Picks the tag at the saved index (the first if never played); with no GeoTags
+                    // and no GeoTagTexts the list is empty and this indexing throws.
+                    this.currentGeoTag = this.GetGeoTag(UnityEngine.Mathf.Max(this.geoTagIndex, 0));
                     this.currentGeoTagKey = this.currentGeoTag.geoTagPDK;
                     this.playerManager.SetGeoTagAvailable(this.currentGeoTag.interactiveCharacterData);
                 }

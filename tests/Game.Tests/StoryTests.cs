@@ -191,13 +191,14 @@ public class StoryTests
 	}
 
 	// Walking into the geotag's zone and holding View for a second and a half there plays its recording with the
-	// subtitle from the playback subtitles, and marks the visit.
+	// subtitle from the playback subtitles, and marks the visit (unmarked before).
 	[Fact]
 	public void GeotagPlaysItsRecordingWithSubtitle()
 	{
 		GameRun.Begin(StoryObjects.GeotagLevel);
 		GameRun.Frames(30);
 		NarrativeGeoTagTrigger geotag = GameObject.Find("NarrativeGeoTagTriggerCanyon").GetComponent<NarrativeGeoTagTrigger>();
+		Assert.False(geotag.IsVisited());
 		// He slides on a little once he stops: 90 frames' walk leaves him inside the zone, which its trigger checks
 		// every second or so.
 		PlayerTests.Hold("MoveVertical", 1f, 90);
