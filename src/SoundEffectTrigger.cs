@@ -54,9 +54,9 @@ public class SoundEffectTrigger : MonoBehaviour
 
     public virtual void OnTriggerExit(Collider col)
     {
-        // Only counts as an exit after the sound has finished and been marked triggered; this flag
+        // Counts as an exit only before the sound has played and while it is not playing; this flag
         // is what lets a pending PDK wait stop.
-        if (hasAudioClip && triggered && !audioSource.isPlaying && col == playerCollider)
+        if (hasAudioClip && !triggered && !audioSource.isPlaying && col == playerCollider)
         {
             playerExited = true;
         }
@@ -71,9 +71,9 @@ public class SoundEffectTrigger : MonoBehaviour
             {
                 yield return new WaitForSeconds(0.5f);
             }
-            // Abandons playback only when the player left and the PDK also exists; leaving alone
-            // falls through and plays anyway.
-            if (playerExited && gameDataManager.HasPlayerDataValue(WaitForPDK))
+            // Abandons playback when the player left before the PDK existed; entering again
+            // starts a new wait.
+            if (playerExited && !gameDataManager.HasPlayerDataValue(WaitForPDK))
             {
                 playerExited = false;
                 waiting = false;

@@ -272,6 +272,23 @@ public class StoryEventTests
 		Assert.True(GameRun.Until(() => Key("freezer_hold_completed"), 300) < 300);
 	}
 
+	// A hum that waits for a key waits only while he stands in the freezer: stepping out before the key ends the
+	// wait, and the key set later plays nothing.
+	[Fact]
+	public void LeavingTheFreezerBeforeTheHumsKeyEndsItsWait()
+	{
+		GameRun.Begin("Storage2");
+		GameRun.Frames(10);
+		Find<SoundEffectTrigger>("PlayerDataKeyTriggerFreezer").WaitForPDK = "freezer_hum_cue";
+		Enter("PlayerDataKeyTriggerFreezer");
+		GameRun.Frames(30);
+		Player.transform.position = LevelScenes.SpawnPosition("Storage2", "SpawnPointIntroduction");
+		GameRun.Frames(60);
+		Data.SetPlayerData("freezer_hum_cue", true);
+		GameRun.Frames(240);
+		Assert.False(Key("heard_freezer_hum"));
+	}
+
 	// The freezer door is swapped for the broken one only when the level loads with the key already set.
 	[Fact]
 	public void FreezerDoorIsBrokenOnTheNextLoad()
