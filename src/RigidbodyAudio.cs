@@ -416,7 +416,7 @@ public class RigidbodyAudio : MonoBehaviour
 			throw new UnityException("Cullee not found for RigidbodyAudio!");
 		}
 		// Restores the last release time from saved data, so release timing survives reloads.
-		releasedTime = gameDataManager.GetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_released_time"), releasedTime);
+		releasedTime = gameDataManager.GetData(RuntimeServices.op_Addition(gameDataManager.GetGUID(base.gameObject), "_released_time"), releasedTime);
 		if (!ignoreCullingPositionRotation)
 		{
 			string gUID = gameDataManager.GetGUID(base.gameObject);
@@ -458,11 +458,11 @@ public class RigidbodyAudio : MonoBehaviour
 	{
 		// The first layer seen is stored once under the GUID and reused after that, even if the
 		// layer changes later.
-		if (gameDataManager.GetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_default_layer"), -1) == -1)
+		if (gameDataManager.GetData(RuntimeServices.op_Addition(gameDataManager.GetGUID(base.gameObject), "_default_layer"), -1) == -1)
 		{
-			gameDataManager.SetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_default_layer"), base.gameObject.layer);
+			gameDataManager.SetData(RuntimeServices.op_Addition(gameDataManager.GetGUID(base.gameObject), "_default_layer"), base.gameObject.layer);
 		}
-		return (int)gameDataManager.GetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_default_layer"), -1);
+		return (int)gameDataManager.GetData(RuntimeServices.op_Addition(gameDataManager.GetGUID(base.gameObject), "_default_layer"), -1);
 	}
 
 	public virtual IEnumerator WaitSetPosition()
@@ -529,7 +529,7 @@ public class RigidbodyAudio : MonoBehaviour
 			StartCoroutine(rigidbodyAudio.CheckThrowCollision());
 		}
 		releasedTime = Time.time;
-		gameDataManager.SetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_released_time"), releasedTime);
+		gameDataManager.SetData(RuntimeServices.op_Addition(gameDataManager.GetGUID(base.gameObject), "_released_time"), releasedTime);
 	}
 
 	public virtual IEnumerator HandleCheckThrow()
@@ -706,7 +706,7 @@ public class RigidbodyAudio : MonoBehaviour
 	public virtual void ResetReleaseTime()
 	{
 		releasedTime = 0f;
-		gameDataManager.SetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_released_time"), releasedTime);
+		gameDataManager.SetData(RuntimeServices.op_Addition(gameDataManager.GetGUID(base.gameObject), "_released_time"), releasedTime);
 	}
 
 	public virtual float GetReleasedTime()
@@ -718,7 +718,7 @@ public class RigidbodyAudio : MonoBehaviour
 	{
 		isPickedUp = false;
 		releasedTime = Time.time;
-		gameDataManager.SetData(RuntimeServices.op_Addition(gameDataSerializable.GUID, "_released_time"), releasedTime);
+		gameDataManager.SetData(RuntimeServices.op_Addition(gameDataManager.GetGUID(base.gameObject), "_released_time"), releasedTime);
 		if ((bool)outdoorStorm && outdoorStorm.DoApplyStormWindForceRigidbodyAudio())
 		{
 			_rigidbody.AddForce(outdoorStorm.StormWindForceRigidbodyAudio, ForceMode.Impulse);
