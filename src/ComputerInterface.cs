@@ -438,8 +438,11 @@ public class ComputerInterface : MonoBehaviour
     public virtual void LoadFromJSONNews(JSONNode jsonNode)
     {
         JSONNode newData = jsonNode;
-        // Only Sebastian's news list is filled here.
+        // Each feed's list comes from its own key; a key the file lacks gives an empty list.
         sebastianNewsData = GetNewsData(newData, "sebastian_news");
+        gemmaNewsData = GetNewsData(newData, "gemma_news");
+        ednaNewsData = GetNewsData(newData, "edna_news");
+        nasrNewsData = GetNewsData(newData, "nasr_news");
     }
 
     public virtual void Start()
