@@ -132,6 +132,7 @@ public class ShadowRenderManager : MonoBehaviour
 	public virtual void Awake()
 	{
 		gameDataManager = GameDataManager.GetInstance();
+		gameTime = (GameTime)((Component)gameDataManager).GetComponent(typeof(GameTime));
 		// Captured once at Awake, so this is the colour the scene starts with, and it is the
 		// colour restored outdoors.
 		defaultAmbientLightColor = RenderSettings.ambientLight;

@@ -264,4 +264,15 @@ public class EnvironmentTests
 		Assert.True(GameRun.Until(() => Data.GetPlayerData("restored_storage1_power", false), 300) < 300);
 		Assert.True(GameRun.Until(() => lights.GetLightState() == LightState.Illuminated, 600) < 600);
 	}
+
+	// At night (the clock at 20 h as the level starts), indoors in the laboratory with its power on, the light loop
+	// dims the lights.
+	[Fact]
+	public void LightsDimAtNightIndoors()
+	{
+		GameRun.Begin("Lab1");
+		Data.SetPlayerData("master_clock_hours", 20);
+		ShadowRenderManager lights = Find<ShadowRenderManager>("CullingManager");
+		Assert.True(GameRun.Until(() => lights.GetLightState() == LightState.Dim, 120) < 120);
+	}
 }
