@@ -941,7 +941,7 @@ public partial class PlayerManager : MonoBehaviour
 					cameraMouseController.SetCanControl(false);
 				}
 
-				if (headbobber && !headbobber.canControl)
+				if (headbobber && headbobber.canControl)
 				{
 					headbobber.canControl = false;
 				}
@@ -953,7 +953,7 @@ public partial class PlayerManager : MonoBehaviour
 					cameraMouseController.SetCanControl(true);
 				}
 
-				if (headbobber && headbobber.canControl)
+				if (headbobber && !headbobber.canControl)
 				{
 					headbobber.canControl = true;
 				}
