@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 [Serializable]
@@ -21,6 +22,17 @@ public class GameObjectSwapEvent : MonoBehaviour
 	{
 		((Component)_transform).gameObject.SetActive(false);
 		HandleSwap();
+		gameDataManager.StartCoroutine(UpdateWhileInactive());
+	}
+
+	// The object is inactive till the swap, so its own Update doesn't run: the game data manager runs it.
+	public virtual IEnumerator UpdateWhileInactive()
+	{
+		while ((bool)this && !swapped)
+		{
+			yield return null;
+			Update();
+		}
 	}
 
 	public virtual void Update()

@@ -289,7 +289,8 @@ public class StoryEventTests
 		Assert.False(Key("heard_freezer_hum"));
 	}
 
-	// The freezer door is swapped for the broken one only when the level loads with the key already set.
+	// The freezer door is swapped for the broken one at its next check (every 10 s) once the key is set, and at once
+	// when the level loads with the key already set.
 	[Fact]
 	public void FreezerDoorIsBrokenOnTheNextLoad()
 	{
@@ -298,6 +299,8 @@ public class StoryEventTests
 		Data.SetPlayerData("entered_storage_freezer", true);
 		GameRun.Frames(30);
 		Assert.True(GameObject.Find("FreezerDoor"));
+		Assert.True(GameRun.Until(() => GameObject.Find("FreezerDoorBroken"), 660) < 660);
+		Assert.False(GameObject.Find("FreezerDoor"));
 		SceneManager.LoadScene("Storage2");
 		GameRun.Frames(5);
 		Assert.False(GameObject.Find("FreezerDoor"));
